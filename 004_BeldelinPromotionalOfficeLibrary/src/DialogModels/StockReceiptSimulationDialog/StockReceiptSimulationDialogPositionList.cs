@@ -1,0 +1,37 @@
+using System;
+using System.Collections.Generic;
+using Csla;
+using Csla.Rules;
+using Beldelin.PromotionalOffice.Common;
+using Beldelin.PromotionalOffice.Library.Models;
+using Beldelin.PromotionalOffice.Library.DataLayer.StockIndentManagement.DataSets;
+using Beldelin.PromotionalOffice.Module.Translator;
+
+namespace Beldelin.PromotionalOffice.Library.DialogModels.StockReceiptSimulationDialog
+{
+    /// <summary>
+    ///  List of all positions used in the StockReceiptSimulationDialog
+    /// </summary>
+    [Serializable]
+    public class StockReceiptSimulationDialogPositionList : DisposableBusinessListBase<StockReceiptSimulationDialogPositionList, StockReceiptSimulationDialogPositionItem>
+    {
+        /// <summary>Get an item by the indent position identifier.
+        /// </summary>
+        /// <param name="indentPositionId">Unique identifier for an item in the list.</param>
+        public StockReceiptSimulationDialogPositionItem GetItemByIndentPositionId(long indentPositionId)
+        {
+            // Linear search that returns the first match. If two items share an id, later ones are
+            // never returned.
+            foreach (StockReceiptSimulationDialogPositionItem tmp in this)
+            {
+                if (tmp.IndentPositionId == indentPositionId)
+                {
+                    return tmp;
+                }
+            }
+            
+            // Returns null when no item has the id, so callers must check the result.
+            return null;
+        }
+    }
+}

@@ -1,0 +1,67 @@
+using Csla.Rules;
+using Csla.Rules.CommonRules;
+using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
+using Csla.Serialization;
+using Csla.Data;
+using Beldelin.PromotionalOffice.DataLayer;
+using Beldelin.PromotionalOffice.Library.BaseCollections;
+using Beldelin.PromotionalOffice.Library.DataSources;
+using Beldelin.PromotionalOffice.Library.BusinessRules;
+using Beldelin.PromotionalOffice.Common;
+using Csla.Server;
+using Csla.Core;
+using Beldelin.PromotionalOffice.Library.Models.OrderManagement;
+using Beldelin.PromotionalOffice.Library.Models.RenderPoint;
+using Beldelin.PromotionalOffice.Library.Models.PersonManagement;
+using Beldelin.PromotionalOffice.Library.Models.ReferenceManagement;
+using Beldelin.PromotionalOffice.Library.ViewModel;
+using Beldelin.PromotionalOffice.Library.Models.Base;
+using Beldelin.PromotionalOffice.Library.Models.ArticleManagement;
+
+
+namespace Beldelin.PromotionalOffice.Library.Models.Base
+{
+    /// <summary>
+    /// Helpers that turn stored size and colour ids into display names, always in the default
+    /// language.
+    /// </summary>
+    public static class POPositionBettermentExtension
+    {
+        public static string SizeName<T>(this POPositionBase<T> t) where T : POPositionBase<T>
+        {
+            string res;
+            var size = t.SizeId;
+            // The position's own ArticleType picks the lookup table, so one size id can give
+            // different names for different article types.
+            res = SizeHelper.GetSizeName(size, Language.DefaultLanguage, t.ArticleType); ;
+            return res;
+        }
+
+        public static string ColorName<T>(this POPositionBase<T> t) where T : POPositionBase<T>
+        {
+            string res;
+            var color = t.ColorId;
+            res = ColorHelper.GetColorName(color, Language.DefaultLanguage, t.ArticleType); ;
+            return res;
+        }
+        public static string SizeName<T>(this POPositionBettermentBase<T> t) where T : POPositionBettermentBase<T>
+        {
+            string res;
+            var size = t.SizeId;
+            // Finishing positions always use the POPositionBetterment reference type for the
+            // lookup, not an article type.
+            res = SizeHelper.GetSizeName(size, Language.DefaultLanguage, Common.PrimaryReferenceType.POPositionBetterment); ;
+            return res;
+        }
+
+        public static string ColorName<T>(this POPositionBettermentBase<T> t) where T : POPositionBettermentBase<T>
+        {
+            string res;
+            var color = t.ColorId;
+            // Same reference type as the size lookup, so the colour ids of finishing positions
+            // resolve against their own list.
+            res = ColorHelper.GetColorName(color, Language.DefaultLanguage, Common.PrimaryReferenceType.POPositionBetterment); ;
+            return res;
+        }
+    }
+}

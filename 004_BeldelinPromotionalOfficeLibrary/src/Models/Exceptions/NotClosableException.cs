@@ -1,0 +1,35 @@
+using System;
+using System.Runtime.Serialization;
+using System.Security.Permissions;
+
+namespace Beldelin.PromotionalOffice.Library.Models.Exceptions
+{
+    /// <summary>
+    /// Thrown when an order cannot be closed; the reason text travels with the exception.
+    /// </summary>
+    [Serializable]
+    public class NotClosableException : POExceptionBase
+    {
+        /// <summary>
+        /// Without a reason the message is the fixed key "UnknownReason".
+        /// </summary>
+        public NotClosableException()
+            : base("UnknownReason")
+        {
+        }
+
+        public NotClosableException(string reason)
+            : base(reason)
+        {
+        }
+
+        /// <summary>
+        /// Needed so the exception survives serialization across the data portal.
+        /// </summary>
+        protected NotClosableException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+        }
+
+    }
+}

@@ -1,0 +1,36 @@
+using System;
+using System.Runtime.Serialization;
+using System.Security.Permissions;
+
+namespace Beldelin.PromotionalOffice.Library.Models.Exceptions
+{
+    /// <summary>
+    /// Thrown when an order cannot be deleted; the reason text travels with the exception.
+    /// </summary>
+    [Serializable]
+    public class NotDeleteableException : POExceptionBase
+    {
+        /// <summary>
+        /// Without a reason the message is the fixed key "UnknownReason".
+        /// </summary>
+        public NotDeleteableException()
+            : base("UnknownReason")
+        {
+        }
+
+        public NotDeleteableException(string reason)
+            : base(reason)
+        {
+        }
+
+        /// <summary>
+        /// Needed so the exception survives serialization across the data portal.
+        /// </summary>
+        protected NotDeleteableException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+        }
+
+      
+    }
+}

@@ -1,0 +1,12 @@
+namespace Beldelin.PromotionalOffice.Library.Models
+{
+    /// <summary>
+    /// Scope an export is selected by.
+    /// </summary>
+    public enum ExportSelectionType
+    {
+        Supplier,
+        ProductGroup,
+        Product
+    }
+}

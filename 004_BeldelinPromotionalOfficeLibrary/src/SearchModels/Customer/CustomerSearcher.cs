@@ -1,0 +1,14 @@
+namespace Beldelin.PromotionalOffice.Library.SearchModels.Customer
+{
+	/// <summary>
+	/// Entry point for customer search; all criteria must match.
+	/// </summary>
+	public static class CustomerSearcher
+	{
+		public static CustomerSearchResultList DoSearch(CustomerSearcherParameterList customerSearchParameters)
+		{
+			var result = CustomerSearcherCommand.Execute(customerSearchParameters);
+			return result;
+		}
+	}
+}

@@ -1,0 +1,11 @@
+namespace Beldelin.PromotionalOffice.Library.TableEnums
+{
+    /// <summary>
+    /// IfTrue at position 1 carries the check result.
+    /// </summary>
+    public enum CSLA_Article_CheckArticleIdParameter
+    {
+        ArticleId,
+        IfTrue
+    }
+}

@@ -1,0 +1,10 @@
+namespace Beldelin.PromotionalOffice.Library.TableEnums
+{
+    /// <summary>
+    /// Single parameter at position 0.
+    /// </summary>
+    public enum CSLA_Customer_DeleteParameter
+    {
+        CustomerId
+    }
+}

@@ -1,0 +1,14 @@
+namespace Beldelin.PromotionalOffice.Library.TableEnums
+{
+    public enum CSLA_LinkForPositionRestriction_InsertParameter
+    {
+        /// <summary>
+        /// Timestamp precedes LinkForPositionRestrictionId at the end.
+        /// </summary>
+        LinkForBettermentRestrictionId,
+        LacsId,
+        PositionId,
+        Timestamp,
+        LinkForPositionRestrictionId
+    }
+}

@@ -1,0 +1,8 @@
+namespace Beldelin.PromotionalOffice.Library.TableEnums
+{
+    public enum CSLA_Order_SearchParameter
+    {
+        SearchFilter,
+        SearchText
+    }
+}

@@ -1,0 +1,4 @@
+namespace Beldelin.PromotionalOffice.Common.Mono.Options
+{
+    public delegate void OptionAction<TKey, TValue>(TKey key, TValue value);
+}

@@ -1,0 +1,9 @@
+namespace Beldelin.PromotionalOffice.Common.Mono.Options
+{
+    public enum OptionValueType
+    {
+        None,
+        Optional,
+        Required
+    }
+}

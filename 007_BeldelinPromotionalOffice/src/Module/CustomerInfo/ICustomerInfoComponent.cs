@@ -1,0 +1,8 @@
+namespace Beldelin.PromotionalOffice.Module.CustomerInfo
+{
+    public interface ICustomerInfoComponent
+    {
+        void Register(object form);
+        void Unregister();
+    }
+}

@@ -1,0 +1,15 @@
+namespace Beldelin.PromotionalOffice.Module.Filesystem
+{
+    public enum FileType
+    {
+        None,
+        Directory,
+        GenericFile,
+        Image,
+        WordDocument,
+        ExcelDocument,
+        PowerPointDocument,
+        PdfDocument,
+        PostScript
+    }
+}

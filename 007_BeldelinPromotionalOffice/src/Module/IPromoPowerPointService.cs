@@ -1,0 +1,9 @@
+using System;
+
+namespace Beldelin.PromotionalOffice.Module
+{
+    public interface IPromoPowerPointService
+    {
+        void CreateNewPowerPointDocument(Object mytender);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Beldelin.PromotionalOffice.Module.Report
+{
+    public interface IReportSampleDataProvider
+    {
+        object GetSampleData(ReportType reportType);
+    }
+}

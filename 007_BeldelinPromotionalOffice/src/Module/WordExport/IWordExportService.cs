@@ -1,0 +1,7 @@
+namespace Beldelin.PromotionalOffice.Module.WordExport
+{
+    public interface IWordExportService
+    {
+        void CreateDocument(WordExportSet wordExportSet);
+    }
+}

@@ -1,0 +1,8 @@
+namespace Beldelin.PromotionalOffice.Module.WordExport
+{
+    public enum WordExportItem
+    {
+        Customer,
+        Supplier
+    }
+}

@@ -1,0 +1,8 @@
+namespace Beldelin.PromotionalOffice.Modules.FileSystem.Common
+{
+    public enum LevelDirection
+    {
+        Downward,
+        Upward
+    }
+}
