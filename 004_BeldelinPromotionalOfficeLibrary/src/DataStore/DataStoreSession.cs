@@ -1,6 +1,5 @@
 using Beldelin.PromotionalOffice.Common.Security;
 using Beldelin.PromotionalOffice.DataLayer;
-using Beldelin.PromotionalOffice.Library.Providers;
 using System;
 
 namespace Beldelin.PromotionalOffice.Library.DataStore

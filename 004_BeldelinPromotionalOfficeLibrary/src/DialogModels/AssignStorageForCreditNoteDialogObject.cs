@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Csla;
 using Beldelin.PromotionalOffice.Library.Models;
-using Beldelin.PromotionalOffice.Library.Models.ArticleCatalog;
 using Beldelin.PromotionalOffice.Library.Models.GutschriftManagement;
 
 namespace Beldelin.PromotionalOffice.Library.DialogModels

@@ -1,7 +1,6 @@
 using Csla;
 using Csla.Rules;
 using Beldelin.PromotionalOffice.Common;
-using Beldelin.PromotionalOffice.DataLayer.DataAccessHandling;
 using Beldelin.PromotionalOffice.Library.DialogModels.StorageLocationSelection;
 using Beldelin.PromotionalOffice.Library.Models.StockManagement;
 using Beldelin.PromotionalOffice.Module.Translator;

@@ -2,7 +2,7 @@ using System;
 using Csla;
 using Csla.Core;
 using Beldelin.PromotionalOffice.Common;
-using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
+using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 
 namespace Beldelin.PromotionalOffice.Library.DialogModels
 {

@@ -6,7 +6,7 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels
 {
     using Csla;
     using Csla.Data;
-    using Commands.Factories;
+    using Beldelin.PromotionalOffice.Library.Commands.Factories;
     using Beldelin.PromotionalOffice.Library.Models.SettingsManagement;
 
     /// <summary>

@@ -8,7 +8,6 @@ using Csla.Data;
 using Csla.Rules;
 using Csla.Rules.CommonRules;
 using Beldelin.PromotionalOffice.Common;
-using Beldelin.PromotionalOffice.Common.Log;
 using Beldelin.PromotionalOffice.Library;
 
 namespace Beldelin.PromotionalOffice.Library.DialogModels

@@ -4,10 +4,8 @@ using Csla;
 using Csla.Core;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.DataLayer;
-using Beldelin.PromotionalOffice.Library.PropertyObjects;
 using Csla.Data;
 using Beldelin.PromotionalOffice.Library.Models.IndentManagement;
-using Beldelin.PromotionalOffice.Library.Utilities;
 using Beldelin.PromotionalOffice.Library.Security;
 
 namespace Beldelin.PromotionalOffice.Library.Factories

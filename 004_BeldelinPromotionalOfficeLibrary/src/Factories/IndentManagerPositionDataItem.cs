@@ -1,7 +1,6 @@
 using System;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.DataLayer;
-using Beldelin.PromotionalOffice.Library.Contracts;
 using Beldelin.PromotionalOffice.Library.Models;
 using Beldelin.PromotionalOffice.Library.Models.IndentManagement;
 using Csla;

@@ -1,13 +1,9 @@
 using System;
 using System.Collections.Generic;
 using Csla;
-using Beldelin.PromotionalOffice.ApplicationServices.Security;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Library.Factories;
 using Beldelin.PromotionalOffice.Library.Helpers.Commands;
-using Beldelin.PromotionalOffice.Library.Models.CustomerManagement;
-using Beldelin.PromotionalOffice.Library.PluginInterfaces;
-using Beldelin.PromotionalOffice.Library.UBL;
 using Beldelin.PromotionalOffice.DataLayer;
 using System.Data.Common;
 using Devart.Data.SqlServer;

@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
-using Beldelin.PromotionalOffice.Library.Models.CustomerManagement;
 using Beldelin.PromotionalOffice.Module.Translator;
 using Csla;
 using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Library.Models.PersonManagement;
 using Beldelin.PromotionalOffice.Common;
-using Beldelin.PromotionalOffice.Module.MailingSignManagement;
 
 namespace Beldelin.PromotionalOffice.Library.Import
 {

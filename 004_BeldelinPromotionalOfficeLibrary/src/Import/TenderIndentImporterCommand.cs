@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Text;
 using Csla;
 using Beldelin.PromotionalOffice.Library.Commands.Factories;
-using Beldelin.PromotionalOffice.Library.Common;
 using Beldelin.PromotionalOffice.Library.DialogModels.StorageLocationSelection;
 using Beldelin.PromotionalOffice.Library.Interfaces;
 using Beldelin.PromotionalOffice.Library.Models.ArticleManagement;

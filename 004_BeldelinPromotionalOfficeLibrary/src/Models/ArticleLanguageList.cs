@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using Csla;
-using Beldelin.PromotionalOffice.Library.Helpers.SQLDelegates;
 using System.Collections;
 using System.ComponentModel.DataAnnotations;
 using Beldelin.PromotionalOffice.Library.Models.ArticleManagement;

@@ -2,7 +2,7 @@ using Csla;
 using Csla.Data;
 using Csla.Rules;
 using Csla.Rules.CommonRules;
-using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
+using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 using Beldelin.PromotionalOffice.DataLayer;
 using System;
 using System.Data;

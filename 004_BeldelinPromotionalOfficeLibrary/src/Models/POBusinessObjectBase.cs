@@ -3,7 +3,6 @@ using Csla;
 using Csla.Data;
 using Devart.Data.SqlServer;
 using Beldelin.PromotionalOffice.DataLayer;
-using Beldelin.PromotionalOffice.DataLayer.Core;
 using Beldelin.PromotionalOffice.Library.Models.Criterias;
 
 namespace Beldelin.PromotionalOffice.Library.Models

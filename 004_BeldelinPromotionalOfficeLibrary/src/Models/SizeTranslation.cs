@@ -2,7 +2,7 @@ using System;
 using System.Text;
 using Csla;
 using Csla.Data;
-using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
+using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 using Beldelin.PromotionalOffice.Common;
 using Devart.Data.SqlServer;
 using System.Threading;

@@ -1,10 +1,9 @@
 using System;
 using Csla;
-using Beldelin.PromotionalOffice.Library.Security.DataProviders;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Module.Translator;
-using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
+using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 using System.Linq;
 
 namespace Beldelin.PromotionalOffice.Library.Security

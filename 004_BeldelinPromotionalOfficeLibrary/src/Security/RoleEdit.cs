@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.DataLayer;
-using Beldelin.PromotionalOffice.Library.Exceptions;
-using Beldelin.PromotionalOffice.Library.Security.DataProviders;
 using Csla;
 using Csla.Data;
 using Csla.Rules.CommonRules;
@@ -12,7 +10,7 @@ using Devart.Data.SqlServer;
 using Beldelin.PromotionalOffice.Module.Translator;
 using System.Data;
 using Beldelin.PromotionalOffice.Library.Security.Authorization;
-using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
+using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 
 namespace Beldelin.PromotionalOffice.Library.Security
 {

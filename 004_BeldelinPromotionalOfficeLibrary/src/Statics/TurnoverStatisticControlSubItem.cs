@@ -2,7 +2,6 @@ using System;
 using Csla;
 using Csla.Data;
 using Beldelin.PromotionalOffice.Common;
-using Beldelin.PromotionalOffice.Library.Storages;
 using System.Linq.Expressions;
 using Beldelin.PromotionalOffice.Library.Helpers;
 

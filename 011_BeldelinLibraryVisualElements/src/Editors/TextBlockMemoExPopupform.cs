@@ -5,8 +5,6 @@ using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Popup;
 using Beldelin.Library.VisualElements.Dialogs;
 using Beldelin.PromotionalOffice.Common;
-using Beldelin.PromotionalOffice.Common.Controller;
-using Beldelin.PromotionalOffice.Common.Debug;
 using Beldelin.PromotionalOffice.Library.Models.Textbausteine;
 using Beldelin.PromotionalOffice.Library.Translation;
 

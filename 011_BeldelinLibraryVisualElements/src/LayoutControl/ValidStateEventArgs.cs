@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using Csla.Rules;
 using DevExpress.XtraLayout;
 using Beldelin.PromotionalOffice.Common;
-using Beldelin.PromotionalOffice.Common.Debug;
 
 namespace Beldelin.Library.VisualElements.LayoutControl
 {

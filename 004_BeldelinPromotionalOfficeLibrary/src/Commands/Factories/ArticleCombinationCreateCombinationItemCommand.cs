@@ -3,7 +3,6 @@ using Csla.Validation;
 using Beldelin.PromotionalOffice.Library.DialogModels.ArticleCombination;
 using Beldelin.PromotionalOffice.Library.Models;
 using Beldelin.PromotionalOffice.Library.Models.Base;
-using Beldelin.PromotionalOffice.Library.Models.Factories;
 using Beldelin.PromotionalOffice.Library.Models.ArticleManagement;
 using Beldelin.PromotionalOffice.Library.SearchModels.Article;
 using Beldelin.PromotionalOffice.Module.Translator;

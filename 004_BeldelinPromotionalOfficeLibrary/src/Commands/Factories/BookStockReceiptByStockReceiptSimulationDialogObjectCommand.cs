@@ -4,7 +4,6 @@ using Beldelin.PromotionalOffice.DataLayer;
 using Csla;
 using Beldelin.PromotionalOffice.Library.DialogModels.StockReceiptDialog;
 using Beldelin.PromotionalOffice.Library.DialogModels.StockReceiptSimulationDialog;
-using Beldelin.PromotionalOffice.Library.Exceptions;
 using Beldelin.PromotionalOffice.Library.Models.Base;
 using Beldelin.PromotionalOffice.Library.Models.Exceptions;
 using Beldelin.PromotionalOffice.Library.Models.StockManagement;

@@ -6,7 +6,6 @@ using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Library.Models.Base;
 using Beldelin.PromotionalOffice.Library.Models.IndentManagement;
 using Beldelin.PromotionalOffice.Library.Models.InvoiceManagement;
-using Beldelin.PromotionalOffice.Library.Models.InvoiceManagement.Argument;
 using Beldelin.PromotionalOffice.Library.SearchModels.DeliveryNote;
 
 namespace Beldelin.PromotionalOffice.Library.Commands.Factories

@@ -1,6 +1,4 @@
 using Beldelin.PromotionalOffice.Library.DialogModels.CustomerExportModel;
-using Beldelin.PromotionalOffice.Library.DialogModels.CustomerExportModel.CustomerExportAddressManager;
-using Beldelin.PromotionalOffice.Library.DialogModels.CustomerExportModel.CustomerExportMainDataManager;
 using System;
 
 namespace Beldelin.PromotionalOffice.Library.Commands.Factories

@@ -3,15 +3,13 @@ using System.Collections.Generic;
 using Beldelin.PromotionalOffice.Library.DialogModels.StockReceiptDialog;
 using Beldelin.PromotionalOffice.Library.DialogModels.StockReceiptWithoutOrderDialog;
 using Beldelin.PromotionalOffice.Library.DialogModels.StorageLocationSelection;
-using Beldelin.PromotionalOffice.Library.Helpers.Commands.GetValueFromTableCommand;
+using static Beldelin.PromotionalOffice.Library.Helpers.Commands.GetValueFromTableCommand;
 using Beldelin.PromotionalOffice.Library.Models.PersonManagement;
 using Beldelin.PromotionalOffice.Library.Models.SettingsManagement;
 using Beldelin.PromotionalOffice.Library.Models.StockManagement;
 using Beldelin.PromotionalOffice.Library.DialogModels.StockReceiptAutomatic;
 using Beldelin.PromotionalOffice.Common;
-using Beldelin.PromotionalOffice.Library.Commands.CommandAndResultModel.StockManagement.Order;
 using Beldelin.PromotionalOffice.Library.Models;
-using Beldelin.PromotionalOffice.Library.Models.StockManagement.BookStockReceipt;
 
 
 namespace Beldelin.PromotionalOffice.Library.Commands.Factories

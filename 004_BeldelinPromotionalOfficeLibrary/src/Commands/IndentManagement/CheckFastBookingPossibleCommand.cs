@@ -10,7 +10,6 @@ using Beldelin.PromotionalOffice.Library.Factories;
 using Beldelin.PromotionalOffice.Library.Helpers.Commands;
 using Beldelin.PromotionalOffice.Library.Models.AdvancedInvoice;
 using Beldelin.PromotionalOffice.Library.Models.IndentManagement;
-using Beldelin.PromotionalOffice.Library.Models.SalesModels;
 using Beldelin.PromotionalOffice.Library.Models.SettingsManagement;
 using Beldelin.PromotionalOffice.Library.SearchModels.PackingList;
 using POSettings = Beldelin.PromotionalOffice.Library.Models.SettingsManagement.POSettings;

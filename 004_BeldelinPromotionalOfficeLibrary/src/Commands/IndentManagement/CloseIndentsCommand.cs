@@ -1,14 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using Beldelin.PromotionalOffice.Common.Helpers.Extensionsmethods;
 using Beldelin.PromotionalOffice.DataLayer;
 using Csla;
-using Beldelin.PromotionalOffice.Library.Models.DownloadTasks.AGB;
-using Beldelin.PromotionalOffice.Library.Models.DownloadTasks.CustomEvents;
 using Beldelin.PromotionalOffice.Library.Models.Exceptions;
-using Beldelin.PromotionalOffice.Library.Models.ExportItems;
-using Beldelin.PromotionalOffice.Library.Models.MessageManagement.CopyModels;
 using Devart.Data.SqlServer;
 using Beldelin.PromotionalOffice.Library.Models.Base;
 using Beldelin.PromotionalOffice.Library.Models.IndentManagement;

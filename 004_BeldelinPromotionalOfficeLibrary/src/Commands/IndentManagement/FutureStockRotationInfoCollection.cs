@@ -5,10 +5,8 @@ namespace Beldelin.PromotionalOffice.Library.Commands.IndentManagement
     using Devart.Data.SqlServer;
     using Newtonsoft.Json;
     using Newtonsoft.Json.Converters;
-    using Beldelin.PromotionalOffice.Common.ClientApp;
     using Beldelin.PromotionalOffice.Common.Extensions;
     using Beldelin.PromotionalOffice.Library.Models.IndentManagement;
-    using Beldelin.PromotionalOffice.Library.Models.LogisticsManagement;
     using System;
     using System.Collections.Generic;
     using System.Linq;

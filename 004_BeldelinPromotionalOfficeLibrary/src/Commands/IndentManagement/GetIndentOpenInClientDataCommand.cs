@@ -6,7 +6,6 @@ namespace Beldelin.PromotionalOffice.Library.Commands.IndentManagement
     using Models.Base;
     using Models.IndentManagement;
     using Csla;
-    using Common.ClientApp;
     using Devart.Data.SqlServer;
     using DataLayer;
     using Csla.Data;

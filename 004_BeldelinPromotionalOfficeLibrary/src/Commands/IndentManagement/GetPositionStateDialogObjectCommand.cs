@@ -7,7 +7,6 @@ namespace Beldelin.PromotionalOffice.Library.Commands.IndentManagement
   using Models.Base;
   using Models.IndentManagement;
   using Csla;
-  using Common.ClientApp;
 
   /// <summary>
   /// Gets the position state dialog object of an indent.

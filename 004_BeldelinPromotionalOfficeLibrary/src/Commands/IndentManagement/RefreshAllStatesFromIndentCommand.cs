@@ -4,7 +4,6 @@ using Beldelin.PromotionalOffice.Library.Models.Base;
 using Beldelin.PromotionalOffice.Library.Factories;
 using Beldelin.PromotionalOffice.Library.Models.IndentManagement;
 using Beldelin.PromotionalOffice.Library.Models.StockManagement;
-using Beldelin.PromotionalOffice.Library.Helpers.StorageLocation;
 using Beldelin.PromotionalOffice.Common;
 
 namespace Beldelin.PromotionalOffice.Library.Commands.IndentManagement

@@ -1,10 +1,7 @@
 using System;
 using Csla;
 using Csla.Data;
-using Beldelin.PromotionalOffice.AbstractModel;
 using Beldelin.PromotionalOffice.DataLayer;
-using Beldelin.PromotionalOffice.Library.Commands.PersonManagement.Delegates;
-using Beldelin.PromotionalOffice.Library.DataAccess.DataContracts;
 using Beldelin.PromotionalOffice.Library.Helpers;
 using Beldelin.PromotionalOffice.Library.Models.Base;
 using Beldelin.PromotionalOffice.Library.Models.PersonManagement;

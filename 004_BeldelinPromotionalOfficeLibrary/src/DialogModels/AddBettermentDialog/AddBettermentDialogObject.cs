@@ -3,7 +3,7 @@ using System.ComponentModel;
 using Csla;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Common.Security;
-using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
+using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 using Beldelin.PromotionalOffice.Library.Models;
 using Beldelin.PromotionalOffice.Library.Models.ArticleManagement;
 

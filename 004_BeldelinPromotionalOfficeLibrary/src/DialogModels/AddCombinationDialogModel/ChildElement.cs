@@ -1,7 +1,6 @@
 using Csla;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Library.DialogModels.ArticleCombination;
-using Beldelin.PromotionalOffice.Library.Helpers.ModelMappers;
 using Beldelin.PromotionalOffice.Library.Models.ArticleManagement;
 using System;
 

@@ -1,6 +1,5 @@
 using Csla;
 using Beldelin.PromotionalOffice.Library.Models.ArticleManagement;
-using Beldelin.PromotionalOffice.Library.Helpers.ModelMappers;
 using System;
 
 namespace Beldelin.PromotionalOffice.Library.DialogModels.AddCombinationDialogModel

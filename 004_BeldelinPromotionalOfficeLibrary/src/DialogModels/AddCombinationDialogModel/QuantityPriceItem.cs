@@ -5,7 +5,7 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.AddCombinationDialogMo
     using Csla;
 
     using Beldelin.PromotionalOffice.Common;
-    using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
+    using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 
     /// <summary>
     /// to get the Price per quantity.

@@ -2,7 +2,6 @@ using Csla;
 using Csla.Core;
 using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Library.Models;
-using Beldelin.PromotionalOffice.Library.Rules;
 using System;
 
 namespace Beldelin.PromotionalOffice.Library.DialogModels.ArticleAutomaticLink

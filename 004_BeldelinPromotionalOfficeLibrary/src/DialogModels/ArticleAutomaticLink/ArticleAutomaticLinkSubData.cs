@@ -1,10 +1,8 @@
 using Csla;
 using Beldelin.PromotionalOffice.Common;
-using Beldelin.PromotionalOffice.DataLayer.MsSql.Models.Helpers;
 using Beldelin.PromotionalOffice.Library.Models;
 using System;
-using Beldelin.PromotionalOffice.Model.Interfaces;
-using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
+using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 
 namespace Beldelin.PromotionalOffice.Library.DialogModels.ArticleAutomaticLink
 {

@@ -1,9 +1,7 @@
 using Csla;
-using Beldelin.PromotionalOffice.DataLayer.MsSql.Models.Helpers;
 using Beldelin.PromotionalOffice.Library.Models;
 using System;
 using System.Collections.Generic;
-using Beldelin.PromotionalOffice.Model.Interfaces;
 
 namespace Beldelin.PromotionalOffice.Library.DialogModels.ArticleAutomaticLink
 {

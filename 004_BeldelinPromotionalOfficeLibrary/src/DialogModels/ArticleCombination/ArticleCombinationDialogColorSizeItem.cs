@@ -8,7 +8,6 @@ using Beldelin.PromotionalOffice.Common;
 // Internal
 using Beldelin.PromotionalOffice.Library.Properties;
 using Beldelin.PromotionalOffice.Library.Translation;
-using PromotionalOffice.Common.Dto.Models.Article;
 
 // External
 using Csla;

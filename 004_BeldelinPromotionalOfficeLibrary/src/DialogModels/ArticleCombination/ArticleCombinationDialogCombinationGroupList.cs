@@ -5,7 +5,6 @@ using System;
 
 // Internal
 using Beldelin.PromotionalOffice.Library.Properties;
-using PromotionalOffice.Common.Dto.Models.Article;
 
 // External
 using Csla;

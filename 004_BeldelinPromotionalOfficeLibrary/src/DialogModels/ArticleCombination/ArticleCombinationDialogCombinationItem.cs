@@ -6,7 +6,7 @@ using Csla.Core;
 using Csla.Rules;
 using Csla.Rules.CommonRules;
 using Beldelin.PromotionalOffice.Common;
-using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
+using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 using Beldelin.PromotionalOffice.Module.Translator;
 
 namespace Beldelin.PromotionalOffice.Library.DialogModels.ArticleCombination

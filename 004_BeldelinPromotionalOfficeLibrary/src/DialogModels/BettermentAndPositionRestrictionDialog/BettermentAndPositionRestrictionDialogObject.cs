@@ -4,7 +4,6 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.BettermentAndPositionR
     using Csla;
     using Factories;
     using Models;
-    using Models.Articles;
     using Models.TenderManagement;
     using System;
 

@@ -1,9 +1,6 @@
 using System;
 using Csla;
 using Beldelin.PromotionalOffice.Common;
-using Beldelin.PromotionalOffice.Library.Models.CustomerManagement;
-using Beldelin.PromotionalOffice.Library.Models.EntityBase;
-using Beldelin.PromotionalOffice.Library.Models.UserManagement;
 
 namespace Beldelin.PromotionalOffice.Library.DialogModels.CustomerExportModel
 {

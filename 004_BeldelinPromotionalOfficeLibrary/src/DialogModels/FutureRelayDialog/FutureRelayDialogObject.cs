@@ -1,13 +1,7 @@
 using System;
 using Csla;
 using Csla.Rules;
-using Beldelin.PromotionalOffice.ApplicationServices.Tracing;
-using Beldelin.PromotionalOffice.Library.AdditionalTypes;
-using Beldelin.PromotionalOffice.Library.BusinessRules.Rulebase;
-using Beldelin.PromotionalOffice.Library.Data.OrderPosition;
-using Beldelin.PromotionalOffice.Library.Data.Stock;
 using Beldelin.PromotionalOffice.Library.Models;
-using Beldelin.PromotionalOffice.Module.FutureStock.Module;
 using Beldelin.PromotionalOffice.Module.Translator;
 
 

@@ -7,30 +7,16 @@ using Csla.Rules.CommonRules;
 using Csla.Serialization;
 using Devart.Data.SqlServer;
 using PostSharp.Aspects;
-using Beldelin.PromotionalOffice.ApplicationServices.Caching;
-using Beldelin.PromotionalOffice.ApplicationServices.Localization;
 using Beldelin.PromotionalOffice.Common;
-using Beldelin.PromotionalOffice.Common.BusinessRulesManagement;
 using Beldelin.PromotionalOffice.Common.Pluginbase;
 using Beldelin.PromotionalOffice.Common.RightsManagement;
 using Beldelin.PromotionalOffice.Common.Security;
 using Beldelin.PromotionalOffice.DataLayer;
-using Beldelin.PromotionalOffice.Library.Commands.DataHandling;
-using Beldelin.PromotionalOffice.Library.Commands.ReferenceDataManagement;
-using Beldelin.PromotionalOffice.Library.Commands.Security;
-using Beldelin.PromotionalOffice.Library.CommonTypes;
-using Beldelin.PromotionalOffice.Library.CommonTypes.DataHandlingTypes;
-using Beldelin.PromotionalOffice.Library.CommonTypes.IntegrationObjects;
 using Beldelin.PromotionalOffice.Library.Models;
 using Beldelin.PromotionalOffice.Library.Models.ArticleManagement;
-using Beldelin.PromotionalOffice.Library.Models.Management;
-using Beldelin.PromotionalOffice.Library.Models.Security;
 using Beldelin.PromotionalOffice.Library.Translation;
-using Beldelin.PromotionalOffice.Library.ValidationRules.BusinessRuleValidation;
 using Beldelin.PromotionalOffice.Module.Filesystem.ModelContracts;
 using Beldelin.PromotionalOffice.Module.Filesystem.ServiceContracts;
-using Beldelin.PromotionalOffice.Module.RefDataProvider;
-using Beldelin.PromotionalOffice.Module.RefDataProvider.ServiceContracts;
 
 namespace Beldelin.PromotionalOffice.Library.DialogModels.HomeScreen
 {

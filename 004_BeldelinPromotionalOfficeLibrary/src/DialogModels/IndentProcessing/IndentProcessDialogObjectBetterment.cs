@@ -2,7 +2,6 @@ using Csla;
 using Csla.Core;
 using Csla.Rules;
 using Csla.Rules.CommonRules;
-using Beldelin.PromotionalOffice.Branding.Interfaces.FunctionalityModule;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Library.Translation;
 using System;

@@ -5,14 +5,10 @@ using Csla;
 using Csla.Core;
 using Csla.Rules.CommonRules;
 using Beldelin.PromotionalOffice.Common;
-using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
+using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 using Beldelin.PromotionalOffice.Module.Translator;
 using System.Linq;
-using Beldelin.PromotionalOffice.Library.BusinessClasses.DispolistProcessing;
 using Beldelin.PromotionalOffice.Library.DialogModels.AddCombinationDialogModel;
-using Beldelin.PromotionalOffice.Library.DialogModels.PrintOfferDialogModel;
-using Beldelin.PromotionalOffice.Library.DialogModels.ProcessForwardEditingIndents;
-using Beldelin.PromotionalOffice.Library.HelperClasses;
 
 namespace Beldelin.PromotionalOffice.Library.DialogModels.IndentProcessing
 {

@@ -2,28 +2,8 @@ using System;
 using System.Collections.Generic;
 using Csla;
 using Beldelin.PromotionalOffice.Common;
-using Beldelin.PromotionalOffice.Common.Exceptions;
 using Beldelin.PromotionalOffice.Common.RightsManagement;
 using Beldelin.PromotionalOffice.Common.Security;
-using Beldelin.PromotionalOffice.Common.TransferObjects;
-using Beldelin.PromotionalOffice.DomainLogic.DataManagement.Extensions;
-using Beldelin.PromotionalOffice.DomainLogic.Debitor.IntegrationServices;
-using Beldelin.PromotionalOffice.DomainLogic.Environment;
-using Beldelin.PromotionalOffice.DomainLogic.IndentManagement.IntegrationServices;
-using Beldelin.PromotionalOffice.DomainLogic.IndentManagement.Services;
-using Beldelin.PromotionalOffice.DomainLogic.Masterdata;
-using Beldelin.PromotionalOffice.DomainLogic.Masterdata.IntegrationServices;
-using Beldelin.PromotionalOffice.DomainLogic.ViewModelMappers.Indent;
-using Beldelin.PromotionalOffice.InfrastructureServices;
-using Beldelin.PromotionalOffice.Library.Database.BusinessLogic;
-using Beldelin.PromotionalOffice.Library.Database.Repositories;
-using Beldelin.PromotionalOffice.Library.ProductionOrder;
-using Beldelin.PromotionalOffice.Service.Interface.Common;
-using Beldelin.PromotionalOffice.Service.Interface.DeliveryService.IntegrationServices;
-using Beldelin.PromotionalOffice.Service.Interface.IndentManagement;
-using Beldelin.PromotionalOffice.Shared.Indent;
-using Beldelin.PromotionalOffice.Shared.IndentManagement;
-using Beldelin.PromotionalOffice.Shared.Masterdata.BusinessObjects;
 
 namespace Beldelin.PromotionalOffice.Library.DialogModels.IndentProcessing
 {

@@ -2,8 +2,6 @@ using Csla;
 using System;
 using System.Threading;
 using Beldelin.PromotionalOffice.Common;
-using Beldelin.PromotionalOffice.DataLayer.DataObjects;
-using Beldelin.PromotionalOffice.DataLayer.StatusEnums;
 
 
 

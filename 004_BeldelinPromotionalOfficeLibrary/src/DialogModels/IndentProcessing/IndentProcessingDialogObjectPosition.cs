@@ -9,9 +9,8 @@ using Csla.Rules.CommonRules;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Common.RightsManagement;
 using Beldelin.PromotionalOffice.Common.Security;
-using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
+using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 using Beldelin.PromotionalOffice.Library.Helpers;
-using Beldelin.PromotionalOffice.XmlSchemas.V1;
 
 namespace Beldelin.PromotionalOffice.Library.DialogModels.IndentProcessing
 {

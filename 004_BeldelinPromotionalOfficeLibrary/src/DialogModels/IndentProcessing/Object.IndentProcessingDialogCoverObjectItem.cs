@@ -4,7 +4,6 @@ using Csla;
 using Csla.Data;
 using Devart.Data.SqlServer;
 using Beldelin.PromotionalOffice.Common;
-using Beldelin.PromotionalOffice.Common.ExceptionHandling;
 using Beldelin.PromotionalOffice.Library.Models.StockManagement;
 
 namespace Beldelin.PromotionalOffice.Library.DialogModels.IndentProcessing

@@ -1,7 +1,7 @@
 using Csla;
 using Csla.Core;
 using Csla.Rules;
-using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
+using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 using Beldelin.PromotionalOffice.Library.Models.AdminstrationManagement;
 using System;
 using System.Collections.Generic;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using Beldelin.PromotionalOffice.Common;
-using Beldelin.PromotionalOffice.Library.Models.ItemModel;
 
 using Csla;
 using Csla.Core;

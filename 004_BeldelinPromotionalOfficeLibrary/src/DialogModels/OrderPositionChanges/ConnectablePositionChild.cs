@@ -1,5 +1,4 @@
 using Beldelin.PromotionalOffice.Common;
-using Beldelin.PromotionalOffice.Library.Models.ItemModel;
 using Csla;
 using Csla.Core;
 using Csla.Rules;

@@ -1,32 +1,8 @@
 using System;
 using Csla;
 using Beldelin.PromotionalOffice.Common;
-using Beldelin.PromotionalOffice.Common.Exceptions;
-using Beldelin.PromotionalOffice.Common.Log;
-using Beldelin.PromotionalOffice.Common.Logic;
 using Beldelin.PromotionalOffice.Common.Security;
-using Beldelin.PromotionalOffice.Common.TransferObjects;
 using Beldelin.PromotionalOffice.Common.Utils;
-using Beldelin.PromotionalOffice.Common.Translator;
-using Beldelin.PromotionalOffice.DomainLogic.IndentManagement;
-using Beldelin.PromotionalOffice.DomainLogic.IndentManagement.Services;
-using Beldelin.PromotionalOffice.DomainLogic.Operation;
-using Beldelin.PromotionalOffice.DomainLogic.ViewModelMappers.Indent;
-using Beldelin.PromotionalOffice.InfrastructureServices;
-using Beldelin.PromotionalOffice.Library.Database.BusinessLogic;
-using Beldelin.PromotionalOffice.Library.Database.Repositories;
-using Beldelin.PromotionalOffice.Service.Interface.IndentManagement;
-using Beldelin.PromotionalOffice.Shared.Indent;
-using Beldelin.PromotionalOffice.Shared.IndentManagement;
-using Beldelin.PromotionalOffice.Shared.Masterdata;
-using Beldelin.PromotionalOffice.Shared.Masterdata.BusinessObjects;
-using Beldelin.PromotionalOffice.DomainLogic.Masterdata.Services;
-using Beldelin.PromotionalOffice.DomainLogic.DataManagement;
-using Beldelin.PromotionalOffice.DomainLogic.ProductionOrderManagement.Services;
-using Beldelin.PromotionalOffice.DomainLogic.ViewModelMappers.ProductionOrder;
-using Beldelin.PromotionalOffice.Service.Interface.ProductionOrderManagement;
-using Beldelin.PromotionalOffice.Shared.Any;
-using Beldelin.PromotionalOffice.Shared.ProductionOrderManagement;
 
 namespace Beldelin.PromotionalOffice.Library.DialogModels.QuickChangeIndentQuantityDialog
 {

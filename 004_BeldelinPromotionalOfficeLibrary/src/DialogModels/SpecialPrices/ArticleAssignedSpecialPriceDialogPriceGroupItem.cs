@@ -4,12 +4,10 @@ using Csla;
 using Csla.Rules;
 using Csla.Rules.CommonRules;
 using Csla.Validation;
-using Beldelin.PromotionalOffice.Library.DataAccess.DataObjects;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Library.Extensions;
 using Beldelin.PromotionalOffice.Library.DialogModels;
 using Beldelin.PromotionalOffice.Library.Models;
-using Beldelin.PromotionalOffice.Library.Models.DataProcessingModels;
 using Beldelin.PromotionalOffice.Library.Models.ArticleManagement;
 
 namespace Beldelin.PromotionalOffice.Library.DialogModels.SpecialPrices

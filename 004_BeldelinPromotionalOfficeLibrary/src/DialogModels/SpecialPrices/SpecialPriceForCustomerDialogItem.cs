@@ -2,7 +2,6 @@ using System;
 using Csla;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.DataLayer;
-using Beldelin.PromotionalOffice.DataLayer.DataSets;
 
 namespace Beldelin.PromotionalOffice.Library.DialogModels.SpecialPrices
 {

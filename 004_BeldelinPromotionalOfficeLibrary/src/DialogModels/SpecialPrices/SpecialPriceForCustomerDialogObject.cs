@@ -1,6 +1,5 @@
 using Csla;
 using System;
-using Beldelin.PromotionalOffice.Library.PriceCalculations;
 
 namespace Beldelin.PromotionalOffice.Library.DialogModels.SpecialPrices
 {

@@ -4,11 +4,7 @@ using Csla;
 using System.Data;
 using Csla.Data;
 using Beldelin.PromotionalOffice.DataLayer;
-using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
-using Beldelin.PromotionalOffice.Library.BusinessRules.OrderRule;
-using Beldelin.PromotionalOffice.Library.Values;
-using Beldelin.PromotionalOffice.Library.Collection.Text;
-using Beldelin.PromotionalOffice.Library.Collection.Supplier;
+using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 
 namespace Beldelin.PromotionalOffice.Library.DialogModels.StockManagment
 {

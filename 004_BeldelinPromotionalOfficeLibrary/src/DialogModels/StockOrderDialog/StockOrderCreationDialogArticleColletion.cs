@@ -1,7 +1,5 @@
 using System;
 using Csla;
-using Beldelin.PromotionalOffice.Library.Values;
-using Beldelin.PromotionalOffice.Library.Values.Backorder;
 
 namespace Beldelin.PromotionalOffice.Library.DialogModels.StockOrderDialog
 {

@@ -1,9 +1,6 @@
 using Csla;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.DataLayer;
-using Beldelin.PromotionalOffice.Library.DataPortalFactory.DataSource;
-using Beldelin.PromotionalOffice.Library.DataPortalFactory.StorageInformation.StockOrder;
-using Beldelin.PromotionalOffice.Library.DataSourceProxy;
 using System;
 using System.Collections.Generic;
 

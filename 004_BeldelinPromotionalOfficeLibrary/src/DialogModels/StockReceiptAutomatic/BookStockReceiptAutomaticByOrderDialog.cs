@@ -9,7 +9,7 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.StockReceiptAutomatic
 	using Csla.Rules.CommonRules;
 
 	using Beldelin.PromotionalOffice.Common;
-	using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
+	using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 	using Beldelin.PromotionalOffice.Library.Models;
 	using Beldelin.PromotionalOffice.Library.Models.StockManagement;
 	using Beldelin.PromotionalOffice.Module.Translator;

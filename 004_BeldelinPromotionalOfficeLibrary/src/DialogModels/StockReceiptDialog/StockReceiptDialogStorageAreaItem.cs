@@ -2,7 +2,7 @@ using System;
 using Csla;
 using JetBrains.Annotations;
 using Beldelin.PromotionalOffice.Common;
-using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
+using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 using Beldelin.PromotionalOffice.Library.Models;
 
 namespace Beldelin.PromotionalOffice.Library.DialogModels.StockReceiptDialog

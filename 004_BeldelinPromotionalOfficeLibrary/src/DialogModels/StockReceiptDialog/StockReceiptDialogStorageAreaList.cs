@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Beldelin.PromotionalOffice.Library.Models.StockManagement;
 using Csla;
-using Beldelin.PromotionalOffice.Library.Commands.CommandAndResultModel.StockManagement.StorageArea;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Library.Models;
 

@@ -5,12 +5,10 @@ using Csla;
 using Csla.Core;
 using Csla.Rules;
 using Beldelin.PromotionalOffice.Common;
-using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
-using Beldelin.PromotionalOffice.Library.DataLayer.StockReceiptManagement;
+using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 using Beldelin.PromotionalOffice.Library.Models;
 using Beldelin.PromotionalOffice.Module.Translator;
 using Beldelin.PromotionalOffice.Library.Models.IndentManagement;
-using Beldelin.PromotionalOffice.Library.Models.Report;
 
 namespace Beldelin.PromotionalOffice.Library.DialogModels.StockReceiptSimulationDialog
 {

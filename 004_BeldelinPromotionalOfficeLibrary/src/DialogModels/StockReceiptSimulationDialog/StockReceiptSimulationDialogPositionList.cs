@@ -4,7 +4,6 @@ using Csla;
 using Csla.Rules;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Library.Models;
-using Beldelin.PromotionalOffice.Library.DataLayer.StockIndentManagement.DataSets;
 using Beldelin.PromotionalOffice.Module.Translator;
 
 namespace Beldelin.PromotionalOffice.Library.DialogModels.StockReceiptSimulationDialog

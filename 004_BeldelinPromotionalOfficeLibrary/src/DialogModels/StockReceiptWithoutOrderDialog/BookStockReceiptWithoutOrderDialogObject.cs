@@ -4,16 +4,11 @@ using System.ComponentModel;
 using System.Linq;
 using Csla;
 using Csla.Core;
-using Beldelin.PromotionalOffice.Common.DataLayer;
-using Beldelin.PromotionalOffice.Common.DataLayer.CommonDataObjects;
 using Beldelin.PromotionalOffice.Common;
-using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
-using Beldelin.PromotionalOffice.Library.DataLayer.StockReceiptManagement;
-using Beldelin.PromotionalOffice.Library.Environment;
+using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 using Beldelin.PromotionalOffice.Library.Models.ArticleManagement;
 using Beldelin.PromotionalOffice.Library.Models;
 using System.IO;
-using Beldelin.PromotionalOffice.Library.Models.SupplierManagement;
 using Beldelin.PromotionalOffice.Library.Models.StockManagement;
 
 namespace Beldelin.PromotionalOffice.Library.DialogModels.StockReceiptWithoutOrderDialog

@@ -2,11 +2,8 @@ using System;
 using Csla;
 using Csla.Core;
 using Beldelin.PromotionalOffice.Common;
-using Beldelin.PromotionalOffice.Common.DataLayer.CommonDataObjects;
-using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
-using Beldelin.PromotionalOffice.Library.DataLayer.StockReceiptManagement;
+using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 using Beldelin.PromotionalOffice.Library.Models;
-using Beldelin.PromotionalOffice.Library.Models.General;
 using Beldelin.PromotionalOffice.Library.Models.StockManagement;
 
 namespace Beldelin.PromotionalOffice.Library.DialogModels.StockReceiptWithoutOrderDialog

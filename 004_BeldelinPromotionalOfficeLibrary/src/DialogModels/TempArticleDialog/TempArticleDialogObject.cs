@@ -1,7 +1,7 @@
 using Csla;
 using Csla.Rules.CommonRules;
 using Beldelin.PromotionalOffice.Common;
-using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
+using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 using Beldelin.PromotionalOffice.Library.Models;
 
 namespace Beldelin.PromotionalOffice.Library.DialogModels.TempArticleDialog

@@ -6,7 +6,7 @@ using Csla.Serialization;
 using Devart.Data.SqlServer;
 using Beldelin.PromotionalOffice.DataLayer;
 using Csla.Core;
-using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
+using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 using ApplicationService = Beldelin.PromotionalOffice.Common.Contracts.ApplicationService;
 
 

@@ -7,13 +7,11 @@ using Csla.Rules;
 using Csla.Serialization;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.DataLayer;
-using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
-using Beldelin.PromotionalOffice.Library.Enums;
+using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 using Beldelin.PromotionalOffice.Library.Helpers;
-using Beldelin.PromotionalOffice.Library.Helpers.Commands.GetValueFromTableCommand;
+using static Beldelin.PromotionalOffice.Library.Helpers.Commands.GetValueFromTableCommand;
 using Beldelin.PromotionalOffice.Library.Interfaces;
 using Beldelin.PromotionalOffice.Library.Models.Base;
-using Beldelin.PromotionalOffice.Library.Models.CalculatorManagement;
 using Beldelin.PromotionalOffice.Library.Models.Common;
 using Beldelin.PromotionalOffice.Library.Models.Exceptions;
 using Beldelin.PromotionalOffice.Library.Models.GutschriftManagement;
@@ -25,17 +23,13 @@ using Beldelin.PromotionalOffice.Library.Models.StockManagement;
 using Beldelin.PromotionalOffice.Library.Translation;
 using Beldelin.PromotionalOffice.Library.Statics;
 using Beldelin.PromotionalOffice.Library.TableEnums;
-using Beldelin.PromotionalOffice.Module.Lexikon.Interfaces;
 using Beldelin.PromotionalOffice.Module.Report;
-using Beldelin.PromotionalOffice.Module.Report.Interfaces;
 using Beldelin.PromotionalOffice.Servicebus.Messages;
 using Beldelin.PromotionalOffice.Library.SearchModels.Invoice;
 using Beldelin.PromotionalOffice.ServiceBus;
 using Beldelin.PromotionalOffice.ApplicationServices;
 using Beldelin.PromotionalOffice.Module.Translator;
 using Beldelin.PromotionalOffice.Library.Models.Criterias;
-using Beldelin.PromotionalOffice.Library.SearchModels.IndentBaseSearch;
-using Beldelin.PromotionalOffice.Library.SearchModels.AdvancedInvoice;
 
 namespace Beldelin.PromotionalOffice.Library.Models.AdvancedInvoice
 {

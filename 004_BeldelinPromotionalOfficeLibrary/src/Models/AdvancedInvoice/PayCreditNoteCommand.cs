@@ -5,7 +5,6 @@ using Beldelin.PromotionalOffice.DataLayer;
 using Devart.Data.SqlServer;
 using Beldelin.PromotionalOffice.Library.Models.GutschriftManagement;
 using Beldelin.PromotionalOffice.Library.Models.PersonManagement;
-using Beldelin.PromotionalOffice.Library.Repository;
 using ApplicationService = Beldelin.PromotionalOffice.Common.Contracts.ApplicationService;
 
 

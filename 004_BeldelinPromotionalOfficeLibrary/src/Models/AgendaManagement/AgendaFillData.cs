@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Csla;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.DataLayer;
-using Beldelin.PromotionalOffice.Common.Exceptions;
 using Beldelin.PromotionalOffice.Library.Helpers;
 
 namespace Beldelin.PromotionalOffice.Library.Models.AgendaManagement

@@ -6,13 +6,13 @@ using Csla;
 using Devart.Data.SqlServer;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Library.Helpers;
-using Beldelin.PromotionalOffice.Library.Models.ArticleManagement.Queries.SQLLinkSupplier;
+using static Beldelin.PromotionalOffice.Library.Models.ArticleManagement.Queries.SQLLinkSupplier;
 using Beldelin.PromotionalOffice.Library.Models.Exceptions;
 using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Library.TableEnums;
 using Csla.Data;
 using Beldelin.PromotionalOffice.Library.Models.PersonManagement;
-using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
+using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 using Beldelin.PromotionalOffice.Module.Translator;
 using Beldelin.PromotionalOffice.Library.Interfaces;
 

@@ -13,10 +13,9 @@ using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Library.TableEnums;
 using Beldelin.PromotionalOffice.Library.Helpers;
 using Beldelin.PromotionalOffice.Library.Models.TenderManagement;
-using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
-using Beldelin.PromotionalOffice.Library.BusinessRules.ArticleRule;
+using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 using Beldelin.PromotionalOffice.Library.Properties;
-using Beldelin.PromotionalOffice.Library.BusinessRules.ImportRules;
+using static Beldelin.PromotionalOffice.Library.BusinessRules.ImportRules;
 using Beldelin.PromotionalOffice.Library.Models.SettingsManagement;
 using Beldelin.PromotionalOffice.Library.Models.PersonManagement;
 using Beldelin.PromotionalOffice.Library.Interfaces;
@@ -25,9 +24,7 @@ using Beldelin.PromotionalOffice.Module.Filesystem.ModelContracts;
 using System.Data.Common;
 using Devart.Data.SqlServer;
 using Beldelin.PromotionalOffice.DataLayer;
-using Beldelin.PromotionalOffice.Library.Models.ArticleManagement.Queries.SQLArticle;
-using Beldelin.PromotionalOffice.Library.Models.PriceCalculationManagement;
-using Beldelin.PromotionalOffice.Library.Models.QuantityManagement;
+using static Beldelin.PromotionalOffice.Library.Models.ArticleManagement.Queries.SQLArticle;
 
 
 namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement

@@ -1,7 +1,6 @@
 using Csla.Data;
 using Beldelin.PromotionalOffice.Library.Models.PersonManagement;
 using Beldelin.PromotionalOffice.Library.Helpers;
-using Beldelin.PromotionalOffice.Library.Interception;
 
 namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
 {

@@ -3,10 +3,8 @@ using Csla;
 using Devart.Data.SqlServer;
 using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Library.Helpers;
-using Beldelin.PromotionalOffice.Library.Interception;
-using Beldelin.PromotionalOffice.Library.Models.ArticleManagement.Queries.SQLArticle;
+using static Beldelin.PromotionalOffice.Library.Models.ArticleManagement.Queries.SQLArticle;
 using Beldelin.PromotionalOffice.Library.Models.PersonManagement;
-using Beldelin.PromotionalOffice.Libraries.Configuration.Helpers;
 using Beldelin.PromotionalOffice.Servicebus.Messages;
 
 using TableParameters = Beldelin.PromotionalOffice.Library.TableEnums.CSLA_Article_InsertParameter;

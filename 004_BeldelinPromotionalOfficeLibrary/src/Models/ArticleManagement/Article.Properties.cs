@@ -3,9 +3,8 @@ using System.Linq.Expressions;
 using Csla;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Library.Interfaces;
-using Beldelin.PromotionalOffice.Library.Models.CategoryManagement;
 using Beldelin.PromotionalOffice.Library.Models.PersonManagement;
-using Beldelin.PromotionalOffice.Library.Models.PersonManagement.Discount;
+using static Beldelin.PromotionalOffice.Library.Models.PersonManagement.Discount;
 using ArticleFileSystem = Beldelin.PromotionalOffice.Library.Models.PersonManagement.ArticleFileSystem;
 
 namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement

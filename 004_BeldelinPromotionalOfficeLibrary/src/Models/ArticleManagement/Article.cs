@@ -1,18 +1,13 @@
 using System;
 using Csla;
 using Beldelin.PromotionalOffice.Common;
-using Beldelin.PromotionalOffice.Library.DataPortalHooks.ArticleManagement;
-using Beldelin.PromotionalOffice.Library.DataPortalHooks.PersonManagement;
-using Beldelin.PromotionalOffice.Library.DataSources.PersonManagement;
 using Beldelin.PromotionalOffice.Library.Factories;
 using Beldelin.PromotionalOffice.Library.Interfaces;
 using Beldelin.PromotionalOffice.Library.Models.PersonManagement;
 using Beldelin.PromotionalOffice.Module.Filesystem;
 using Beldelin.PromotionalOffice.Module.Filesystem.ModelContracts;
 using Beldelin.PromotionalOffice.Module.Filesystem.ServiceContracts;
-using Beldelin.PromotionalOffice.Library.DataPortalHooks.PrintModel;
 using Beldelin.PromotionalOffice.Branding;
-using Beldelin.PromotionalOffice.Library.Enums;
 
 namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
 {

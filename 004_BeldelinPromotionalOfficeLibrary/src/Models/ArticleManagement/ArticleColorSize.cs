@@ -12,14 +12,10 @@ using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Module.Translator;
 
 using Beldelin.PromotionalOffice.DataLayer;
-using Beldelin.PromotionalOffice.Library.ApplicationLogic;
 using Beldelin.PromotionalOffice.Library.Models.ArticleManagement.Queries;
-using Beldelin.PromotionalOffice.Library.Models.DebitorManagement.Queries;
-using Beldelin.PromotionalOffice.Library.Models.PricingManagement.Queries;
 using Beldelin.PromotionalOffice.Library.Models.SettingsManagement.Queries;
 using Beldelin.PromotionalOffice.Library.TableEnums;
 using Beldelin.PromotionalOffice.Library.Helpers;
-using PromotionalOffice.ServiceBus.Contracts.MessageProcessors;
 using SqlConnection = Devart.Data.SqlServer.SqlConnection;
 
 namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement

@@ -5,7 +5,6 @@ using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Library.DialogModels.ArticleCombination;
 using CombinationTypeEnum = Beldelin.PromotionalOffice.Library.DialogModels.ArticleCombination.CombinationTypeEnum;
-using Beldelin.PromotionalOffice.Library.Models.AccessManagement;
 
 namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
 {

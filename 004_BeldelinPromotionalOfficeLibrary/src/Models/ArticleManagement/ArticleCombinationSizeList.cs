@@ -1,5 +1,4 @@
 using Csla;
-using Beldelin.PromotionalOffice.Library.Models.MultilangTexts;
 
 namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
 {

@@ -3,7 +3,7 @@ using System.IO;
 using Csla;
 using Beldelin.PromotionalOffice.Library.Models.Base;
 using Beldelin.PromotionalOffice.Library.SearchModels.Article;
-using PromotionalOffice.Common;
+using Beldelin.PromotionalOffice.Common;
 using Devart.Data.SqlServer;
 using System.Data;
 using Beldelin.PromotionalOffice.Library.TableEnums;
@@ -12,7 +12,7 @@ using Beldelin.PromotionalOffice.Library.Models.ArticleManagement.Queries;
 using Csla.Data;
 using Beldelin.PromotionalOffice.DataLayer;
 using System.Data.SqlClient;
-using PromotionalOffice.Common.Security;
+using Beldelin.PromotionalOffice.Common.Security;
 
 namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
 {

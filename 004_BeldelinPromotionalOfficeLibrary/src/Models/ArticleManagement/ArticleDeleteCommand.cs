@@ -5,7 +5,7 @@ using Csla;
 using Beldelin.PromotionalOffice.Library.Models.Base;
 using Devart.Data.SqlServer;
 using Beldelin.PromotionalOffice.Library.TableEnums;
-using PromotionalOffice.Common;
+using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Library.Helpers;
 using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Library.SearchModels.Article;

@@ -1,8 +1,6 @@
 using System;
 using Csla;
 using Csla.Data;
-using Beldelin.PromotionalOffice.DataLayer.Interfaces;
-using Beldelin.PromotionalOffice.DataLayer.SqlQueryBuilder;
 using Beldelin.PromotionalOffice.Common;
 using System.Data;
 using Devart.Data.SqlServer;

@@ -2,21 +2,18 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using PromotionalOffice.Common;
+using Beldelin.PromotionalOffice.Common;
 using Csla.Core;
 using Csla.Rules;
 using System.Data;
 
 using Beldelin.PromotionalOffice.Common;
-using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
+using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 using Beldelin.PromotionalOffice.Library.Models.ArticleManagement.Queries;
-using Beldelin.PromotionalOffice.Library.PropertyInfos;
 using Beldelin.PromotionalOffice.Library.Security;
 using Beldelin.PromotionalOffice.Module.Translator;
-using Beldelin.PromotionalOffice.Module.Authentication;
 using Csla;
 using Devart.Data.SqlServer;
-using Beldelin.PromotionalOffice.Library.Models.WebshopManagement;
 
 namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
 {

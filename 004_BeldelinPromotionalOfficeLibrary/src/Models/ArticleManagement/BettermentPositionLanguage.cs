@@ -6,12 +6,9 @@ using Csla;
 using Csla.Silverlight;
 using Beldelin.PromotionalOffice.DataLayer;
 using Csla.Data;
-using Beldelin.PromotionalOffice.Library.ExtensionMethods;
 using Beldelin.PromotionalOffice.Library.Helpers;
-using Beldelin.PromotionalOffice.Library.Models.Validation;
 using Beldelin.PromotionalOffice.Library.TableEnums;
 using Beldelin.PromotionalOffice.Common;
-using Beldelin.PromotionalOffice.Library.Helpers.POMain;
 using Devart.Data.SqlServer;
 
 namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement

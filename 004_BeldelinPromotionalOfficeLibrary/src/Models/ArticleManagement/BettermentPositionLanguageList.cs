@@ -4,7 +4,6 @@ using Csla;
 using Csla.Silverlight;
 using Beldelin.PromotionalOffice.DataLayer;
 using Csla.Data;
-using Beldelin.PromotionalOffice.Library.ExtensionMethods;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Library.Models.TenderManagement;
 using Devart.Data.SqlServer;

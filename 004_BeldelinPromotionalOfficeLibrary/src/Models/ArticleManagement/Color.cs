@@ -11,7 +11,7 @@ using Csla.Rules.CommonRules;
 using Devart.Data.SqlServer;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.DataLayer;
-using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
+using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 using Beldelin.PromotionalOffice.Library.Interfaces;
 
 namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement

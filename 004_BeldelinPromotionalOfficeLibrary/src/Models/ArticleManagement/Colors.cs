@@ -7,7 +7,6 @@ using Beldelin.PromotionalOffice.DataLayer;
 
 using Beldelin.PromotionalOffice.Common;
 using Devart.Data.SqlServer;
-using Beldelin.PromotionalOffice.Library.Models.General;
 
 namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
 {

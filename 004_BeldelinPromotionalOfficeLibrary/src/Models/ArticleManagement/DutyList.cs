@@ -7,11 +7,9 @@ using Csla.Core;
 using Csla.Data;
 using Devart.Data.SqlServer;
 using Beldelin.PromotionalOffice.DataLayer;
-using Beldelin.PromotionalOffice.Library.EventArgsClasses.MassChangeEvents;
 using Beldelin.PromotionalOffice.Library.Helpers;
 using Beldelin.PromotionalOffice.Library.Models.Base;
 using Beldelin.PromotionalOffice.Library.Models.SettingsManagement;
-using Beldelin.PromotionalOffice.Library.TableEnums.Deletes;
 using Beldelin.PromotionalOffice.ServiceBus;
 using Beldelin.PromotionalOffice.Servicebus.Messages;
 

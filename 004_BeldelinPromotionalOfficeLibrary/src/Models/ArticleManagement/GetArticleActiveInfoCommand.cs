@@ -7,7 +7,6 @@ using Devart.Data.SqlServer;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Library.Models.Base;
 using Csla.Data;
-using Beldelin.PromotionalOffice.Library.Models.Logging;
 
 namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
 {

@@ -5,9 +5,6 @@ using TableEnums = Beldelin.PromotionalOffice.Library.TableEnums;
 using Beldelin.PromotionalOffice.Library.Models.Base;
 using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Common;
-using Beldelin.PromotionalOffice.ButtonDefinition;
-using Beldelin.PromotionalOffice.Library.ButtonDefinition;
-using Beldelin.PromotionalOffice.Common.ArticleManagement;
 namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
 {
     /// <summary>

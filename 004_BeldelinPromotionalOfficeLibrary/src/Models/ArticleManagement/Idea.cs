@@ -12,7 +12,7 @@ using Csla.Rules.CommonRules;
 using PostSharp.Extensibility;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.DataLayer;
-using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
+using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 using Beldelin.PromotionalOffice.Library.Helpers;
 using Beldelin.PromotionalOffice.Library.Interfaces;
 using Beldelin.PromotionalOffice.Library.Models.Base;

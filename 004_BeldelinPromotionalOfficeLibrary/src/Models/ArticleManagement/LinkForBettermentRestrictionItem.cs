@@ -2,7 +2,6 @@ using System;
 using Beldelin.PromotionalOffice.Library.Models.Base;
 using Csla;
 using Csla.Data;
-using Beldelin.PromotionalOffice.Library.Models.ServiceBus;
 using Beldelin.PromotionalOffice.Library.Models.Criterias;
 using Beldelin.PromotionalOffice.Library.Helpers;
 using Beldelin.PromotionalOffice.Library.TableEnums;

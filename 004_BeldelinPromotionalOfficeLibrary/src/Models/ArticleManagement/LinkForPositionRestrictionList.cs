@@ -4,10 +4,8 @@ using System.Linq;
 using Csla;
 using Csla.Security;
 using Beldelin.PromotionalOffice.Library.Helpers;
-using Beldelin.PromotionalOffice.Library.Helpers.ExceptionHelpers;
 using Beldelin.PromotionalOffice.Library.Models.Base;
 using Beldelin.PromotionalOffice.Library.Models.Criterias;
-using Beldelin.PromotionalOffice.Library.Models.Lookups;
 using Devart.Data.SqlServer;
 using Beldelin.PromotionalOffice.Common;
 

@@ -7,11 +7,8 @@ using Csla.Data;
 using Csla.Security;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Library.Helpers;
-using Beldelin.PromotionalOffice.Library.Helpers.ExceptionHelpers;
 using Beldelin.PromotionalOffice.Library.Models.Base;
 using Beldelin.PromotionalOffice.Library.Models.Criterias;
-using Beldelin.PromotionalOffice.Library.Server;
-using Beldelin.PromotionalOffice.Library.Queries;
 using Beldelin.PromotionalOffice.Library.TableEnums;
 
 using Devart.Data.SqlServer;

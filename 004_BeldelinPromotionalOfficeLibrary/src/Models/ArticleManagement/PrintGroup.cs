@@ -4,12 +4,11 @@ using Csla.Data;
 using Csla.Rules;
 using Csla.Rules.CommonRules;
 using Csla.Security;
-using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
+using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Library.Helpers;
 using Beldelin.PromotionalOffice.Library.Interfaces;
 using Beldelin.PromotionalOffice.Library.Models.SettingsManagement;
-using Beldelin.PromotionalOffice.Library.Queries;
 using Beldelin.PromotionalOffice.Library.TableEnums;
 using Beldelin.PromotionalOffice.Module.Translator;
 using System;
@@ -17,7 +16,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq.Expressions;
 using Devart.Data.SqlServer;
-using Beldelin.PromotionalOffice.Library.Services;
 
 namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement {
     /// <summary>

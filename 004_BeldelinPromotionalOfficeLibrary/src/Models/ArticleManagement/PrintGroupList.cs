@@ -2,7 +2,6 @@ using Csla;
 using Csla.Data;
 using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Library.Models.Base;
-using Beldelin.PromotionalOffice.Library.Queries;
 using System;
 using System.Collections.Generic;
 using Beldelin.PromotionalOffice.Library.Models.SettingsManagement;

@@ -10,11 +10,11 @@ using Csla.Serialization;
 using Devart.Data.SqlServer;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.DataLayer;
-using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
+using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 using Beldelin.PromotionalOffice.Library.Interfaces;
 using Beldelin.PromotionalOffice.Library.Models.Criterias;
 using Beldelin.PromotionalOffice.Library.Models.PersonManagement;
-using Beldelin.PromotionalOffice.Library.Models.PersonManagement.LocalizationRules;
+using static Beldelin.PromotionalOffice.Library.Models.PersonManagement.LocalizationRules;
 using Beldelin.PromotionalOffice.Library.Models.SettingsManagement;
 
 namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement

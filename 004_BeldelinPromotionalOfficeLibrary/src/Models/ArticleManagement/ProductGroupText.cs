@@ -8,7 +8,7 @@ using Csla.Rules;
 using Csla.Rules.CommonRules;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.DataLayer;
-using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
+using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 using Beldelin.PromotionalOffice.Library.Models.PersonManagement;
 using Devart.Data.SqlServer;
 using Beldelin.PromotionalOffice.Module.Translator;

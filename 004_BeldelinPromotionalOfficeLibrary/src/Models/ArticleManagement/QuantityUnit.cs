@@ -1,4 +1,4 @@
-using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
+using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 using Csla;
 using Csla.Rules;
 using Csla.Rules.CommonRules;

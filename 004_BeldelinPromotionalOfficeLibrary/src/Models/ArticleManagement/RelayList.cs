@@ -7,14 +7,8 @@ using Beldelin.PromotionalOffice.Library.Models.SettingsManagement;
 using Csla.Data;
 using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Library.Helpers;
-using Beldelin.PromotionalOffice.Module.Logging;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Library.TableEnums;
-using Beldelin.PromotionalOffice.Library.Models.ServicebusManagement;
-using Beldelin.PromotionalOffice.Library.AdjustableObjectCommands;
-using Beldelin.PromotionalOffice.DataLayer.Managers.Commands.RelayManagerRelated.Relay;
-using Beldelin.PromotionalOffice.Library.Models.UserManagement;
-using Beldelin.PromotionalOffice.DataLayer.Managers.Commands.RelayManagerRelated.RelayFutureChangeManagerRelated.RelayFutureChangeListCommands;
 using Devart.Data.SqlServer;
 
 namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement

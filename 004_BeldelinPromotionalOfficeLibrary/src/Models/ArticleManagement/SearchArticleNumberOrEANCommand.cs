@@ -7,9 +7,6 @@ using Beldelin.PromotionalOffice.Library.Models.Base;
 using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Common.Security;
-using Beldelin.PromotionalOffice.ButtonDefinition;
-using Beldelin.PromotionalOffice.Library.ButtonDefinition;
-using Beldelin.PromotionalOffice.Common.ArticleManagement;
 using Csla;
 
 namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement

@@ -4,7 +4,7 @@ using Csla.Rules.CommonRules;
 using Devart.Data.SqlServer;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.DataLayer;
-using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
+using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 using Beldelin.PromotionalOffice.Module.Translator;
 
 namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement

@@ -7,7 +7,7 @@ using Csla.Rules;
 using Csla.Rules.CommonRules;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Library.BusinessRules;
-using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
+using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 using Beldelin.PromotionalOffice.Library.Interfaces;
 using Devart.Data.SqlServer;
 using Beldelin.PromotionalOffice.Library.Translation;

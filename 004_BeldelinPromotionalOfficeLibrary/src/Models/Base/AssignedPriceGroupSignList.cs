@@ -7,7 +7,6 @@ using Csla.Core;
 using Csla.Data;
 using Beldelin.PromotionalOffice.Library.Interfaces;
 using Beldelin.PromotionalOffice.Library.Models.PersonManagement;
-using Beldelin.PromotionalOffice.Library.Resources;
 
 namespace Beldelin.PromotionalOffice.Library.Models.Base
 {

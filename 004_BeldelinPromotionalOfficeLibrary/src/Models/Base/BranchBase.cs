@@ -6,8 +6,7 @@ using Csla.Data;
 using Newtonsoft.Json;
 using Beldelin.PromotionalOffice.Library.Models.PersonManagement;
 using Beldelin.PromotionalOffice.Library.Interfaces;
-using Beldelin.PromotionalOffice.Library.Resources;
-using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
+using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 
 namespace Beldelin.PromotionalOffice.Library.Models.Base
 {

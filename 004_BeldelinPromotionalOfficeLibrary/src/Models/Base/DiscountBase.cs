@@ -2,12 +2,10 @@ using System;
 using Csla;
 using Csla.Rules;
 using Csla.Rules.CommonRules;
-using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
+using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 using Csla.Serialization;
 using Csla.Data;
 using Beldelin.PromotionalOffice.DataLayer;
-using Beldelin.PromotionalOffice.Library.BaseCollections;
-using Beldelin.PromotionalOffice.Library.DataSources;
 using Beldelin.PromotionalOffice.Library.BusinessRules;
 using Beldelin.PromotionalOffice.Common;
 

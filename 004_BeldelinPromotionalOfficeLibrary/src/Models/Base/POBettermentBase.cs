@@ -1,10 +1,9 @@
 using Csla;
 using Csla.Data;
 using Beldelin.PromotionalOffice.Common;
-using Beldelin.PromotionalOffice.Common.MultipleMessages;
 using Beldelin.PromotionalOffice.Common.RightsManagement;
 using Beldelin.PromotionalOffice.Common.Security;
-using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
+using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 using Beldelin.PromotionalOffice.Library.DialogModels;
 using Beldelin.PromotionalOffice.Library.DialogModels.ArticleCombination;
 using Beldelin.PromotionalOffice.Library.DialogModels.SelectArticleDetailModel;

@@ -4,7 +4,7 @@ using Csla.Core;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Common.Security;
 using System.Collections.Generic;
-using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
+using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 using Beldelin.PromotionalOffice.Common.RightsManagement;
 using System.Linq.Expressions;
 using Beldelin.PromotionalOffice.Library.Models.ArticleManagement;

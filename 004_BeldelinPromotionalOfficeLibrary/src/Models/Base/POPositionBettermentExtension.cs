@@ -1,20 +1,15 @@
 using Csla.Rules;
 using Csla.Rules.CommonRules;
-using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
+using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 using Csla.Serialization;
 using Csla.Data;
 using Beldelin.PromotionalOffice.DataLayer;
-using Beldelin.PromotionalOffice.Library.BaseCollections;
-using Beldelin.PromotionalOffice.Library.DataSources;
 using Beldelin.PromotionalOffice.Library.BusinessRules;
 using Beldelin.PromotionalOffice.Common;
 using Csla.Server;
 using Csla.Core;
 using Beldelin.PromotionalOffice.Library.Models.OrderManagement;
-using Beldelin.PromotionalOffice.Library.Models.RenderPoint;
 using Beldelin.PromotionalOffice.Library.Models.PersonManagement;
-using Beldelin.PromotionalOffice.Library.Models.ReferenceManagement;
-using Beldelin.PromotionalOffice.Library.ViewModel;
 using Beldelin.PromotionalOffice.Library.Models.Base;
 using Beldelin.PromotionalOffice.Library.Models.ArticleManagement;
 

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using Csla.Data;
-using Beldelin.PromotionalOffice.Library.Models.Order;
 
 namespace Beldelin.PromotionalOffice.Library.Models.Base
 {

@@ -8,11 +8,6 @@ using Devart.Data.SqlServer;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Library.Models.Criterias;
-using Beldelin.PromotionalOffice.Library.Models.Criterias.Users;
-using Beldelin.PromotionalOffice.Library.Models.EntityFW;
-using Beldelin.PromotionalOffice.Library.Models.Infra;
-using Beldelin.PromotionalOffice.Library.Models.Products;
-using Beldelin.PromotionalOffice.Library.Models.Users;
 
 namespace Beldelin.PromotionalOffice.Library.Models.Base
 {

@@ -4,7 +4,6 @@ using Csla;
 using Csla.Data;
 using Beldelin.PromotionalOffice.Library.Security;
 using Beldelin.PromotionalOffice.DataLayer;
-using Beldelin.PromotionalOffice.Common.Exceptions;
 using System.Security;
 using Devart.Data.SqlServer;
 using Beldelin.PromotionalOffice.Library;

@@ -10,7 +10,6 @@ namespace Beldelin.PromotionalOffice.Library.Models.Base
 	using Helpers = Beldelin.PromotionalOffice.Library.Helpers;
 	using Translation = Beldelin.PromotionalOffice.Library.Translation;
     using Beldelin.PromotionalOffice.Library.Models.Common;
-    using Beldelin.PromotionalOffice.Library.Models.SurchargeManagement;
     using NHibernate.SqlCommand;
 
 

@@ -1,9 +1,8 @@
 using System;
 using Csla;
-using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
+using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 using Beldelin.PromotionalOffice.Library.Interfaces;
 using Beldelin.PromotionalOffice.Library.Models.PersonManagement;
-using Beldelin.PromotionalOffice.Library.Models.PersonManagement.EntityBase;
 using PropertyInfo = Csla.PropertyInfo;
 
 namespace Beldelin.PromotionalOffice.Library.Models.Base

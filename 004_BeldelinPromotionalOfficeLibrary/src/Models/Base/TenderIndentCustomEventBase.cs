@@ -9,7 +9,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.Base {
     using Csla.Serialization;
 
     using Beldelin.PromotionalOffice.Common;
-    using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
+    using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
     using Beldelin.PromotionalOffice.Library.Interfaces;
     using Beldelin.PromotionalOffice.Library.Models.Common;
 

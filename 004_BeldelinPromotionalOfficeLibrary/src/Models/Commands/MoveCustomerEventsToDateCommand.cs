@@ -9,7 +9,6 @@ namespace Beldelin.PromotionalOffice.Library.Models.Commands {
 
     using Beldelin.PromotionalOffice.Common;
     using Beldelin.PromotionalOffice.DataLayer;
-    using Beldelin.PromotionalOffice.Library.DataLayer;
 
     using SqlCommand = Devart.Data.SqlServer.SqlCommand;
     using SqlConnection = Devart.Data.SqlServer.SqlConnection;

@@ -5,8 +5,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.Commands
     using System.Linq;
     using Csla;
     using Beldelin.PromotionalOffice.DataLayer;
-    using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
-    using Beldelin.PromotionalOffice.Library.DataLayer;
+    using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
     using Beldelin.PromotionalOffice.Library.Import;
     using Beldelin.PromotionalOffice.Library.Models.ArticleManagement;
     using Beldelin.PromotionalOffice.Library.Models.Base;

@@ -4,8 +4,6 @@ using Csla;
 using Devart.Data.SqlServer;
 using Beldelin.PromotionalOffice.Library.Models.Base;
 using Beldelin.PromotionalOffice.Library.Helpers;
-using Beldelin.PromotionalOffice.Library.Models.Querying.Common;
-using Beldelin.PromotionalOffice.Library.Models.Querying.Criterias;
 using Beldelin.PromotionalOffice.Library.Models.Common.Queries;
 using Beldelin.PromotionalOffice.Library.Models.Criterias;
 

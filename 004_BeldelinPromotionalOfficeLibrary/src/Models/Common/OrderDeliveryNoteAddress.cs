@@ -4,7 +4,6 @@ using System.Data.SqlClient;
 using Csla;
 using Csla.Serialization;
 using Csla.Data;
-using Beldelin.PromotionalOffice.Common.ExtensionMethods;
 using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Library.Interfaces;
 using Beldelin.PromotionalOffice.Library.Models.PersonManagement;

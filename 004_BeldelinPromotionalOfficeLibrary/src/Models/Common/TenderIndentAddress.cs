@@ -3,7 +3,6 @@ using System.ComponentModel;
 using Csla;
 using Csla.Data;
 using Beldelin.PromotionalOffice.Common;
-using Beldelin.PromotionalOffice.Common.ExtensionMethods;
 using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Library.Interfaces;
 using Beldelin.PromotionalOffice.Library.Models.PersonManagement;

@@ -8,17 +8,11 @@ using Csla.Rules.CommonRules;
 using PostSharp.Patterns.Contracts;
 using PostSharp.Patterns.Threading;
 using Beldelin.PromotionalOffice.Common;
-using Beldelin.PromotionalOffice.Common.Dao.DataLayer.Transactions;
-using Beldelin.PromotionalOffice.DataLayer.DaoMedia;
-using Beldelin.PromotionalOffice.DataLayer.SqlWrapper;
-using Beldelin.PromotionalOffice.DataLayer.SqlWrapper.GroupKey;
-using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
+using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 using Beldelin.PromotionalOffice.Library.DialogModels;
 using Beldelin.PromotionalOffice.Library.DialogModels.AddCombinationDialogModel;
 using Beldelin.PromotionalOffice.Library.DialogModels.ArticleCombination;
-using Beldelin.PromotionalOffice.Library.Enums;
 using Beldelin.PromotionalOffice.Module.Translator;
-using Beldelin.PromotionalOffice.Module.Translator.Translator;
 
 namespace Beldelin.PromotionalOffice.Library.Models.DeliveryCorrection
 {

@@ -1,25 +1,10 @@
 using System;
 using System.Linq;
 using Csla;
-using Beldelin.PromotionalOffice.Library.Models.IndentServiceModels;
 using Beldelin.PromotionalOffice.Common;
-using Beldelin.PromotionalOffice.DataLayer.DAL.m2m.Common.Repositories;
-using Beldelin.PromotionalOffice.Library.DialogModels.DeliveryCorrection;
-using Beldelin.PromotionalOffice.Faktura;
-using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
+using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 using Csla.Rules.CommonRules;
 using Csla.DataPortalClient;
-using Beldelin.PromotionalOffice.Library.IndentModels;
-using Beldelin.PromotionalOffice.Library.IndentModels.Criteria;
-using Beldelin.PromotionalOffice.Library.IndentModels.IndentPosition;
-using Beldelin.PromotionalOffice.Library.IndentModels.IndentPosition.Booking;
-using Beldelin.PromotionalOffice.ServiceBus.Message.SupplierInvoice;
-using Beldelin.PromotionalOffice.Library.SearchModels.IndentSearchModel;
-using Beldelin.PromotionalOffice.Library.SearchModels.IndentSearchModel.Criteria;
-using Beldelin.PromotionalOffice.DataLayer.DAL.m2m.Common.Models;
-using Beldelin.PromotionalOffice.Library.IndentServices;
-using Beldelin.PromotionalOffice.Library.Models.IndentServiceModels.Criteria;
-using Beldelin.PromotionalOffice.Library.PositionGroups;
 using NHibernate;
 using Beldelin.PromotionalOffice.Library.DialogModels.ArticleCombination;
 

@@ -2,7 +2,6 @@ using System;
 using Csla;
 using Csla.Core;
 using Beldelin.PromotionalOffice.Common;
-using Beldelin.PromotionalOffice.DataLayer.Models;
 
 namespace Beldelin.PromotionalOffice.Library.Models.DeliveryCorrection
 {

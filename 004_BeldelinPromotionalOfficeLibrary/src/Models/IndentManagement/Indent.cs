@@ -6,7 +6,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.IndentManagement
     using Beldelin.PromotionalOffice.Common;
     using Beldelin.PromotionalOffice.Common.RightsManagement;
     using Beldelin.PromotionalOffice.Common.Security;
-    using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
+    using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
     using Beldelin.PromotionalOffice.Library.Commands.Factories;
     using Beldelin.PromotionalOffice.Library.Commands.IndentManagement;
     using Beldelin.PromotionalOffice.Library.DialogModels;
@@ -21,7 +21,6 @@ namespace Beldelin.PromotionalOffice.Library.Models.IndentManagement
     using Beldelin.PromotionalOffice.Library.Models.Commands;
     using Beldelin.PromotionalOffice.Library.Models.Common;
     using Beldelin.PromotionalOffice.Library.Models.Criterias;
-    using Beldelin.PromotionalOffice.Library.Models.DebitorManagement;
     using Beldelin.PromotionalOffice.Library.Models.Exceptions;
     using Beldelin.PromotionalOffice.Library.Models.FileManagement;
     using Beldelin.PromotionalOffice.Library.Models.PersonManagement;
@@ -31,11 +30,9 @@ namespace Beldelin.PromotionalOffice.Library.Models.IndentManagement
     using Beldelin.PromotionalOffice.Library.Properties;
     using Beldelin.PromotionalOffice.Library.Translation;
     using Beldelin.PromotionalOffice.Module.Filesystem.ModelContracts;
-    using Beldelin.PromotionalOffice.Module.FilesystemDP;
     using Beldelin.PromotionalOffice.Module.Report;
     using Beldelin.PromotionalOffice.Module.Security;
     using Beldelin.PromotionalOffice.Module.Translator;
-    using Beldelin.PromotionalOffice.ModuleReporting.ApplicationServices.Api;
     using Beldelin.PromotionalOffice.Servicebus.Messages;
     using Beldelin.PromotionalOffice.ServiceBus;
     using System;

@@ -19,9 +19,7 @@ using Beldelin.PromotionalOffice.Library.Models.Criterias;
 using Beldelin.PromotionalOffice.Library.Models.PersonManagement;
 using Beldelin.PromotionalOffice.Library.Models.SettingsManagement;
 using Beldelin.PromotionalOffice.Library.Models.TenderManagement;
-using Beldelin.PromotionalOffice.Library.Resources;
 using Beldelin.PromotionalOffice.Library.TableEnums;
-using Beldelin.PromotionalOffice.Library.Validation;
 using Beldelin.PromotionalOffice.Module.Filesystem.ModelContracts;
 using Beldelin.PromotionalOffice.Module.Translator;
 

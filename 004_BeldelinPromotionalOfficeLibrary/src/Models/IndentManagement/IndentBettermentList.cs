@@ -1,7 +1,6 @@
 using System;
 using System.Data.SqlTypes;
 using Beldelin.PromotionalOffice.Common;
-using Beldelin.PromotionalOffice.Library.Models.Aspects;
 using Beldelin.PromotionalOffice.Library.Models.Base;
 using Beldelin.PromotionalOffice.Library.Models.Exceptions;
 using Beldelin.PromotionalOffice.Library.Models.TenderManagement;
@@ -9,7 +8,6 @@ using Devart.Data.SqlServer;
 using Csla;
 using Csla.Data;
 using Beldelin.PromotionalOffice.DataLayer;
-using Beldelin.PromotionalOffice.DataLayer.SQL;
 
 
 namespace Beldelin.PromotionalOffice.Library.Models.IndentManagement

@@ -11,10 +11,8 @@ using Devart.Data.SqlServer;
 using Beldelin.PromotionalOffice.Library.Interfaces;
 using Beldelin.PromotionalOffice.Library.Models.Base;
 using Beldelin.PromotionalOffice.Library.Models.Common;
-using BusinessRuleValidationAttributes;
 using Csla.Rules;
 using Beldelin.PromotionalOffice.Library.Models.Exceptions;
-using Beldelin.PromotionalOffice.Library.Resources;
 using Beldelin.PromotionalOffice.Library.TableEnums;
 
 namespace Beldelin.PromotionalOffice.Library.Models.IndentManagement

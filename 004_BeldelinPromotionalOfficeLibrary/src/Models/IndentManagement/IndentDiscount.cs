@@ -8,7 +8,6 @@ using Devart.Data.SqlServer;
 using Csla;
 using Csla.Data;
 using Beldelin.PromotionalOffice.DataLayer;
-using Beldelin.PromotionalOffice.DataLayer.SQL;
 
 
 namespace Beldelin.PromotionalOffice.Library.Models.IndentManagement

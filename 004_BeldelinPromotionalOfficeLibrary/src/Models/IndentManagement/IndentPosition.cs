@@ -16,7 +16,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.IndentManagement
     using Beldelin.PromotionalOffice.Common;
     using Beldelin.PromotionalOffice.Common.RightsManagement;
     using Beldelin.PromotionalOffice.Common.Security;
-    using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
+    using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
     using Beldelin.PromotionalOffice.Library.Commands.IndentManagement;
     using Beldelin.PromotionalOffice.Library.DialogModels.ArticleCombination;
     using Beldelin.PromotionalOffice.Library.DialogModels.SelectArticleDetailModel;

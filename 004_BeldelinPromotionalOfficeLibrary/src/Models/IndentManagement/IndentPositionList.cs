@@ -5,17 +5,11 @@ using Csla.Data;
 using System.Data.SqlClient;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.DataLayer;
-using Beldelin.PromotionalOffice.ServicebusMessages.Contracts.Data.Calendar;
-using Beldelin.PromotionalOffice.Library.LogWorker;
-using Beldelin.PromotionalOffice.Library.Helpers.Logging;
 using Beldelin.PromotionalOffice.Library.TableEnums;
 using Beldelin.PromotionalOffice.Library.Models;
 using Beldelin.PromotionalOffice.Library.Models.Base;
-using Beldelin.PromotionalOffice.Library.HelperClasses;
-using Beldelin.PromotionalOffice.Library.Models.PositionManagement;
 using Beldelin.PromotionalOffice.Library.Models.TenderManagement;
 using Beldelin.PromotionalOffice.Library.Models.ArticleManagement;
-using Beldelin.PromotionalOffice.Library.PoDataManager;
 namespace Beldelin.PromotionalOffice.Library.Models.IndentManagement
 {
     /// <summary>

@@ -4,7 +4,6 @@ using System.Data;
 using Csla;
 using Csla.Core;
 using Csla.Data;
-using Beldelin.PromotionalOffice.Library.HelperClasses;
 using Beldelin.PromotionalOffice.Library.Models;
 using Beldelin.PromotionalOffice.Library.Models.Base;
 using Beldelin.PromotionalOffice.Library.Models.PersonManagement;

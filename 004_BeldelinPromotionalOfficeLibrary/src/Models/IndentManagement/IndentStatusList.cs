@@ -3,9 +3,6 @@ using Csla;
 using Csla.Data;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.DataLayer;
-using Beldelin.PromotionalOffice.ServicebusMessages.Contracts.Data.Calendar;
-using Beldelin.PromotionalOffice.Library.LogWorker;
-using Beldelin.PromotionalOffice.Library.Helpers.Logging;
 using Beldelin.PromotionalOffice.Library.TableEnums;
 namespace Beldelin.PromotionalOffice.Library.Models.IndentManagement
 {

@@ -5,15 +5,10 @@ using Csla.Data;
 using System.Data.SqlClient;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.DataLayer;
-using Beldelin.PromotionalOffice.ServicebusMessages.Contracts.Data.Calendar;
-using Beldelin.PromotionalOffice.Library.LogWorker;
-using Beldelin.PromotionalOffice.Library.Helpers.Logging;
 using Beldelin.PromotionalOffice.Library.Models.PersonManagement;
 using Beldelin.PromotionalOffice.Library.Security;
 using Beldelin.PromotionalOffice.Library.TableEnums;
 using Beldelin.PromotionalOffice.Library.Translation;
-using Beldelin.PromotionalOffice.Library.Translation.Languages;
-using Beldelin.PromotionalOffice.ServicebusMessages.Contracts.Data;
 namespace Beldelin.PromotionalOffice.Library.Models.IndentManagement
 {
     /// <summary>

@@ -4,9 +4,6 @@ using Csla;
 using Csla.Data;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.DataLayer;
-using Beldelin.PromotionalOffice.ServicebusMessages.Contracts.Data.Calendar;
-using Beldelin.PromotionalOffice.Library.LogWorker;
-using Beldelin.PromotionalOffice.Library.Helpers.Logging;
 using Beldelin.PromotionalOffice.Library.Translation;
 namespace Beldelin.PromotionalOffice.Library.Models.IndentManagement
 {

@@ -12,7 +12,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.InvoiceManagement
     using Csla.Data;
     using Csla.Rules;
 
-    using Library.BusinessRules.CommonRule;
+    using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
     using Library.Helpers;
     using Library.Interfaces;
     using Library.Models.AdvancedInvoice;

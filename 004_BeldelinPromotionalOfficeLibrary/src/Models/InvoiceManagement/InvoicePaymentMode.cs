@@ -9,9 +9,7 @@ using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Library.Models.IndentManagement;
 using Beldelin.PromotionalOffice.Library.Helpers;
 using Beldelin.PromotionalOffice.Library.Models;
-using Beldelin.PromotionalOffice.Library.Conversion;
 using Beldelin.PromotionalOffice.Library.TableEnums;
-using Beldelin.PromotionalOffice.Library.Authorization;
 using Beldelin.PromotionalOffice.Library.Models.InvoiceManagement;
 
 namespace Beldelin.PromotionalOffice.Library.Models.InvoiceManagement

@@ -16,8 +16,7 @@ using Beldelin.PromotionalOffice.Library.Interfaces;
 using Beldelin.PromotionalOffice.Library.Models.Base;
 using Beldelin.PromotionalOffice.Library.Models.IndentManagement;
 using Beldelin.PromotionalOffice.Library.Models.InvoiceManagement.Queries;
-using PromotionalOffice.Common;
-using PromotionalOffice.Common.DirtyObjects;
+using Beldelin.PromotionalOffice.Common;
 using TableEnums = Beldelin.PromotionalOffice.Library.TableEnums;
 
 namespace Beldelin.PromotionalOffice.Library.Models.InvoiceManagement

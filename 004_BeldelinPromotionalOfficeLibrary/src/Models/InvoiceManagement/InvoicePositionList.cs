@@ -6,7 +6,6 @@ using Csla.Core;
 using Beldelin.PromotionalOffice.Library.TableEnums;
 using Beldelin.PromotionalOffice.Library.Helpers;
 using Beldelin.PromotionalOffice.Library.Models.Base;
-using Beldelin.PromotionalOffice.Library.Models.MasterData;
 
 namespace Beldelin.PromotionalOffice.Library.Models.InvoiceManagement
 {

@@ -1,7 +1,6 @@
 using System.Data;
 using Beldelin.PromotionalOffice.Library.Helpers;
 using Beldelin.PromotionalOffice.Library.TableEnums;
-using Beldelin.PromotionalOffice.Common.Calculation;
 
 namespace Beldelin.PromotionalOffice.Library.Models.InvoiceManagement
 {

@@ -1,6 +1,5 @@
 using Csla;
 using Beldelin.PromotionalOffice.Common;
-using Beldelin.PromotionalOffice.Library.Common;
 using System;
 
 namespace Beldelin.PromotionalOffice.Library.Models.OrderManagement

@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Beldelin.PromotionalOffice.DataLayer;
-using Beldelin.PromotionalOffice.Library.Models.IndentProcessing;
-using Beldelin.PromotionalOffice.Library.Models.ProductManagement;
 using Beldelin.PromotionalOffice.Library.Models.SettingsManagement;
 using Beldelin.PromotionalOffice.Common;
 

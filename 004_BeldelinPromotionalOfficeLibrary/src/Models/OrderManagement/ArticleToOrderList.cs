@@ -5,24 +5,16 @@ using System.Text;
 using Csla;
 using Csla.Data;
 using Devart.Data.SqlServer;
-using Beldelin.PromotionalOffice.Library.Models.ProductionOrderManagement;
 using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Library.Models.Base;
-using Beldelin.PromotionalOffice.Library.Models.Base.BusinessCollections;
-using Beldelin.PromotionalOffice.Library.Models.Base.DomainObjects;
 using Beldelin.PromotionalOffice.Library.Models.Exceptions;
 using Beldelin.PromotionalOffice.Library.Models.OrderManagement.Queries;
 using Beldelin.PromotionalOffice.Library.Helpers;
-using Beldelin.PromotionalOffice.Library.Models.Base.Queries;
 using Beldelin.PromotionalOffice.Library.Models.StockManagement;
 using Beldelin.PromotionalOffice.Library.TableEnums;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Common.Security;
-using Beldelin.PromotionalOffice.Common.Time;
 using Beldelin.PromotionalOffice.Branding;
-using Beldelin.PromotionalOffice.Library.Classes.Settings;
-using Beldelin.PromotionalOffice.Library.Models.CommonEnums;
-using Beldelin.PromotionalOffice.Library.Models.Settings;
 
 namespace Beldelin.PromotionalOffice.Library.Models.OrderManagement
 {

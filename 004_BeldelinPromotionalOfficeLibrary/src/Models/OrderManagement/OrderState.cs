@@ -6,7 +6,6 @@ using Csla.Data;
 using Devart.Data.SqlServer;
 using System.Data.Common;
 using Beldelin.PromotionalOffice.DataLayer;
-using Beldelin.PromotionalOffice.Library.Models.Queries;
 using Beldelin.PromotionalOffice.Library.Helpers;
 using Beldelin.PromotionalOffice.Library.TableEnums;
 using Beldelin.PromotionalOffice.Library.Models.Base;

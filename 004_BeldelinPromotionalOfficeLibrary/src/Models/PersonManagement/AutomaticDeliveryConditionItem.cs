@@ -12,11 +12,8 @@ using Csla.Rules;
 using Csla.Rules.CommonRules;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.DataLayer;
-using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
+using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 using Beldelin.PromotionalOffice.Library.Models.ArticleManagement;
-using Beldelin.PromotionalOffice.Library.Models.DeliveryTermManagement;
-using Beldelin.PromotionalOffice.Library.Models.DispatchTypeManagement;
-using Beldelin.PromotionalOffice.Library.Models.Expenses;
 using Beldelin.PromotionalOffice.Module.Translator;
 
 /// <summary>

@@ -3,7 +3,7 @@ using Csla;
 using Csla.Data;
 using Devart.Data.SqlServer;
 using Beldelin.PromotionalOffice.DataLayer;
-using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
+using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 
 
 namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement

@@ -10,7 +10,7 @@ using System.Linq.Expressions;
 using Csla.Rules.CommonRules;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Library.Interfaces;
-using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
+using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 using Beldelin.PromotionalOffice.Library.Helpers;
 using Beldelin.PromotionalOffice.Library.TableEnums;
 

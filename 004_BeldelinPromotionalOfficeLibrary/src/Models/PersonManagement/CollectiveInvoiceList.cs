@@ -4,7 +4,6 @@ using Csla;
 using Beldelin.PromotionalOffice.Library.Models.Base;
 using Beldelin.PromotionalOffice.DataLayer;
 using Devart.Data.SqlServer;
-using Beldelin.PromotionalOffice.Library.DAL;
 using Beldelin.PromotionalOffice.Library.TableEnums;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.ServiceBus;

@@ -1,7 +1,6 @@
 using Csla;
 using Csla.Rules;
 using Beldelin.PromotionalOffice.DataLayer;
-using Beldelin.PromotionalOffice.Library.Contracts;
 using Beldelin.PromotionalOffice.Library.Helpers;
 using Beldelin.PromotionalOffice.Library.Properties;
 using Beldelin.PromotionalOffice.Library.TableEnums;

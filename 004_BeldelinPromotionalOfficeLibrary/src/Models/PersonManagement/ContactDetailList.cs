@@ -2,7 +2,6 @@ using Csla;
 using Csla.Data;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.DataLayer;
-using Beldelin.PromotionalOffice.Library.Contracts;
 using System;
 using System.Data;
 using System.Linq;

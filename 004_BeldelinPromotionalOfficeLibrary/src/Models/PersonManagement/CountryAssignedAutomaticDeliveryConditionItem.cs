@@ -1,13 +1,10 @@
 using System;
 using Beldelin.PromotionalOffice.DataLayer;
 using Csla;
-using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
+using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 using Csla.Data;
 using Beldelin.PromotionalOffice.Library.Models.Common;
 using Beldelin.PromotionalOffice.Library.Models.ArticleManagement;
-using Beldelin.PromotionalOffice.Library.Models.CustomerManagement;
-using Beldelin.PromotionalOffice.Library.Models.DownloadManagement;
-using Beldelin.PromotionalOffice.Library.Models.CustomerManagement.ReadOnly;
 
 namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
 {

@@ -9,8 +9,7 @@ using Csla.Rules;
 using Csla.Rules.CommonRules;
 using Csla.Security;
 using Beldelin.PromotionalOffice.DataLayer;
-using Beldelin.PromotionalOffice.DataLayer.DataAccess;
-using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
+using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 using Beldelin.PromotionalOffice.Common.Security;
 #endregion
 

@@ -1,7 +1,6 @@
 using System;
 using Beldelin.PromotionalOffice.Common.Extensions;
 using Beldelin.PromotionalOffice.DataLayer;
-using Beldelin.PromotionalOffice.DataLayer.ProductRepository;
 using Csla;
 using Csla.Data;
 

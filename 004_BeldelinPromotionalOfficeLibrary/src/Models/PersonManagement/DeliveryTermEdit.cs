@@ -7,7 +7,7 @@ using Csla.Core;
 using Csla.Rules.CommonRules;
 using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Library.BusinessRules;
-using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
+using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 using Beldelin.PromotionalOffice.Library.Translation;
 
 namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement

@@ -17,14 +17,8 @@ using Csla.Rules;
 
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.DataLayer;
-using Beldelin.PromotionalOffice.Library.BusinessRules.AssetManagement;
-using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
-using Beldelin.PromotionalOffice.Library.BusinessRules.TranslationRule;
-using Beldelin.PromotionalOffice.Library.BusinessRules.UserRule;
-using Beldelin.PromotionalOffice.Library.Common.Logging;
-using Beldelin.PromotionalOffice.Library.Data.PersonManagement;
+using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 using Beldelin.PromotionalOffice.Library.Translation;
-using Beldelin.PromotionalOffice.Resources;
 
 using Guard = Beldelin.PromotionalOffice.Common.Guard;
 using Beldelin.PromotionalOffice.Module.Translator;

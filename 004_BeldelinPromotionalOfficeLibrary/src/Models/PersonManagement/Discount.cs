@@ -16,11 +16,10 @@ using Devart.Data.SqlServer;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Common.Extensions;
 using Beldelin.PromotionalOffice.Library;
-using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
+using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 using Beldelin.PromotionalOffice.Library.Helpers;
 using Beldelin.PromotionalOffice.Library.Interfaces;
 using Beldelin.PromotionalOffice.Library.Statics;
-using Beldelin.PromotionalOffice.Library.Statics.SQL.PersonManagement;
 using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Module.Translator;
 

@@ -5,7 +5,6 @@ using Csla;
 using Csla.Core;
 using Csla.Data;
 using Beldelin.PromotionalOffice.DataLayer;
-using Beldelin.PromotionalOffice.Library.Exceptions;
 using Beldelin.PromotionalOffice.Library.Models.Base;
 using Beldelin.PromotionalOffice.Library.Models.SettingsManagement;
 using Beldelin.PromotionalOffice.Common;

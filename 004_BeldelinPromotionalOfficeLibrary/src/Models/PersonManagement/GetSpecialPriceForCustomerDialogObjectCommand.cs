@@ -4,11 +4,9 @@ using Csla;
 using Csla.Data;
 using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Common.Security;
-using Beldelin.PromotionalOffice.Common.Security.Models;
 using Beldelin.PromotionalOffice.Library.DialogModels.SpecialPrices;
 using Beldelin.PromotionalOffice.Library.Models.ArticleManagement;
 using Beldelin.PromotionalOffice.Library.Models;
-using Beldelin.PromotionalOffice.Common.Security.Models.Authorization;
 using Beldelin.PromotionalOffice.Common;
 using System;
 

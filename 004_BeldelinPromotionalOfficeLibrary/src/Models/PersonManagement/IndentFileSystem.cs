@@ -1,11 +1,7 @@
 using System;
 using Beldelin.PromotionalOffice.Common;
-using Beldelin.PromotionalOffice.DataLayer.DocumentRepository;
 using Beldelin.PromotionalOffice.Library.Models.Base;
 using Beldelin.PromotionalOffice.Library.Models.IndentManagement;
-using Beldelin.PromotionalOffice.Library.Models.IndentManagementExtensions.FileManagement;
-using Beldelin.PromotionalOffice.Library.Models.PersonManagement.Filesystem;
-using Beldelin.PromotionalOffice.Library.Models.PricingManagement;
 using Csla;
 
 namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement

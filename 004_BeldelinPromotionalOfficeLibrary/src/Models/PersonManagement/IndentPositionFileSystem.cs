@@ -2,7 +2,6 @@ using System;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Library.Models.FileManagement.Commands;
 using Beldelin.PromotionalOffice.Library.Models.IndentManagement;
-using Beldelin.PromotionalOffice.Library.Models.PersonManagement.Filesystem;
 using Beldelin.PromotionalOffice.Module.Filesystem.ModelContracts;
 using Csla;
 

@@ -1,5 +1,4 @@
 using Beldelin.PromotionalOffice.Common.Pluginbase;
-using Beldelin.PromotionalOffice.Library.Models.UserManagement;
 using Beldelin.PromotionalOffice.Module.Translator;
 
 namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement

@@ -3,7 +3,6 @@ using Csla.Data;
 using Csla.DataPortalClient;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.DataLayer;
-using Beldelin.PromotionalOffice.DataLayer.PorcedureCalls;
 using System;
 
 namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement

@@ -7,7 +7,6 @@ using Beldelin.PromotionalOffice.Common.Pluginbase;
 using Beldelin.PromotionalOffice.Module.Filesystem;
 using Beldelin.PromotionalOffice.Module.Filesystem.ModelContracts;
 using Beldelin.PromotionalOffice.Module.Filesystem.ServiceContracts;
-using Beldelin.PromotionalOffice.Module.Filesystem.ServiceContracts.Fetch;
 
 namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
 {

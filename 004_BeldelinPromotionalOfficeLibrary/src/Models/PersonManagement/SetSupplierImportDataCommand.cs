@@ -6,7 +6,6 @@ using Devart.Data.SqlServer;
 
 using Beldelin.PromotionalOffice.Common.ModuleContracts.Import;
 using Beldelin.PromotionalOffice.Library.Models.Criterias;
-using Beldelin.PromotionalOffice.Library.Models.SupplierProfile;
 using Beldelin.PromotionalOffice.Library.Models.Commands;
 namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
 {

@@ -7,7 +7,7 @@ using System.Collections.Generic;
 using Csla.Data;
 using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Common;
-using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
+using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 using Beldelin.PromotionalOffice.Module.Translator;
 
 namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement

@@ -20,8 +20,8 @@ using Beldelin.PromotionalOffice.Library.Models.Criterias;
 using Beldelin.PromotionalOffice.Library.Models.Exceptions;
 using Beldelin.PromotionalOffice.Library.Models.PersonManagement.Queries;
 using Beldelin.PromotionalOffice.DataLayer;
-using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
-using Beldelin.PromotionalOffice.Library.BusinessRules.ImportRules;
+using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
+using static Beldelin.PromotionalOffice.Library.BusinessRules.ImportRules;
 using Beldelin.PromotionalOffice.Library.Commands.PersonManagement;
 
 using Beldelin.PromotionalOffice.Library.TableEnums;

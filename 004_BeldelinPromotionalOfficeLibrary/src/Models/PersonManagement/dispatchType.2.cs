@@ -6,7 +6,6 @@ using Csla.Data;
 
 using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Library.Interfaces;
-using Beldelin.PromotionalOffice.Library.Models.BusinessRules;
 using Beldelin.PromotionalOffice.Library.Helpers;
 using Beldelin.PromotionalOffice.Library.Models.Base;
 using Beldelin.PromotionalOffice.Library.TableEnums;

@@ -15,9 +15,7 @@ using Devart.Data.SqlServer;
 
 using Beldelin.PromotionalOffice.Common;
 
-using Beldelin.PromotionalOffice.Common.API.Attributes;
 
-using Beldelin.PromotionalOffice.Common.API.Objects;
 
 using Beldelin.PromotionalOffice.Library.Helpers;
 

@@ -9,7 +9,6 @@ using Csla;
 
 using Beldelin.PromotionalOffice.Common;
 
-using Beldelin.PromotionalOffice.Common.API.Attributes;
 
 
 

@@ -1,4 +1,3 @@
-using Beldelin.PromotionalOffice.Branding.RightsManagement;
 using System;
 using Beldelin.PromotionalOffice.Common.Security;
 using Beldelin.PromotionalOffice.Common.RightsManagement;

@@ -1,7 +1,7 @@
 namespace Beldelin.PromotionalOffice.Library.Models.SelectionLists
 {
     using System;
-    using Common.Security;
+    using Beldelin.PromotionalOffice.Common.Security;
     using Csla;
     using Csla.Data;
     using DataLayer;

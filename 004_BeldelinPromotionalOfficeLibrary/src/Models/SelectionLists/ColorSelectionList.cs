@@ -3,7 +3,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.SelectionLists
     using System;
     using System.Data;
     using Common;
-    using Common.Security;
+    using Beldelin.PromotionalOffice.Common.Security;
     using DataLayer;
     using Csla;
     using Csla.Data;

@@ -1,7 +1,6 @@
 using Csla;
 using Beldelin.PromotionalOffice.Common.Security;
 using Beldelin.PromotionalOffice.DataLayer;
-using Beldelin.PromotionalOffice.Library.Models.Articles;
 using System;
 using Beldelin.PromotionalOffice.Common;
 using DevartSQLType = Devart.Data.SqlServer.SqlType;

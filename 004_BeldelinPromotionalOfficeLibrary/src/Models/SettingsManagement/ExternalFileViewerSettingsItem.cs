@@ -16,7 +16,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.SettingsManagement{
 
     using Beldelin.PromotionalOffice.Common;
     using Beldelin.PromotionalOffice.DataLayer;
-    using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
+    using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
     using Beldelin.PromotionalOffice.Library.Properties;
 
     using Devart.Data.SqlServer;

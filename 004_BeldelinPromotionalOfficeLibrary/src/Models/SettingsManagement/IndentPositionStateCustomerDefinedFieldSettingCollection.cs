@@ -3,7 +3,6 @@ using System.Data;
 using Csla;
 using Csla.Data;
 using Beldelin.PromotionalOffice.DataLayer;
-using Beldelin.PromotionalOffice.Library.Models.Articles;
 
 namespace Beldelin.PromotionalOffice.Library.Models.SettingsManagement
 {

@@ -4,9 +4,7 @@ using Csla;
 using Csla.Data;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.DataLayer;
-using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
-using Beldelin.PromotionalOffice.Library.Models.Configuration;
-using Beldelin.PromotionalOffice.Library.Models.Indents;
+using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 using Beldelin.PromotionalOffice.Library.Translation;
 using DevartSQLType = Devart.Data.SqlServer.SqlType;
 

@@ -5,7 +5,7 @@ using Csla.Data;
 using Devart.Data.SqlServer;
 using System.Data;
 using Beldelin.PromotionalOffice.DataLayer;
-using Beldelin.PromotionalOffice.Library.Models.SettingsManagement.Queries.SQLSettings;
+using static Beldelin.PromotionalOffice.Library.Models.SettingsManagement.Queries.SQLSettings;
 using Beldelin.PromotionalOffice.Common;
 
 namespace Beldelin.PromotionalOffice.Library.Models.SettingsManagement

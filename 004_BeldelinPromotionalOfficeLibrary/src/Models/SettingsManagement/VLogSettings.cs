@@ -3,7 +3,6 @@
 using System;
 using System.Configuration;
 using Csla;
-using Beldelin.PromotionalOffice.Common.Helpers;
 using Beldelin.PromotionalOffice.Common.Security;
 
 #endregion

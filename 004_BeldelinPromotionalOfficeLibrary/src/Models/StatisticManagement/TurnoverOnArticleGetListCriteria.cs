@@ -14,7 +14,6 @@ namespace Beldelin.PromotionalOffice.Library.Models.StatisticManagement{
 
     using Beldelin.PromotionalOffice.Common;
     using Beldelin.PromotionalOffice.DataLayer;
-    using Beldelin.PromotionalOffice.Library.Models.ItemManagement;
     using Beldelin.PromotionalOffice.Library.Properties;
 
     using Devart.Data.SqlServer;

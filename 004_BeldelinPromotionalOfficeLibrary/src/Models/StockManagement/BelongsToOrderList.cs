@@ -6,8 +6,6 @@ using PostSharp.Patterns.Model;
 using PostSharp.Patterns.Xaml;
 using Beldelin.PromotionalOffice.Library.Helpers;
 using Csla;
-using Beldelin.PromotionalOffice.Library.Common;
-using Beldelin.PromotionalOffice.Library.DataSources;
 using Beldelin.PromotionalOffice.Library.Models.Criterias;
 using Csla.Core;
 

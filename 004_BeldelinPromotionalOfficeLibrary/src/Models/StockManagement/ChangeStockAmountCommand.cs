@@ -10,7 +10,6 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
     using Beldelin.PromotionalOffice.DataLayer;
     using Beldelin.PromotionalOffice.Library.Helpers;
     using Beldelin.PromotionalOffice.Library.TableEnums;
-    using Beldelin.PromotionalOffice.ServicebusMessages.ServiceBus.HO.Wms;
 
     /// <summary>
     /// Changes the stock amount of one article/colour/size at a storage area and location through a

@@ -1,6 +1,5 @@
 using System;
 using Csla;
-using Beldelin.PromotionalOffice.XmlSchemas.Structures;
 
 namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
 {

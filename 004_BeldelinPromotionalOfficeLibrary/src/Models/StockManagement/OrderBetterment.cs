@@ -8,7 +8,7 @@ using Csla;
 using Csla.Data;
 using Devart.Data.SqlServer;
 using Beldelin.PromotionalOffice.Common;
-using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
+using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 using Beldelin.PromotionalOffice.Library.Helpers;
 using Beldelin.PromotionalOffice.Library.Models.Base;
 using Beldelin.PromotionalOffice.Library.TableEnums;

@@ -8,24 +8,12 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Security.Principal;
 using Devart.Data.SqlServer;
-using Beldelin.PromotionalOffice.Common.WcfTransactionScope;
 using Beldelin.PromotionalOffice.DataLayer;
-using Beldelin.PromotionalOffice.Library.Events;
 using Beldelin.PromotionalOffice.Library.Helpers;
-using Beldelin.PromotionalOffice.Library.Managers;
 using Beldelin.PromotionalOffice.Library.Models.Base;
-using Beldelin.PromotionalOffice.Library.Models.Boundaries;
-using Beldelin.PromotionalOffice.Library.Models.DocumentManagement;
-using Beldelin.PromotionalOffice.Library.Models.Templates;
-using Beldelin.PromotionalOffice.Library.Models.EventPlanner;
 using Beldelin.PromotionalOffice.Library.TableEnums;
 using Beldelin.PromotionalOffice.Library.Models.StockManagement;
 using Beldelin.PromotionalOffice.Library.Models.StockManagement.Queries;
-using Beldelin.PromotionalOffice.Library.Services;
-using Beldelin.PromotionalOffice.Common.Security.Behavior;
-using Beldelin.PromotionalOffice.Library.Services.Behavior;
-using Beldelin.PromotionalOffice.Common.Helpers;
-using Beldelin.PromotionalOffice.Library.Models.AttributeManagement;
 
 namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
 {

@@ -4,19 +4,7 @@ using System;
 using Beldelin.PromotionalOffice.DataLayer;
 using Devart.Data.SqlServer;
 using System.Security.Principal;
-using Beldelin.PromotionalOffice.Common.WcfTransactionScope;
-using Beldelin.PromotionalOffice.Library.Events;
-using Beldelin.PromotionalOffice.Library.Managers;
-using Beldelin.PromotionalOffice.Library.Services;
-using Beldelin.PromotionalOffice.Library.Models.Boundaries;
-using Beldelin.PromotionalOffice.Common.Security.Behavior;
-using Beldelin.PromotionalOffice.Library.Services.Behavior;
 using Beldelin.PromotionalOffice.Library.Models.Base;
-using Beldelin.PromotionalOffice.Library.Models.DocumentManagement;
-using Beldelin.PromotionalOffice.Library.Models.Templates;
-using Beldelin.PromotionalOffice.Library.Models.EventPlanner;
-using Beldelin.PromotionalOffice.Common.Helpers;
-using Beldelin.PromotionalOffice.Library.Models.AttributeManagement;
 
 
 namespace Beldelin.PromotionalOffice.Library.Models.StockManagement

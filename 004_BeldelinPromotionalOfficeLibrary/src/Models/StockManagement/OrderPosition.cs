@@ -15,8 +15,6 @@ using Csla.Rules.CommonRules;
 
 using Devart.Data.SqlServer;
 using Beldelin.PromotionalOffice.Common;
-using Beldelin.PromotionalOffice.Common.CslaHelpers.AutoFactory;
-using Beldelin.PromotionalOffice.Common.Exceptions;
 using Beldelin.PromotionalOffice.Library.Interfaces;
 using Beldelin.PromotionalOffice.Library.Models.Base;
 

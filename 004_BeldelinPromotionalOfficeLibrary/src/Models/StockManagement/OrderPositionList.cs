@@ -6,7 +6,6 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
     using Csla.Data;
     using Beldelin.PromotionalOffice.Common;
     using Beldelin.PromotionalOffice.DataLayer;
-    using Beldelin.PromotionalOffice.Library.Helpers.Image;
     using Beldelin.PromotionalOffice.Library.TableEnums;
     using Beldelin.PromotionalOffice.Library.Models.Base;
 

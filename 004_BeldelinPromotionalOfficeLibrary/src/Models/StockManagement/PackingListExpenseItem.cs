@@ -6,7 +6,7 @@ using Csla.Data;
 using Csla.Rules;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.DataLayer;
-using Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
+using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 using Beldelin.PromotionalOffice.Module.Translator;
 
 namespace Beldelin.PromotionalOffice.Library.Models.StockManagement

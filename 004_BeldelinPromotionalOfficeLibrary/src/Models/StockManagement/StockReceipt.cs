@@ -4,14 +4,11 @@ using System.Data;
 using Csla;
 using Csla.Data;
 using Beldelin.PromotionalOffice.Common;
-using Beldelin.PromotionalOffice.Common.SessionManager;
 using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Library.Commands.Factories;
-using Beldelin.PromotionalOffice.Library.DataPortalAdapter;
 using Beldelin.PromotionalOffice.Library.DialogModels.ArticleInfoDialog;
 using Beldelin.PromotionalOffice.Library.Helpers;
 using Beldelin.PromotionalOffice.Library.Helpers.Commands;
-using Beldelin.PromotionalOffice.Library.Helpers.Logging;
 using Beldelin.PromotionalOffice.Library.Models.Exceptions;
 using Beldelin.PromotionalOffice.Module.Report;
 

@@ -14,13 +14,9 @@ using Devart.Data.SqlServer;
 
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.DataLayer;
-using Beldelin.PromotionalOffice.ServicebusMessages.CommonAggregates.Log;
 using Beldelin.PromotionalOffice.Library.Helpers.Commands;
 using Beldelin.PromotionalOffice.Library.Security;
 using Beldelin.PromotionalOffice.Library.Helpers;
-using Beldelin.PromotionalOffice.Library.Helpers.BusinessRules;
-using Beldelin.PromotionalOffice.ServicebusMessages.EventPublishers;
-using Beldelin.PromotionalOffice.ApplicationServices.TransactionManagement;
 using Beldelin.PromotionalOffice.Library.Factories;
 
 namespace Beldelin.PromotionalOffice.Library.Models.StockManagement

@@ -5,16 +5,13 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
     using System.Data;
     using System.Data.SqlClient;
     using System.Transactions;
-    using Commands.StockMovement;
     using Common;
-    using Common.Security;
-    using Common.Utilities.DataMapping;
+    using Beldelin.PromotionalOffice.Common.Security;
     using Csla;
     using Csla.Data;
     using DataLayer;
     using Helpers;
     using Properties;
-    using Beldelin.PromotionalOffice.DataLayer.Mapping;
     using Beldelin.PromotionalOffice.Library.Models.Criterias;
     using Beldelin.PromotionalOffice.Library.TableEnums;
 

@@ -5,7 +5,6 @@ using System.Data.SqlTypes;
 using Beldelin.PromotionalOffice.Library.Helpers;
 using Beldelin.PromotionalOffice.Library.Models.Criterias;
 using Beldelin.PromotionalOffice.Library.TableEnums;
-using Beldelin.PromotionalOffice.Library.Validation;
 using Csla;
 using Csla.Data;
 using Devart.Data.SqlServer;

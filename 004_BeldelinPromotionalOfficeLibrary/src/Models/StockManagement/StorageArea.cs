@@ -4,10 +4,9 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
     using System.Collections.Generic;
     using System.ComponentModel;
     using System.Data;
-    using BusinessRules.CommonRule;
-    using Commands.StockMovement;
+    using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
     using Common;
-    using Common.Security;
+    using Beldelin.PromotionalOffice.Common.Security;
     using Csla;
     using Csla.Core;
     using Csla.Data;
@@ -19,9 +18,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
     using Module.Translator;
     using PromotionalOffice.Common;
     using Properties;
-    using PromotionalOffice.DataLayer.Mapping;
     using PromotionalOffice.Library.Commands.StockManagement;
-    using PromotionalOffice.Library.Models.Master;
     using PromotionalOffice.Library.Models.Views;
     using TableEnums;
 

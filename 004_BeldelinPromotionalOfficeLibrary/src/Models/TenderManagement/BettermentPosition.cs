@@ -8,7 +8,6 @@ using Beldelin.PromotionalOffice.Library.Models.ArticleManagement;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Library.Helpers;
 using System.ComponentModel;
-using Beldelin.PromotionalOffice.Library.Models.Criterias.Search;
 
 namespace Beldelin.PromotionalOffice.Library.Models.TenderManagement
 {

@@ -4,7 +4,6 @@ using Csla;
 using Csla.Silverlight;
 using Beldelin.PromotionalOffice.DataLayer;
 using Csla.Data;
-using Beldelin.PromotionalOffice.Library.ExtensionMethods;
 using Beldelin.PromotionalOffice.Library.Models.ArticleManagement;
 using Beldelin.PromotionalOffice.Common;
 using Devart.Data.SqlServer;

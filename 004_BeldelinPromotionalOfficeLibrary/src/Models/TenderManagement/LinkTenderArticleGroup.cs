@@ -6,18 +6,11 @@ using Csla;
 using Csla.Silverlight;
 using Beldelin.PromotionalOffice.DataLayer;
 using Csla.Data;
-using Beldelin.PromotionalOffice.Library.ExtensionMethods;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Library.Models.ArticleManagement;
-using Beldelin.PromotionalOffice.Library.Models.ArticleManagement.ArticleGroupManagement;
-using Beldelin.PromotionalOffice.Library.Models.PriceManagement;
-using Beldelin.PromotionalOffice.Library.Models.TempData;
 using System.Security.Principal;
 using Beldelin.PromotionalOffice.Library.Models.Base;
 using Devart.Data.SqlServer;
-using Beldelin.PromotionalOffice.Library.Models.ArticleManagement.Queries.ArticleGroup;
-using Beldelin.PromotionalOffice.Library.Helpers.POMain;
-using Beldelin.PromotionalOffice.Library.Helpers.POTender;
 
 namespace Beldelin.PromotionalOffice.Library.Models.TenderManagement
 {

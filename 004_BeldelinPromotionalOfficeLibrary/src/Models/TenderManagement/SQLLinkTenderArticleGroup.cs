@@ -1,6 +1,5 @@
 using Beldelin.PromotionalOffice.Library.Helpers;
 using Beldelin.PromotionalOffice.Library.TableEnums;
-using Beldelin.PromotionalOffice.Library.Helpers.POTender;
 using System.Data;
 
 namespace Beldelin.PromotionalOffice.Library.Models.TenderManagement

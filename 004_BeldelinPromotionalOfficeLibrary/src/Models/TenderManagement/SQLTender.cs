@@ -1,10 +1,7 @@
 using Beldelin.PromotionalOffice.Library.Helpers;
 using Beldelin.PromotionalOffice.Library.TableEnums;
 using System.Data;
-using Beldelin.PromotionalOffice.Library.Helpers.POTender;
 using Beldelin.PromotionalOffice.Common;
-using Beldelin.PromotionalOffice.Library.Helpers.POUser;
-using Beldelin.PromotionalOffice.Library.Models.TempData;
 
 namespace Beldelin.PromotionalOffice.Library.Models.TenderManagement
 {

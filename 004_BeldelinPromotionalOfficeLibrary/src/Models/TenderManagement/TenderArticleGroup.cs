@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using Csla;
 using Csla.Data;
-using PromotionalOffice.DataLayer;
+using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Library.Models.Base;
 using Beldelin.PromotionalOffice.Library.Models.ArticleManagement;
 

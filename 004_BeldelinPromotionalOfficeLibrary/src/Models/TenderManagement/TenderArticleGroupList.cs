@@ -2,7 +2,7 @@ using System;
 using System.Data.SqlClient;
 using Csla;
 using Csla.Data;
-using PromotionalOffice.DataLayer;
+using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Library.Models.ArticleManagement;
 
 namespace Beldelin.PromotionalOffice.Library.Models.TenderManagement

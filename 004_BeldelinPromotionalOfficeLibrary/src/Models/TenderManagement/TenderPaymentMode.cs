@@ -7,7 +7,6 @@ using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Library.Helpers;
 using Beldelin.PromotionalOffice.Library.Models.Base;
 using Beldelin.PromotionalOffice.Library.Models.TenderManagement.Queries;
-using Beldelin.PromotionalOffice.Library.Rules;
 using Beldelin.PromotionalOffice.Library.TableEnums;
 
 namespace Beldelin.PromotionalOffice.Library.Models.TenderManagement

@@ -1,6 +1,5 @@
 using Csla;
 using Csla.Core;
-using Beldelin.PromotionalOffice.Library.Engineering;
 using Beldelin.PromotionalOffice.Library.Models.Base;
 
 namespace Beldelin.PromotionalOffice.Library.Models.Test

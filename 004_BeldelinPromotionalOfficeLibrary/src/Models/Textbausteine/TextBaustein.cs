@@ -1,6 +1,5 @@
 using System;
 
-using Beldelin.PromotionalOffice.Library.Models.Validation;
 using Csla;
 using Csla.Data;
 using Csla.Rules;

@@ -10,7 +10,7 @@ using Csla;
 using Csla.Core;
 using Csla.Data;
 using Csla.Rules.CommonRules;
-using PromotionalOffice.Library.BusinessRules.CommonRule;
+using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 using PromotionalOffice.Module.Translator;
 using Csla.Rules;
 

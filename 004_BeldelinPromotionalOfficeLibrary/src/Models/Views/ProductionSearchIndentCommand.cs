@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Text;
 using Beldelin.PromotionalOffice.DataLayer;
-using Beldelin.PromotionalOffice.Library.TableEnums.Views;
 
 using Beldelin.PromotionalOffice.Library.Models.Views.SearchArguments;
 

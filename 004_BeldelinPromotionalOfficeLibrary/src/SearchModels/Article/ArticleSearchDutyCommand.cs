@@ -8,17 +8,8 @@ using Csla.Serialization;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Library.Models.Base;
-using Beldelin.PromotionalOffice.Library.ObjectDataProvider;
-using Beldelin.PromotionalOffice.Library.Resolver;
 using Beldelin.PromotionalOffice.Library.SearchModels.SearchCommand;
 using System.Data;
-using Beldelin.PromotionalOffice.Library.Security.SecurityStatement;
-using Beldelin.PromotionalOffice.Model.BusinessModel;
-using Beldelin.PromotionalOffice.Model.ObjectDataProvider.Replication;
-using Beldelin.PromotionalOffice.Model.SearchModel;
-using Beldelin.PromotionalOffice.Model.SearchModel.Article;
-using Beldelin.PromotionalOffice.Model.SearchModel.Base;
-using Beldelin.PromotionalOffice.RightsManager;
 using Devart.Data.SqlServer;
 
 #endregion

@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using Csla;
 using Csla.Data;
-using Beldelin.PromotionalOffice.Library.FindLocalization;
 using Beldelin.PromotionalOffice.Library.Models;
 using Beldelin.PromotionalOffice.Library.Helpers;
 using Beldelin.PromotionalOffice.Library.Models.ArticleManagement;

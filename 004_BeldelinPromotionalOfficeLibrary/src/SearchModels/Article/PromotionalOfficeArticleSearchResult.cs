@@ -1,6 +1,5 @@
 using Csla;
 using Csla.Data;
-using Beldelin.PromotionalOffice.DataLayer.Mapping;
 
 namespace Beldelin.PromotionalOffice.Library.SearchModels.Article
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Beldelin.PromotionalOffice.DataLayer;
-using Beldelin.PromotionalOffice.DataLayer.Mapping;
 using Beldelin.PromotionalOffice.Common.Security;
 using Language = Beldelin.PromotionalOffice.Common.Language;
 using Beldelin.PromotionalOffice.Common;

@@ -6,7 +6,6 @@ using Csla;
 using Devart.Data.SqlServer;
 using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Library.Models.Base;
-using Beldelin.PromotionalOffice.Library.Resources;
 
 namespace Beldelin.PromotionalOffice.Library.SearchModels.Indent
 {

@@ -7,7 +7,6 @@ using Csla;
 using Csla.Data;
 using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Library.Models.Base;
-using Beldelin.PromotionalOffice.Library.Resources;
 
 namespace Beldelin.PromotionalOffice.Library.SearchModels.Indent
 {

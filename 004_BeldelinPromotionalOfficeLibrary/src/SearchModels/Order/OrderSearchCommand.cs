@@ -1,6 +1,5 @@
 using System;
 using Csla;
-using Beldelin.PromotionalOffice.Common.Constants;
 using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Library.Models.Base;
 using Beldelin.PromotionalOffice.Library.SearchModels.SearchCommand;

@@ -3,8 +3,6 @@ using System.Text;
 using Devart.Data.SqlServer;
 using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Library.Models.Base;
-using Beldelin.PromotionalOffice.Library.Tender;
-using Beldelin.PromotionalOffice.Library.Enums;
 using Beldelin.PromotionalOffice.Library.SearchModels;
 using Csla.Data;
 

@@ -3,7 +3,6 @@ namespace Beldelin.PromotionalOffice.Library.SearchModels.Tender
     using System;
     using System.Data;
     using Common;
-    using Common.Interfaces;
     using Common.Security;
     using Csla;
     using Csla.Data;

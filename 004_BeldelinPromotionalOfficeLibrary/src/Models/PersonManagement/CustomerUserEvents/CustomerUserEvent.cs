@@ -18,7 +18,6 @@ using Devart.Data.SqlServer;
 
 using Beldelin.PromotionalOffice.Common;
 
-using Beldelin.PromotionalOffice.Common.API.Attributes;
 
 using Beldelin.PromotionalOffice.Library.Models.Base;
 
@@ -26,7 +25,6 @@ using Beldelin.PromotionalOffice.Library.TableEnums;
 
 using Beldelin.PromotionalOffice.Library.Helpers;
 
-using Beldelin.PromotionalOffice.Common.Interfaces;
 
 #pragma warning disable CS1591
 

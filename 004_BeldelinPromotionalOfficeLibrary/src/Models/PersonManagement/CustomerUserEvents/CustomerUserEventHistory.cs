@@ -5,8 +5,6 @@ using Csla.Data;
 using Csla.Rules;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Library.Commands.PersonManagement;
-using Beldelin.PromotionalOffice.Library.Commands.PersonManagement.CustomerUserEvents;
-using Beldelin.PromotionalOffice.Library.Commands.PersonManagement.CustomerUsers;
 using Beldelin.PromotionalOffice.Library.Helpers;
 using Beldelin.PromotionalOffice.Library.Models.Base;
 

@@ -7,7 +7,6 @@ using Csla.Data;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Common.Security;
 using Beldelin.PromotionalOffice.DataLayer;
-using Beldelin.PromotionalOffice.Library.Common.Security;
 
 namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement.CustomerUserEvents
 {

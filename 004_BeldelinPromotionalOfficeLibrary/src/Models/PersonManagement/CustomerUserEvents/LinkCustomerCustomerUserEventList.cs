@@ -5,16 +5,13 @@ using System.Data;
 using PostSharp.Patterns.Model;
 using PostSharp.Patterns.Xaml;
 using Beldelin.PromotionalOffice.Library.Helpers;
-using Beldelin.PromotionalOffice.Library.Validation.Rules.Common;
 using Beldelin.PromotionalOffice.Library.Models.Criterias;
 using Beldelin.PromotionalOffice.DataLayer;
 using Csla;
 using Csla.Data;
 using System.ComponentModel;
-using Beldelin.PromotionalOffice.Common.Constants;
 using Csla.Validation;
 using Csla.Core;
-using Beldelin.PromotionalOffice.Common.Helpers.Localization;
 using Devart.Data.SqlServer;
 
 namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement.CustomerUserEvents

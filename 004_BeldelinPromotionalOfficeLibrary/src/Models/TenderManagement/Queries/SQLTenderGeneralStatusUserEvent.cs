@@ -1,7 +1,6 @@
 using Beldelin.PromotionalOffice.Library.Helpers;
 using Beldelin.PromotionalOffice.Library.TableEnums;
 using System.Data;
-using Beldelin.PromotionalOffice.Library.ExtensionMethods;
 
 namespace Beldelin.PromotionalOffice.Library.Models.TenderManagement.Queries
 {

@@ -2,9 +2,9 @@ namespace Beldelin.PromotionalOffice.Integration.Dialogs
 {
     using System.ComponentModel;
     using System.Windows.Forms;
-    using Library.VisualElements.DataGrid;
-    using Library.VisualElements.Editors;
-    using Library.VisualElements.LayoutControl;
+    using Beldelin.Library.VisualElements.DataGrid;
+    using Beldelin.Library.VisualElements.Editors;
+    using Beldelin.Library.VisualElements.LayoutControl;
 
     partial class EditEmailForSaveDialog
     {

@@ -1,0 +1,2 @@
+// Replacement for CSLA written for this project: placeholder.
+namespace Csla { }
