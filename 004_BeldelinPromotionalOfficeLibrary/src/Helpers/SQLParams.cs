@@ -39,4 +39,12 @@ namespace Beldelin.PromotionalOffice.Library.Helpers
             return string.Format("@{0}", myEnum);
         }
     }
+
+    internal static class SQLParamsExtensions
+    {
+        public static string CreateParamString(this Enum myEnum)
+        {
+            return SQLParams.CreateParamString(myEnum);
+        }
+    }
 }

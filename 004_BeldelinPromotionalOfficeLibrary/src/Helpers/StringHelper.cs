@@ -32,7 +32,7 @@ namespace Beldelin.PromotionalOffice.Library.Helpers
         }
 
 
-        public static string CreateFromArray(ArrayList array)
+        public static string CreateFromArray(this ArrayList array)
         {
             var result = string.Empty;
             foreach (var item in array)
