@@ -5,7 +5,6 @@ using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Module.Security;
 using PostSharp.Aspects;
 using PostSharp.Aspects.Dependencies;
-using PostSharp.Aspects.Serialization;
 
 namespace Beldelin.PromotionalOffice.Library.Aspects
 {

@@ -7,7 +7,6 @@ namespace Beldelin.PromotionalOffice.Library.Aspects
 
 	using PostSharp.Aspects;
 	using PostSharp.Aspects.Dependencies;
-	using PostSharp.Aspects.Serialization;
 
 	[Serializable]
 	[ProvideAspectRole(StandardRoles.ExceptionHandling)]

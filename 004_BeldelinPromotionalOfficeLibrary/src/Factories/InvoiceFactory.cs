@@ -126,7 +126,7 @@ namespace Beldelin.PromotionalOffice.Library.Factories
                         );
                     break;
                 case
-                    PrimaryReferenceType.CreditNote:
+                    PrimaryReferenceType.Gutschrift:
                     command = new PayCreditNoteCommand(
                         dialogObject.InvoiceId,
                         dialogObject.AlreadyPayedAmount*-1,

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Library.Models.StockManagement;
 
 namespace Beldelin.PromotionalOffice.Library.Factories

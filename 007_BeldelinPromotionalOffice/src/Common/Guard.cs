@@ -9,7 +9,7 @@ namespace Beldelin.PromotionalOffice.Common
         /// Throws ArgumentNullException naming the parameter; the other null checks throw
         /// ArgumentException without a name.
         /// </summary>
-        public static void IsNotNull(object value, [Localizable(false)] string propertyValue)
+        public static void IsNotNull(this object value, [Localizable(false)] string propertyValue)
         {
             if (value == null)
             {
@@ -29,7 +29,7 @@ namespace Beldelin.PromotionalOffice.Common
         /// <summary>
         /// Returns the value so the check can sit inline.
         /// </summary>
-        public static T IsNotNull<T>(T value) where T : class
+        public static T IsNotNull<T>(this T value) where T : class
         {
             if (value == null)
             {

@@ -53,5 +53,6 @@ namespace Beldelin.PromotionalOffice.Common
         Expense = 42,
 		ProductionArticle = 45,
 	    StockReceiptCorrection = 46,
+	    StockMasterData,
 	}
 }

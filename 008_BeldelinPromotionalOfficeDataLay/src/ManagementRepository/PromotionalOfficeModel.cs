@@ -227,8 +227,9 @@ namespace Beldelin.PromotionalOffice.DataLayer.ManagementRepository
         public static Configuration CreateConfiguration()
         {
             var configuration = new Configuration()
-                .SetProperty("dialect", "NHibernate.Dialect.MsSql2008Dialect")
-                .SetProperty("proxyfactory.factory_class", "NHibernate.ByteCode.LinFu.ProxyFactoryFactory, NHibernate.ByteCode.LinFu")
+                .SetProperty("dialect", "NHibernate.Dialect.MySQL57Dialect")
+                .SetProperty("connection.driver_class", "NHibernate.Driver.MySqlConnector.MySqlConnectorDriver, NHibernate.Driver.MySqlConnector")
+                .SetProperty("proxyfactory.factory_class", "NHibernate.Bytecode.StaticProxyFactoryFactory, NHibernate")
                 .SetProperty("connection.connection_string_name", DatabaseConnectionStringHelper.GetConnectionStringName());
             ApplyConfiguration(configuration);
             return configuration;

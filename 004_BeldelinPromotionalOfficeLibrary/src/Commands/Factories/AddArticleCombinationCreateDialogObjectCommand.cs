@@ -149,7 +149,7 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
                 // A single combination gets a new child per row, so repeated single combinations
                 // yield separate children. Other types share one child per combination through
                 // GetOrCreateChild and add one more selection to it.
-                if (combination.CombinationType == Models.ArticleManagement.CombinationType.CombinationSingle)
+                if (combination.CombinationType == DialogModels.ArticleCombination.CombinationTypeEnum.AddEach)
                 {
                     foreach (var colorSize in possibleColorSizeList)
                     {

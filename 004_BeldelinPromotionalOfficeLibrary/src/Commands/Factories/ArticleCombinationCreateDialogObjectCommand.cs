@@ -8,6 +8,7 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
     using Common.Pluginbase;
     using DialogModels.ArticleCombination;
     using Models.ArticleManagement;
+    using Models;
     using Common.Security;
     using ITranslatorModule = Module.Translator.ITranslatorModule;
 

@@ -48,9 +48,8 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
 
             this.result = BettermentAndPositionRestrictionDialogObject.NewObject();
             this.result.ArticleId = this.articleId;
-            // Loaded editable because the dialog later fills every color/size with all positions
-            // from this list.
-            this.result.BettermentPositionList = BettermentPositionList.GetList(readOnly: false);
+            // The dialog later fills every color/size with all positions from this list.
+            this.result.BettermentPositionList = BettermentPositionList.GetList(showNoPositions: false);
 
             LinkForBettermentRestrictionList bettermentRestrictionList =
                 LinkForBettermentRestrictionList.GetListByArticleId(this.articleId);

@@ -176,15 +176,15 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
                 var refType = PrimaryReferenceType.Article;
                 if (this._isBetterment)
                 {
-                    refType = PrimaryReferenceType.ArticleBettermentCalculatedFromComponents;
+                    refType = PrimaryReferenceType.Betterment;
                 }
                 else if (this._isComposed)
                 {
-                    refType = PrimaryReferenceType.ArticleComposed;
+                    refType = PrimaryReferenceType.ComposedArticle;
                 }
                 else if (this._isExpense)
                 {
-                    refType = PrimaryReferenceType.ArticleExpense;
+                    refType = PrimaryReferenceType.Expense;
                 }
 
                 // Casts the user's two-letter culture name to Language, so the culture must match

@@ -83,7 +83,7 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
 				                          indent.CustomerText);
 
 				var hasProductionArticle = false;
-				if (PromotionalOfficePrincipalBase.User.CompanyRights.CanUse(CompanyRight.PRODUCTION_ARTICLE))
+				if (PromotionalOfficePrincipalBase.User.CompanyRights.CanUse(CompanyRight.CanUseProductionArticle))
 				{
 					foreach (IndentPosition indentPosition in indent.IndentPositions)
 					{

@@ -71,7 +71,7 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
                     var quantityToOrderStock = positionStock.QuantityToOrder;
 
                     //Does the Supplier already have an Order?
-                    Order curOrder = _result.GetItemNonDirectFromTarget(positionStock.SupplierId, PrimaryReferenceType.Stock);
+                    Order curOrder = _result.GetItemNonDirectFromTarget(positionStock.SupplierId, PrimaryReferenceType.Supplier);
                     if (curOrder == null) //No, Create a new Order and add the SUpplier
                     {
                         curOrder = _result.AddNew();

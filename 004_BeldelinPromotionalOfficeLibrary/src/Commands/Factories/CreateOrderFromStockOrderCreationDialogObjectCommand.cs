@@ -40,7 +40,7 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
             _result.CurrencyShow = _stockOrderCreationDialogObject.CurrencyShow;
             _result.CurrencyFactor = _stockOrderCreationDialogObject.CurrencyFactor;
 
-            _result.DispatchPrimaryReferenceType = Common.PrimaryReferenceType.Warehouse;
+            _result.DispatchPrimaryReferenceType = Common.PrimaryReferenceType.StorageLocation;
             // Dispatch target and storage location both take the dialog's storage location, so the
             // goods are sent to the same warehouse they are booked into.
             _result.DispatchTargetId = _stockOrderCreationDialogObject.StorageLocationId;

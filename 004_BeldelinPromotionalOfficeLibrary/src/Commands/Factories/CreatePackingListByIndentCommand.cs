@@ -95,7 +95,7 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
             bool isMonopositionAndMultiposition = false;
             // Production articles are only treated specially when the company has the Print right;
             // otherwise every position goes through the plain loop below.
-            if (user.CompanyRights.CanUse(CompanyRight.Print))
+            if (user.CompanyRights.CanUse(CompanyRight.CanUseProductionArticle))
             {
                 foreach (IndentPosition indentPosition in indent.IndentPositions)
                 {

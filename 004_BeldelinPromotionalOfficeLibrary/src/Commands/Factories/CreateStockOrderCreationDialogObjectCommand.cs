@@ -45,7 +45,7 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
 
             var storageLocationItem = DialogModels.StorageLocationSelection.StorageLocationSelectionList.GetList().GetDefaultLocation();
 
-            Models.PersonManagement.AddressList addressList = Models.PersonManagement.AddressList.GetByOwner(Common.PrimaryReferenceType.Warehouse, storageLocationItem.StorageLocationId);
+            Models.PersonManagement.AddressList addressList = Models.PersonManagement.AddressList.GetByOwner(Common.PrimaryReferenceType.StorageLocation, storageLocationItem.StorageLocationId);
 
             // Takes the first address of the default warehouse; the warehouse must have at least
             // one address or this fails.

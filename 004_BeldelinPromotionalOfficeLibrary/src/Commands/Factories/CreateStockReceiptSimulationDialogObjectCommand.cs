@@ -103,7 +103,7 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
                 // If the company may use stock state and the line is tied to an open stock order,
                 // the wanted quantity defaults to zero so nothing is delivered to the customer
                 // unless the user picks it.
-                if (Beldelin.PromotionalOffice.Common.Security.PromotionalOfficePrincipalBase.User.CompanyRights.CanUse(CompanyRight.StockState) && this.ContainsOpenQuantityInStockOrder(indentManagerPositionDataItem.IndentManagerPositionDataId))
+                if (Beldelin.PromotionalOffice.Common.Security.PromotionalOfficePrincipalBase.User.CompanyRights.CanUse(CompanyRight.Storage) && this.ContainsOpenQuantityInStockOrder(indentManagerPositionDataItem.IndentManagerPositionDataId))
                 {
                     newPositionItem.ContainsStockOrder = true;
                     newPositionItem.PossibleDeliverQuantityToCustomer = indentManagerPositionDataItem.ArticleQuantityOrdered;

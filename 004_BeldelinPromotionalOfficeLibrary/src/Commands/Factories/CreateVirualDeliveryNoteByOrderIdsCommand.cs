@@ -119,7 +119,7 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
                 lieferschein.DispatchPrimaryReferenceType = PrimaryReferenceType.Customer;
                 lieferschein.DispatchTargetId = order.DispatchTargetId;
 
-                lieferschein.PostPrimaryReferenceType = PrimaryReferenceType.Address;
+                lieferschein.PostPrimaryReferenceType = PrimaryReferenceType.Supplier;
                 lieferschein.PostTargetId = order.TargetId;
 
                 lieferschein.IndentId = indent.IndentId;

@@ -95,7 +95,7 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
                 {
                     // Payment modes are looked up in a list loaded in advance. A link row whose
                     // PaymentModeId is not in that list is skipped.
-                    var paymentModes = Beldelin.PromotionalOffice.Library.Models.PersonManagement.PaymentModeList.GetList(PrimaryReferenceType.Contact);
+                    var paymentModes = Beldelin.PromotionalOffice.Library.Models.PersonManagement.PaymentModeList.GetList(PrimaryReferenceType.Customer);
                     {
                         var pm = new Dictionary<long, string>();
                         {
@@ -199,7 +199,7 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
 
                 #region Combine MailingSigns
                 {
-                    var mailingSigns = Beldelin.PromotionalOffice.Library.Models.PersonManagement.MailingSignList.GetList(PrimaryReferenceType.Contact);
+                    var mailingSigns = Beldelin.PromotionalOffice.Library.Models.PersonManagement.MailingSignList.GetList(PrimaryReferenceType.Customer);
                     {
                         var ms = new Dictionary<long, string>();
 

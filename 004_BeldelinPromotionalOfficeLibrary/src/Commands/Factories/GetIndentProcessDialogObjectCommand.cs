@@ -147,7 +147,7 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
                         // Reserving needs a stock article, positive free stock and the company
                         // right to reserve stock. Otherwise QuantityToReserve stays as created,
                         // and everything missing is ordered.
-                        if (indentPosition.IsStockArticle && newPosition.FreeStockQuantity.Amount > 0 && PromotionalOfficePrincipalBase.User.CompanyRights.CanUse(CompanyRight.ReservateStock))
+                        if (indentPosition.IsStockArticle && newPosition.FreeStockQuantity.Amount > 0 && PromotionalOfficePrincipalBase.User.CompanyRights.CanUse(CompanyRight.Storage))
                         {
                             if (_result.FutureStockRotationBlocksReservation)
                             {
@@ -273,7 +273,7 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
                     }
                     // A direct dispatch to stock is booked onward automatically only when the
                     // setting is "Always". "Never" and "Ask" leave the flag unset.
-                    if (betterment.IsDirectDispatch && betterment.NextStationType == IndentProcessDialogObjectBettermentNextStationEnum.Stock)
+                    if (betterment.IsDirectDispatch && betterment.NextStationType == IndentProcessDialogObjectPositionNextStationEnum.Stock)
                     {
                         var bookLastStockReceiptOnDirectDispatch = _settings.GetAlwayNeverAsk("AutomaticSettings", "BookLastStockReceiptOnDirectDispatch");
                         if(bookLastStockReceiptOnDirectDispatch == AlwayNeverAsk.Always)

@@ -148,7 +148,7 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
                     }
                     // A storage area split is offered only when stock receipts are booked and the
                     // company may use stock controlling. A single area needs no choice.
-                    if (item.BookStockReceiptsFromEarlierCreatedOrders && PromotionalOfficePrincipalBase.User.CompanyRights.CanUse(CompanyRight.RightUseStockControlling))
+                    if (item.BookStockReceiptsFromEarlierCreatedOrders && PromotionalOfficePrincipalBase.User.CompanyRights.CanUse(CompanyRight.Storage))
                     {
                         var locations = StorageAreaList.GetListWithArticle(item.StorageLocationId, positionToAdd.LinkArticleColorSizeId, positionToAdd.HandleLacs);
                         if (locations.Count > 1)

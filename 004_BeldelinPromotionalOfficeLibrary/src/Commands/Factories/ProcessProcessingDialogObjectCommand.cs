@@ -612,7 +612,7 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
                     // delivery-note position. The storage-area lookup below depends on it.
                     var indentCheckCommand =
                             DataPortal.Execute(new IndentCheckAndSetCommand(indentPosition.IndentPositionId
-                            , LieferscheinPosition.PrimaryReferenceType
+                            , PrimaryReferenceType.LieferscheinPosition
                             , arrayOfArticleIds.CreateFromArray()
                             , arrayOfPositionIds.CreateFromArray()
                             , arrayOfBettermentIds.CreateFromArray()
@@ -872,7 +872,7 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
 
             // Only the first position's betterments are checked. The quantities collected per
             // article in this block are not used afterwards.
-            if (PromotionalOfficePrincipalBase.User.CompanyRights.CanUse(CompanyRight.InventoryManagment)
+            if (PromotionalOfficePrincipalBase.User.CompanyRights.CanUse(CompanyRight.Storage)
                 && order.OrderPositions[0].OrderBetterments.Count == 0
                 && !order.IsDirectDispatch)
             {

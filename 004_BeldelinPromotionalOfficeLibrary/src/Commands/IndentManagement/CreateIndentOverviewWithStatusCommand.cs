@@ -100,7 +100,7 @@ namespace Beldelin.PromotionalOffice.Library.Commands.IndentManagement
                     DataColumn columnEventDate = dataTable.Columns.Add(GetColumnName(customEvent.Value.Name));
                     // The caption keeps the readable step name while the column name is stripped.
                     columnEventDate.Caption = customEvent.Value.Name;
-                    if (customEvent.Value.CustomEventType == Beldelin.PromotionalOffice.Library.Models.Lists.CustomEventTypeEnum.Event)
+                    if (customEvent.Value.CustomEventType == Beldelin.PromotionalOffice.Library.Models.Common.CustomEventTypeEnum.Unique)
                     {
                         // Single events hold one item per order; other step types hold a list of
                         // items per order line.

@@ -5,13 +5,11 @@ namespace Beldelin.PromotionalOffice.Library.Commands.IndentManagement
     using Devart.Data.SqlServer;
     using Newtonsoft.Json;
     using Newtonsoft.Json.Converters;
-    using Beldelin.PromotionalOffice.Common.Extensions;
     using Beldelin.PromotionalOffice.Library.Models.IndentManagement;
     using System;
     using System.Collections.Generic;
     using System.Linq;
     using System.Text;
-    using LinkArticleColorSize = Beldelin.PromotionalOffice.Library.Models.IndentManagement.LinkArticleColorSize;
 
     /// <summary>
     /// Keys are dates and values are the expected stock from that date on; SortedDictionary keeps

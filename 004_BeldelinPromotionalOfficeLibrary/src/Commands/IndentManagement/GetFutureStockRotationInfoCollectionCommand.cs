@@ -34,9 +34,9 @@ namespace Beldelin.PromotionalOffice.Library.Commands.IndentManagement {
 
 			var entries = new SortedDictionary<DateTime, Quantity>();
 
+			Quantity stock = null;
 			using (var connection = Database.GetConnectionManager()) {
 				Quantity stockValueRemoval = null;
-				Quantity stock = null;
 				using (var command = connection.CreateCommand()) {
 					// The two SQL texts differ only in the storage location filters. Both must
 					// keep their four result sets in the same order.

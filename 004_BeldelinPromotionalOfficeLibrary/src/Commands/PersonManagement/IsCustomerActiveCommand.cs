@@ -1,5 +1,4 @@
 using System;
-using Beldelin.PromotionalOffice.Common.Extensions;
 using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Library.Models.Base;
 using Csla;

@@ -1,6 +1,5 @@
 namespace Beldelin.PromotionalOffice.Library.DialogModels.BettermentAndPositionRestrictionDialog
 {
-    using Common.Logging;
     using Csla;
     using Factories;
     using Models;

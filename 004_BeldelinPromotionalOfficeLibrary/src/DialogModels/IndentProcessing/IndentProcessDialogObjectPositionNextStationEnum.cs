@@ -6,7 +6,8 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.IndentProcessing
     public enum IndentProcessDialogObjectPositionNextStationEnum
     {
         Customer,
-        Supplier
+        Supplier,
+        Stock
 
     }
 }

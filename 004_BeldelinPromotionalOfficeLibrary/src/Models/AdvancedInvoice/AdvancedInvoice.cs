@@ -9,6 +9,7 @@ using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.DataLayer;
 using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 using Beldelin.PromotionalOffice.Library.Helpers;
+using Beldelin.PromotionalOffice.Library.Helpers.Commands;
 using static Beldelin.PromotionalOffice.Library.Helpers.Commands.GetValueFromTableCommand;
 using Beldelin.PromotionalOffice.Library.Interfaces;
 using Beldelin.PromotionalOffice.Library.Models.Base;

@@ -473,7 +473,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
                 ArticleColorSizes.AddNewArticleColorSize(1, 1);
 
                 //Create a default quantity
-                var unit = Common.UnitRepository.GetDefaultUnit();
+                var unit = PromotionalOffice.Common.UnitRepository.GetDefaultUnit();
                 // The base quantities start at 1 of the default unit, since the positive quantity
                 // rules reject 0. The packaging quantities start at 0, which the non-negative
                 // rules allow.
@@ -708,7 +708,7 @@ EXEC CSLA_Article_GetDetailsByArticleId @articleId, @LanguageId";
                 PurchaseOrderBaseQuantity = QuantitySqlConverter.CreateQuantityFromDataReader(dr, 79, 80);
                 MinimumPurchaseOrderQuantity = QuantitySqlConverter.CreateQuantityFromDataReader(dr, 81, 82);
                 SellingPriceBaseQuantity = QuantitySqlConverter.CreateQuantityFromDataReader(dr, 83, 84);
-                ArticleBaseUnit = Common.UnitRepository.GetUnit(dr.GetString(85));
+                ArticleBaseUnit = PromotionalOffice.Common.UnitRepository.GetUnit(dr.GetString(85));
                 PackageExpenseUnit = QuantitySqlConverter.CreateQuantityFromDataReader(dr, 86, 87);
                 ArticleCollectingPackagingUnit = QuantitySqlConverter.CreateQuantityFromDataReader(dr, 88, 89);
                 ProductIdentifier = dr.GetGuid(90);

@@ -9,7 +9,6 @@ using Csla.Data;
 using Csla.Reflection;
 using Csla.Rules;
 using Csla.Rules.CommonRules;
-using PostSharp.Extensibility;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.DataLayer;
 using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;

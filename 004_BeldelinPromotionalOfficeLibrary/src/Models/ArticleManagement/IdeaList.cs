@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Data;
-using PostSharp.Extensibility;
 using Csla.DataPortalClient;
 using Csla.Data;
 using Beldelin.PromotionalOffice.DataLayer;

@@ -35,7 +35,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
             internal set { SetProperty(TargetIdProperty, value); }
         }
 
-        private static readonly PropertyInfo<Common.PrimaryReferenceType> TargetTypeProperty = RegisterProperty<PrimaryReferenceType>(p => p.TargetType);
+        private static readonly PropertyInfo<PromotionalOffice.Common.PrimaryReferenceType> TargetTypeProperty = RegisterProperty<PrimaryReferenceType>(p => p.TargetType);
         public PrimaryReferenceType TargetType
         {
             get { return GetProperty(TargetTypeProperty); }

@@ -15,7 +15,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
         public static string GetSizeName(long sizedId)
         {
             // This overload always uses the default language and no reference type.
-            var sizes = Sizes.GetList(Common.Language.DefaultLanguage);
+            var sizes = Sizes.GetList(PromotionalOffice.Common.Language.DefaultLanguage);
             // GetItemByKey returning null for an unknown id would make this throw.
             return sizes.GetItemByKey(sizedId).Value;
         }
@@ -27,7 +27,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
         /// <param name="language">The language.</param>
         /// <param name="primaryReferenceType">Type of the primary reference.</param>
         /// <returns>The size name.</returns>
-        public static string GetSizeName(long sizeId, Common.Language language, Common.PrimaryReferenceType primaryReferenceType)
+        public static string GetSizeName(long sizeId, PromotionalOffice.Common.Language language, PromotionalOffice.Common.PrimaryReferenceType primaryReferenceType)
         {
             var sizes = Sizes.GetList(primaryReferenceType, language);
             return sizes.GetItemByKey(sizeId).Value;

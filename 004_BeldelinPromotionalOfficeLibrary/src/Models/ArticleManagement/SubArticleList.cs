@@ -75,7 +75,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
         /// second row, so each LacsId appears at most once when only this method adds items. In
         /// that case the existing item is returned with the summed quantity.
         /// </summary>
-        public SubArticle GetNewSubArticle(long linkArticleColorSizeId, Common.Language languageId, Common.Quantity quantity)
+        public SubArticle GetNewSubArticle(long linkArticleColorSizeId, PromotionalOffice.Common.Language languageId, PromotionalOffice.Common.Quantity quantity)
         {
             if(!SumQuantityIfLacsIdExits(linkArticleColorSizeId, quantity))
             {
@@ -101,7 +101,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
         /// Adds the quantity to every item with this LacsId and returns true if at least one
         /// matched, false on an empty list or no match.
         /// </summary>
-        protected bool SumQuantityIfLacsIdExits(long linkArticleColorSizeId, Common.Quantity quantity)
+        protected bool SumQuantityIfLacsIdExits(long linkArticleColorSizeId, PromotionalOffice.Common.Quantity quantity)
         {
             bool sum = false;
             foreach (SubArticle article in this)

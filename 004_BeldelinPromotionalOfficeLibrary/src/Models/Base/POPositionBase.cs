@@ -7,7 +7,6 @@ namespace Beldelin.PromotionalOffice.Library.Models.Base
     using Csla.Core;
     using Csla.Rules;
     using Csla.Rules.CommonRules;
-    using PostSharp.Patterns.Contracts;
     using Beldelin.PromotionalOffice.Common;
     using Beldelin.PromotionalOffice.Common.RightsManagement;
     using Beldelin.PromotionalOffice.Common.Security;

@@ -45,7 +45,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.Base
             var size = t.SizeId;
             // Finishing positions always use the POPositionBetterment reference type for the
             // lookup, not an article type.
-            res = SizeHelper.GetSizeName(size, Language.DefaultLanguage, Common.PrimaryReferenceType.POPositionBetterment); ;
+            res = SizeHelper.GetSizeName(size, Language.DefaultLanguage, PromotionalOffice.Common.PrimaryReferenceType.POPositionBetterment); ;
             return res;
         }
 
@@ -55,7 +55,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.Base
             var color = t.ColorId;
             // Same reference type as the size lookup, so the colour ids of finishing positions
             // resolve against their own list.
-            res = ColorHelper.GetColorName(color, Language.DefaultLanguage, Common.PrimaryReferenceType.POPositionBetterment); ;
+            res = ColorHelper.GetColorName(color, Language.DefaultLanguage, PromotionalOffice.Common.PrimaryReferenceType.POPositionBetterment); ;
             return res;
         }
     }

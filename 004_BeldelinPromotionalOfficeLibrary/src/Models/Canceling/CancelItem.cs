@@ -153,7 +153,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.Canceling
 
         protected override void Child_Create()
         {
-            ItemType = PrimaryReferenceType.NotSet;
+            ItemType = PrimaryReferenceType.None;
             LoadProperty(ChildProperty, CancelList.CreateList());
             Name = string.Empty;
             CreateUniqueId();

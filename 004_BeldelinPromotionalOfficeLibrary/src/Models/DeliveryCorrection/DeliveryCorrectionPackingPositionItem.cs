@@ -5,8 +5,6 @@ using Csla;
 using Csla.Core;
 using Csla.Rules;
 using Csla.Rules.CommonRules;
-using PostSharp.Patterns.Contracts;
-using PostSharp.Patterns.Threading;
 using Beldelin.PromotionalOffice.Common;
 using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 using Beldelin.PromotionalOffice.Library.DialogModels;

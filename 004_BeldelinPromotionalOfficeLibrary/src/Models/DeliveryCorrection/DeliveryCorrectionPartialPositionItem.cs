@@ -222,13 +222,13 @@ namespace Beldelin.PromotionalOffice.Library.Models.DeliveryCorrection
         /// Creates a child object through the data portal, so it must be added to a parent list
         /// rather than saved on its own.
         /// </summary>
-        public static DeliveryCorrectionPartialPositionItem Create(Common.Unit initializeUnit)
+        public static DeliveryCorrectionPartialPositionItem Create(Beldelin.PromotionalOffice.Common.Unit initializeUnit)
         {
             return DataPortal.CreateChild<DeliveryCorrectionPartialPositionItem>(initializeUnit);
         }
 
 
-        protected void Child_Create(Common.Unit initializeUnit)
+        protected void Child_Create(Beldelin.PromotionalOffice.Common.Unit initializeUnit)
         {
             // BypassPropertyChecks sets the starting values without running the business rules or
             // authorization on each assignment.

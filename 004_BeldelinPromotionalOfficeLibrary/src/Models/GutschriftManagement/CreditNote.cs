@@ -16,6 +16,7 @@ using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 using Beldelin.PromotionalOffice.Library.DialogModels;
 using Beldelin.PromotionalOffice.Library.DialogModels.StorageLocationSelection;
 using Beldelin.PromotionalOffice.Library.Helpers;
+using Beldelin.PromotionalOffice.Library.Helpers.Commands;
 using static Beldelin.PromotionalOffice.Library.Helpers.Commands.GetValueFromTableCommand;
 using Beldelin.PromotionalOffice.Library.Interfaces;
 using Beldelin.PromotionalOffice.Library.Models.AdminstrationManagement;
@@ -38,7 +39,7 @@ using Beldelin.PromotionalOffice.Library.Models.StockManagement;
 namespace Beldelin.PromotionalOffice.Library.Models.GutschriftManagement
 {
     [Serializable]
-    [ReportType(ReportType.Gutschrift)]
+    [ReportType(ReportType.CreditNote)]
     public class CreditNote : DisposableBusinessBase<CreditNote>, IOwner
     {
         private byte[] _timestamp;
@@ -680,7 +681,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.GutschriftManagement
         /// </summary>
         private bool IsDiamantActivated()
         {
-            if (PromotionalOfficePrincipalBase.User.CompanyRights.CanUse(CompanyRight.FinancialAccounting))
+            if (PromotionalOfficePrincipalBase.User.CompanyRights.CanUse(CompanyRight.UseTwinfield))
             {
                 GetValueFromTableCommandParameter commandPara = new GetValueFromTableCommandParameter("TwinfieldSetting", "AccountingSystem",
                     "AccountingSystem", "Diamant");
@@ -762,7 +763,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.GutschriftManagement
             Address.PostAddress.SetContent(invoice.Address.PostAddress);
 
             CustomerId = invoice.CustomerId;
-            OwnerType = PrimaryReferenceType.Rechnung;
+            OwnerType = PrimaryReferenceType.Invoice;
             OwnerId = invoice.PrimaryId;
             InvoiceNumberFull = invoice.InvoiceNumberString;
             // The open amount of the invoice is the upper limit that CheckBetragRule applies to
@@ -1580,7 +1581,7 @@ WHERE
 
         public Invoice GetInvoice()
         {
-            if (OwnerType == PrimaryReferenceType.Rechnung)
+            if (OwnerType == PrimaryReferenceType.Invoice)
             {
                 return Invoice.GetByPrimaryId(OwnerId);
             }
@@ -1778,7 +1779,7 @@ WHERE
             {
                 if (CustomerId != OwnerId)
                 {
-                    OwnerType = PrimaryReferenceType.Rechnung;
+                    OwnerType = PrimaryReferenceType.Invoice;
                 }
             }
         }
@@ -2063,7 +2064,7 @@ WHERE
                         return;
                     }
 
-                    if (target.OwnerType == PrimaryReferenceType.Rechnung)
+                    if (target.OwnerType == PrimaryReferenceType.Invoice)
                     {
                         if (target.SellingPriceWithTax > target.SellingPriceWithTaxMax)
                         {

@@ -1052,12 +1052,12 @@ namespace Beldelin.PromotionalOffice.Library.Models.GutschriftManagement
             get
             {
                 if (HaveSubArticle)
-                    return PrimaryReferenceType.DocumentPositionChildBundle;
+                    return PrimaryReferenceType.ComposedArticle;
                 if (IsExpense)
-                    return PrimaryReferenceType.DocumentPositionArticleRecharge;
+                    return PrimaryReferenceType.Expense;
                 if(IsProductionArticle)
-                    return PrimaryReferenceType.DocumentPositionProductionArticle;
-                return PrimaryReferenceType.DocumentPositionArticle;
+                    return PrimaryReferenceType.ProductionArticle;
+                return PrimaryReferenceType.Article;
             }
         }
 

@@ -178,7 +178,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.GutschriftManagement
 
                 // Books the quantity into stock after the row is written; a failing insert throws
                 // first, so no stock change happens without a correction row.
-                StockChangingCommand.Execute(StorageLocationId, StorageAreaId, creditNotePositionItem.LinkArticleColorSizeId, PrimaryReferenceType.CreditNote,
+                StockChangingCommand.Execute(StorageLocationId, StorageAreaId, creditNotePositionItem.LinkArticleColorSizeId, PrimaryReferenceType.Gutschrift,
                     creditNote.CreditNoteId, creditNote.CreditNoteNumber.ToString(CultureInfo.InvariantCulture),
                     Quantity, creditNotePositionItem.HandleLacs);
             }

@@ -46,7 +46,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.IndentManagement
     /// </summary>
     [Serializable]
     [ReportType(ReportType.IndentEmailReport)]
-    [ReportType(ReportType.IndentPrintoutReport)]
+    [ReportType(ReportType.Indent)]
     public class Indent : POTenderIndentBase<Indent>, ITreeNodeOwner, IOwner, IXmlTenderIndentCreator
     {
         #region PropertyInfo fields
@@ -304,7 +304,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.IndentManagement
             long activeIndentId = GetActiveIndentId(originalIndentId);
             Indent retval = GetByPrimaryId(activeIndentId);
             // Remembers the source, so that its files are copied to the new indent on insert.
-            retval.SetConvertData(retval.IndentId, PrimaryReferenceType.IndentOrder);
+            retval.SetConvertData(retval.IndentId, PrimaryReferenceType.Indent);
 
             // Clearing the id, the number and the calculated values together with MarkNew makes
             // the save insert a new indent with a new number.
@@ -1675,7 +1675,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.IndentManagement
             // Files of the source object are copied after the new id is known, because they are
             // stored under that id.
             if (ConvertSourceId != 0)
-                BeldelinFileList.CopyFilesOnServer(ConvertSourceType, ConvertSourceId, PrimaryReferenceType.IndentOrder, PrimaryId);
+                BeldelinFileList.CopyFilesOnServer(ConvertSourceType, ConvertSourceId, PrimaryReferenceType.Indent, PrimaryId);
 
             // The manager data is saved after the positions, so that it can refer to the saved
             // position ids.
@@ -1820,7 +1820,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.IndentManagement
                     bettermentDetailsList = new ArrayList(), positionList = new ArrayList();
 
                 if (position.ConvertSourceId != 0)
-                    BeldelinFileList.CopyFilesOnServer(position.ConvertSourceType, position.ConvertSourceId, PrimaryReferenceType.IndentOrderPosition, position.IndentPositionId);
+                    BeldelinFileList.CopyFilesOnServer(position.ConvertSourceType, position.ConvertSourceId, PrimaryReferenceType.IndentPosition, position.IndentPositionId);
 
                 // A position without betterments has its handle value reset to zero.
                 if (position.IndentBetterments.Count == 0)
@@ -1832,7 +1832,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.IndentManagement
                     relayList.Add(betterment.BettermentPositionId);
                     bettermentDetailsList.Add(betterment.BettermentDetailsId);
                     positionList.Add(betterment.IndentBettermentId);
-                    var cmd = new Library.Commands.IndentManagement.IndentCheckAndSetCommand(position.IndentPositionId, PrimaryReferenceType.IndentOrder, StringHelper.CreateFromArray(articleList), StringHelper.CreateFromArray(relayList), StringHelper.CreateFromArray(bettermentDetailsList), StringHelper.CreateFromArray(positionList), false);
+                    var cmd = new Library.Commands.IndentManagement.IndentCheckAndSetCommand(position.IndentPositionId, PrimaryReferenceType.Indent, StringHelper.CreateFromArray(articleList), StringHelper.CreateFromArray(relayList), StringHelper.CreateFromArray(bettermentDetailsList), StringHelper.CreateFromArray(positionList), false);
                     cmd.ExecuteOnServer();
                     position.SetHandleLacs(cmd.NewHandleLacs);
 
@@ -2847,7 +2847,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.IndentManagement
             {
                 bool createNewArticle = true;
 
-                if (item.ToType == PrimaryReferenceType.BettermentSuppliers)
+                if (item.ToType == PrimaryReferenceType.Betterment)
                 {
                     BettermentDetailsSelectionList list = BettermentDetailsSelectionList.GetList(this.CustomerId);
                     BettermentDetailsSelectionItem bdsItem = list.GetDefaultItem();
@@ -2856,7 +2856,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.IndentManagement
 
                     position.AddNewIndentBetterment(item.ToLacsId, this.AgentLanguageId, this.TenderIndentAddress.PostAddress.Language, 9000000, bd.BettermentDetailsId, this.StorageLocationId, null);
                 }
-                else if (item.ToType == PrimaryReferenceType.CompositeArticle)
+                else if (item.ToType == PrimaryReferenceType.ComposedArticle)
                 {
                     if (IndentPositions.Contains(item.ToLacsId))
                     {
@@ -3050,7 +3050,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.IndentManagement
         {
             try
             {
-                DataPortal.Execute(new MarkAsPrintedCommand(PrimaryReferenceType.IndentOrder, indentId));
+                DataPortal.Execute(new MarkAsPrintedCommand(PrimaryReferenceType.Indent, indentId));
             }
             catch (DataPortalException ex)
             {
@@ -3726,7 +3726,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.IndentManagement
 
         public PrimaryReferenceType ReferenceType
         {
-            get { return PrimaryReferenceType.IndentOrder; }
+            get { return PrimaryReferenceType.Indent; }
         }
 
         /// <summary>
@@ -3989,7 +3989,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.IndentManagement
 
         public PrimaryReferenceType OwnerType
         {
-            get { return PrimaryReferenceType.IndentOrder; }
+            get { return PrimaryReferenceType.Indent; }
         }
 
         public long OwnerId

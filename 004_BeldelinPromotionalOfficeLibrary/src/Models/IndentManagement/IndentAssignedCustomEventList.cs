@@ -345,7 +345,7 @@ SELECT
             {
                 // A new list holds only General events; product and position events are added per
                 // position by ReloadMissingCustomEvents.
-                if (indentCustomEvent.CustomEventType == Common.CustomEventTypeEnum.General)
+                if (indentCustomEvent.CustomEventType == Common.CustomEventTypeEnum.Unique)
                     Add(IndentAssignedCustomEvent.CreateObject(indentCustomEvent));
             }
             base.Child_Create();
@@ -401,7 +401,7 @@ SELECT
 
             foreach (var indentCustomEvent in indentCustomEventList)
             {
-                if (indentCustomEvent.CustomEventType != CustomEventTypeEnum.General)
+                if (indentCustomEvent.CustomEventType != CustomEventTypeEnum.Unique)
                 {
                     // The position list is loaded only once, and only if a non-General event
                     // exists.
@@ -414,7 +414,7 @@ SELECT
                         // Product events apply only to positions whose article type is Product;
                         // any other non-General type applies to every position.
                         if (indentCustomEvent.CustomEventType != CustomEventTypeEnum.Product ||
-                            position.ArticleType == PrimaryReferenceType.Product)
+                            position.ArticleType == PrimaryReferenceType.Article)
                         {
                             if (GetItemByIndentCustomEventIdPositionId(indentCustomEvent.IndentCustomEventId, position.IndentPositionId) == null)
                             {
@@ -430,7 +430,7 @@ SELECT
                 }
 
                 // A General event is added once per indent, not per position.
-                if (indentCustomEvent.CustomEventType == CustomEventTypeEnum.General && GetItemByIndentCustomEventId(indentCustomEvent.IndentCustomEventId) == null)
+                if (indentCustomEvent.CustomEventType == CustomEventTypeEnum.Unique && GetItemByIndentCustomEventId(indentCustomEvent.IndentCustomEventId) == null)
                 {
                     IndentAssignedCustomEvent child = IndentAssignedCustomEvent.CreateObject(indentCustomEvent);
                     child.OwnerInsertDate = _indentInsertDate;

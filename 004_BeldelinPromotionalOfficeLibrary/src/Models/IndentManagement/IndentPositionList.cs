@@ -389,7 +389,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.IndentManagement
                 // The old id is captured before CreateUniqueId replaces it, so links between lines
                 // can be re-mapped below.
                 Int64 oldPrimaryId = node.PrimaryId;
-                node.SetConvertData(node.PrimaryId, PrimaryReferenceType.IndentCopy);
+                node.SetConvertData(node.PrimaryId, PrimaryReferenceType.IndentPosition);
                 node.CreateUniqueId();
                 // Ordered and delivered amounts, files and calculation corrections are reset, so
                 // the copy starts with no fulfilment history.
@@ -439,14 +439,14 @@ namespace Beldelin.PromotionalOffice.Library.Models.IndentManagement
                 }
                 foreach (IndentBetterment indentBetterment in node.IndentBetterments)
                 {
-                    indentBetterment.SetConvertData(indentBetterment.PrimaryId, PrimaryReferenceType.IndentBettermentCopy);
+                    indentBetterment.SetConvertData(indentBetterment.PrimaryId, PrimaryReferenceType.IndentBetterment);
                     indentBetterment.FileSystem = null;
                     indentBetterment.LatestDeliveryDateFromPosition = DateTime.Today;
                     indentBetterment.CalculationCorrectionQuantity = indentBetterment.Quantity.CreateZero();
                     indentBetterment.CalculationCorrectionBuyingPrice = 0;
                     indentBetterment.CalculationCorrectionSellingPrice = 0;
                     // Finishing work in the copy starts in the Open order state.
-                    indentBetterment.OrderStateId = (int)Beldelin.PromotionalOffice.Library.TableEnums.IndentGeneralStatus.Open;
+                    indentBetterment.OrderStateId = (int)Beldelin.PromotionalOffice.Library.TableEnums.IndentGeneralStatusEnum.Open;
                     if (salesTaxList.TryGetValue(indentBetterment.SaleTaxId, out salePercent))
                         indentBetterment.SalePercent = salePercent;
                 }

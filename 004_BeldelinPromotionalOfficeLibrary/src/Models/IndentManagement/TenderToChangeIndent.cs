@@ -121,11 +121,11 @@ public class TenderToChangeIndent : DisposableBusinessBase<TenderToChangeIndent>
         if (parent.CategorieId != (int)Common.IndentCategoryTypes.Model) // Nicht bei Modell-Aufträgen
         {
             // Ausstehende Ausschreibungen schliessen
-            CloseTendersCommand.Execute(TenderId, (long)Common.Defines.DataSeparator.Ausschreibungen, parent.CloseTenderEventsOnSave);
+            CloseTendersCommand.Execute(TenderId, (long)Common.Defines.DataSeparator.Ausschreibungen, parent.CloseTenderEventsOnSave, null, null);
         }
 
         // Ausschreibungs-Files in den Auftrag kopieren
-        BeldelinFileList.CopyFilesOnServer(Common.PrimaryReferenceType.Tender, TenderId, Common.PrimaryReferenceType.Indent, parent.IndentId);
+        BeldelinFileList.CopyFilesOnServer(Beldelin.PromotionalOffice.Common.PrimaryReferenceType.Tender, TenderId, Beldelin.PromotionalOffice.Common.PrimaryReferenceType.Indent, parent.IndentId);
     }
 
     /// <summary>

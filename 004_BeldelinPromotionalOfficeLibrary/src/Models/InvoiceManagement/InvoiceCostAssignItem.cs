@@ -191,7 +191,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.InvoiceManagement
                 // The over-billing test runs first. A negative amount reaches the second branch
                 // only when it is not above the open rest. The open rest is computed with SaveSub,
                 // not plain subtraction.
-                if (Common.Quantity.SaveSub(target.IndentQuantity, target.AlreadyCalculatedQuantity) < target.QuantityNowToCalculate)
+                if (Beldelin.PromotionalOffice.Common.Quantity.SaveSub(target.IndentQuantity, target.AlreadyCalculatedQuantity) < target.QuantityNowToCalculate)
                 {
                     // Error texts come from the translator service in the current rules context by
                     // key, so the message follows the user's language.
@@ -218,7 +218,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.InvoiceManagement
             return costPosition.PrimaryId;
         }
 
-        public static InvoiceCostAssignItem CreateNew(Common.Unit unit)
+        public static InvoiceCostAssignItem CreateNew(Beldelin.PromotionalOffice.Common.Unit unit)
         {
             return DataPortal.CreateChild<InvoiceCostAssignItem>(unit);
         }
@@ -228,7 +228,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.InvoiceManagement
         /// subtract quantities of one unit. Bypassing property checks keeps the rules from firing
         /// on these initial values.
         /// </summary>
-        protected void Child_Create(Common.Unit unit)
+        protected void Child_Create(Beldelin.PromotionalOffice.Common.Unit unit)
         {
             using (BypassPropertyChecks)
             {

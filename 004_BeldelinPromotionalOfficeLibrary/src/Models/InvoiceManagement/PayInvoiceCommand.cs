@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using PostSharp.Patterns.Model;
 using Beldelin.PromotionalOffice.Library.Helpers.Commands;
 using Beldelin.PromotionalOffice.Library.Models.Base;
 using Beldelin.PromotionalOffice.DataLayer;

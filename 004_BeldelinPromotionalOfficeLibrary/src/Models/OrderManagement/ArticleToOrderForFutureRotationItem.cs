@@ -69,31 +69,31 @@ namespace Beldelin.PromotionalOffice.Library.Models.OrderManagement
             private set { SetProperty(ColorIdProperty, value); }
         }
 
-        private static readonly PropertyInfo<Common.Quantity> QuantityOnStockProperty = RegisterProperty(p => p.QuantityOnStock);
-        public Common.Quantity QuantityOnStock
+        private static readonly PropertyInfo<Beldelin.PromotionalOffice.Common.Quantity> QuantityOnStockProperty = RegisterProperty(p => p.QuantityOnStock);
+        public Beldelin.PromotionalOffice.Common.Quantity QuantityOnStock
         {
-            get { return GetProperty<Common.Quantity>(QuantityOnStockProperty); }
+            get { return GetProperty<Beldelin.PromotionalOffice.Common.Quantity>(QuantityOnStockProperty); }
             set { SetProperty(QuantityOnStockProperty, value); }
         }
 
-        private static readonly PropertyInfo<Common.Quantity> QuantityInPurchaseOrdersProperty = RegisterProperty(p => p.QuantityInPurchaseOrders);
-        public Common.Quantity QuantityInPurchaseOrders
+        private static readonly PropertyInfo<Beldelin.PromotionalOffice.Common.Quantity> QuantityInPurchaseOrdersProperty = RegisterProperty(p => p.QuantityInPurchaseOrders);
+        public Beldelin.PromotionalOffice.Common.Quantity QuantityInPurchaseOrders
         {
-            get { return GetProperty<Common.Quantity>(QuantityInPurchaseOrdersProperty); }
+            get { return GetProperty<Beldelin.PromotionalOffice.Common.Quantity>(QuantityInPurchaseOrdersProperty); }
             set { SetProperty(QuantityInPurchaseOrdersProperty, value); }
         }
 
-        private static readonly PropertyInfo<Common.Quantity> QuantityNeededInIndentsOrdersProperty = RegisterProperty(p => p.QuantityNeededInIndentsOrders);
-        public Common.Quantity QuantityNeededInIndentsOrders
+        private static readonly PropertyInfo<Beldelin.PromotionalOffice.Common.Quantity> QuantityNeededInIndentsOrdersProperty = RegisterProperty(p => p.QuantityNeededInIndentsOrders);
+        public Beldelin.PromotionalOffice.Common.Quantity QuantityNeededInIndentsOrders
         {
-            get { return GetProperty<Common.Quantity>(QuantityNeededInIndentsOrdersProperty); }
+            get { return GetProperty<Beldelin.PromotionalOffice.Common.Quantity>(QuantityNeededInIndentsOrdersProperty); }
             set { SetProperty(QuantityNeededInIndentsOrdersProperty, value); }
         }
 
-        private static readonly PropertyInfo<Common.Quantity> StockMinimumQuantityProperty = RegisterProperty(p => p.StockMinimumQuantity);
-        public Common.Quantity StockMinimumQuantity
+        private static readonly PropertyInfo<Beldelin.PromotionalOffice.Common.Quantity> StockMinimumQuantityProperty = RegisterProperty(p => p.StockMinimumQuantity);
+        public Beldelin.PromotionalOffice.Common.Quantity StockMinimumQuantity
         {
-            get { return GetProperty<Common.Quantity>(StockMinimumQuantityProperty); }
+            get { return GetProperty<Beldelin.PromotionalOffice.Common.Quantity>(StockMinimumQuantityProperty); }
             set { SetProperty(StockMinimumQuantityProperty, value); }
         }
 
@@ -101,17 +101,17 @@ namespace Beldelin.PromotionalOffice.Library.Models.OrderManagement
         /// Quantity still to order: indent demand plus stock minimum, minus what is already on
         /// order and on stock. Example: indents 10, minimum 5, ordered 4, stock 3 gives 8.
         /// </summary>
-        public Common.Quantity NeededQuantity
+        public Beldelin.PromotionalOffice.Common.Quantity NeededQuantity
         {
             get
             {
-                Common.Quantity neededQuantity = QuantityNeededInIndentsOrders;
+                Beldelin.PromotionalOffice.Common.Quantity neededQuantity = QuantityNeededInIndentsOrders;
                 // The SaveSum and SaveSub helpers are used instead of operators so each step goes
-                // through Common.Quantity; their handling of unset values is theirs, not this
+                // through Beldelin.PromotionalOffice.Common.Quantity; their handling of unset values is theirs, not this
                 // property's.
-                neededQuantity = Common.Quantity.SaveSum(neededQuantity, StockMinimumQuantity);
-                neededQuantity = Common.Quantity.SaveSub(neededQuantity, QuantityInPurchaseOrders);
-                neededQuantity = Common.Quantity.SaveSub(neededQuantity, QuantityOnStock);
+                neededQuantity = Beldelin.PromotionalOffice.Common.Quantity.SaveSum(neededQuantity, StockMinimumQuantity);
+                neededQuantity = Beldelin.PromotionalOffice.Common.Quantity.SaveSub(neededQuantity, QuantityInPurchaseOrders);
+                neededQuantity = Beldelin.PromotionalOffice.Common.Quantity.SaveSub(neededQuantity, QuantityOnStock);
                 return neededQuantity;
             }
         }

@@ -3,7 +3,6 @@ using Csla;
 using Csla.Data;
 using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Library.Models.Criterias;
-using PostSharp.Patterns.Model;
 using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 using NotZeroRule = Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule.NotZeroRule;
 using Beldelin.PromotionalOffice.Common;

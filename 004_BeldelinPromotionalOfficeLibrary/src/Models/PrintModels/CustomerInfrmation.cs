@@ -232,7 +232,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.PrintModels
 	/// This collection should contain only the objects which are used for puttin the data into an report, nothing more.
 	/// </summary>
 	[Serializable]
-	[ReportType(ReportType.CustomerInformationListForAreamanager)]
+	[ReportType(ReportType.CustomerInfoList)]
 	public class CustomerInfoReport
 	{
 		#region Fields

@@ -21,7 +21,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.ProductionManagement
         long productionSubArticleId = 0;
         int storageLocationId = 0;
         int storageAreaId = 0;
-        Common.Quantity quantity;
+        Beldelin.PromotionalOffice.Common.Quantity quantity;
         bool isFinished;
 
         internal void CreateUniqueId()
@@ -91,7 +91,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.ProductionManagement
             }
         }
 
-        internal Common.Quantity Quantity
+        internal Beldelin.PromotionalOffice.Common.Quantity Quantity
         {
             get { return quantity; }
             set
@@ -126,7 +126,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.ProductionManagement
             primaryId = dr.GetInt64(TableEnums.LinkProductionSubArticleStorageAreaColumns.LinkProductionSubArticleStorageAreaId.ToString());
             productionSubArticleId = dr.GetInt64(TableEnums.LinkProductionSubArticleStorageAreaColumns.ProductionSubArticleId.ToString());
             isFinished = dr.GetBoolean(TableEnums.LinkProductionSubArticleStorageAreaColumns.IsFinished.ToString());
-            quantity = Common.QuantitySqlConverter.CreateQuantityFromDataReader(dr, "Quantity");
+            quantity = QuantitySqlConverter.CreateQuantityFromDataReader(dr, "Quantity");
             storageAreaId = dr.GetInt32(TableEnums.LinkProductionSubArticleStorageAreaColumns.StorageAreaId.ToString());
             storageLocationId = dr.GetInt32(TableEnums.LinkProductionSubArticleStorageAreaColumns.StorageLocationId.ToString());
         }

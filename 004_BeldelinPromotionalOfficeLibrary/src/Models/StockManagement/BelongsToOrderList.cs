@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Text;
-using PostSharp.Patterns.Model;
-using PostSharp.Patterns.Xaml;
 using Beldelin.PromotionalOffice.Library.Helpers;
 using Csla;
 using Beldelin.PromotionalOffice.Library.Models.Criterias;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using PostSharp.Patterns.Model;
 using Beldelin.PromotionalOffice.Library.Factories;
 using Beldelin.PromotionalOffice.Library.Helpers.Commands;
 using Beldelin.PromotionalOffice.Library.Models.Exceptions;

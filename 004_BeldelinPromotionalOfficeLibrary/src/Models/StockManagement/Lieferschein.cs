@@ -32,7 +32,7 @@ using Beldelin.PromotionalOffice.ServiceBus;
 namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
 {
 	[Serializable()]
-	[ReportType(ReportType.Lieferschein)]
+	[ReportType(ReportType.DeliveryNote)]
 	public class Lieferschein : POBusinessObjectBase<Lieferschein>, IOwner
 	{
 		#region static fields

@@ -35,10 +35,10 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
         /// This is overridden so this class reads and writes QuantityProperty directly through the
         /// base registration, with the rules attached to it.
         /// </summary>
-        public override Common.Quantity Quantity
+        public override Beldelin.PromotionalOffice.Common.Quantity Quantity
         {
-            get { return GetProperty<Common.Quantity>(QuantityProperty); }
-            set { SetProperty<Common.Quantity>(QuantityProperty, value); }
+            get { return GetProperty<Beldelin.PromotionalOffice.Common.Quantity>(QuantityProperty); }
+            set { SetProperty<Beldelin.PromotionalOffice.Common.Quantity>(QuantityProperty, value); }
         }
 
         #endregion
@@ -159,16 +159,16 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
                 CustomerTextTenderPositionText = dr.GetString("CustomerTextTenderPositionText");
                 CustomerTextPackingListInvoiceText = dr.GetString("CustomerTextPackingListInvoiceText");
                 CustomerTextIndentConfirmationText = dr.GetString("CustomerTextIndentConfirmationText");
-                // The language column is a string converted to Common.Language by an explicit
+                // The language column is a string converted to Beldelin.PromotionalOffice.Common.Language by an explicit
                 // cast. Insert writes the value back through the same type, so both directions
                 // must stay symmetric.
-                CustomerTextLanguage = (Common.Language)dr.GetString("CustomerTextLanguage");
+                CustomerTextLanguage = (Beldelin.PromotionalOffice.Common.Language)dr.GetString("CustomerTextLanguage");
 
                 SupplierTextArticleName = dr.GetString("SupplierTextArticleName");
                 SupplierTextArticleDescription = dr.GetString("SupplierTextArticleDescription");
                 SupplierTextInternText = dr.GetString("SupplierTextInternText");
                 SupplierTextPurchaseOrderText = dr.GetString("SupplierTextPurchaseOrderText");
-                SupplierTextLanguage = (Common.Language)dr.GetString("SupplierTextLanguage");
+                SupplierTextLanguage = (Beldelin.PromotionalOffice.Common.Language)dr.GetString("SupplierTextLanguage");
 
                 OwnTextArticleName = dr.GetString("OwnTextArticleName");
                 OwnTextArticleDescription = dr.GetString("OwnTextArticleDescription");
@@ -177,7 +177,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
                 OwnTextTenderPositionText = dr.GetString("OwnTextTenderPositionText");
                 OwnTextPackingListInvoiceText = dr.GetString("OwnTextPackingListInvoiceText");
                 OwnTextIndentConfirmationText = dr.GetString("OwnTextIndentConfirmationText");
-                OwnTextLanguage = (Common.Language)dr.GetString("OwnTextLanguage");
+                OwnTextLanguage = (Beldelin.PromotionalOffice.Common.Language)dr.GetString("OwnTextLanguage");
             }
             // Lists are built only after every column has been read, outside the bypass block.
             // Whatever CreateLists does can therefore rely on the complete row.

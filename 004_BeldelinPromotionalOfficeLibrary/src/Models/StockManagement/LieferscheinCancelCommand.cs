@@ -48,8 +48,8 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
                 if (!_forceCancel)
                 {
                     // Nicht stornierbare Einträge
-                    if (liefersch.PostPrimaryReferenceType != PrimaryReferenceType.Standard &&
-                        liefersch.DispatchPrimaryReferenceType != PrimaryReferenceType.Consolidated)
+                    if (liefersch.PostPrimaryReferenceType != PrimaryReferenceType.StorageLocation &&
+                        liefersch.DispatchPrimaryReferenceType != PrimaryReferenceType.Supplier)
                     {
                         throw new NotCancelableException("DirectDispatchNotCancelable");
                     }
@@ -100,7 +100,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
                             try
                             {
                                 StockChangingCommand.Execute(ipl.StorageLocationId, iplT.StorageAreaId, il.LinkArticleColorSizeId,
-                                       PrimaryReferenceType.Cancel,
+                                       PrimaryReferenceType.Lieferschein,
                                        _lieferscheinId, "Cancelation", iplT.Quantity, il.HandleLacs);
                             }
                             catch (System.InvalidOperationException e)

@@ -38,7 +38,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
     /// sub-orders, packing lists and delivery notes within one transaction scope.
     /// </summary>
     [Serializable]
-    [ReportType(ReportType.Order)]
+    [ReportType(ReportType.PurchaseOrder)]
     public class Order : POBusinessObjectBase<Order>, IOwner
     {
         /// <summary>
@@ -1630,7 +1630,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
         /// </summary>
         internal void SetDispatchAddressToStorageLocation(int storageLocationId)
         {
-            var addressList = AddressList.GetByOwner(PrimaryReferenceType.Warehouse, storageLocationId);
+            var addressList = AddressList.GetByOwner(PrimaryReferenceType.StorageLocation, storageLocationId);
 
             // The warehouse must have at least one address. The first one is used as the dispatch
             // address.
@@ -1639,7 +1639,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
             StorageLocationId = storageLocationId;
             Address.DispatchAddress.SetContent(storageLocationAddress);
             DispatchTargetId = storageLocationId;
-            DispatchPrimaryReferenceType = PrimaryReferenceType.Warehouse;
+            DispatchPrimaryReferenceType = PrimaryReferenceType.StorageLocation;
         }
         #endregion
        

@@ -5,7 +5,6 @@ using System.Data;
 using System.Linq;
 using System.Text;
 
-using PostSharp.Patterns.Contracts;
 
 using Csla;
 using Csla.Core;
@@ -960,7 +959,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
                     }
                     //Wenn aber weniger reserviert ist ist, muss ein abgleich her:
                     //OR 9664 Nicht prüfen wenn Direktbestellungen dürfen
-                    else if ((!Common.Security.PromotionalOfficePrincipalBase.User.CompanyRights.CanUse(Common.RightsManagement.CompanyRight.AllowDirectDispatches)) || (orderPosition.OrderIsDirectDispatch))
+                    else if ((!Beldelin.PromotionalOffice.Common.Security.PromotionalOfficePrincipalBase.User.CompanyRights.CanUse(Beldelin.PromotionalOffice.Common.RightsManagement.CompanyRight.AllowDirectDispatches)) || (orderPosition.OrderIsDirectDispatch))
                     {
                         if (orderPositionReservationsQuantity != null && orderPositionReservationsQuantity < orderPosition.OrderedAmount)
                         {

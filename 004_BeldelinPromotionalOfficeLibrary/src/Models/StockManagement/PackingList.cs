@@ -972,7 +972,7 @@ EXEC [CSLA_PackingList_GetDetailsById] @PackingListId = @packinglistId";
                     new IndentCheckAndSetCommand
                         (
                         indentPosition.IndentPositionId,
-                        PrimaryReferenceType.LinkPackingListPosition,
+                        PrimaryReferenceType.PackingListPosition,
                         StringHelper.CreateFromArray(indentBettermentListArticleColorIds),
                         StringHelper.CreateFromArray(indentBettermentListPositionIds),
                         StringHelper.CreateFromArray(indentBettermentListDetailsIds),

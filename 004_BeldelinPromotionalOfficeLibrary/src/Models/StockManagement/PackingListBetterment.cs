@@ -1,7 +1,6 @@
 using Csla;
 using Csla.Data;
 using Devart.Data.SqlServer;
-using PostSharp.Patterns.Contracts;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Library.Helpers;
 using Beldelin.PromotionalOffice.Library.Models.Base;

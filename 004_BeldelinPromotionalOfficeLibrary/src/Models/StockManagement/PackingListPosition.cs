@@ -577,7 +577,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
 
             // Quantity mirrors the stored IndentDeliveryQuantity. No separate Quantity column is
             // read.
-            LoadProperty(QuantityProperty, Common.QuantitySqlConverter.CreateQuantityFromDataReader(dr, "IndentDeliveryQuantity"));
+            LoadProperty(QuantityProperty, QuantitySqlConverter.CreateQuantityFromDataReader(dr, "IndentDeliveryQuantity"));
             AgentSizeName = dr.GetString(PackingListPositionColumns.SizeName.ToString());
             // A direct cast, so a null TIMESTAMP column would throw here.
             _timestamp = (byte[])dr[PackingListPositionColumns.TIMESTAMP.ToString()];
@@ -594,19 +594,19 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
 			using (BypassPropertyChecks)
 			{
                 ArticleCountryOfOriginId = (int?)dr.GetValue("ArticleCountryOfOriginId");
-                PackageExpenseUnit = Common.QuantitySqlConverter.CreateQuantityFromDataReader(dr, "PackageExpenseUnit");
-				MinimumPurchaseOrderQuantity = Common.QuantitySqlConverter.CreateQuantityFromDataReader(dr, "MinimumPurchaseOrderQuantity");
-				BuyingPriceBaseQuantity = Common.QuantitySqlConverter.CreateQuantityFromDataReader(dr, "BuyingPriceBaseQuantity");
-				SellingPriceBaseQuantity = Common.QuantitySqlConverter.CreateQuantityFromDataReader(dr, "SellingPriceBaseQuantity");
-				PurchaseOrderBaseQuantity = Common.QuantitySqlConverter.CreateQuantityFromDataReader(dr, "PurchaseOrderBaseQuantity");
+                PackageExpenseUnit = QuantitySqlConverter.CreateQuantityFromDataReader(dr, "PackageExpenseUnit");
+				MinimumPurchaseOrderQuantity = QuantitySqlConverter.CreateQuantityFromDataReader(dr, "MinimumPurchaseOrderQuantity");
+				BuyingPriceBaseQuantity = QuantitySqlConverter.CreateQuantityFromDataReader(dr, "BuyingPriceBaseQuantity");
+				SellingPriceBaseQuantity = QuantitySqlConverter.CreateQuantityFromDataReader(dr, "SellingPriceBaseQuantity");
+				PurchaseOrderBaseQuantity = QuantitySqlConverter.CreateQuantityFromDataReader(dr, "PurchaseOrderBaseQuantity");
                 // Each quantity is stored twice: as the current value and as its on-load snapshot.
                 // The Difference...OnLoad properties depend on both starting equal.
-                DeliveryQuantity = DeliveryQuantityOnLoad = Common.QuantitySqlConverter.CreateQuantityFromDataReader(dr, "DeliveryQuantity");
-                RemovalQuantity = RemovalQuantityOnLoad = Common.QuantitySqlConverter.CreateQuantityFromDataReader(dr, "RemovalQuantity");
-                IndentDeliveryQuantity = IndentDeliveryQuantityOnLoad = Common.QuantitySqlConverter.CreateQuantityFromDataReader(dr, "IndentDeliveryQuantity");
+                DeliveryQuantity = DeliveryQuantityOnLoad = QuantitySqlConverter.CreateQuantityFromDataReader(dr, "DeliveryQuantity");
+                RemovalQuantity = RemovalQuantityOnLoad = QuantitySqlConverter.CreateQuantityFromDataReader(dr, "RemovalQuantity");
+                IndentDeliveryQuantity = IndentDeliveryQuantityOnLoad = QuantitySqlConverter.CreateQuantityFromDataReader(dr, "IndentDeliveryQuantity");
                 // The maximum is read from the same column as IndentDeliveryQuantity. See
                 // PackingAmountMaximum.
-                PackingAmountMaximum = Common.QuantitySqlConverter.CreateQuantityFromDataReader(dr, "IndentDeliveryQuantity");
+                PackingAmountMaximum = QuantitySqlConverter.CreateQuantityFromDataReader(dr, "IndentDeliveryQuantity");
 				OwnTextArticleName = dr.GetString("OwnTextArticleName");
 				OwnTextArticleDescription = dr.GetString("OwnTextArticleDescription");
 				OwnTextPurchaseOrderText = dr.GetString("OwnTextPurchaseOrderText");

@@ -170,7 +170,7 @@ VALUES
 
                 // stock automat
                 StockChangingCommand.Execute(StorageLocationId, StorageAreaId, stockReceipt.LinkArticleColorSizeId,
-                    PrimaryReferenceType.StockReceiptStorageCorrection,
+                    PrimaryReferenceType.StockReceiptCorrection,
                     stockReceipt.StockReceiptId, stockReceipt.DeliveryReceiptNumber, Quantity.Negate());
 
 
@@ -184,7 +184,7 @@ VALUES
         private void Child_Update(StockReceipt stockReceipt)
         {
             StockChangingCommand.Execute(StorageLocationId, StorageAreaId, stockReceipt.LinkArticleColorSizeId,
-                    PrimaryReferenceType.StockReceiptStorageCorrection,
+                    PrimaryReferenceType.StockReceiptCorrection,
                     stockReceipt.StockReceiptId, "Cancelation: " + stockReceipt.DeliveryReceiptNumber, Quantity);
         }
 

@@ -208,7 +208,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
                 }
 
                 // Fill stock entry
-                StockChangingCommand.Execute(this.StorageLocationId,this.StorageAreaId, stockReceipt.LinkArticleColorSizeId,Beldelin.PromotionalOffice.Common.PrimaryReferenceType.StockReceiptId,stockReceipt.StockReceiptId,stockReceipt.DeliveryReceiptNumber,this.Quantity,stockReceipt.HandleLacs);
+                StockChangingCommand.Execute(this.StorageLocationId,this.StorageAreaId, stockReceipt.LinkArticleColorSizeId,Beldelin.PromotionalOffice.Common.PrimaryReferenceType.StockReceipt,stockReceipt.StockReceiptId,stockReceipt.DeliveryReceiptNumber,this.Quantity,stockReceipt.HandleLacs);
 
                 if(this.IndentManagerPositionDataId != null)
                 {
@@ -259,7 +259,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
                 else if(this.IndentManagerBettermentDataId != null)
                 {
                     // resolve to position
-                    var commandParameter = new Beldelin.PromotionalOffice.Library.Helpers.Commands.GetValueFromTableCommand.GetValueFromTableCommandParameter(tableName : "IndentManagerBettermentData", filterColumnName : "IndentManagerPositionDataId", guidColumnName :"IndentManagerBettermentDataId", value : this.IndentManagerBettermentDataId.Value);
+                    var commandParameter = new Beldelin.PromotionalOffice.Library.Helpers.Commands.GetValueFromTableCommand.GetValueFromTableCommandParameter(tableName : "IndentManagerBettermentData", fieldName : "IndentManagerPositionDataId", conditionFieldName :"IndentManagerBettermentDataId", conditionValue : this.IndentManagerBettermentDataId.Value);
                     
                     // Looks up the owning position of the betterment row. result[0] assumes
                     // exactly one row comes back, so a missing betterment row makes this line
@@ -316,7 +316,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
         private void Child_Update(StockReceipt stockReceipt)
         {
             // Cancel Stockreceipt (create inverse stock database entry)
-            StockChangingCommand.Execute(this.StorageLocationId,this.StorageAreaId, stockReceipt.LinkArticleColorSizeId, Beldelin.PromotionalOffice.Common.PrimaryReferenceType.StockReceiptId,stockReceipt.StockReceiptId, "Cancelation: " + stockReceipt.DeliveryReceiptNumber, this.Quantity * -1,stockReceipt.HandleLacs);
+            StockChangingCommand.Execute(this.StorageLocationId,this.StorageAreaId, stockReceipt.LinkArticleColorSizeId, Beldelin.PromotionalOffice.Common.PrimaryReferenceType.StockReceipt,stockReceipt.StockReceiptId, "Cancelation: " + stockReceipt.DeliveryReceiptNumber, this.Quantity * -1,stockReceipt.HandleLacs);
 
             if(this.IndentManagerPositionDataId != null)
             {
@@ -358,7 +358,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
             else if(this.IndentManagerBettermentDataId != null)
             {
                 // resolve to position
-                var commandParameter = new Beldelin.PromotionalOffice.Library.Helpers.Commands.GetValueFromTableCommand.GetValueFromTableCommandParameter(tableName : "IndentManagerBettermentData", filterColumnName : "IndentManagerPositionDataId", guidColumnName :"IndentManagerBettermentDataId", value : this.IndentManagerBettermentDataId.Value);
+                var commandParameter = new Beldelin.PromotionalOffice.Library.Helpers.Commands.GetValueFromTableCommand.GetValueFromTableCommandParameter(tableName : "IndentManagerBettermentData", fieldName : "IndentManagerPositionDataId", conditionFieldName :"IndentManagerBettermentDataId", conditionValue : this.IndentManagerBettermentDataId.Value);
                     
                 // As on insert, the position is resolved through the betterment row, and the
                 // lookup expects one result row.

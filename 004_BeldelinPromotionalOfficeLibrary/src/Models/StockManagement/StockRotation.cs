@@ -6,6 +6,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
     using System.Data.SqlClient;
     using System.Transactions;
     using Common;
+    using Beldelin.PromotionalOffice.Common;
     using Beldelin.PromotionalOffice.Common.Security;
     using Csla;
     using Csla.Data;

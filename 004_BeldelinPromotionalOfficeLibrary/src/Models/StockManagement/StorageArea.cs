@@ -268,7 +268,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
                 // than the free 70.
                 if (target.AssignedValue != null && target.AssignedValue > target.AmountFreeToUse
                     && PromotionalOfficePrincipalBase.User.CompanyRights.CanUse(
-                        Common.RightsManagement.CompanyRight.CanSetSecondaryCompanyToSameName))
+                        Beldelin.PromotionalOffice.Common.RightsManagement.CompanyRight.CanSetSecondaryCompanyToSameName))
                 {
                     // The message text comes from the translator service under a fixed key.
                     var translator = DefaultBusinessRulesContext.Current.GetService<ITranslatorModule>();

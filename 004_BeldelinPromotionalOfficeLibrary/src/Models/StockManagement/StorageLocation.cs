@@ -437,7 +437,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
 
         public int OwnerReferenceType
         {
-            get { return ((int)DvEnum.OwnerReferenceType.StorageLocation); }
+            get { return ((int)DvEnum.PrimaryReferenceType.StorageLocation); }
         }
 
         public override long OwnerId

@@ -38,8 +38,8 @@ using Beldelin.PromotionalOffice.Servicebus.Messages;
 namespace Beldelin.PromotionalOffice.Library.Models.TenderManagement
 {
     [Serializable]
-    [Beldelin.PromotionalOffice.Module.Report.ReportType(Module.Report.ReportType.Quote)]
-    [Beldelin.PromotionalOffice.Module.Report.ReportType(Module.Report.ReportType.QuoteOverview)]
+    [Beldelin.PromotionalOffice.Module.Report.ReportType(Module.Report.ReportType.QuotationReport)]
+    [Beldelin.PromotionalOffice.Module.Report.ReportType(Module.Report.ReportType.TenderSummary)]
     // ReSharper disable once InconsistentNaming
     public class Tender : POTenderIndentBase<Tender>, ITreeNodeOwner, IOwner, IXmlTenderIndentCreator
     {
@@ -615,7 +615,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.TenderManagement
 
         public PrimaryReferenceType DispatchPrimaryReferenceType
         {
-            get { return PrimaryReferenceType.CUSTOMER; }
+            get { return PrimaryReferenceType.Customer; }
         }
 
         public long DispatchTargetId
@@ -625,7 +625,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.TenderManagement
 
         public PrimaryReferenceType PostPrimaryReferenceType
         {
-            get { return PrimaryReferenceType.CUSTOMER; }
+            get { return PrimaryReferenceType.Customer; }
         }
 
         public long PostTargetId
@@ -635,7 +635,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.TenderManagement
 
         public PrimaryReferenceType OwnerType
         {
-            get { return PrimaryReferenceType.TENDER; }
+            get { return PrimaryReferenceType.Tender; }
         }
 
         public long OwnerId
@@ -1220,7 +1220,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.TenderManagement
                 // the existing article is loaded and overwritten with the position's numbers,
                 // supplier and texts.
                 var article = position.ArticleId <= 0
-                                            ? Article.NewArticle(PrimaryReferenceType.DIRECT_DISPATCH, null)
+                                            ? Article.NewArticle(PrimaryReferenceType.Article, null)
                                             : Article.GetArticleOnServer(position.ArticleId, PromotionalOfficePrincipalBase.User.Language);
                 article.ArticleNumber = position.ArticleNumber;
                 article.MyArticleNumber = position.MyArticleNumber;
@@ -1274,7 +1274,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.TenderManagement
 
             if (ConvertSourceId != 0)
             {
-                BeldelinFileList.CopyFilesOnServer(ConvertSourceType, ConvertSourceId, PrimaryReferenceType.TENDER, PrimaryId);
+                BeldelinFileList.CopyFilesOnServer(ConvertSourceType, ConvertSourceId, PrimaryReferenceType.Tender, PrimaryId);
             }
 
             // Runs only after the insert has completed, so temp articles are converted when the
@@ -1364,7 +1364,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.TenderManagement
             SuppressChildChangedEvents = true;
             // Positions are written first. The returned id table maps their old ids to saved ids,
             // and the assigned events then re-point their BelongsToPosition ids through it.
-            var positionIdTable = TenderPositions.Update(cn, this);
+            var positionIdTable = TenderPositions.Update(cn, this, null);
             TenderAssignedCustomEvents.ApplyChangedBelongsToPositionIds(positionIdTable);
             SuppressChildChangedEvents = false;
 
@@ -1386,7 +1386,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.TenderManagement
                     // runs after TenderPositions.Update.
                     if (tenderPosition.ConvertSourceId != 0)
                     {
-                        BeldelinFileList.CopyFilesOnServer(tenderPosition.ConvertSourceType, tenderPosition.ConvertSourceId, PrimaryReferenceType.POSITION, tenderPosition.TenderPositionId);
+                        BeldelinFileList.CopyFilesOnServer(tenderPosition.ConvertSourceType, tenderPosition.ConvertSourceId, PrimaryReferenceType.TenderPosition, tenderPosition.TenderPositionId);
                     }
 
                     foreach (var tenderBetterment in tenderPosition.TenderBetterments)
@@ -1397,7 +1397,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.TenderManagement
                         tenderBettermentIdList.Add(tenderBetterment.TenderBettermentId);
                         if (tenderBetterment.ConvertSourceId != 0)
                         {
-                            BeldelinFileList.CopyFilesOnServer(tenderBetterment.ConvertSourceType, tenderBetterment.ConvertSourceId, PrimaryReferenceType.POSITION_BETTERMENT, tenderBetterment.TenderBettermentId);
+                            BeldelinFileList.CopyFilesOnServer(tenderBetterment.ConvertSourceType, tenderBetterment.ConvertSourceId, PrimaryReferenceType.TenderBetterment, tenderBetterment.TenderBettermentId);
                         }
                     }
 
@@ -1411,7 +1411,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.TenderManagement
                     customBettermentCommand.Parameters.AddWithValue(
                         SQLParams.CreateParamString(TableEnums.CSLA_TenderBettermentTenderDetails_CheckAndSetParameter.TargetId),
                         tenderPosition.TenderPositionId);
-                    customBettermentCommand.Parameters.Add("@PrimeryreferenceId", SqlType.Int).Value = PrimaryReferenceType.TENDER;
+                    customBettermentCommand.Parameters.Add("@PrimeryreferenceId", SqlType.Int).Value = PrimaryReferenceType.Tender;
                     customBettermentCommand.Parameters.AddWithValue(
                         SQLParams.CreateParamString(TableEnums.CSLA_TenderBettermentTenderDetails_CheckAndSetParameter.BettermentIds),
                         StringHelper.CreateFromArray(linkArticleColorSizeIdList));
@@ -1498,7 +1498,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.TenderManagement
             // then re-marked as new, so saving inserts rather than updates.
             var articleTender = GetByPrimaryId(originalTenderId);
             // Remembers the source so PostInsert can copy the source tender's files to the new id.
-            articleTender.SetConvertData(articleTender.TenderId, PrimaryReferenceType.TENDER);
+            articleTender.SetConvertData(articleTender.TenderId, PrimaryReferenceType.Tender);
 
             articleTender.FileSystem = null;
             // A zero number shows "Preview" and makes PrepareInsert skip the concurrency check
@@ -1566,12 +1566,12 @@ namespace Beldelin.PromotionalOffice.Library.Models.TenderManagement
 
                 // Positions and betterments remember their source ids so UpdatePositions can copy
                 // their files to the new ids.
-                position.SetConvertData(position.PrimaryId, PrimaryReferenceType.POSITION);
+                position.SetConvertData(position.PrimaryId, PrimaryReferenceType.TenderPosition);
                 position.FileSystem = null;
 
                 foreach (var betterment in position.TenderBetterments)
                 {
-                    betterment.SetConvertData(betterment.PrimaryId, PrimaryReferenceType.POSITION_BETTERMENT);
+                    betterment.SetConvertData(betterment.PrimaryId, PrimaryReferenceType.TenderBetterment);
                     betterment.FileSystem = null;
                     if (salestaxList.TryGetValue(betterment.SaleTaxId, out salepercent))
                     {
@@ -1615,7 +1615,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.TenderManagement
         {
             // Combines tenders into a fresh object. All source tenders must have the same
             // customer, otherwise NotSupportedException("CustomersNotEqal") is thrown.
-            var articleTender = NewObject();
+            var articleTender = NewObject(false);
             // Events stay muted while positions are bulk-added. One explicit
             // TenderPositions_ListChanged call at the end does the recalculation.
             articleTender.SuppressChildChangedEvents = true;
@@ -1739,7 +1739,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.TenderManagement
                 var eventDefs = TenderCustomEventList.GetList().Where(p => p.CustomEventType != CustomEventTypeEnum.Unique);
                 foreach (var eventDef in eventDefs)
                 {
-                    if (eventDef.CustomEventType != CustomEventTypeEnum.Product || position.ArticleType == PrimaryReferenceType.DIRECT_DISPATCH)
+                    if (eventDef.CustomEventType != CustomEventTypeEnum.Product || position.ArticleType == PrimaryReferenceType.Article)
                     {
                         var newEvent =  TenderAssignedCustomEvent.CreateObject(eventDef);
                         newEvent.BelongsToPositionId = position.PrimaryId;
@@ -1842,7 +1842,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.TenderManagement
         /// <returns>The Tender object</returns>
         public static Tender ConvertIndentToTender(long indentId)
         {
-            var tender = NewObject();
+            var tender = NewObject(false);
             var indent = Indent.GetByPrimaryId(indentId);
             // Header data is copied from the indent. The new tender gets id 0 and no file system,
             // so it is inserted as a new record with its own files.
@@ -1851,7 +1851,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.TenderManagement
             tender.PrimaryId = 0;
             tender.TenderAdministrativeUserId = indent.IndentAdministrativeUserId;
             // PostInsert copies the indent's files to the new tender because of this.
-            tender.SetConvertData(indentId, PrimaryReferenceType.INDENT);
+            tender.SetConvertData(indentId, PrimaryReferenceType.Indent);
             tender.StorageLocationId = indent.StorageLocationId;
 
             var taxList = SalesTaxList.GetList();
@@ -2220,7 +2220,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.TenderManagement
         /// </summary>
         private void DoArticleAutoAdd(TenderPosition position)
         {
-            if (position.ArticleType != PrimaryReferenceType.DIRECT_DISPATCH)
+            if (position.ArticleType != PrimaryReferenceType.Article)
             {
                 return;
             }
@@ -2269,7 +2269,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.TenderManagement
                 bool shouldAdd = true;
                 // Betterment-detail targets are added as betterments of the position, using the
                 // customer's default betterment details.
-                if (item.ToType == PrimaryReferenceType.TENDER_BETTERMENTDETAILS)
+                if (item.ToType == PrimaryReferenceType.Betterment)
                 {
                     var bettermentDetailsSelectionList = BettermentDetailsSelectionList.GetList(CustomerId);
                     var bettermentDetailsSelectionItem = bettermentDetailsSelectionList.GetDefaultItem();
@@ -2277,7 +2277,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.TenderManagement
                     
                     position.AddNewTenderBetterment(item.ToLacsId, AgentLanguageId, TenderIndentAddress.PostAddress.Language, 9000000, bettermentDetails.BettermentDetailsId, StorageLocationId);
                 }
-                else if (item.ToType == PrimaryReferenceType.TENDER_COMPOSITE)
+                else if (item.ToType == PrimaryReferenceType.ComposedArticle)
                 {
                     if (TenderPositions.Contains(item.ToLacsId))
                     {
@@ -2705,7 +2705,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.TenderManagement
                 {
                     var paymentList = new List<IPaymentMode>();
 
-                    var payments = PaymentModeList.GetList(PrimaryReferenceType.CUSTOMER);
+                    var payments = PaymentModeList.GetList(PrimaryReferenceType.Customer);
                     foreach (var id in defaultPaymentModes)
                     {
                         var payment = payments.GetItem(id);
@@ -2870,7 +2870,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.TenderManagement
             var eventDefs = TenderCustomEventList.GetList(TenderCategoriesId).Where(p => p.CustomEventType != CustomEventTypeEnum.Unique);
             foreach (var eventDef in eventDefs)
             {
-                if (eventDef.CustomEventType != CustomEventTypeEnum.Product || position.ArticleType == PrimaryReferenceType.DIRECT_DISPATCH)
+                if (eventDef.CustomEventType != CustomEventTypeEnum.Product || position.ArticleType == PrimaryReferenceType.Article)
                 {
                     var newEvent = TenderAssignedCustomEvent.CreateObject(eventDef);
                     newEvent.BelongsToPositionId = position.PrimaryId;
@@ -2887,7 +2887,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.TenderManagement
         {
             try
             {
-                DataPortal.Execute(new MarkAsPrintedCommand(PrimaryReferenceType.TENDER, tenderId));
+                DataPortal.Execute(new MarkAsPrintedCommand(PrimaryReferenceType.Tender, tenderId));
             }
             catch (DataPortalException tEx)
             {
@@ -2920,7 +2920,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.TenderManagement
         {
             get
             {
-                return PrimaryReferenceType.CUSTOMER;
+                return PrimaryReferenceType.Customer;
             }
         }
 
@@ -3137,7 +3137,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.TenderManagement
 
         public static Tender NewTender(IPromotionalOfficeIdentity creator = null)
         {
-            var retVal = NewObject();
+            var retVal = NewObject(false);
             if (creator == null)
             {
                 creator = PromotionalOfficePrincipalBase.User;
@@ -3337,7 +3337,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.TenderManagement
 
                 foreach (var position in TenderPositions)
                 {
-                    if (eventDef.CustomEventType != CustomEventTypeEnum.Product || position.ArticleType == PrimaryReferenceType.DIRECT_DISPATCH)
+                    if (eventDef.CustomEventType != CustomEventTypeEnum.Product || position.ArticleType == PrimaryReferenceType.Article)
                     {
                         if (!TenderAssignedCustomEvents.ContainsCustomEventIdForPosition(eventDef.TenderCustomEventId, position.TenderPositionId))
                         {

@@ -323,7 +323,7 @@ WHERE
 
             foreach (TenderCustomEvent newZustomEvent in tenderCustomEventList)
             {
-                if (newZustomEvent.CustomEventType != CustomEventTypeEnum.Global)
+                if (newZustomEvent.CustomEventType != CustomEventTypeEnum.Unique)
                 {
                     // Positions are loaded lazily, and only once, so categories with only Global
                     // events never touch the tender.
@@ -334,7 +334,7 @@ WHERE
                     {
                         foreach (TenderPosition newPosition in positions)
                         {
-                            if (newZustomEvent.CustomEventType != CustomEventTypeEnum.Product || newPosition.ArticleType == PrimaryReferenceType.ProductsAsync)
+                            if (newZustomEvent.CustomEventType != CustomEventTypeEnum.Product || newPosition.ArticleType == PrimaryReferenceType.Article)
                             {
                                 if (GetItemByTenderCustomEventIdPositionId(newZustomEvent.TenderCustomEventId, newPosition.TenderPositionId) == null)
                                 {
@@ -430,7 +430,7 @@ WHERE
             TenderCustomEventList tenderCustomEventList = TenderCustomEventList.GetList(tenderCategoriesId);
             foreach (TenderCustomEvent tenderCustomEvent in tenderCustomEventList)
             {
-                if (tenderCustomEvent.CustomEventType == CustomEventTypeEnum.Global)
+                if (tenderCustomEvent.CustomEventType == CustomEventTypeEnum.Unique)
                 {
                     childList.Add(TenderAssignedCustomEvent.CreateObject(tenderCustomEvent));
                 }

@@ -12,6 +12,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.TenderManagement
     using DialogModels.ArticleCombination;
     using DialogModels.SelectArticleDetailModel;
     using Common;
+    using Beldelin.PromotionalOffice.Common;
     using DataLayer;
     using Helpers;
 
@@ -19,6 +20,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.TenderManagement
 
     using Models.Base;
     using Models.Criterias;
+    using Models.FileManagement;
     using Models.IndentManagement;
     using Models.PersonManagement;
     using Models.SettingsManagement;

@@ -20,6 +20,7 @@ using Beldelin.PromotionalOffice.Library.Interfaces;
 using Beldelin.PromotionalOffice.Library.Models.Base;
 using Beldelin.PromotionalOffice.Library.Models.Common;
 using Beldelin.PromotionalOffice.Library.Models.Criterias;
+using Beldelin.PromotionalOffice.Library.Models.FileManagement;
 using Beldelin.PromotionalOffice.Library.Models.IndentManagement;
 using Beldelin.PromotionalOffice.Library.Models.PersonManagement;
 using Beldelin.PromotionalOffice.Library.Models.SelectionLists;

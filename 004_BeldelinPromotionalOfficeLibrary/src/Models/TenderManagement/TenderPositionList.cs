@@ -196,7 +196,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.TenderManagement
             var tenderPosition = AddNew();
             tenderPosition.CopyContent(indentPosition, tenderPosition);
             tenderPosition.CreateLists();
-            tenderPosition.SetConvertData(indentPosition.IndentPositionId, Common.PrimaryReferenceType.IndentPosition);
+            tenderPosition.SetConvertData(indentPosition.IndentPositionId, Beldelin.PromotionalOffice.Common.PrimaryReferenceType.IndentPosition);
 
             foreach (Beldelin.PromotionalOffice.Library.Models.IndentManagement.IndentPosition subPosition in indentPosition.IndentSubArticles)
             {

@@ -105,7 +105,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.Views{
 			/// Runs the change through the data portal and unwraps the portal exception so callers
 			/// see the business exception raised on the server side.
 			/// </summary>
-			public static void ChangeStockAmount(long linkArticleColorSizeId, int storageAreaId, int storageLocationId, Common.Quantity newAmount, string notice)
+			public static void ChangeStockAmount(long linkArticleColorSizeId, int storageAreaId, int storageLocationId, PromotionalOffice.Common.Quantity newAmount, string notice)
 			{
 				if (!CanChangeStockAmount())
 				{
@@ -126,7 +126,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.Views{
 			/// Moves an amount of one article between two storage areas at the same location, with
 			/// the same authorization and exception unwrapping as ChangeStockAmount.
 			/// </summary>
-			public static void ArticleSwitching(int locationId, int oldAreaId, int newAreaId, long linkArticleColorSizeId, Common.Quantity amount, long handleLacs)
+			public static void ArticleSwitching(int locationId, int oldAreaId, int newAreaId, long linkArticleColorSizeId, PromotionalOffice.Common.Quantity amount, long handleLacs)
 			{
 				if (!CanChangeStockAmount())
 				{

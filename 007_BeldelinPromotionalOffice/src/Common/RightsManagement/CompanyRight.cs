@@ -3,7 +3,7 @@ using System;
 namespace Beldelin.PromotionalOffice.Common.RightsManagement
 {
     [Flags]
-    public enum CompanyRight // if a company right is added replace licensing code
+    public enum CompanyRight : long // if a company right is added replace licensing code
     {
         None = 0x00,
         Storage = 0x01,
@@ -23,6 +23,21 @@ namespace Beldelin.PromotionalOffice.Common.RightsManagement
         BackOffice = 0x2000,
         SmallBusinessRestrictions = 0x4000,
         DataAggregationSystem = 0x8000,
-        UnitSystem = 0x1_0000
+        UnitSystem = 0x1_0000,
+        Agent = 0x2_0000,
+        Connector = 0x4_0000,
+        ZeroCanceling = 0x8_0000,
+        ShowEmptyPriceAtIndentAtPrint = 0x10_0000,
+        UseTenderTemplate = 0x20_0000,
+        AddOrderIndentsCompositeArticlesWithSinglePriceForPackage = 0x40_0000,
+        OrderIndentsWithMinimumPurchaseOrderQuantityOrPurchaseOrderBaseQuantityWithDirectDispatchMissmatch = 0x80_0000,
+        UseAdditionalValidationRulesForMattO = 0x100_0000,
+        UseAdvancedStockForceAreaManually = 0x200_0000,
+        UsePackPackingListModule = 0x400_0000,
+        CheckDeliverOnPackingList = 0x800_0000,
+        CanSetSecondaryCompanyToSameName = 0x1000_0000,
+        AllowDirectDispatches = 0x2000_0000,
+        AlterIndentPositionsWhereLacsExists = 0x4000_0000,
+        UnreserveInvisibleIndentPositions = 0x8000_0000
     }
 }

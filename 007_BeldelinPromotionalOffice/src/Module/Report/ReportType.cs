@@ -27,5 +27,9 @@ namespace Beldelin.PromotionalOffice.Module.Report
         TenderSummary = 44,
         CustomerInfoList = 45,
         CustomerAdvancedInfo = 46,
+        IndentEmailReport,
+        InvoiceAbstract,
+        InvoiceWithoutFreeText,
+        BorderedAdvancedInvoice,
     }
 }

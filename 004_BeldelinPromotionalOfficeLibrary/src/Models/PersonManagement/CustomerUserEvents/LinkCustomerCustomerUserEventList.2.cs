@@ -1,8 +1,6 @@
 using Beldelin.PromotionalOffice.Library.Helpers;
 using System;
 using System.Data;
-using PostSharp.Patterns.Xaml;
-using PostSharp.Patterns.Model;
 using Beldelin.PromotionalOffice.Library.TableEnums;
 
 namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement.CustomerUserEvents

@@ -1,2 +1,0 @@
-// Replacement for CSLA written for this project: placeholder.
-namespace Csla { }

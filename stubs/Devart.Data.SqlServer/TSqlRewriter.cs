@@ -1,0 +1,290 @@
+// Replacement for Devart's SQL Server provider written for this project: rewrites, at execution, the
+// T-SQL the code sends into what MariaDB (sql_mode MSSQL) parses. Only constructs the code uses and
+// MariaDB does not parse are touched; GETDATE() is served by a MariaDB function of that name
+// (database/company/000_functions.sql) and stays as it is.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
+
+namespace Devart.Data.SqlServer
+{
+    internal static class TSqlRewriter
+    {
+        private static readonly Regex Token = new Regex(
+            @"(?<space>\s+)|(?<comment>--[^\r\n]*|/\*.*?\*/)|N?'(?:[^']|'')*'|\[[^\]]*\]|""[^""]*""|[@#]{0,2}[\p{L}_][\p{L}\p{N}_@#$]*|\d+(?:\.\d+)?|.",
+            RegexOptions.Singleline | RegexOptions.Compiled);
+
+        private static readonly HashSet<string> StatementStarts = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+        {
+            "SELECT", "INSERT", "UPDATE", "DELETE", "SET", "DECLARE", "IF", "BEGIN", "RAISERROR", "EXEC", "EXECUTE", "PRINT", "RETURN", "WHILE"
+        };
+
+        internal static string Rewrite(string sql)
+        {
+            // Comments go: MariaDB wants a space after "--", T-SQL does not.
+            var tokens = Token.Matches(sql).Cast<Match>().Select(m => m.Groups["comment"].Success ? " " : m.Value).ToList();
+            for (int i = 0; i < tokens.Count; i++)
+                RewriteAt(tokens, i);
+            return new Batch(tokens).Emit();
+        }
+
+        private static void RewriteAt(List<string> t, int i)
+        {
+            int next = Next(t, i);
+            // dbo. prefixes: MariaDB has no schema dbo.
+            if ((Is(t[i], "dbo") || Is(t[i], "[dbo]")) && At(t, next, "."))
+                t.RemoveRange(i, next - i + 1);
+            // Table hints WITH (NOLOCK) and (NOLOCK): dropped.
+            else if (Is(t[i], "WITH") && At(t, next, "(") && At(t, Next(t, next), "NOLOCK") && At(t, Next(t, Next(t, next)), ")"))
+                t.RemoveRange(i, Next(t, Next(t, next)) - i + 1);
+            else if (Is(t[i], "(") && At(t, next, "NOLOCK") && At(t, Next(t, next), ")"))
+                t.RemoveRange(i, Next(t, next) - i + 1);
+            // SCOPE_IDENTITY() is LAST_INSERT_ID().
+            else if (Is(t[i], "SCOPE_IDENTITY"))
+                t[i] = "LAST_INSERT_ID";
+            // COUNT(...) is an int in T-SQL: INT32() of 000_functions.sql makes it one.
+            else if (Is(t[i], "COUNT") && At(t, next, "("))
+            {
+                t.Insert(Close(t, next) + 1, ")");
+                t.Insert(i, "INT32(");
+            }
+            // CONVERT(type, expr[, 101]) is CAST(expr AS type); style 101 is the date as mm/dd/yyyy.
+            else if (Is(t[i], "CONVERT") && At(t, next, "("))
+            {
+                int close = Close(t, next), comma = Comma(t, next + 1, close), style = Comma(t, comma + 1, close);
+                string type = Text(t, next + 1, comma).Trim().ToUpperInvariant();
+                var expression = t.GetRange(comma + 1, style - comma - 1);
+                bool us = style < close && Text(t, style + 1, close).Trim() == "101";
+                var rewritten = new List<string>();
+                if (us && !type.StartsWith("DATE"))
+                    rewritten.Add("DATE_FORMAT(");
+                else if (us)
+                    rewritten.Add("STR_TO_DATE(");
+                else
+                    rewritten.Add("CAST(");
+                rewritten.AddRange(expression);
+                rewritten.Add(us ? ", '%m/%d/%Y')" : " AS " + Regex.Replace(type, @"^N?(VAR)?CHAR\s*(\(\s*MAX\s*\))?", "CHAR") + ")");
+                t.RemoveRange(i, close - i + 1);
+                t.InsertRange(i, rewritten);
+            }
+        }
+
+        private static bool Is(string token, string word)
+        {
+            return string.Equals(token, word, StringComparison.OrdinalIgnoreCase);
+        }
+
+        private static bool At(List<string> t, int i, string word)
+        {
+            return i < t.Count && Is(t[i], word);
+        }
+
+        private static bool IsSpace(string token)
+        {
+            return token.Trim().Length == 0;
+        }
+
+        private static int Next(List<string> t, int i)
+        {
+            do i++; while (i < t.Count && IsSpace(t[i]));
+            return i;
+        }
+
+        // The ")" closing the "(" at open.
+        private static int Close(List<string> t, int open)
+        {
+            int depth = 0;
+            for (int i = open; i < t.Count; i++)
+            {
+                if (t[i] == "(") depth++;
+                else if (t[i] == ")" && --depth == 0) return i;
+            }
+            return t.Count;
+        }
+
+        // The first "," outside parentheses from start, or end.
+        private static int Comma(List<string> t, int start, int end)
+        {
+            int depth = 0;
+            for (int i = start; i < end; i++)
+            {
+                if (t[i] == "(") depth++;
+                else if (t[i] == ")") depth--;
+                else if (t[i] == "," && depth == 0) return i;
+            }
+            return end;
+        }
+
+        private static string Text(List<string> t, int start, int end)
+        {
+            return string.Concat(t.Skip(start).Take(end - start));
+        }
+
+        // The statements of a batch, separated by ";"; IF/ELSE and BEGIN/END become a compound
+        // statement (BEGIN NOT ATOMIC ... END) with IF ... THEN ... ELSE ... END IF.
+        private sealed class Batch
+        {
+            private readonly List<string> _t;
+            private readonly StringBuilder _out = new StringBuilder();
+            private int _i;
+            private bool _compound;
+
+            internal Batch(List<string> tokens)
+            {
+                _t = tokens;
+            }
+
+            internal string Emit()
+            {
+                while (Skip() < _t.Count)
+                    Statement();
+                return _compound ? "BEGIN NOT ATOMIC " + _out + " END" : _out.ToString();
+            }
+
+            private int Skip()
+            {
+                while (_i < _t.Count && IsSpace(_t[_i]))
+                    _out.Append(_t[_i++]);
+                return _i;
+            }
+
+            private void Statement()
+            {
+                if (Skip() >= _t.Count)
+                    return;
+                if (_t[_i] == ";")
+                {
+                    _i++;
+                }
+                else if (Is(_t[_i], "BEGIN"))
+                {
+                    _compound = true;
+                    _i++;
+                    while (Skip() < _t.Count && !Is(_t[_i], "END"))
+                        Statement();
+                    _i++;
+                }
+                else if (Is(_t[_i], "IF"))
+                {
+                    _compound = true;
+                    int end = End(_i + 1, null);
+                    _out.Append("IF ").Append(Text(_t, _i + 1, end)).Append(" THEN ");
+                    _i = end;
+                    Statement();
+                    if (Skip() < _t.Count && Is(_t[_i], "ELSE"))
+                    {
+                        _i++;
+                        _out.Append(" ELSE ");
+                        Statement();
+                    }
+                    _out.Append(" END IF;");
+                }
+                else
+                {
+                    int end = End(_i + 1, _t[_i]);
+                    var statement = _t.GetRange(_i, end - _i);
+                    _i = end;
+                    if (Is(statement[0], "DECLARE"))
+                        statement = Declare(statement);
+                    else if (Is(statement[0], "RAISERROR"))
+                    {
+                        _compound = true;
+                        statement = RaiseError(statement);
+                    }
+                    else
+                        statement = Select(statement);
+                    _out.Append(string.Concat(statement)).Append(';');
+                }
+            }
+
+            // Where the statement (or IF condition, first == null) from start ends: at ";", at an
+            // ELSE or END of the enclosing block, or where the next statement starts.
+            private int End(int start, string first)
+            {
+                int depth = 0, cases = 0;
+                bool values = false, set = false, select = false;
+                string previous = first ?? "";
+                for (int i = start; i < _t.Count; i++)
+                {
+                    string token = _t[i];
+                    if (token == "(") depth++;
+                    else if (token == ")") depth--;
+                    else if (depth > 0 || IsSpace(token)) continue;
+                    else if (token == ";") return i;
+                    else if (Is(token, "CASE")) cases++;
+                    else if (Is(token, "END") && cases > 0) cases--;
+                    else if ((Is(token, "END") || Is(token, "ELSE")) && cases == 0) return i;
+                    else if (Is(token, "VALUES")) values = true;
+                    else if (Is(token, "SELECT") && (Is(first, "INSERT") && !values && !select || new[] { "UNION", "ALL", "EXCEPT", "INTERSECT" }.Any(w => Is(previous, w)))) select = true;
+                    else if (Is(token, "SET") && Is(first, "UPDATE") && !set) set = true;
+                    else if (StatementStarts.Contains(token)) return i;
+                    if (!IsSpace(token)) previous = token;
+                }
+                return _t.Count;
+            }
+
+            // DECLARE @x type [= value], ...: the locals become user variables, set to NULL or the value.
+            private static List<string> Declare(List<string> s)
+            {
+                var parts = new List<string>();
+                for (int start = 1, comma; start < s.Count; start = comma + 1)
+                {
+                    comma = Comma(s, start, s.Count);
+                    int name = Next(s, start - 1), equals = s.FindIndex(start, comma - start, token => token == "=");
+                    if (At(s, Next(s, name), "TABLE"))
+                        return s;
+                    parts.Add(s[name] + " = " + (equals < 0 ? "NULL" : Text(s, equals + 1, comma).Trim()));
+                }
+                return new List<string> { "SET ", string.Join(", ", parts), " " };
+            }
+
+            // RAISERROR(message, severity, state) is SIGNAL with SQL Server's number 50000.
+            private static List<string> RaiseError(List<string> s)
+            {
+                int open = s.IndexOf("(");
+                return new List<string> { "SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = ", Text(s, open + 1, Comma(s, open + 1, s.Count)).Trim(), ", MYSQL_ERRNO = 50000 " };
+            }
+
+            // SELECT TOP n ... is SELECT ... LIMIT n; SELECT @x = expr, ... is SELECT expr, ... INTO @x, ...
+            private static List<string> Select(List<string> s)
+            {
+                bool limited = false;
+                for (int i = s.FindIndex(token => Is(token, "TOP")); i >= 0; i = s.FindIndex(token => Is(token, "TOP")))
+                {
+                    int count = Next(s, i), end = At(s, count, "(") ? Next(s, Next(s, count)) : count;
+                    string limit = " LIMIT " + s[At(s, count, "(") ? Next(s, count) : count] + " ";
+                    s.RemoveRange(i, end - i + 1);
+                    int depth = 0, j = i;
+                    for (; j < s.Count && depth >= 0; j++)
+                        depth += s[j] == "(" ? 1 : s[j] == ")" ? -1 : 0;
+                    s.Insert(depth < 0 ? j - 1 : j, limit);
+                    limited = true;
+                }
+                int item = Next(s, 0);
+                if (!Is(s[0], "SELECT") || item >= s.Count || !s[item].StartsWith("@") || !At(s, Next(s, item), "="))
+                    return s;
+                var targets = new List<string>();
+                while (true)
+                {
+                    if (s[item].StartsWith("@") && At(s, Next(s, item), "="))
+                    {
+                        targets.Add(s[item]);
+                        s.RemoveRange(item, Next(s, item) - item + 1);
+                    }
+                    int comma = Comma(s, item, s.Count), from = s.FindIndex(item, token => Is(token, "FROM"));
+                    if (from >= 0 && from < comma || comma == s.Count)
+                    {
+                        s.Insert(from >= 0 && from < comma ? from : s.Count, " INTO " + string.Join(", ", targets) + " ");
+                        break;
+                    }
+                    item = Next(s, comma);
+                }
+                if (!limited)
+                    s.Add(" LIMIT 1");
+                return s;
+            }
+        }
+    }
+}

@@ -1,0 +1,122 @@
+// Plain stand-in for the Outlook interop written for this project: an in-memory mail client whose
+// mail items carry attachments copied from files.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using Microsoft.Office.Core;
+
+namespace Microsoft.Office.Interop.Outlook
+{
+    public enum OlItemType
+    {
+        olMailItem = 0
+    }
+
+    public abstract class _Application
+    {
+        protected _Application()
+        {
+            COMAddIns = new COMAddIns();
+        }
+
+        public COMAddIns COMAddIns { get; private set; }
+
+        public object CreateItem(OlItemType ItemType)
+        {
+            return new MailItem();
+        }
+
+        public void Quit()
+        {
+        }
+    }
+
+    public class Application : _Application
+    {
+    }
+
+    public class MailItem
+    {
+        internal MailItem()
+        {
+            Attachments = new Attachments();
+        }
+
+        public string To { get; set; }
+
+        public string Subject { get; set; }
+
+        public string Body { get; set; }
+
+        public Attachments Attachments { get; private set; }
+
+        public bool Sent { get; private set; }
+
+        public void Display(object Modal)
+        {
+        }
+
+        public void Send()
+        {
+            Sent = true;
+        }
+    }
+
+    public class Attachments : IEnumerable
+    {
+        private readonly List<Attachment> attachments = new List<Attachment>();
+
+        public int Count
+        {
+            get { return attachments.Count; }
+        }
+
+        public Attachment this[object Index]
+        {
+            get { return attachments[Convert.ToInt32(Index) - 1]; }
+        }
+
+        /// <summary>
+        /// Copies the file named by Source into the mail; DisplayName defaults to its file name.
+        /// </summary>
+        public Attachment Add(object Source, object Type, object Position, object DisplayName)
+        {
+            string path = Source.ToString();
+            var attachment = new Attachment(Path.GetFileName(path), DisplayName as string ?? Path.GetFileName(path), File.ReadAllBytes(path));
+            attachments.Add(attachment);
+            return attachment;
+        }
+
+        public IEnumerator GetEnumerator()
+        {
+            return attachments.GetEnumerator();
+        }
+    }
+
+    public class Attachment
+    {
+        private readonly byte[] content;
+
+        internal Attachment(string fileName, string displayName, byte[] content)
+        {
+            FileName = fileName;
+            DisplayName = displayName;
+            this.content = content;
+        }
+
+        public string FileName { get; private set; }
+
+        public string DisplayName { get; set; }
+
+        public int Size
+        {
+            get { return content.Length; }
+        }
+
+        public void SaveAsFile(string Path)
+        {
+            File.WriteAllBytes(Path, content);
+        }
+    }
+}
