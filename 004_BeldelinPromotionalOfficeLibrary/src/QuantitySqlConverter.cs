@@ -22,7 +22,7 @@ namespace Beldelin.PromotionalOffice.Library
     /// <param name="command"></param>
     /// <param name="prefix"></param>
     /// <param name="quantity"></param>
-    public static void FillCommand(SqlCommand command, string prefix, Quantity quantity)
+    public static void FillCommand(this SqlCommand command, string prefix, Quantity quantity)
     {
       // The parameters are named prefix + "Amount" and prefix + "Unit"; the SQL must use the same
       // names. Precision 19, scale 6 matches the Amount column.

@@ -16,7 +16,6 @@ using System;
 using System.Configuration;
 using System.Data;
 using System.Data.Common;
-using System.Transactions;
 using MySqlConnector;
 
 namespace Devart.Data.SqlServer
@@ -24,7 +23,7 @@ namespace Devart.Data.SqlServer
     public class SqlConnection : DbConnection
     {
         private MySqlConnection _connection;
-        private Transaction _enlisted;
+        private System.Transactions.Transaction _enlisted;
 
         public SqlConnection()
         {
@@ -92,7 +91,7 @@ namespace Devart.Data.SqlServer
             try
             {
                 _connection.Open();
-                _enlisted = Transaction.Current;
+                _enlisted = System.Transactions.Transaction.Current;
                 new MySqlCommand("SET SESSION sql_mode = CONCAT(@@sql_mode, ',MSSQL')", _connection).ExecuteNonQuery();
             }
             catch (MySqlException exception)
@@ -118,7 +117,7 @@ namespace Devart.Data.SqlServer
         }
 
         // A connection opened inside a TransactionScope is already enlisted in it.
-        public override void EnlistTransaction(Transaction transaction)
+        public override void EnlistTransaction(System.Transactions.Transaction transaction)
         {
             if (transaction != _enlisted)
                 _connection.EnlistTransaction(transaction);

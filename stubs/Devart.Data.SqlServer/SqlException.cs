@@ -23,7 +23,7 @@ namespace Devart.Data.SqlServer
         {
             int number = exception.Number;
             if (number == 1216 || number == 1217 || number == 1451 || number == 1452)
-                return new SqlException(Regex.Replace(exception.Message, @"`[^`]+`\.`([^`]+)`", "dbo.$1"), 547, exception);
+                return new SqlException(Regex.Replace(exception.Message, @"[`""][^`""]+[`""]\.[`""]([^`""]+)[`""]", "dbo.$1"), 547, exception);
             return new SqlException(exception.Message, number, exception);
         }
     }

@@ -13,7 +13,7 @@ namespace Devart.Data.SqlServer
     internal static class TSqlRewriter
     {
         private static readonly Regex Token = new Regex(
-            @"(?<space>\s+)|(?<comment>--[^\r\n]*|/\*.*?\*/)|N?'(?:[^']|'')*'|\[[^\]]*\]|""[^""]*""|[@#]{0,2}[\p{L}_][\p{L}\p{N}_@#$]*|\d+(?:\.\d+)?|.",
+            @"\s+|(?<comment>--[^\r\n]*|/\*.*?\*/)|N?'(?:[^']|'')*'|\[[^\]]*\]|""[^""]*""|[@#]{0,2}[\p{L}_][\p{L}\p{N}_@#$]*|\d+(?:\.\d+)?|.",
             RegexOptions.Singleline | RegexOptions.Compiled);
 
         private static readonly HashSet<string> StatementStarts = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
@@ -26,21 +26,25 @@ namespace Devart.Data.SqlServer
             // Comments go: MariaDB wants a space after "--", T-SQL does not.
             var tokens = Token.Matches(sql).Cast<Match>().Select(m => m.Groups["comment"].Success ? " " : m.Value).ToList();
             for (int i = 0; i < tokens.Count; i++)
-                RewriteAt(tokens, i);
+                i = RewriteAt(tokens, i);
             return new Batch(tokens).Emit();
         }
 
-        private static void RewriteAt(List<string> t, int i)
+        // Rewrites the construct starting at token i; returns the index to go on after.
+        private static int RewriteAt(List<string> t, int i)
         {
             int next = Next(t, i);
             // dbo. prefixes: MariaDB has no schema dbo.
             if ((Is(t[i], "dbo") || Is(t[i], "[dbo]")) && At(t, next, "."))
-                t.RemoveRange(i, next - i + 1);
+                return Remove(t, i, next);
             // Table hints WITH (NOLOCK) and (NOLOCK): dropped.
-            else if (Is(t[i], "WITH") && At(t, next, "(") && At(t, Next(t, next), "NOLOCK") && At(t, Next(t, Next(t, next)), ")"))
-                t.RemoveRange(i, Next(t, Next(t, next)) - i + 1);
-            else if (Is(t[i], "(") && At(t, next, "NOLOCK") && At(t, Next(t, next), ")"))
-                t.RemoveRange(i, Next(t, next) - i + 1);
+            if (Is(t[i], "WITH") && At(t, next, "(") && At(t, Next(t, next), "NOLOCK") && At(t, Next(t, Next(t, next)), ")"))
+                return Remove(t, i, Next(t, Next(t, next)));
+            if (Is(t[i], "(") && At(t, next, "NOLOCK") && At(t, Next(t, next), ")"))
+                return Remove(t, i, Next(t, next));
+            // Show, a column name of the code, is a reserved word of MariaDB: bracketed.
+            if (Is(t[i], "Show"))
+                t[i] = "[Show]";
             // SCOPE_IDENTITY() is LAST_INSERT_ID().
             else if (Is(t[i], "SCOPE_IDENTITY"))
                 t[i] = "LAST_INSERT_ID";
@@ -48,27 +52,31 @@ namespace Devart.Data.SqlServer
             else if (Is(t[i], "COUNT") && At(t, next, "("))
             {
                 t.Insert(Close(t, next) + 1, ")");
-                t.Insert(i, "INT32(");
+                t.InsertRange(i, new[] { "INT32", "(" });
+                return i + 2;
             }
             // CONVERT(type, expr[, 101]) is CAST(expr AS type); style 101 is the date as mm/dd/yyyy.
             else if (Is(t[i], "CONVERT") && At(t, next, "("))
             {
-                int close = Close(t, next), comma = Comma(t, next + 1, close), style = Comma(t, comma + 1, close);
+                int close = Close(t, next), comma = TopLevel(t, next + 1, close, ","), style = TopLevel(t, comma + 1, close, ",");
                 string type = Text(t, next + 1, comma).Trim().ToUpperInvariant();
                 var expression = t.GetRange(comma + 1, style - comma - 1);
                 bool us = style < close && Text(t, style + 1, close).Trim() == "101";
-                var rewritten = new List<string>();
-                if (us && !type.StartsWith("DATE"))
-                    rewritten.Add("DATE_FORMAT(");
-                else if (us)
-                    rewritten.Add("STR_TO_DATE(");
-                else
-                    rewritten.Add("CAST(");
+                var rewritten = new List<string> { !us ? "CAST" : type.StartsWith("DATE") ? "STR_TO_DATE" : "DATE_FORMAT", "(" };
                 rewritten.AddRange(expression);
-                rewritten.Add(us ? ", '%m/%d/%Y')" : " AS " + Regex.Replace(type, @"^N?(VAR)?CHAR\s*(\(\s*MAX\s*\))?", "CHAR") + ")");
+                rewritten.Add(us ? ", '%m/%d/%Y'" : " AS " + Regex.Replace(type, @"^N?(VAR)?CHAR\s*(\(\s*MAX\s*\))?", "CHAR"));
+                rewritten.Add(")");
                 t.RemoveRange(i, close - i + 1);
                 t.InsertRange(i, rewritten);
             }
+            return i;
+        }
+
+        // Removes tokens first to last; the token after them is looked at next.
+        private static int Remove(List<string> t, int first, int last)
+        {
+            t.RemoveRange(first, last - first + 1);
+            return first - 1;
         }
 
         private static bool Is(string token, string word)
@@ -104,15 +112,15 @@ namespace Devart.Data.SqlServer
             return t.Count;
         }
 
-        // The first "," outside parentheses from start, or end.
-        private static int Comma(List<string> t, int start, int end)
+        // The first word (or ",") outside parentheses from start, or end.
+        private static int TopLevel(List<string> t, int start, int end, string word)
         {
             int depth = 0;
             for (int i = start; i < end; i++)
             {
                 if (t[i] == "(") depth++;
                 else if (t[i] == ")") depth--;
-                else if (t[i] == "," && depth == 0) return i;
+                else if (depth == 0 && Is(t[i], word)) return i;
             }
             return end;
         }
@@ -173,7 +181,9 @@ namespace Devart.Data.SqlServer
                     _out.Append("IF ").Append(Text(_t, _i + 1, end)).Append(" THEN ");
                     _i = end;
                     Statement();
-                    if (Skip() < _t.Count && Is(_t[_i], "ELSE"))
+                    while (Skip() < _t.Count && _t[_i] == ";")
+                        _i++;
+                    if (_i < _t.Count && Is(_t[_i], "ELSE"))
                     {
                         _i++;
                         _out.Append(" ELSE ");
@@ -231,7 +241,7 @@ namespace Devart.Data.SqlServer
                 var parts = new List<string>();
                 for (int start = 1, comma; start < s.Count; start = comma + 1)
                 {
-                    comma = Comma(s, start, s.Count);
+                    comma = TopLevel(s, start, s.Count, ",");
                     int name = Next(s, start - 1), equals = s.FindIndex(start, comma - start, token => token == "=");
                     if (At(s, Next(s, name), "TABLE"))
                         return s;
@@ -244,12 +254,16 @@ namespace Devart.Data.SqlServer
             private static List<string> RaiseError(List<string> s)
             {
                 int open = s.IndexOf("(");
-                return new List<string> { "SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = ", Text(s, open + 1, Comma(s, open + 1, s.Count)).Trim(), ", MYSQL_ERRNO = 50000 " };
+                return new List<string> { "SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = ", Text(s, open + 1, TopLevel(s, open + 1, s.Count, ",")).Trim(), ", MYSQL_ERRNO = 50000 " };
             }
 
             // SELECT TOP n ... is SELECT ... LIMIT n; SELECT @x = expr, ... is SELECT expr, ... INTO @x, ...
+            // (LIMIT 1: MariaDB refuses several rows into variables).
             private static List<string> Select(List<string> s)
             {
+                // DELETE [Table] WHERE ... needs its FROM in MariaDB.
+                if (Is(s[0], "DELETE") && TopLevel(s, 1, s.Count, "FROM") == s.Count)
+                    s.Insert(1, " FROM");
                 bool limited = false;
                 for (int i = s.FindIndex(token => Is(token, "TOP")); i >= 0; i = s.FindIndex(token => Is(token, "TOP")))
                 {
@@ -273,10 +287,10 @@ namespace Devart.Data.SqlServer
                         targets.Add(s[item]);
                         s.RemoveRange(item, Next(s, item) - item + 1);
                     }
-                    int comma = Comma(s, item, s.Count), from = s.FindIndex(item, token => Is(token, "FROM"));
-                    if (from >= 0 && from < comma || comma == s.Count)
+                    int comma = TopLevel(s, item, s.Count, ","), from = TopLevel(s, item, s.Count, "FROM");
+                    if (from <= comma)
                     {
-                        s.Insert(from >= 0 && from < comma ? from : s.Count, " INTO " + string.Join(", ", targets) + " ");
+                        s.Insert(from, " INTO " + string.Join(", ", targets) + " ");
                         break;
                     }
                     item = Next(s, comma);

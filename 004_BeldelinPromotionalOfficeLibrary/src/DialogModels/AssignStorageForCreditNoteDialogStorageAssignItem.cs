@@ -2,6 +2,7 @@ using Csla;
 using Csla.Rules;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Library.DialogModels.StorageLocationSelection;
+using Beldelin.PromotionalOffice.Library.Models;
 using Beldelin.PromotionalOffice.Library.Models.StockManagement;
 using Beldelin.PromotionalOffice.Module.Translator;
 using System;

@@ -3,7 +3,6 @@ using System;
 using System.Linq;
 using Beldelin.PromotionalOffice.DataLayer;
 using System.Data;
-using Devart.Data;
 using Devart.Data.SqlServer;
 
 namespace Beldelin.PromotionalOffice.Library.Models

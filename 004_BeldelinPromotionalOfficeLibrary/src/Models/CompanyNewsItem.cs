@@ -8,7 +8,6 @@ using System;
 using System.Data;
 using System.Reflection;
 using System.Text;
-using Devart.Data;
 using Devart.Data.SqlServer;
 
 namespace Beldelin.PromotionalOffice.Library.Models

@@ -212,7 +212,7 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
         /// <param name="storageLocationSelectionList">The storageLocationSelectionList <see cref="StorageLocationSelectionList"/></param>
         /// <param name="colorSizeItem">The colorSizeItem <see cref="ArticleInfoDialogColorSizeItem"/></param>
         /// <param name="manager">The manager <see cref="DataLayer.ConnectionManager{SqlConnection}"/></param>
-        private void ParseReservationForColorSize(StorageLocationSelectionList storageLocationSelectionList, ArticleInfoDialogColorSizeItem colorSizeItem, DataLayer.ConnectionManager<SqlConnection> manager)
+        private void ParseReservationForColorSize(StorageLocationSelectionList storageLocationSelectionList, ArticleInfoDialogColorSizeItem colorSizeItem, Csla.Data.ConnectionManager<SqlConnection> manager)
         {
             using (var comm = manager.CreateCommand())
             {

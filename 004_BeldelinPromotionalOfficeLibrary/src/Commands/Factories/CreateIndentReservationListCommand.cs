@@ -144,7 +144,7 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
                     // available gives 30.
                     if (futureStockRotationBlocksReservation)
                     {
-                        var stockrotationList = IndentFactory.GetFutureStockRotationInfoCollection(position.ArticleId, managerdata.LinkArticleColorSizeId, loadedIndent.StorageLocationId);
+                        var stockrotationList = IndentFactory.GetFutureStockRotationInfoCollection(position.ArticleId, managerdata.LinkArticleColorSizeId, loadedIndent.StorageLocationId, -1);
 
                         var january = stockrotationList.GetQuantityAvailableTodayForPositionWithDate(position.EarlyDeliveryDate);
 

@@ -44,7 +44,7 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
                             .Where(
                                 item =>
                                     item.DispatchPrimaryReferenceType ==
-                                    PrimaryReferenceType.PRIMARY_REFERENCE_TYPE_CUSTOMER &&
+                                    PrimaryReferenceType.Customer &&
                                     item.DispatchTargetId == _customerId)
                             .Select(item => item.PrimaryId)
                             .ToList();

@@ -40,7 +40,7 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
         /// </summary>
         protected override void DataPortal_Execute()
         {
-            ArticleInfoDialogItem articleInfoDialogItem = ArticleInfoDialogItem.GetByArticleId(_articleId);
+            ArticleInfoDialogItem articleInfoDialogItem = ArticleInfoDialogItem.GetByArticleId(_articleId, false);
             _result = new SelectArticleDetailDialogObject();
             _result.ArticleId = _articleId;
             _result.ArticleName = articleInfoDialogItem.ArticleName;

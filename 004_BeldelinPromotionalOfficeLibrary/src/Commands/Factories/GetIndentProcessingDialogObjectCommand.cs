@@ -66,7 +66,7 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
                 // shared with other positions that GetOrCreateOrderItem maps to the same key.
                 if (positionItem.QuantityToOrder.Amount > 0)
                 {
-                    var item = _result.Items.GetOrCreateOrderItem(positionItem);
+                    var item = _result.Items.GetOrCreateOrderItem(positionItem, null, null);
 
                     // Remembered so that delivery notes and follow-up orders built later for this
                     // position can point back to this order item.
@@ -109,7 +109,7 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
                 // marked for the next station.
                 if (positionItem.DeliverToNextStation && quantityToOutFinal.Amount != 0)
                 {
-                    var item = _result.Items.GetOrCreateDeliveryNoteItem(positionItem);
+                    var item = _result.Items.GetOrCreateDeliveryNoteItem(positionItem, null);
                     deliveryNoteItem = item;
 
                     var positionToAdd = IndentProcessingDialogObjectPosition.CreateNewObject(quantityToOutFinal.Unit);

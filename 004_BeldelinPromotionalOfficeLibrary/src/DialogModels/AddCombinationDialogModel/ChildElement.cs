@@ -207,7 +207,7 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.AddCombinationDialogMo
         }
 
         /// <summary>
-        /// Scales by numerator/denominator, then rounds up for Asccend and down for every other
+        /// Scales by numerator/denominator, then rounds up for RoundUp and down for every other
         /// type to roundDigits decimals.
         /// </summary>
         internal static Quantity CalculateRoundetQuantity(Quantity originalQuantity, Quantity quantityDenominator, Quantity quantityNumerator, int roundDigits, QuantityTypeEnum quantityType)
@@ -218,7 +218,7 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.AddCombinationDialogMo
             // to 1234.56.
             var powerOfRoundDigit = (decimal)Math.Pow(10, roundDigits);
             var q1 = quantity.Amount * powerOfRoundDigit;
-            var roundedQ1 = (quantityType == QuantityTypeEnum.Asccend ? Math.Ceiling(q1) : Math.Floor(q1));
+            var roundedQ1 = (quantityType == QuantityTypeEnum.RoundUp ? Math.Ceiling(q1) : Math.Floor(q1));
 
             var d2 = roundedQ1 / powerOfRoundDigit;
             var result = quantity.CreateNewWithAmount(d2);

@@ -240,7 +240,7 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.AddCombinationDialogMo
 
                 // Special prices apply only when the user has the right and a customer is given;
                 // otherwise the article's own selling relays are used unchanged.
-                if (PromotionalOfficePrincipalBase.User.CompanyRights.CanUse(CompanyRight.CanSeeSpecialPrices) && customerId != null)
+                if (PromotionalOfficePrincipalBase.User.CompanyRights.CanUse(CompanyRight.SpecialPrice) && customerId != null)
                 {
                     // The cache is shared by the caller across all variants and nested selections,
                     // so each LinkArticleColorSizeId is fetched at most once. It must not be null
@@ -304,9 +304,9 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.AddCombinationDialogMo
 
             foreach (ArticleCombinationItem combination in combinationObject.ArticleCombinations)
             {
-                // Each possible-colour combination gets its own child element; all other
+                // Each AddEach combination gets its own child element; all other
                 // combination types are grouped into a shared element through GetOrCreateChild.
-                if (combination.CombinationType == ArticleCombinationType.IsPossibleColor)
+                if (combination.CombinationType == DialogModels.ArticleCombination.CombinationTypeEnum.AddEach)
                 {
                     // A combination bound to another source variant is skipped; a null source id
                     // means it applies to every variant.

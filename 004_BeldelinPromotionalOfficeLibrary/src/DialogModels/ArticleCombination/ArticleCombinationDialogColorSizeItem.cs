@@ -183,7 +183,7 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.ArticleCombination {
             foreach (ArticleCombinationDialogCombinationGroupItem studGroup in CombinationGroups) {
                 foreach (ArticleCombinationDialogCombinationItem link in studGroup.Links) {
                     switch (link.ArticleType) {
-                        case (PrimaryReferenceType.Color):
+                        case (PrimaryReferenceType.Article):
                             if (!link.PossibleColors.IsUseOtherDefinition) {
                                 cmdbColorLinks.Add(link);
                             }
@@ -191,7 +191,7 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.ArticleCombination {
                                 cmdbSizeLinks.Add(link);
                             }
                             break;
-                        case (PrimaryReferenceType.Imprint):
+                        case (PrimaryReferenceType.Betterment):
                             if (!link.PossibleColors.IsUseOtherDefinition) {
                                 cimgColorLinks.Add(link);
                             }
@@ -199,7 +199,7 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.ArticleCombination {
                                 cimgSizeLinks.Add(link);
                             }
                             break;
-                        case (PrimaryReferenceType.Equipment):
+                        case (PrimaryReferenceType.Expense):
                             if (!link.PossibleColors.IsUseOtherDefinition) {
                                 outbColorLinks.Add(link);
                             }
@@ -213,15 +213,15 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.ArticleCombination {
             foreach (ArticleCombinationDialogCombinationGroupItem studGroup in CombinationGroups) {
                 foreach (ArticleCombinationDialogCombinationItem link in studGroup.Links) {
                     switch (link.ArticleType) {
-                        case (PrimaryReferenceType.Color):
+                        case (PrimaryReferenceType.Article):
                             link.PossibleColors.UpdateSpecialEntries(cmdbColorLinks, link.ArticleCombinationDialogCombinationItemId);
                             link.PossibleSizes.UpdateSpecialEntries(cmdbSizeLinks, link.ArticleCombinationDialogCombinationItemId);
                             break;
-                        case (PrimaryReferenceType.Imprint):
+                        case (PrimaryReferenceType.Betterment):
                             link.PossibleColors.UpdateSpecialEntries(cimgColorLinks, link.ArticleCombinationDialogCombinationItemId);
                             link.PossibleSizes.UpdateSpecialEntries(cimgSizeLinks, link.ArticleCombinationDialogCombinationItemId);
                             break;
-                        case (PrimaryReferenceType.Equipment):
+                        case (PrimaryReferenceType.Expense):
                             link.PossibleColors.UpdateSpecialEntries(outbColorLinks, link.ArticleCombinationDialogCombinationItemId);
                             link.PossibleSizes.UpdateSpecialEntries(outbSizeLinks, link.ArticleCombinationDialogCombinationItemId);
                             break;

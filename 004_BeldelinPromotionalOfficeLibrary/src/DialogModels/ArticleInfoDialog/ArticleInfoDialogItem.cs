@@ -123,7 +123,7 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.ArticleInfoDialog
         /// </summary>
         public static ArticleInfoDialogItem GetByArticleId(Int64 articleId, bool withOrderData)
         {
-            return Factories.CreateArticleInfoDialogObjectCommand.Execute(articleId, withOrderData);
+            return Library.Commands.Factories.CreateArticleInfoDialogObjectCommand.Execute(articleId, withOrderData);
 
 
         }

@@ -21,8 +21,6 @@ using Beldelin.PromotionalOffice.Library.Translation;
 using Beldelin.PromotionalOffice.Module.Filesystem.ModelContracts;
 using Beldelin.PromotionalOffice.Module.Filesystem.ServiceContracts;
 using Beldelin.PromotionalOffice.Module.Translator;
-using ArticleInformation = Beldelin.PromotionalOffice.Library.Commands.Security.ArticleInformation;
-using PreorderType = Beldelin.PromotionalOffice.Library.Models.PreorderType;
 
 namespace Beldelin.PromotionalOffice.Library.DialogModels.IndentProcessing
 {

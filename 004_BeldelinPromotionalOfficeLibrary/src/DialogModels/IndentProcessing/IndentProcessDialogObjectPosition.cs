@@ -609,8 +609,8 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.IndentProcessing
         /// </summary>
         public PrimaryReferenceType BindingType
         {
-            // Always the combination type, whatever the position holds.
-            get { return PrimaryReferenceType.CONCEPTPROD_COMBINATION; }
+            // Always the article type, whatever the position holds.
+            get { return PrimaryReferenceType.Article; }
         }
 
         /// <summary>

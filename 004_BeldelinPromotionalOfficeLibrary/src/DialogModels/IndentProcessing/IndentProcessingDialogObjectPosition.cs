@@ -590,7 +590,7 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.IndentProcessing
           return;
 
         //Violated if the user should order a quantity to stock without having stock module activated
-        if (!PromotionalOfficePrincipalBase.User.CompanyRights.CanUse(CompanyRight.CanAccessStockManager) && position.QuantityForStock.Amount != 0)
+        if (!PromotionalOfficePrincipalBase.User.CompanyRights.CanUse(CompanyRight.Storage) && position.QuantityForStock.Amount != 0)
         {
           string cause =
             DefaultBusinessRulesContext.Current.GetService<Beldelin.PromotionalOffice.Module.Translator.ITranslatorModule>().GetLanguageString("ToorderForStockStockmodulMustBeActivated");

@@ -6,7 +6,6 @@ using Csla.Data;
 using Beldelin.PromotionalOffice.Library.Interfaces;
 using Beldelin.PromotionalOffice.Library.Models;
 using Beldelin.PromotionalOffice.Library.Models.Base;
-using CslaExtensions = Beldelin.PromotionalOffice.Library.Models.Base.CslaExtensions;
 
 namespace Beldelin.PromotionalOffice.Library.DialogModels.SpecialPrices
 {

@@ -5,7 +5,6 @@ using Beldelin.PromotionalOffice.DataLayer;
 using Devart.Data.SqlServer;
 using Beldelin.PromotionalOffice.Library.Models.GutschriftManagement;
 using Beldelin.PromotionalOffice.Library.Models.PersonManagement;
-using ApplicationService = Beldelin.PromotionalOffice.Common.Contracts.ApplicationService;
 
 
 namespace Beldelin.PromotionalOffice.Library.Models.AdvancedInvoice

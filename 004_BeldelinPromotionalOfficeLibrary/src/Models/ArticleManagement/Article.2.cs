@@ -100,7 +100,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
                 // wins over Composite, Composite over Expense, Expense over ProductionArticle.
                 // With no flag set, the type is a plain article.
                 if (IsBetterment) { return PrimaryReferenceType.Betterment; }
-                if (IsComposite) { return PrimaryReferenceType.Composite; }
+                if (IsComposite) { return PrimaryReferenceType.ComposedArticle; }
                 if (IsExpense) { return PrimaryReferenceType.Expense; }
                 if (IsProductionArticle) { return PrimaryReferenceType.ProductionArticle; }
 
@@ -441,7 +441,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
                 {
                     case PrimaryReferenceType.Article:
                         break;
-                    case PrimaryReferenceType.Composite:
+                    case PrimaryReferenceType.ComposedArticle:
                         IsComposite = true;
                         IsStockArticle = true;
                         break;

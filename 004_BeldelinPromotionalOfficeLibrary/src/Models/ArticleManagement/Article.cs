@@ -11,8 +11,6 @@ using Beldelin.PromotionalOffice.Branding;
 
 namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
 {
-    [Serializable]
-   
     public partial class Article : Person<Article>, IOwnerReference, ITreeNodeOwner, IArticlePictureContainer, IHasProductGroups
     {
 
@@ -502,12 +500,6 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
         private static readonly PropertyInfo<int> DeliveryDateCalculationDaysAwayProperty = RegisterProperty<int>(c => c.DeliveryDateCalculationDaysAway);
 
         private static readonly PropertyInfo<int> DeliveryDateCalculationDaysOffProperty = RegisterProperty<int>(c => c.DeliveryDateCalculationDaysOff);
-
-        /// <summary>
-        /// This is computed on every access from the AlternateSuppliers list, using the Primary
-        /// type. It is not stored separately.
-        /// </summary>
-        public AlternateSupplier MainSupplier => FindAlternateSupplier(AlternateSupplierType.Primary);
 
         public string ArticleNumber
         {

@@ -13,7 +13,6 @@ using Beldelin.PromotionalOffice.Library.TableEnums;
 
 using Devart.Data.SqlServer;
 
-using Devart.Common;
 
 namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
 {

@@ -13,7 +13,6 @@ using Beldelin.PromotionalOffice.Library.TableEnums;
 
 using Devart.Data.SqlServer;
 
-using Devart.Common;
 
 namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
 {
@@ -219,13 +218,13 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
             switch (dummy)
             {
                 case 26:
-                    return PrimaryReferenceType.Text;
+                    return PrimaryReferenceType.Betterment;
                 case 9:
-                    return PrimaryReferenceType.Price;
+                    return PrimaryReferenceType.ComposedArticle;
                 case 42:
-                    return PrimaryReferenceType.LacsText;
+                    return PrimaryReferenceType.Expense;
                 case 8:
-                    return PrimaryReferenceType.PriceList;
+                    return PrimaryReferenceType.Article;
                 default:
                     return PrimaryReferenceType.Article;
             }

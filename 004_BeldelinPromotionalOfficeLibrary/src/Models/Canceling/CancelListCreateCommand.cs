@@ -456,7 +456,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.Canceling
 						if (packingList.AutomaticalyDoneStockReceiptCollectionIds.Count == 0)
 						{
 							//Für die Alten Packings ohne Collectionen und erst recht für die Manuellen (]-> Prüfen  ob der gewählte DropBereich der Auslagelocation entspricht.
-							var stockList = StockRotationList.GetList((long)PrimaryReferenceType.StockReceipt,
+							var stockList = StockRotationList.GetList((int)PrimaryReferenceType.StockReceipt,
 								stockReceiptItem.ItemId.Value);
 
 							foreach (StorageAreaPackingListPosition dropItem in position.StorageAreaPackingListPositions)

@@ -1832,7 +1832,7 @@ WHERE
         /// </summary>
         public CreditNotePositionItem AddPosition(long linkArticleColorSizeId, Quantity quantity)
         {
-            IndentPosition linkPosition = IndentPosition.GetIndentPosition(linkArticleColorSizeId, PromotionalOfficePrincipalBase.User.Language.Culture.TwoLetterISOLanguageName, Address.PostAddress.Language);
+            IndentPosition linkPosition = IndentPosition.GetIndentPosition(linkArticleColorSizeId, PromotionalOfficePrincipalBase.User.Language.Culture.TwoLetterISOLanguageName, Address.PostAddress.Language, 0, StorageLocationId);
             linkPosition.Quantity = quantity;
             CreditNotePositionItem position = CreditNotePositionItem.Create(linkPosition);
 

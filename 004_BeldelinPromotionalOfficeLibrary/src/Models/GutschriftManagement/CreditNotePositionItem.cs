@@ -1993,7 +1993,7 @@ SELECT @NewTimestamp = [CreditNotePosition].[TIMESTAMP] FROM [CreditNotePosition
             }
             else
             {
-                newBelongsToQuantity = AddCombinationDialogModel.ChildElement.CalculateRoundetQuantity(
+                newBelongsToQuantity = DialogModels.AddCombinationDialogModel.ChildElement.CalculateRoundetQuantity(
                     itemQuantity,
                     tenderPosition.BelongsToQuantityDenominator,
                     tenderPosition.BelongsToQuantityNumerator,

@@ -1056,7 +1056,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.IndentManagement
 
             _orderingStockArticlesAllowed = settings.GetSettingBool("IndentSettings", "OrderStockArticleWithIndentOrdering");
 
-            int defaultStorageLocationId = StorageLocationSelection.StorageLocationSelectionList.GetList().GetDefaultLocation().StorageLocationId;
+            int defaultStorageLocationId = DialogModels.StorageLocationSelection.StorageLocationSelectionList.GetList().GetDefaultLocation().StorageLocationId;
             LoadProperty(StorageLocationIdProperty, defaultStorageLocationId);
 
             CustomerCurrencyId = 1;

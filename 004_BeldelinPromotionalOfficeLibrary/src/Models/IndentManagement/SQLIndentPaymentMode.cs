@@ -16,5 +16,5 @@ internal class SQLIndentPaymentMode
     /// The table and column names come from nameof, so renaming the entity or its key property
     /// changes this SQL text.
     /// </summary>
-    internal static SQLParams Delete = SQLParams.Create($"DELETE FROM [{nameof(Entities.IndentPaymentMode)}] WHERE [{nameof(Entities.IndentPaymentMode.IndentPaymentModeId)}] = @{nameof(Entities.IndentPaymentMode.IndentPaymentModeId)}", CommandType.Text);
+    internal static SQLParams Delete = SQLParams.Create($"DELETE FROM [{nameof(IndentPaymentMode)}] WHERE [{nameof(IndentPaymentModeColumns.IndentPaymentModeId)}] = @{nameof(IndentPaymentModeColumns.IndentPaymentModeId)}", CommandType.Text);
 }

@@ -11,5 +11,5 @@ namespace Beldelin.PromotionalOffice.Library.Models.IndentManagement;
 internal class SQLTenderToChangeIndent
 {
     internal static SQLParams CreateNew = SQLParams.Create(StoredProcedures.CSLA_TenderToChangeIndent_Insert.ToString(), CommandType.StoredProcedure);
-    internal static SQLParams GetListByIndentId = SQLParams.Create($"SELECT * FROM [{nameof(Entities.TenderToChangeIndent)}] WHERE [{nameof(TenderToChangeIndent.IndentId)}] = @IndentId", CommandType.Text);
+    internal static SQLParams GetListByIndentId = SQLParams.Create($"SELECT * FROM [{nameof(TenderToChangeIndent)}] WHERE [{nameof(TenderToChangeIndent.IndentId)}] = @IndentId", CommandType.Text);
 }

@@ -72,9 +72,14 @@ public class TenderToChangeIndentList : DisposableBusinessListBase<TenderToChang
     }
 
     [Serializable]
-    protected class IndentFilterCriteria(long indentId)
+    protected class IndentFilterCriteria
     {
-        public long IndentId = indentId;
+        public long IndentId;
+
+        public IndentFilterCriteria(long indentId)
+        {
+            IndentId = indentId;
+        }
     }
 
     protected void DataPortal_Fetch(IndentFilterCriteria filter)

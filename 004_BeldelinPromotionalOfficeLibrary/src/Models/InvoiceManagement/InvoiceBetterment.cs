@@ -9,7 +9,6 @@ using Beldelin.PromotionalOffice.Library.Helpers;
 using Beldelin.PromotionalOffice.Library.Models.Base;
 using Beldelin.PromotionalOffice.Library.Models.Criterias;
 using Beldelin.PromotionalOffice.Library.TableEnums;
-using SQLInvoiceBetterment = Beldelin.PromotionalOffice.DataLayer.InvoiceManagement.SQLInvoiceBetterment;
 
 namespace Beldelin.PromotionalOffice.Library.Models.InvoiceManagement
 {

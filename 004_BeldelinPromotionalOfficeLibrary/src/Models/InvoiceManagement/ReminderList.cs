@@ -104,7 +104,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.InvoiceManagement
             this.targetId = criteria.TargetId;
             this.targetType = criteria.MyType;
 
-            using (Beldelin.PromotionalOffice.DataLayer.ConnectionManager<Devart.Data.SqlServer.SqlConnection> manager = Database.GetConnectionManager())
+            using (Csla.Data.ConnectionManager<Devart.Data.SqlServer.SqlConnection> manager = Database.GetConnectionManager())
             {
                 using (Devart.Data.SqlServer.SqlCommand cm = manager.CreateCommand())
                 {

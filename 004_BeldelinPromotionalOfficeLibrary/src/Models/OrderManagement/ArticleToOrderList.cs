@@ -14,7 +14,6 @@ using Beldelin.PromotionalOffice.Library.Models.StockManagement;
 using Beldelin.PromotionalOffice.Library.TableEnums;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Common.Security;
-using Beldelin.PromotionalOffice.Branding;
 
 namespace Beldelin.PromotionalOffice.Library.Models.OrderManagement
 {

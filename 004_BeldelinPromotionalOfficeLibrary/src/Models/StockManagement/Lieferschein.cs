@@ -1096,7 +1096,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
 			timestamp = (Byte[])cm.Parameters[CSLA_Lieferschein_InsertParameter.NewTIMESTAMP.CreateParamString()].Value;
 			var serviceBusMessage = ServiceBusEventFactory.CreateEvent<DeliveryNoteCreatedEvent>();
 			serviceBusMessage.PriId = PrimaryId;
-			serviceBusMessage.Publish();
+			ServiceBusHelper.Publish(serviceBusMessage);
 		}
 
 		[Transactional(TransactionalTypes.TransactionScope)]
@@ -1160,7 +1160,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
 
 			var serviceBusMessage = ServiceBusEventFactory.CreateEvent<DeliveryNoteUpdatedEvent>();
 			serviceBusMessage.PriId = PrimaryId;
-			serviceBusMessage.Publish();
+			ServiceBusHelper.Publish(serviceBusMessage);
 		}
 
 		protected override void UpdateChildren(SqlConnection cn)

@@ -8,14 +8,12 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
     using Csla.Serialization;
     using Devart.Data.SqlServer;
     using global::Beldelin.PromotionalOffice.Common;
-    using global::Beldelin.PromotionalOffice.Library.Enums;
     using global::Beldelin.PromotionalOffice.Library.Helpers;
     using global::Beldelin.PromotionalOffice.Library.Interfaces;
     using global::Beldelin.PromotionalOffice.Library.Models.Base;
     using global::Beldelin.PromotionalOffice.Library.Models.IndentManagement;
     using global::Beldelin.PromotionalOffice.Library.Models.StockManagement;
     using global::Beldelin.PromotionalOffice.Library.Models.StockManagement.Queries;
-    using global::Beldelin.PromotionalOffice.Library.Rules;
     using global::Beldelin.PromotionalOffice.Library.TableEnums;
     using System;
     using System.ComponentModel;

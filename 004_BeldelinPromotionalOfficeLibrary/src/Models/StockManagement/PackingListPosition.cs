@@ -1134,5 +1134,45 @@ END CATCH;";
                 }
             }
         }
+
+        /// <summary>
+        /// Buying price is the position total plus the buying price of every betterment.
+        /// </summary>
+        protected override decimal CalculateBuyingPrice()
+        {
+            decimal total = BuyingPricePositionTotal;
+            foreach (PackingListBetterment betterment in PackingListBetterments)
+            {
+                total = total + betterment.BuyingPrice;
+            }
+            return total;
+        }
+
+        /// <summary>
+        /// Same sum in euro, using the euro values of the position and of each betterment.
+        /// </summary>
+        protected override decimal CalculateBuyingPriceEuro()
+        {
+            decimal total = BuyingPricePositionTotalEuro;
+            foreach (PackingListBetterment betterment in PackingListBetterments)
+            {
+                total = total + betterment.BuyingPriceEuro;
+            }
+            return total;
+        }
+
+        /// <summary>
+        /// Selling price starts from the discounted position price, then adds each betterment's
+        /// selling price.
+        /// </summary>
+        protected override decimal CalculateSellingPrice()
+        {
+            decimal total = SellingPricePositionWithDiscount;
+            foreach (PackingListBetterment betterment in PackingListBetterments)
+            {
+                total = total + betterment.SellingPrice;
+            }
+            return total;
+        }
     }
 }

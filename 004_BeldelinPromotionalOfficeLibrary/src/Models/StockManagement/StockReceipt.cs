@@ -743,7 +743,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
                                          Quantity.Negate(), HandleLacs);
         }
 
-        private void ResetPurchasingCosts(Beldelin.PromotionalOffice.DataLayer.ConnectionManager<Devart.Data.SqlServer.SqlConnection> manager)
+        private void ResetPurchasingCosts(Csla.Data.ConnectionManager<Devart.Data.SqlServer.SqlConnection> manager)
         {
             using (var command = manager.CreateCommand())
             {

@@ -171,7 +171,7 @@ VALUES
                 // stock automat
                 StockChangingCommand.Execute(StorageLocationId, StorageAreaId, stockReceipt.LinkArticleColorSizeId,
                     PrimaryReferenceType.StockReceiptCorrection,
-                    stockReceipt.StockReceiptId, stockReceipt.DeliveryReceiptNumber, Quantity.Negate());
+                    stockReceipt.StockReceiptId, stockReceipt.DeliveryReceiptNumber, Quantity.Negate(), stockReceipt.HandleLacs);
 
 
             }
@@ -185,7 +185,7 @@ VALUES
         {
             StockChangingCommand.Execute(StorageLocationId, StorageAreaId, stockReceipt.LinkArticleColorSizeId,
                     PrimaryReferenceType.StockReceiptCorrection,
-                    stockReceipt.StockReceiptId, "Cancelation: " + stockReceipt.DeliveryReceiptNumber, Quantity);
+                    stockReceipt.StockReceiptId, "Cancelation: " + stockReceipt.DeliveryReceiptNumber, Quantity, stockReceipt.HandleLacs);
         }
 
         /// <summary>

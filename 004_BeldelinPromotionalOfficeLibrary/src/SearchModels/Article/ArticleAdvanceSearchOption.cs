@@ -128,7 +128,7 @@ namespace Beldelin.PromotionalOffice.Library.SearchModels.Article
 			argument.FilterList.Add(new FilterOptionItem("ArticleFilterOption_OnlyBetterments"));
 			argument.FilterList.Add(new FilterOptionItem("ArticleFilterOption_OnlyPackets"));
 			argument.FilterList.Add(new FilterOptionItem("ArticleFilterOption_OnlyExpenses"));
-			if (PromotionalOfficePrincipalBase.User.CompanyRights.CanUse(CompanyRight.SellProductionArticles))
+			if (PromotionalOfficePrincipalBase.User.CompanyRights.CanUse(CompanyRight.CanUseProductionArticle))
 			{
 				argument.FilterList.Add(new FilterOptionItem("ArticleFilterOption_OnlyProductionArticles"));
 			}
@@ -219,7 +219,7 @@ namespace Beldelin.PromotionalOffice.Library.SearchModels.Article
 			argument.FilterList.Add(new FilterOptionItem("ArticleFilterOption_OnlySimpleArticles"));
 			argument.FilterList.Add(new FilterOptionItem("ArticleFilterOption_OnlyPackets"));
             argument.FilterList.Add(new FilterOptionItem("ArticleFilterOption_OnlyExpenses"));
-            if (PromotionalOfficePrincipalBase.User.CompanyRights.CanUse(CompanyRight.SellProductionArticles))
+            if (PromotionalOfficePrincipalBase.User.CompanyRights.CanUse(CompanyRight.CanUseProductionArticle))
             {
                 argument.FilterList.Add(new FilterOptionItem("ArticleFilterOption_OnlyProductionArticles"));
             }

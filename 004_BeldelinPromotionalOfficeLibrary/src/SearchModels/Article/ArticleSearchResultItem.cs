@@ -261,17 +261,17 @@ namespace Beldelin.PromotionalOffice.Library.SearchModels.Article
 
         /// <summary>
         /// The checks run in a fixed priority: a row flagged as more than one kind is reported by
-        /// the first matching flag, and a row with no flag set counts as a component article.
-        /// Imported entries never set these flags, so they always report ComponentArticle.
+        /// the first matching flag, and a row with no flag set counts as a plain article.
+        /// Imported entries never set these flags, so they always report Article.
         /// </summary>
         public PrimaryReferenceType ArticleType {
             get
             {
-                if (this.isBetterment) return PrimaryReferenceType.BetterMent;
-                if (this.isComposite) return PrimaryReferenceType.CompositeArticle;
+                if (this.isBetterment) return PrimaryReferenceType.Betterment;
+                if (this.isComposite) return PrimaryReferenceType.ComposedArticle;
                 if (this.isExpense) return PrimaryReferenceType.Expense;
                 if (this.isProductionArticle) return PrimaryReferenceType.ProductionArticle;
-                return PrimaryReferenceType.ComponentArticle;
+                return PrimaryReferenceType.Article;
             }
         }
 
@@ -450,10 +450,10 @@ namespace Beldelin.PromotionalOffice.Library.SearchModels.Article
 
         public byte[] GetImage()
         {
-            // Always asks for the image as a component article, whatever ArticleType reports, and
+            // Always asks for the image as a plain article, whatever ArticleType reports, and
             // uses ArticleId; for imported entries that id is a negative placeholder with no
             // stored article behind it.
-            return Beldelin.PromotionalOffice.Library.Models.ArticleManagement.Article.GetImage(PrimaryReferenceType.ComponentArticle, this.ArticleId, null, null);
+            return Beldelin.PromotionalOffice.Library.Models.ArticleManagement.Article.GetImage(PrimaryReferenceType.Article, this.ArticleId, null, null);
         }
 
         private bool isBetterment;

@@ -157,13 +157,13 @@ namespace Beldelin.PromotionalOffice.Library.SearchModels.Indent
         }
 
         /// <summary>
-        /// Invoice-out items restrict as "Invoice"; every other reference type is treated as
+        /// Invoice items restrict as "Invoice"; every other reference type is treated as
         /// "AdvancedInvoice".
         /// </summary>
         public static IndentSearchArgument Create(InvoiceSearchResultItem invoiceSearchResultItem)
         {
             IndentSearchArgument searchArgument = CreateNonRestrictedDefaultAll();
-            searchArgument.Restriction.RestrictionType = invoiceSearchResultItem.PrimaryReferenceType == PrimaryReferenceType.InvoiceOut ? "Invoice" : "AdvancedInvoice";
+            searchArgument.Restriction.RestrictionType = invoiceSearchResultItem.PrimaryReferenceType == PrimaryReferenceType.Invoice ? "Invoice" : "AdvancedInvoice";
             searchArgument.Restriction.RestrictionValue = invoiceSearchResultItem.PrimaryId.ToString();
             searchArgument.Restriction.ShowTextTranslated = "SearchFilteredForInvoice";
             searchArgument.Restriction.ShowTextNonTranslated = invoiceSearchResultItem.InvoiceNumber;

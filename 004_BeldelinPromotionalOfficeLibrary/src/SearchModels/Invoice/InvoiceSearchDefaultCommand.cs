@@ -314,7 +314,7 @@ OR
 [PrimaryId] IN (SELECT [CreditNoteId] FROM [CreditNotePosition] WHERE [InvoicePositionId] IN (SELECT [InvoicePositionId] FROM [InvoicePosition] WHERE [InvoiceId] IN (SELECT [InvoiceId] FROM [LinkInvoiceAdvancedInvoice] WHERE [AdvancedInvoiceId] = @PrimaryId)))";
                     break;
 
-                case PrimaryReferenceType.CreditNote:
+                case PrimaryReferenceType.Gutschrift:
                     invoiceCoundition = @"
 [PrimaryId] IN (SELECT [Gutschrift].[TargetId] FROM [Gutschrift] WHERE [PrimaryReferenceTypeId] = 11 AND [GutschriftId] = @PrimaryId) OR
 [PrimaryId] IN (SELECT [InvoiceId] FROM [InvoicePosition] WHERE [InvoicePositionId] IN (SELECT [InvoicePositionId] FROM [CreditNotePosition] WHERE [CreditNoteId] = @PrimaryId))";

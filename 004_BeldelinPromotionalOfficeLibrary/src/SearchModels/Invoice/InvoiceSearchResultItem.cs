@@ -520,7 +520,7 @@ namespace Beldelin.PromotionalOffice.Library.SearchModels.Invoice
 				case PrimaryReferenceType.AdvancedInvoice:
 					FetchFromAdvancedInvoice(argument.DataReader);
 					break;
-				case PrimaryReferenceType.CreditNote:
+				case PrimaryReferenceType.Gutschrift:
 					FetchFromCreditNote(argument.DataReader);
 					break;
 				default:

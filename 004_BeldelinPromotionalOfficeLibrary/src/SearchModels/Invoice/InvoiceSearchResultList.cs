@@ -19,7 +19,7 @@ namespace Beldelin.PromotionalOffice.Library.SearchModels.Invoice
         private InvoiceSearchResultList() { /* Require use of factory methods */ }
 
         /// <summary>
-        /// Reads three result sets in a fixed order: invoices, then orders, then documents. Each
+        /// Reads three result sets in a fixed order: invoices, then advance invoices, then credit notes. Each
         /// set is tagged with its own reference type, so the query must return them in that order.
         /// </summary>
         internal static InvoiceSearchResultList CreateFromSearch(SqlCommand cm)
@@ -37,20 +37,20 @@ namespace Beldelin.PromotionalOffice.Library.SearchModels.Invoice
                     retList.Add(InvoiceSearchResultItem.GetObject(dr, PrimaryReferenceType.Invoice));
                 }
 
-                // Moves on to the order rows. If the command returns fewer result sets, the later
+                // Moves on to the advance invoice rows. If the command returns fewer result sets, the later
                 // loops simply read nothing.
                 dr.NextResult();
 
                 while (dr.Read())
                 {
-                    retList.Add(InvoiceSearchResultItem.GetObject(dr, PrimaryReferenceType.Order));
+                    retList.Add(InvoiceSearchResultItem.GetObject(dr, PrimaryReferenceType.AdvancedInvoice));
                 }
 
                 dr.NextResult();
 
                 while (dr.Read())
                 {
-                    retList.Add(InvoiceSearchResultItem.GetObject(dr, PrimaryReferenceType.Document));
+                    retList.Add(InvoiceSearchResultItem.GetObject(dr, PrimaryReferenceType.Gutschrift));
                 }
             }
             retList.RaiseListChangedEvents = true;

@@ -38,6 +38,9 @@ namespace Beldelin.PromotionalOffice.Common.RightsManagement
         CanSetSecondaryCompanyToSameName = 0x1000_0000,
         AllowDirectDispatches = 0x2000_0000,
         AlterIndentPositionsWhereLacsExists = 0x4000_0000,
-        UnreserveInvisibleIndentPositions = 0x8000_0000
+        UnreserveInvisibleIndentPositions = 0x8000_0000,
+        EnableDelivery = 0x1_0000_0000,
+        DirectipPoolAsDefault = 0x2_0000_0000,
+        AllowToCreateIndentPositionsInMission = 0x4_0000_0000
     }
 }

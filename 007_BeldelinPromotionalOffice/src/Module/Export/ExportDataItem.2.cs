@@ -2,7 +2,7 @@ using Beldelin.PromotionalOffice.Common;
 
 namespace Beldelin.PromotionalOffice.Module.Export
 {
-    public class ExportDataItem
+    public partial class ExportDataItem
     {
         public PrimaryReferenceType ItemType { get; set; }
         public object Item { get; set; }

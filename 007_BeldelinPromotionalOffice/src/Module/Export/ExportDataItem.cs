@@ -4,7 +4,7 @@ namespace Beldelin.PromotionalOffice.Module.Export
     /// Identifies one article to export by its numeric id; the id stays settable after
     /// construction.
     /// </summary>
-    public class ExportDataItem
+    public partial class ExportDataItem
     {
         public ExportDataItem(long articleId)
         {

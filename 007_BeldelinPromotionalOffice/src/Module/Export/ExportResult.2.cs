@@ -2,7 +2,7 @@ using Beldelin.PromotionalOffice.Common;
 
 namespace Beldelin.PromotionalOffice.Module.Export
 {
-    public class ExportResult
+    public partial class ExportResult
     {
         public ExportResult()
         {
@@ -11,8 +11,6 @@ namespace Beldelin.PromotionalOffice.Module.Export
             Errors = new ErrorMessage[] { };
             ErrorsPropertyListEntities = new ErrorMessageProperyListEntity[] { };
         }
-
-        public bool Error { get; set; }
 
         public long[] SkippedIds { get; set; }
         public long[] SkippedIdsPictures { get; set; }

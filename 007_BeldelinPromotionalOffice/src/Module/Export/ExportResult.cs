@@ -5,7 +5,7 @@ namespace Beldelin.PromotionalOffice.Module.Export
     /// <summary>
     /// Derives from EventArgs so it can be passed straight to event handlers.
     /// </summary>
-    public class ExportResult : EventArgs
+    public partial class ExportResult : EventArgs
     {
         public Exception Error { get; set; }
     }

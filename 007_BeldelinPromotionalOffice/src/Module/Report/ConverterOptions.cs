@@ -2,7 +2,7 @@ using Beldelin.PromotionalOffice.Common;
 
 namespace Beldelin.PromotionalOffice.Module.Report
 {
-    public class ConverterOptions
+    public partial class ConverterOptions
     {
         /// <summary>
         /// search limit to consider on article linking

@@ -3,7 +3,7 @@ using System;
 namespace Beldelin.PromotionalOffice.Module.Report
 {
     [Serializable]
-	public abstract class ConverterOptions
+	public abstract partial class ConverterOptions
     {
         protected ConverterOptions()
         {

@@ -2,14 +2,14 @@ using System;
 
 namespace Beldelin.PromotionalOffice.Module.Report
 {
-    public class ReportExportResult
+    public partial class ReportExportResult
     {
-        public ReportExportResult(Boolean error)
+        public ReportExportResult(Boolean error) : this()
         {
             Error = error;
         }
 
-        public ReportExportResult(Boolean error, String pathToFile)
+        public ReportExportResult(Boolean error, String pathToFile) : this()
         {
             Error = error;
             PathToFile = pathToFile;

@@ -136,7 +136,7 @@ namespace Beldelin.PromotionalOffice.Module.Report
         }
     }
 
-	public class ReportExportResult : IDisposable
+	public partial class ReportExportResult : IDisposable
     {
         private readonly IList<ReportExportItem> outputStreams = new List<ReportExportItem>();
         private readonly ReportExportRecipient exportRecipient;

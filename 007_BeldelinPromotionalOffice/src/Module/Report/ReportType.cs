@@ -31,5 +31,18 @@ namespace Beldelin.PromotionalOffice.Module.Report
         InvoiceAbstract,
         InvoiceWithoutFreeText,
         BorderedAdvancedInvoice,
+        ArticleSearchResult,
+        UsedForReporting,
+        CustomerSearch,
+        IndentSearchResultItem,
+        IndentSearchResultList,
+        InvoiceSearchResult,
+        OrderOverview,
+        PackingListOverview,
+        StockReceiptOverview,
+        Supplier,
+        ListEntry,
+        ListEntryExport,
+        ExportList,
     }
 }

@@ -1,0 +1,7 @@
+namespace Beldelin.PromotionalOffice.Common.UIExtensionSites
+{
+    public interface IWorkItemController
+    {
+        void Run();
+    }
+}
