@@ -80,7 +80,7 @@ namespace Beldelin.PromotionalOffice.Library
     /// <param name="prefix"></param>
     /// <exception cref="System.IO.InvalidDataException">
     /// </exception>
-    public static Quantity CreateQuantityFromDataReader(IDataReader dataReader, string prefix)
+    public static Quantity CreateQuantityFromDataReader(this IDataReader dataReader, string prefix)
     {
       return CreateQuantityFromDataReader(dataReader, dataReader.GetOrdinal(prefix + "Amount"), dataReader.GetOrdinal(prefix + "Unit"));
     }

@@ -1,4 +1,5 @@
 using System;
+using Csla.Data;
 using Devart.Data.SqlServer;
 
 namespace Beldelin.PromotionalOffice.DataLayer

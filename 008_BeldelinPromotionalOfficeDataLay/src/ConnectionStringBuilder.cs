@@ -3,8 +3,6 @@ using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Logging;
 using Devart.Data.SqlServer;
 using Beldelin.PromotionalOffice.Common.Connection;
-using Beldelin.PromotionalOffice.Common.Constants;
-using Beldelin.PromotionalOffice.Common.IO.Configuration;
 
 namespace Beldelin.PromotionalOffice.DataLayer
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Common.Security;
-using Beldelin.PromotionalOffice.Log;
 using Beldelin.PromotionalOffice.Logging;
 
 namespace Beldelin.PromotionalOffice.DataLayer

@@ -2,6 +2,7 @@
 using System;
 using System.Configuration;
 using Csla;
+using Csla.Data;
 using Beldelin.PromotionalOffice.Common.Connection;
 using Beldelin.PromotionalOffice.Common.Security;
 using Devart.Data.SqlServer;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Beldelin.PromotionalOffice.Common;
-using Beldelin.PromotionalOffice.Common.IO.Configuration;
 using Devart.Data.SqlServer;
 
 namespace Beldelin.PromotionalOffice.DataLayer

@@ -3,10 +3,8 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.IO;
 using System.Linq.Expressions;
 using System.Runtime.Serialization;
-using System.Runtime.Serialization.Formatters.Binary;
 using Csla.Core;
 using Csla.Rules;
 
@@ -23,6 +21,7 @@ namespace Csla.Core
         private IParent _parent;
         private BusinessRules _businessRules;
         [NonSerialized] private int _bypassPropertyChecks;
+        [NonSerialized] private bool _portalFetching;
         [NonSerialized] private Stack<object[]> _undoStates;
         [NonSerialized] private bool _bindingEdit;
         [NonSerialized] private PropertyChangedEventHandler _propertyChanged;
@@ -91,7 +90,8 @@ namespace Csla.Core
         [Browsable(false)]
         public BrokenRulesCollection BrokenRulesCollection => BusinessRules.GetBrokenRules();
 
-        protected IParent Parent => _parent;
+        [Browsable(false)]
+        public IParent Parent => _parent;
 
         IParent IParent.Parent => _parent;
 
@@ -138,6 +138,12 @@ namespace Csla.Core
         void IPortalChild.PortalMarkAsChild() => MarkAsChild();
 
         internal void PortalDelete() => MarkDeleted();
+
+        /// <summary>While the data portal fetches the object, values set into it do not make it dirty.</summary>
+        internal bool PortalFetching
+        {
+            set => _portalFetching = value;
+        }
 
         /// <summary>Marks a root object for deletion; the next Save deletes it.</summary>
         public void Delete()
@@ -200,7 +206,7 @@ namespace Csla.Core
 
         protected void SetProperty<P>(PropertyInfo<P> propertyInfo, P newValue) => SetValue(propertyInfo, newValue);
 
-        protected void SetProperty<P>(IPropertyInfo propertyInfo, P newValue) where P : class => SetValue(propertyInfo, newValue);
+        protected void SetProperty<P>(IPropertyInfo propertyInfo, P newValue) => SetValue(propertyInfo, Utilities.CoerceValue(propertyInfo.Type, newValue));
 
         protected void SetProperty(IPropertyInfo propertyInfo, object newValue) => SetValue(propertyInfo, Utilities.CoerceValue(propertyInfo.Type, newValue));
 
@@ -213,12 +219,12 @@ namespace Csla.Core
             if (_bypassPropertyChecks > 0)
             {
                 StoreValue(propertyInfo, newValue);
-                if (changed)
+                if (changed && !_portalFetching)
                     MarkDirty(true);
                 return;
             }
             CanWriteProperty(propertyInfo, true);
-            if (!changed && Fields.FieldExists(propertyInfo))
+            if (!changed)
                 return;
             StoreValue(propertyInfo, newValue);
             PropertyHasChanged(propertyInfo);
@@ -227,7 +233,8 @@ namespace Csla.Core
         /// <summary>Marks the object dirty, runs the property's rules and raises PropertyChanged.</summary>
         protected virtual void PropertyHasChanged(IPropertyInfo propertyInfo)
         {
-            MarkDirty(true);
+            if (!_portalFetching)
+                MarkDirty(true);
             var affected = BusinessRules.CheckRules(propertyInfo);
             OnPropertyChanged(propertyInfo);
             foreach (var name in affected)
@@ -400,17 +407,23 @@ namespace Csla
     {
         protected static PropertyInfo<P> RegisterProperty<P>(PropertyInfo<P> info) => info;
 
-        protected static PropertyInfo<P> RegisterProperty<P>(Expression<Func<T, object>> property) => CreateProperty<P>(property, null, RelationshipTypes.None);
+        protected static PropertyInfo<P> RegisterProperty<P>(Expression<Func<T, object>> expression) => CreateProperty<P>(expression, null, RelationshipTypes.None);
 
-        protected static PropertyInfo<P> RegisterProperty<P>(Expression<Func<T, P>> property) => CreateProperty<P>(property, null, RelationshipTypes.None);
+        protected static PropertyInfo<P> RegisterProperty<P>(Expression<Func<T, P>> expression) => CreateProperty<P>(expression, null, RelationshipTypes.None);
 
-        protected static PropertyInfo<P> RegisterProperty<P>(Expression<Func<T, object>> property, RelationshipTypes relationship) => CreateProperty<P>(property, null, relationship);
+        protected static PropertyInfo<P> RegisterProperty<P>(Expression<Func<T, object>> expression, RelationshipTypes relationship) => CreateProperty<P>(expression, null, relationship);
 
-        protected static PropertyInfo<P> RegisterProperty<P>(Expression<Func<T, P>> property, RelationshipTypes relationship) => CreateProperty<P>(property, null, relationship);
+        protected static PropertyInfo<P> RegisterProperty<P>(Expression<Func<T, P>> expression, RelationshipTypes relationship) => CreateProperty<P>(expression, null, relationship);
 
-        protected static PropertyInfo<P> RegisterProperty<P>(Expression<Func<T, object>> property, string friendlyName) => CreateProperty<P>(property, friendlyName, RelationshipTypes.None);
+        protected static PropertyInfo<P> RegisterProperty<P>(Expression<Func<T, object>> expression, string friendlyName) => CreateProperty<P>(expression, friendlyName, RelationshipTypes.None);
 
-        protected static PropertyInfo<P> RegisterProperty<P>(Expression<Func<T, P>> property, string friendlyName) => CreateProperty<P>(property, friendlyName, RelationshipTypes.None);
+        protected static PropertyInfo<P> RegisterProperty<P>(Expression<Func<T, P>> expression, string friendlyName) => CreateProperty<P>(expression, friendlyName, RelationshipTypes.None);
+
+        protected static PropertyInfo<P> RegisterProperty<P>(Expression<Func<T, object>> expression, string friendlyName, RelationshipTypes relationship) =>
+            CreateProperty<P>(expression, friendlyName, relationship);
+
+        protected static PropertyInfo<P> RegisterProperty<P>(Expression<Func<T, object>> expression, string friendlyName, P defaultValue) =>
+            CreateProperty(expression, friendlyName, defaultValue);
 
         /// <summary>Saves a root object through the data portal and returns the saved object.</summary>
         public virtual T Save()
@@ -427,13 +440,7 @@ namespace Csla
         /// <summary>Returns a deep copy made by serializing the object graph.</summary>
         public virtual T Clone()
         {
-            using (var buffer = new MemoryStream())
-            {
-                var formatter = new BinaryFormatter();
-                formatter.Serialize(buffer, this);
-                buffer.Position = 0;
-                return (T)formatter.Deserialize(buffer);
-            }
+            return (T)Serialization.MobileFormatter.Clone(this);
         }
     }
 }

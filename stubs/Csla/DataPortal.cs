@@ -3,10 +3,10 @@
 using System;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Transactions;
 using Csla.Core;
+using Csla.Reflection;
 
 namespace Csla
 {
@@ -93,8 +93,6 @@ namespace Csla
 
     public static class DataPortal
     {
-        private const BindingFlags MethodFlags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-
         public static T Create<T>() => (T)Create(typeof(T), new object[0]);
 
         public static T Create<T>(object criteria) => (T)Create(typeof(T), new[] { criteria });
@@ -107,15 +105,24 @@ namespace Csla
             return obj;
         }
 
-        public static T Fetch<T>() => Fetch<T>(new object[0]);
+        public static T Fetch<T>() => FetchRoot<T>(new object[0]);
 
-        public static T Fetch<T>(object criteria) => Fetch<T>(new[] { criteria });
+        public static T Fetch<T>(object criteria) => FetchRoot<T>(new[] { criteria });
 
-        private static T Fetch<T>(object[] criteria)
+        private static T FetchRoot<T>(object[] criteria)
         {
             var obj = NewObject(typeof(T));
-            (obj as Core.BusinessBase)?.PortalMarkOld();
-            Invoke(obj, "DataPortal_Fetch", criteria, "Fetch");
+            var business = obj as Core.BusinessBase;
+            business?.PortalMarkOld();
+            SetFetching(business, true);
+            try
+            {
+                Invoke(obj, "DataPortal_Fetch", criteria, "Fetch");
+            }
+            finally
+            {
+                SetFetching(business, false);
+            }
             return (T)obj;
         }
 
@@ -168,8 +175,17 @@ namespace Csla
         {
             var obj = NewObject(typeof(T));
             MarkAsChild(obj);
-            (obj as Core.BusinessBase)?.PortalMarkOld();
-            CallChild(obj, "Child_Fetch", parameters);
+            var business = obj as Core.BusinessBase;
+            business?.PortalMarkOld();
+            SetFetching(business, true);
+            try
+            {
+                CallChild(obj, "Child_Fetch", parameters);
+            }
+            finally
+            {
+                SetFetching(business, false);
+            }
             return (T)obj;
         }
 
@@ -233,6 +249,12 @@ namespace Csla
 
         private static object NewObject(Type type) => Activator.CreateInstance(type, true);
 
+        private static void SetFetching(Core.BusinessBase business, bool fetching)
+        {
+            if (business != null)
+                business.PortalFetching = fetching;
+        }
+
         private static void MarkAsChild(object obj) => (obj as IPortalChild)?.PortalMarkAsChild();
 
         /// <summary>Calls a root DataPortal_XYZ method; failures come back as DataPortalException.</summary>
@@ -242,7 +264,7 @@ namespace Csla
             ApplicationContext.LogicalExecutionLocation = ApplicationContext.LogicalExecutionLocations.Server;
             try
             {
-                var method = FindMethod(obj.GetType(), methodName, ref args);
+                var method = MethodCaller.FindMethod(obj.GetType(), methodName, ref args);
                 if (method == null)
                     throw new NotSupportedException(MissingMessage(obj, methodName, args));
                 var transactional = method.GetCustomAttribute<TransactionalAttribute>();
@@ -251,17 +273,17 @@ namespace Csla
                     var options = new TransactionOptions { IsolationLevel = IsolationLevel.ReadCommitted };
                     using (var scope = new TransactionScope(TransactionScopeOption.Required, options))
                     {
-                        Call(method, obj, args);
+                        MethodCaller.CallMethod(obj, method, args);
                         scope.Complete();
                     }
                 }
                 else
-                    Call(method, obj, args);
+                    MethodCaller.CallMethod(obj, method, args);
             }
             catch (Exception ex)
             {
                 var handlerArgs = new object[] { new DataPortalEventArgs(obj.GetType()), ex };
-                var handler = FindMethod(obj.GetType(), "DataPortal_OnDataPortalException", ref handlerArgs);
+                var handler = MethodCaller.FindMethod(obj.GetType(), "DataPortal_OnDataPortalException", ref handlerArgs);
                 try
                 {
                     handler?.Invoke(obj, handlerArgs);
@@ -278,123 +300,21 @@ namespace Csla
             }
         }
 
-        /// <summary>Calls a Child_XYZ method; a missing parameterless method is skipped.</summary>
+        /// <summary>Calls a Child_XYZ method; only a parameterless Child_Create may be missing.</summary>
         private static void CallChild(object obj, string methodName, object[] args)
         {
             args = args ?? new object[0];
-            var method = FindMethod(obj.GetType(), methodName, ref args);
+            var method = MethodCaller.FindMethod(obj.GetType(), methodName, ref args);
             if (method == null)
             {
-                if (args.Length == 0)
+                if (args.Length == 0 && methodName == "Child_Create")
                     return;
                 throw new MissingMethodException(MissingMessage(obj, methodName, args));
             }
-            Call(method, obj, args);
-        }
-
-        private static void Call(MethodInfo method, object obj, object[] args)
-        {
-            try
-            {
-                method.Invoke(obj, args);
-            }
-            catch (TargetInvocationException ex) when (ex.InnerException != null)
-            {
-                ExceptionDispatchInfo.Capture(ex.InnerException).Throw();
-            }
+            MethodCaller.CallMethod(obj, method, args);
         }
 
         private static string MissingMessage(object obj, string methodName, object[] args) =>
             obj.GetType() + "." + methodName + "(" + string.Join(", ", args.Select(a => a?.GetType().Name ?? "null")) + ") not found";
-
-        /// <summary>
-        /// Finds the method on the most derived type that declares a match: same parameter count and
-        /// assignable arguments, closer types winning; a params object[] method takes any arguments.
-        /// A single null criteria falls back to the parameterless method.
-        /// </summary>
-        private static MethodInfo FindMethod(Type type, string name, ref object[] args)
-        {
-            for (var t = type; t != null; t = t.BaseType)
-            {
-                MethodInfo best = null;
-                var bestScore = int.MaxValue;
-                object[] bestArgs = null;
-                foreach (var method in t.GetMethods(MethodFlags))
-                {
-                    if (method.Name != name || method.IsGenericMethodDefinition)
-                        continue;
-                    var callArgs = args;
-                    var score = Score(method.GetParameters(), ref callArgs);
-                    if (score >= 0 && score < bestScore)
-                    {
-                        best = method;
-                        bestScore = score;
-                        bestArgs = callArgs;
-                    }
-                }
-                if (best != null)
-                {
-                    args = bestArgs;
-                    return best;
-                }
-            }
-            if (args.Length == 1 && args[0] == null)
-            {
-                var none = new object[0];
-                var method = FindMethod(type, name, ref none);
-                if (method != null)
-                    args = none;
-                return method;
-            }
-            return null;
-        }
-
-        private static int Score(ParameterInfo[] parameters, ref object[] args)
-        {
-            var isParams = parameters.Length > 0 && parameters[parameters.Length - 1].IsDefined(typeof(ParamArrayAttribute), false);
-            if (!isParams && parameters.Length != args.Length)
-                return -1;
-            var fixedCount = isParams ? parameters.Length - 1 : parameters.Length;
-            if (args.Length < fixedCount)
-                return -1;
-            var score = 0;
-            for (var i = 0; i < fixedCount; i++)
-            {
-                var match = Match(parameters[i].ParameterType, args[i]);
-                if (match < 0)
-                    return -1;
-                score += match;
-            }
-            if (!isParams)
-                return score;
-            var elementType = parameters[parameters.Length - 1].ParameterType.GetElementType();
-            var rest = Array.CreateInstance(elementType, args.Length - fixedCount);
-            for (var i = fixedCount; i < args.Length; i++)
-            {
-                if (Match(elementType, args[i]) < 0)
-                    return -1;
-                rest.SetValue(args[i], i - fixedCount);
-            }
-            var packed = new object[parameters.Length];
-            Array.Copy(args, packed, fixedCount);
-            packed[fixedCount] = rest;
-            args = packed;
-            return score + 100;
-        }
-
-        private static int Match(Type parameterType, object arg)
-        {
-            if (arg == null)
-                return !parameterType.IsValueType || Nullable.GetUnderlyingType(parameterType) != null ? 1 : -1;
-            var argType = arg.GetType();
-            if (parameterType == argType || Nullable.GetUnderlyingType(parameterType) == argType)
-                return 0;
-            if (!parameterType.IsAssignableFrom(argType))
-                return -1;
-            var distance = 1;
-            for (var t = argType.BaseType; t != null && t != parameterType; t = t.BaseType)
-                distance++;
-            return distance;
-        }
     }
 }

@@ -31,6 +31,12 @@ namespace Csla.Core
             }
         }
 
+        public void AddRange(IEnumerable<C> range)
+        {
+            foreach (var item in range)
+                Add(item);
+        }
+
         private void CheckWritable()
         {
             if (IsReadOnly)
@@ -90,6 +96,19 @@ namespace Csla
         protected MobileList<C> DeletedList => _deletedList ?? (_deletedList = new MobileList<C>());
 
         public bool ContainsDeleted(C item) => DeletedList.Contains(item);
+
+        public void AddRange(IEnumerable<C> range)
+        {
+            foreach (var item in range)
+                Add(item);
+        }
+
+        public C[] ToArray()
+        {
+            var items = new C[Count];
+            CopyTo(items, 0);
+            return items;
+        }
 
         #region State
 
@@ -235,6 +254,9 @@ namespace Csla
                 return (T)(object)this;
             return DataPortal.Update((T)(object)this);
         }
+
+        /// <summary>Returns a deep copy made by serializing the list and its children.</summary>
+        public virtual T Clone() => (T)Serialization.MobileFormatter.Clone(this);
 
         protected virtual void DataPortal_Create() { }
 

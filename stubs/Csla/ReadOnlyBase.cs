@@ -12,13 +12,16 @@ namespace Csla
     {
         protected static PropertyInfo<P> RegisterProperty<P>(PropertyInfo<P> info) => info;
 
-        protected static PropertyInfo<P> RegisterProperty<P>(Expression<Func<T, object>> property) => CreateProperty<P>(property, null, RelationshipTypes.None);
+        protected static PropertyInfo<P> RegisterProperty<P>(Expression<Func<T, object>> expression) => CreateProperty<P>(expression, null, RelationshipTypes.None);
 
-        protected static PropertyInfo<P> RegisterProperty<P>(Expression<Func<T, P>> property) => CreateProperty<P>(property, null, RelationshipTypes.None);
+        protected static PropertyInfo<P> RegisterProperty<P>(Expression<Func<T, P>> expression) => CreateProperty<P>(expression, null, RelationshipTypes.None);
 
-        protected static PropertyInfo<P> RegisterProperty<P>(Expression<Func<T, object>> property, string friendlyName) => CreateProperty<P>(property, friendlyName, RelationshipTypes.None);
+        protected static PropertyInfo<P> RegisterProperty<P>(Expression<Func<T, object>> expression, string friendlyName) => CreateProperty<P>(expression, friendlyName, RelationshipTypes.None);
 
-        protected static PropertyInfo<P> RegisterProperty<P>(Expression<Func<T, P>> property, string friendlyName) => CreateProperty<P>(property, friendlyName, RelationshipTypes.None);
+        protected static PropertyInfo<P> RegisterProperty<P>(Expression<Func<T, P>> expression, string friendlyName) => CreateProperty<P>(expression, friendlyName, RelationshipTypes.None);
+
+        protected static PropertyInfo<P> RegisterProperty<P>(Expression<Func<T, object>> expression, string friendlyName, P defaultValue) =>
+            CreateProperty(expression, friendlyName, defaultValue);
 
         protected virtual object GetIdValue() => null;
     }
@@ -27,9 +30,11 @@ namespace Csla
     [Serializable]
     public abstract class CommandBase<T> : ManagedObjectBase, ICommandObject
     {
-        protected static PropertyInfo<P> RegisterProperty<P>(Expression<Func<T, object>> property) => CreateProperty<P>(property, null, RelationshipTypes.None);
+        protected static PropertyInfo<P> RegisterProperty<P>(PropertyInfo<P> info) => info;
 
-        protected static PropertyInfo<P> RegisterProperty<P>(Expression<Func<T, P>> property) => CreateProperty<P>(property, null, RelationshipTypes.None);
+        protected static PropertyInfo<P> RegisterProperty<P>(Expression<Func<T, object>> expression) => CreateProperty<P>(expression, null, RelationshipTypes.None);
+
+        protected static PropertyInfo<P> RegisterProperty<P>(Expression<Func<T, P>> expression) => CreateProperty<P>(expression, null, RelationshipTypes.None);
 
         protected virtual void DataPortal_Execute() => throw new NotSupportedException("DataPortal_Execute is not implemented by " + GetType());
 
@@ -42,9 +47,9 @@ namespace Csla
     {
         protected static PropertyInfo<P> RegisterProperty<P>(PropertyInfo<P> info) => info;
 
-        protected static PropertyInfo<P> RegisterProperty<P>(Expression<Func<T, object>> property) => CreateProperty<P>(property, null, RelationshipTypes.None);
+        protected static PropertyInfo<P> RegisterProperty<P>(Expression<Func<T, object>> expression) => CreateProperty<P>(expression, null, RelationshipTypes.None);
 
-        protected static PropertyInfo<P> RegisterProperty<P>(Expression<Func<T, P>> property) => CreateProperty<P>(property, null, RelationshipTypes.None);
+        protected static PropertyInfo<P> RegisterProperty<P>(Expression<Func<T, P>> expression) => CreateProperty<P>(expression, null, RelationshipTypes.None);
     }
 
     /// <summary>Criteria made of a single value.</summary>

@@ -81,11 +81,18 @@ namespace Csla
 
         public static implicit operator SmartDate(DateTime value) => new SmartDate(value);
 
-        public static explicit operator DateTime(SmartDate value) => value.Date;
+        public static implicit operator DateTime(SmartDate value) => value.Date;
+
+        /// <summary>An empty date converts to null.</summary>
+        public static implicit operator DateTime?(SmartDate value) => value.IsEmpty ? (DateTime?)null : value.Date;
 
         public static bool operator ==(SmartDate left, SmartDate right) => left.Equals(right);
 
         public static bool operator !=(SmartDate left, SmartDate right) => !left.Equals(right);
+
+        public static bool operator ==(SmartDate left, DateTime right) => left.Equals(new SmartDate(right));
+
+        public static bool operator !=(SmartDate left, DateTime right) => !(left == right);
 
         public static bool operator <(SmartDate left, SmartDate right) => left.CompareTo(right) < 0;
 

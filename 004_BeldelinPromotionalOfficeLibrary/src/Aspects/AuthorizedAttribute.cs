@@ -1,6 +1,5 @@
 using System;
 using System.Security.Principal;
-using Csla.Threading;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Module.Security;
 using PostSharp.Aspects;

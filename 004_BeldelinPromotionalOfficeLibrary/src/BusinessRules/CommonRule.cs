@@ -485,8 +485,8 @@ namespace Beldelin.PromotionalOffice.Library.BusinessRules {
 
             protected override void Execute(RuleContext context) {
                 var value = (EventDateTypeEnum)context.InputPropertyValues[PrimaryProperty];
-                // NoValue is the enum's "not chosen" member and is the only value rejected.
-                if (value == EventDateTypeEnum.NoValue)
+                // Empty is the enum's "not chosen" member and is the only value rejected.
+                if (value == EventDateTypeEnum.Empty)
                 {
                     var languageService = DefaultBusinessRulesContext.Current.GetService<ITranslatorModule>();
                     var baseMessage = languageService.GetLanguageString("NoEventDateTypeSelected");

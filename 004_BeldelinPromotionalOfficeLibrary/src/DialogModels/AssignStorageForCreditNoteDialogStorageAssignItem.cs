@@ -1,4 +1,5 @@
 using Csla;
+using Csla.Core;
 using Csla.Rules;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Library.DialogModels.StorageLocationSelection;

@@ -1,4 +1,5 @@
 using Csla;
+using Csla.Core;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Library.Models.Base;
 using Beldelin.PromotionalOffice.Library.Models.IndentManagement;

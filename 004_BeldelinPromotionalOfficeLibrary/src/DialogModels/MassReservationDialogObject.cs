@@ -5,6 +5,7 @@ using System.Linq;
 namespace Beldelin.PromotionalOffice.Library.DialogModels
 {
     using Csla;
+    using Csla.Core;
     using Csla.Data;
     using Beldelin.PromotionalOffice.Library.Commands.Factories;
     using Beldelin.PromotionalOffice.Library.Models.SettingsManagement;

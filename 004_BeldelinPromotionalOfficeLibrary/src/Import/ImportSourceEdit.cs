@@ -107,7 +107,7 @@ namespace Beldelin.PromotionalOffice.Library.Import
 
                 // Compares against the stored list, so names that are new and not yet saved are
                 // not seen here.
-                var list = ImportSources.GetList();
+                var list = EditableImportSources.GetImportSources();
 
                 // SingleOrDefault throws if the stored list already holds the same name twice. The
                 // comparison is ordinal and case-sensitive.

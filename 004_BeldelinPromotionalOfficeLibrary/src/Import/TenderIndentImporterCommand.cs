@@ -360,7 +360,7 @@ namespace Beldelin.PromotionalOffice.Library.Import
                 // A non-null list replaces all payment modes, including any taken over from the
                 // customer. An empty list leaves none.
                 xmlTenderIndentCreator.ClearPaymentModes();
-                PaymentModeList paymentModes = PaymentModeList.GetList(PrimaryReferenceType.Normal);
+                PaymentModeList paymentModes = PaymentModeList.GetList(PrimaryReferenceType.Customer);
 
                 foreach (string importPaymentMode in tenderIndentImporterData.PaymentModeList)
                 {

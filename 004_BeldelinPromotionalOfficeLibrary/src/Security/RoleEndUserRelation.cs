@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Csla;
+using Csla.Data;
 using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Library.Security.Authorization;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using Csla.Serialization.Mobile;
 using Csla;
 using Beldelin.PromotionalOffice.Common;
 using System.Data.SqlClient;

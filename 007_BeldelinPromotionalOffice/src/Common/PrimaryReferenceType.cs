@@ -54,5 +54,18 @@ namespace Beldelin.PromotionalOffice.Common
 		ProductionArticle = 45,
 	    StockReceiptCorrection = 46,
 	    StockMasterData,
+	    Voucher,
+	    Certificate,
+	    Person,
+	    Brand,
+	    Task,
+	    DeliveryCorrection,
+	    CustomerUserEvent,
+	    TenderUserCustomEvent,
+	    IndentUserCustomEvent,
+	    Activity,
+	    Combined,
+	    TextiledecoArticle,
+	    StockArticle,
 	}
 }

@@ -96,3 +96,12 @@ namespace Csla.Core
         public MobileList(IEnumerable<T> collection) : base(collection) { }
     }
 }
+
+namespace Csla
+{
+    /// <summary>Marks a field that an edit undo leaves as it is.</summary>
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class NotUndoableAttribute : Attribute
+    {
+    }
+}

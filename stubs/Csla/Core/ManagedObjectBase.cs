@@ -64,15 +64,20 @@ namespace Csla.Core
 
         protected static PropertyInfo<P> RegisterProperty<P>(Type objectType, PropertyInfo<P> info) => info;
 
-        internal static PropertyInfo<P> CreateProperty<P>(LambdaExpression property, string friendlyName, RelationshipTypes relationship)
+        internal static PropertyInfo<P> CreateProperty<P>(LambdaExpression expression, string friendlyName, RelationshipTypes relationship) =>
+            new PropertyInfo<P>(PropertyName(expression), friendlyName, relationship);
+
+        internal static PropertyInfo<P> CreateProperty<P>(LambdaExpression expression, string friendlyName, P defaultValue) =>
+            new PropertyInfo<P>(PropertyName(expression), friendlyName, defaultValue);
+
+        private static string PropertyName(LambdaExpression expression)
         {
-            var body = property.Body;
+            var body = expression.Body;
             if (body is UnaryExpression unary)
                 body = unary.Operand;
-            var member = body as MemberExpression;
-            if (member == null)
-                throw new ArgumentException("The expression must name a property: " + property, nameof(property));
-            return new PropertyInfo<P>(member.Member.Name, friendlyName, relationship);
+            if (body is MemberExpression member)
+                return member.Member.Name;
+            throw new ArgumentException("The expression must name a property: " + expression, nameof(expression));
         }
 
         protected virtual bool CanReadProperty(string propertyName) => true;

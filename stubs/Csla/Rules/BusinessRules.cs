@@ -44,6 +44,10 @@ namespace Csla.Rules
 
         protected virtual void Execute(RuleContext context) { }
 
+        /// <summary>Stores a managed property value of the target directly, without rules or events.</summary>
+        protected void LoadProperty(object obj, IPropertyInfo propertyInfo, object newValue) =>
+            ((ManagedObjectBase)obj).StoreValue(propertyInfo, Utilities.CoerceValue(propertyInfo.Type, newValue));
+
         internal void Run(RuleContext context) => Execute(context);
     }
 

@@ -151,6 +151,14 @@ namespace DevExpress.XtraEditors
             }
         }
 
+        protected override void OnHandleCreated(EventArgs e)
+        {
+            base.OnHandleCreated(e);
+            // An empty editor shows the NullText set since it was made.
+            if (editValue == null && Text.Length == 0)
+                ShowEditValue();
+        }
+
         protected override void OnTextChanged(EventArgs e)
         {
             if (!showingValue && ParsesWhileTyping)
@@ -283,7 +291,7 @@ namespace DevExpress.XtraEditors
                 EditorButton pressed = editorButton;
                 var button = new EditorButtonControl
                 {
-                    Text = GetButtonText(editorButton),
+                    Caption = GetButtonText(editorButton),
                     Image = editorButton.Image,
                     Enabled = editorButton.Enabled,
                     Dock = editorButton.IsLeft ? DockStyle.Left : DockStyle.Right,
@@ -291,7 +299,7 @@ namespace DevExpress.XtraEditors
                     Tag = editorButton
                 };
                 button.Width = editorButton.Width > 0 ? editorButton.Width
-                    : Math.Max(18, TextRenderer.MeasureText(button.Text, Font).Width + 8);
+                    : Math.Max(18, TextRenderer.MeasureText(button.Caption, Font).Width + 8);
                 button.MouseDown += (sender, e) => Properties.RaiseButtonPressed(this, new ButtonPressedEventArgs(pressed));
                 button.Click += (sender, e) => OnEditorButtonClick(pressed);
                 buttons.Add(button);
@@ -324,14 +332,26 @@ namespace DevExpress.XtraEditors
             Properties.RaiseButtonClick(this, new ButtonPressedEventArgs(button));
         }
 
-        /// <summary>A button that takes no focus, so typing goes on in the text box.</summary>
+        /// <summary>
+        /// A button that takes no focus, so typing goes on in the text box. It draws its caption
+        /// itself: a Button as low as a text box shows no text of its own under Mono.
+        /// </summary>
         private class EditorButtonControl : Button
         {
             public EditorButtonControl()
             {
                 SetStyle(ControlStyles.Selectable, false);
                 Cursor = Cursors.Default;
-                Padding = Padding.Empty;
+                FlatStyle = FlatStyle.Flat;
+            }
+
+            public string Caption { get; set; }
+
+            protected override void OnPaint(PaintEventArgs pevent)
+            {
+                base.OnPaint(pevent);
+                TextRenderer.DrawText(pevent.Graphics, Caption, Font, ClientRectangle, Enabled ? ForeColor : SystemColors.GrayText,
+                    TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter | TextFormatFlags.NoPadding);
             }
         }
     }

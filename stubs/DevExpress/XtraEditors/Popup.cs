@@ -67,6 +67,7 @@ namespace DevExpress.XtraEditors.Popup
         {
             string separator = CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
             LayoutStyle = ToolStripLayoutStyle.Flow;
+            ((FlowLayoutSettings)LayoutSettings).FlowDirection = FlowDirection.LeftToRight;
             AutoSize = false;
             Size = new Size(4 * 32 + 6, 4 * 26 + 6);
             foreach (string key in new[] { "7", "8", "9", "/", "4", "5", "6", "*", "1", "2", "3", "-", "0", separator, "=", "+" })

@@ -1,5 +1,6 @@
 using System;
 using Csla;
+using Csla.Data;
 using Devart.Data.SqlServer;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.DataLayer;

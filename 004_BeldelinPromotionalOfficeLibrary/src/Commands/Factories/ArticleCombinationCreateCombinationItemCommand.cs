@@ -1,5 +1,4 @@
 using Csla;
-using Csla.Validation;
 using Beldelin.PromotionalOffice.Library.DialogModels.ArticleCombination;
 using Beldelin.PromotionalOffice.Library.Models;
 using Beldelin.PromotionalOffice.Library.Models.Base;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Csla;
+using Csla.Data;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Common.Security;
 using Beldelin.PromotionalOffice.DataLayer;

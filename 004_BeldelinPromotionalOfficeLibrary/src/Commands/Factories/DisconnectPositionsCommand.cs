@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using Csla;
+using Csla.Data;
 using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Library.DialogModels.OrderPositionChanges;
 using Beldelin.PromotionalOffice.Library.Factories;

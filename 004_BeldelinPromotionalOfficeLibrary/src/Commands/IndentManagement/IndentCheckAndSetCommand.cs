@@ -3,6 +3,7 @@ namespace Beldelin.PromotionalOffice.Library.Commands.IndentManagement
     using System;
     using System.Data;
     using Csla;
+    using Csla.Data;
 
     using Devart.Data.SqlServer;
 

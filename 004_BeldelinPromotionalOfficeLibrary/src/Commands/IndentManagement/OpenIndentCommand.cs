@@ -1,5 +1,6 @@
 using System;
 using Csla;
+using Csla.Data;
 using Beldelin.PromotionalOffice.Library.Models.IndentManagement;
 using Beldelin.PromotionalOffice.DataLayer;
 using Devart.Data.SqlServer;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using Csla;
+using Csla.Core;
 
 namespace Beldelin.PromotionalOffice.Library.DialogModels.ArticleCombination
 {

@@ -20,68 +20,68 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.IndentProcessing
     public class IndentProcessDialogObjectBetterment : BusinessBase<IndentProcessDialogObjectBetterment>, IProcessingItemCreation, IIndentProcessDialogBindingObject
     {
         #region private class var
-        private static readonly PropertyInfo<long> IndentProcessDialogObjectBettermentIdProperty = RegisterProperty<long>(p => IndentProcessDialogObjectBettermentId);
-        private static readonly PropertyInfo<long> IndentIdProperty = RegisterProperty<long>(p => IndentId);
-        private static readonly PropertyInfo<string> OrderNumberProperty = RegisterProperty<string>(p => OrderNumber);
-        private static readonly PropertyInfo<long> ColorIdProperty = RegisterProperty<long>(p => ColorId);
-        private static readonly PropertyInfo<string> SupplierColorNameProperty = RegisterProperty<string>(p => SupplierColorName);
-        private static readonly PropertyInfo<long> SizeIdProperty = RegisterProperty<long>(p => SizeId);
-        private static readonly PropertyInfo<string> SupplierSizeNameProperty = RegisterProperty<string>(p => SupplierSizeName);
-        private static readonly PropertyInfo<string> SupplierTextProperty = RegisterProperty<string>(p => SupplierText);
-        private static readonly PropertyInfo<string> MyArticleNumberProperty = RegisterProperty<string>(p => MyArticleNumber);
-        private static readonly PropertyInfo<string> ArticleNameProperty = RegisterProperty<string>(p => ArticleName);
-        private static readonly PropertyInfo<string> SupplierArticleNameProperty = RegisterProperty<string>(p => SupplierArticleName);
-        private static readonly PropertyInfo<string> SupplierArticleDescriptionProperty = RegisterProperty<string>(p => SupplierArticleDescription);
-        private static readonly PropertyInfo<Quantity> IndentQuantityProperty = RegisterProperty<Quantity>(p => IndentQuantity);
-        private static readonly PropertyInfo<Quantity> QuantityOrderedProperty = RegisterProperty<Quantity>(p => QuantityOrdered);
-        private static readonly PropertyInfo<Quantity> QuantityToOrderProperty = RegisterProperty<Quantity>(p => QuantityToOrder);
-        private static readonly PropertyInfo<IndentProcessDialogObjectPositionNextStationEnum> NextStationTypeProperty = RegisterProperty<IndentProcessDialogObjectPositionNextStationEnum>(p => NextStationType);
-        private static readonly PropertyInfo<bool> IsDirectDispatchProperty = RegisterProperty<bool>(p => IsDirectDispatch);
-        private static readonly PropertyInfo<bool> DeliverToNextStationProperty = RegisterProperty<bool>(p => DeliverToNextStation);
-        private static readonly PropertyInfo<long> PostTargetIdProperty = RegisterProperty<long>(p => PostTargetId);
-        private static readonly PropertyInfo<string> PostTargetNameProperty = RegisterProperty<string>(p => PostTargetName);
-        private static readonly PropertyInfo<PrimaryReferenceType> PostTargetTypeProperty = RegisterProperty<PrimaryReferenceType>(p => PostTargetType);
-        private static readonly PropertyInfo<long> DispatchTargetIdProperty = RegisterProperty<long>(p => DispatchTargetId);
-        private static readonly PropertyInfo<PrimaryReferenceType> DispatchTargetTypeProperty = RegisterProperty<PrimaryReferenceType>(p => DispatchTargetType);
-        private static readonly PropertyInfo<string> DispatchTargetNameProperty = RegisterProperty<string>(p => DispatchTargetName);
-        private static readonly PropertyInfo<long> LinkArticleColorSizeIdProperty = RegisterProperty<long>(p => LinkArticleColorSizeId);
-        private static readonly PropertyInfo<long> IndentBettermentIdProperty = RegisterProperty<long>(p => IndentBettermentId);
-        private static readonly PropertyInfo<int> StorageLocationIdProperty = RegisterProperty<int>(p => StorageLocationId);
-        private static readonly PropertyInfo<long> BettermentDetailsIdProperty = RegisterProperty<long>(p => BettermentDetailsId);
-        private static readonly PropertyInfo<long> BettermentPositionIdProperty = RegisterProperty<long>(p => BettermentPositionId);
-        private static readonly PropertyInfo<string> SetupCostDescriptionProperty = RegisterProperty<string>(p => SetupCostDescription);
-        private static readonly PropertyInfo<decimal> SetupCostEKProperty = RegisterProperty<decimal>(p => SetupCostEK);
-        private static readonly PropertyInfo<decimal> SetupCostVKProperty = RegisterProperty<decimal>(p => SetupCostVK);
-        private static readonly PropertyInfo<decimal> BuyingPriceTotalProperty = RegisterProperty<decimal>(p => BuyingPriceTotal);
-        private static readonly PropertyInfo<string> SupplierNameProperty = RegisterProperty<string>(p => SupplierName);
-        private static readonly PropertyInfo<bool> SupplierIsProductionSupplierProperty = RegisterProperty<bool>(p => SupplierIsProductionSupplier);
-        private static readonly PropertyInfo<DateTime> LatestDeliveryDateProperty = RegisterProperty<DateTime>(p => LatestDeliveryDate);
-        private static readonly PropertyInfo<bool> NextStationIsProductionSupplierProperty = RegisterProperty<bool>(p => NextStationIsProductionSupplier);
-        private static readonly PropertyInfo<string> IndentCustomerNameProperty = RegisterProperty<string>(p => IndentCustomerName);
-        private static readonly PropertyInfo<long> IndentNumberProperty = RegisterProperty<long>(p => IndentNumber);
-        internal static readonly PropertyInfo<Guid?> IndentManagerBettermentDataIdProperty = RegisterProperty<Guid?>(p => IndentManagerBettermentDataId);
+        private static readonly PropertyInfo<long> IndentProcessDialogObjectBettermentIdProperty = RegisterProperty<long>(p => p.IndentProcessDialogObjectBettermentId);
+        private static readonly PropertyInfo<long> IndentIdProperty = RegisterProperty<long>(p => p.IndentId);
+        private static readonly PropertyInfo<string> OrderNumberProperty = RegisterProperty<string>(p => p.OrderNumber);
+        private static readonly PropertyInfo<long> ColorIdProperty = RegisterProperty<long>(p => p.ColorId);
+        private static readonly PropertyInfo<string> SupplierColorNameProperty = RegisterProperty<string>(p => p.SupplierColorName);
+        private static readonly PropertyInfo<long> SizeIdProperty = RegisterProperty<long>(p => p.SizeId);
+        private static readonly PropertyInfo<string> SupplierSizeNameProperty = RegisterProperty<string>(p => p.SupplierSizeName);
+        private static readonly PropertyInfo<string> SupplierTextProperty = RegisterProperty<string>(p => p.SupplierText);
+        private static readonly PropertyInfo<string> MyArticleNumberProperty = RegisterProperty<string>(p => p.MyArticleNumber);
+        private static readonly PropertyInfo<string> ArticleNameProperty = RegisterProperty<string>(p => p.ArticleName);
+        private static readonly PropertyInfo<string> SupplierArticleNameProperty = RegisterProperty<string>(p => p.SupplierArticleName);
+        private static readonly PropertyInfo<string> SupplierArticleDescriptionProperty = RegisterProperty<string>(p => p.SupplierArticleDescription);
+        private static readonly PropertyInfo<Quantity> IndentQuantityProperty = RegisterProperty<Quantity>(p => p.IndentQuantity);
+        private static readonly PropertyInfo<Quantity> QuantityOrderedProperty = RegisterProperty<Quantity>(p => p.QuantityOrdered);
+        private static readonly PropertyInfo<Quantity> QuantityToOrderProperty = RegisterProperty<Quantity>(p => p.QuantityToOrder);
+        private static readonly PropertyInfo<IndentProcessDialogObjectPositionNextStationEnum> NextStationTypeProperty = RegisterProperty<IndentProcessDialogObjectPositionNextStationEnum>(p => p.NextStationType);
+        private static readonly PropertyInfo<bool> IsDirectDispatchProperty = RegisterProperty<bool>(p => p.IsDirectDispatch);
+        private static readonly PropertyInfo<bool> DeliverToNextStationProperty = RegisterProperty<bool>(p => p.DeliverToNextStation);
+        private static readonly PropertyInfo<long> PostTargetIdProperty = RegisterProperty<long>(p => p.PostTargetId);
+        private static readonly PropertyInfo<string> PostTargetNameProperty = RegisterProperty<string>(p => p.PostTargetName);
+        private static readonly PropertyInfo<PrimaryReferenceType> PostTargetTypeProperty = RegisterProperty<PrimaryReferenceType>(p => p.PostTargetType);
+        private static readonly PropertyInfo<long> DispatchTargetIdProperty = RegisterProperty<long>(p => p.DispatchTargetId);
+        private static readonly PropertyInfo<PrimaryReferenceType> DispatchTargetTypeProperty = RegisterProperty<PrimaryReferenceType>(p => p.DispatchTargetType);
+        private static readonly PropertyInfo<string> DispatchTargetNameProperty = RegisterProperty<string>(p => p.DispatchTargetName);
+        private static readonly PropertyInfo<long> LinkArticleColorSizeIdProperty = RegisterProperty<long>(p => p.LinkArticleColorSizeId);
+        private static readonly PropertyInfo<long> IndentBettermentIdProperty = RegisterProperty<long>(p => p.IndentBettermentId);
+        private static readonly PropertyInfo<int> StorageLocationIdProperty = RegisterProperty<int>(p => p.StorageLocationId);
+        private static readonly PropertyInfo<long> BettermentDetailsIdProperty = RegisterProperty<long>(p => p.BettermentDetailsId);
+        private static readonly PropertyInfo<long> BettermentPositionIdProperty = RegisterProperty<long>(p => p.BettermentPositionId);
+        private static readonly PropertyInfo<string> SetupCostDescriptionProperty = RegisterProperty<string>(p => p.SetupCostDescription);
+        private static readonly PropertyInfo<decimal> SetupCostEKProperty = RegisterProperty<decimal>(p => p.SetupCostEK);
+        private static readonly PropertyInfo<decimal> SetupCostVKProperty = RegisterProperty<decimal>(p => p.SetupCostVK);
+        private static readonly PropertyInfo<decimal> BuyingPriceTotalProperty = RegisterProperty<decimal>(p => p.BuyingPriceTotal);
+        private static readonly PropertyInfo<string> SupplierNameProperty = RegisterProperty<string>(p => p.SupplierName);
+        private static readonly PropertyInfo<bool> SupplierIsProductionSupplierProperty = RegisterProperty<bool>(p => p.SupplierIsProductionSupplier);
+        private static readonly PropertyInfo<DateTime> LatestDeliveryDateProperty = RegisterProperty<DateTime>(p => p.LatestDeliveryDate);
+        private static readonly PropertyInfo<bool> NextStationIsProductionSupplierProperty = RegisterProperty<bool>(p => p.NextStationIsProductionSupplier);
+        private static readonly PropertyInfo<string> IndentCustomerNameProperty = RegisterProperty<string>(p => p.IndentCustomerName);
+        private static readonly PropertyInfo<long> IndentNumberProperty = RegisterProperty<long>(p => p.IndentNumber);
+        internal static readonly PropertyInfo<Guid?> IndentManagerBettermentDataIdProperty = RegisterProperty<Guid?>(p => p.IndentManagerBettermentDataId);
         /// <summary>
         /// Seed for the ids handed out by CreateUniqueId. It is only ever decremented, so ids given
         /// out are -1, -2, -3 and so on.
         /// </summary>
         private static long lastNewId = 0;
-        private static readonly PropertyInfo<decimal> CurrencyFactorProperty = RegisterProperty<decimal>(p => CurrencyFactor);
-        private static readonly PropertyInfo<string> CurrencyShowProperty = RegisterProperty<string>(p => CurrencyShow);
-        private static readonly PropertyInfo<long> CurrencyIdProperty = RegisterProperty<long>(p => CurrencyId);
-        private static readonly PropertyInfo<bool> OrderAllowedProperty = RegisterProperty<bool>(p => OrderAllowed);
-        private static readonly PropertyInfo<Quantity> BettermentQuantityOrderableProperty = RegisterProperty<Quantity>(p => BettermentQuantityOrderable);
-        private static readonly PropertyInfo<Quantity> MaxQuantityToOrderProperty = RegisterProperty<Quantity>(p => MaxQuantityToOrder);
-        private static readonly PropertyInfo<string> JobReferenceProperty = RegisterProperty<string>(p => JobReference);
-        private static readonly PropertyInfo<string> DeliveryNoticeProperty = RegisterProperty<string>(p => DeliveryNotice);
-        private static readonly PropertyInfo<string> ContactNoticeProperty = RegisterProperty<string>(p => ContactNotice);
-        private static readonly PropertyInfo<Quantity> BuyingPriceBaseQuantityProperty = RegisterProperty<Quantity>(p => BuyingPriceBaseQuantity);
-        private static readonly PropertyInfo<UnitRatio> RatioToPositionProperty = RegisterProperty<UnitRatio>(p => RatioToPosition);
-        private static readonly PropertyInfo<ArticleCombination.QuantityTypeEnum> BelongsToQuantityTypeProperty = RegisterProperty<ArticleCombination.QuantityTypeEnum>(p => BelongsToQuantityType);
-        private static readonly PropertyInfo<int> BelongsToResultRoundDigitsProperty = RegisterProperty<int>(p => BelongsToResultRoundDigits);
+        private static readonly PropertyInfo<decimal> CurrencyFactorProperty = RegisterProperty<decimal>(p => p.CurrencyFactor);
+        private static readonly PropertyInfo<string> CurrencyShowProperty = RegisterProperty<string>(p => p.CurrencyShow);
+        private static readonly PropertyInfo<long> CurrencyIdProperty = RegisterProperty<long>(p => p.CurrencyId);
+        private static readonly PropertyInfo<bool> OrderAllowedProperty = RegisterProperty<bool>(p => p.OrderAllowed);
+        private static readonly PropertyInfo<Quantity> BettermentQuantityOrderableProperty = RegisterProperty<Quantity>(p => p.BettermentQuantityOrderable);
+        private static readonly PropertyInfo<Quantity> MaxQuantityToOrderProperty = RegisterProperty<Quantity>(p => p.MaxQuantityToOrder);
+        private static readonly PropertyInfo<string> JobReferenceProperty = RegisterProperty<string>(p => p.JobReference);
+        private static readonly PropertyInfo<string> DeliveryNoticeProperty = RegisterProperty<string>(p => p.DeliveryNotice);
+        private static readonly PropertyInfo<string> ContactNoticeProperty = RegisterProperty<string>(p => p.ContactNotice);
+        private static readonly PropertyInfo<Quantity> BuyingPriceBaseQuantityProperty = RegisterProperty<Quantity>(p => p.BuyingPriceBaseQuantity);
+        private static readonly PropertyInfo<UnitRatio> RatioToPositionProperty = RegisterProperty<UnitRatio>(p => p.RatioToPosition);
+        private static readonly PropertyInfo<ArticleCombination.QuantityTypeEnum> BelongsToQuantityTypeProperty = RegisterProperty<ArticleCombination.QuantityTypeEnum>(p => p.BelongsToQuantityType);
+        private static readonly PropertyInfo<int> BelongsToResultRoundDigitsProperty = RegisterProperty<int>(p => p.BelongsToResultRoundDigits);
 
-        private static readonly PropertyInfo<Quantity> QuantityToReserveProperty = RegisterProperty<Quantity>(p => QuantityToReserve);
-        private static readonly PropertyInfo<long?> IndentAdministrativeUserIdProperty = RegisterProperty<long?>(p => IndentAdministrativeUserId);
-        private static readonly PropertyInfo<Quantity> QuantityToOrderExtraProperty = RegisterProperty<Quantity>(p => QuantityToOrderExtra);
+        private static readonly PropertyInfo<Quantity> QuantityToReserveProperty = RegisterProperty<Quantity>(p => p.QuantityToReserve);
+        private static readonly PropertyInfo<long?> IndentAdministrativeUserIdProperty = RegisterProperty<long?>(p => p.IndentAdministrativeUserId);
+        private static readonly PropertyInfo<Quantity> QuantityToOrderExtraProperty = RegisterProperty<Quantity>(p => p.QuantityToOrderExtra);
         #endregion
 
 
@@ -486,14 +486,14 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.IndentProcessing
             }
         }
 
-        internal static readonly PropertyInfo<string> IndentNumberPrefixProperty = RegisterProperty<string>(p => IndentNumberPrefix);
+        internal static readonly PropertyInfo<string> IndentNumberPrefixProperty = RegisterProperty<string>(p => p.IndentNumberPrefix);
         public string IndentNumberPrefix
         {
             get { return GetProperty(IndentNumberPrefixProperty); }
             set { SetProperty(IndentNumberPrefixProperty, value); }
         }
 
-        internal static readonly PropertyInfo<string> IndentNumberSuffixProperty = RegisterProperty<string>(p => IndentNumberSuffix);
+        internal static readonly PropertyInfo<string> IndentNumberSuffixProperty = RegisterProperty<string>(p => p.IndentNumberSuffix);
         public string IndentNumberSuffix
         {
             get { return GetProperty(IndentNumberSuffixProperty); }

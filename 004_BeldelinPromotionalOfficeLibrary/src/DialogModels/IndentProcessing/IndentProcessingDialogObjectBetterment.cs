@@ -14,7 +14,7 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.IndentProcessing
 	public class IndentProcessingDialogObjectBetterment : BusinessBase<IndentProcessingDialogObjectBetterment>
 	{
         #region Properties
-		private static readonly PropertyInfo<long> IndentProcessingDialogObjectPositionIdProperty = RegisterProperty<long>(p => IndentProcessingDialogObjectPositionId);
+		private static readonly PropertyInfo<long> IndentProcessingDialogObjectPositionIdProperty = RegisterProperty<long>(p => p.IndentProcessingDialogObjectPositionId);
 
         /// <summary>
         /// Read-only here. The value is only written through LoadProperty in CreateUniqueId, so
@@ -31,14 +31,14 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.IndentProcessing
         /// Internal rather than private so code elsewhere in this assembly can reach the property
         /// by its PropertyInfo. Null means no Guid is set.
         /// </summary>
-        internal static readonly PropertyInfo<Nullable<Guid>> IndentManagerBettermentDataIdProperty = RegisterProperty<Nullable<Guid>>(p => IndentManagerBettermentDataId);
+        internal static readonly PropertyInfo<Nullable<Guid>> IndentManagerBettermentDataIdProperty = RegisterProperty<Nullable<Guid>>(p => p.IndentManagerBettermentDataId);
 
         public Nullable<System.Guid> IndentManagerBettermentDataId
         {
             get { return GetProperty(IndentManagerBettermentDataIdProperty); }
             set { SetProperty(IndentManagerBettermentDataIdProperty, value); }
         }
-        private static readonly PropertyInfo<Quantity> QuantityProperty = RegisterProperty<Quantity>(p => Quantity);
+        private static readonly PropertyInfo<Quantity> QuantityProperty = RegisterProperty<Quantity>(p => p.Quantity);
 
         public Quantity Quantity
         {
@@ -46,7 +46,7 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.IndentProcessing
             set { SetProperty(QuantityProperty, value); }
         }
 
-        private static readonly PropertyInfo<long> LinkArticleColorSizeIdProperty = RegisterProperty<long>(p => LinkArticleColorSizeId);
+        private static readonly PropertyInfo<long> LinkArticleColorSizeIdProperty = RegisterProperty<long>(p => p.LinkArticleColorSizeId);
 
         public long LinkArticleColorSizeId
         {
@@ -54,7 +54,7 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.IndentProcessing
             set { SetProperty(LinkArticleColorSizeIdProperty, value); }
         }
 
-        private static readonly PropertyInfo<long> HandleLacsProperty = RegisterProperty<long>(p => HandleLacs);
+        private static readonly PropertyInfo<long> HandleLacsProperty = RegisterProperty<long>(p => p.HandleLacs);
 
         public long HandleLacs
         {
@@ -62,14 +62,14 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.IndentProcessing
             set { SetProperty(HandleLacsProperty, value); }
         }
 
-        private static readonly PropertyInfo<long> IndentBettermentIdProperty = RegisterProperty<long>(p => IndentBettermentId);
+        private static readonly PropertyInfo<long> IndentBettermentIdProperty = RegisterProperty<long>(p => p.IndentBettermentId);
 
         public long IndentBettermentId
         {
             get { return GetProperty(IndentBettermentIdProperty); }
             set { SetProperty(IndentBettermentIdProperty, value); }
         }
-        private static readonly PropertyInfo<string> ArticleNameProperty = RegisterProperty<string>(p => ArticleName);
+        private static readonly PropertyInfo<string> ArticleNameProperty = RegisterProperty<string>(p => p.ArticleName);
 
         public string ArticleName
         {
@@ -77,7 +77,7 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.IndentProcessing
             set { SetProperty(ArticleNameProperty, value); }
         }
 
-		private static readonly PropertyInfo<string> SupplierArticleNameProperty = RegisterProperty<string>(p => SupplierArticleName);
+		private static readonly PropertyInfo<string> SupplierArticleNameProperty = RegisterProperty<string>(p => p.SupplierArticleName);
 
         public string SupplierArticleName
         {
@@ -85,7 +85,7 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.IndentProcessing
             set { SetProperty(SupplierArticleNameProperty, value); }
         }
 
-        private static readonly PropertyInfo<string> SupplierArticleDescriptionProperty = RegisterProperty<string>(p => SupplierArticleDescription);
+        private static readonly PropertyInfo<string> SupplierArticleDescriptionProperty = RegisterProperty<string>(p => p.SupplierArticleDescription);
 
         public string SupplierArticleDescription
         {
@@ -93,7 +93,7 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.IndentProcessing
             set { SetProperty(SupplierArticleDescriptionProperty, value); }
         }
 
-        private static readonly PropertyInfo<string> ArticleOrderNumberProperty = RegisterProperty<string>(p => ArticleOrderNumber);
+        private static readonly PropertyInfo<string> ArticleOrderNumberProperty = RegisterProperty<string>(p => p.ArticleOrderNumber);
 
         public string ArticleOrderNumber
         {
@@ -101,7 +101,7 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.IndentProcessing
             set { SetProperty(ArticleOrderNumberProperty, value); }
         }
 
-        private static readonly PropertyInfo<long> ColorIdProperty = RegisterProperty<long>(p => ColorId);
+        private static readonly PropertyInfo<long> ColorIdProperty = RegisterProperty<long>(p => p.ColorId);
 
         public long ColorId
         {
@@ -109,7 +109,7 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.IndentProcessing
             set { SetProperty(ColorIdProperty, value); }
         }
 
-        private static readonly PropertyInfo<string> SupplierColorNameProperty = RegisterProperty<string>(p => SupplierColorName);
+        private static readonly PropertyInfo<string> SupplierColorNameProperty = RegisterProperty<string>(p => p.SupplierColorName);
 
         public string SupplierColorName
         {
@@ -117,7 +117,7 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.IndentProcessing
             set { SetProperty(SupplierColorNameProperty, value); }
         }
 
-        private static readonly PropertyInfo<long> SizeIdProperty = RegisterProperty<long>(p => SizeId);
+        private static readonly PropertyInfo<long> SizeIdProperty = RegisterProperty<long>(p => p.SizeId);
 
         public long SizeId
         {
@@ -125,7 +125,7 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.IndentProcessing
             set { SetProperty(SizeIdProperty, value); }
         }
 
-        private static readonly PropertyInfo<string> SupplierSizeNameProperty = RegisterProperty<string>(p => SupplierSizeName);
+        private static readonly PropertyInfo<string> SupplierSizeNameProperty = RegisterProperty<string>(p => p.SupplierSizeName);
 
         public string SupplierSizeName
         {
@@ -133,7 +133,7 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.IndentProcessing
             set { SetProperty(SupplierSizeNameProperty, value); }
         }
 
-        private static readonly PropertyInfo<decimal> BuyingPriceTotalProperty = RegisterProperty<decimal>(p => BuyingPriceTotal);
+        private static readonly PropertyInfo<decimal> BuyingPriceTotalProperty = RegisterProperty<decimal>(p => p.BuyingPriceTotal);
 
         public decimal BuyingPriceTotal
         {
@@ -151,7 +151,7 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.IndentProcessing
         /// Base quantity the BuyingPriceTotal refers to. The two are set independently, so a caller
         /// changing one has to keep the other consistent.
         /// </summary>
-        private static readonly PropertyInfo<Quantity> BuyingPriceBaseQuantityProperty = RegisterProperty<Quantity>(p => BuyingPriceBaseQuantity);
+        private static readonly PropertyInfo<Quantity> BuyingPriceBaseQuantityProperty = RegisterProperty<Quantity>(p => p.BuyingPriceBaseQuantity);
         public Quantity BuyingPriceBaseQuantity
         {
             get { return GetProperty(BuyingPriceBaseQuantityProperty); }
@@ -161,7 +161,7 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.IndentProcessing
         /// Ratio between the unit of this line and the unit of its position. It is stored as given
         /// and not checked here.
         /// </summary>
-        private static readonly PropertyInfo<UnitRatio> RatioToPositionProperty = RegisterProperty<UnitRatio>(p => RatioToPosition);
+        private static readonly PropertyInfo<UnitRatio> RatioToPositionProperty = RegisterProperty<UnitRatio>(p => p.RatioToPosition);
         public UnitRatio RatioToPosition
         {
             get { return GetProperty(RatioToPositionProperty); }
@@ -171,7 +171,7 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.IndentProcessing
         /// The earliest and latest delivery dates are separate DateTime values with no ordering
         /// rule enforced in this class. An unset date stays at DateTime.MinValue.
         /// </summary>
-        private static readonly PropertyInfo<DateTime> LatestDeliveryDateProperty = RegisterProperty<DateTime>(p => LatestDeliveryDate);
+        private static readonly PropertyInfo<DateTime> LatestDeliveryDateProperty = RegisterProperty<DateTime>(p => p.LatestDeliveryDate);
 
         public DateTime LatestDeliveryDate
         {
@@ -179,7 +179,7 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.IndentProcessing
             set { SetProperty(LatestDeliveryDateProperty, value); }
         }
 
-        private static readonly PropertyInfo<DateTime> EarlyDeliveryDateProperty = RegisterProperty<DateTime>(p => EarlyDeliveryDate);
+        private static readonly PropertyInfo<DateTime> EarlyDeliveryDateProperty = RegisterProperty<DateTime>(p => p.EarlyDeliveryDate);
 
         public DateTime EarlyDeliveryDate
         {
@@ -187,7 +187,7 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.IndentProcessing
             set { SetProperty(EarlyDeliveryDateProperty, value); }
         }
 
-        private static readonly PropertyInfo<string> SupplierTextProperty = RegisterProperty<string>(p => SupplierText);
+        private static readonly PropertyInfo<string> SupplierTextProperty = RegisterProperty<string>(p => p.SupplierText);
 
         public string SupplierText
         {
@@ -196,7 +196,7 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.IndentProcessing
         }
 
 
-        private static readonly PropertyInfo<long> ArticleIdProperty = RegisterProperty<long>(p => ArticleId);
+        private static readonly PropertyInfo<long> ArticleIdProperty = RegisterProperty<long>(p => p.ArticleId);
 
         public long ArticleId
         {
@@ -204,7 +204,7 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.IndentProcessing
             set { SetProperty(ArticleIdProperty, value); }
         }
 
-        private static readonly PropertyInfo<long> IndentIdProperty = RegisterProperty<long>(p => IndentId);
+        private static readonly PropertyInfo<long> IndentIdProperty = RegisterProperty<long>(p => p.IndentId);
 
         public long IndentId
         {
@@ -212,7 +212,7 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.IndentProcessing
             set { SetProperty(IndentIdProperty, value); }
         }
 
-        private static readonly PropertyInfo<long> ReservationIdProperty = RegisterProperty<long>(p => ReservationId);
+        private static readonly PropertyInfo<long> ReservationIdProperty = RegisterProperty<long>(p => p.ReservationId);
 
         public long ReservationId
         {
@@ -223,14 +223,14 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.IndentProcessing
         /// <summary>
         /// Plain flag kept with the other values. Nothing in this class sets it automatically.
         /// </summary>
-        private static readonly PropertyInfo<bool> ExistsProperty = RegisterProperty<bool>(p => Exists);
+        private static readonly PropertyInfo<bool> ExistsProperty = RegisterProperty<bool>(p => p.Exists);
 
         public bool Exists
         {
             get { return GetProperty(ExistsProperty); }
             set { SetProperty(ExistsProperty, value); }
         }
-        private static readonly PropertyInfo<string> MyArticleNumberProperty = RegisterProperty<string>(p => MyArticleNumber);
+        private static readonly PropertyInfo<string> MyArticleNumberProperty = RegisterProperty<string>(p => p.MyArticleNumber);
 
         public string MyArticleNumber
         {
@@ -239,7 +239,7 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.IndentProcessing
         }
 
 
-        private static readonly PropertyInfo<long> BettermentDetailsIdProperty = RegisterProperty<long>(p => BettermentDetailsId);
+        private static readonly PropertyInfo<long> BettermentDetailsIdProperty = RegisterProperty<long>(p => p.BettermentDetailsId);
 
         public long BettermentDetailsId
         {
@@ -247,7 +247,7 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.IndentProcessing
             set { SetProperty(BettermentDetailsIdProperty, value); }
         }
 
-        private static readonly PropertyInfo<long> BettermentPositionIdProperty = RegisterProperty<long>(p => BettermentPositionId);
+        private static readonly PropertyInfo<long> BettermentPositionIdProperty = RegisterProperty<long>(p => p.BettermentPositionId);
 
         public long BettermentPositionId
         {
@@ -255,7 +255,7 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.IndentProcessing
             set { SetProperty(BettermentPositionIdProperty, value); }
         }
 
-        private static readonly PropertyInfo<string> SetupCostDescriptionProperty = RegisterProperty<string>(p => SetupCostDescription);
+        private static readonly PropertyInfo<string> SetupCostDescriptionProperty = RegisterProperty<string>(p => p.SetupCostDescription);
 
         public string SetupCostDescription
         {
@@ -267,7 +267,7 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.IndentProcessing
         /// Setup cost at purchase price. SetupCostVK holds the matching selling-price figure, and
         /// neither is derived from the other here.
         /// </summary>
-        private static readonly PropertyInfo<decimal> SetupCostEKProperty = RegisterProperty<decimal>(p => SetupCostEK);
+        private static readonly PropertyInfo<decimal> SetupCostEKProperty = RegisterProperty<decimal>(p => p.SetupCostEK);
 
         public decimal SetupCostEK
         {
@@ -275,14 +275,14 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.IndentProcessing
             set { SetProperty(SetupCostEKProperty, value); }
         }
 
-        private static readonly PropertyInfo<decimal> SetupCostVKProperty = RegisterProperty<decimal>(p => SetupCostVK);
+        private static readonly PropertyInfo<decimal> SetupCostVKProperty = RegisterProperty<decimal>(p => p.SetupCostVK);
 
         public decimal SetupCostVK
         {
             get { return GetProperty(SetupCostVKProperty); }
             set { SetProperty(SetupCostVKProperty, value); }
         }
-        private static readonly PropertyInfo<string> SupplierNameProperty = RegisterProperty<string>(p => SupplierName);
+        private static readonly PropertyInfo<string> SupplierNameProperty = RegisterProperty<string>(p => p.SupplierName);
 
         public string SupplierName
         {

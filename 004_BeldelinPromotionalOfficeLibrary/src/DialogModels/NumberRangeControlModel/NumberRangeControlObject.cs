@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using Csla;
+using Csla.Core;
 using Beldelin.PromotionalOffice.Library.Models.AdminstrationManagement;
 
 namespace Beldelin.PromotionalOffice.Library.DialogModels.NumberRangeControlModel

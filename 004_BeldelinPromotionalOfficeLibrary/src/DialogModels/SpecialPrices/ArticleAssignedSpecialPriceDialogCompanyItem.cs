@@ -14,13 +14,13 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.SpecialPrices
     public class ArticleAssignedSpecialPriceDialogCompanyItem : DisposableBusinessBase<ArticleAssignedSpecialPriceDialogCompanyItem>
     {
         private static readonly PropertyInfo<ArticleAssignedSpecialPriceDialogPriceList> PricesProperty =
-            RegisterProperty<ArticleAssignedSpecialPriceDialogPriceList>(p => Prices, RelationshipTypes.Child);
+            RegisterProperty<ArticleAssignedSpecialPriceDialogPriceList>(p => p.Prices, RelationshipTypes.Child);
 
         private static readonly PropertyInfo<long> CustomerIdProperty =
-            RegisterProperty<long>(p => CustomerId);
+            RegisterProperty<long>(p => p.CustomerId);
 
         private static readonly PropertyInfo<string> CustomerNameProperty =
-            RegisterProperty<string>(p => CustomerName);
+            RegisterProperty<string>(p => p.CustomerName);
 
         /// <summary>
         /// The child list is created on first read, so Prices is never null, even for an item made

@@ -15,10 +15,10 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.SpecialPrices
     public class ArticleAssignedSpecialPriceDialogObject : DisposableBusinessBase<ArticleAssignedSpecialPriceDialogObject>
     {
         private static readonly PropertyInfo<ArticleAssignedSpecialPriceDialogColorSizeList> ColorSizeListProperty =
-            RegisterProperty<ArticleAssignedSpecialPriceDialogColorSizeList>(p => ColorSizeList, RelationshipTypes.Child);
+            RegisterProperty<ArticleAssignedSpecialPriceDialogColorSizeList>(p => p.ColorSizeList, RelationshipTypes.Child);
 
         private static readonly PropertyInfo<SpecialPriceList> SpecialPricesProperty =
-            RegisterProperty<SpecialPriceList>(p => SpecialPrices, RelationshipTypes.Child);
+            RegisterProperty<SpecialPriceList>(p => p.SpecialPrices, RelationshipTypes.Child);
 
         internal Dictionary<long, CustomerItem> CustomerNameList { get; private set; }
         internal Dictionary<long, string> PriceGroupNameList { get; private set; }

@@ -3,7 +3,6 @@ using Csla.Core;
 using Csla;
 using Csla.Rules;
 using Csla.Rules.CommonRules;
-using Csla.Validation;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Library.Extensions;
 using Beldelin.PromotionalOffice.Library.DialogModels;

@@ -16,22 +16,22 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.SpecialPrices
     public class ArticleAssignedSpecialPriceDialogPriceItem : DisposableBusinessBase<ArticleAssignedSpecialPriceDialogPriceItem>
     {
         internal static readonly PropertyInfo<long> SpecialPriceIdProperty =
-            RegisterProperty<long>(p => SpecialPriceId);
+            RegisterProperty<long>(p => p.SpecialPriceId);
 
         internal static readonly PropertyInfo<long> QuantityProperty =
-            RegisterProperty<long>(p => Quantity);
+            RegisterProperty<long>(p => p.Quantity);
 
         internal static readonly PropertyInfo<decimal> PriceProperty =
-            RegisterProperty<decimal>(p => Price);
+            RegisterProperty<decimal>(p => p.Price);
 
         internal static readonly PropertyInfo<bool> IsCompletePriceProperty =
-            RegisterProperty<bool>(p => IsCompletePrice);
+            RegisterProperty<bool>(p => p.IsCompletePrice);
 
         internal static readonly PropertyInfo<DateTime?> ValidFromProperty =
-            RegisterProperty<DateTime?>(p => ValidFrom);
+            RegisterProperty<DateTime?>(p => p.ValidFrom);
 
         internal static readonly PropertyInfo<DateTime?> ValidTillProperty =
-            RegisterProperty<DateTime?>(p => ValidTill);
+            RegisterProperty<DateTime?>(p => p.ValidTill);
 
         public long SpecialPriceId
         {

@@ -58,7 +58,7 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.StockManagment
                 // Created lazily so an object without a loaded address still returns a usable
                 // dispatch address.
                 if (!FieldManager.FieldExists(StockAddressProperty))
-                    LoadProperty(StockAddressProperty, Address.CreateNewObjectForOtherThings(AddressType.DispatchAddress));
+                    LoadProperty(StockAddressProperty, Address.CreateNewObjectForOtherThings(AddressType.DispatchAddress, true));
                 return GetProperty(StockAddressProperty);
             }
         }
@@ -126,7 +126,7 @@ EXEC [_Address_GetByOwner]
         {
             // A new location starts with a fresh dispatch address, so StockAddress never has to
             // create one lazily.
-            LoadProperty(StockAddressProperty, Address.CreateNewObject(AddressType.DispatchAddress));
+            LoadProperty(StockAddressProperty, Address.CreateNewObject(AddressType.DispatchAddress, true));
             base.DataPortal_Create();
         }
 

@@ -16,58 +16,58 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.StockOrderDialog
     {
         #region Properties
 
-        private static readonly PropertyInfo<Quantity> QuantityToOrderProperty = RegisterProperty<Quantity>(p => QuantityToOrder);
+        private static readonly PropertyInfo<Quantity> QuantityToOrderProperty = RegisterProperty<Quantity>(p => p.QuantityToOrder);
         public Quantity QuantityToOrder
         {
             get { return GetProperty(QuantityToOrderProperty); }
             set { SetProperty(QuantityToOrderProperty, value); }
         }
-        private static readonly PropertyInfo<int> ColorIdProperty = RegisterProperty<int>(p => ColorId);
+        private static readonly PropertyInfo<int> ColorIdProperty = RegisterProperty<int>(p => p.ColorId);
         public long ColorId
         {
             get { return GetProperty(ColorIdProperty); }
             set { SetProperty(ColorIdProperty, value); }
         }
-        private static readonly PropertyInfo<string> ColorNameProperty = RegisterProperty<string>(p => ColorName);
+        private static readonly PropertyInfo<string> ColorNameProperty = RegisterProperty<string>(p => p.ColorName);
         public string ColorName
         {
             get { return GetProperty(ColorNameProperty); }
             set { SetProperty(ColorNameProperty, value); }
         }
-        private static readonly PropertyInfo<int> LinkArticleColorSizeIdProperty = RegisterProperty<int>(p => LinkArticleColorSizeId);
+        private static readonly PropertyInfo<int> LinkArticleColorSizeIdProperty = RegisterProperty<int>(p => p.LinkArticleColorSizeId);
         public long LinkArticleColorSizeId
         {
             get { return GetProperty(LinkArticleColorSizeIdProperty); }
             set { SetProperty(LinkArticleColorSizeIdProperty, value); }
         }
-        private static readonly PropertyInfo<int> SizeIdProperty = RegisterProperty<int>(p => SizeId);
+        private static readonly PropertyInfo<int> SizeIdProperty = RegisterProperty<int>(p => p.SizeId);
         public long SizeId
         {
             get { return GetProperty(SizeIdProperty); }
             set { SetProperty(SizeIdProperty, value); }
         }
-        private static readonly PropertyInfo<string> SizeNameProperty = RegisterProperty<string>(p => SizeName);
+        private static readonly PropertyInfo<string> SizeNameProperty = RegisterProperty<string>(p => p.SizeName);
         public string SizeName
         {
             get { return GetProperty(SizeNameProperty); }
             set { SetProperty(SizeNameProperty, value); }
         }
 
-        private static readonly PropertyInfo<string> SupplierColorNameProperty = RegisterProperty<string>(p => SupplierColorName);
+        private static readonly PropertyInfo<string> SupplierColorNameProperty = RegisterProperty<string>(p => p.SupplierColorName);
         public string SupplierColorName
         {
             get { return GetProperty(SupplierColorNameProperty); }
             set { SetProperty(SupplierColorNameProperty, value); }
         }
 
-        private static readonly PropertyInfo<string> SupplierSizeNameProperty = RegisterProperty<string>(p => SupplierSizeName);
+        private static readonly PropertyInfo<string> SupplierSizeNameProperty = RegisterProperty<string>(p => p.SupplierSizeName);
         public string SupplierSizeName
         {
             get { return GetProperty(SupplierSizeNameProperty); }
             set { SetProperty(SupplierSizeNameProperty, value); }
         }
 
-        private static readonly PropertyInfo<RelayList> BuyingRelaysProperty = RegisterProperty<RelayList>(p => BuyingRelays);
+        private static readonly PropertyInfo<RelayList> BuyingRelaysProperty = RegisterProperty<RelayList>(p => p.BuyingRelays);
         public RelayList BuyingRelays
         {
             get
@@ -83,7 +83,7 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.StockOrderDialog
             }
         }
 
-        private static readonly PropertyInfo<decimal> BuyingPricePositionTotalProperty = RegisterProperty<decimal>(p => BuyingPricePositionTotal);
+        private static readonly PropertyInfo<decimal> BuyingPricePositionTotalProperty = RegisterProperty<decimal>(p => p.BuyingPricePositionTotal);
         /// <summary>
         /// The position total is set directly. No code here derives it from the unit price and
         /// quantity.
@@ -94,7 +94,7 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.StockOrderDialog
             set { SetProperty(BuyingPricePositionTotalProperty, value); }
         }
 
-        private static readonly PropertyInfo<DateTime> LatestDeliveryDateProperty = RegisterProperty<DateTime>(p => LatestDeliveryDate);
+        private static readonly PropertyInfo<DateTime> LatestDeliveryDateProperty = RegisterProperty<DateTime>(p => p.LatestDeliveryDate);
         /// <summary>
         /// Non-nullable. Until it is set, it holds DateTime's default value rather than "no date".
         /// </summary>
@@ -105,7 +105,7 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.StockOrderDialog
         }
 
 
-        private static readonly PropertyInfo<decimal?> BuyingPricePerUnitProperty = RegisterProperty<decimal?>(p => BuyingPricePerUnit);
+        private static readonly PropertyInfo<decimal?> BuyingPricePerUnitProperty = RegisterProperty<decimal?>(p => p.BuyingPricePerUnit);
         /// <summary>
         /// Nullable, so "no unit price entered" stays different from a price of zero.
         /// </summary>
@@ -116,7 +116,7 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.StockOrderDialog
         }
 
 
-        private static readonly PropertyInfo<string> AdditionalEkProperty = RegisterProperty<string>(p => AdditionalEk);
+        private static readonly PropertyInfo<string> AdditionalEkProperty = RegisterProperty<string>(p => p.AdditionalEk);
         public string AdditionalEk
         {
             get { return GetProperty(AdditionalEkProperty); }

@@ -7,7 +7,6 @@ using Devart.Data.SqlServer;
 using Beldelin.PromotionalOffice.DataLayer;
 using Csla.Core;
 using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
-using ApplicationService = Beldelin.PromotionalOffice.Common.Contracts.ApplicationService;
 
 
 namespace Beldelin.PromotionalOffice.Library.Models.AdminstrationManagement

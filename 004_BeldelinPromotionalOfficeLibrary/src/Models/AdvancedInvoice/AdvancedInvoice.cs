@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using Csla;
+using Csla.Core;
 using Csla.Rules;
 using Csla.Serialization;
 using Beldelin.PromotionalOffice.Common;

@@ -1,5 +1,6 @@
 using System;
 using Csla;
+using Csla.Data;
 using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Library.Models.Base;
 using System.IO;

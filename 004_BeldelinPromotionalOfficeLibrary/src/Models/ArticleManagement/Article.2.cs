@@ -1,4 +1,5 @@
 using Csla;
+using Csla.Data;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using Csla;
+using Csla.Data;
 using Csla.Core;
 using Csla.Rules;
 using Devart.Data.SqlServer;
@@ -139,10 +140,10 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
                     return;
 
                 //Check if we would want to check for duplicate. Where the only allow would be when POSettings = true
-                var settings = POSettings.GetSettingObject(ignoreException: false);
+                var settings = POSettings.GetSettingObject(false);
                 // Any true value for this setting skips the database lookup entirely, so
                 // duplicates are accepted without a round trip.
-                if (settings.GetSettingBool(section: "DefaultValues", key: "AllowDuplicateArticle"))
+                if (settings.GetSettingBool("DefaultValues", "AllowDuplicateArticle"))
                     return;
 
                 //Now we need to check if the set MyArticleNumber exists in the system

@@ -3,7 +3,6 @@ using Csla;
 using Csla.Data;
 using Beldelin.PromotionalOffice.DataLayer;
 using Devart.Data.SqlServer;
-using ApplicationService = Beldelin.PromotionalOffice.Common.Contracts.ApplicationService;
 
 
 namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement

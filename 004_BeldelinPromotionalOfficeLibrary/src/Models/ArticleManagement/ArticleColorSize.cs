@@ -5,6 +5,7 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Text;
 using Csla;
+using Csla.Core;
 using Csla.Data;
 using Csla.Rules;
 using Csla.Rules.CommonRules;

@@ -1,4 +1,5 @@
 using Csla;
+using Csla.Data;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Library;

@@ -234,7 +234,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
                         if (webshop != tocheck
                             && webshop.WebshopId == tocheck.WebshopId)
                         {
-                            var translator = context.GetService<ITranslatorModule>();
+                            var translator = DefaultBusinessRulesContext.Current.GetService<ITranslatorModule>();
                             var exceptionMessage = translator.GetLanguageString("DuplicateWebshop");
                             context.AddErrorResult(PrimaryProperty, exceptionMessage);
                         }
@@ -272,7 +272,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
                             var articleText = articleParent.ArticleTexts.SingleOrDefault(c => c.LanguageId == webshopHead.ExportLanguageId && c.ArticleLanguageTypeId == ArticleTextType.WebshopDescription);
                             if (articleText == null || articleText.Value == string.Empty)
                             {
-                                var translator = context.GetService<ITranslatorModule>();
+                                var translator = DefaultBusinessRulesContext.Current.GetService<ITranslatorModule>();
                                 var exceptionMessge = translator.GetLanguageStringFormat("CannotExportArticleLanguage_0_Missing", webshopHead.ExportLanguageId);
                                 context.AddErrorResult(PrimaryProperty, exceptionMessge);
                             }

@@ -3,7 +3,6 @@ using System.ComponentModel.DataAnnotations;
 using System.Data;
 using System.Text;
 using Csla;
-using Csla.Silverlight;
 using Beldelin.PromotionalOffice.DataLayer;
 using Csla.Data;
 using Beldelin.PromotionalOffice.Library.Helpers;

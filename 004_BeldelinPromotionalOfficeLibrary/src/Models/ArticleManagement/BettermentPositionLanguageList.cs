@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel.DataAnnotations;
 using Csla;
-using Csla.Silverlight;
 using Beldelin.PromotionalOffice.DataLayer;
 using Csla.Data;
 using Beldelin.PromotionalOffice.Common;

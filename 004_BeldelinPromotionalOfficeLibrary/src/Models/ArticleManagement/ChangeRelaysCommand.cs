@@ -2,7 +2,7 @@ using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Library.Models.Base;
 using System;
 using Csla;
-using SQLRelay = Beldelin.PromotionalOffice.Library.Models.ArticleManagement.Queries.SQLRelay;
+using SQLRelay = Beldelin.PromotionalOffice.Library.Models.ArticleManagement.SQLRelay;
 using TableEnums = Beldelin.PromotionalOffice.Library.TableEnums;
 using SQLParams = Beldelin.PromotionalOffice.Library.Helpers.SQLParams;
 

@@ -5,6 +5,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
 	using System.ComponentModel.DataAnnotations;
 
 	using Csla;
+	using Csla.Data;
 	using Csla.Core;
 	using Csla.Rules;
 

@@ -66,9 +66,9 @@ FROM
             AND
                 cl.Language = @Language";
 
-                    // Unknown means no filter: every colour is returned. Otherwise the reference
+                    // None means no filter: every colour is returned. Otherwise the reference
                     // type's colours plus those with type id 1 are included.
-                    if (criteria.PrimaryReference != PrimaryReferenceType.Unknown)
+                    if (criteria.PrimaryReference != PrimaryReferenceType.None)
                     {
                         cmd.CommandText = String.Format("{0} WHERE (c.PrimaryReferenceTypeId= @PrimaryReferenceType OR c.PrimaryReferenceTypeId = 1)  ", cmd.CommandText);
                         cmd.Parameters.Add("@PrimaryReferenceType", SqlType.Int).Value = criteria.PrimaryReference;
@@ -97,7 +97,7 @@ FROM
         /// </summary>
         public static Colors GetList(Language language)
         {
-            return DataPortal.Fetch<Colors>(new GetColorsCriteria(PrimaryReferenceType.Unknown, language));
+            return DataPortal.Fetch<Colors>(new GetColorsCriteria(PrimaryReferenceType.None, language));
         }
 
         public static Colors GetList(PrimaryReferenceType primaryReference, Language language)

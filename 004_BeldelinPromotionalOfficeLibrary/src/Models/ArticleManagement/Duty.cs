@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using Csla;
+using Csla.Core;
 using Csla.Data;
 using Csla.Rules;
 using Csla.Rules.CommonRules;

@@ -38,7 +38,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
             {
                 using (var cmd = ctx.CreateCommand())
                 {
-                    Queries.SQLLinkArticleSubArticle.GetSubArticleByArticleId.PrepareSqlCommand(cmd);
+                    SQLLinkArticleSubArticle.GetSubArticleByArticleId.PrepareSqlCommand(cmd);
                     cmd.Parameters.AddWithValue(Helpers.SQLParams.CreateParamString(TableEnums.CSLA_Article_GetSubArticleByArticleIdParameter.LinkArticleColorSizeId), linkArticleColorSizeId);
                     // The procedure takes the language as its two-letter ISO code, for example
                     // "de", not as the Language value itself.

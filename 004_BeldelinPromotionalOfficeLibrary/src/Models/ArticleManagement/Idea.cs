@@ -5,6 +5,7 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
 using Csla;
+using Csla.Core;
 using Csla.Data;
 using Csla.Reflection;
 using Csla.Rules;

@@ -1,9 +1,9 @@
 using Csla;
+using Csla.Core;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Data;
-using Csla.DataPortalClient;
 using Csla.Data;
 using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Library.Helpers;

@@ -7,6 +7,7 @@ using Beldelin.PromotionalOffice.Library.Models.Criterias;
 using Beldelin.PromotionalOffice.Library.Helpers;
 using data = Beldelin.PromotionalOffice.DataLayer;
 using Csla;
+using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Library.TableEnums;
 using Devart.Data.SqlServer;
 

@@ -1,4 +1,5 @@
 using Csla;
+using Csla.Core;
 using Csla.Data;
 using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Library.Models.Base;

@@ -165,7 +165,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
         {
           SQLRelay.GetByOwner.PrepareSqlCommand(cm);
           cm.Parameters.Add("@OwnerId", SqlType.BigInt).Value = linkArticleColorSizeId;
-          cm.Parameters.Add("@PrimaryReferenceTypeId", SqlType.Int).Value = (int)ReferenceTypes.ArticleColorSize;
+          cm.Parameters.Add("@PrimaryReferenceTypeId", SqlType.Int).Value = (int)PrimaryReferenceType.LinkArticleColorSize;
           using (var dr = new SafeDataReader(cm.ExecuteReader()))
           {
             Fetch(dr);

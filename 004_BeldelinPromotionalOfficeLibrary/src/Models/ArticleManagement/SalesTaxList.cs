@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 
 using Csla;
+using Csla.Core;
+using Beldelin.PromotionalOffice.DataLayer;
 using Csla.Data;
 
 namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement

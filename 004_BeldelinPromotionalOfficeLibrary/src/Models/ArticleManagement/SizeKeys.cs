@@ -1,5 +1,6 @@
 using System;
 using Csla;
+using Beldelin.PromotionalOffice.DataLayer;
 using Devart.Data.SqlServer;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Library.Interfaces;

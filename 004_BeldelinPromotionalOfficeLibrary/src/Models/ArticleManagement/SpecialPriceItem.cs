@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Csla;
+using Beldelin.PromotionalOffice.DataLayer;
 using Csla.Data;
 using Beldelin.PromotionalOffice.Common;
 
@@ -140,7 +141,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
 			}
 		}
 
-		private void Child_Insert(Beldelin.PromotionalOffice.DataLayer.ConnectionManager<Devart.Data.SqlServer.SqlConnection> manager, SpecialPriceList parent)
+		private void Child_Insert(Csla.Data.ConnectionManager<Devart.Data.SqlServer.SqlConnection> manager, SpecialPriceList parent)
 		{
 			using (BypassPropertyChecks)
 			{
@@ -211,7 +212,7 @@ WHERE
 			}
 		}
 
-		private void Child_Update(Beldelin.PromotionalOffice.DataLayer.ConnectionManager<Devart.Data.SqlServer.SqlConnection> manager, SpecialPriceList parent)
+		private void Child_Update(Csla.Data.ConnectionManager<Devart.Data.SqlServer.SqlConnection> manager, SpecialPriceList parent)
 		{
 			using (BypassPropertyChecks)
 			{
@@ -263,7 +264,7 @@ WHERE
 			}
 		}
 
-		private void Child_DeleteSelf(Beldelin.PromotionalOffice.DataLayer.ConnectionManager<Devart.Data.SqlServer.SqlConnection> manager, SpecialPriceList parent)
+		private void Child_DeleteSelf(Csla.Data.ConnectionManager<Devart.Data.SqlServer.SqlConnection> manager, SpecialPriceList parent)
 		{
 			using (BypassPropertyChecks)
 			{

@@ -55,7 +55,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
             {
                 using (var cmd = ctx.CreateCommand())
                 {
-                    Queries.SQLRelay.CalculatePrice.PrepareSqlCommand(cmd);
+                    SQLRelay.CalculatePrice.PrepareSqlCommand(cmd);
                     cmd.Parameters.Add("LinkArticleColorSizeId", SqlType.BigInt).Value = this.linkArticleColorSizeId;
                     // The cast to long drops any fractional part of the amount, for example 2.9
                     // becomes 2.

@@ -3,7 +3,6 @@ using Csla;
 using Csla.Rules;
 using Csla.Rules.CommonRules;
 using Csla.Data;
-using Newtonsoft.Json;
 using Beldelin.PromotionalOffice.Library.Models.ArticleManagement;
 using Beldelin.PromotionalOffice.Library.Interfaces;
 using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;

@@ -252,7 +252,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.Base
     /// </summary>
     public void SetQuantity(Quantity positionQuantity)
     {
-      Quantity newQuantity = AddCombinationDialogModel.ChildElement.CalculateRoundetQuantity(positionQuantity,
+      Quantity newQuantity = DialogModels.AddCombinationDialogModel.ChildElement.CalculateRoundetQuantity(positionQuantity,
                                                                    RatioToPosition.Denominator,
                                                                    RatioToPosition.Numerator,
                                                                    BelongsToResultRoundDigits,
@@ -610,7 +610,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.Base
 
       // Special prices win over margin rules and list prices, but only when the company holds the
       // right and the date-dependent list has entries.
-      if (PromotionalOfficePrincipal.User.CompanyRights.CanUse(CompanyRight.SpecialRelaysArticle)
+      if (PromotionalOfficePrincipalBase.User.CompanyRights.CanUse(CompanyRight.SpecialPrice)
           && specialPriceListArticle.HasSpeacialPrices == true)
       {
         if (log.IsDebugEnabled)

@@ -108,7 +108,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.Base
 
 		#region Enumerator
 
-		public IEnumerator GetEnumerator()
+		public new IEnumerator<C> GetEnumerator()
 		{
 			return new POSortetEnumerator(this);
 		}
@@ -117,7 +117,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.Base
 		/// Walks sort numbers upward from 1 and ends at the first number with no matching line.
 		/// Each step is a linear search, so a full pass costs Count squared lookups.
 		/// </summary>
-		public class POSortetEnumerator : IEnumerator
+		public class POSortetEnumerator : IEnumerator<C>
 		{
 			private readonly POBettermentListBase<T, C> list;
 			int currentSortNumber;
@@ -152,7 +152,11 @@ namespace Beldelin.PromotionalOffice.Library.Models.Base
 				this.currentSortNumber = 0;
 			}
 
-			public object Current
+			object IEnumerator.Current => Current;
+
+			public void Dispose() { }
+
+			public C Current
 			{
 				get {
 					try

@@ -278,7 +278,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.Base
             {
                 if (HaveSubArticle)
                 {
-                    return PrimaryReferenceType.SubArticle;
+                    return PrimaryReferenceType.ComposedArticle;
                 }
 
                 if (IsExpense)
@@ -666,7 +666,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.Base
 
             // Special prices take precedence over margin rules and list prices, and only with the
             // company right; they also turn off the article discount.
-            if (PromotionalOfficePrincipalBase.User.CompanyRights.CanUse(CompanyRight.Has_SpecialPrice) && speacialPrices.HasSpeacialPrices)
+            if (PromotionalOfficePrincipalBase.User.CompanyRights.CanUse(CompanyRight.SpecialPrice) && speacialPrices.HasSpeacialPrices)
             {
                 SellingPriceList = speacialPrices.GetPrice(sbqf, InsertDateForPriceCalculation);
                 DiscountArticle = false;

@@ -1603,7 +1603,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.Base
             var specialPriceList = SpecialPriceListArticle.GetDateDependentList(InsertDateForPriceCalculation);
             // Special prices are used only with the company right and when the date-dependent list
             // actually contains prices.
-            if (PromotionalOfficePrincipalBase.User.CompanyRights.CanUse(CompanyRight.UseSpecialPrices) && specialPriceList.HasSpeacialPrices)
+            if (PromotionalOfficePrincipalBase.User.CompanyRights.CanUse(CompanyRight.SpecialPrice) && specialPriceList.HasSpeacialPrices)
             {
                 foreach (var specialPriceItem in specialPriceList)
                 {

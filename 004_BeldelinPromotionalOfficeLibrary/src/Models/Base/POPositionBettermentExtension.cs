@@ -43,9 +43,9 @@ namespace Beldelin.PromotionalOffice.Library.Models.Base
         {
             string res;
             var size = t.SizeId;
-            // Finishing positions always use the POPositionBetterment reference type for the
+            // Finishing positions always use the Betterment reference type for the
             // lookup, not an article type.
-            res = SizeHelper.GetSizeName(size, Language.DefaultLanguage, PromotionalOffice.Common.PrimaryReferenceType.POPositionBetterment); ;
+            res = SizeHelper.GetSizeName(size, Language.DefaultLanguage, PromotionalOffice.Common.PrimaryReferenceType.Betterment); ;
             return res;
         }
 
@@ -55,7 +55,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.Base
             var color = t.ColorId;
             // Same reference type as the size lookup, so the colour ids of finishing positions
             // resolve against their own list.
-            res = ColorHelper.GetColorName(color, Language.DefaultLanguage, PromotionalOffice.Common.PrimaryReferenceType.POPositionBetterment); ;
+            res = ColorHelper.GetColorName(color, Language.DefaultLanguage, PromotionalOffice.Common.PrimaryReferenceType.Betterment); ;
             return res;
         }
     }

@@ -136,7 +136,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.Base
         /// <summary>
         /// Walks items by SortNumber, not by storage index, so callers see the user's order.
         /// </summary>
-        public IEnumerator GetEnumerator()
+        public new IEnumerator<C> GetEnumerator()
         {
             return new POSortetEnumerator(this);
         }
@@ -181,7 +181,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.Base
             return highestSortNumber;
         }
 
-        public class POSortetEnumerator : IEnumerator
+        public class POSortetEnumerator : IEnumerator<C>
         {
             private readonly POPositionListBase<T, C> list;
             private int currentSortNumber;
@@ -214,7 +214,11 @@ namespace Beldelin.PromotionalOffice.Library.Models.Base
                 currentSortNumber = 0;
             }
 
-            public object Current
+            object IEnumerator.Current => Current;
+
+            public void Dispose() { }
+
+            public C Current
             {
                 get
                 {

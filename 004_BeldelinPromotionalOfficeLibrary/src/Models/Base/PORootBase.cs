@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Security;
 using Csla;
 using Csla.Data;
-using Csla.Serialization.Mobile;
 using Devart.Data.SqlServer;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.DataLayer;

@@ -3,7 +3,6 @@ using Csla;
 using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 using Beldelin.PromotionalOffice.Library.Interfaces;
 using Beldelin.PromotionalOffice.Library.Models.PersonManagement;
-using PropertyInfo = Csla.PropertyInfo;
 
 namespace Beldelin.PromotionalOffice.Library.Models.Base
 {

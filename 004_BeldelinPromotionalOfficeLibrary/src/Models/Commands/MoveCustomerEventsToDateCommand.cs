@@ -4,6 +4,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.Commands {
     using System.Linq;
 
     using Csla;
+    using Csla.Data;
 
     using Microsoft.Practices.ObjectBuilder2;
 

@@ -49,7 +49,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.Commands
 
             // Resolved on the calling side before the data portal call, so an unknown source name
             // fails here.
-            var sourceId = ImportSources.GetList().GetImportSource(importSource).Id;
+            var sourceId = ImportSourceEdit.GetImportSource(importSource).Id;
 
             ImportSource = ImportInformation.Fetch(sourceId, externalId);
 		}

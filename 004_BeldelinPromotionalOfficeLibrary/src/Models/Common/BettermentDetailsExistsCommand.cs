@@ -5,6 +5,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.Common
     using System.Data;
 
     using Csla;
+    using Csla.Core;
     using Csla.Rules;
 
     using Beldelin.PromotionalOffice.Common;

@@ -166,7 +166,7 @@ VALUES
                             cmd.Parameters.Add("CreditNoteId", SqlType.BigInt).Value = DBNull.Value;
                             cmd.Parameters.Add("AdvancedInvoiceId", SqlType.BigInt).Value = DBNull.Value;
                             break;
-                        case PrimaryReferenceType.CreditNote:
+                        case PrimaryReferenceType.Gutschrift:
                             cmd.Parameters.Add("InvoiceId", SqlType.BigInt).Value = DBNull.Value;
                             cmd.Parameters.Add("CreditNoteId", SqlType.BigInt).Value = parent.OwnerId;
                             cmd.Parameters.Add("AdvancedInvoiceId", SqlType.BigInt).Value = DBNull.Value;

@@ -21,7 +21,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.Common
 		#region Business Methods
 		
 		private static readonly PropertyInfo<long> OrderDeliveryNoteAddressIdProperty =
-			RegisterProperty(new PropertyInfo<long>(p => p.OrderDeliveryNoteAddressId));
+			RegisterProperty<long>(p => p.OrderDeliveryNoteAddressId);
 		private long OrderDeliveryNoteAddressId
 		{
 			get { return GetProperty(OrderDeliveryNoteAddressIdProperty); }
@@ -30,7 +30,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.Common
 		
 		
 		private static readonly PropertyInfo<Address> DispatchAddressProperty =
-			RegisterProperty(new PropertyInfo<Address>(p => p.DispatchAddress));
+			RegisterProperty<Address>(p => p.DispatchAddress);
 		public Address DispatchAddress
 		{
 			get
@@ -48,7 +48,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.Common
 		}
 		
 		private static readonly PropertyInfo<Address> PostAddressProperty =
-			RegisterProperty(new PropertyInfo<Address>(p => p.PostAddress));
+			RegisterProperty<Address>(p => p.PostAddress);
 		public Address PostAddress
 		{
 			get

@@ -15,7 +15,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.DeliveryCorrection
     {
         #region Attributes
         private static readonly PropertyInfo<DeliveryCorrectionPackingPositionList> DeliveryCorrectionPackingPositionsProperty =
-            RegisterProperty<DeliveryCorrectionPackingPositionList>(p => DeliveryCorrectionPackingPositions, RelationshipTypes.Child);
+            RegisterProperty<DeliveryCorrectionPackingPositionList>(p => p.DeliveryCorrectionPackingPositions, RelationshipTypes.Child);
 
         public DeliveryCorrectionPackingPositionList DeliveryCorrectionPackingPositions
         {
@@ -30,7 +30,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.DeliveryCorrection
             }
         }
 
-        private static readonly PropertyInfo<long> IndentIdProperty = RegisterProperty<long>(p => IndentId);
+        private static readonly PropertyInfo<long> IndentIdProperty = RegisterProperty<long>(p => p.IndentId);
         public long IndentId
         {
             get { return GetProperty(IndentIdProperty); }

@@ -4,7 +4,6 @@ using Csla;
 using Beldelin.PromotionalOffice.Common;
 using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 using Csla.Rules.CommonRules;
-using Csla.DataPortalClient;
 using NHibernate;
 using Beldelin.PromotionalOffice.Library.DialogModels.ArticleCombination;
 

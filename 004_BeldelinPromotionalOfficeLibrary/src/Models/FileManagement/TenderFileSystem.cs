@@ -1,6 +1,7 @@
 using System;
 using Csla;
 using Beldelin.PromotionalOffice.Common;
+using Beldelin.PromotionalOffice.Library.Models.PersonManagement;
 using Beldelin.PromotionalOffice.Library.Models.TenderManagement;
 using Beldelin.PromotionalOffice.Module.Filesystem.ModelContracts;
 

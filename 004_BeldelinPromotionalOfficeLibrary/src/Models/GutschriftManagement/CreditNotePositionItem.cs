@@ -1,5 +1,6 @@
 using System;
 using Csla;
+using Csla.Data;
 using Csla.Core;
 using System.Collections.Generic;
 using System.Linq;

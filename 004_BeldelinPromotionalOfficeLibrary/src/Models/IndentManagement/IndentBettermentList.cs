@@ -153,7 +153,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.IndentManagement
             TenderPosition tenderPosition = null;
             // Each element is cast to TenderPosition; the first nested match wins, and null is
             // returned when none matches or the list is empty.
-            foreach (TenderPosition tenderPos in this)
+            foreach (TenderPosition tenderPos in (System.Collections.IEnumerable)this)
             {
                 tenderPosition = tenderPos.GetPositionByPosition(tenderPositionId);
                 if (tenderPosition != null)

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 
 using Csla;
-using Csla.Validation;
 using Csla.Data;
 using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Library.Helpers;

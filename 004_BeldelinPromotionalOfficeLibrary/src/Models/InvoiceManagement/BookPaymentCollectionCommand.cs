@@ -4,6 +4,7 @@ using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Library.Models.AdvancedInvoice;
 using Csla;
+using Csla.Data;
 using Csla.Core;
 
 namespace Beldelin.PromotionalOffice.Library.Models.InvoiceManagement

@@ -106,7 +106,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.InvoiceManagement
             // Items are taken as TenderPosition here; the first item whose lookup returns a
             // position ends the search, and null is returned when none matches or the list is
             // empty.
-            foreach (TenderPosition betterment in this)
+            foreach (TenderPosition betterment in (System.Collections.IEnumerable)this)
             {
                 position = betterment.GetPositionByPosition(tenderPositionId);
                 if (position != null)
@@ -125,7 +125,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.InvoiceManagement
             {
                 if (disposing)
                 {
-                    foreach (TenderPosition item in this)
+                    foreach (InvoiceBetterment item in this)
                     {
                         item.Dispose();
                     }

@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using Csla;
+using Csla.Core;
 using Csla.Rules;
 using Csla.Rules.CommonRules;
 using Beldelin.PromotionalOffice.Common;

@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using Csla.Data;
 using Devart.Data.SqlServer;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.DataLayer;

@@ -49,7 +49,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.Lists
             // returns normally.
             this.IsReadOnly = false;
             this.RaiseListChangedEvents = false;
-            using (Beldelin.PromotionalOffice.DataLayer.ConnectionManager<Devart.Data.SqlServer.SqlConnection> manager = Beldelin.PromotionalOffice.DataLayer.Database.GetConnectionManager())
+            using (Csla.Data.ConnectionManager<Devart.Data.SqlServer.SqlConnection> manager = Beldelin.PromotionalOffice.DataLayer.Database.GetConnectionManager())
             {
                 using (Devart.Data.SqlServer.SqlCommand cm = manager.CreateCommand())
                 {

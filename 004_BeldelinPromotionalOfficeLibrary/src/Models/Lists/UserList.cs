@@ -27,9 +27,9 @@ namespace Beldelin.PromotionalOffice.Library.Models.Lists
         /// <summary>Lädt die Benutzerliste (Kurz- oder Vollname)</summary>
         protected void DataPortal_Fetch(SingleCriteria<UserList, UserListMode> userListMode)
         {
-            using (Beldelin.PromotionalOffice.DataLayer.ConnectionManager<Devart.Data.SqlServer.SqlConnection> manager = Database.GetConnectionManager())
+            using (Csla.Data.ConnectionManager<Devart.Data.SqlServer.SqlConnection> manager = Database.GetConnectionManager())
             {
-                if (userListMode.Value == UserListMode.ShortName)
+                if (userListMode.Value == UserListMode.ShortNames)
                 {
                     FillShortNames(manager);
                 }
@@ -46,7 +46,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.Lists
         /// </summary>
         protected void DataPortal_Fetch(SingleCriteria<UserList, int> roleIdCriteria)
         {
-            using (Beldelin.PromotionalOffice.DataLayer.ConnectionManager<Devart.Data.SqlServer.SqlConnection> manager = Database.GetConnectionManager())
+            using (Csla.Data.ConnectionManager<Devart.Data.SqlServer.SqlConnection> manager = Database.GetConnectionManager())
             {
                 using (Devart.Data.SqlServer.SqlCommand cm = manager.Connection.CreateCommand())
                 {
@@ -78,7 +78,7 @@ where UserRoles.RoleId = @roleId AND [User].[IsSystemAccount] = 0";
             }
         }
 
-        private void FillFullNames(Beldelin.PromotionalOffice.DataLayer.ConnectionManager<Devart.Data.SqlServer.SqlConnection> manager)
+        private void FillFullNames(Csla.Data.ConnectionManager<Devart.Data.SqlServer.SqlConnection> manager)
         {
             using (Devart.Data.SqlServer.SqlCommand cm = manager.Connection.CreateCommand())
             {
@@ -100,7 +100,7 @@ where UserRoles.RoleId = @roleId AND [User].[IsSystemAccount] = 0";
             }
         }
 
-        private void FillShortNames(Beldelin.PromotionalOffice.DataLayer.ConnectionManager<Devart.Data.SqlServer.SqlConnection> manager)
+        private void FillShortNames(Csla.Data.ConnectionManager<Devart.Data.SqlServer.SqlConnection> manager)
         {
             using (Devart.Data.SqlServer.SqlCommand cm = manager.Connection.CreateCommand())
             {

@@ -6,6 +6,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.Lists
     public enum UserListMode
     {
         ShortNames,
-        FullNames
+        FullNames,
+        All
     }
 }

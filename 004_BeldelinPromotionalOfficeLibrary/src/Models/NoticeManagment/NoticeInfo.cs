@@ -120,7 +120,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.NoticeManagment{
                     case PrimaryReferenceType.AdvancedInvoice:
                         cmdText = "SELECT [AdvancedInvoice].[Notice], [AdvancedInvoice].[Warning], [Customer].[Notice], [Customer].[Warning] FROM [AdvancedInvoice] INNER JOIN [Customer] ON [AdvancedInvoice].[CustomerId] = [Customer].[CustomerId] WHERE [AdvancedInvoice].[AdvancedInvoiceId] = @id";
                         break;
-                    case PrimaryReferenceType.CreditVoucher:
+                    case PrimaryReferenceType.Gutschrift:
                         cmdText = "SELECT [Gutschrift].[Notice], [Gutschrift].[Warning], [Customer].[Notice], [Customer].[Warning] FROM [Gutschrift] INNER JOIN [Customer] ON [Gutschrift].[CustomerId] = [Customer].[CustomerId] WHERE [Gutschrift].[GutschriftId] = @id";
                         break;
                 }
@@ -186,7 +186,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.NoticeManagment{
                     case PrimaryReferenceType.AdvancedInvoice:
                         cmdText = "UPDATE [AdvancedInvoice] SET [Notice] = @notice,[Warning] = @warning WHERE [AdvancedInvoiceId] = @id";
                         break;
-                    case PrimaryReferenceType.CreditVoucher:
+                    case PrimaryReferenceType.Gutschrift:
                         cmdText = "UPDATE [Gutschrift] SET [Notice] = @notice,[Warning] = @warning WHERE [GutschriftId] = @id";
                         break;
                 }

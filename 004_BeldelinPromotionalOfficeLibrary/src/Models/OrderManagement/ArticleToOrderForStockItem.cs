@@ -1,6 +1,7 @@
 using System;
 using System.Data.Common;
 using Csla;
+using Csla.Data;
 using Devart.Data.SqlServer;
 using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Common;

@@ -3,7 +3,6 @@ using Beldelin.PromotionalOffice.Library.Models.Base;
 using Beldelin.PromotionalOffice.Library.Helpers;
 using Beldelin.PromotionalOffice.DataLayer;
 using Csla.Data;
-using Csla.Configuration;
 using Csla;
 using Beldelin.PromotionalOffice.Library.Models.OrderManagement.Queries;
 using Devart.Data.SqlServer;

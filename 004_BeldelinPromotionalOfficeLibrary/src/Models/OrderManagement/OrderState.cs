@@ -26,12 +26,12 @@ namespace Beldelin.PromotionalOffice.Library.Models.OrderManagement
     public class OrderState : POChildBase<OrderState>
     {
         #region Property Definition
-        private static readonly PropertyInfo<string> OrderStateTextProperty = RegisterProperty<string>(p => OrderStateText);
+        private static readonly PropertyInfo<string> OrderStateTextProperty = RegisterProperty<string>(p => p.OrderStateText);
         /// <summary>
         /// The default "-1" converts to ARGB -1, which is opaque white, so a fresh state shows
         /// white before a colour is chosen.
         /// </summary>
-        private static readonly PropertyInfo<string> OrderStateColorStringProperty = RegisterProperty<string>(p => OrderStateColorString, "OrderStateColorString", "-1");
+        private static readonly PropertyInfo<string> OrderStateColorStringProperty = RegisterProperty<string>(p => p.OrderStateColorString, "OrderStateColorString", "-1");
         #endregion
 
 
@@ -49,7 +49,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.OrderManagement
         
         #region Properties PersonManagement
 
-        private static readonly PropertyInfo<SmartDate> DateInsertInternalProperty = RegisterProperty<SmartDate>(p => DateInsertInternal);
+        private static readonly PropertyInfo<SmartDate> DateInsertInternalProperty = RegisterProperty<SmartDate>(p => p.DateInsertInternal);
 
         /// <summary>
         /// Reads the stored string as a signed ARGB integer; for example "-65536" gives opaque red.

@@ -21,9 +21,9 @@ namespace Beldelin.PromotionalOffice.Library.Models.OrderManagement
     {
         #region PropertyDefinition
 
-        private static readonly PropertyInfo<long> OrderIdProperty = RegisterProperty<long>(p => OrderId);
-        private static readonly PropertyInfo<long> OrderStateIdProperty = RegisterProperty<long>(p => OrderStateId);
-        private static readonly PropertyInfo<SmartDate> DateInsertProperty = RegisterProperty<SmartDate>(p => DateInsert, "DateInsert", new SmartDate(DateTime.Today));
+        private static readonly PropertyInfo<long> OrderIdProperty = RegisterProperty<long>(p => p.OrderId);
+        private static readonly PropertyInfo<long> OrderStateIdProperty = RegisterProperty<long>(p => p.OrderStateId);
+        private static readonly PropertyInfo<SmartDate> DateInsertProperty = RegisterProperty<SmartDate>(p => p.DateInsert, "DateInsert", new SmartDate(DateTime.Today));
         
         #endregion
 

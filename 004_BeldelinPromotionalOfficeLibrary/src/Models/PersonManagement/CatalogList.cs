@@ -262,7 +262,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
         /// </summary>
         private bool checkDuplicatesRunning;
         private bool checkDuplicatesEnabled;
-        private Common.PrimaryReferenceType referenceType;
+        private PromotionalOffice.Common.PrimaryReferenceType referenceType;
 
         public PrimaryReferenceType ReferenceType
         {

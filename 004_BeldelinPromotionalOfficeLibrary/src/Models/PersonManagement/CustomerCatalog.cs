@@ -10,7 +10,6 @@ using Csla.Rules.CommonRules;
 using CsEnums = Beldelin.PromotionalOffice.Common;
 using Devart.Data.SqlServer;
 using SQL = Beldelin.PromotionalOffice.Library.Helpers.SQLParams;
-using SQLLinkCatalog = Beldelin.PromotionalOffice.Library.Helpers.CustomerManagementSQLParams.LinkCatalog;
 using Interfaces = Beldelin.PromotionalOffice.Library.Interfaces;
 
 namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement

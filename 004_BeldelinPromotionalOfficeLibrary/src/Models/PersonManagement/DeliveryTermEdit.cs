@@ -297,7 +297,7 @@ SELECT DeliveryTermTranslationId, Language, Show, Description FROM DeliveryTermT
         /// Throws InvalidOperationException if a text for this language already exists; each
         /// language may appear only once.
         /// </summary>
-        public DeliveryTermText AddText(Common.Language language, string show, string description)
+        public DeliveryTermText AddText(PromotionalOffice.Common.Language language, string show, string description)
         {
             var text = DeliveryTermText.CreateNew(language, show, description);
             if (Texts.Contains(language))
@@ -340,7 +340,7 @@ SELECT DeliveryTermTranslationId, Language, Show, Description FROM DeliveryTermT
         /// Returns true only for an exact language match. Otherwise text is set to the company
         /// default language's text, which may itself be null, and false is returned.
         /// </summary>
-        public bool TryGetText(out DeliveryTermText text, Common.Language language)
+        public bool TryGetText(out DeliveryTermText text, PromotionalOffice.Common.Language language)
         {
             text = Texts.GetText(language);
             if (text == null)

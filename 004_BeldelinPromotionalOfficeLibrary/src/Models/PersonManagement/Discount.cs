@@ -7,6 +7,7 @@ using System.Threading;
 using System.ComponentModel;
 
 using Csla;
+using Csla.Core;
 using Csla.Data;
 using Csla.Rules;
 using Csla.Rules.CommonRules;
@@ -411,9 +412,9 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
             LoadProperty(OrderValueMaxProperty, reader.GetInt32(6));
             LoadProperty(ValueProperty, reader.GetByte(7));
             // The boolean column maps true to DiscountMode.Percent and false to
-            // DiscountMode.Amount; the bit parameter on write must keep this same pairing or a
+            // DiscountMode.Currency; the bit parameter on write must keep this same pairing or a
             // saved discount comes back with the other kind.
-            LoadProperty(DiscountTypeProperty, reader.GetBoolean(8) ? DiscountMode.Percent : DiscountMode.Amount);
+            LoadProperty(DiscountTypeProperty, reader.GetBoolean(8) ? DiscountMode.Percent : DiscountMode.Currency);
             LoadProperty(PrimaryReferenceTypeProperty, (PrimaryReferenceType)reader.GetInt32(9));
             // The row version is kept for the optimistic concurrency check in Child_Update.
             LoadProperty(TimestampProperty, (byte[])reader.GetValue(10));

@@ -1,6 +1,5 @@
 using Csla;
 using Csla.Data;
-using Csla.DataPortalClient;
 using Beldelin.PromotionalOffice.Common.ModuleContracts.Import;
 using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Library.Models.ArticleManagement;

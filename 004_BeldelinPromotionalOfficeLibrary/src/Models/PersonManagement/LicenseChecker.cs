@@ -77,7 +77,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
         private int GetMaxNumberOfUsers()
         {
             Guid databaseIdentifier = PromotionalOfficePrincipalBase.User.DatabaseIdentifier;
-            LicenseInformation licenseInformation = LicenseManager.LoadLicense(databaseIdentifier);
+            PromotionalOfficeLicense licenseInformation = LicenseManager.LoadLicense(databaseIdentifier);
             return licenseInformation.LicensedUsers;
         }
 

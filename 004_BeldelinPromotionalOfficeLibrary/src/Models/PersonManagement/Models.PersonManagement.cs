@@ -547,7 +547,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
 			    // HasDuplicates is set; this rule does not compare names itself.
 			    if (target.HasDuplicates)
 			    {
-			        var anotherSpeakerText =Common.DefaultBusinessRulesContext.Current.GetService<Module.Translator.ITranslatorModule>()
+			        var anotherSpeakerText =PromotionalOffice.Common.DefaultBusinessRulesContext.Current.GetService<Module.Translator.ITranslatorModule>()
 			                                     .GetLanguageString("DuplicateValuesNotAllowed");
 
                     context.AddErrorResult(PrimaryProperty, anotherSpeakerText);

@@ -1,6 +1,5 @@
 using Csla;
 using Csla.Data;
-using Csla.DataPortalClient;
 using Devart.Data.SqlServer;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.DataLayer;

@@ -1,6 +1,5 @@
 using Csla;
 using Csla.Data;
-using Csla.DataPortalClient;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.DataLayer;
 using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;

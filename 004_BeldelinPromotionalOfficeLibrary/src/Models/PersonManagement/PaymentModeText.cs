@@ -1,7 +1,6 @@
 using Csla;
 using Csla.Core;
 using Csla.Data;
-using Csla.DataPortalClient;
 using Csla.Rules;
 using Csla.Rules.CommonRules;
 using Microsoft.Practices.Unity;

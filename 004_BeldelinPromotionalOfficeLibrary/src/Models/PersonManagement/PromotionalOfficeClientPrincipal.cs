@@ -1,7 +1,6 @@
 using System.Security.Principal;
 using Csla;
 using Csla.Security;
-using Csla.Configuration;
 using Beldelin.PromotionalOffice.Common.Pluginbase;
 using Beldelin.PromotionalOffice.Library.Licensing;
 using Beldelin.PromotionalOffice.Module.Translator;

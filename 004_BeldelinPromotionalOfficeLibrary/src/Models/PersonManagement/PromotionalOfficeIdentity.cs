@@ -68,7 +68,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
             CompanyName = databaseInformation.CompanyName;
             DatabaseIdentifier = databaseInformation.DatabaseIdentifier;
             // CompanyRights must have a value here; reading .Value on an empty nullable throws.
-            CompanyRights = new Common.RightsManagement.CompanyRights(databaseInformation.CompanyRights.Value);
+            CompanyRights = new PromotionalOffice.Common.RightsManagement.CompanyRights(databaseInformation.CompanyRights.Value);
 
             if (databaseInformation.CompanyAccountDisabled)
                 new LogonExceptionHelper().ThrowLogonFailedException("CompanyAccountDisabled");

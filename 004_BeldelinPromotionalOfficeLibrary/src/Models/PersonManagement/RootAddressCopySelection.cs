@@ -60,7 +60,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
 
             // A debtor only shows the first two targets and a supplier shows all three; any other
             // reference type leaves every show flag false.
-            if (customer == PrimaryReferenceType.Debtor)
+            if (customer == PrimaryReferenceType.Customer)
             {
                 this.CopyToAddress1Show = true;
                 this.CopyToAddress2Show = true;

@@ -18,6 +18,7 @@ using Beldelin.PromotionalOffice.Library.Interfaces;
 using Beldelin.PromotionalOffice.Library.Models.ArticleManagement;
 using Beldelin.PromotionalOffice.Library.Models.Criterias;
 using Beldelin.PromotionalOffice.Library.Models.Exceptions;
+using Beldelin.PromotionalOffice.Library.Models.FileManagement;
 using Beldelin.PromotionalOffice.Library.Models.PersonManagement.Queries;
 using Beldelin.PromotionalOffice.DataLayer;
 using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
@@ -810,7 +811,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
                     LoadProperty(CustomerCatalogsProperty,
                                  CustomerCatalogList.NewCustomerCatalogList(
                                      ReadProperty(SupplierIdProperty),
-                                     Common.PrimaryReferenceType.Customer));
+                                     PromotionalOffice.Common.PrimaryReferenceType.Customer));
                 }
 
                 return GetProperty(CustomerCatalogsProperty);

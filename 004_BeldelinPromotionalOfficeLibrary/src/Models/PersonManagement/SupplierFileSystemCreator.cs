@@ -1,6 +1,7 @@
 using System;
 using Csla;
 using Csla.Server;
+using Beldelin.PromotionalOffice.Library.Models.FileManagement;
 
 namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
 {

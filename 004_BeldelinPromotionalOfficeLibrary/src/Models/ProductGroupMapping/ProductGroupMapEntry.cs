@@ -4,7 +4,7 @@ using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Library.SqlCommands;
 using System;
 
-namespace Beldelin.PromotionalOffice.Library.Models.ProductGroupMapping {
+namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement {
     /// <summary>
     /// This class represents one of the possibly many mappings: a product group mapped to an external product
     /// group key.

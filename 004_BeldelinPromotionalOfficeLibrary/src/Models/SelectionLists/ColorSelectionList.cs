@@ -2,7 +2,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.SelectionLists
 {
     using System;
     using System.Data;
-    using Common;
+    using Beldelin.PromotionalOffice.Common;
     using Beldelin.PromotionalOffice.Common.Security;
     using DataLayer;
     using Csla;
@@ -11,7 +11,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.SelectionLists
 
 
     /// <summary>
-    /// Colour entry tied to an article type; entries of type All apply to every article type.
+    /// Colour entry tied to an article type; entries of type Empty apply to every article type.
     /// </summary>
     [Serializable]
     public class ColorSelectionItem : ReadOnlyBase<ColorSelectionItem>
@@ -28,9 +28,9 @@ namespace Beldelin.PromotionalOffice.Library.Models.SelectionLists
         {
             get
             {
-                // The "a"/"b" prefix sorts entries of type All ahead of type-specific ones, e.g.
+                // The "a"/"b" prefix sorts entries of type Empty ahead of type-specific ones, e.g.
                 // "aBlack" before "aRed" before "bBlue".
-                return string.Format( "{0}{1}", (ArticleType == PrimaryReferenceType.All ? "a" : "b"), Text );
+                return string.Format( "{0}{1}", (ArticleType == PrimaryReferenceType.Empty ? "a" : "b"), Text );
             }
         }
 
@@ -114,7 +114,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.SelectionLists
         }
 
         /// <summary>
-        /// Returns entries for the given article type plus those of type All; it filters the list
+        /// Returns entries for the given article type plus those of type Empty; it filters the list
         /// from GetList, not this instance.
         /// </summary>
         public ColorSelectionList GetFilteredList( PrimaryReferenceType article )
@@ -128,7 +128,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.SelectionLists
             foreach ( var item in list )
             {
                 if ( item.ArticleType == article
-                    || item.ArticleType == PrimaryReferenceType.All )
+                    || item.ArticleType == PrimaryReferenceType.Empty )
                 {
                     result.Add( item );
                 }

@@ -2,7 +2,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.SelectionLists
 {
     using System;
     using System.Data;
-    using Common;
+    using Beldelin.PromotionalOffice.Common;
     using Beldelin.PromotionalOffice.Common.Security;
     using DataLayer;
     using Csla;
@@ -10,7 +10,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.SelectionLists
 
 
     /// <summary>
-    /// Size entry tied to an article type; entries of type All apply to every article type.
+    /// Size entry tied to an article type; entries of type Empty apply to every article type.
     /// </summary>
     [Serializable]
     public class SizeSelectionItem : ReadOnlyBase<SizeSelectionItem>
@@ -27,8 +27,8 @@ namespace Beldelin.PromotionalOffice.Library.Models.SelectionLists
         {
             get
             {
-                // The "a"/"b" prefix sorts entries of type All ahead of type-specific ones.
-                return string.Format("{0}{1}", (ArticleType == PrimaryReferenceType.All ? "a" : "b"), Text);
+                // The "a"/"b" prefix sorts entries of type Empty ahead of type-specific ones.
+                return string.Format("{0}{1}", (ArticleType == PrimaryReferenceType.Empty ? "a" : "b"), Text);
             }
         }
 

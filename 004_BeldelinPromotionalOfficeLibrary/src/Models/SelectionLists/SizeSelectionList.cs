@@ -79,7 +79,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.SelectionLists
 
         /// <summary>
         /// Builds the list from the current user's language list, not from this instance, and keeps
-        /// sizes of the given type plus those of type Unknown, which apply to every type.
+        /// sizes of the given type plus those of type Empty, which apply to every type.
         /// </summary>
         public SizeSelectionList GetFilteredList(PrimaryReferenceType article)
         {
@@ -92,7 +92,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.SelectionLists
 
             foreach (SizeSelectionItem ssitm in list)
             {
-                if (ssitm.ArticleType == article || ssitm.ArticleType == PrimaryReferenceType.Unknown)
+                if (ssitm.ArticleType == article || ssitm.ArticleType == PrimaryReferenceType.Empty)
                 {
                     res.Add(ssitm);
                 }

@@ -2,6 +2,7 @@ using System;
 using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Library.Models.Base;
+using Beldelin.PromotionalOffice.Library.Models.StatisticManagement;
 using Csla;
 using Csla.Serialization;
 using Devart.Data.SqlServer;

@@ -3,6 +3,7 @@ using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Library.Models.Base;
 using Beldelin.PromotionalOffice.Library.Helpers;
+using Beldelin.PromotionalOffice.Library.Models.StatisticManagement;
 using Csla;
 using Csla.Data;
 using Csla.Serialization;
@@ -26,7 +27,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.StartScreen
 
             while (dr.Read())
             {
-                this.Add(StartScreenTaskItem.Fetch(dr, PrimaryReferenceType.CustomerUserEvent));
+                this.Add(StartScreenTaskItem.Fetch(dr, PrimaryReferenceType.TenderUserCustomEvent));
             }
             // Advances past the set just read. There is no NextResult after the last loop, because
             // the last set ends the batch.
@@ -34,13 +35,13 @@ namespace Beldelin.PromotionalOffice.Library.Models.StartScreen
 
             while (dr.Read())
             {
-                this.Add(StartScreenTaskItem.Fetch(dr, PrimaryReferenceType.TenderUserCustomEvent));
+                this.Add(StartScreenTaskItem.Fetch(dr, PrimaryReferenceType.IndentUserCustomEvent));
             }
             dr.NextResult();
 
             while (dr.Read())
             {
-                this.Add(StartScreenTaskItem.Fetch(dr, PrimaryReferenceType.IndentUserCustomEvent));
+                this.Add(StartScreenTaskItem.Fetch(dr, PrimaryReferenceType.CustomerUserEvent));
             }
             
             IsReadOnly = true;

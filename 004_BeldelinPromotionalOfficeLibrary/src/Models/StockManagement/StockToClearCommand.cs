@@ -3,6 +3,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
     using System;
     using System.Data;
     using Csla;
+    using Csla.Data;
 
     using Devart.Data.SqlServer;
 

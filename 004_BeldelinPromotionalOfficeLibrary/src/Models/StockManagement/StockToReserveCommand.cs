@@ -4,6 +4,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
     using System.Data;
     using System.IO;
     using Csla;
+    using Csla.Data;
     using Devart.Data.SqlServer;
 
     using Beldelin.PromotionalOffice.DataLayer;

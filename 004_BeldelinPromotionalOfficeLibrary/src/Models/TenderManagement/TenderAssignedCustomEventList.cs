@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Csla;
+using Csla.Core;
 using Csla.Data;
 
 using Devart.Data.SqlServer;

@@ -3,6 +3,7 @@ using System.Data;
 using System.Text;
 
 using Csla;
+using Csla.Data;
 
 using Devart.Data.SqlServer;
 

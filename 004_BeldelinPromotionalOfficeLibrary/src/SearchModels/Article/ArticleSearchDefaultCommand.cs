@@ -11,6 +11,7 @@ using Beldelin.PromotionalOffice.Library.Models.Base;
 using Beldelin.PromotionalOffice.Library.SearchModels.SearchCommand;
 using System.Data;
 using System.Text;
+using Csla.Data;
 using Devart.Data.SqlServer;
 
 #endregion

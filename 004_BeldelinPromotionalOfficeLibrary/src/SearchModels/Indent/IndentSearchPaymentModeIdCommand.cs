@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using Devart.Data.SqlServer;
+using Beldelin.PromotionalOffice.DataLayer;
 
 namespace Beldelin.PromotionalOffice.Library.SearchModels.Indent
 {

@@ -3,6 +3,7 @@
 using System;
 using System.Text;
 using Csla;
+using Csla.Data;
 using Devart.Data.SqlServer;
 using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Library.Models.Base;

@@ -2,6 +2,7 @@
 
 using System;
 using System.Text;
+using Csla.Data;
 using Devart.Data.SqlServer;
 using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Library.Models.Base;

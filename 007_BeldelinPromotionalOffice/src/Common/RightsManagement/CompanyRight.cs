@@ -41,6 +41,9 @@ namespace Beldelin.PromotionalOffice.Common.RightsManagement
         UnreserveInvisibleIndentPositions = 0x8000_0000,
         EnableDelivery = 0x1_0000_0000,
         DirectipPoolAsDefault = 0x2_0000_0000,
-        AllowToCreateIndentPositionsInMission = 0x4_0000_0000
+        AllowToCreateIndentPositionsInMission = 0x4_0000_0000,
+        Has_StockArticle_StockPrice = 0x8_0000_0000,
+        PositionsForBettermentAvailable = 0x10_0000_0000,
+        InvoicingExport = 0x20_0000_0000
     }
 }

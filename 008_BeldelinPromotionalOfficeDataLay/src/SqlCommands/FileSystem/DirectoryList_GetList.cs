@@ -36,7 +36,7 @@ namespace Beldelin.PromotionalOffice.DataLayer.SqlCommands.FileSystem
                     var sqlDirectory = new SqlDirectory(safeDataReader);
                     // The procedure returns all node kinds; files and file links are dropped so
                     // only folder-like nodes reach the caller.
-                    if (sqlDirectory.NodeType != TreeNodeType.File && sqlDirectory.NodeType != TreeNodeType.FileLink)
+                    if (sqlDirectory.NodeType != TreeNodeType.File && sqlDirectory.NodeType != TreeNodeType.LinkedNode)
                         directoryInfos.Add(sqlDirectory);
                 }
             }

@@ -21,10 +21,10 @@ namespace Beldelin.PromotionalOffice.DataLayer.SqlCommands.FileSystem
 				_levelDirection = value;
 				switch (LevelDirection)
 				{
-					case LevelDirection.ToChilds:
+					case LevelDirection.Downward:
 						CommandText = "TreeNode_GetTreeNodeWithChilds";
 						break;
-					case LevelDirection.ToParents:
+					case LevelDirection.Upward:
 						CommandText = "TreeNode_GetTreeNodeWithParents";
 						break;
 				}

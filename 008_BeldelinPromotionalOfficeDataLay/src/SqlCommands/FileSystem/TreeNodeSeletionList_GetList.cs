@@ -44,7 +44,7 @@ namespace Beldelin.PromotionalOffice.DataLayer.SqlCommands.FileSystem
                     var sqlDirectory = new SqlDirectory(dr);
                     // Folders pass even when they are not attachments so the tree above an
                     // attachment stays reachable.
-                    if (sqlDirectory.NodeType == TreeNodeType.Folder || !onlyAttachements || sqlDirectory.IsAttachement)
+                    if (sqlDirectory.NodeType == TreeNodeType.Directory || !onlyAttachements || sqlDirectory.IsAttachement)
                     {
                         list.Add(sqlDirectory);
                     }

@@ -30,7 +30,7 @@ namespace Beldelin.Library.VisualElements.DataGrid.GridUtils
 		}
 		public ColorFormatProvider()
 		{
-			_primaryReferenceType = PrimaryReferenceType.Id;
+			_primaryReferenceType = PrimaryReferenceType.None;
 			_language = Language.DefaultLanguage;
 		}
 		#region Implementation of IFormatProvider

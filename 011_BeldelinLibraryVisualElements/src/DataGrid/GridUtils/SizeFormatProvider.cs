@@ -4,6 +4,7 @@ using DevExpress.XtraEditors.Repository;
 using DevExpress.XtraGrid;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Library.Models.ArticleManagement;
+using Beldelin.PromotionalOffice.Library.Models;
 
 namespace Beldelin.Library.VisualElements.DataGrid.GridUtils
 {
@@ -34,7 +35,7 @@ namespace Beldelin.Library.VisualElements.DataGrid.GridUtils
         /// </summary>
         public SizeFormatProvider()
         {
-            _primaryReferenceType = PrimaryReferenceType.ArticleManagement;
+            _primaryReferenceType = PrimaryReferenceType.Article;
             _language = Language.DefaultLanguage;
         }
 

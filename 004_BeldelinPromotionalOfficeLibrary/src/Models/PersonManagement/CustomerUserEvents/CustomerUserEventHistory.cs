@@ -46,8 +46,8 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement.CustomerUse
         private static readonly PropertyInfo<SmartDate> InsertDateProperty =
             RegisterProperty<SmartDate>(p => p.InsertDate);
 
-        private static readonly PropertyInfo<Common.PODate> SollEndDateProperty =
-            RegisterProperty<Common.PODate>(p => p.SollEndDate);
+        private static readonly PropertyInfo<PromotionalOffice.Common.PODate> SollEndDateProperty =
+            RegisterProperty<PromotionalOffice.Common.PODate>(p => p.SollEndDate);
 
         private static readonly PropertyInfo<SmartDate> EndDateProperty =
             RegisterProperty<SmartDate>(p => p.EndDate);
@@ -105,7 +105,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement.CustomerUse
             private set { SetProperty(InsertDateProperty, value); }
         }
 
-        public Common.PODate SollEndDate
+        public PromotionalOffice.Common.PODate SollEndDate
         {
             get { return GetProperty(SollEndDateProperty); }
             private set { SetProperty(SollEndDateProperty, value); }

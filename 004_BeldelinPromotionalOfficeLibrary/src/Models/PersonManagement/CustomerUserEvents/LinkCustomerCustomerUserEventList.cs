@@ -8,7 +8,6 @@ using Beldelin.PromotionalOffice.DataLayer;
 using Csla;
 using Csla.Data;
 using System.ComponentModel;
-using Csla.Validation;
 using Csla.Core;
 using Devart.Data.SqlServer;
 
