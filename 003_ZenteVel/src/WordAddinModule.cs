@@ -211,13 +211,13 @@ namespace ZenteVel
             }
             else
             {
-                using (var fn = new GetFilenameDialog())
+                using (var fn = new GetEmailNameDialog())
                 {
                     if (fn.ShowDialog() == DialogResult.OK)
                     {
                         // The name from the dialog is placed under the user's temp folder, for
                         // example "Offer.docx" becomes "%TEMP%\Offer.docx".
-                        filename = System.IO.Path.Combine(System.IO.Path.GetTempPath(), fn.FileName);
+                        filename = System.IO.Path.Combine(System.IO.Path.GetTempPath(), fn.EmailName);
                         savedDocs.Add(Doc, filename);
                     }
                     else return string.Empty;

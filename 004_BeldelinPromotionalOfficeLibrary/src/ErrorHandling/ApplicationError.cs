@@ -7,6 +7,7 @@ using Csla;
 using Csla.Rules.CommonRules;
 using Devart.Data.SqlServer;
 using Beldelin.PromotionalOffice.DataLayer;
+using Csla.Data;
 using Beldelin.PromotionalOffice.Library.Models;
 
 namespace Beldelin.PromotionalOffice.Library.ErrorHandling

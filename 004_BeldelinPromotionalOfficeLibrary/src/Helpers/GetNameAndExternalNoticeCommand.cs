@@ -1,6 +1,7 @@
 using System;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.DataLayer;
+using Csla.Data;
 using System.Data;
 using System.Text;
 using Devart.Data.SqlServer;

@@ -7,6 +7,7 @@ using Csla;
 using Devart.Data.SqlServer;
 using Microsoft.Practices.ObjectBuilder2;
 using Beldelin.PromotionalOffice.DataLayer;
+using Csla.Data;
 
 namespace Beldelin.PromotionalOffice.Library.Import
 {

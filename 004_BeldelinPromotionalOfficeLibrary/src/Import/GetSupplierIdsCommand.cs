@@ -4,6 +4,7 @@ using System.Data;
 using System.Text;
 using Devart.Data.SqlServer;
 using Beldelin.PromotionalOffice.DataLayer;
+using Csla.Data;
 using Csla;
 using Beldelin.PromotionalOffice.Library.Models.Base;
 

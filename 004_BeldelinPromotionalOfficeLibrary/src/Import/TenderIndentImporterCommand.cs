@@ -508,7 +508,7 @@ namespace Beldelin.PromotionalOffice.Library.Import
                 if (!positionData.IsExpense && !positionData.IsProductionArticle)
                 {
                     info = IndentFactory.GetFutureStockRotationInfoCollection(positionData.ArticleId,
-                                                                                     positionData.LinkArticleColorSizeId, _createObject.StorageLocationId);
+                                                                                     positionData.LinkArticleColorSizeId, _createObject.StorageLocationId, -1);
 
                     aviable = info.IsQuantityAvailable(positionData.Quantity, positionData.EarlyDeliveryDate);
                     if (!aviable)

@@ -44,7 +44,7 @@ namespace Beldelin.PromotionalOffice.Library.Models
         /// <summary>
         /// Adds one new entry per text type, seven in all, each set to the given language.
         /// </summary>
-        internal static ArticleLanguageList CreateNewList(Common.Language languageId) 
+        internal static ArticleLanguageList CreateNewList(PromotionalOffice.Common.Language languageId) 
         {
             ArticleLanguageList list = new ArticleLanguageList();
 

@@ -7,6 +7,7 @@ using Beldelin.PromotionalOffice.Common;
 using Devart.Data.SqlServer;
 using System.Threading;
 using Beldelin.PromotionalOffice.DataLayer;
+using Beldelin.PromotionalOffice.Library.Models.ArticleManagement;
 
 namespace Beldelin.PromotionalOffice.Library.Models
 {

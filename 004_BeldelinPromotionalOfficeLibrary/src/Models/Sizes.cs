@@ -75,9 +75,9 @@ FROM
             AND
                 sl.Language = @Language";
 
-                    // DefaultType means no filter; any other type returns its own sizes plus those
+                    // None means no filter; any other type returns its own sizes plus those
                     // with reference type id 1.
-                    if ( criteria.PrimaryReferenceType != PrimaryReferenceType.DefaultType)
+                    if ( criteria.PrimaryReferenceType != PrimaryReferenceType.None)
                     {
                         cmd.Parameters.Add("@PrimaryReferenceType", Devart.Data.SqlServer.SqlType.Int).Value = criteria.PrimaryReferenceType;
                         // The WHERE clause is appended after the join condition, so it filters
@@ -104,7 +104,7 @@ FROM
 
         public static Sizes GetList(Language language)
         {
-            return GetList(PrimaryReferenceType.DefaultType, language);
+            return GetList(PrimaryReferenceType.None, language);
         }
 
         public static Sizes GetList(PrimaryReferenceType primaryReferenceType, Language language)

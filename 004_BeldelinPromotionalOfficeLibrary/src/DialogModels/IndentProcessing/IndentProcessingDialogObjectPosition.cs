@@ -242,7 +242,7 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.IndentProcessing
     #region PropertyInfos
 
     private static readonly PropertyInfo<long> IndentProcessingDialogObjectPositionIdProperty =
-        RegisterProperty<long>(p => p.IndentProcessingDialogObjectPositionId, RelationshipTypes.Private);
+        RegisterProperty<long>(p => p.IndentProcessingDialogObjectPositionId, RelationshipTypes.PrivateField);
 
     /// <summary>
     /// Quantity to order

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Beldelin.PromotionalOffice.DataLayer;
+using Csla.Data;
 using Csla;
 using Devart.Data.SqlServer;
 

@@ -24,6 +24,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.AdminstrationManagement
         private static readonly PropertyInfo<NumberRangeCounterTypeEnum> CounterTypeProperty = RegisterProperty<NumberRangeCounterTypeEnum>(p => p.CounterType);
         private static readonly PropertyInfo<long?> LastUsedNumberProperty = RegisterProperty<long?>(p => p.LastUsedNumber);
         private static readonly PropertyInfo<Guid?> UseOtherRangeIdProperty = RegisterProperty<Guid?>(p => p.UseOtherRangeId);
+        private static readonly PropertyInfo<bool> UsedProperty = RegisterProperty<bool>(p => p.Used);
 
         #endregion
 
@@ -57,6 +58,15 @@ namespace Beldelin.PromotionalOffice.Library.Models.AdminstrationManagement
         {
             get { return GetProperty(UseOtherRangeIdProperty); }
             set { SetProperty(UseOtherRangeIdProperty, value); }
+        }
+
+        /// <summary>
+        /// Whether a number of this counter has been handed out; only read from the database.
+        /// </summary>
+        public bool Used
+        {
+            get { return GetProperty(UsedProperty); }
+            private set { LoadProperty(UsedProperty, value); }
         }
 
         #endregion
@@ -97,19 +107,21 @@ namespace Beldelin.PromotionalOffice.Library.Models.AdminstrationManagement
         {
             using (BypassPropertyChecks)
             {
-                // Column order: counter id, range id, counter type, last used number, other range.
+                // Column order: counter id, range id, counter type, last used number, other range,
+                // update time, used.
                 NumberRangeCounterId = dr.GetGuid(0);
                 NumberRangeId = dr.GetGuid(1);
                 CounterType = (NumberRangeCounterTypeEnum)dr.GetInt32(2);
                 LastUsedNumber = dr.IsDBNull(3) ? (long?)null : dr.GetInt64(3);
                 UseOtherRangeId = dr.IsDBNull(4) ? (Guid?)null : dr.GetGuid(4);
+                Used = dr.GetBoolean(6);
             }
         }
 
         private void Child_Insert(NumberRangeItem parent)
         {
             NumberRangeId = parent.NumberRangeId;
-            Save(@"
+            WriteCounter(@"
 INSERT INTO [dbo].[NumberRangeCounter]
            ([NumberRangeCounterId], [NumberRangeId], [CounterType], [LastUsedNumber], [UseOtherRangeId])
      VALUES
@@ -118,7 +130,7 @@ INSERT INTO [dbo].[NumberRangeCounter]
 
         private void Child_Update(NumberRangeItem parent)
         {
-            Save(@"
+            WriteCounter(@"
 UPDATE [NumberRangeCounter]
 SET
 	[LastUsedNumber] = @LastUsedNumber,
@@ -127,7 +139,7 @@ WHERE
 	[NumberRangeCounterId] = @NumberRangeCounterId");
         }
 
-        private void Save(string commandText)
+        private void WriteCounter(string commandText)
         {
             using (var cm = Database.GetConnectionManager())
             {

@@ -4,6 +4,7 @@ using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Common.Extensions;
 using Beldelin.PromotionalOffice.Common.Pluginbase;
 using Beldelin.PromotionalOffice.DataLayer;
+using Csla.Data;
 using Beldelin.PromotionalOffice.DataLayer.ManagementRepository;
 using Beldelin.PromotionalOffice.Module.Translator;
 using Csla;

@@ -26,6 +26,7 @@ using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 using Beldelin.PromotionalOffice.Library.Models.Common;
 using Beldelin.PromotionalOffice.Library.Interfaces;
 using Beldelin.PromotionalOffice.DataLayer;
+using Csla.Data;
 using Beldelin.PromotionalOffice.Library.TableEnums;
 using Beldelin.PromotionalOffice.Library.Helpers;
 using Beldelin.PromotionalOffice.Servicebus.Messages;

@@ -5,6 +5,7 @@ using Csla;
 using Csla.Data;
 using Csla.Rules.CommonRules;
 using Beldelin.PromotionalOffice.Common;
+using Beldelin.PromotionalOffice.DataLayer;
 using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 using Beldelin.PromotionalOffice.Library.Translation;
 

@@ -21,6 +21,7 @@ using Beldelin.PromotionalOffice.Library.Models.Exceptions;
 using Beldelin.PromotionalOffice.Library.Models.FileManagement;
 using Beldelin.PromotionalOffice.Library.Models.PersonManagement.Queries;
 using Beldelin.PromotionalOffice.DataLayer;
+using Csla.Data;
 using static Beldelin.PromotionalOffice.Library.BusinessRules.CommonRule;
 using static Beldelin.PromotionalOffice.Library.BusinessRules.ImportRules;
 using Beldelin.PromotionalOffice.Library.Commands.PersonManagement;

@@ -1,4 +1,5 @@
 using Csla;
+using Beldelin.PromotionalOffice.DataLayer;
 using Devart.Data.SqlServer;
 using System;
 

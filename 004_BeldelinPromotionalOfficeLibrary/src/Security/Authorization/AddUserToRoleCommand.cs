@@ -1,6 +1,7 @@
 using System;
 using Csla;
 using Beldelin.PromotionalOffice.DataLayer;
+using Csla.Data;
 
 namespace Beldelin.PromotionalOffice.Library.Security.Authorization
 {

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Csla;
 using Beldelin.PromotionalOffice.DataLayer;
+using Csla.Data;
 using System.Diagnostics;
 using Beldelin.PromotionalOffice.Common;
 

@@ -155,7 +155,7 @@ namespace Beldelin.PromotionalOffice.Integration.Dialogs
             // 
             resources.ApplyResources(this.btnOk, "btnOk");
             this.btnOk.DialogResult = System.Windows.Forms.DialogResult.OK;
-            this.btnOk.IconType = Library.VisualElements.Editors.IconType.NoImage;
+            this.btnOk.IconType = Beldelin.Library.VisualElements.Editors.IconType.NoImage;
             this.btnOk.Name = "btnOk";
             this.btnOk.StyleController = this.promoLayoutControl1;
             // 
@@ -173,7 +173,7 @@ namespace Beldelin.PromotionalOffice.Integration.Dialogs
             // 
             resources.ApplyResources(this.btnCancel, "btnCancel");
             this.btnCancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
-            this.btnCancel.IconType = Library.VisualElements.Editors.IconType.NoImage;
+            this.btnCancel.IconType = Beldelin.Library.VisualElements.Editors.IconType.NoImage;
             this.btnCancel.Name = "btnCancel";
             this.btnCancel.StyleController = this.promoLayoutControl1;
             // 

@@ -1,0 +1,11 @@
+using DevExpress.XtraLayout;
+
+namespace Beldelin.Library.VisualElements.LayoutControl
+{
+    /// <summary>
+    /// Empty space between the items of a PromoLayoutControl.
+    /// </summary>
+    public class PromoEmptySpaceItem : EmptySpaceItem
+    {
+    }
+}
