@@ -101,6 +101,13 @@ namespace Csla
                 return value.ToString();
             if (type == typeof(Guid) && value is string guid)
                 return new Guid(guid);
+            foreach (var conversion in type.GetMethods(BindingFlags.Public | BindingFlags.Static))
+            {
+                // a value type of the program (e.g. a date) converts through its own implicit operator
+                var source = conversion.Name == "op_Implicit" && conversion.ReturnType == type ? conversion.GetParameters()[0].ParameterType : null;
+                if (source != null && (source.IsInstanceOfType(value) || Nullable.GetUnderlyingType(source) == value.GetType()))
+                    return conversion.Invoke(null, new[] { value });
+            }
             return Convert.ChangeType(value, type, CultureInfo.CurrentCulture);
         }
     }
