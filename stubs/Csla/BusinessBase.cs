@@ -171,20 +171,20 @@ namespace Csla.Core
         #region Properties
 
         /// <summary>While the returned object is not disposed, SetProperty stores values without rules or events.</summary>
-        protected IDisposable BypassPropertyChecks
+        protected BypassPropertyChecksObject BypassPropertyChecks
         {
             get
             {
                 _bypassPropertyChecks++;
-                return new BypassScope(this);
+                return new BypassPropertyChecksObject(this);
             }
         }
 
-        private sealed class BypassScope : IDisposable
+        protected sealed class BypassPropertyChecksObject : IDisposable
         {
             private BusinessBase _owner;
 
-            public BypassScope(BusinessBase owner) => _owner = owner;
+            internal BypassPropertyChecksObject(BusinessBase owner) => _owner = owner;
 
             public void Dispose()
             {
@@ -195,6 +195,9 @@ namespace Csla.Core
         }
 
         protected virtual bool CanWriteProperty(string propertyName) => true;
+
+        /// <summary>The callers register no authorization rules, so every method may run.</summary>
+        protected bool CanExecuteMethod(MethodInfo method, bool throwOnFalse) => true;
 
         protected bool CanWriteProperty(IPropertyInfo propertyInfo, bool throwOnFalse)
         {

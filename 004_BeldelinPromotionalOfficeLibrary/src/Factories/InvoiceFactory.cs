@@ -102,7 +102,7 @@ namespace Beldelin.PromotionalOffice.Library.Factories
         /// </summary>
         public static void BookPayment(BookPaymentOnInvoiceDialogObject dialogObject)
         {
-            ICommandBase command;
+            Csla.Core.ICommandObject command;
             switch (dialogObject.InvoiceType)
             {
                 case

@@ -50,7 +50,7 @@ namespace Beldelin.PromotionalOffice.Library.Models
                 DeletedList.Clear();
                 foreach (var item in this)
                 {
-                    item.Update(ctx.Connection);
+                    item.Update<C>(ctx.Connection, null);
                 }
             }
             RaiseListChangedEvents = true;

@@ -68,3 +68,14 @@ namespace Csla
         public override string ToString() => Name;
     }
 }
+
+namespace Csla
+{
+    /// <summary>Names a method for authorization checks.</summary>
+    public class MethodInfo
+    {
+        public MethodInfo(string name) => Name = name;
+
+        public string Name { get; }
+    }
+}

@@ -11,7 +11,7 @@ namespace Csla.Reflection
         private const BindingFlags MethodFlags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
         /// <summary>Calls the method; an exception it throws comes out unwrapped.</summary>
-        public static void CallMethod(object obj, MethodInfo method, object[] args)
+        public static void CallMethod(object obj, System.Reflection.MethodInfo method, object[] args)
         {
             try
             {
@@ -28,11 +28,11 @@ namespace Csla.Reflection
         /// assignable arguments, closer types winning; a params object[] method takes any arguments.
         /// A single null criteria falls back to the parameterless method.
         /// </summary>
-        public static MethodInfo FindMethod(Type type, string name, ref object[] args)
+        public static System.Reflection.MethodInfo FindMethod(Type type, string name, ref object[] args)
         {
             for (var t = type; t != null; t = t.BaseType)
             {
-                MethodInfo best = null;
+                System.Reflection.MethodInfo best = null;
                 var bestScore = int.MaxValue;
                 object[] bestArgs = null;
                 foreach (var method in t.GetMethods(MethodFlags))
