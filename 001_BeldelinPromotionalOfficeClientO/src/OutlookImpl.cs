@@ -26,7 +26,7 @@ namespace Beldelin.PromotionalOffice.Client.OfficeUtils
 
         public OutlookImpl()
         {
-            Type olType = Type.GetTypeFromProgID(OutlookProgId);
+            Type olType = Microsoft.Office.Core.ComRuntime.GetTypeFromProgID(OutlookProgId);
 
             if (olType != null)
             {
@@ -34,7 +34,7 @@ namespace Beldelin.PromotionalOffice.Client.OfficeUtils
                 {
                     // Reuses a running mail client first; one that was already open is never quit
                     // on Dispose.
-                    app = Marshal.GetActiveObject(OutlookProgId) as _Application;
+                    app = Microsoft.Office.Core.ComRuntime.GetActiveObject(OutlookProgId) as _Application;
 
                     if (app != null)
                         canQuit = false;
@@ -109,9 +109,9 @@ namespace Beldelin.PromotionalOffice.Client.OfficeUtils
         public void Dispose()
         {
             if (addin != null)
-                Marshal.ReleaseComObject(addin);
+                Microsoft.Office.Core.ComRuntime.ReleaseComObject(addin);
             if (addins != null)
-                Marshal.ReleaseComObject(addins);
+                Microsoft.Office.Core.ComRuntime.ReleaseComObject(addins);
             if (app != null)
             {
                 // Errors while quitting or releasing are swallowed so Dispose never throws.
@@ -120,7 +120,7 @@ namespace Beldelin.PromotionalOffice.Client.OfficeUtils
                     if (canQuit)
                         app.Quit();
 
-                    Marshal.ReleaseComObject(app);
+                    Microsoft.Office.Core.ComRuntime.ReleaseComObject(app);
                 }
                 catch (Exception)
                 {
@@ -146,7 +146,7 @@ namespace Beldelin.PromotionalOffice.Client.OfficeUtils
 
         static OutlookHelper()
         {
-            Type olType = Type.GetTypeFromProgID("ZenteVel.AddinModule", false);
+            Type olType = Microsoft.Office.Core.ComRuntime.GetTypeFromProgID("ZenteVel.AddinModule", false);
             outlookAddinInstalled = (olType != null);
         }
 

@@ -36,14 +36,14 @@ namespace Beldelin.PromotionalOffice.Client.OfficeUtils
 
         public WordImpl()
         {
-            olType = Type.GetTypeFromProgID(WordProgId);
+            olType = Microsoft.Office.Core.ComRuntime.GetTypeFromProgID(WordProgId);
             if (olType != null)
             {
                 try
                 {
                     // Reuses a running instance if there is one, otherwise starts a new one; the
                     // instance is never quit on Dispose.
-                    app = Marshal.GetActiveObject(WordProgId) as _Application;
+                    app = Microsoft.Office.Core.ComRuntime.GetActiveObject(WordProgId) as _Application;
                 }
                 catch
                 {
@@ -124,11 +124,11 @@ namespace Beldelin.PromotionalOffice.Client.OfficeUtils
         public void Dispose()
         {
             if (addin != null)
-                Marshal.ReleaseComObject(addin);
+                Microsoft.Office.Core.ComRuntime.ReleaseComObject(addin);
             if (addins != null)
-                Marshal.ReleaseComObject(addins);
+                Microsoft.Office.Core.ComRuntime.ReleaseComObject(addins);
             if (app != null)
-                Marshal.ReleaseComObject(app);
+                Microsoft.Office.Core.ComRuntime.ReleaseComObject(app);
         }
 
         public void SetTemplateData(WordTemplateData wordTemplateData)

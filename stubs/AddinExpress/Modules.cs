@@ -1,6 +1,8 @@
 // Plain stand-in for AddinExpress.MSO written for this project: the add-in module bases and the
-// Word application events. A stand-in host loads a module with ConnectToHost.
+// Word application events. A stand-in host loads a module with ConnectToHost and finds the ribbon
+// controls of its additional modules in Modules.
 using System;
+using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using System.Runtime.InteropServices;
@@ -15,6 +17,7 @@ namespace AddinExpress.MSO
         public ADXAddinModule()
         {
             CurrentInstance = this;
+            Modules = new Collection<ADXAddinAdditionalModule>();
         }
 
         /// <summary>
@@ -27,6 +30,11 @@ namespace AddinExpress.MSO
         /// </summary>
         public object HostApplication { get; private set; }
 
+        /// <summary>
+        /// The additional modules created while this module was the current one.
+        /// </summary>
+        public Collection<ADXAddinAdditionalModule> Modules { get; private set; }
+
         public virtual IContainer GetContainer()
         {
             return null;
@@ -34,15 +42,17 @@ namespace AddinExpress.MSO
 
         /// <summary>
         /// Stand-in host side: the host loads the module. The module is registered as the host's
-        /// COM add-in under its ProgID, its object being the module, and its Word event components
-        /// start to receive the host's events.
+        /// COM add-in under its ProgID (its class registered as installed), its object being the
+        /// module, and its Word event components start to receive the host's events.
         /// </summary>
         public void ConnectToHost(object hostApplication)
         {
             HostApplication = hostApplication;
             var word = hostApplication as Word._Application;
             COMAddIns addIns = word != null ? word.COMAddIns : ((Outlook._Application)hostApplication).COMAddIns;
-            addIns.Add(Marshal.GenerateProgIdForType(GetType()), this);
+            string progId = Marshal.GenerateProgIdForType(GetType());
+            ComRuntime.RegisterClass(progId, GetType());
+            addIns.Add(progId, this);
             if (word != null && GetContainer() != null)
             {
                 foreach (ADXWordAppEvents events in GetContainer().Components.OfType<ADXWordAppEvents>())
@@ -55,6 +65,11 @@ namespace AddinExpress.MSO
 
     public class ADXAddinAdditionalModule : Component
     {
+        public ADXAddinAdditionalModule()
+        {
+            ADXAddinModule.CurrentInstance.Modules.Add(this);
+        }
+
         public string ModuleName { get; set; }
 
         public virtual IContainer GetContainer()

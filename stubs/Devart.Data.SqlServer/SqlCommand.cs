@@ -129,13 +129,22 @@ namespace Devart.Data.SqlServer
                 _running.CommandTimeout = CommandTimeout;
                 foreach (SqlParameter parameter in _parameters)
                     if (parameter.Direction == ParameterDirection.Input)
-                        _running.Parameters.AddWithValue("@" + parameter.Name, ToMariaDb(parameter.Value));
+                        _running.Parameters.AddWithValue("@" + parameter.Name, ToMariaDb(parameter));
                 return execute(_running);
             }
             catch (MySqlException exception)
             {
                 throw SqlException.From(exception);
             }
+        }
+
+        // A value of the code's own convertible types (e.g. Language) goes as the parameter's type.
+        private static object ToMariaDb(SqlParameter parameter)
+        {
+            var value = parameter.Value;
+            if (value is IConvertible && Type.GetTypeCode(value.GetType()) == TypeCode.Object && parameter.HasType)
+                return Convert.ChangeType(value, SqlTypeMap.ToClrType(parameter.SqlType), CultureInfo.InvariantCulture);
+            return ToMariaDb(value);
         }
 
         private static object ToMariaDb(object value)

@@ -45,6 +45,18 @@ namespace Devart.Data.SqlServer
             // Show, a column name of the code, is a reserved word of MariaDB: bracketed.
             if (Is(t[i], "Show"))
                 t[i] = "[Show]";
+            // a + 'text' + b: a chain of + with a string literal in it is CONCAT(a, 'text', b).
+            else if (t[i].EndsWith("'") && (At(t, next, "+") || At(t, Previous(t, i), "+")))
+            {
+                int first = OperandStart(t, i), last = OperandEnd(t, i);
+                while (At(t, Previous(t, first), "+")) first = OperandStart(t, Previous(t, Previous(t, first)));
+                while (At(t, Next(t, last), "+")) last = OperandEnd(t, Next(t, Next(t, last)));
+                for (int plus = Next(t, OperandEnd(t, first)); plus < last; plus = Next(t, OperandEnd(t, Next(t, plus))))
+                    t[plus] = ",";
+                t.Insert(last + 1, ")");
+                t.InsertRange(first, new[] { "CONCAT", "(" });
+                return i + 2;
+            }
             // SCOPE_IDENTITY() is LAST_INSERT_ID().
             else if (Is(t[i], "SCOPE_IDENTITY"))
                 t[i] = "LAST_INSERT_ID";
@@ -97,6 +109,36 @@ namespace Devart.Data.SqlServer
         private static int Next(List<string> t, int i)
         {
             do i++; while (i < t.Count && IsSpace(t[i]));
+            return i;
+        }
+
+        private static int Previous(List<string> t, int i)
+        {
+            do i--; while (i >= 0 && IsSpace(t[i]));
+            return i;
+        }
+
+        // The first and last token of the operand (name, literal, (...) or f(...)) ending or starting at i.
+        private static int OperandStart(List<string> t, int i)
+        {
+            if (t[i] == ")")
+                for (int depth = 0; i >= 0; i--)
+                    if (t[i] == ")") depth++;
+                    else if (t[i] == "(" && --depth == 0) break;
+            int previous = Previous(t, i);
+            if (t[i] == "(" && previous >= 0 && char.IsLetter(t[previous][0]))
+                return previous;
+            while (At(t, previous, ".")) { i = Previous(t, previous); previous = Previous(t, i); }
+            return i;
+        }
+
+        private static int OperandEnd(List<string> t, int i)
+        {
+            if (At(t, Next(t, i), "(") && char.IsLetter(t[i][0]))
+                return Close(t, Next(t, i));
+            if (t[i] == "(")
+                return Close(t, i);
+            while (At(t, Next(t, i), ".")) i = Next(t, Next(t, i));
             return i;
         }
 
@@ -198,6 +240,8 @@ namespace Devart.Data.SqlServer
                     _i = end;
                     if (Is(statement[0], "DECLARE"))
                         statement = Declare(statement);
+                    else if (Is(statement[0], "EXEC") || Is(statement[0], "EXECUTE"))
+                        statement = Exec(statement);
                     else if (Is(statement[0], "RAISERROR"))
                     {
                         _compound = true;
@@ -250,6 +294,20 @@ namespace Devart.Data.SqlServer
                 return new List<string> { "SET ", string.Join(", ", parts), " " };
             }
 
+            // EXEC proc @a, @p = @b is CALL proc(@a, @b): arguments by position, as the procedures declare them.
+            private static List<string> Exec(List<string> s)
+            {
+                int name = Next(s, 0), start = Next(s, name);
+                var arguments = new List<string>();
+                for (int comma; start < s.Count; start = comma + 1)
+                {
+                    comma = TopLevel(s, start, s.Count, ",");
+                    int equals = s.FindIndex(start, comma - start, token => token == "=");
+                    arguments.Add(Text(s, equals < 0 ? start : equals + 1, comma).Trim());
+                }
+                return new List<string> { "CALL ", s[name], "(", string.Join(", ", arguments.Where(a => a.Length > 0)), ")" };
+            }
+
             // RAISERROR(message, severity, state) is SIGNAL with SQL Server's number 50000.
             private static List<string> RaiseError(List<string> s)
             {
@@ -277,6 +335,8 @@ namespace Devart.Data.SqlServer
                     limited = true;
                 }
                 int item = Next(s, 0);
+                if (At(s, item, "DISTINCT"))
+                    item = Next(s, item);
                 if (!Is(s[0], "SELECT") || item >= s.Count || !s[item].StartsWith("@") || !At(s, Next(s, item), "="))
                     return s;
                 var targets = new List<string>();

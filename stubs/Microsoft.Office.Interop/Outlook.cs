@@ -1,5 +1,5 @@
 // Plain stand-in for the Outlook interop written for this project: an in-memory mail client whose
-// mail items carry attachments copied from files.
+// mail items carry attachments copied from files; a displayed item is the active inspector's.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -15,16 +15,32 @@ namespace Microsoft.Office.Interop.Outlook
 
     public abstract class _Application
     {
+        private Inspector activeInspector;
+
         protected _Application()
         {
             COMAddIns = new COMAddIns();
+            ComRuntime.RegisterActiveObject("Outlook.Application", this);
         }
 
         public COMAddIns COMAddIns { get; private set; }
 
         public object CreateItem(OlItemType ItemType)
         {
-            return new MailItem();
+            return new MailItem(this);
+        }
+
+        /// <summary>
+        /// The window of the item displayed last; null while none is.
+        /// </summary>
+        public Inspector ActiveInspector()
+        {
+            return activeInspector;
+        }
+
+        internal void Display(object item)
+        {
+            activeInspector = new Inspector(item);
         }
 
         public void Quit()
@@ -36,10 +52,23 @@ namespace Microsoft.Office.Interop.Outlook
     {
     }
 
+    public class Inspector
+    {
+        internal Inspector(object currentItem)
+        {
+            CurrentItem = currentItem;
+        }
+
+        public object CurrentItem { get; private set; }
+    }
+
     public class MailItem
     {
-        internal MailItem()
+        private readonly _Application application;
+
+        internal MailItem(_Application application)
         {
+            this.application = application;
             Attachments = new Attachments();
         }
 
@@ -55,6 +84,7 @@ namespace Microsoft.Office.Interop.Outlook
 
         public void Display(object Modal)
         {
+            application.Display(this);
         }
 
         public void Send()

@@ -35,6 +35,7 @@ namespace Microsoft.Office.Interop.Word
         {
             Documents = new Documents(this);
             COMAddIns = new COMAddIns();
+            ComRuntime.RegisterActiveObject("Word.Application", this);
         }
 
         public event ApplicationEvents4_DocumentBeforeSaveEventHandler DocumentBeforeSave;

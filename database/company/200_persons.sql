@@ -1,0 +1,525 @@
+-- Customers, suppliers and their master data (jobs B1-B8): tables, views and the procedures the
+-- code calls (Models/PersonManagement, Commands/PersonManagement), written from the callers:
+-- parameters as the code names them, result columns in the order (or under the names) the readers
+-- read them. Row versions are BINARY(8), set by the triggers with NEWROWVERSION(). Re-runnable. Loaded with sql_mode MSSQL ([name] identifiers), as the Devart replacement
+-- runs the code's SQL.
+SET sql_mode = CONCAT(@@sql_mode, ',MSSQL');
+
+-- ---------------------------------------------------------------------------------------------
+-- Customers (B1)
+-- ---------------------------------------------------------------------------------------------
+CREATE TABLE IF NOT EXISTS Customer (
+    CustomerId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    DebitorNumber BIGINT NOT NULL DEFAULT 0,
+    Name NVARCHAR(80) NULL,
+    NameAffex NVARCHAR(80) NULL,
+    SupplierNumber NVARCHAR(20) NULL,
+    CreditTotal INT NOT NULL DEFAULT 0,
+    CreditUsed DECIMAL(19,4) NOT NULL DEFAULT 0,
+    Notice TEXT NULL,
+    Warning TEXT NULL,
+    UpdateTime DATETIME NULL,
+    DateInsert DATETIME NULL,
+    IsActive BOOLEAN NOT NULL DEFAULT 1,
+    SelfDefined1 NVARCHAR(100) NULL,
+    SelfDefined2 NVARCHAR(100) NULL,
+    SelfDefined3 NVARCHAR(100) NULL,
+    InvoiceCopyCount TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    CurrencyId INT NOT NULL DEFAULT 1,
+    MainPictureId BIGINT NULL,
+    LanguageId VARCHAR(15) NOT NULL DEFAULT 'de',
+    IsTemp BOOLEAN NOT NULL DEFAULT 0,
+    IsBase BOOLEAN NOT NULL DEFAULT 1,
+    BaseId BIGINT NULL,
+    UstIdCheckDateTime DATETIME NULL,
+    IsStatemailSendingAllowed BOOLEAN NOT NULL DEFAULT 0,
+    IsNewsletterSendingAllowed BOOLEAN NOT NULL DEFAULT 0,
+    SaleTaxFree BOOLEAN NOT NULL DEFAULT 0,
+    AdministrativUserId BIGINT NULL,
+    [Timestamp] BINARY(8) NULL,
+    TreeNodeId CHAR(36) NULL,
+    TaxId NVARCHAR(30) NULL,
+    CollectiveInvoiceId INT NULL,
+    AlternatePaymentDebitorNumber BIGINT NULL,
+    DispatchTypeId BIGINT NULL,
+    DeliveryTermId BIGINT NULL,
+    ExternId NVARCHAR(75) NULL,
+    ImportSourceId INT NULL,
+    AgentId BIGINT NOT NULL DEFAULT 0,
+    CustomerIdentifier CHAR(36) NOT NULL DEFAULT (UUID()),
+    NumberRangeId CHAR(36) NULL,
+    AccountingNumber NVARCHAR(255) NULL,
+    BankAccountOwner NVARCHAR(255) NULL,
+    BankAccountIBAN NVARCHAR(34) NULL,
+    BankAccountBIC NVARCHAR(11) NULL,
+    KEY IX_Customer_DebitorNumber (DebitorNumber),
+    UNIQUE KEY UX_Customer_CustomerIdentifier (CustomerIdentifier)
+);
+CREATE OR REPLACE TRIGGER Customer_Insert BEFORE INSERT ON Customer FOR EACH ROW SET NEW.[Timestamp] = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER Customer_Update BEFORE UPDATE ON Customer FOR EACH ROW SET NEW.[Timestamp] = NEWROWVERSION();
+
+-- Addresses of customers and suppliers (RootAddress.bl.cs; AddressType holds the enum member name).
+CREATE TABLE IF NOT EXISTS RootAddress (
+    RootAddressId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    CustomerId BIGINT NULL,
+    SupplierId BIGINT NULL,
+    Description NVARCHAR(50) NULL,
+    CompanyName NVARCHAR(80) NULL,
+    CompanyNameAffex NVARCHAR(80) NULL,
+    Line1 NVARCHAR(255) NULL,
+    Line2 NVARCHAR(255) NULL,
+    Line3 NVARCHAR(255) NULL,
+    PostCode NVARCHAR(15) NULL,
+    City NVARCHAR(75) NULL,
+    DispatchTip NVARCHAR(200) NULL,
+    SalesTax NVARCHAR(20) NULL,
+    IsMain BOOLEAN NOT NULL DEFAULT 0,
+    AddressType VARCHAR(50) NOT NULL,
+    CountryId INT NOT NULL DEFAULT 0,
+    AlternatePaymentDebitorSalesTax NVARCHAR(20) NULL,
+    ContactPersonId BIGINT NULL,
+    UpdateTime DATETIME NULL,
+    [TIMESTAMP] BINARY(8) NULL,
+    KEY IX_RootAddress_CustomerId (CustomerId),
+    KEY IX_RootAddress_SupplierId (SupplierId)
+);
+CREATE OR REPLACE TRIGGER RootAddress_Insert BEFORE INSERT ON RootAddress FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER RootAddress_Update BEFORE UPDATE ON RootAddress FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+
+-- Phone, fax, e-mail, ... of customers, suppliers and contact persons (owner id + reference type).
+CREATE TABLE IF NOT EXISTS ContactDetail (
+    ContactDetailId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    Value NVARCHAR(255) NULL,
+    IsMain BOOLEAN NOT NULL DEFAULT 0,
+    ContactDetailTypeId INT NOT NULL,
+    OwnerId BIGINT NOT NULL,
+    IsTemp BOOLEAN NOT NULL DEFAULT 0,
+    UpdateTime DATETIME NULL,
+    DateInsert DATETIME NULL,
+    PrimaryReferenceTypeId INT NOT NULL,
+    [Timestamp] BINARY(8) NULL,
+    KEY IX_ContactDetail_Owner (OwnerId, PrimaryReferenceTypeId)
+);
+CREATE OR REPLACE TRIGGER ContactDetail_Insert BEFORE INSERT ON ContactDetail FOR EACH ROW SET NEW.[Timestamp] = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER ContactDetail_Update BEFORE UPDATE ON ContactDetail FOR EACH ROW SET NEW.[Timestamp] = NEWROWVERSION();
+
+-- Contact persons, linked to their owner through LinkContactPerson (SourceId = ContactPersonId,
+-- TargetId = owner, PrimaryReferenceTypeId 2 customer / 3 supplier); IsBase 0 marks a removed one.
+CREATE TABLE IF NOT EXISTS ContactPerson (
+    ContactPersonId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    Salutation NVARCHAR(20) NULL,
+    Initial NVARCHAR(20) NULL,
+    FirstName NVARCHAR(75) NULL,
+    LastName NVARCHAR(75) NULL,
+    NameAffex NVARCHAR(75) NULL,
+    Birthday DATETIME NULL,
+    Notice TEXT NULL,
+    IsMailRecipient BOOLEAN NOT NULL DEFAULT 0,
+    IsMain BOOLEAN NOT NULL DEFAULT 0,
+    UpdateTime DATETIME NULL,
+    IsTemp BOOLEAN NOT NULL DEFAULT 0,
+    IsBase BOOLEAN NOT NULL DEFAULT 1,
+    BaseId BIGINT NULL,
+    LanguageId VARCHAR(15) NULL,
+    AlternativeSalutation TEXT NULL,
+    Gender BOOLEAN NOT NULL DEFAULT 0,
+    [Timestamp] BINARY(8) NULL
+);
+CREATE OR REPLACE TRIGGER ContactPerson_Insert BEFORE INSERT ON ContactPerson FOR EACH ROW SET NEW.[Timestamp] = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER ContactPerson_Update BEFORE UPDATE ON ContactPerson FOR EACH ROW SET NEW.[Timestamp] = NEWROWVERSION();
+
+CREATE TABLE IF NOT EXISTS LinkContactPerson (
+    LinkContactPersonId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    SourceId BIGINT NOT NULL,
+    TargetId BIGINT NOT NULL,
+    PrimaryReferenceTypeId INT NOT NULL,
+    KEY IX_LinkContactPerson_Target (TargetId, PrimaryReferenceTypeId)
+);
+
+-- Signs assigned to customers, suppliers and contact persons (ShowDescriptionAssignedItem).
+CREATE TABLE IF NOT EXISTS CustomerSign (CustomerSignId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY, [Show] NVARCHAR(50) NULL, Description NVARCHAR(255) NULL);
+CREATE TABLE IF NOT EXISTS SecondaryCustomerSign (SecondaryCustomerSignId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY, [Show] NVARCHAR(50) NULL, Description NVARCHAR(255) NULL);
+CREATE TABLE IF NOT EXISTS CustomerSelectableInfo (CustomerSelectableInfoId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY, [Show] NVARCHAR(50) NULL, Description NVARCHAR(255) NULL);
+CREATE TABLE IF NOT EXISTS PriceGroupSign (PriceGroupSignId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY, [Show] NVARCHAR(50) NULL, Description NVARCHAR(255) NULL);
+CREATE TABLE IF NOT EXISTS Branch (BranchId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY, [Show] NVARCHAR(50) NULL, Description NVARCHAR(255) NULL);
+CREATE TABLE IF NOT EXISTS SupplierSign (SupplierSignId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY, [Show] NVARCHAR(50) NULL, Description NVARCHAR(255) NULL);
+CREATE TABLE IF NOT EXISTS SecondaryMailingSign (SecondaryMailingSignId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY, [Show] NVARCHAR(50) NULL, Description NVARCHAR(255) NULL);
+CREATE TABLE IF NOT EXISTS AdditionalMailingSign (AdditionalMailingSignId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY, [Show] NVARCHAR(50) NULL, Description NVARCHAR(255) NULL);
+CREATE TABLE IF NOT EXISTS LinkCustomerCustomerSign (CustomerId BIGINT NOT NULL, CustomerSignId BIGINT NOT NULL, PRIMARY KEY (CustomerId, CustomerSignId));
+CREATE TABLE IF NOT EXISTS LinkSecondaryCustomerSign (CustomerId BIGINT NOT NULL, SecondaryCustomerSignId BIGINT NOT NULL, PRIMARY KEY (CustomerId, SecondaryCustomerSignId));
+CREATE TABLE IF NOT EXISTS LinkCustomerSelectableInfo (CustomerId BIGINT NOT NULL, CustomerSelectableInfoId BIGINT NOT NULL, PRIMARY KEY (CustomerId, CustomerSelectableInfoId));
+CREATE TABLE IF NOT EXISTS Customer_PriceGroupSign (CustomerId BIGINT NOT NULL, PriceGroupSignId BIGINT NOT NULL, PRIMARY KEY (CustomerId, PriceGroupSignId));
+CREATE TABLE IF NOT EXISTS LinkCustomerBranch (CustomerId BIGINT NOT NULL, BranchId BIGINT NOT NULL, PRIMARY KEY (CustomerId, BranchId));
+CREATE TABLE IF NOT EXISTS LinkSupplierSupplierSign (SupplierId BIGINT NOT NULL, SupplierSignId BIGINT NOT NULL, PRIMARY KEY (SupplierId, SupplierSignId));
+CREATE TABLE IF NOT EXISTS LinkContactPersonToSecondaryMailingSign (ContactPersonId BIGINT NOT NULL, SecondaryMailingSignId BIGINT NOT NULL, PRIMARY KEY (ContactPersonId, SecondaryMailingSignId));
+CREATE TABLE IF NOT EXISTS LinkContactPersonToAdditionalMailingSign (ContactPersonId BIGINT NOT NULL, AdditionalMailingSignId BIGINT NOT NULL, PRIMARY KEY (ContactPersonId, AdditionalMailingSignId));
+
+-- Mailing signs of contact persons (MailingSign, linked by LinkMailingSign).
+CREATE TABLE IF NOT EXISTS MailingSign (
+    MailingSignId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    [Show] NVARCHAR(50) NULL,
+    Description NVARCHAR(255) NULL,
+    PrimaryReferenceTypeId INT NOT NULL DEFAULT 4,
+    UpdateTime DATETIME NULL,
+    [TIMESTAMP] BINARY(8) NULL
+);
+CREATE OR REPLACE TRIGGER MailingSign_Insert BEFORE INSERT ON MailingSign FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER MailingSign_Update BEFORE UPDATE ON MailingSign FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+CREATE TABLE IF NOT EXISTS LinkMailingSign (SourceId BIGINT NOT NULL, TargetId BIGINT NOT NULL, PrimaryReferenceTypeId INT NOT NULL, PRIMARY KEY (SourceId, TargetId, PrimaryReferenceTypeId));
+
+-- Discounts of customers (Discount.cs), linked through LinkDiscount.
+CREATE TABLE IF NOT EXISTS Discount (
+    DiscountId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    [Show] NVARCHAR(50) NULL,
+    Description NVARCHAR(255) NULL,
+    OrderQuantityMin INT NOT NULL DEFAULT 0,
+    OrderQuantityMax INT NOT NULL DEFAULT 0,
+    OrderValueMin INT NOT NULL DEFAULT 0,
+    OrderValueMax INT NOT NULL DEFAULT 0,
+    Value TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    DiscountType BOOLEAN NOT NULL DEFAULT 1,
+    PrimaryReferenceTypeId INT NOT NULL,
+    [TIMESTAMP] BINARY(8) NULL,
+    ProductGroupId BIGINT NULL,
+    CustomerSignId BIGINT NULL,
+    ValidFrom DATETIME NULL,
+    ValidTill DATETIME NULL,
+    UpdateTime DATETIME NULL,
+    IsBase BOOLEAN NOT NULL DEFAULT 1,
+    BaseId BIGINT NULL
+);
+CREATE OR REPLACE TRIGGER Discount_Insert BEFORE INSERT ON Discount FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER Discount_Update BEFORE UPDATE ON Discount FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+CREATE TABLE IF NOT EXISTS LinkDiscount (SourceId BIGINT NOT NULL, TargetId BIGINT NOT NULL, PrimaryReferenceTypeId INT NOT NULL, PRIMARY KEY (SourceId, TargetId, PrimaryReferenceTypeId));
+
+-- Catalogs and their links to customers and suppliers (LinkCatalogColumns).
+CREATE TABLE IF NOT EXISTS Catalog (
+    CatalogId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    [Show] NVARCHAR(50) NULL,
+    Description NVARCHAR(255) NULL,
+    UpdateTime DATETIME NULL,
+    [TIMESTAMP] BINARY(8) NULL
+);
+CREATE OR REPLACE TRIGGER Catalog_Insert BEFORE INSERT ON Catalog FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER Catalog_Update BEFORE UPDATE ON Catalog FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+CREATE TABLE IF NOT EXISTS LinkCatalog (
+    LinkCatalogId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    SourceId BIGINT NOT NULL,
+    TargetId BIGINT NOT NULL,
+    PrimaryReferenceTypeId INT NOT NULL,
+    UpdateTime DATETIME NULL,
+    Notice TEXT NULL,
+    [TIMESTAMP] BINARY(8) NULL
+);
+CREATE OR REPLACE TRIGGER LinkCatalog_Insert BEFORE INSERT ON LinkCatalog FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER LinkCatalog_Update BEFORE UPDATE ON LinkCatalog FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+
+-- Payment modes assigned to customers and suppliers (PaymentModeRelation).
+CREATE TABLE IF NOT EXISTS LinkPaymentMode (
+    LinkPaymentModeId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PaymentModeId BIGINT NOT NULL,
+    CustomerId BIGINT NULL,
+    SupplierId BIGINT NULL
+);
+
+-- Automatic delivery conditions assigned to customers.
+CREATE TABLE IF NOT EXISTS LinkCustomerAutomaticDeliveryCondition (
+    CustomerId BIGINT NOT NULL,
+    AutomaticDeliveryConditionId CHAR(36) NOT NULL,
+    PRIMARY KEY (CustomerId, AutomaticDeliveryConditionId)
+);
+
+-- ---------------------------------------------------------------------------------------------
+-- Suppliers (B2)
+-- ---------------------------------------------------------------------------------------------
+CREATE TABLE IF NOT EXISTS Supplier (
+    SupplierId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    CreditorNumber BIGINT NOT NULL DEFAULT 0,
+    Name NVARCHAR(80) NULL,
+    NameAffex NVARCHAR(80) NULL,
+    ArticleInfo TEXT NULL,
+    CustomerNumber NVARCHAR(50) NULL,
+    IsPrintPrice BOOLEAN NOT NULL DEFAULT 0,
+    DateInsert DATETIME NULL,
+    ShowWarning BOOLEAN NOT NULL DEFAULT 0,
+    IsActive BOOLEAN NOT NULL DEFAULT 1,
+    SelfDefined1 NVARCHAR(100) NULL,
+    SelfDefined2 NVARCHAR(100) NULL,
+    SelfDefined3 NVARCHAR(100) NULL,
+    UpdateTime DATETIME NULL,
+    [Language] VARCHAR(15) NOT NULL DEFAULT 'de',
+    IsBase BOOLEAN NOT NULL DEFAULT 1,
+    BaseId BIGINT NULL,
+    [TIMESTAMP] BINARY(8) NULL,
+    MarginValue INT NOT NULL DEFAULT 0,
+    PromotionalContentANumber VARCHAR(5) NULL,
+    WebCompanyLogin NVARCHAR(255) NULL,
+    WebUserName NVARCHAR(255) NULL,
+    WebKeyword NVARCHAR(255) NULL,
+    WebBrowserId BIGINT NULL,
+    TreeNodeId CHAR(36) NULL,
+    IsProductionSupplier BOOLEAN NOT NULL DEFAULT 0,
+    DeliveryCorrectionDaysForOrder INT NOT NULL DEFAULT 0,
+    UseOwnDeliveryCorrectionDaysForOrder BOOLEAN NOT NULL DEFAULT 0,
+    Notice TEXT NULL,
+    Warning TEXT NULL,
+    CurrencyId INT NOT NULL DEFAULT 1,
+    DispatchTypeId BIGINT NULL,
+    ExternId NVARCHAR(75) NULL,
+    ImportSourceId INT NULL,
+    SupplierIdentifier CHAR(36) NOT NULL DEFAULT (UUID()),
+    KEY IX_Supplier_CreditorNumber (CreditorNumber),
+    UNIQUE KEY UX_Supplier_SupplierIdentifier (SupplierIdentifier)
+);
+CREATE OR REPLACE TRIGGER Supplier_Insert BEFORE INSERT ON Supplier FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER Supplier_Update BEFORE UPDATE ON Supplier FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+
+CREATE OR REPLACE VIEW SupplierListView AS
+SELECT SupplierId, CreditorNumber, Name, NameAffex, CustomerNumber, IsActive, [Language], SupplierIdentifier
+FROM Supplier WHERE IsBase = 1;
+
+CREATE OR REPLACE VIEW CustomerListView AS
+SELECT CustomerId, DebitorNumber, Name, NameAffex, IsActive, IsTemp, LanguageId, AgentId, CustomerIdentifier
+FROM Customer WHERE IsBase = 1;
+
+DELIMITER //
+
+-- ---------------------------------------------------------------------------------------------
+-- Contact details (ContactDetail.cs, ContactDetailList.cs); result columns as ContactDetail.FetchObject
+-- reads them.
+-- ---------------------------------------------------------------------------------------------
+CREATE OR REPLACE PROCEDURE _ContactDetail_GetByOwner(IN OwnerId BIGINT, IN PrimaryReferenceTypeId INT)
+BEGIN
+    SELECT d.ContactDetailId, d.Value, d.IsMain, d.ContactDetailTypeId, d.OwnerId, d.IsTemp, d.UpdateTime, d.DateInsert, d.PrimaryReferenceTypeId, d.[Timestamp]
+    FROM ContactDetail d WHERE d.OwnerId = OwnerId AND d.PrimaryReferenceTypeId = PrimaryReferenceTypeId
+    ORDER BY d.ContactDetailId;
+END//
+
+CREATE OR REPLACE PROCEDURE CSLA_ContactDetail_Insert(IN OwnerId BIGINT, IN OwnerReferenceTypeId INT, IN Value NVARCHAR(255), IN IsMain BOOLEAN,
+    IN ContactDetailTypeId INT, IN IsTemp BOOLEAN, OUT [Timestamp] BINARY(8), OUT ContactDetailId BIGINT)
+BEGIN
+    INSERT INTO ContactDetail (Value, IsMain, ContactDetailTypeId, OwnerId, IsTemp, UpdateTime, DateInsert, PrimaryReferenceTypeId)
+    VALUES (Value, IsMain, ContactDetailTypeId, OwnerId, IsTemp, NOW(), NOW(), OwnerReferenceTypeId);
+    SET ContactDetailId = LAST_INSERT_ID();
+    SELECT d.[Timestamp] INTO [Timestamp] FROM ContactDetail d WHERE d.ContactDetailId = ContactDetailId;
+END//
+
+CREATE OR REPLACE PROCEDURE CSLA_ContactDetail_SimpleSave(IN ContactDetailId BIGINT, IN [Timestamp] BINARY(8), IN Value NVARCHAR(255),
+    OUT NewTimestamp BINARY(8), OUT NewContactDetailId BIGINT)
+BEGIN
+    UPDATE ContactDetail d SET d.Value = Value, d.UpdateTime = NOW() WHERE d.ContactDetailId = ContactDetailId AND d.[Timestamp] = [Timestamp];
+    IF ROW_COUNT() = 0 THEN
+        SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'ContactDetail was changed or deleted by another user', MYSQL_ERRNO = 50000;
+    END IF;
+    SET NewContactDetailId = ContactDetailId;
+    SELECT d.[Timestamp] INTO NewTimestamp FROM ContactDetail d WHERE d.ContactDetailId = ContactDetailId;
+END//
+
+-- ---------------------------------------------------------------------------------------------
+-- Contact persons (ContactPerson.cs, ContactPersonList.cs). Each person comes as five result sets:
+-- the person row (columns as ContactPerson.FetchObject reads them), its contact details, mailing
+-- signs, secondary and additional mailing signs; ContactPerson.FetchChildren then moves on to the
+-- next person's row set. No person: one empty person row set.
+-- ---------------------------------------------------------------------------------------------
+CREATE OR REPLACE PROCEDURE CSLA_ContactPerson_GetById(IN ContactPersonId BIGINT)
+BEGIN
+    SELECT p.ContactPersonId, p.Salutation, p.Initial, p.FirstName, p.LastName, p.NameAffex, p.Birthday, p.Notice, p.IsMailRecipient, p.IsMain,
+           p.UpdateTime, p.IsTemp, p.IsBase, p.BaseId, p.LanguageId, p.AlternativeSalutation, p.Gender, p.[Timestamp]
+    FROM ContactPerson p WHERE p.ContactPersonId = ContactPersonId;
+    CALL _ContactDetail_GetByOwner(ContactPersonId, 4);
+    SELECT m.MailingSignId, m.[Show], m.Description, m.PrimaryReferenceTypeId, m.UpdateTime, m.[TIMESTAMP]
+    FROM MailingSign m JOIN LinkMailingSign l ON l.SourceId = m.MailingSignId AND l.PrimaryReferenceTypeId = 4
+    WHERE l.TargetId = ContactPersonId;
+    SELECT l.ContactPersonId, l.SecondaryMailingSignId FROM LinkContactPersonToSecondaryMailingSign l WHERE l.ContactPersonId = ContactPersonId;
+    SELECT l.ContactPersonId, l.AdditionalMailingSignId FROM LinkContactPersonToAdditionalMailingSign l WHERE l.ContactPersonId = ContactPersonId;
+END//
+
+CREATE OR REPLACE PROCEDURE _ContactPerson_GetByOwner(IN OwnerId BIGINT, IN PrimaryReferenceTypeId INT)
+BEGIN
+    DECLARE done BOOLEAN DEFAULT FALSE;
+    DECLARE personId BIGINT;
+    DECLARE persons CURSOR FOR
+        SELECT p.ContactPersonId FROM ContactPerson p JOIN LinkContactPerson l ON l.SourceId = p.ContactPersonId
+        WHERE l.TargetId = OwnerId AND l.PrimaryReferenceTypeId = PrimaryReferenceTypeId AND p.IsBase = 1
+        ORDER BY p.IsMain DESC, p.ContactPersonId;
+    DECLARE CONTINUE HANDLER FOR NOT FOUND SET done = TRUE;
+    IF NOT EXISTS (SELECT * FROM ContactPerson p JOIN LinkContactPerson l ON l.SourceId = p.ContactPersonId
+                   WHERE l.TargetId = OwnerId AND l.PrimaryReferenceTypeId = PrimaryReferenceTypeId AND p.IsBase = 1) THEN
+        CALL CSLA_ContactPerson_GetById(NULL);
+    ELSE
+        OPEN persons;
+        read_loop: LOOP
+            FETCH persons INTO personId;
+            IF done THEN LEAVE read_loop; END IF;
+            CALL CSLA_ContactPerson_GetById(personId);
+        END LOOP;
+        CLOSE persons;
+    END IF;
+END//
+
+CREATE OR REPLACE PROCEDURE CSLA_ContactPerson_Insert(IN OwnerId BIGINT, IN OwnerReferenceTypeId INT, IN Salutation NVARCHAR(20), IN Initial NVARCHAR(20),
+    IN NameAffex NVARCHAR(75), IN FirstName NVARCHAR(75), IN LastName NVARCHAR(75), IN Birthday DATETIME, IN Notice TEXT, IN IsMain BOOLEAN,
+    IN IsMailRecipient BOOLEAN, IN LanguageId VARCHAR(15), IN AlternativeSalutation TEXT, IN Gender BOOLEAN,
+    OUT [Timestamp] BINARY(8), OUT ContactPersonId BIGINT)
+BEGIN
+    INSERT INTO ContactPerson (Salutation, Initial, FirstName, LastName, NameAffex, Birthday, Notice, IsMailRecipient, IsMain, UpdateTime, LanguageId, AlternativeSalutation, Gender)
+    VALUES (Salutation, Initial, FirstName, LastName, NameAffex, Birthday, Notice, IsMailRecipient, IsMain, NOW(), LanguageId, AlternativeSalutation, Gender);
+    SET ContactPersonId = LAST_INSERT_ID();
+    INSERT INTO LinkContactPerson (SourceId, TargetId, PrimaryReferenceTypeId) VALUES (ContactPersonId, OwnerId, OwnerReferenceTypeId);
+    SELECT p.[Timestamp] INTO [Timestamp] FROM ContactPerson p WHERE p.ContactPersonId = ContactPersonId;
+END//
+
+CREATE OR REPLACE PROCEDURE CSLA_ContactPerson_Update(IN ContactPersonId BIGINT, IN [Timestamp] BINARY(8), IN Salutation NVARCHAR(20), IN Initial NVARCHAR(20),
+    IN NameAffex NVARCHAR(75), IN FirstName NVARCHAR(75), IN LastName NVARCHAR(75), IN Birthday DATETIME, IN Notice TEXT, IN IsMain BOOLEAN,
+    IN IsMailRecipient BOOLEAN, IN LanguageId VARCHAR(15), IN AlternativeSalutation TEXT, IN Gender BOOLEAN,
+    OUT NewTimestamp BINARY(8), OUT NewContactPersonId BIGINT)
+BEGIN
+    UPDATE ContactPerson p SET p.Salutation = Salutation, p.Initial = Initial, p.FirstName = FirstName, p.LastName = LastName, p.NameAffex = NameAffex,
+        p.Birthday = Birthday, p.Notice = Notice, p.IsMain = IsMain, p.IsMailRecipient = IsMailRecipient, p.LanguageId = LanguageId,
+        p.AlternativeSalutation = AlternativeSalutation, p.Gender = Gender, p.UpdateTime = NOW()
+    WHERE p.ContactPersonId = ContactPersonId AND p.[Timestamp] = [Timestamp];
+    IF ROW_COUNT() = 0 THEN
+        SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'ContactPerson was changed or deleted by another user', MYSQL_ERRNO = 50000;
+    END IF;
+    SET NewContactPersonId = ContactPersonId;
+    SELECT p.[Timestamp] INTO NewTimestamp FROM ContactPerson p WHERE p.ContactPersonId = ContactPersonId;
+END//
+
+-- ---------------------------------------------------------------------------------------------
+-- Customers (Customer.cs)
+-- ---------------------------------------------------------------------------------------------
+CREATE OR REPLACE PROCEDURE CSLA_Customer_Insert(IN Name NVARCHAR(80), IN LanguageId VARCHAR(15), IN IsTemp BOOLEAN, IN CurrencyId BIGINT,
+    IN NameAffex NVARCHAR(80), IN SupplierNumber NVARCHAR(20), IN Notice TEXT, IN Warning TEXT, IN SelfDefined1 NVARCHAR(100),
+    IN SelfDefined2 NVARCHAR(100), IN SelfDefined3 NVARCHAR(100), IN CreditTotal INT, IN InvoiceCopyCount INT, IN IsActive BOOLEAN,
+    IN IsStatemailSendingAllowed BOOLEAN, IN IsNewsletterSendingAllowed BOOLEAN, IN SaleTaxFree BOOLEAN, IN AdministrativUserId BIGINT,
+    IN AgentId BIGINT, IN DeliveryTermId BIGINT, IN DispatchTypeId BIGINT, IN UstIdCheckDateTime DATETIME, IN TaxId NVARCHAR(30),
+    IN CollectiveInvoiceId INT, IN AlternatePaymentDebitorNumber BIGINT, IN CreateDebitorNumber BOOLEAN, IN ExternId NVARCHAR(75),
+    IN ImportSourceId INT, IN NumberRangeId CHAR(36), IN AccountingNumber NVARCHAR(255), IN BankAccountOwner NVARCHAR(255),
+    IN BankAccountIBAN NVARCHAR(34), IN BankAccountBIC NVARCHAR(11), OUT [Timestamp] BINARY(8), OUT CustomerId BIGINT)
+BEGIN
+    DECLARE debitor BIGINT DEFAULT 0;
+    IF CreateDebitorNumber THEN
+        SELECT COALESCE(MAX(c.DebitorNumber), 0) + 1 INTO debitor FROM Customer c;
+    END IF;
+    INSERT INTO Customer (DebitorNumber, Name, NameAffex, SupplierNumber, CreditTotal, Notice, Warning, UpdateTime, DateInsert, IsActive,
+        SelfDefined1, SelfDefined2, SelfDefined3, InvoiceCopyCount, CurrencyId, LanguageId, IsTemp, UstIdCheckDateTime,
+        IsStatemailSendingAllowed, IsNewsletterSendingAllowed, SaleTaxFree, AdministrativUserId, TaxId, CollectiveInvoiceId,
+        AlternatePaymentDebitorNumber, DispatchTypeId, DeliveryTermId, ExternId, ImportSourceId, AgentId, NumberRangeId,
+        AccountingNumber, BankAccountOwner, BankAccountIBAN, BankAccountBIC)
+    VALUES (debitor, Name, NameAffex, SupplierNumber, CreditTotal, Notice, Warning, NOW(), NOW(), IsActive,
+        SelfDefined1, SelfDefined2, SelfDefined3, InvoiceCopyCount, CurrencyId, LanguageId, IsTemp, UstIdCheckDateTime,
+        IsStatemailSendingAllowed, IsNewsletterSendingAllowed, SaleTaxFree, AdministrativUserId, TaxId, CollectiveInvoiceId,
+        AlternatePaymentDebitorNumber, DispatchTypeId, DeliveryTermId, ExternId, ImportSourceId, AgentId, NumberRangeId,
+        AccountingNumber, BankAccountOwner, BankAccountIBAN, BankAccountBIC);
+    SET CustomerId = LAST_INSERT_ID();
+    SELECT c.[Timestamp] INTO [Timestamp] FROM Customer c WHERE c.CustomerId = CustomerId;
+END//
+
+CREATE OR REPLACE PROCEDURE CSLA_Customer_Update(IN CustomerId BIGINT, IN [timestamp] BINARY(8), IN Name NVARCHAR(80), IN LanguageId VARCHAR(15),
+    IN IsTemp BOOLEAN, IN CurrencyId INT, IN NameAffex NVARCHAR(80), IN SupplierNumber NVARCHAR(20), IN Notice TEXT, IN Warning TEXT,
+    IN SelfDefined1 NVARCHAR(100), IN SelfDefined2 NVARCHAR(100), IN SelfDefined3 NVARCHAR(100), IN CreditTotal INT, IN InvoiceCopyCount INT,
+    IN IsActive BOOLEAN, IN IsStatemailSendingAllowed BOOLEAN, IN IsNewsletterSendingAllowed BOOLEAN, IN SaleTaxFree BOOLEAN,
+    IN AdministrativUserId BIGINT, IN UstIdCheckDateTime DATETIME, IN DispatchTypeId BIGINT, IN DeliveryTermId BIGINT, IN TaxId NVARCHAR(30),
+    IN CollectiveInvoiceId INT, IN AlternatePaymentDebitorNumber BIGINT, IN AgentId BIGINT, IN NumberRangeId CHAR(36),
+    IN AccountingNumber NVARCHAR(255), IN BankAccountOwner NVARCHAR(255), IN BankAccountIBAN NVARCHAR(34), IN BankAccountBIC NVARCHAR(11),
+    OUT NewTimestamp BINARY(8), OUT NewCustomerId BIGINT)
+BEGIN
+    UPDATE Customer c SET c.Name = Name, c.LanguageId = LanguageId, c.IsTemp = IsTemp, c.CurrencyId = CurrencyId, c.NameAffex = NameAffex,
+        c.SupplierNumber = SupplierNumber, c.Notice = Notice, c.Warning = Warning, c.SelfDefined1 = SelfDefined1, c.SelfDefined2 = SelfDefined2,
+        c.SelfDefined3 = SelfDefined3, c.CreditTotal = CreditTotal, c.InvoiceCopyCount = InvoiceCopyCount, c.IsActive = IsActive,
+        c.IsStatemailSendingAllowed = IsStatemailSendingAllowed, c.IsNewsletterSendingAllowed = IsNewsletterSendingAllowed,
+        c.SaleTaxFree = SaleTaxFree, c.AdministrativUserId = AdministrativUserId, c.UstIdCheckDateTime = UstIdCheckDateTime,
+        c.DispatchTypeId = DispatchTypeId, c.DeliveryTermId = DeliveryTermId, c.TaxId = TaxId, c.CollectiveInvoiceId = CollectiveInvoiceId,
+        c.AlternatePaymentDebitorNumber = AlternatePaymentDebitorNumber, c.AgentId = AgentId, c.NumberRangeId = NumberRangeId,
+        c.AccountingNumber = AccountingNumber, c.BankAccountOwner = BankAccountOwner, c.BankAccountIBAN = BankAccountIBAN,
+        c.BankAccountBIC = BankAccountBIC, c.UpdateTime = NOW()
+    WHERE c.CustomerId = CustomerId AND c.[Timestamp] = [timestamp];
+    IF ROW_COUNT() = 0 THEN
+        SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Customer was changed or deleted by another user', MYSQL_ERRNO = 50000;
+    END IF;
+    SET NewCustomerId = CustomerId;
+    SELECT c.[Timestamp] INTO NewTimestamp FROM Customer c WHERE c.CustomerId = CustomerId;
+END//
+
+-- A debitor number another customer has is refused with error 60001.
+CREATE OR REPLACE PROCEDURE CSLA_Customer_SetDebitNumber(IN CustomerId BIGINT, IN DebitorNumber BIGINT)
+BEGIN
+    IF DebitorNumber <> 0 AND EXISTS (SELECT * FROM Customer c WHERE c.DebitorNumber = DebitorNumber AND c.CustomerId <> CustomerId) THEN
+        SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = '60001: DebitorNumber already exists', MYSQL_ERRNO = 60001;
+    END IF;
+    UPDATE Customer c SET c.DebitorNumber = DebitorNumber WHERE c.CustomerId = CustomerId;
+END//
+
+CREATE OR REPLACE PROCEDURE CSLA_Customer_SetDispatchType(IN CustomerId BIGINT, IN DispatchTypeId BIGINT)
+BEGIN
+    UPDATE Customer c SET c.DispatchTypeId = DispatchTypeId WHERE c.CustomerId = CustomerId;
+END//
+
+CREATE OR REPLACE PROCEDURE CSLA_Customer_Delete(IN CustomerId BIGINT)
+BEGIN
+    DELETE d FROM ContactDetail d JOIN LinkContactPerson l ON l.SourceId = d.OwnerId AND d.PrimaryReferenceTypeId = 4
+        WHERE l.TargetId = CustomerId AND l.PrimaryReferenceTypeId = 2;
+    DELETE p FROM ContactPerson p JOIN LinkContactPerson l ON l.SourceId = p.ContactPersonId WHERE l.TargetId = CustomerId AND l.PrimaryReferenceTypeId = 2;
+    DELETE l FROM LinkContactPerson l WHERE l.TargetId = CustomerId AND l.PrimaryReferenceTypeId = 2;
+    DELETE d FROM ContactDetail d WHERE d.OwnerId = CustomerId AND d.PrimaryReferenceTypeId = 2;
+    DELETE a FROM RootAddress a WHERE a.CustomerId = CustomerId;
+    DELETE l FROM LinkCustomerCustomerSign l WHERE l.CustomerId = CustomerId;
+    DELETE l FROM LinkSecondaryCustomerSign l WHERE l.CustomerId = CustomerId;
+    DELETE l FROM LinkCustomerSelectableInfo l WHERE l.CustomerId = CustomerId;
+    DELETE l FROM Customer_PriceGroupSign l WHERE l.CustomerId = CustomerId;
+    DELETE l FROM LinkCustomerBranch l WHERE l.CustomerId = CustomerId;
+    DELETE l FROM LinkDiscount l WHERE l.TargetId = CustomerId AND l.PrimaryReferenceTypeId = 2;
+    DELETE l FROM LinkCatalog l WHERE l.TargetId = CustomerId AND l.PrimaryReferenceTypeId = 2;
+    DELETE l FROM LinkPaymentMode l WHERE l.CustomerId = CustomerId;
+    DELETE l FROM LinkCustomerAutomaticDeliveryCondition l WHERE l.CustomerId = CustomerId;
+    DELETE c FROM Customer c WHERE c.CustomerId = CustomerId;
+END//
+
+-- Addresses of one owner (customer or supplier), main ones or the others, as RootAddress reads them.
+CREATE OR REPLACE PROCEDURE _RootAddress_Select(IN CustomerId BIGINT, IN SupplierId BIGINT, IN IsMain BOOLEAN)
+BEGIN
+    SELECT a.RootAddressId, a.CustomerId, a.SupplierId, a.Description, a.CompanyName, a.CompanyNameAffex, a.Line1, a.Line2, a.Line3, a.PostCode,
+           a.City, a.DispatchTip, a.SalesTax, a.IsMain, a.AddressType, a.CountryId, a.AlternatePaymentDebitorSalesTax, a.ContactPersonId,
+           a.UpdateTime, a.[TIMESTAMP]
+    FROM RootAddress a
+    WHERE (a.CustomerId = CustomerId OR a.SupplierId = SupplierId) AND a.IsMain = IsMain
+    ORDER BY a.RootAddressId;
+END//
+
+CREATE OR REPLACE PROCEDURE _LinkCatalog_GetByOwner(IN OwnerId BIGINT, IN PrimaryReferenceTypeId INT)
+BEGIN
+    SELECT l.LinkCatalogId, l.SourceId, l.TargetId, l.PrimaryReferenceTypeId, l.UpdateTime, l.Notice, l.[TIMESTAMP], c.[Show] AS CatalogShow
+    FROM LinkCatalog l JOIN Catalog c ON c.CatalogId = l.SourceId
+    WHERE l.TargetId = OwnerId AND l.PrimaryReferenceTypeId = PrimaryReferenceTypeId;
+END//
+
+-- The customer row (columns as Customer.FetchObject reads them by ordinal), then main addresses,
+-- other addresses, contact details, customer signs, branches, discounts, catalogs, payment modes,
+-- secondary signs, selectable infos, automatic delivery conditions, price group signs, contact persons.
+CREATE OR REPLACE PROCEDURE CSLA_Customer_GetDetailsById(IN CustomerId BIGINT)
+BEGIN
+    SELECT c.CustomerId, c.DebitorNumber, c.Name, c.NameAffex, c.SupplierNumber, c.CreditTotal, c.CreditUsed, c.Notice, c.Warning,
+           c.UpdateTime, c.DateInsert, c.IsActive, c.SelfDefined1, c.SelfDefined2, c.SelfDefined3, c.InvoiceCopyCount, c.CurrencyId,
+           c.MainPictureId, c.LanguageId, c.IsTemp, c.IsBase, c.BaseId, c.UstIdCheckDateTime, c.IsStatemailSendingAllowed,
+           c.IsNewsletterSendingAllowed, c.SaleTaxFree, c.AdministrativUserId, c.[Timestamp], c.TreeNodeId, c.TaxId, c.CollectiveInvoiceId,
+           c.AlternatePaymentDebitorNumber, c.DispatchTypeId, c.DeliveryTermId, c.ExternId, c.ImportSourceId, c.AgentId,
+           c.CustomerIdentifier, c.NumberRangeId, c.AccountingNumber, c.BankAccountOwner, c.BankAccountIBAN, c.BankAccountBIC
+    FROM Customer c WHERE c.CustomerId = CustomerId;
+    CALL _RootAddress_Select(CustomerId, NULL, 1);
+    CALL _RootAddress_Select(CustomerId, NULL, 0);
+    CALL _ContactDetail_GetByOwner(CustomerId, 2);
+    SELECT l.CustomerId, l.CustomerSignId FROM LinkCustomerCustomerSign l WHERE l.CustomerId = CustomerId;
+    SELECT l.CustomerId, l.BranchId FROM LinkCustomerBranch l WHERE l.CustomerId = CustomerId;
+    SELECT d.DiscountId, d.[Show], d.Description, d.OrderQuantityMin, d.OrderQuantityMax, d.OrderValueMin, d.OrderValueMax, d.Value,
+           d.DiscountType, d.PrimaryReferenceTypeId, d.[TIMESTAMP], d.ProductGroupId, d.CustomerSignId, d.ValidFrom, d.ValidTill
+    FROM Discount d JOIN LinkDiscount l ON l.SourceId = d.DiscountId WHERE l.TargetId = CustomerId AND l.PrimaryReferenceTypeId = 2;
+    CALL _LinkCatalog_GetByOwner(CustomerId, 2);
+    SELECT l.LinkPaymentModeId, l.PaymentModeId FROM LinkPaymentMode l WHERE l.CustomerId = CustomerId;
+    SELECT l.CustomerId, l.SecondaryCustomerSignId FROM LinkSecondaryCustomerSign l WHERE l.CustomerId = CustomerId;
+    SELECT l.CustomerId, l.CustomerSelectableInfoId FROM LinkCustomerSelectableInfo l WHERE l.CustomerId = CustomerId;
+    SELECT l.CustomerId, l.AutomaticDeliveryConditionId FROM LinkCustomerAutomaticDeliveryCondition l WHERE l.CustomerId = CustomerId;
+    SELECT l.CustomerId, l.PriceGroupSignId FROM Customer_PriceGroupSign l WHERE l.CustomerId = CustomerId;
+    CALL _ContactPerson_GetByOwner(CustomerId, 2);
+END//
+
+DELIMITER ;

@@ -1,0 +1,908 @@
+-- Articles (jobs C1-C9): the article master record with its texts, colour/size variants, prices,
+-- suppliers, sub-articles and lookup tables, and the procedures the article classes of
+-- 004 Models/ArticleManagement call. Tables of other areas that these need and that earlier files do
+-- not create (currencies) are created here only if missing.
+-- Re-runnable. Columns inside procedures are always qualified: parameters share their names.
+
+-- Currencies (persons area): what the article's supplier links read.
+CREATE TABLE IF NOT EXISTS Currency (
+    CurrencyId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    Name NVARCHAR(50) NULL,
+    DialogSign NVARCHAR(10) NULL,
+    PrintingSign NVARCHAR(10) NULL,
+    ExportSign NVARCHAR(10) NULL,
+    LastChangedDate DATETIME NULL,
+    LastChangedUserId BIGINT NULL,
+    BuyingFactor DECIMAL(19,6) NOT NULL DEFAULT 1,
+    SellingFactor DECIMAL(19,6) NOT NULL DEFAULT 1,
+    `TIMESTAMP` BINARY(8) NULL
+);
+INSERT INTO Currency (CurrencyId, Name, DialogSign, PrintingSign, ExportSign) SELECT 1, 'Euro', 'EUR', 'EUR', 'EUR' FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM Currency);
+
+
+
+-- The article master record.
+CREATE TABLE IF NOT EXISTS Article (
+    ArticleId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ArticleNumber NVARCHAR(40) NULL,
+    MyArticleNumber NVARCHAR(40) NULL,
+    IsBetterment BOOLEAN NOT NULL DEFAULT 0,
+    IsProductionArticle BOOLEAN NOT NULL DEFAULT 0,
+    ShowBetterment BOOLEAN NOT NULL DEFAULT 0,
+    IsActive BOOLEAN NOT NULL DEFAULT 0,
+    CatalogPage INT NULL,
+    WeightValue DECIMAL(19,6) NULL,
+    WeightUnitId INT NULL,
+    SelfDefined1 NVARCHAR(255) NULL,
+    SelfDefined2 NVARCHAR(255) NULL,
+    SelfDefined3 NVARCHAR(255) NULL,
+    SelfDefined4 NVARCHAR(255) NULL,
+    SelfDefined5 NVARCHAR(255) NULL,
+    Notice TEXT NULL,
+    Warning TEXT NULL,
+    StockType BOOLEAN NOT NULL DEFAULT 0,
+    IsStockArticle BOOLEAN NOT NULL DEFAULT 0,
+    PremiumAllowed BOOLEAN NOT NULL DEFAULT 0,
+    DiscountArticle BOOLEAN NOT NULL DEFAULT 0,
+    IsTemp BOOLEAN NOT NULL DEFAULT 0,
+    DutyId BIGINT NULL,
+    SaleTaxId BIGINT NULL,
+    PrintPosition BOOLEAN NOT NULL DEFAULT 0,
+    PrintPositionOnlyPrice BOOLEAN NOT NULL DEFAULT 0,
+    IsComposite BOOLEAN NOT NULL DEFAULT 0,
+    UseNoDetailsOnDefault BOOLEAN NOT NULL DEFAULT 0,
+    ImportSourceId INT NULL,
+    ExternId NVARCHAR(75) NULL,
+    UseMarginCalculation BOOLEAN NOT NULL DEFAULT 0,
+    ArticleUserDefindedField30 TEXT NULL,
+    ArticleUserDefindedField01 TEXT NULL,
+    ArticleUserDefindedField02 TEXT NULL,
+    ArticleUserDefindedField03 TEXT NULL,
+    ArticleUserDefindedField04 TEXT NULL,
+    ArticleUserDefindedField05 TEXT NULL,
+    ArticleUserDefindedField06 TEXT NULL,
+    ArticleUserDefindedField07 TEXT NULL,
+    ArticleUserDefindedField08 TEXT NULL,
+    ArticleUserDefindedField09 TEXT NULL,
+    ArticleUserDefindedField10 TEXT NULL,
+    ArticleUserDefindedField11 TEXT NULL,
+    ArticleUserDefindedField12 TEXT NULL,
+    ArticleUserDefindedField13 TEXT NULL,
+    ArticleUserDefindedField14 TEXT NULL,
+    ArticleUserDefindedField15 TEXT NULL,
+    ArticleUserDefindedField16 TEXT NULL,
+    ArticleUserDefindedField17 TEXT NULL,
+    ArticleUserDefindedField18 TEXT NULL,
+    ArticleUserDefindedField19 TEXT NULL,
+    ArticleUserDefindedField20 TEXT NULL,
+    ArticleUserDefindedField21 TEXT NULL,
+    ArticleUserDefindedField22 TEXT NULL,
+    ArticleUserDefindedField23 TEXT NULL,
+    ArticleUserDefindedField24 TEXT NULL,
+    ArticleUserDefindedField25 TEXT NULL,
+    ArticleUserDefindedField26 TEXT NULL,
+    ArticleUserDefindedField27 TEXT NULL,
+    ArticleUserDefindedField28 TEXT NULL,
+    ArticleUserDefindedField29 TEXT NULL,
+    DeliveryDateCalculationDaysAway INT NULL,
+    DeliveryDateCalculationDaysOff INT NULL,
+    ArticleSingleCartonHeight BIGINT NULL,
+    ArticleSingleCartonWidth BIGINT NULL,
+    ArticleSingleCartonDepth BIGINT NULL,
+    ArticleCollectingCartonHeight BIGINT NULL,
+    ArticleCollectingCartonWidth BIGINT NULL,
+    ArticleCollectingCartonDepth BIGINT NULL,
+    ArticleSingleCartonWeight BIGINT NULL,
+    ArticleCollectingCartonWeight BIGINT NULL,
+    ArticleSinglePackagingUnit BIGINT NULL,
+    ArticleCountryOfOriginId INT NULL,
+    BuyingPriceBaseQuantityAmount DECIMAL(19,6) NULL,
+    BuyingPriceBaseQuantityUnit NVARCHAR(20) NULL,
+    PurchaseOrderBaseQuantityAmount DECIMAL(19,6) NULL,
+    PurchaseOrderBaseQuantityUnit NVARCHAR(20) NULL,
+    MinimumPurchaseOrderQuantityAmount DECIMAL(19,6) NULL,
+    MinimumPurchaseOrderQuantityUnit NVARCHAR(20) NULL,
+    SellingPriceBaseQuantityAmount DECIMAL(19,6) NULL,
+    SellingPriceBaseQuantityUnit NVARCHAR(20) NULL,
+    PackageExpenseUnitAmount DECIMAL(19,6) NULL,
+    PackageExpenseUnitUnit NVARCHAR(20) NULL,
+    ArticleCollectingPackagingUnitAmount DECIMAL(19,6) NULL,
+    ArticleCollectingPackagingUnitUnit NVARCHAR(20) NULL,
+    ArticleBaseUnit NVARCHAR(20) NULL,
+    IsExpense BOOLEAN NOT NULL DEFAULT 0,
+    IsImported BOOLEAN NOT NULL DEFAULT 0,
+    IsInUse BOOLEAN NOT NULL DEFAULT 0,
+    DateInsert DATETIME NULL,
+    UpdateTime DATETIME NULL,
+    FileSystemId CHAR(36) NULL,
+    ProductIdentifier CHAR(36) NOT NULL,
+    `Timestamp` BINARY(8) NULL,
+    KEY IX_Article_MyArticleNumber (MyArticleNumber),
+    UNIQUE KEY UX_Article_ProductIdentifier (ProductIdentifier)
+);
+
+CREATE OR REPLACE TRIGGER Article_Insert BEFORE INSERT ON Article FOR EACH ROW SET NEW.`Timestamp` = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER Article_Update BEFORE UPDATE ON Article FOR EACH ROW SET NEW.`Timestamp` = NEWROWVERSION();
+
+-- CSLA_Article_Insert: a new article row; gives back its id, row version and the id of its file-system folder.
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_Article_Insert(
+    IN ArticleNumber NVARCHAR(40),
+    IN MyArticleNumber NVARCHAR(40),
+    IN IsBetterment BOOLEAN,
+    IN IsProductionArticle BOOLEAN,
+    IN ShowBetterment BOOLEAN,
+    IN IsActive BOOLEAN,
+    IN CatalogPage INT,
+    IN WeightValue DECIMAL(19,6),
+    IN WeightUnitId INT,
+    IN SelfDefined1 NVARCHAR(255),
+    IN SelfDefined2 NVARCHAR(255),
+    IN SelfDefined3 NVARCHAR(255),
+    IN SelfDefined4 NVARCHAR(255),
+    IN SelfDefined5 NVARCHAR(255),
+    IN Notice TEXT,
+    IN Warning TEXT,
+    IN StockType BOOLEAN,
+    IN IsStockArticle BOOLEAN,
+    IN PremiumAllowed BOOLEAN,
+    IN DiscountArticle BOOLEAN,
+    IN IsTemp BOOLEAN,
+    IN DutyId BIGINT,
+    IN SaleTaxId BIGINT,
+    IN PrintPosition BOOLEAN,
+    IN PrintPositionOnlyPrice BOOLEAN,
+    IN IsComposite BOOLEAN,
+    IN UseNoDetailsOnDefault BOOLEAN,
+    IN ImportSourceId INT,
+    IN ExternId NVARCHAR(75),
+    IN UseMarginCalculation BOOLEAN,
+    IN ArticleUserDefindedField30 TEXT,
+    IN ArticleUserDefindedField01 TEXT,
+    IN ArticleUserDefindedField02 TEXT,
+    IN ArticleUserDefindedField03 TEXT,
+    IN ArticleUserDefindedField04 TEXT,
+    IN ArticleUserDefindedField05 TEXT,
+    IN ArticleUserDefindedField06 TEXT,
+    IN ArticleUserDefindedField07 TEXT,
+    IN ArticleUserDefindedField08 TEXT,
+    IN ArticleUserDefindedField09 TEXT,
+    IN ArticleUserDefindedField10 TEXT,
+    IN ArticleUserDefindedField11 TEXT,
+    IN ArticleUserDefindedField12 TEXT,
+    IN ArticleUserDefindedField13 TEXT,
+    IN ArticleUserDefindedField14 TEXT,
+    IN ArticleUserDefindedField15 TEXT,
+    IN ArticleUserDefindedField16 TEXT,
+    IN ArticleUserDefindedField17 TEXT,
+    IN ArticleUserDefindedField18 TEXT,
+    IN ArticleUserDefindedField19 TEXT,
+    IN ArticleUserDefindedField20 TEXT,
+    IN ArticleUserDefindedField21 TEXT,
+    IN ArticleUserDefindedField22 TEXT,
+    IN ArticleUserDefindedField23 TEXT,
+    IN ArticleUserDefindedField24 TEXT,
+    IN ArticleUserDefindedField25 TEXT,
+    IN ArticleUserDefindedField26 TEXT,
+    IN ArticleUserDefindedField27 TEXT,
+    IN ArticleUserDefindedField28 TEXT,
+    IN ArticleUserDefindedField29 TEXT,
+    IN DeliveryDateCalculationDaysAway INT,
+    IN DeliveryDateCalculationDaysOff INT,
+    IN ArticleSingleCartonHeight BIGINT,
+    IN ArticleSingleCartonWidth BIGINT,
+    IN ArticleSingleCartonDepth BIGINT,
+    IN ArticleCollectingCartonHeight BIGINT,
+    IN ArticleCollectingCartonWidth BIGINT,
+    IN ArticleCollectingCartonDepth BIGINT,
+    IN ArticleSingleCartonWeight BIGINT,
+    IN ArticleCollectingCartonWeight BIGINT,
+    IN ArticleSinglePackagingUnit BIGINT,
+    IN ArticleCountryOfOriginId INT,
+    IN BuyingPriceBaseQuantityAmount DECIMAL(19,6),
+    IN BuyingPriceBaseQuantityUnit NVARCHAR(20),
+    IN PurchaseOrderBaseQuantityAmount DECIMAL(19,6),
+    IN PurchaseOrderBaseQuantityUnit NVARCHAR(20),
+    IN MinimumPurchaseOrderQuantityAmount DECIMAL(19,6),
+    IN MinimumPurchaseOrderQuantityUnit NVARCHAR(20),
+    IN SellingPriceBaseQuantityAmount DECIMAL(19,6),
+    IN SellingPriceBaseQuantityUnit NVARCHAR(20),
+    IN PackageExpenseUnitAmount DECIMAL(19,6),
+    IN PackageExpenseUnitUnit NVARCHAR(20),
+    IN ArticleCollectingPackagingUnitAmount DECIMAL(19,6),
+    IN ArticleCollectingPackagingUnitUnit NVARCHAR(20),
+    IN ArticleBaseUnit NVARCHAR(20),
+    IN IsExpense BOOLEAN,
+    IN IsImported BOOLEAN,
+    OUT `Timestamp` BINARY(8),
+    OUT ArticleId BIGINT,
+    OUT FileSystemId CHAR(36))
+BEGIN
+    SET FileSystemId = UUID();
+    INSERT INTO Article (ArticleNumber, MyArticleNumber, IsBetterment, IsProductionArticle, ShowBetterment, IsActive, CatalogPage, WeightValue, WeightUnitId, SelfDefined1, SelfDefined2, SelfDefined3, SelfDefined4, SelfDefined5, Notice, Warning, StockType, IsStockArticle, PremiumAllowed, DiscountArticle, IsTemp, DutyId, SaleTaxId, PrintPosition, PrintPositionOnlyPrice, IsComposite, UseNoDetailsOnDefault, ImportSourceId, ExternId, UseMarginCalculation, ArticleUserDefindedField30, ArticleUserDefindedField01, ArticleUserDefindedField02, ArticleUserDefindedField03, ArticleUserDefindedField04, ArticleUserDefindedField05, ArticleUserDefindedField06, ArticleUserDefindedField07, ArticleUserDefindedField08, ArticleUserDefindedField09, ArticleUserDefindedField10, ArticleUserDefindedField11, ArticleUserDefindedField12, ArticleUserDefindedField13, ArticleUserDefindedField14, ArticleUserDefindedField15, ArticleUserDefindedField16, ArticleUserDefindedField17, ArticleUserDefindedField18, ArticleUserDefindedField19, ArticleUserDefindedField20, ArticleUserDefindedField21, ArticleUserDefindedField22, ArticleUserDefindedField23, ArticleUserDefindedField24, ArticleUserDefindedField25, ArticleUserDefindedField26, ArticleUserDefindedField27, ArticleUserDefindedField28, ArticleUserDefindedField29, DeliveryDateCalculationDaysAway, DeliveryDateCalculationDaysOff, ArticleSingleCartonHeight, ArticleSingleCartonWidth, ArticleSingleCartonDepth, ArticleCollectingCartonHeight, ArticleCollectingCartonWidth, ArticleCollectingCartonDepth, ArticleSingleCartonWeight, ArticleCollectingCartonWeight, ArticleSinglePackagingUnit, ArticleCountryOfOriginId, BuyingPriceBaseQuantityAmount, BuyingPriceBaseQuantityUnit, PurchaseOrderBaseQuantityAmount, PurchaseOrderBaseQuantityUnit, MinimumPurchaseOrderQuantityAmount, MinimumPurchaseOrderQuantityUnit, SellingPriceBaseQuantityAmount, SellingPriceBaseQuantityUnit, PackageExpenseUnitAmount, PackageExpenseUnitUnit, ArticleCollectingPackagingUnitAmount, ArticleCollectingPackagingUnitUnit, ArticleBaseUnit, IsExpense, IsImported, DateInsert, UpdateTime, FileSystemId, ProductIdentifier)
+    VALUES (ArticleNumber, MyArticleNumber, IsBetterment, IsProductionArticle, ShowBetterment, IsActive, CatalogPage, WeightValue, WeightUnitId, SelfDefined1, SelfDefined2, SelfDefined3, SelfDefined4, SelfDefined5, Notice, Warning, StockType, IsStockArticle, PremiumAllowed, DiscountArticle, IsTemp, DutyId, SaleTaxId, PrintPosition, PrintPositionOnlyPrice, IsComposite, UseNoDetailsOnDefault, ImportSourceId, ExternId, UseMarginCalculation, ArticleUserDefindedField30, ArticleUserDefindedField01, ArticleUserDefindedField02, ArticleUserDefindedField03, ArticleUserDefindedField04, ArticleUserDefindedField05, ArticleUserDefindedField06, ArticleUserDefindedField07, ArticleUserDefindedField08, ArticleUserDefindedField09, ArticleUserDefindedField10, ArticleUserDefindedField11, ArticleUserDefindedField12, ArticleUserDefindedField13, ArticleUserDefindedField14, ArticleUserDefindedField15, ArticleUserDefindedField16, ArticleUserDefindedField17, ArticleUserDefindedField18, ArticleUserDefindedField19, ArticleUserDefindedField20, ArticleUserDefindedField21, ArticleUserDefindedField22, ArticleUserDefindedField23, ArticleUserDefindedField24, ArticleUserDefindedField25, ArticleUserDefindedField26, ArticleUserDefindedField27, ArticleUserDefindedField28, ArticleUserDefindedField29, DeliveryDateCalculationDaysAway, DeliveryDateCalculationDaysOff, ArticleSingleCartonHeight, ArticleSingleCartonWidth, ArticleSingleCartonDepth, ArticleCollectingCartonHeight, ArticleCollectingCartonWidth, ArticleCollectingCartonDepth, ArticleSingleCartonWeight, ArticleCollectingCartonWeight, ArticleSinglePackagingUnit, ArticleCountryOfOriginId, BuyingPriceBaseQuantityAmount, BuyingPriceBaseQuantityUnit, PurchaseOrderBaseQuantityAmount, PurchaseOrderBaseQuantityUnit, MinimumPurchaseOrderQuantityAmount, MinimumPurchaseOrderQuantityUnit, SellingPriceBaseQuantityAmount, SellingPriceBaseQuantityUnit, PackageExpenseUnitAmount, PackageExpenseUnitUnit, ArticleCollectingPackagingUnitAmount, ArticleCollectingPackagingUnitUnit, ArticleBaseUnit, IsExpense, IsImported, NOW(), NOW(), FileSystemId, UUID());
+    SET ArticleId = LAST_INSERT_ID();
+    SELECT a.`Timestamp` INTO `Timestamp` FROM Article a WHERE a.ArticleId = ArticleId;
+END //
+DELIMITER ;
+
+-- CSLA_Article_Update: writes the article if its row version is still the one read; refuses otherwise.
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_Article_Update(
+    IN ArticleId BIGINT,
+    IN `Timestamp` BINARY(8),
+    IN ArticleNumber NVARCHAR(40),
+    IN MyArticleNumber NVARCHAR(40),
+    IN IsBetterment BOOLEAN,
+    IN IsProductionArticle BOOLEAN,
+    IN ShowBetterment BOOLEAN,
+    IN IsActive BOOLEAN,
+    IN CatalogPage INT,
+    IN WeightValue DECIMAL(19,6),
+    IN WeightUnitId INT,
+    IN SelfDefined1 NVARCHAR(255),
+    IN SelfDefined2 NVARCHAR(255),
+    IN SelfDefined3 NVARCHAR(255),
+    IN SelfDefined4 NVARCHAR(255),
+    IN SelfDefined5 NVARCHAR(255),
+    IN Notice TEXT,
+    IN Warning TEXT,
+    IN StockType BOOLEAN,
+    IN IsStockArticle BOOLEAN,
+    IN PremiumAllowed BOOLEAN,
+    IN DiscountArticle BOOLEAN,
+    IN IsTemp BOOLEAN,
+    IN DutyId BIGINT,
+    IN SaleTaxId BIGINT,
+    IN PrintPosition BOOLEAN,
+    IN PrintPositionOnlyPrice BOOLEAN,
+    IN IsComposite BOOLEAN,
+    IN UseNoDetailsOnDefault BOOLEAN,
+    IN ImportSourceId INT,
+    IN ExternId NVARCHAR(75),
+    IN UseMarginCalculation BOOLEAN,
+    IN ArticleUserDefindedField30 TEXT,
+    IN ArticleUserDefindedField01 TEXT,
+    IN ArticleUserDefindedField02 TEXT,
+    IN ArticleUserDefindedField03 TEXT,
+    IN ArticleUserDefindedField04 TEXT,
+    IN ArticleUserDefindedField05 TEXT,
+    IN ArticleUserDefindedField06 TEXT,
+    IN ArticleUserDefindedField07 TEXT,
+    IN ArticleUserDefindedField08 TEXT,
+    IN ArticleUserDefindedField09 TEXT,
+    IN ArticleUserDefindedField10 TEXT,
+    IN ArticleUserDefindedField11 TEXT,
+    IN ArticleUserDefindedField12 TEXT,
+    IN ArticleUserDefindedField13 TEXT,
+    IN ArticleUserDefindedField14 TEXT,
+    IN ArticleUserDefindedField15 TEXT,
+    IN ArticleUserDefindedField16 TEXT,
+    IN ArticleUserDefindedField17 TEXT,
+    IN ArticleUserDefindedField18 TEXT,
+    IN ArticleUserDefindedField19 TEXT,
+    IN ArticleUserDefindedField20 TEXT,
+    IN ArticleUserDefindedField21 TEXT,
+    IN ArticleUserDefindedField22 TEXT,
+    IN ArticleUserDefindedField23 TEXT,
+    IN ArticleUserDefindedField24 TEXT,
+    IN ArticleUserDefindedField25 TEXT,
+    IN ArticleUserDefindedField26 TEXT,
+    IN ArticleUserDefindedField27 TEXT,
+    IN ArticleUserDefindedField28 TEXT,
+    IN ArticleUserDefindedField29 TEXT,
+    IN DeliveryDateCalculationDaysAway INT,
+    IN DeliveryDateCalculationDaysOff INT,
+    IN ArticleSingleCartonHeight BIGINT,
+    IN ArticleSingleCartonWidth BIGINT,
+    IN ArticleSingleCartonDepth BIGINT,
+    IN ArticleCollectingCartonHeight BIGINT,
+    IN ArticleCollectingCartonWidth BIGINT,
+    IN ArticleCollectingCartonDepth BIGINT,
+    IN ArticleSingleCartonWeight BIGINT,
+    IN ArticleCollectingCartonWeight BIGINT,
+    IN ArticleSinglePackagingUnit BIGINT,
+    IN ArticleCountryOfOriginId INT,
+    IN BuyingPriceBaseQuantityAmount DECIMAL(19,6),
+    IN BuyingPriceBaseQuantityUnit NVARCHAR(20),
+    IN PurchaseOrderBaseQuantityAmount DECIMAL(19,6),
+    IN PurchaseOrderBaseQuantityUnit NVARCHAR(20),
+    IN MinimumPurchaseOrderQuantityAmount DECIMAL(19,6),
+    IN MinimumPurchaseOrderQuantityUnit NVARCHAR(20),
+    IN SellingPriceBaseQuantityAmount DECIMAL(19,6),
+    IN SellingPriceBaseQuantityUnit NVARCHAR(20),
+    IN PackageExpenseUnitAmount DECIMAL(19,6),
+    IN PackageExpenseUnitUnit NVARCHAR(20),
+    IN ArticleCollectingPackagingUnitAmount DECIMAL(19,6),
+    IN ArticleCollectingPackagingUnitUnit NVARCHAR(20),
+    IN ArticleBaseUnit NVARCHAR(20),
+    OUT NewTimestamp BINARY(8),
+    OUT NewArticleId BIGINT)
+BEGIN
+    UPDATE Article a SET
+        a.ArticleNumber = ArticleNumber,
+        a.MyArticleNumber = MyArticleNumber,
+        a.IsBetterment = IsBetterment,
+        a.IsProductionArticle = IsProductionArticle,
+        a.ShowBetterment = ShowBetterment,
+        a.IsActive = IsActive,
+        a.CatalogPage = CatalogPage,
+        a.WeightValue = WeightValue,
+        a.WeightUnitId = WeightUnitId,
+        a.SelfDefined1 = SelfDefined1,
+        a.SelfDefined2 = SelfDefined2,
+        a.SelfDefined3 = SelfDefined3,
+        a.SelfDefined4 = SelfDefined4,
+        a.SelfDefined5 = SelfDefined5,
+        a.Notice = Notice,
+        a.Warning = Warning,
+        a.StockType = StockType,
+        a.IsStockArticle = IsStockArticle,
+        a.PremiumAllowed = PremiumAllowed,
+        a.DiscountArticle = DiscountArticle,
+        a.IsTemp = IsTemp,
+        a.DutyId = DutyId,
+        a.SaleTaxId = SaleTaxId,
+        a.PrintPosition = PrintPosition,
+        a.PrintPositionOnlyPrice = PrintPositionOnlyPrice,
+        a.IsComposite = IsComposite,
+        a.UseNoDetailsOnDefault = UseNoDetailsOnDefault,
+        a.ImportSourceId = ImportSourceId,
+        a.ExternId = ExternId,
+        a.UseMarginCalculation = UseMarginCalculation,
+        a.ArticleUserDefindedField30 = ArticleUserDefindedField30,
+        a.ArticleUserDefindedField01 = ArticleUserDefindedField01,
+        a.ArticleUserDefindedField02 = ArticleUserDefindedField02,
+        a.ArticleUserDefindedField03 = ArticleUserDefindedField03,
+        a.ArticleUserDefindedField04 = ArticleUserDefindedField04,
+        a.ArticleUserDefindedField05 = ArticleUserDefindedField05,
+        a.ArticleUserDefindedField06 = ArticleUserDefindedField06,
+        a.ArticleUserDefindedField07 = ArticleUserDefindedField07,
+        a.ArticleUserDefindedField08 = ArticleUserDefindedField08,
+        a.ArticleUserDefindedField09 = ArticleUserDefindedField09,
+        a.ArticleUserDefindedField10 = ArticleUserDefindedField10,
+        a.ArticleUserDefindedField11 = ArticleUserDefindedField11,
+        a.ArticleUserDefindedField12 = ArticleUserDefindedField12,
+        a.ArticleUserDefindedField13 = ArticleUserDefindedField13,
+        a.ArticleUserDefindedField14 = ArticleUserDefindedField14,
+        a.ArticleUserDefindedField15 = ArticleUserDefindedField15,
+        a.ArticleUserDefindedField16 = ArticleUserDefindedField16,
+        a.ArticleUserDefindedField17 = ArticleUserDefindedField17,
+        a.ArticleUserDefindedField18 = ArticleUserDefindedField18,
+        a.ArticleUserDefindedField19 = ArticleUserDefindedField19,
+        a.ArticleUserDefindedField20 = ArticleUserDefindedField20,
+        a.ArticleUserDefindedField21 = ArticleUserDefindedField21,
+        a.ArticleUserDefindedField22 = ArticleUserDefindedField22,
+        a.ArticleUserDefindedField23 = ArticleUserDefindedField23,
+        a.ArticleUserDefindedField24 = ArticleUserDefindedField24,
+        a.ArticleUserDefindedField25 = ArticleUserDefindedField25,
+        a.ArticleUserDefindedField26 = ArticleUserDefindedField26,
+        a.ArticleUserDefindedField27 = ArticleUserDefindedField27,
+        a.ArticleUserDefindedField28 = ArticleUserDefindedField28,
+        a.ArticleUserDefindedField29 = ArticleUserDefindedField29,
+        a.DeliveryDateCalculationDaysAway = DeliveryDateCalculationDaysAway,
+        a.DeliveryDateCalculationDaysOff = DeliveryDateCalculationDaysOff,
+        a.ArticleSingleCartonHeight = ArticleSingleCartonHeight,
+        a.ArticleSingleCartonWidth = ArticleSingleCartonWidth,
+        a.ArticleSingleCartonDepth = ArticleSingleCartonDepth,
+        a.ArticleCollectingCartonHeight = ArticleCollectingCartonHeight,
+        a.ArticleCollectingCartonWidth = ArticleCollectingCartonWidth,
+        a.ArticleCollectingCartonDepth = ArticleCollectingCartonDepth,
+        a.ArticleSingleCartonWeight = ArticleSingleCartonWeight,
+        a.ArticleCollectingCartonWeight = ArticleCollectingCartonWeight,
+        a.ArticleSinglePackagingUnit = ArticleSinglePackagingUnit,
+        a.ArticleCountryOfOriginId = ArticleCountryOfOriginId,
+        a.BuyingPriceBaseQuantityAmount = BuyingPriceBaseQuantityAmount,
+        a.BuyingPriceBaseQuantityUnit = BuyingPriceBaseQuantityUnit,
+        a.PurchaseOrderBaseQuantityAmount = PurchaseOrderBaseQuantityAmount,
+        a.PurchaseOrderBaseQuantityUnit = PurchaseOrderBaseQuantityUnit,
+        a.MinimumPurchaseOrderQuantityAmount = MinimumPurchaseOrderQuantityAmount,
+        a.MinimumPurchaseOrderQuantityUnit = MinimumPurchaseOrderQuantityUnit,
+        a.SellingPriceBaseQuantityAmount = SellingPriceBaseQuantityAmount,
+        a.SellingPriceBaseQuantityUnit = SellingPriceBaseQuantityUnit,
+        a.PackageExpenseUnitAmount = PackageExpenseUnitAmount,
+        a.PackageExpenseUnitUnit = PackageExpenseUnitUnit,
+        a.ArticleCollectingPackagingUnitAmount = ArticleCollectingPackagingUnitAmount,
+        a.ArticleCollectingPackagingUnitUnit = ArticleCollectingPackagingUnitUnit,
+        a.ArticleBaseUnit = ArticleBaseUnit,
+        a.UpdateTime = NOW()
+    WHERE a.ArticleId = ArticleId AND a.`Timestamp` = `Timestamp`;
+    IF ROW_COUNT() = 0 THEN
+        SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'The article was changed or deleted by another user.';
+    END IF;
+    SET NewArticleId = ArticleId;
+    SELECT a.`Timestamp` INTO NewTimestamp FROM Article a WHERE a.ArticleId = ArticleId;
+END //
+DELIMITER ;
+
+-- Colours and sizes with their names per language; colour 1 and size 1 stand for "none", the
+-- variant every new article starts with.
+CREATE TABLE IF NOT EXISTS Color (
+    ColorId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    UpdateTime DATETIME NULL,
+    PrimaryReferenceTypeId INT NOT NULL DEFAULT 8,
+    `Count` INT NOT NULL DEFAULT 0,
+    ColorKey NVARCHAR(50) NULL,
+    `TIMESTAMP` BINARY(8) NULL
+);
+CREATE OR REPLACE TRIGGER Color_Insert BEFORE INSERT ON Color FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER Color_Update BEFORE UPDATE ON Color FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
+CREATE TABLE IF NOT EXISTS ColorLanguage (
+    ColorLanguageId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ColorId BIGINT NOT NULL,
+    `Language` VARCHAR(15) NOT NULL,
+    `Value` NVARCHAR(255) NULL,
+    KEY IX_ColorLanguage_ColorId (ColorId)
+);
+CREATE TABLE IF NOT EXISTS Size (
+    SizeId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    UpdateTime DATETIME NULL,
+    PrimaryReferenceTypeId INT NOT NULL DEFAULT 8,
+    SizeKey NVARCHAR(50) NULL,
+    `TIMESTAMP` BINARY(8) NULL
+);
+CREATE OR REPLACE TRIGGER Size_Insert BEFORE INSERT ON Size FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER Size_Update BEFORE UPDATE ON Size FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
+CREATE TABLE IF NOT EXISTS SizeLanguage (
+    SizeLanguageId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    SizeId BIGINT NOT NULL,
+    `Language` VARCHAR(15) NOT NULL,
+    `Value` NVARCHAR(255) NULL,
+    KEY IX_SizeLanguage_SizeId (SizeId)
+);
+INSERT INTO Color (ColorId, UpdateTime, ColorKey) SELECT 1, NOW(), '' FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM Color WHERE ColorId = 1);
+INSERT INTO Size (SizeId, UpdateTime, SizeKey) SELECT 1, NOW(), '' FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM Size WHERE SizeId = 1);
+
+-- Texts of an article (name, descriptions, ...) per language and type.
+CREATE TABLE IF NOT EXISTS ArticleLanguage (
+    ArticleLanguageId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ArticleId BIGINT NOT NULL,
+    LanguageId VARCHAR(15) NOT NULL,
+    ArticleLanguageTypeId INT NOT NULL,
+    `Value` LONGTEXT NULL,
+    UpdateTime DATETIME NULL,
+    `TIMESTAMP` BINARY(8) NULL,
+    KEY IX_ArticleLanguage_ArticleId (ArticleId)
+);
+CREATE OR REPLACE TRIGGER ArticleLanguage_Insert BEFORE INSERT ON ArticleLanguage FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER ArticleLanguage_Update BEFORE UPDATE ON ArticleLanguage FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
+
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_ArticleLanguage_Insert(IN ArticleId BIGINT, IN LanguageId VARCHAR(15), IN ArticleLanguageTypeId INT, IN `Value` LONGTEXT,
+    OUT NewArticleLanguageId BIGINT, OUT NewTimestamp BINARY(8))
+BEGIN
+    INSERT INTO ArticleLanguage (ArticleId, LanguageId, ArticleLanguageTypeId, `Value`, UpdateTime) VALUES (ArticleId, LanguageId, ArticleLanguageTypeId, `Value`, NOW());
+    SET NewArticleLanguageId = LAST_INSERT_ID();
+    SELECT l.`TIMESTAMP` INTO NewTimestamp FROM ArticleLanguage l WHERE l.ArticleLanguageId = NewArticleLanguageId;
+END //
+DELIMITER ;
+
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_ArticleLanguage_Update(IN ArticleLanguageId BIGINT, IN `Timestamp` BINARY(8), IN `Value` LONGTEXT,
+    OUT NewArticleLanguageId BIGINT, OUT NewTimestamp BINARY(8))
+BEGIN
+    UPDATE ArticleLanguage l SET l.`Value` = `Value`, l.UpdateTime = NOW() WHERE l.ArticleLanguageId = ArticleLanguageId AND l.`TIMESTAMP` = `Timestamp`;
+    IF ROW_COUNT() = 0 THEN
+        SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'The article text was changed or deleted by another user.';
+    END IF;
+    SET NewArticleLanguageId = ArticleLanguageId;
+    SELECT l.`TIMESTAMP` INTO NewTimestamp FROM ArticleLanguage l WHERE l.ArticleLanguageId = ArticleLanguageId;
+END //
+DELIMITER ;
+
+-- Colour/size variants of an article ("LACS") with their links.
+CREATE TABLE IF NOT EXISTS LinkArticleColorSize (
+    LinkArticleColorSizeId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ColorId BIGINT NOT NULL,
+    SizeId BIGINT NOT NULL,
+    ArticleId BIGINT NOT NULL,
+    Notice TEXT NULL,
+    EanCode NVARCHAR(40) NULL,
+    UpdateTime DATETIME NULL,
+    `TIMESTAMP` BINARY(8) NULL,
+    HasBetterment BOOLEAN NOT NULL DEFAULT 0,
+    additionalEk NVARCHAR(40) NULL,
+    additionalVk NVARCHAR(40) NULL,
+    IsInUse BOOLEAN NOT NULL DEFAULT 0,
+    DefaultPurchasingCosts DECIMAL(16,4) NULL,
+    ColorSizeFreeText1 TEXT NULL,
+    ColorSizeFreeText2 TEXT NULL,
+    ColorSizeFreeText3 TEXT NULL,
+    Enabled BOOLEAN NOT NULL DEFAULT 1,
+    KEY IX_LinkArticleColorSize_ArticleId (ArticleId),
+    KEY IX_LinkArticleColorSize_EanCode (EanCode)
+);
+CREATE OR REPLACE TRIGGER LinkArticleColorSize_Insert BEFORE INSERT ON LinkArticleColorSize FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER LinkArticleColorSize_Update BEFORE UPDATE ON LinkArticleColorSize FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
+
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_LinkArticleColorSize_InsertForArticle(IN ColorId BIGINT, IN SizeId BIGINT, IN ArticleId BIGINT, IN Notice TEXT,
+    IN EanCode NVARCHAR(40), IN AdditionalEk NVARCHAR(40), IN AdditionalVk NVARCHAR(40), IN DefaultPurchasingCosts DECIMAL(16,4),
+    IN ColorSizeFreeText1 TEXT, IN ColorSizeFreeText2 TEXT, IN ColorSizeFreeText3 TEXT, IN Enabled BOOLEAN,
+    OUT LinkArticleColorSizeId BIGINT, OUT `Timestamp` BINARY(8))
+BEGIN
+    INSERT INTO LinkArticleColorSize (ColorId, SizeId, ArticleId, Notice, EanCode, additionalEk, additionalVk, DefaultPurchasingCosts,
+        ColorSizeFreeText1, ColorSizeFreeText2, ColorSizeFreeText3, Enabled, UpdateTime)
+    VALUES (ColorId, SizeId, ArticleId, Notice, EanCode, AdditionalEk, AdditionalVk, DefaultPurchasingCosts,
+        ColorSizeFreeText1, ColorSizeFreeText2, ColorSizeFreeText3, COALESCE(Enabled, 1), NOW());
+    SET LinkArticleColorSizeId = LAST_INSERT_ID();
+    SELECT l.`TIMESTAMP` INTO `Timestamp` FROM LinkArticleColorSize l WHERE l.LinkArticleColorSizeId = LinkArticleColorSizeId;
+END //
+DELIMITER ;
+
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_LinkArticleColorSize_UpdateForArticle(IN LinkArticleColorSizeId BIGINT, IN `Timestamp` BINARY(8), IN Notice TEXT,
+    IN EanCode NVARCHAR(40), IN AdditionalEk NVARCHAR(40), IN AdditionalVk NVARCHAR(40), IN DefaultPurchasingCosts DECIMAL(16,4),
+    IN ColorSizeFreeText1 TEXT, IN ColorSizeFreeText2 TEXT, IN ColorSizeFreeText3 TEXT, IN Enabled BOOLEAN, OUT NewTimestamp BINARY(8))
+BEGIN
+    UPDATE LinkArticleColorSize l SET l.Notice = Notice, l.EanCode = EanCode, l.additionalEk = AdditionalEk, l.additionalVk = AdditionalVk,
+        l.DefaultPurchasingCosts = DefaultPurchasingCosts, l.ColorSizeFreeText1 = ColorSizeFreeText1, l.ColorSizeFreeText2 = ColorSizeFreeText2,
+        l.ColorSizeFreeText3 = ColorSizeFreeText3, l.Enabled = COALESCE(Enabled, 1), l.UpdateTime = NOW()
+    WHERE l.LinkArticleColorSizeId = LinkArticleColorSizeId AND l.`TIMESTAMP` = `Timestamp`;
+    IF ROW_COUNT() = 0 THEN
+        SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'The article variant was changed or deleted by another user.';
+    END IF;
+    SELECT l.`TIMESTAMP` INTO NewTimestamp FROM LinkArticleColorSize l WHERE l.LinkArticleColorSizeId = LinkArticleColorSizeId;
+END //
+DELIMITER ;
+
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_LinkArticleColorSize_DeleteForArticle(IN LinkArticleColorSizeId BIGINT, IN `Timestamp` BINARY(8))
+BEGIN
+    IF EXISTS (SELECT 1 FROM LinkArticleColorSize l WHERE l.LinkArticleColorSizeId = LinkArticleColorSizeId AND l.IsInUse) THEN
+        SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'The article variant is in use.';
+    END IF;
+    DELETE FROM Relay WHERE Relay.TargetId = LinkArticleColorSizeId AND Relay.PrimaryReferenceTypeId = 14;
+    DELETE FROM LinkArticleColorSizeLinks WHERE LinkArticleColorSizeLinks.LinkArticleColorSizeId = LinkArticleColorSizeId;
+    DELETE FROM LinkArticleColorSize WHERE LinkArticleColorSize.LinkArticleColorSizeId = LinkArticleColorSizeId AND LinkArticleColorSize.`TIMESTAMP` = `Timestamp`;
+    IF ROW_COUNT() = 0 THEN
+        SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'The article variant was changed or deleted by another user.';
+    END IF;
+END //
+DELIMITER ;
+
+CREATE TABLE IF NOT EXISTS LinkArticleColorSizeLinks (
+    LinkArticleColorSizeLinksId CHAR(36) NOT NULL PRIMARY KEY,
+    LinkArticleColorSizeId BIGINT NOT NULL,
+    LinkName NVARCHAR(255) NULL,
+    LinkUri NVARCHAR(2083) NULL,
+    KEY IX_LinkArticleColorSizeLinks_Owner (LinkArticleColorSizeId)
+);
+
+-- Buying and selling price tiers of a variant (PrimaryReferenceTypeId 14: LinkArticleColorSize).
+CREATE TABLE IF NOT EXISTS Relay (
+    RelayId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    TargetId BIGINT NOT NULL,
+    PrimaryReferenceTypeId INT NOT NULL,
+    Price DECIMAL(19,6) NOT NULL DEFAULT 0,
+    CurrencyId BIGINT NOT NULL,
+    Quantity BIGINT NOT NULL,
+    IsSellingRelay BOOLEAN NOT NULL,
+    UpdateTime DATETIME NULL,
+    IsTemp BOOLEAN NOT NULL DEFAULT 0,
+    AllRoundPrice BOOLEAN NOT NULL DEFAULT 0,
+    `TIMESTAMP` BINARY(8) NULL,
+    KEY IX_Relay_Target (TargetId, PrimaryReferenceTypeId)
+);
+CREATE OR REPLACE TRIGGER Relay_Insert BEFORE INSERT ON Relay FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER Relay_Update BEFORE UPDATE ON Relay FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
+
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_Relay_Insert(IN TargetId BIGINT, IN PrimaryReferenceTypeId INT, IN CurrencyId BIGINT, IN IsSellingRelay BOOLEAN,
+    IN Price DECIMAL(19,6), IN Quantity BIGINT, IN AllRoundPrice BOOLEAN, OUT NewRelayId BIGINT, OUT NewTimestamp BINARY(8))
+BEGIN
+    INSERT INTO Relay (TargetId, PrimaryReferenceTypeId, Price, CurrencyId, Quantity, IsSellingRelay, AllRoundPrice, UpdateTime)
+    VALUES (TargetId, PrimaryReferenceTypeId, Price, CurrencyId, Quantity, IsSellingRelay, COALESCE(AllRoundPrice, 0), NOW());
+    SET NewRelayId = LAST_INSERT_ID();
+    SELECT r.`TIMESTAMP` INTO NewTimestamp FROM Relay r WHERE r.RelayId = NewRelayId;
+END //
+DELIMITER ;
+
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_Relay_Update(IN RelayId BIGINT, IN `Timestamp` BINARY(8), IN CurrencyId BIGINT, IN IsSellingRelay BOOLEAN,
+    IN Price DECIMAL(19,6), IN Quantity BIGINT, IN AllRoundPrice BOOLEAN, OUT NewRelayId BIGINT, OUT NewTimestamp BINARY(8))
+BEGIN
+    UPDATE Relay r SET r.CurrencyId = CurrencyId, r.IsSellingRelay = IsSellingRelay, r.Price = Price, r.Quantity = Quantity,
+        r.AllRoundPrice = COALESCE(AllRoundPrice, 0), r.IsTemp = 0, r.UpdateTime = NOW()
+    WHERE r.RelayId = RelayId AND r.`TIMESTAMP` = `Timestamp`;
+    IF ROW_COUNT() = 0 THEN
+        SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'The price was changed or deleted by another user.';
+    END IF;
+    SET NewRelayId = RelayId;
+    SELECT r.`TIMESTAMP` INTO NewTimestamp FROM Relay r WHERE r.RelayId = RelayId;
+END //
+DELIMITER ;
+
+-- Stock prices of a variant.
+CREATE TABLE IF NOT EXISTS StockPrice (
+    StockPriceId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    LacsId BIGINT NOT NULL,
+    StockPrice DECIMAL(19,6) NOT NULL DEFAULT 0,
+    `Date` DATETIME NULL,
+    IsActive BOOLEAN NOT NULL DEFAULT 1,
+    `TIMESTAMP` BINARY(8) NULL,
+    KEY IX_StockPrice_LacsId (LacsId)
+);
+CREATE OR REPLACE TRIGGER StockPrice_Insert BEFORE INSERT ON StockPrice FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER StockPrice_Update BEFORE UPDATE ON StockPrice FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
+
+-- Minimum stock amounts of a variant per storage location.
+CREATE TABLE IF NOT EXISTS ArticleMinimumAmount (
+    ArticleMinimumAmountId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    StorageLocationId INT NOT NULL,
+    LinkArticleColorSizeId BIGINT NOT NULL,
+    QuantityAmount DECIMAL(19,6) NULL,
+    QuantityUnit NVARCHAR(20) NULL,
+    `TIMESTAMP` BINARY(8) NULL,
+    KEY IX_ArticleMinimumAmount_Lacs (LinkArticleColorSizeId)
+);
+CREATE OR REPLACE TRIGGER ArticleMinimumAmount_Insert BEFORE INSERT ON ArticleMinimumAmount FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER ArticleMinimumAmount_Update BEFORE UPDATE ON ArticleMinimumAmount FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
+
+-- Suppliers of an article (SourceId: supplier, TargetId: article); one of them is the main one.
+CREATE TABLE IF NOT EXISTS LinkSupplier (
+    LinkSupplierId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    SourceId BIGINT NOT NULL,
+    TargetId BIGINT NOT NULL,
+    PrimaryReferenceTypeId INT NOT NULL,
+    ArticleNumber NVARCHAR(40) NULL,
+    Notice TEXT NULL,
+    IsMain BOOLEAN NOT NULL DEFAULT 0,
+    UpdateTime DATETIME NULL,
+    `TIMESTAMP` BINARY(8) NULL,
+    KEY IX_LinkSupplier_Target (TargetId, PrimaryReferenceTypeId),
+    KEY IX_LinkSupplier_Source (SourceId)
+);
+CREATE OR REPLACE TRIGGER LinkSupplier_Insert BEFORE INSERT ON LinkSupplier FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER LinkSupplier_Update BEFORE UPDATE ON LinkSupplier FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
+
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_LinkSupplier_Insert(IN SourceId BIGINT, IN TargetId BIGINT, IN PrimaryReferenceTypeId INT, IN ArticleNumber NVARCHAR(40),
+    IN Notice TEXT, IN IsMain BOOLEAN, OUT NewLinkSupplierId BIGINT, OUT NewTimestamp BINARY(8))
+BEGIN
+    INSERT INTO LinkSupplier (SourceId, TargetId, PrimaryReferenceTypeId, ArticleNumber, Notice, IsMain, UpdateTime)
+    VALUES (SourceId, TargetId, PrimaryReferenceTypeId, ArticleNumber, Notice, IsMain, NOW());
+    SET NewLinkSupplierId = LAST_INSERT_ID();
+    SELECT l.`TIMESTAMP` INTO NewTimestamp FROM LinkSupplier l WHERE l.LinkSupplierId = NewLinkSupplierId;
+END //
+DELIMITER ;
+
+-- Product groups an article belongs to, print groups and ideas (linked by type and owner).
+CREATE TABLE IF NOT EXISTS ProductGroup (
+    ProductGroupId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `Show` NVARCHAR(50) NULL,
+    Description NVARCHAR(255) NULL,
+    `TIMESTAMP` BINARY(8) NULL
+);
+CREATE TABLE IF NOT EXISTS Article_ProductGroup (
+    Article_ProductGroup BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ArticleId BIGINT NOT NULL,
+    ProductGroupId BIGINT NOT NULL,
+    KEY IX_Article_ProductGroup_ArticleId (ArticleId)
+);
+CREATE TABLE IF NOT EXISTS PrintGroup (
+    PrintGroupId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `Show` NVARCHAR(50) NULL,
+    Description NVARCHAR(255) NULL,
+    UpdateTime DATETIME NULL,
+    `TIMESTAMP` BINARY(8) NULL
+);
+CREATE TABLE IF NOT EXISTS Idea (
+    IdeaId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `Show` NVARCHAR(50) NULL,
+    Description NVARCHAR(255) NULL,
+    UpdateTime DATETIME NULL,
+    `TIMESTAMP` BINARY(8) NULL
+);
+CREATE TABLE IF NOT EXISTS LinkIdea (
+    SourceId BIGINT NOT NULL,
+    TargetId BIGINT NOT NULL,
+    PrimaryReferenceTypeId INT NOT NULL,
+    PRIMARY KEY (SourceId, TargetId, PrimaryReferenceTypeId)
+);
+
+-- Webshops an article is exported to.
+CREATE TABLE IF NOT EXISTS Webshop (
+    WebshopId INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    Name NVARCHAR(255) NULL
+);
+CREATE TABLE IF NOT EXISTS Article_Webshop (
+    ArticleId BIGINT NOT NULL,
+    WebshopId INT NOT NULL,
+    `Language` VARCHAR(15) NULL,
+    ProductGroupMappingId INT NULL,
+    PRIMARY KEY (ArticleId, WebshopId)
+);
+
+-- Sub-articles of a composite article and the sales taxes.
+CREATE TABLE IF NOT EXISTS SaleTax (
+    SaleTaxId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `Show` NVARCHAR(50) NULL,
+    Description NVARCHAR(255) NULL,
+    `Value` DECIMAL(19,6) NOT NULL DEFAULT 0,
+    `TIMESTAMP` BINARY(8) NULL
+);
+CREATE TABLE IF NOT EXISTS LinkArticleSubArticle (
+    LinkArticleSubArticleId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ArticleId BIGINT NOT NULL,
+    SubArticleId BIGINT NOT NULL,
+    Quantity INT NOT NULL DEFAULT 1,
+    Absolute BOOLEAN NOT NULL DEFAULT 0,
+    Sortnumber INT NOT NULL DEFAULT 0,
+    LacsId BIGINT NOT NULL,
+    `TIMESTAMP` BINARY(8) NULL,
+    KEY IX_LinkArticleSubArticle_ArticleId (ArticleId)
+);
+CREATE OR REPLACE TRIGGER LinkArticleSubArticle_Insert BEFORE INSERT ON LinkArticleSubArticle FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER LinkArticleSubArticle_Update BEFORE UPDATE ON LinkArticleSubArticle FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
+
+-- An article's text of one type in a language, or in any language when it has none in that one.
+CREATE OR REPLACE FUNCTION ArticleTextOf(articleId BIGINT, typeId INT, languageId VARCHAR(15)) RETURNS LONGTEXT READS SQL DATA
+    RETURN (SELECT l.`Value` FROM ArticleLanguage l WHERE l.ArticleId = articleId AND l.ArticleLanguageTypeId = typeId
+            ORDER BY l.LanguageId = languageId DESC, l.ArticleLanguageId LIMIT 1);
+
+-- The current buying or selling price of the smallest tier of a variant.
+CREATE OR REPLACE FUNCTION RelayPriceOf(lacsId BIGINT, selling BOOLEAN) RETURNS DECIMAL(19,6) READS SQL DATA
+    RETURN COALESCE((SELECT r.Price FROM Relay r WHERE r.TargetId = lacsId AND r.PrimaryReferenceTypeId = 14 AND r.IsSellingRelay = selling
+                     ORDER BY r.Quantity LIMIT 1), 0);
+
+-- CSLA_Article_GetDetailsByArticleId: the article and, one result set each, its texts, print groups,
+-- ideas, product groups, variants, the variants' price tiers, sub-articles, suppliers, minimum
+-- amounts, webshops and the variants' links (the order Article.FetchObject/FetchChildren read).
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_Article_GetDetailsByArticleId(IN ArticleId BIGINT, IN LanguageId VARCHAR(15))
+BEGIN
+    SELECT
+        a.ArticleId,
+        a.MyArticleNumber,
+        a.IsBetterment,
+        a.IsProductionArticle,
+        a.ShowBetterment,
+        a.IsActive,
+        a.DateInsert,
+        a.CatalogPage,
+        a.WeightValue,
+        a.WeightUnitId,
+        a.SelfDefined1,
+        a.SelfDefined2,
+        a.SelfDefined3,
+        a.SelfDefined4,
+        a.SelfDefined5,
+        a.Notice,
+        a.Warning,
+        a.StockType,
+        a.PremiumAllowed,
+        a.DiscountArticle,
+        a.UpdateTime,
+        a.IsTemp,
+        a.`Timestamp`,
+        a.DutyId,
+        a.SaleTaxId,
+        a.IsInUse,
+        a.PrintPosition,
+        a.PrintPositionOnlyPrice,
+        a.IsComposite,
+        a.IsExpense,
+        a.UseNoDetailsOnDefault,
+        a.ImportSourceId,
+        a.ExternId,
+        a.UseMarginCalculation,
+        a.FileSystemId,
+        a.ArticleUserDefindedField30,
+        a.ArticleUserDefindedField01,
+        a.ArticleUserDefindedField02,
+        a.ArticleUserDefindedField03,
+        a.ArticleUserDefindedField04,
+        a.ArticleUserDefindedField05,
+        a.ArticleUserDefindedField06,
+        a.ArticleUserDefindedField07,
+        a.ArticleUserDefindedField08,
+        a.ArticleUserDefindedField09,
+        a.ArticleUserDefindedField10,
+        a.ArticleUserDefindedField11,
+        a.ArticleUserDefindedField12,
+        a.ArticleUserDefindedField13,
+        a.ArticleUserDefindedField14,
+        a.ArticleUserDefindedField15,
+        a.ArticleUserDefindedField16,
+        a.ArticleUserDefindedField17,
+        a.ArticleUserDefindedField18,
+        a.ArticleUserDefindedField19,
+        a.ArticleUserDefindedField20,
+        a.ArticleUserDefindedField21,
+        a.ArticleUserDefindedField22,
+        a.ArticleUserDefindedField23,
+        a.ArticleUserDefindedField24,
+        a.ArticleUserDefindedField25,
+        a.ArticleUserDefindedField26,
+        a.ArticleUserDefindedField27,
+        a.ArticleUserDefindedField28,
+        a.ArticleUserDefindedField29,
+        a.DeliveryDateCalculationDaysAway,
+        a.DeliveryDateCalculationDaysOff,
+        a.ArticleSingleCartonHeight,
+        a.ArticleSingleCartonWidth,
+        a.ArticleSingleCartonDepth,
+        a.ArticleCollectingCartonHeight,
+        a.ArticleCollectingCartonWidth,
+        a.ArticleCollectingCartonDepth,
+        a.ArticleSingleCartonWeight,
+        a.ArticleCollectingCartonWeight,
+        a.ArticleSinglePackagingUnit,
+        a.ArticleCountryOfOriginId,
+        a.BuyingPriceBaseQuantityAmount,
+        a.BuyingPriceBaseQuantityUnit,
+        a.PurchaseOrderBaseQuantityAmount,
+        a.PurchaseOrderBaseQuantityUnit,
+        a.MinimumPurchaseOrderQuantityAmount,
+        a.MinimumPurchaseOrderQuantityUnit,
+        a.SellingPriceBaseQuantityAmount,
+        a.SellingPriceBaseQuantityUnit,
+        a.ArticleBaseUnit,
+        a.PackageExpenseUnitAmount,
+        a.PackageExpenseUnitUnit,
+        a.ArticleCollectingPackagingUnitAmount,
+        a.ArticleCollectingPackagingUnitUnit,
+        a.ProductIdentifier
+    FROM Article a WHERE a.ArticleId = ArticleId;
+
+    SELECT l.ArticleLanguageId, l.ArticleId, l.LanguageId, NULL AS Reserved3, NULL AS Reserved4, l.ArticleLanguageTypeId, l.`Value`, l.UpdateTime, l.`TIMESTAMP`
+    FROM ArticleLanguage l WHERE l.ArticleId = ArticleId ORDER BY l.ArticleLanguageId;
+
+    -- Print groups have no link to articles: the list is always empty.
+    SELECT p.PrintGroupId, p.`Show`, p.Description, p.UpdateTime, p.`TIMESTAMP` FROM PrintGroup p WHERE FALSE;
+
+    SELECT i.IdeaId, i.`Show`, i.Description, i.UpdateTime, li.TargetId, li.PrimaryReferenceTypeId, i.`TIMESTAMP`
+    FROM Idea i INNER JOIN LinkIdea li ON li.SourceId = i.IdeaId
+    WHERE li.TargetId = ArticleId AND li.PrimaryReferenceTypeId = 8;
+
+    SELECT g.Article_ProductGroup, g.ProductGroupId FROM Article_ProductGroup g WHERE g.ArticleId = ArticleId;
+
+    SELECT l.LinkArticleColorSizeId, l.ColorId, l.SizeId, l.ArticleId, l.Notice, l.EanCode, l.UpdateTime, l.`TIMESTAMP`, l.HasBetterment,
+        l.additionalEk, l.additionalVk, l.IsInUse,
+        (SELECT cl.`Value` FROM ColorLanguage cl WHERE cl.ColorId = l.ColorId ORDER BY cl.`Language` = LanguageId DESC LIMIT 1) AS ArticleText1,
+        (SELECT sl.`Value` FROM SizeLanguage sl WHERE sl.SizeId = l.SizeId ORDER BY sl.`Language` = LanguageId DESC LIMIT 1) AS ArticleText2,
+        (SELECT CONCAT(COALESCE(s.ArticleNumber, ''), COALESCE(l.additionalEk, '')) FROM LinkSupplier s
+            WHERE s.TargetId = l.ArticleId AND s.IsMain AND s.PrimaryReferenceTypeId = 8 LIMIT 1) AS ArticleNumber,
+        l.DefaultPurchasingCosts, l.ColorSizeFreeText1, l.ColorSizeFreeText2, l.ColorSizeFreeText3, l.Enabled,
+        COALESCE((SELECT sp.StockPrice FROM StockPrice sp WHERE sp.LacsId = l.LinkArticleColorSizeId AND sp.IsActive ORDER BY sp.`Date` DESC, sp.StockPriceId DESC LIMIT 1), 0) AS StockPrice
+    FROM LinkArticleColorSize l WHERE l.ArticleId = ArticleId ORDER BY l.LinkArticleColorSizeId;
+
+    SELECT r.RelayId, r.TargetId, r.PrimaryReferenceTypeId, r.Price, r.CurrencyId, r.Quantity, r.IsSellingRelay, r.UpdateTime, r.IsTemp,
+        NULL AS Reserved9, NULL AS Reserved10, r.AllRoundPrice, r.`TIMESTAMP`
+    FROM Relay r INNER JOIN LinkArticleColorSize l ON l.LinkArticleColorSizeId = r.TargetId
+    WHERE l.ArticleId = ArticleId AND r.PrimaryReferenceTypeId = 14 ORDER BY r.IsSellingRelay, r.Quantity;
+
+    SELECT s.LinkArticleSubArticleId, s.ArticleId, s.SubArticleId, s.Quantity, s.Absolute, s.Sortnumber, s.LacsId, s.`TIMESTAMP`,
+        (SELECT cl.`Value` FROM ColorLanguage cl WHERE cl.ColorId = l.ColorId ORDER BY cl.`Language` = LanguageId DESC LIMIT 1) AS ColorName,
+        (SELECT sl.`Value` FROM SizeLanguage sl WHERE sl.SizeId = l.SizeId ORDER BY sl.`Language` = LanguageId DESC LIMIT 1) AS SizeName,
+        EXISTS (SELECT 1 FROM LinkArticleSubArticle x WHERE x.ArticleId = s.SubArticleId) AS HasSubArticle,
+        sub.MyArticleNumber AS ArticleNumber,
+        (SELECT su.Name FROM LinkSupplier ls INNER JOIN Supplier su ON su.SupplierId = ls.SourceId WHERE ls.TargetId = s.SubArticleId AND ls.IsMain LIMIT 1) AS SupplierName,
+        ArticleTextOf(s.SubArticleId, 1, LanguageId) AS ArticleText,
+        (SELECT t.`Show` FROM SaleTax t WHERE t.SaleTaxId = sub.SaleTaxId) AS SaleTax,
+        RelayPriceOf(s.LacsId, 0) AS BuyingPrice, RelayPriceOf(s.LacsId, 1) AS SellingPrice
+    FROM LinkArticleSubArticle s
+        INNER JOIN Article sub ON sub.ArticleId = s.SubArticleId
+        LEFT JOIN LinkArticleColorSize l ON l.LinkArticleColorSizeId = s.LacsId
+    WHERE s.ArticleId = ArticleId ORDER BY s.Sortnumber;
+
+    SELECT ls.LinkSupplierId, ls.SourceId, ls.TargetId, ls.PrimaryReferenceTypeId, ls.ArticleNumber, ls.Notice, ls.IsMain, ls.UpdateTime, ls.`TIMESTAMP`,
+        su.Name AS SupplierName, su.CurrencyId, c.DialogSign AS CurrencyShow
+    FROM LinkSupplier ls
+        INNER JOIN Supplier su ON su.SupplierId = ls.SourceId
+        LEFT JOIN Currency c ON c.CurrencyId = su.CurrencyId
+    WHERE ls.TargetId = ArticleId AND ls.PrimaryReferenceTypeId = 8 ORDER BY ls.IsMain DESC, ls.LinkSupplierId;
+
+    SELECT m.ArticleMinimumAmountId, m.StorageLocationId, m.LinkArticleColorSizeId, m.QuantityAmount, m.QuantityUnit, m.`TIMESTAMP`
+    FROM ArticleMinimumAmount m INNER JOIN LinkArticleColorSize l ON l.LinkArticleColorSizeId = m.LinkArticleColorSizeId
+    WHERE l.ArticleId = ArticleId;
+
+    SELECT w.WebshopId, ws.Name, w.`Language`, w.ProductGroupMappingId
+    FROM Article_Webshop w INNER JOIN Webshop ws ON ws.WebshopId = w.WebshopId WHERE w.ArticleId = ArticleId;
+
+    SELECT k.LinkArticleColorSizeLinksId, k.LinkArticleColorSizeId, k.LinkName, k.LinkUri
+    FROM LinkArticleColorSizeLinks k INNER JOIN LinkArticleColorSize l ON l.LinkArticleColorSizeId = k.LinkArticleColorSizeId
+    WHERE l.ArticleId = ArticleId;
+END //
+DELIMITER ;

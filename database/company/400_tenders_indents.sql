@@ -1,0 +1,331 @@
+-- Tenders and indents of the company database (jobs D1-D8), written from their callers in 004
+-- (Models/TenderManagement, Models/IndentManagement, Models/Base, Commands, Factories). Re-runnable.
+SET sql_mode = CONCAT(@@sql_mode, ',MSSQL');
+
+-- Base storage locations (owned by purchasing/stock, created here as tenders and indents need one).
+CREATE TABLE IF NOT EXISTS StorageLocation (
+    StorageLocationId INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    Name NVARCHAR(100) NOT NULL,
+    UpdateTime DATETIME NULL,
+    IsActiv BOOLEAN NOT NULL DEFAULT 1,
+    IsDefault BOOLEAN NOT NULL DEFAULT 0,
+    IsBase BOOLEAN NOT NULL DEFAULT 1,
+    CountryId INT NOT NULL DEFAULT 2
+);
+INSERT INTO StorageLocation (Name, UpdateTime, IsActiv, IsDefault, IsBase)
+SELECT 'Hauptlager', NOW(), 1, 1, 1 FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM StorageLocation WHERE IsDefault = 1);
+
+DELIMITER //
+-- The country of a storage location (sales tax of tenders and indents depends on it).
+CREATE OR REPLACE PROCEDURE CSLA_StorageLocation_GetCountryId(IN StorageLocationId INT, OUT CountryId INT)
+BEGIN
+    SELECT s.CountryId INTO CountryId FROM StorageLocation s WHERE s.StorageLocationId = StorageLocationId;
+END//
+DELIMITER ;
+
+-- D1/D7 Tender categories and the events a category brings (TenderCustomEvent.CategorieIdString).
+CREATE TABLE IF NOT EXISTS TenderCategories (
+    TenderCategoriesId INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    [Show] NVARCHAR(50) NULL,
+    Description NVARCHAR(255) NULL,
+    [TIMESTAMP] BINARY(8) NULL
+);
+CREATE OR REPLACE TRIGGER TenderCategories_Insert BEFORE INSERT ON TenderCategories FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER TenderCategories_Update BEFORE UPDATE ON TenderCategories FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+
+CREATE TABLE IF NOT EXISTS TenderCustomEvent (
+    TenderCustomEventId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    SortNumber INT NOT NULL DEFAULT 0,
+    Name NVARCHAR(50) NOT NULL,
+    DirectAssignedUserId BIGINT NULL,
+    AssignType VARCHAR(50) NULL,
+    EventDateType INT NOT NULL DEFAULT 0,
+    EventDateDays INT NOT NULL DEFAULT 0,
+    IsMailEvent BOOLEAN NOT NULL DEFAULT 0,
+    MailTemplatePackId BIGINT NULL,
+    [TIMESTAMP] BINARY(8) NULL,
+    IndentProbability INT NULL,
+    CustomEventType VARCHAR(255) NOT NULL DEFAULT 'Unique',
+    VisibleAfterEventId BIGINT NULL,
+    CategorieIdString VARCHAR(255) NULL,
+    DirectAssignedCalendarGroupId BIGINT NULL
+);
+CREATE OR REPLACE TRIGGER TenderCustomEvent_Insert BEFORE INSERT ON TenderCustomEvent FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER TenderCustomEvent_Update BEFORE UPDATE ON TenderCustomEvent FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+
+-- D1 Tenders: one row per revision; a save of a changed tender inserts a new revision with the same
+-- TenderNumber and points the former one at it through TenderSuccessor (0 = the active revision).
+CREATE TABLE IF NOT EXISTS Tender (
+    TenderId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    TenderNumberPrefix NVARCHAR(30) NULL,
+    TenderNumber BIGINT NOT NULL DEFAULT 0,
+    TenderNumberSuffix NVARCHAR(30) NULL,
+    TenderSuccessor BIGINT NOT NULL DEFAULT 0,
+    DateInsert DATETIME NULL,
+    FirstCreatorId BIGINT NULL,
+    Notice TEXT NULL,
+    Warning TEXT NULL,
+    BuyingPrice DECIMAL(19,4) NOT NULL DEFAULT 0,
+    SellingPrice DECIMAL(19,4) NOT NULL DEFAULT 0,
+    IsClosed BOOLEAN NOT NULL DEFAULT 0,
+    IsDeleted BOOLEAN NOT NULL DEFAULT 0,
+    IsPrinted BOOLEAN NOT NULL DEFAULT 0,
+    HeaderText TEXT NULL,
+    FooterText TEXT NULL,
+    CustomerText TEXT NULL,
+    OwnText TEXT NULL,
+    UpdateTime DATETIME NULL,
+    WishDeliveryDate DATETIME NULL,
+    StorageLocationId INT NOT NULL DEFAULT 0,
+    TargetId BIGINT NOT NULL DEFAULT 0,
+    ProjectId BIGINT NOT NULL DEFAULT 0,
+    CustomerId BIGINT NOT NULL DEFAULT 0,
+    CustomerCreditTotal DECIMAL(19,4) NOT NULL DEFAULT 0,
+    CustomerCurrencyId BIGINT NOT NULL DEFAULT 1,
+    CustomerCurrencyFactor DECIMAL(19,6) NOT NULL DEFAULT 1,
+    CreatorId BIGINT NOT NULL DEFAULT 0,
+    AgentId BIGINT NOT NULL DEFAULT 0,
+    DeliveryTermId BIGINT NULL,
+    DeliveryTermShow NVARCHAR(10) NULL,
+    DeliveryTermDescription NVARCHAR(200) NULL,
+    FileSystemId CHAR(36) NULL,
+    TenderGeneralStatusId BIGINT NOT NULL DEFAULT 0,
+    [TIMESTAMP] BINARY(8) NULL,
+    TenderCategoriesId INT NOT NULL DEFAULT 0,
+    DispatchTypeId BIGINT NULL,
+    DispatchTypeShow NVARCHAR(10) NULL,
+    DispatchTypeDescription NVARCHAR(200) NULL,
+    ExpectedIndentValue DECIMAL(19,4) NOT NULL DEFAULT 0,
+    SaleTaxFree BOOLEAN NOT NULL DEFAULT 0,
+    CustomerTaxId NVARCHAR(30) NULL,
+    SetSellingPriceValue DECIMAL(19,4) NULL,
+    SetSellingPriceType VARCHAR(255) NULL,
+    RejectionReasonId BIGINT NULL,
+    RejectionReasonNotice NVARCHAR(255) NULL,
+    IndentProbability INT NULL,
+    JobReference NVARCHAR(255) NULL,
+    DeliveryNotice NVARCHAR(255) NULL,
+    ContactNotice NVARCHAR(255) NULL,
+    ValidUpTo DATETIME NULL,
+    NumberRangeId CHAR(36) NULL,
+    TenderAdministrativeUserId BIGINT NULL,
+    BankAccountOwner NVARCHAR(255) NULL,
+    BankAccountIBAN NVARCHAR(34) NULL,
+    BankAccountBIC NVARCHAR(11) NULL,
+    KEY IX_Tender_TenderNumber (TenderNumber)
+);
+CREATE OR REPLACE TRIGGER Tender_Insert BEFORE INSERT ON Tender FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER Tender_Update BEFORE UPDATE ON Tender FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+
+-- The three addresses of a tender, indent or other document as they were when it was written.
+CREATE TABLE IF NOT EXISTS TenderIndentAddress (
+    TenderIndentAddressId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    OwnerId BIGINT NOT NULL,
+    OwnerType TINYINT UNSIGNED NOT NULL,
+    PostAddressAddressId BIGINT NULL, PostAddressCompanyName NVARCHAR(255) NULL, PostAddressCompanyNameAffex NVARCHAR(255) NULL,
+    PostAddressLine1 NVARCHAR(255) NULL, PostAddressLine2 NVARCHAR(255) NULL, PostAddressLine3 NVARCHAR(255) NULL,
+    PostAddressPostCode NVARCHAR(20) NULL, PostAddressCity NVARCHAR(100) NULL, PostAddressCountryId INT NOT NULL DEFAULT 0,
+    PostAddressGender VARCHAR(20) NULL, PostAddressSalutation NVARCHAR(100) NULL, PostAddressAlternativSalutation NVARCHAR(255) NULL,
+    PostAddressFirstName NVARCHAR(100) NULL, PostAddressLastName NVARCHAR(100) NULL, PostAddressInitials NVARCHAR(20) NULL,
+    PostAddressLanguage VARCHAR(15) NULL, PostAddressPhoneNumberValue NVARCHAR(100) NULL, PostAddressFaxNumberValue NVARCHAR(100) NULL,
+    PostAddressEMailValue NVARCHAR(255) NULL,
+    DispatchAddressAddressId BIGINT NULL, DispatchAddressCompanyName NVARCHAR(255) NULL, DispatchAddressCompanyNameAffex NVARCHAR(255) NULL,
+    DispatchAddressLine1 NVARCHAR(255) NULL, DispatchAddressLine2 NVARCHAR(255) NULL, DispatchAddressLine3 NVARCHAR(255) NULL,
+    DispatchAddressPostCode NVARCHAR(20) NULL, DispatchAddressCity NVARCHAR(100) NULL, DispatchAddressCountryId INT NOT NULL DEFAULT 0,
+    DispatchAddressDispatchTip NVARCHAR(255) NULL, DispatchAddressUstId NVARCHAR(50) NULL,
+    DispatchAddressGender VARCHAR(20) NULL, DispatchAddressSalutation NVARCHAR(100) NULL, DispatchAddressAlternativSalutation NVARCHAR(255) NULL,
+    DispatchAddressFirstName NVARCHAR(100) NULL, DispatchAddressLastName NVARCHAR(100) NULL, DispatchAddressInitials NVARCHAR(20) NULL,
+    DispatchAddressLanguage VARCHAR(15) NULL, DispatchAddressPhoneNumberValue NVARCHAR(100) NULL, DispatchAddressFaxNumberValue NVARCHAR(100) NULL,
+    DispatchAddressEMailValue NVARCHAR(255) NULL,
+    InvoiceAddressAddressId BIGINT NULL, InvoiceAddressCompanyName NVARCHAR(255) NULL, InvoiceAddressCompanyNameAffex NVARCHAR(255) NULL,
+    InvoiceAddressLine1 NVARCHAR(255) NULL, InvoiceAddressLine2 NVARCHAR(255) NULL, InvoiceAddressLine3 NVARCHAR(255) NULL,
+    InvoiceAddressPostCode NVARCHAR(20) NULL, InvoiceAddressCity NVARCHAR(100) NULL, InvoiceAddressCountryId INT NOT NULL DEFAULT 0,
+    InvoiceAddressGender VARCHAR(20) NULL, InvoiceAddressSalutation NVARCHAR(100) NULL, InvoiceAddressAlternativSalutation NVARCHAR(255) NULL,
+    InvoiceAddressFirstName NVARCHAR(100) NULL, InvoiceAddressLastName NVARCHAR(100) NULL, InvoiceAddressInitials NVARCHAR(20) NULL,
+    InvoiceAddressLanguage VARCHAR(15) NULL, InvoiceAddressPhoneNumberValue NVARCHAR(100) NULL, InvoiceAddressFaxNumberValue NVARCHAR(100) NULL,
+    InvoiceAddressEMailValue NVARCHAR(255) NULL, InvoiceAddressUstId NVARCHAR(50) NULL,
+    LastCheckTime DATETIME NULL,
+    KEY IX_TenderIndentAddress_Owner (OwnerId, OwnerType)
+);
+
+-- The events assigned to a tender (TenderAssignedCustomEventList), copied from TenderCustomEvent.
+CREATE TABLE IF NOT EXISTS TenderAssignedCustomEvent (
+    TenderAssignedCustomEventId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    TenderCustomEventId BIGINT NULL,
+    TenderId BIGINT NOT NULL,
+    SortNumber INT NOT NULL DEFAULT 0,
+    Name NVARCHAR(50) NULL,
+    DirectAssignedUserId BIGINT NULL,
+    AssignType VARCHAR(50) NULL,
+    EventDateType INT NOT NULL DEFAULT 0,
+    EventDateDays INT NOT NULL DEFAULT 0,
+    ShouldBeCompletedDate DATETIME NULL,
+    IsComplete BOOLEAN NOT NULL DEFAULT 0,
+    DateOfCompletition DATETIME NULL,
+    IsCurrent BOOLEAN NOT NULL DEFAULT 0,
+    Notice TEXT NULL,
+    IndentProbability INT NULL,
+    TenderPositionId BIGINT NULL,
+    VisibleAfterEventId BIGINT NULL,
+    VisibleInCalender BOOLEAN NOT NULL DEFAULT 0,
+    DirectAssignedCalendarGroupId BIGINT NULL,
+    [TIMESTAMP] BINARY(8) NULL,
+    KEY IX_TenderAssignedCustomEvent_TenderId (TenderId)
+);
+CREATE OR REPLACE TRIGGER TenderAssignedCustomEvent_Insert BEFORE INSERT ON TenderAssignedCustomEvent FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER TenderAssignedCustomEvent_Update BEFORE UPDATE ON TenderAssignedCustomEvent FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+
+-- Positions and betterments of tenders, and the lists a tender carries.
+CREATE TABLE IF NOT EXISTS TenderPosition (
+    TenderPositionId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    TenderId BIGINT NOT NULL,
+    ParentArticle BIGINT NOT NULL DEFAULT 0,
+    SortNumber INT NOT NULL DEFAULT 0,
+    KEY IX_TenderPosition_TenderId (TenderId)
+);
+CREATE TABLE IF NOT EXISTS TenderBetterment (
+    TenderBettermentId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    TenderPositionId BIGINT NOT NULL,
+    KEY IX_TenderBetterment_TenderPositionId (TenderPositionId)
+);
+CREATE TABLE IF NOT EXISTS LinkTenderArticleGroup (TenderId BIGINT NOT NULL, ArticleGroupId BIGINT NOT NULL, PRIMARY KEY (TenderId, ArticleGroupId));
+CREATE TABLE IF NOT EXISTS TenderPaymentMode (TenderPaymentModeId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY, TenderId BIGINT NOT NULL, KEY IX_TenderPaymentMode_TenderId (TenderId));
+CREATE TABLE IF NOT EXISTS TenderBranch (TenderId BIGINT NOT NULL, BranchId BIGINT NOT NULL, PRIMARY KEY (TenderId, BranchId));
+CREATE TABLE IF NOT EXISTS TenderSign (TenderId BIGINT NOT NULL, TenderSignId BIGINT NOT NULL, PRIMARY KEY (TenderId, TenderSignId));
+CREATE TABLE IF NOT EXISTS TenderDiscount (TenderId BIGINT NOT NULL, DiscountId BIGINT NOT NULL, PRIMARY KEY (TenderId, DiscountId));
+CREATE TABLE IF NOT EXISTS TenderPriceGroupSign (TenderPriceGroupSignId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY, TenderId BIGINT NOT NULL, PriceGroupSignId BIGINT NOT NULL);
+CREATE TABLE IF NOT EXISTS TenderLink (TenderLinkId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY, TenderId BIGINT NOT NULL);
+
+DELIMITER //
+
+-- A new tender takes the next tender number; a new revision of a numbered tender keeps its number
+-- and becomes the successor of the revisions before it.
+CREATE OR REPLACE PROCEDURE CSLA_Tender_Insert(IN BuyingPrice DECIMAL(19,4), IN CreatorId BIGINT, IN CustomerCreditTotal DECIMAL(19,4),
+    IN CustomerId BIGINT, IN CustomerText TEXT, IN DeliveryTermId BIGINT, IN DeliveryTermShow NVARCHAR(10), IN DeliveryTermDescription NVARCHAR(200),
+    IN HeaderText TEXT, IN FooterText TEXT, IN Notice TEXT, IN Warning TEXT, IN OwnText TEXT, IN SellingPrice DECIMAL(19,4),
+    IN StorageLocationId INT, IN TargetId BIGINT, IN TenderCategoriesId BIGINT, IN TenderNumberId BIGINT, IN TenderNumberPrefix NVARCHAR(30),
+    IN TenderNumberSuffix NVARCHAR(30), IN WishDeliveryDate DATETIME, IN ExpectedIndentValue DECIMAL(19,4), IN DispatchTypeId BIGINT,
+    IN DispatchTypeShow NVARCHAR(10), IN DispatchTypeDescription NVARCHAR(200), IN AgentId BIGINT, IN SaleTaxFree BOOLEAN,
+    IN CustomerTaxId NVARCHAR(30), IN SetSellingPriceType VARCHAR(255), IN SetSellingPriceValue DECIMAL(19,4), IN RejectionReasonId BIGINT,
+    IN RejectionReasonNotice NVARCHAR(255), IN IndentProbability INT, IN JobReference NVARCHAR(255), IN DeliveryNotice NVARCHAR(255),
+    IN ContactNotice NVARCHAR(255), IN ValidUpTo DATETIME, IN CustomerCurrencyId BIGINT, IN CustomerCurrencyFactor DECIMAL(19,6),
+    IN NumberRangeId CHAR(36), IN TenderAdministrativeUserId BIGINT, IN BankAccountOwner NVARCHAR(255), IN BankAccountIBAN NVARCHAR(34),
+    IN BankAccountBIC NVARCHAR(11), OUT NewTenderId BIGINT)
+BEGIN
+    DECLARE number BIGINT DEFAULT TenderNumberId;
+    DECLARE firstCreator BIGINT DEFAULT CreatorId;
+    DECLARE firstInsert DATETIME DEFAULT NOW();
+    IF number = 0 THEN
+        SELECT IFNULL(MAX(t.TenderNumber), 0) + 1 INTO number FROM Tender t;
+    ELSE
+        SELECT t.FirstCreatorId, t.DateInsert INTO firstCreator, firstInsert FROM Tender t WHERE t.TenderNumber = number ORDER BY t.TenderId LIMIT 1;
+    END IF;
+    INSERT INTO Tender (TenderNumberPrefix, TenderNumber, TenderNumberSuffix, DateInsert, FirstCreatorId, Notice, Warning, BuyingPrice, SellingPrice,
+        HeaderText, FooterText, CustomerText, OwnText, UpdateTime, WishDeliveryDate, StorageLocationId, TargetId, CustomerId, CustomerCreditTotal,
+        CustomerCurrencyId, CustomerCurrencyFactor, CreatorId, AgentId, DeliveryTermId, DeliveryTermShow, DeliveryTermDescription, FileSystemId,
+        TenderCategoriesId, DispatchTypeId, DispatchTypeShow, DispatchTypeDescription, ExpectedIndentValue, SaleTaxFree, CustomerTaxId,
+        SetSellingPriceValue, SetSellingPriceType, RejectionReasonId, RejectionReasonNotice, IndentProbability, JobReference, DeliveryNotice,
+        ContactNotice, ValidUpTo, NumberRangeId, TenderAdministrativeUserId, BankAccountOwner, BankAccountIBAN, BankAccountBIC)
+    VALUES (TenderNumberPrefix, number, TenderNumberSuffix, firstInsert, firstCreator, Notice, Warning, BuyingPrice, SellingPrice,
+        HeaderText, FooterText, CustomerText, OwnText, NOW(), WishDeliveryDate, StorageLocationId, TargetId, CustomerId, CustomerCreditTotal,
+        CustomerCurrencyId, CustomerCurrencyFactor, CreatorId, AgentId, DeliveryTermId, DeliveryTermShow, DeliveryTermDescription, UUID(),
+        TenderCategoriesId, DispatchTypeId, DispatchTypeShow, DispatchTypeDescription, ExpectedIndentValue, SaleTaxFree, CustomerTaxId,
+        SetSellingPriceValue, SetSellingPriceType, RejectionReasonId, RejectionReasonNotice, IndentProbability, JobReference, DeliveryNotice,
+        ContactNotice, ValidUpTo, NumberRangeId, TenderAdministrativeUserId, BankAccountOwner, BankAccountIBAN, BankAccountBIC);
+    SET NewTenderId = LAST_INSERT_ID();
+    UPDATE Tender t SET t.TenderSuccessor = NewTenderId WHERE t.TenderNumber = number AND t.TenderId <> NewTenderId AND t.TenderSuccessor = 0;
+END//
+
+-- Updates the header of the active revision while its row version is unchanged.
+CREATE OR REPLACE PROCEDURE CSLA_Tender_Update(IN TenderId BIGINT, IN [TIMESTAMP] BINARY(8), IN DeliveryTermId BIGINT, IN [Show] NVARCHAR(10),
+    IN Description NVARCHAR(200), IN IsClosed BOOLEAN, IN HeaderText TEXT, IN FooterText TEXT, IN CustomerText TEXT, IN OwnText TEXT,
+    IN TenderGeneralStatusId BIGINT, IN TenderCategoriesId BIGINT, IN DispatchTypeId BIGINT, IN DispatchTypeShow NVARCHAR(10),
+    IN DispatchTypeDescription NVARCHAR(200), IN ExpectedIndentValue DECIMAL(19,4), OUT NewTIMESTAMP BINARY(8), IN RejectionReasonId BIGINT,
+    IN RejectionReasonNotice NVARCHAR(255), IN IndentProbability INT, IN JobReference NVARCHAR(255), IN DeliveryNotice NVARCHAR(255),
+    IN ContactNotice NVARCHAR(255), IN ValidUpTo DATETIME, IN TenderAdministrativeUserId BIGINT, IN BankAccountOwner NVARCHAR(255),
+    IN BankAccountIBAN NVARCHAR(34), IN BankAccountBIC NVARCHAR(11))
+BEGIN
+    UPDATE Tender t SET t.DeliveryTermId = DeliveryTermId, t.DeliveryTermShow = [Show], t.DeliveryTermDescription = Description,
+        t.IsClosed = IsClosed, t.HeaderText = HeaderText, t.FooterText = FooterText, t.CustomerText = CustomerText, t.OwnText = OwnText,
+        t.TenderGeneralStatusId = TenderGeneralStatusId, t.TenderCategoriesId = TenderCategoriesId, t.DispatchTypeId = DispatchTypeId,
+        t.DispatchTypeShow = DispatchTypeShow, t.DispatchTypeDescription = DispatchTypeDescription, t.ExpectedIndentValue = ExpectedIndentValue,
+        t.RejectionReasonId = RejectionReasonId, t.RejectionReasonNotice = RejectionReasonNotice, t.IndentProbability = IndentProbability,
+        t.JobReference = JobReference, t.DeliveryNotice = DeliveryNotice, t.ContactNotice = ContactNotice, t.ValidUpTo = ValidUpTo,
+        t.TenderAdministrativeUserId = TenderAdministrativeUserId, t.BankAccountOwner = BankAccountOwner, t.BankAccountIBAN = BankAccountIBAN,
+        t.BankAccountBIC = BankAccountBIC, t.UpdateTime = NOW()
+    WHERE t.TenderId = TenderId AND t.[TIMESTAMP] = [TIMESTAMP];
+    IF ROW_COUNT() = 0 THEN
+        SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'The tender was changed by someone else.', MYSQL_ERRNO = 50000;
+    END IF;
+    SELECT t.[TIMESTAMP] INTO NewTIMESTAMP FROM Tender t WHERE t.TenderId = TenderId;
+END//
+
+DELIMITER ;
+
+-- The header of a tender in the order Tender.FetchObject reads it.
+CREATE OR REPLACE VIEW TenderDetailView AS
+SELECT t.TenderId, t.TenderNumberPrefix, t.TenderNumber, t.TenderNumberSuffix, t.DateInsert, t.Notice, t.Warning, t.BuyingPrice,
+    t.SellingPrice, t.IsClosed, t.HeaderText, t.FooterText, t.CustomerText, t.OwnText, t.UpdateTime, t.WishDeliveryDate,
+    t.StorageLocationId, s.Name AS StorageLocationName, t.TargetId, t.ProjectId, t.CustomerId, IFNULL(c.DebitorNumber, 0) AS DebitorNumber,
+    c.Name AS CustomerName, c.NameAffex AS CustomerNameAffex, t.CustomerCreditTotal, c.Notice AS CustomerNotice, c.Warning AS CustomerWarning,
+    t.CustomerCurrencyId, t.CreatorId, cu.FirstName AS CreatorFirstName, cu.LastName AS CreatorLastName, t.AgentId,
+    au.FirstName AS AgentFirstName, au.LastName AS AgentLastName, t.DeliveryTermId, t.DeliveryTermShow, t.DeliveryTermDescription,
+    0 AS PhoneContactDetailId, NULL AS PhoneValue, 0 AS FaxContactDetailId, NULL AS FaxValue, 0 AS MobilContactDetailId, NULL AS MobilValue,
+    0 AS SkypeContactDetailId, NULL AS SkypeValue, 0 AS EMailContactDetailId, NULL AS EMailValue, 0 AS HomePageContactDetailId,
+    NULL AS HomePageValue, IFNULL(c.LanguageId, 'de') AS CustomerLanguageId, t.FileSystemId, IFNULL(au.[Language], 'de') AS AgentLanguageId,
+    t.TenderGeneralStatusId, t.[TIMESTAMP], t.TenderCategoriesId, t.DispatchTypeId, t.DispatchTypeShow, t.DispatchTypeDescription,
+    t.ExpectedIndentValue, t.SaleTaxFree, t.CustomerTaxId, t.SetSellingPriceValue, t.SetSellingPriceType, t.RejectionReasonId,
+    t.RejectionReasonNotice, t.IndentProbability, t.JobReference, t.DeliveryNotice, t.ContactNotice, fu.FirstName AS FirstCreatorFirstName,
+    fu.LastName AS FirstCreatorLastName, t.ValidUpTo, t.CustomerCurrencyFactor, t.NumberRangeId, t.TenderAdministrativeUserId,
+    t.BankAccountOwner, t.BankAccountIBAN, t.BankAccountBIC, t.TenderSuccessor, t.IsDeleted, t.IsPrinted
+FROM Tender t
+LEFT JOIN StorageLocation s ON s.StorageLocationId = t.StorageLocationId
+LEFT JOIN Customer c ON c.CustomerId = t.CustomerId
+LEFT JOIN [User] cu ON cu.UserId = t.CreatorId
+LEFT JOIN [User] au ON au.UserId = t.AgentId
+LEFT JOIN [User] fu ON fu.UserId = t.FirstCreatorId;
+
+DELIMITER //
+-- Header, positions, sub-articles, betterments, address, article groups, payment modes, branches, signs,
+-- discounts, event header and events, price groups and links, in the order Tender.FetchChildren reads them.
+CREATE OR REPLACE PROCEDURE CSLA_Tender_GetDetailsById(IN tenderId BIGINT)
+BEGIN
+    SELECT * FROM TenderDetailView v WHERE v.TenderId = tenderId;
+    CALL _TenderPositions_Select(tenderId);
+    SELECT * FROM TenderIndentAddress a WHERE a.OwnerId = tenderId AND a.OwnerType = 5;
+    CALL _TenderLists_Select(tenderId);
+END//
+DELIMITER ;
+
+DELIMITER //
+-- Event header (dates, tender, category) and the events, as TenderAssignedCustomEventList reads them.
+CREATE OR REPLACE PROCEDURE CSLA_TenderAssignedCustomEvent_GetListByOwner(IN TenderId BIGINT)
+BEGIN
+    SELECT t.WishDeliveryDate, t.DateInsert, t.TenderId, t.TenderCategoriesId FROM Tender t WHERE t.TenderId = TenderId;
+    SELECT e.TenderAssignedCustomEventId, e.TenderCustomEventId, e.TenderId, e.SortNumber, e.Name, e.DirectAssignedUserId, e.AssignType,
+        e.EventDateType, e.EventDateDays, NULL, NULL, e.ShouldBeCompletedDate, e.IsComplete, e.DateOfCompletition, e.IsCurrent, e.[TIMESTAMP],
+        e.Notice, NULL, e.IndentProbability, e.TenderPositionId, NULL, e.VisibleAfterEventId, e.VisibleInCalender, e.DirectAssignedCalendarGroupId
+    FROM TenderAssignedCustomEvent e WHERE e.TenderId = TenderId ORDER BY e.SortNumber;
+END//
+
+-- Positions, sub-articles and betterments of a tender (three result sets).
+CREATE OR REPLACE PROCEDURE _TenderPositions_Select(IN tenderId BIGINT)
+BEGIN
+    SELECT p.* FROM TenderPosition p WHERE p.TenderId = tenderId AND p.ParentArticle = 0 ORDER BY p.SortNumber;
+    SELECT p.* FROM TenderPosition p WHERE p.TenderId = tenderId AND p.ParentArticle <> 0 ORDER BY p.SortNumber;
+    SELECT b.* FROM TenderBetterment b INNER JOIN TenderPosition p ON p.TenderPositionId = b.TenderPositionId WHERE p.TenderId = tenderId;
+END//
+
+-- Article groups, payment modes, branches, signs, discounts, events (header and items), price groups and links.
+CREATE OR REPLACE PROCEDURE _TenderLists_Select(IN tenderId BIGINT)
+BEGIN
+    SELECT l.* FROM LinkTenderArticleGroup l WHERE l.TenderId = tenderId;
+    SELECT m.* FROM TenderPaymentMode m WHERE m.TenderId = tenderId;
+    SELECT b.* FROM TenderBranch b WHERE b.TenderId = tenderId;
+    SELECT s.* FROM TenderSign s WHERE s.TenderId = tenderId;
+    SELECT d.* FROM TenderDiscount d WHERE d.TenderId = tenderId;
+    CALL CSLA_TenderAssignedCustomEvent_GetListByOwner(tenderId);
+    SELECT g.* FROM TenderPriceGroupSign g WHERE g.TenderId = tenderId;
+    SELECT k.* FROM TenderLink k WHERE k.TenderId = tenderId;
+END//
+DELIMITER ;
