@@ -523,3 +523,82 @@ BEGIN
 END//
 
 DELIMITER ;
+
+-- ---------------------------------------------------------------------------------------------
+-- Suppliers (Supplier.cs): the row is read by column name.
+-- ---------------------------------------------------------------------------------------------
+DELIMITER //
+
+CREATE OR REPLACE PROCEDURE CSLA_Supplier_Insert(IN Name NVARCHAR(80), IN LanguageId VARCHAR(15), IN CurrencyId BIGINT, IN NameAffex NVARCHAR(80),
+    IN CustomerNumber NVARCHAR(50), IN Notice TEXT, IN Warning TEXT, IN SelfDefined1 NVARCHAR(100), IN SelfDefined2 NVARCHAR(100),
+    IN SelfDefined3 NVARCHAR(100), IN IsActive BOOLEAN, IN ArticleInfo TEXT, IN IsPrintPrice BOOLEAN, IN ShowWarning BOOLEAN,
+    IN DispatchTypeId BIGINT, IN promotionalContentANumber VARCHAR(5), IN MarginValue INT, IN WebCompanyLogin NVARCHAR(255),
+    IN WebUserName NVARCHAR(255), IN WebKeyword NVARCHAR(255), IN WebBrowserId BIGINT, IN ExternId NVARCHAR(75), IN ImportSourceId INT,
+    IN IsProductionSupplier BOOLEAN, IN UseOwnDeliveryCorrectionDaysForOrder BOOLEAN, IN DeliveryCorrectionDaysForOrder INT,
+    OUT SupplierId BIGINT, OUT [TIMESTAMP] BINARY(8))
+BEGIN
+    INSERT INTO Supplier (Name, [Language], CurrencyId, NameAffex, CustomerNumber, Notice, Warning, SelfDefined1, SelfDefined2, SelfDefined3,
+        IsActive, ArticleInfo, IsPrintPrice, ShowWarning, DispatchTypeId, PromotionalContentANumber, MarginValue, WebCompanyLogin, WebUserName,
+        WebKeyword, WebBrowserId, ExternId, ImportSourceId, IsProductionSupplier, UseOwnDeliveryCorrectionDaysForOrder,
+        DeliveryCorrectionDaysForOrder, DateInsert, UpdateTime)
+    VALUES (Name, LanguageId, CurrencyId, NameAffex, CustomerNumber, Notice, Warning, SelfDefined1, SelfDefined2, SelfDefined3,
+        IsActive, ArticleInfo, IsPrintPrice, ShowWarning, DispatchTypeId, promotionalContentANumber, MarginValue, WebCompanyLogin, WebUserName,
+        WebKeyword, WebBrowserId, ExternId, ImportSourceId, IsProductionSupplier, UseOwnDeliveryCorrectionDaysForOrder,
+        DeliveryCorrectionDaysForOrder, NOW(), NOW());
+    SET SupplierId = LAST_INSERT_ID();
+    SELECT s.[TIMESTAMP] INTO [TIMESTAMP] FROM Supplier s WHERE s.SupplierId = SupplierId;
+END//
+
+CREATE OR REPLACE PROCEDURE CSLA_Supplier_Update(IN SupplierId BIGINT, IN Name NVARCHAR(80), IN LanguageId VARCHAR(15), IN CurrencyId BIGINT,
+    IN NameAffex NVARCHAR(80), IN CustomerNumber NVARCHAR(50), IN Notice TEXT, IN Warning TEXT, IN SelfDefined1 NVARCHAR(100),
+    IN SelfDefined2 NVARCHAR(100), IN SelfDefined3 NVARCHAR(100), IN IsActive BOOLEAN, IN ArticleInfo TEXT, IN IsPrintPrice BOOLEAN,
+    IN ShowWarning BOOLEAN, IN [TIMESTAMP] BINARY(8), IN promotionalContentANumber VARCHAR(5), IN MarginValue INT,
+    IN WebCompanyLogin NVARCHAR(255), IN WebUserName NVARCHAR(255), IN WebKeyword NVARCHAR(255), IN WebBrowserId BIGINT,
+    IN ExternId NVARCHAR(75), IN ImportSourceId INT, IN IsProductionSupplier BOOLEAN, IN UseOwnDeliveryCorrectionDaysForOrder BOOLEAN,
+    IN DeliveryCorrectionDaysForOrder INT, IN DispatchTypeId BIGINT, OUT NewSupplierId BIGINT, OUT NewTIMESTAMP BINARY(8))
+BEGIN
+    UPDATE Supplier s SET s.Name = Name, s.[Language] = LanguageId, s.CurrencyId = CurrencyId, s.NameAffex = NameAffex,
+        s.CustomerNumber = CustomerNumber, s.Notice = Notice, s.Warning = Warning, s.SelfDefined1 = SelfDefined1,
+        s.SelfDefined2 = SelfDefined2, s.SelfDefined3 = SelfDefined3, s.IsActive = IsActive, s.ArticleInfo = ArticleInfo,
+        s.IsPrintPrice = IsPrintPrice, s.ShowWarning = ShowWarning, s.PromotionalContentANumber = promotionalContentANumber,
+        s.MarginValue = MarginValue, s.WebCompanyLogin = WebCompanyLogin, s.WebUserName = WebUserName, s.WebKeyword = WebKeyword,
+        s.WebBrowserId = WebBrowserId, s.ExternId = ExternId, s.ImportSourceId = ImportSourceId, s.IsProductionSupplier = IsProductionSupplier,
+        s.UseOwnDeliveryCorrectionDaysForOrder = UseOwnDeliveryCorrectionDaysForOrder,
+        s.DeliveryCorrectionDaysForOrder = DeliveryCorrectionDaysForOrder, s.DispatchTypeId = DispatchTypeId, s.UpdateTime = NOW()
+    WHERE s.SupplierId = SupplierId AND s.[TIMESTAMP] = [TIMESTAMP];
+    IF ROW_COUNT() = 0 THEN
+        SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Supplier was changed or deleted by another user', MYSQL_ERRNO = 50000;
+    END IF;
+    SET NewSupplierId = SupplierId;
+    SELECT s.[TIMESTAMP] INTO NewTIMESTAMP FROM Supplier s WHERE s.SupplierId = SupplierId;
+END//
+
+-- A creditor number another supplier has is refused.
+CREATE OR REPLACE PROCEDURE CSLA_Supplier_SetCreditNumber(IN SupplierId BIGINT, IN CreditorNumber BIGINT)
+BEGIN
+    IF CreditorNumber <> 0 AND EXISTS (SELECT * FROM Supplier s WHERE s.CreditorNumber = CreditorNumber AND s.SupplierId <> SupplierId) THEN
+        SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'CreditorNumber already exists', MYSQL_ERRNO = 50000;
+    END IF;
+    UPDATE Supplier s SET s.CreditorNumber = CreditorNumber WHERE s.SupplierId = SupplierId;
+END//
+
+CREATE OR REPLACE PROCEDURE CSLA_Supplier_SetDispatchType(IN SupplierId BIGINT, IN DispatchTypeId BIGINT)
+BEGIN
+    UPDATE Supplier s SET s.DispatchTypeId = DispatchTypeId WHERE s.SupplierId = SupplierId;
+END//
+
+-- The supplier row, then main addresses, other addresses, contact details, supplier signs, catalogs,
+-- payment modes, contact persons.
+CREATE OR REPLACE PROCEDURE CSLA_Supplier_GetDetailsById(IN SupplierId BIGINT)
+BEGIN
+    SELECT s.* FROM Supplier s WHERE s.SupplierId = SupplierId;
+    CALL _RootAddress_Select(NULL, SupplierId, 1);
+    CALL _RootAddress_Select(NULL, SupplierId, 0);
+    CALL _ContactDetail_GetByOwner(SupplierId, 3);
+    SELECT l.SupplierId, l.SupplierSignId FROM LinkSupplierSupplierSign l WHERE l.SupplierId = SupplierId;
+    CALL _LinkCatalog_GetByOwner(SupplierId, 3);
+    SELECT l.LinkPaymentModeId, l.PaymentModeId FROM LinkPaymentMode l WHERE l.SupplierId = SupplierId;
+    CALL _ContactPerson_GetByOwner(SupplierId, 3);
+END//
+
+DELIMITER ;

@@ -736,6 +736,13 @@ CREATE TABLE IF NOT EXISTS LinkArticleSubArticle (
 CREATE OR REPLACE TRIGGER LinkArticleSubArticle_Insert BEFORE INSERT ON LinkArticleSubArticle FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
 CREATE OR REPLACE TRIGGER LinkArticleSubArticle_Update BEFORE UPDATE ON LinkArticleSubArticle FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
 
+-- Pictures of an article: files of the file store (TreeNode) shown for it.
+CREATE TABLE IF NOT EXISTS ArticlePicture (
+    ArticleId BIGINT NOT NULL,
+    PictureId CHAR(36) NOT NULL,
+    PRIMARY KEY (ArticleId, PictureId)
+);
+
 -- An article's text of one type in a language, or in any language when it has none in that one.
 CREATE OR REPLACE FUNCTION ArticleTextOf(articleId BIGINT, typeId INT, languageId VARCHAR(15)) RETURNS LONGTEXT READS SQL DATA
     RETURN (SELECT l.`Value` FROM ArticleLanguage l WHERE l.ArticleId = articleId AND l.ArticleLanguageTypeId = typeId
@@ -888,7 +895,7 @@ BEGIN
     WHERE s.ArticleId = ArticleId ORDER BY s.Sortnumber;
 
     SELECT ls.LinkSupplierId, ls.SourceId, ls.TargetId, ls.PrimaryReferenceTypeId, ls.ArticleNumber, ls.Notice, ls.IsMain, ls.UpdateTime, ls.`TIMESTAMP`,
-        su.Name AS SupplierName, su.CurrencyId, c.DialogSign AS CurrencyShow
+        su.Name AS SupplierName, su.CurrencyId, c.Name AS CurrencyShow
     FROM LinkSupplier ls
         INNER JOIN Supplier su ON su.SupplierId = ls.SourceId
         LEFT JOIN Currency c ON c.CurrencyId = su.CurrencyId
@@ -904,5 +911,13 @@ BEGIN
     SELECT k.LinkArticleColorSizeLinksId, k.LinkArticleColorSizeId, k.LinkName, k.LinkUri
     FROM LinkArticleColorSizeLinks k INNER JOIN LinkArticleColorSize l ON l.LinkArticleColorSizeId = k.LinkArticleColorSizeId
     WHERE l.ArticleId = ArticleId;
+END //
+DELIMITER ;
+
+-- POArticle_MyArticleNumberExists: whether another article than Id already has this own number.
+DELIMITER //
+CREATE OR REPLACE PROCEDURE POArticle_MyArticleNumberExists(IN Article VARCHAR(40), IN Id BIGINT, OUT `Exists` BOOLEAN)
+BEGIN
+    SET `Exists` = EXISTS (SELECT 1 FROM Article a WHERE a.MyArticleNumber = Article AND a.ArticleId <> Id);
 END //
 DELIMITER ;

@@ -23,6 +23,47 @@ BEGIN
 END//
 DELIMITER ;
 
+-- Countries (owned by the master data, created here as tender and indent addresses name theirs); the
+-- installation's default country (DefaultValues.DefaultCountry) is 2.
+CREATE TABLE IF NOT EXISTS Country (
+    CountryId INT NOT NULL PRIMARY KEY,
+    Name NVARCHAR(100) NOT NULL,
+    LKZ VARCHAR(5) NULL,
+    IsInEU BOOLEAN NOT NULL DEFAULT 0,
+    IsoCode3166Numeric VARCHAR(3) NULL,
+    DiamantNumberCode VARCHAR(5) NULL,
+    IsoCode31662 VARCHAR(2) NULL
+);
+INSERT IGNORE INTO Country (CountryId, Name, LKZ, IsInEU, IsoCode3166Numeric, DiamantNumberCode, IsoCode31662) VALUES
+    (1, 'Österreich', 'A', 1, '040', '038', 'AT'),
+    (2, 'Deutschland', 'D', 1, '276', '004', 'DE'),
+    (3, 'Schweiz', 'CH', 0, '756', '039', 'CH');
+
+-- Country pairs inside one VAT area (CountryList.CalculateMwst); tenders and indents ask it for their sales tax.
+CREATE TABLE IF NOT EXISTS CountryToCountryForVat (
+    FromCountryId INT NOT NULL,
+    ToCountryId INT NOT NULL,
+    PRIMARY KEY (FromCountryId, ToCountryId)
+);
+
+-- Dispatch types (owned by the master data, created here as a tender or indent loads its dispatch type).
+CREATE TABLE IF NOT EXISTS DispatchType (
+    DispatchTypeId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    [Show] NVARCHAR(10) NULL,
+    Description NVARCHAR(200) NULL,
+    UpdateTime DATETIME NULL,
+    [TIMESTAMP] BINARY(8) NULL
+);
+CREATE OR REPLACE TRIGGER DispatchType_Insert BEFORE INSERT ON DispatchType FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER DispatchType_Update BEFORE UPDATE ON DispatchType FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+CREATE TABLE IF NOT EXISTS DispatchTypeTranslation (
+    DispatchTypeTranslationId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    DispatchTypeId BIGINT NOT NULL,
+    [Language] VARCHAR(15) NOT NULL,
+    [Show] NVARCHAR(10) NULL,
+    Description NVARCHAR(200) NULL
+);
+
 -- D1/D7 Tender categories and the events a category brings (TenderCustomEvent.CategorieIdString).
 CREATE TABLE IF NOT EXISTS TenderCategories (
     TenderCategoriesId INT NOT NULL AUTO_INCREMENT PRIMARY KEY,

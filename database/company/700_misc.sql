@@ -217,3 +217,289 @@ BEGIN
     SELECT p.`TIMESTAMP` INTO NewTimestamp FROM PredefinedText p WHERE p.PredefinedTextId = PredefinedTextId;
 END//
 DELIMITER ;
+
+-- G6 Journal: entries written by AddToJournalCommand, with the time they were written.
+CREATE TABLE IF NOT EXISTS Journal (
+    JournalId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    Reporter NVARCHAR(255) NOT NULL,
+    Entry TEXT NOT NULL,
+    EntryDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
+);
+
+-- G9 File store (008 SqlCommands/FileSystem): directories, files and links form one tree of nodes.
+-- A business entity's root directory carries the entity's type (PrimaryReferenceType) and id; a
+-- template directory (NodeType 3) for a type is copied for each new entity of that type. Links
+-- name their target file in TreeNode_LinkedTreeNodes, which keeps a linked file from being deleted.
+CREATE TABLE IF NOT EXISTS TreeNode (
+    TreeNodeId CHAR(36) NOT NULL PRIMARY KEY,
+    ParentTreeNodeId CHAR(36) NULL,
+    NodeType INT NOT NULL,
+    `Name` NVARCHAR(255) NOT NULL,
+    Description NVARCHAR(1024) NOT NULL DEFAULT '',
+    CreatedAt DATETIME NOT NULL,
+    LastChangedAt DATETIME NULL,
+    PartialUpload BOOLEAN NOT NULL DEFAULT 0,
+    CreatorId BIGINT NOT NULL DEFAULT 0,
+    `Timestamp` BINARY(8) NULL,
+    FileTypeId INT NOT NULL DEFAULT 0,
+    IsSystemFolder BOOLEAN NOT NULL DEFAULT 0,
+    BusinessEntityType INT NULL,
+    BusinessEntityId BIGINT NULL,
+    IsAttachement BOOLEAN NOT NULL DEFAULT 0,
+    FileLocation NVARCHAR(255) NULL,
+    FileSize BIGINT NOT NULL DEFAULT 0,
+    FileExtension NVARCHAR(50) NOT NULL DEFAULT '',
+    KEY IX_TreeNode_Parent (ParentTreeNodeId),
+    KEY IX_TreeNode_BusinessEntity (BusinessEntityType, BusinessEntityId)
+);
+CREATE OR REPLACE TRIGGER TreeNode_Insert BEFORE INSERT ON TreeNode FOR EACH ROW SET NEW.`Timestamp` = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER TreeNode_Update BEFORE UPDATE ON TreeNode FOR EACH ROW SET NEW.`Timestamp` = NEWROWVERSION();
+
+CREATE TABLE IF NOT EXISTS TreeNode_LinkedTreeNodes (
+    TreeNodeId CHAR(36) NOT NULL PRIMARY KEY,
+    TargetTreeNodeId CHAR(36) NOT NULL,
+    FOREIGN KEY (TreeNodeId) REFERENCES TreeNode (TreeNodeId) ON DELETE CASCADE,
+    FOREIGN KEY (TargetTreeNodeId) REFERENCES TreeNode (TreeNodeId)
+);
+
+DELIMITER //
+CREATE OR REPLACE PROCEDURE Directory_Insert(FolderId CHAR(36), ParentFolderId CHAR(36), FolderName NVARCHAR(255), OUT NewCreatedAt DATETIME, OUT NewTimestamp BINARY(8), CreatorId BIGINT, Description NVARCHAR(1024))
+BEGIN
+    SET NewCreatedAt = NOW();
+    INSERT INTO TreeNode (TreeNodeId, ParentTreeNodeId, NodeType, `Name`, Description, CreatedAt, CreatorId, FileTypeId)
+    VALUES (FolderId, ParentFolderId, 1, FolderName, IFNULL(Description, ''), NewCreatedAt, IFNULL(CreatorId, 0), 1);
+    SELECT t.`Timestamp` INTO NewTimestamp FROM TreeNode t WHERE t.TreeNodeId = FolderId;
+END//
+
+CREATE OR REPLACE PROCEDURE Folder_CreateNew(FolderId CHAR(36), ParentFolderId CHAR(36), `Name` NVARCHAR(255), OUT NewCreatedAt DATETIME)
+BEGIN
+    SET NewCreatedAt = NOW();
+    INSERT INTO TreeNode (TreeNodeId, ParentTreeNodeId, NodeType, `Name`, CreatedAt, FileTypeId) VALUES (FolderId, ParentFolderId, 1, `Name`, NewCreatedAt, 1);
+END//
+
+CREATE OR REPLACE PROCEDURE Directory_Update(DirectoryId CHAR(36), `Name` NVARCHAR(255), `Timestamp` BINARY(8), OUT NewTimestamp BINARY(8), OUT NewUpdatedAt DATETIME)
+BEGIN
+    SET NewUpdatedAt = NOW();
+    UPDATE TreeNode t SET t.`Name` = `Name`, t.LastChangedAt = NewUpdatedAt WHERE t.TreeNodeId = DirectoryId AND t.`Timestamp` = `Timestamp`;
+    IF ROW_COUNT() = 0 THEN
+        SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'The directory was changed by someone else.', MYSQL_ERRNO = 50000;
+    END IF;
+    SELECT t.`Timestamp` INTO NewTimestamp FROM TreeNode t WHERE t.TreeNodeId = DirectoryId;
+END//
+
+CREATE OR REPLACE PROCEDURE Directory_Delete(DirectoryId CHAR(36))
+BEGIN
+    DELETE FROM TreeNode WHERE TreeNodeId = DirectoryId;
+END//
+
+CREATE OR REPLACE PROCEDURE Directory_Exists(DirectoryId CHAR(36), OUT DirectoryExists BOOLEAN)
+BEGIN
+    SET DirectoryExists = EXISTS (SELECT 1 FROM TreeNode t WHERE t.TreeNodeId = DirectoryId AND t.NodeType NOT IN (2, 9));
+END//
+
+-- The directory, then its children.
+CREATE OR REPLACE PROCEDURE Directory_GetById(DirectoryId CHAR(36))
+BEGIN
+    SELECT t.TreeNodeId, t.ParentTreeNodeId, t.`Name`, t.Description, t.CreatedAt, t.LastChangedAt, t.CreatorId, t.`Timestamp`, t.IsSystemFolder, t.NodeType, t.IsAttachement
+    FROM TreeNode t WHERE t.TreeNodeId = DirectoryId AND t.NodeType NOT IN (2, 9);
+    SELECT t.TreeNodeId, t.NodeType, t.`Name`, t.Description, t.CreatedAt, t.LastChangedAt, t.CreatorId
+    FROM TreeNode t WHERE t.ParentTreeNodeId = DirectoryId ORDER BY t.`Name`;
+END//
+
+CREATE OR REPLACE PROCEDURE File_Insert(FileId CHAR(36), FileName NVARCHAR(255), FileLocation NVARCHAR(255), FileSize BIGINT, Description NVARCHAR(1024), ParentDirectoryId CHAR(36), FileExtension NVARCHAR(50), CreatorId BIGINT, OUT NewTimestamp BINARY(8), OUT NewCreatedAt DATETIME, FileTypeId INT)
+BEGIN
+    SET NewCreatedAt = NOW();
+    INSERT INTO TreeNode (TreeNodeId, ParentTreeNodeId, NodeType, `Name`, Description, CreatedAt, CreatorId, FileTypeId, FileLocation, FileSize, FileExtension)
+    VALUES (FileId, ParentDirectoryId, 2, FileName, IFNULL(Description, ''), NewCreatedAt, IFNULL(CreatorId, 0), FileTypeId, FileLocation, FileSize, IFNULL(FileExtension, ''));
+    SELECT t.`Timestamp` INTO NewTimestamp FROM TreeNode t WHERE t.TreeNodeId = FileId;
+END//
+
+CREATE OR REPLACE PROCEDURE File_Update(FileId CHAR(36), ParentDirectoryId CHAR(36), `Name` NVARCHAR(255), Description NVARCHAR(1024), `Timestamp` BINARY(8), OUT NewLastChangedAt DATETIME, OUT NewTimestamp BINARY(8), FileTypeId INT)
+BEGIN
+    SET NewLastChangedAt = NOW();
+    UPDATE TreeNode t SET t.ParentTreeNodeId = ParentDirectoryId, t.`Name` = `Name`, t.Description = IFNULL(Description, ''), t.FileTypeId = FileTypeId, t.LastChangedAt = NewLastChangedAt
+    WHERE t.TreeNodeId = FileId AND t.`Timestamp` = `Timestamp`;
+    IF ROW_COUNT() = 0 THEN
+        SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'The file was changed by someone else.', MYSQL_ERRNO = 50000;
+    END IF;
+    SELECT t.`Timestamp` INTO NewTimestamp FROM TreeNode t WHERE t.TreeNodeId = FileId;
+END//
+
+-- A file that links point at stays, with the message SQL Server gives for the links' constraint.
+CREATE OR REPLACE PROCEDURE File_Delete(FileId CHAR(36))
+BEGIN
+    IF EXISTS (SELECT 1 FROM TreeNode_LinkedTreeNodes l WHERE l.TargetTreeNodeId = FileId) THEN
+        SIGNAL SQLSTATE '23000' SET MESSAGE_TEXT = 'The DELETE statement conflicted with the REFERENCE constraint. The conflict occurred in table "dbo.TreeNode_LinkedTreeNodes", column ''TargetTreeNodeId''.', MYSQL_ERRNO = 547;
+    END IF;
+    DELETE FROM TreeNode WHERE TreeNodeId = FileId AND NodeType = 2;
+END//
+
+CREATE OR REPLACE PROCEDURE File_GetById(FileId CHAR(36))
+BEGIN
+    SELECT t.TreeNodeId, t.ParentTreeNodeId, t.`Name`, t.Description, t.CreatedAt, t.LastChangedAt, t.CreatorId, t.`Timestamp`, t.FileTypeId, t.NodeType,
+        IFNULL(t.FileLocation, ''), t.FileSize, t.FileExtension, t.IsSystemFolder, t.IsAttachement
+    FROM TreeNode t WHERE t.TreeNodeId = FileId AND t.NodeType = 2;
+END//
+
+-- The files of a directory, then its links with the file each points at.
+CREATE OR REPLACE PROCEDURE FileList_GetList(DirectoryId CHAR(36))
+BEGIN
+    SELECT t.TreeNodeId, t.ParentTreeNodeId, t.`Name`, t.Description, t.CreatedAt, t.CreatorId, t.FileTypeId, t.IsSystemFolder, t.NodeType, t.FileSize, t.FileExtension, t.IsAttachement
+    FROM TreeNode t WHERE t.ParentTreeNodeId = DirectoryId AND t.NodeType = 2 ORDER BY t.`Name`;
+    SELECT t.TreeNodeId, t.ParentTreeNodeId, t.`Name`, t.Description, t.CreatedAt, t.CreatorId, f.FileTypeId, t.IsSystemFolder, t.NodeType, f.FileSize, f.FileExtension, l.TargetTreeNodeId, t.IsAttachement
+    FROM TreeNode t INNER JOIN TreeNode_LinkedTreeNodes l ON l.TreeNodeId = t.TreeNodeId INNER JOIN TreeNode f ON f.TreeNodeId = l.TargetTreeNodeId
+    WHERE t.ParentTreeNodeId = DirectoryId ORDER BY t.`Name`;
+END//
+
+CREATE OR REPLACE PROCEDURE FileLink_Insert(TreeNodeId CHAR(36), FileName NVARCHAR(255), Description NVARCHAR(1024), ParentDirectoryId CHAR(36), TargetFileId CHAR(36), CreatorId BIGINT, OUT NewTimestamp BINARY(8), OUT NewCreatedAt DATETIME)
+BEGIN
+    SET NewCreatedAt = NOW();
+    INSERT INTO TreeNode (TreeNodeId, ParentTreeNodeId, NodeType, `Name`, Description, CreatedAt, CreatorId)
+    VALUES (TreeNodeId, ParentDirectoryId, 9, FileName, IFNULL(Description, ''), NewCreatedAt, IFNULL(CreatorId, 0));
+    INSERT INTO TreeNode_LinkedTreeNodes (TreeNodeId, TargetTreeNodeId) VALUES (TreeNodeId, TargetFileId);
+    SELECT t.`Timestamp` INTO NewTimestamp FROM TreeNode t WHERE t.TreeNodeId = TreeNodeId;
+END//
+
+CREATE OR REPLACE PROCEDURE FileLink_Delete(TreeNodeId CHAR(36))
+BEGIN
+    DELETE FROM TreeNode WHERE TreeNode.TreeNodeId = TreeNodeId AND NodeType = 9;
+END//
+
+-- A file entry whose content is still being uploaded, and an existing file being uploaded again.
+CREATE OR REPLACE PROCEDURE TreeNode_CreatePartialFileEntry(TreeNodeId CHAR(36), ParentTreeNodeId CHAR(36), `Name` NVARCHAR(255), Description NVARCHAR(1024), CreatorId BIGINT, FileTypeId INT, FileSize BIGINT, FileExtension NVARCHAR(50), OUT NewCreatedAt DATETIME)
+BEGIN
+    SET NewCreatedAt = NOW();
+    INSERT INTO TreeNode (TreeNodeId, ParentTreeNodeId, NodeType, `Name`, Description, CreatedAt, CreatorId, FileTypeId, FileSize, FileExtension, PartialUpload)
+    VALUES (TreeNodeId, ParentTreeNodeId, 2, `Name`, Description, NewCreatedAt, CreatorId, FileTypeId, FileSize, FileExtension, 1);
+END//
+
+CREATE OR REPLACE PROCEDURE FileSystem_File_CreatePartialFile(FileId CHAR(36), CreatorId INT, OUT NewCreatedAt DATETIME, OUT NewTimestamp BINARY(8))
+BEGIN
+    SET NewCreatedAt = NOW();
+    UPDATE TreeNode t SET t.PartialUpload = 1, t.LastChangedAt = NewCreatedAt WHERE t.TreeNodeId = FileId AND t.NodeType = 2;
+    SELECT t.`Timestamp` INTO NewTimestamp FROM TreeNode t WHERE t.TreeNodeId = FileId;
+END//
+
+CREATE OR REPLACE PROCEDURE TreeNode_GetById(TreeNodeId CHAR(36))
+BEGIN
+    SELECT t.TreeNodeId, t.ParentTreeNodeId, t.NodeType, t.`Name`, t.Description, t.CreatedAt, t.LastChangedAt, t.PartialUpload, t.CreatorId, t.`Timestamp`, t.IsAttachement
+    FROM TreeNode t WHERE t.TreeNodeId = TreeNodeId;
+END//
+
+CREATE OR REPLACE PROCEDURE TreeNodeInfo_GetInfo(TreeNodeId CHAR(36))
+BEGIN
+    SELECT t.TreeNodeId, t.`Name`, t.Description, t.CreatedAt, t.CreatorId, t.FileTypeId, t.IsSystemFolder, t.NodeType, t.ParentTreeNodeId, t.IsAttachement
+    FROM TreeNode t WHERE t.TreeNodeId = TreeNodeId;
+END//
+
+-- The node and the nodes down to Level levels below it (the node itself is level 0).
+CREATE OR REPLACE PROCEDURE TreeNode_GetTreeNodeWithChilds(TreeNodeId CHAR(36), `Level` INT)
+BEGIN
+    WITH RECURSIVE tree (TreeNodeId, Depth) AS (
+        SELECT TreeNodeId, 0
+        UNION ALL
+        SELECT c.TreeNodeId, tree.Depth + 1 FROM TreeNode c INNER JOIN tree ON c.ParentTreeNodeId = tree.TreeNodeId WHERE tree.Depth < `Level`
+    )
+    SELECT t.TreeNodeId, t.`Name`, t.Description, t.CreatedAt, t.CreatorId, t.FileTypeId, t.IsSystemFolder, t.NodeType, t.ParentTreeNodeId, CAST(tree.Depth AS INT), t.IsAttachement
+    FROM tree INNER JOIN TreeNode t ON t.TreeNodeId = tree.TreeNodeId ORDER BY tree.Depth, t.`Name`;
+END//
+
+-- The node and its parents up to Level levels above it.
+CREATE OR REPLACE PROCEDURE TreeNode_GetTreeNodeWithParents(TreeNodeId CHAR(36), `Level` INT)
+BEGIN
+    WITH RECURSIVE tree (TreeNodeId, ParentTreeNodeId, Depth) AS (
+        SELECT t.TreeNodeId, t.ParentTreeNodeId, 0 FROM TreeNode t WHERE t.TreeNodeId = TreeNodeId
+        UNION ALL
+        SELECT p.TreeNodeId, p.ParentTreeNodeId, tree.Depth + 1 FROM TreeNode p INNER JOIN tree ON p.TreeNodeId = tree.ParentTreeNodeId WHERE tree.Depth < `Level`
+    )
+    SELECT t.TreeNodeId, t.`Name`, t.Description, t.CreatedAt, t.CreatorId, t.FileTypeId, t.IsSystemFolder, t.NodeType, t.ParentTreeNodeId, CAST(tree.Depth AS INT), t.IsAttachement
+    FROM tree INNER JOIN TreeNode t ON t.TreeNodeId = tree.TreeNodeId ORDER BY tree.Depth;
+END//
+
+-- The files of the given type anywhere below the directory.
+CREATE OR REPLACE PROCEDURE TreeNode_FindChildsByFileType(DirectoryId CHAR(36), FileTypeId INT)
+BEGIN
+    WITH RECURSIVE tree (TreeNodeId) AS (
+        SELECT DirectoryId
+        UNION ALL
+        SELECT c.TreeNodeId FROM TreeNode c INNER JOIN tree ON c.ParentTreeNodeId = tree.TreeNodeId
+    )
+    SELECT t.TreeNodeId, t.ParentTreeNodeId, t.`Name`, t.Description, t.CreatedAt, t.CreatorId, t.FileTypeId, t.IsSystemFolder, t.NodeType, t.FileSize, t.FileExtension, t.IsAttachement
+    FROM tree INNER JOIN TreeNode t ON t.TreeNodeId = tree.TreeNodeId WHERE t.NodeType = 2 AND t.FileTypeId = FileTypeId ORDER BY t.`Name`;
+END//
+
+-- A business entity's directory, with the entity's id in the column of its type.
+CREATE OR REPLACE PROCEDURE TreeNode_GetBusinessEntityInfo(TreeNodeId CHAR(36))
+BEGIN
+    SELECT t.TreeNodeId, t.ParentTreeNodeId, t.NodeType, t.`Name`, t.Description, t.CreatedAt, t.LastChangedAt, t.PartialUpload, t.CreatorId, t.`Timestamp`, t.FileTypeId, t.IsSystemFolder,
+        IF(t.BusinessEntityType = 8, t.BusinessEntityId, NULL), IF(t.BusinessEntityType = 2, t.BusinessEntityId, NULL), IF(t.BusinessEntityType = 48, t.BusinessEntityId, NULL),
+        IF(t.BusinessEntityType = 49, t.BusinessEntityId, NULL), IF(t.BusinessEntityType = 50, t.BusinessEntityId, NULL), IF(t.BusinessEntityType = 51, t.BusinessEntityId, NULL),
+        IF(t.BusinessEntityType = 3, t.BusinessEntityId, NULL), IF(t.BusinessEntityType = 52, t.BusinessEntityId, NULL), IF(t.BusinessEntityType = 11, t.BusinessEntityId, NULL),
+        t.IsAttachement
+    FROM TreeNode t WHERE t.TreeNodeId = TreeNodeId AND t.BusinessEntityId IS NOT NULL;
+END//
+
+CREATE OR REPLACE PROCEDURE TreeNode_GetFileSystemNode(PrimaryReferenceType INT, Id BIGINT)
+BEGIN
+    SELECT t.TreeNodeId FROM TreeNode t WHERE t.BusinessEntityType = PrimaryReferenceType AND t.BusinessEntityId = Id AND t.NodeType <> 3 LIMIT 1;
+END//
+
+CREATE OR REPLACE PROCEDURE TreeNode_IsUnique(TreeNodeId CHAR(36), NodeName NVARCHAR(255), OUT IsUnique BOOLEAN)
+BEGIN
+    SET IsUnique = NOT EXISTS (SELECT 1 FROM TreeNode t WHERE t.ParentTreeNodeId = TreeNodeId AND t.`Name` = NodeName);
+END//
+
+CREATE OR REPLACE PROCEDURE DeleteTreeNodeWithChilds(TreeNodeId CHAR(36))
+BEGIN
+    CREATE OR REPLACE TEMPORARY TABLE DeletedTreeNode (TreeNodeId CHAR(36) NOT NULL PRIMARY KEY) AS
+        WITH RECURSIVE tree (TreeNodeId) AS (
+            SELECT TreeNodeId
+            UNION ALL
+            SELECT c.TreeNodeId FROM TreeNode c INNER JOIN tree ON c.ParentTreeNodeId = tree.TreeNodeId
+        )
+        SELECT tree.TreeNodeId FROM tree;
+    DELETE l FROM TreeNode_LinkedTreeNodes l INNER JOIN DeletedTreeNode d ON d.TreeNodeId = l.TreeNodeId;
+    DELETE t FROM TreeNode t INNER JOIN DeletedTreeNode d ON d.TreeNodeId = t.TreeNodeId;
+    DROP TEMPORARY TABLE DeletedTreeNode;
+END//
+
+-- The directory of a new business entity: a copy of its type's template directory (with the
+-- directories below it) or, without a template, an empty directory.
+CREATE OR REPLACE PROCEDURE TreeNode_CopyTemplateDirectory(BusinessEntityType INT, BusinessEntityId BIGINT, OUT NewTreeNodeId CHAR(36))
+BEGIN
+    DECLARE templateId CHAR(36);
+    SELECT t.TreeNodeId INTO templateId FROM TreeNode t WHERE t.NodeType = 3 AND t.BusinessEntityType = BusinessEntityType LIMIT 1;
+    SET NewTreeNodeId = UUID();
+    CREATE OR REPLACE TEMPORARY TABLE CopiedTreeNode AS
+        WITH RECURSIVE tree (TreeNodeId, NewId, NewParentId) AS (
+            SELECT templateId, NewTreeNodeId, CAST(NULL AS CHAR(36))
+            UNION ALL
+            SELECT c.TreeNodeId, UUID(), tree.NewId FROM TreeNode c INNER JOIN tree ON c.ParentTreeNodeId = tree.TreeNodeId WHERE c.NodeType = 1
+        )
+        SELECT tree.TreeNodeId, tree.NewId, tree.NewParentId FROM tree;
+    INSERT INTO TreeNode (TreeNodeId, ParentTreeNodeId, NodeType, `Name`, Description, CreatedAt, FileTypeId, IsSystemFolder, BusinessEntityType, BusinessEntityId)
+    VALUES (NewTreeNodeId, NULL,
+        CASE BusinessEntityType WHEN 2 THEN 4 WHEN 3 THEN 5 WHEN 8 THEN 6 WHEN 5 THEN 7 WHEN 15 THEN 8 WHEN 22 THEN 10 WHEN 24 THEN 11 WHEN 27 THEN 12 WHEN 28 THEN 13 ELSE 1 END,
+        IFNULL((SELECT t.`Name` FROM TreeNode t WHERE t.TreeNodeId = templateId), ''), '', NOW(), 1, 1, BusinessEntityType, BusinessEntityId);
+    INSERT INTO TreeNode (TreeNodeId, ParentTreeNodeId, NodeType, `Name`, Description, CreatedAt, FileTypeId, IsSystemFolder)
+    SELECT c.NewId, c.NewParentId, 1, t.`Name`, t.Description, NOW(), 1, t.IsSystemFolder FROM CopiedTreeNode c INNER JOIN TreeNode t ON t.TreeNodeId = c.TreeNodeId WHERE c.NewParentId IS NOT NULL;
+    DROP TEMPORARY TABLE CopiedTreeNode;
+END//
+
+-- Copies the files of one record's directory into another's (made from the template if missing).
+CREATE OR REPLACE PROCEDURE CSLA_BeldelinFileSystem_Copy(fromType INT, fromId BIGINT, toType INT, toId BIGINT)
+BEGIN
+    DECLARE sourceId CHAR(36);
+    DECLARE targetId CHAR(36);
+    SELECT t.TreeNodeId INTO sourceId FROM TreeNode t WHERE t.BusinessEntityType = fromType AND t.BusinessEntityId = fromId AND t.NodeType <> 3 LIMIT 1;
+    IF sourceId IS NOT NULL AND EXISTS (SELECT 1 FROM TreeNode t WHERE t.ParentTreeNodeId = sourceId AND t.NodeType = 2) THEN
+        SELECT t.TreeNodeId INTO targetId FROM TreeNode t WHERE t.BusinessEntityType = toType AND t.BusinessEntityId = toId AND t.NodeType <> 3 LIMIT 1;
+        IF targetId IS NULL THEN
+            CALL TreeNode_CopyTemplateDirectory(toType, toId, targetId);
+        END IF;
+        INSERT INTO TreeNode (TreeNodeId, ParentTreeNodeId, NodeType, `Name`, Description, CreatedAt, CreatorId, FileTypeId, IsAttachement, FileLocation, FileSize, FileExtension)
+        SELECT UUID(), targetId, 2, t.`Name`, t.Description, NOW(), t.CreatorId, t.FileTypeId, t.IsAttachement, t.FileLocation, t.FileSize, t.FileExtension
+        FROM TreeNode t WHERE t.ParentTreeNodeId = sourceId AND t.NodeType = 2;
+    END IF;
+END//
+DELIMITER ;

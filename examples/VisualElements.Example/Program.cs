@@ -13,7 +13,7 @@ namespace VisualElements.Example
     // library's units) and shows ExampleForm. The controls take their language from the culture;
     // under the POSIX "C" locale Mono's culture is the invariant one, which names no language, so
     // the example then runs in English. With "--screenshot file.png" it saves the window
-    // once shown and exits.
+    // as shown on screen and exits.
     internal static class Program
     {
         [STAThread]
@@ -32,15 +32,20 @@ namespace VisualElements.Example
             var form = new ExampleForm();
             if (args.Length == 2 && args[0] == "--screenshot")
             {
-                form.Shown += (sender, e) => form.BeginInvoke(new Action(() =>
+                // Once the window has painted, the screen under it is saved.
+                var timer = new System.Windows.Forms.Timer { Interval = 1000 };
+                timer.Tick += (sender, e) =>
                 {
-                    using (var bitmap = new Bitmap(form.Width, form.Height))
+                    timer.Stop();
+                    using (var bitmap = new Bitmap(form.ClientSize.Width, form.ClientSize.Height))
                     {
-                        form.DrawToBitmap(bitmap, new Rectangle(Point.Empty, form.Size));
+                        using (Graphics graphics = Graphics.FromImage(bitmap))
+                            graphics.CopyFromScreen(form.PointToScreen(Point.Empty), Point.Empty, form.ClientSize);
                         bitmap.Save(args[1]);
                     }
                     form.Close();
-                }));
+                };
+                form.Shown += (sender, e) => timer.Start();
             }
             Application.Run(form);
         }

@@ -182,6 +182,11 @@ namespace Csla
             {
                 CallChild(obj, "Child_Fetch", parameters);
             }
+            catch (Exception ex) when (!(ex is DataPortalException))
+            {
+                // As CSLA's child data portal: a failed child fetch comes back as DataPortalException.
+                throw new DataPortalException("ChildDataPortal.Fetch failed (" + ex.Message + ")", ex, obj);
+            }
             finally
             {
                 SetFetching(business, false);

@@ -99,7 +99,8 @@ namespace Devart.Data.SqlServer
 
         public new SqlDataReader ExecuteReader(CommandBehavior behavior)
         {
-            return new SqlDataReader(Run(command => command.ExecuteReader(behavior)), this);
+            // SingleRow is a hint to SQL Server; MySqlConnector would drop the batch's later results with it.
+            return new SqlDataReader(Run(command => command.ExecuteReader(behavior & ~CommandBehavior.SingleRow)), this);
         }
 
         protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)

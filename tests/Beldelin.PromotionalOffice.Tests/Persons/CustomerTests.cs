@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Beldelin.PromotionalOffice.Library.Models.Exceptions;
 using Beldelin.PromotionalOffice.Library.Models.PersonManagement;
 using Beldelin.PromotionalOffice.Servicebus.Messages;
 using Beldelin.PromotionalOffice.Tests.Start;
@@ -53,6 +54,55 @@ namespace Beldelin.PromotionalOffice.Tests.Persons
             loaded = loaded.Save();
             Assert.Contains(customer.CustomerId, consumer.Updated);
             Assert.Equal("updated", Customer.GetCustomer(loaded.CustomerIdentifier).Notice);
+        }
+
+        [Fact]
+        public void DebitorNumberIsFoundAndAnotherCustomersNumberIsRefused()
+        {
+            ClientStart.SignIn();
+            long number = SupplierTests.UniqueNumber();
+            var customer = Customer.NewCustomer();
+            customer.Name = UniqueName("Debitor");
+            customer.DebitorNumber = number;
+            customer = customer.Save();
+
+            Assert.Equal(customer.CustomerId, Customer.GetCustomerByDebitorNumber(number).CustomerId);
+            Assert.Null(Customer.GetCustomerByDebitorNumber(SupplierTests.UniqueNumber()));
+
+            var second = Customer.NewCustomer();
+            second.Name = UniqueName("Debitor");
+            second.DebitorNumber = number;
+            var error = Assert.Throws<Csla.DataPortalException>(() => second.Save());
+            Assert.IsType<DebitorNumberAlreadyExistsException>(error.BusinessException);
+        }
+
+        [Fact]
+        public void CopyAndCustomerFromSupplierKeepTheDataAndDeleteRemovesTheCustomer()
+        {
+            ClientStart.SignIn();
+            var source = Customer.NewCustomer();
+            source.Name = UniqueName("Source");
+            source.EMailAddress = "info@source.example";
+            source.MainInvoiceAddress.Line1 = "Main Street 1";
+            source.ContactPersons[0].LastName = "Smith";
+            source = source.Save();
+
+            var copy = Customer.Copy(source.CustomerId).Save();
+            Assert.NotEqual(source.CustomerId, copy.CustomerId);
+            copy = Customer.GetCustomer(copy.CustomerId);
+            Assert.Equal(source.Name, copy.Name);
+            Assert.Equal("info@source.example", copy.EMailAddress);
+            Assert.Equal("www.source.example", copy.HomePage);
+            Assert.Equal("Main Street 1", copy.MainInvoiceAddress.Line1);
+            Assert.Equal("Smith", Assert.Single(copy.ContactPersons).LastName);
+
+            var supplier = SupplierTests.CreateSupplier(UniqueName("Supplier"), 0);
+            var fromSupplier = Customer.CreateFromSupplier(supplier.SupplierId).Save();
+            Assert.Equal(supplier.Name, fromSupplier.Name);
+            Assert.Equal("Hamburg", Customer.GetCustomer(fromSupplier.CustomerId).MainInvoiceAddress.City);
+
+            Customer.DeleteCustomer(copy.CustomerId);
+            Assert.Null(Customer.GetCustomer(copy.CustomerIdentifier));
         }
     }
 }

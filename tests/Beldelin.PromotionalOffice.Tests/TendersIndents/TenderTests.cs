@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Beldelin.PromotionalOffice.Library.Models.PersonManagement;
 using Beldelin.PromotionalOffice.Library.Models.TenderManagement;
 using Beldelin.PromotionalOffice.Servicebus.Messages;
 using Beldelin.PromotionalOffice.Tests.Start;
@@ -22,9 +23,21 @@ namespace Beldelin.PromotionalOffice.Tests.TendersIndents
 
         internal static Tender NewSavableTender()
         {
+            var dispatchType = DispatchTypeEdit.CreateNew();
+            dispatchType.Show = "Post";
+            dispatchType.Description = "Parcel post";
+            dispatchType = dispatchType.Save();
+
+            var customer = Customer.NewCustomer();
+            customer.Name = "Tender customer " + Guid.NewGuid().ToString("N").Substring(0, 10);
+            customer.MainPostAddress.City = "Berlin";
+            customer.ContactPersons[0].LastName = "Miller";
+            customer = customer.Save();
+
             var tender = Tender.NewTender();
+            tender.SetCustomer(customer.CustomerId);
             tender.TenderCategoriesId = 1;
-            tender.DispatchTypeId = 1;
+            tender.DispatchTypeId = dispatchType.DispatchTypeId;
             tender.NumberRangeId = Guid.NewGuid();
             return tender;
         }

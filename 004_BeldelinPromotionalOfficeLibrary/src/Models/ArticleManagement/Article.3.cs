@@ -136,9 +136,9 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
                 // row timestamp, which the caller reads back for the next concurrency check.
                 var paramTimestampRead = cm.Parameters.AddWithValue(SQLParams.CreateParamString(TableEnums.CSLA_Article_UpdateParameter.NewTimestamp), timestamp);
                 paramTimestampRead.Direction = ParameterDirection.Output;
-                // The output parameter is typed explicitly as DateTime so the returned timestamp
-                // comes back with that type.
-                paramTimestampRead.SqlType = SqlType.DateTime;
+                // The output parameter is typed as a row version so the returned timestamp comes
+                // back as the bytes it is read as.
+                paramTimestampRead.SqlType = SqlType.Timestamp;
                 // As an output parameter, this returns the article id assigned or kept by the
                 // procedure. For a new article, this is where the real id comes from.
                 var articleIdRead = cm.Parameters.AddWithValue(SQLParams.CreateParamString(TableEnums.CSLA_Article_UpdateParameter.NewArticleId), ArticleId);

@@ -1,0 +1,95 @@
+using System;
+using System.Linq;
+using Beldelin.PromotionalOffice.Library.Security;
+using Beldelin.PromotionalOffice.Library.Security.Authorization;
+using Beldelin.PromotionalOffice.Tests.Start;
+using Xunit;
+
+namespace Beldelin.PromotionalOffice.Tests.Security
+{
+    // A6: roles, the end-user actions granted to them and the rights a user gets through them. The
+    // actions are a catalogue of the database; the tests add their own rows to it.
+    public class RoleTests
+    {
+        [Fact]
+        public void RoleIsCreatedGrantedRenamedListedAndDeleted()
+        {
+            ClientStart.SignIn();
+            long action = SecurityData.InsertEndUserAction(Guid.NewGuid(), SecurityData.UniqueName("Action"));
+            var role = RoleEdit.New();
+            role.RoleName = SecurityData.UniqueName("Role");
+            role = role.Save();
+            Assert.True(role.RoleId > 0);
+
+            role = RoleEdit.Get(role.RoleName);
+            Assert.False(role.IsSystemRole);
+            role.AddAllowedEndUserAction(action);
+            Assert.Throws<InvalidOperationException>(() => role.AddAllowedEndUserAction(action));
+            role.RoleName += "b";
+            role = role.Save();
+            role = RoleEdit.Get(role.RoleName);
+            Assert.Equal(new[] { action }, role.AllowedEndUserActions.Select(a => a.EndUserActionId));
+
+            Assert.Contains(Roles.GetList(), r => r.RoleId == role.RoleId && r.RoleName == role.RoleName);
+            Assert.Contains(Roles.GetList(), r => r.IsSystemRole);
+            Assert.Equal(role.RoleName, RoleList.LoadList().Single(r => r.Key == role.RoleId).Value);
+            Assert.DoesNotContain(RoleList.LoadList(), r => r.Key == 1);
+            Assert.Contains(DynamicRoles.GetRoles(), r => r.RoleId == role.RoleId);
+            Assert.Contains(UserRolesManagementList.Load(), r => r.RoleId == 1);
+
+            role.Delete();
+            role.Save();
+            Assert.DoesNotContain(Roles.GetList(), r => r.RoleId == role.RoleId);
+            Assert.Throws<Csla.DataPortalException>(() => RoleEdit.Get(role.RoleName));
+        }
+
+        [Fact]
+        public void RoleRulesRefuseADuplicateNameAndAnUnknownAction()
+        {
+            ClientStart.SignIn();
+            var role = RoleEdit.New();
+            role.RoleName = "administrators";
+            Assert.False(role.IsValid);
+            role.RoleName = "abc";
+            Assert.False(role.IsValid);
+            role.RoleName = SecurityData.UniqueName("Role");
+            Assert.True(role.IsValid);
+            role.AddAllowedEndUserAction(-1);
+            Assert.False(role.IsValid);
+        }
+
+        [Fact]
+        public void UserGetsTheActionsOfItsRolesUntilTheyAreTakenAway()
+        {
+            ClientStart.SignIn();
+            var guid = Guid.NewGuid();
+            long action = SecurityData.InsertEndUserAction(guid, "UserAdministrationAction");
+            long user = SecurityData.InsertUser(SecurityData.UniqueName("rol"), false, false);
+            var role = RoleEdit.New();
+            role.RoleName = SecurityData.UniqueName("Role");
+            role = role.Save();
+
+            AddUserToRoleCommand.Execute(user, role.RoleId);
+            AddEndUserActionToRoleCommand.Execute(action, role.RoleId);
+            var details = RoleDetailsCommand.GetRoleDetails(role.RoleId);
+            Assert.Equal(user, details.AssignedUsers.Single().UserId);
+            Assert.StartsWith(details.AssignedUsers.Single().LoginName + " (First Last)", details.AssignedUsers.Single().UserName);
+            Assert.Equal("UserAdministrationAction", details.AssignedEndUserActions.Single().Value);
+            Assert.True(RoleUserAuthorizer.Authorize(user).IsAuthorized(guid));
+
+            Assert.Equal("User administration", EndUserActions.GetTranslatedList().Single(a => a.Key == action).Value);
+            Assert.Equal("UserAdministrationAction", EndUserActions.GetList().Single(a => a.Key == action).Value);
+            Assert.Equal(action, EndUserActionList.GetList().GetEndUserAction(guid.ToString()).EndUserActionId);
+            Assert.Equal(guid, EndUserActionGuidList.GetList().Single(a => a.Key == action).Value);
+
+            RemoveEndUserActionFromRoleCommand.Execute(action, role.RoleId);
+            Assert.False(RoleUserAuthorizer.Authorize(user).IsAuthorized(guid));
+            RemoveRoleFromUserCommand.Execute(user, role.RoleId);
+            Assert.Empty(RoleDetailsCommand.GetRoleDetails(role.RoleId).AssignedUsers);
+
+            role.Delete();
+            role.Save();
+            SecurityData.Execute("DELETE FROM EndUserAction WHERE EndUserActionId = @Id", "Id", action);
+        }
+    }
+}
