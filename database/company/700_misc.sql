@@ -503,3 +503,12 @@ BEGIN
     END IF;
 END//
 DELIMITER ;
+
+-- G8 Import sources: where imported articles and persons come from.
+CREATE TABLE IF NOT EXISTS ImportSource (
+    ImportSourceId INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `Name` NVARCHAR(50) NOT NULL,
+    ImportSourceIdentifier CHAR(36) NOT NULL,
+    SystemSource BOOLEAN NOT NULL DEFAULT 0,
+    UNIQUE KEY UX_ImportSource_Identifier (ImportSourceIdentifier)
+);
