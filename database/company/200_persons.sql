@@ -5,6 +5,10 @@
 -- runs the code's SQL.
 SET sql_mode = CONCAT(@@sql_mode, ',MSSQL');
 
+-- IDENT_CURRENT('Table'): the identity the code's batches read right after their insert on the same
+-- connection (Currency, Discount, ...).
+CREATE OR REPLACE FUNCTION IDENT_CURRENT(TableName VARCHAR(128)) RETURNS BIGINT NOT DETERMINISTIC RETURN LAST_INSERT_ID();
+
 -- ---------------------------------------------------------------------------------------------
 -- Customers (B1)
 -- ---------------------------------------------------------------------------------------------
@@ -602,3 +606,170 @@ BEGIN
 END//
 
 DELIMITER ;
+
+-- ---------------------------------------------------------------------------------------------
+-- Addresses of documents (Address.cs, AddressList), linked to their owner by LinkAddress.
+-- ---------------------------------------------------------------------------------------------
+CREATE TABLE IF NOT EXISTS Address (
+    AddressId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    Description NVARCHAR(50) NULL,
+    CompanyName NVARCHAR(80) NULL,
+    CompanyNameAffex NVARCHAR(80) NULL,
+    Salutation NVARCHAR(20) NULL,
+    Initial NVARCHAR(20) NULL,
+    Gender VARCHAR(10) NULL,
+    FirstName NVARCHAR(75) NULL,
+    LastName NVARCHAR(75) NULL,
+    Line1 NVARCHAR(255) NULL,
+    Line2 NVARCHAR(255) NULL,
+    Line3 NVARCHAR(255) NULL,
+    PostCode NVARCHAR(15) NULL,
+    City NVARCHAR(75) NULL,
+    DispatchTip NVARCHAR(200) NULL,
+    SalesTax NVARCHAR(20) NULL,
+    Mail NVARCHAR(75) NULL,
+    Phone NVARCHAR(75) NULL,
+    Fax NVARCHAR(75) NULL,
+    [Language] VARCHAR(15) NULL,
+    AlternativeSalutation TEXT NULL,
+    IsMain BOOLEAN NOT NULL DEFAULT 0,
+    UpdateTime DATETIME NULL,
+    AddressTypeId INT NOT NULL DEFAULT 0,
+    CountryId INT NOT NULL DEFAULT 0,
+    PrimaryReferenceTypeId INT NOT NULL DEFAULT 0,
+    [TIMESTAMP] BINARY(8) NULL,
+    AlternatePaymentDebitorSalesTax NVARCHAR(20) NULL
+);
+CREATE OR REPLACE TRIGGER Address_Insert BEFORE INSERT ON Address FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER Address_Update BEFORE UPDATE ON Address FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+CREATE TABLE IF NOT EXISTS LinkAddress (
+    SourceId BIGINT NOT NULL,
+    TargetId BIGINT NOT NULL,
+    PrimaryReferenceTypeId INT NOT NULL,
+    KEY IX_LinkAddress_Target (TargetId, PrimaryReferenceTypeId)
+);
+
+DELIMITER //
+
+-- The addresses of one owner, columns as Address reads them (Filter is not used here).
+CREATE OR REPLACE PROCEDURE _Address_GetByOwner(IN OwnerId BIGINT, IN PrimaryReferenceTypeId INT, IN Filter INT)
+BEGIN
+    SELECT a.AddressId, a.Description, a.CompanyName, a.CompanyNameAffex, a.Salutation, a.Initial, a.Gender, a.FirstName, a.LastName, a.Line1,
+           a.Line2, a.Line3, a.PostCode, a.City, a.DispatchTip, a.SalesTax, a.Mail, a.Phone, a.Fax, a.[Language], a.AlternativeSalutation,
+           a.IsMain, a.UpdateTime, a.AddressTypeId, a.CountryId, a.PrimaryReferenceTypeId, a.[TIMESTAMP], a.AlternatePaymentDebitorSalesTax
+    FROM Address a JOIN LinkAddress l ON l.SourceId = a.AddressId
+    WHERE l.TargetId = OwnerId AND l.PrimaryReferenceTypeId = PrimaryReferenceTypeId
+    ORDER BY a.AddressId;
+END//
+
+-- One contact detail, seven columns as ContactDetail's fetch by id reads them.
+CREATE OR REPLACE PROCEDURE ContactDetail_GetById(IN ContactDetailId BIGINT)
+BEGIN
+    SELECT d.ContactDetailId, d.Value, d.IsMain, d.ContactDetailTypeId, d.IsTemp, d.PrimaryReferenceTypeId, d.[Timestamp]
+    FROM ContactDetail d WHERE d.ContactDetailId = ContactDetailId;
+END//
+
+-- Every contact person still in use, each as its five result sets.
+CREATE OR REPLACE PROCEDURE CSLA_ContactPerson_GetAll()
+BEGIN
+    DECLARE done BOOLEAN DEFAULT FALSE;
+    DECLARE personId BIGINT;
+    DECLARE persons CURSOR FOR SELECT p.ContactPersonId FROM ContactPerson p WHERE p.IsBase = 1 ORDER BY p.ContactPersonId;
+    DECLARE CONTINUE HANDLER FOR NOT FOUND SET done = TRUE;
+    IF NOT EXISTS (SELECT * FROM ContactPerson p WHERE p.IsBase = 1) THEN
+        CALL CSLA_ContactPerson_GetById(NULL);
+    ELSE
+        OPEN persons;
+        read_loop: LOOP
+            FETCH persons INTO personId;
+            IF done THEN LEAVE read_loop; END IF;
+            CALL CSLA_ContactPerson_GetById(personId);
+        END LOOP;
+        CLOSE persons;
+    END IF;
+END//
+
+DELIMITER ;
+
+-- ---------------------------------------------------------------------------------------------
+-- Payment modes, delivery terms, dispatch types, currencies with their translations (B4); the code
+-- reads and writes them with its own SQL text.
+-- ---------------------------------------------------------------------------------------------
+CREATE TABLE IF NOT EXISTS PaymentMode (
+    PaymentModeId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PaymentTarget TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    Skonto TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    [Show] NVARCHAR(20) NULL,
+    Description NVARCHAR(255) NULL,
+    UpdateTime DATETIME NULL,
+    IsBase BOOLEAN NOT NULL DEFAULT 1,
+    BaseId BIGINT NULL,
+    PrimaryReferenceTypeId INT NOT NULL DEFAULT 0,
+    [TIMESTAMP] BINARY(8) NULL,
+    UseOwnShowValue BOOLEAN NOT NULL DEFAULT 0,
+    Deposit DECIMAL(19,4) NOT NULL DEFAULT 0
+);
+CREATE OR REPLACE TRIGGER PaymentMode_Insert BEFORE INSERT ON PaymentMode FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER PaymentMode_Update BEFORE UPDATE ON PaymentMode FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+CREATE TABLE IF NOT EXISTS PaymentModeTranslation (
+    PaymentModeTranslationId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PaymentModeId BIGINT NOT NULL,
+    [Language] VARCHAR(15) NOT NULL,
+    [Show] NVARCHAR(20) NULL,
+    Description NVARCHAR(255) NULL,
+    FOREIGN KEY (PaymentModeId) REFERENCES PaymentMode (PaymentModeId) ON DELETE CASCADE
+);
+
+-- IsBase takes the text 'true' DeliveryTermEdit inserts (a bit literal to SQL Server).
+CREATE TABLE IF NOT EXISTS DeliveryTerm (
+    DeliveryTermId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    [Show] NVARCHAR(20) NULL,
+    Description NVARCHAR(255) NULL,
+    UpdateTime DATETIME NULL,
+    IsBase VARCHAR(5) NOT NULL DEFAULT 'true',
+    BaseId BIGINT NULL,
+    [Timestamp] BINARY(8) NULL
+);
+CREATE OR REPLACE TRIGGER DeliveryTerm_Insert BEFORE INSERT ON DeliveryTerm FOR EACH ROW SET NEW.[Timestamp] = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER DeliveryTerm_Update BEFORE UPDATE ON DeliveryTerm FOR EACH ROW SET NEW.[Timestamp] = NEWROWVERSION();
+CREATE TABLE IF NOT EXISTS DeliveryTermTranslation (
+    DeliveryTermTranslationId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    DeliveryTermId BIGINT NOT NULL,
+    [Language] VARCHAR(15) NOT NULL,
+    [Show] NVARCHAR(20) NULL,
+    Description NVARCHAR(255) NULL,
+    FOREIGN KEY (DeliveryTermId) REFERENCES DeliveryTerm (DeliveryTermId) ON DELETE CASCADE
+);
+
+CREATE TABLE IF NOT EXISTS DispatchType (
+    DispatchTypeId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    [Show] NVARCHAR(20) NULL,
+    Description NVARCHAR(255) NULL,
+    UpdateTime DATETIME NULL,
+    [TIMESTAMP] BINARY(8) NULL
+);
+CREATE OR REPLACE TRIGGER DispatchType_Insert BEFORE INSERT ON DispatchType FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER DispatchType_Update BEFORE UPDATE ON DispatchType FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+CREATE TABLE IF NOT EXISTS DispatchTypeTranslation (
+    DispatchTypeTranslationId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    DispatchTypeId BIGINT NOT NULL,
+    [Language] VARCHAR(15) NOT NULL,
+    [Show] NVARCHAR(20) NULL,
+    Description NVARCHAR(255) NULL
+);
+
+CREATE TABLE IF NOT EXISTS Currency (
+    CurrencyId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    Name NVARCHAR(50) NULL,
+    DialogSign NVARCHAR(10) NULL,
+    PrintingSign NVARCHAR(10) NULL,
+    ExportSign NVARCHAR(10) NULL,
+    LastChangedDate DATETIME NULL,
+    LastChangedUserId BIGINT NULL,
+    BuyingFactor DECIMAL(19,6) NOT NULL DEFAULT 1,
+    SellingFactor DECIMAL(19,6) NOT NULL DEFAULT 1,
+    [TIMESTAMP] BINARY(8) NULL
+);
+CREATE OR REPLACE TRIGGER Currency_Insert BEFORE INSERT ON Currency FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER Currency_Update BEFORE UPDATE ON Currency FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+INSERT INTO Currency (CurrencyId, Name, DialogSign, PrintingSign, ExportSign) SELECT 1, 'Euro', 'EUR', 'EUR', 'EUR' FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM Currency);

@@ -668,11 +668,24 @@ END //
 DELIMITER ;
 
 -- Product groups an article belongs to, print groups and ideas (linked by type and owner).
-CREATE TABLE IF NOT EXISTS ProductGroup (
-    ProductGroupId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    `Show` NVARCHAR(50) NULL,
+CREATE TABLE IF NOT EXISTS ArticleGroup (
+    ArticleGroupId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `Show` NVARCHAR(20) NULL,
     Description NVARCHAR(255) NULL,
+    UpdateTime DATETIME NULL,
+    PremiumRate DECIMAL(19,6) NOT NULL DEFAULT 0,
+    ProductGroupIdentifier CHAR(36) NULL,
     `TIMESTAMP` BINARY(8) NULL
+);
+CREATE OR REPLACE TRIGGER ArticleGroup_Insert BEFORE INSERT ON ArticleGroup FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER ArticleGroup_Update BEFORE UPDATE ON ArticleGroup FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
+CREATE TABLE IF NOT EXISTS ProductGroupTranslation (
+    ProductGroupTranslationId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ProductGroupId BIGINT NOT NULL,
+    `Language` VARCHAR(15) NOT NULL,
+    `Show` NVARCHAR(20) NULL,
+    Description NVARCHAR(255) NULL,
+    KEY IX_ProductGroupTranslation_ProductGroupId (ProductGroupId)
 );
 CREATE TABLE IF NOT EXISTS Article_ProductGroup (
     Article_ProductGroup BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
@@ -919,5 +932,138 @@ DELIMITER //
 CREATE OR REPLACE PROCEDURE POArticle_MyArticleNumberExists(IN Article VARCHAR(40), IN Id BIGINT, OUT `Exists` BOOLEAN)
 BEGIN
     SET `Exists` = EXISTS (SELECT 1 FROM Article a WHERE a.MyArticleNumber = Article AND a.ArticleId <> Id);
+END //
+DELIMITER ;
+
+-- CSLA_Article_Copy: a copy of the article with its texts, variants (with prices and links),
+-- suppliers, product groups, ideas and sub-articles; the copy has no own number yet, so it has to be
+-- completed and saved before use.
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_Article_Copy(IN ArticleId BIGINT, OUT NewArticleId BIGINT)
+BEGIN
+    DECLARE done BOOLEAN DEFAULT FALSE;
+    DECLARE oldLacsId BIGINT;
+    DECLARE newLacsId BIGINT;
+    DECLARE lacs CURSOR FOR SELECT l.LinkArticleColorSizeId FROM LinkArticleColorSize l WHERE l.ArticleId = ArticleId ORDER BY l.LinkArticleColorSizeId;
+    DECLARE CONTINUE HANDLER FOR NOT FOUND SET done = TRUE;
+    INSERT INTO Article (ArticleNumber, MyArticleNumber, IsBetterment, IsProductionArticle, ShowBetterment, IsActive, CatalogPage, WeightValue, WeightUnitId, SelfDefined1, SelfDefined2, SelfDefined3, SelfDefined4, SelfDefined5, Notice, Warning, StockType, IsStockArticle, PremiumAllowed, DiscountArticle, IsTemp, DutyId, SaleTaxId, PrintPosition, PrintPositionOnlyPrice, IsComposite, UseNoDetailsOnDefault, ImportSourceId, ExternId, UseMarginCalculation, ArticleUserDefindedField30, ArticleUserDefindedField01, ArticleUserDefindedField02, ArticleUserDefindedField03, ArticleUserDefindedField04, ArticleUserDefindedField05, ArticleUserDefindedField06, ArticleUserDefindedField07, ArticleUserDefindedField08, ArticleUserDefindedField09, ArticleUserDefindedField10, ArticleUserDefindedField11, ArticleUserDefindedField12, ArticleUserDefindedField13, ArticleUserDefindedField14, ArticleUserDefindedField15, ArticleUserDefindedField16, ArticleUserDefindedField17, ArticleUserDefindedField18, ArticleUserDefindedField19, ArticleUserDefindedField20, ArticleUserDefindedField21, ArticleUserDefindedField22, ArticleUserDefindedField23, ArticleUserDefindedField24, ArticleUserDefindedField25, ArticleUserDefindedField26, ArticleUserDefindedField27, ArticleUserDefindedField28, ArticleUserDefindedField29, DeliveryDateCalculationDaysAway, DeliveryDateCalculationDaysOff, ArticleSingleCartonHeight, ArticleSingleCartonWidth, ArticleSingleCartonDepth, ArticleCollectingCartonHeight, ArticleCollectingCartonWidth, ArticleCollectingCartonDepth, ArticleSingleCartonWeight, ArticleCollectingCartonWeight, ArticleSinglePackagingUnit, ArticleCountryOfOriginId, BuyingPriceBaseQuantityAmount, BuyingPriceBaseQuantityUnit, PurchaseOrderBaseQuantityAmount, PurchaseOrderBaseQuantityUnit, MinimumPurchaseOrderQuantityAmount, MinimumPurchaseOrderQuantityUnit, SellingPriceBaseQuantityAmount, SellingPriceBaseQuantityUnit, PackageExpenseUnitAmount, PackageExpenseUnitUnit, ArticleCollectingPackagingUnitAmount, ArticleCollectingPackagingUnitUnit, ArticleBaseUnit, IsExpense, IsImported, IsInUse, DateInsert, UpdateTime, FileSystemId, ProductIdentifier)
+    SELECT a.ArticleNumber, '', a.IsBetterment, a.IsProductionArticle, a.ShowBetterment, a.IsActive, a.CatalogPage, a.WeightValue, a.WeightUnitId, a.SelfDefined1, a.SelfDefined2, a.SelfDefined3, a.SelfDefined4, a.SelfDefined5, a.Notice, a.Warning, a.StockType, a.IsStockArticle, a.PremiumAllowed, a.DiscountArticle, a.IsTemp, a.DutyId, a.SaleTaxId, a.PrintPosition, a.PrintPositionOnlyPrice, a.IsComposite, a.UseNoDetailsOnDefault, a.ImportSourceId, a.ExternId, a.UseMarginCalculation, a.ArticleUserDefindedField30, a.ArticleUserDefindedField01, a.ArticleUserDefindedField02, a.ArticleUserDefindedField03, a.ArticleUserDefindedField04, a.ArticleUserDefindedField05, a.ArticleUserDefindedField06, a.ArticleUserDefindedField07, a.ArticleUserDefindedField08, a.ArticleUserDefindedField09, a.ArticleUserDefindedField10, a.ArticleUserDefindedField11, a.ArticleUserDefindedField12, a.ArticleUserDefindedField13, a.ArticleUserDefindedField14, a.ArticleUserDefindedField15, a.ArticleUserDefindedField16, a.ArticleUserDefindedField17, a.ArticleUserDefindedField18, a.ArticleUserDefindedField19, a.ArticleUserDefindedField20, a.ArticleUserDefindedField21, a.ArticleUserDefindedField22, a.ArticleUserDefindedField23, a.ArticleUserDefindedField24, a.ArticleUserDefindedField25, a.ArticleUserDefindedField26, a.ArticleUserDefindedField27, a.ArticleUserDefindedField28, a.ArticleUserDefindedField29, a.DeliveryDateCalculationDaysAway, a.DeliveryDateCalculationDaysOff, a.ArticleSingleCartonHeight, a.ArticleSingleCartonWidth, a.ArticleSingleCartonDepth, a.ArticleCollectingCartonHeight, a.ArticleCollectingCartonWidth, a.ArticleCollectingCartonDepth, a.ArticleSingleCartonWeight, a.ArticleCollectingCartonWeight, a.ArticleSinglePackagingUnit, a.ArticleCountryOfOriginId, a.BuyingPriceBaseQuantityAmount, a.BuyingPriceBaseQuantityUnit, a.PurchaseOrderBaseQuantityAmount, a.PurchaseOrderBaseQuantityUnit, a.MinimumPurchaseOrderQuantityAmount, a.MinimumPurchaseOrderQuantityUnit, a.SellingPriceBaseQuantityAmount, a.SellingPriceBaseQuantityUnit, a.PackageExpenseUnitAmount, a.PackageExpenseUnitUnit, a.ArticleCollectingPackagingUnitAmount, a.ArticleCollectingPackagingUnitUnit, a.ArticleBaseUnit, a.IsExpense, a.IsImported, 0, NOW(), NOW(), UUID(), UUID() FROM Article a WHERE a.ArticleId = ArticleId;
+    SET NewArticleId = LAST_INSERT_ID();
+    INSERT INTO ArticleLanguage (ArticleId, LanguageId, ArticleLanguageTypeId, `Value`, UpdateTime)
+    SELECT NewArticleId, l.LanguageId, l.ArticleLanguageTypeId, l.`Value`, NOW() FROM ArticleLanguage l WHERE l.ArticleId = ArticleId;
+    INSERT INTO LinkSupplier (SourceId, TargetId, PrimaryReferenceTypeId, ArticleNumber, Notice, IsMain, UpdateTime)
+    SELECT s.SourceId, NewArticleId, s.PrimaryReferenceTypeId, s.ArticleNumber, s.Notice, s.IsMain, NOW() FROM LinkSupplier s WHERE s.TargetId = ArticleId AND s.PrimaryReferenceTypeId = 8;
+    INSERT INTO Article_ProductGroup (ArticleId, ProductGroupId) SELECT NewArticleId, g.ProductGroupId FROM Article_ProductGroup g WHERE g.ArticleId = ArticleId;
+    INSERT INTO LinkIdea (SourceId, TargetId, PrimaryReferenceTypeId) SELECT i.SourceId, NewArticleId, i.PrimaryReferenceTypeId FROM LinkIdea i WHERE i.TargetId = ArticleId AND i.PrimaryReferenceTypeId = 8;
+    INSERT INTO LinkArticleSubArticle (ArticleId, SubArticleId, Quantity, Absolute, Sortnumber, LacsId)
+    SELECT NewArticleId, s.SubArticleId, s.Quantity, s.Absolute, s.Sortnumber, s.LacsId FROM LinkArticleSubArticle s WHERE s.ArticleId = ArticleId;
+    OPEN lacs;
+    copy_lacs: LOOP
+        FETCH lacs INTO oldLacsId;
+        IF done THEN LEAVE copy_lacs; END IF;
+        INSERT INTO LinkArticleColorSize (ColorId, SizeId, ArticleId, Notice, EanCode, UpdateTime, HasBetterment, additionalEk, additionalVk,
+            DefaultPurchasingCosts, ColorSizeFreeText1, ColorSizeFreeText2, ColorSizeFreeText3, Enabled)
+        SELECT l.ColorId, l.SizeId, NewArticleId, l.Notice, l.EanCode, NOW(), l.HasBetterment, l.additionalEk, l.additionalVk,
+            l.DefaultPurchasingCosts, l.ColorSizeFreeText1, l.ColorSizeFreeText2, l.ColorSizeFreeText3, l.Enabled
+        FROM LinkArticleColorSize l WHERE l.LinkArticleColorSizeId = oldLacsId;
+        SET newLacsId = LAST_INSERT_ID();
+        INSERT INTO Relay (TargetId, PrimaryReferenceTypeId, Price, CurrencyId, Quantity, IsSellingRelay, UpdateTime, IsTemp, AllRoundPrice)
+        SELECT newLacsId, r.PrimaryReferenceTypeId, r.Price, r.CurrencyId, r.Quantity, r.IsSellingRelay, NOW(), r.IsTemp, r.AllRoundPrice
+        FROM Relay r WHERE r.TargetId = oldLacsId AND r.PrimaryReferenceTypeId = 14;
+        INSERT INTO LinkArticleColorSizeLinks (LinkArticleColorSizeLinksId, LinkArticleColorSizeId, LinkName, LinkUri)
+        SELECT UUID(), newLacsId, k.LinkName, k.LinkUri FROM LinkArticleColorSizeLinks k WHERE k.LinkArticleColorSizeId = oldLacsId;
+    END LOOP;
+    CLOSE lacs;
+END //
+DELIMITER ;
+
+-- CSLA_Article_Delete: deletes an article that is not in use, with everything that belongs to it
+-- only; an article in use is refused with error 60003.
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_Article_Delete(IN ArticleId BIGINT)
+BEGIN
+    IF EXISTS (SELECT 1 FROM Article a WHERE a.ArticleId = ArticleId AND a.IsInUse)
+        OR EXISTS (SELECT 1 FROM LinkArticleColorSize l WHERE l.ArticleId = ArticleId AND l.IsInUse)
+        OR EXISTS (SELECT 1 FROM LinkArticleSubArticle s WHERE s.SubArticleId = ArticleId) THEN
+        SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = '60003: The article is in use and cannot be deleted.';
+    END IF;
+    DELETE r FROM Relay r INNER JOIN LinkArticleColorSize l ON l.LinkArticleColorSizeId = r.TargetId WHERE l.ArticleId = ArticleId AND r.PrimaryReferenceTypeId = 14;
+    DELETE k FROM LinkArticleColorSizeLinks k INNER JOIN LinkArticleColorSize l ON l.LinkArticleColorSizeId = k.LinkArticleColorSizeId WHERE l.ArticleId = ArticleId;
+    DELETE m FROM ArticleMinimumAmount m INNER JOIN LinkArticleColorSize l ON l.LinkArticleColorSizeId = m.LinkArticleColorSizeId WHERE l.ArticleId = ArticleId;
+    DELETE p FROM StockPrice p INNER JOIN LinkArticleColorSize l ON l.LinkArticleColorSizeId = p.LacsId WHERE l.ArticleId = ArticleId;
+    DELETE FROM LinkArticleColorSize WHERE LinkArticleColorSize.ArticleId = ArticleId;
+    DELETE FROM ArticleLanguage WHERE ArticleLanguage.ArticleId = ArticleId;
+    DELETE FROM LinkSupplier WHERE LinkSupplier.TargetId = ArticleId AND LinkSupplier.PrimaryReferenceTypeId = 8;
+    DELETE FROM Article_ProductGroup WHERE Article_ProductGroup.ArticleId = ArticleId;
+    DELETE FROM LinkIdea WHERE LinkIdea.TargetId = ArticleId AND LinkIdea.PrimaryReferenceTypeId = 8;
+    DELETE FROM LinkArticleSubArticle WHERE LinkArticleSubArticle.ArticleId = ArticleId;
+    DELETE FROM Article_Webshop WHERE Article_Webshop.ArticleId = ArticleId;
+    DELETE FROM ArticlePicture WHERE ArticlePicture.ArticleId = ArticleId;
+    DELETE FROM Article WHERE Article.ArticleId = ArticleId;
+END //
+DELIMITER ;
+
+-- CSLA_GenerateArticleNumber: the next counter for own article numbers "<text>.<counter>".
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_GenerateArticleNumber(IN `text` NVARCHAR(50))
+BEGIN
+    SELECT CAST(COALESCE(MAX(CAST(SUBSTRING(a.MyArticleNumber, CHAR_LENGTH(`text`) + 2) AS UNSIGNED)), 0) + 1 AS INT) AS Counter
+    FROM Article a
+    WHERE a.MyArticleNumber LIKE CONCAT(REPLACE(REPLACE(`text`, '%', '\\%'), '_', '\\_'), '.%')
+      AND SUBSTRING(a.MyArticleNumber, CHAR_LENGTH(`text`) + 2) REGEXP '^[0-9]+$';
+END //
+DELIMITER ;
+
+-- CSLA_LinkArticleColorSize_SearchArticleNumberOrEAN: the variants whose full own number (own
+-- number and selling suffix), full supplier number (supplier number and buying suffix) or EAN is
+-- the search text, with the article's name in the language.
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_LinkArticleColorSize_SearchArticleNumberOrEAN(IN searchText VARCHAR(255), IN languageId VARCHAR(15))
+BEGIN
+    SELECT l.LinkArticleColorSizeId, ArticleTextOf(a.ArticleId, 1, languageId) AS ArticleName, l.ColorId, l.SizeId
+    FROM LinkArticleColorSize l
+        INNER JOIN Article a ON a.ArticleId = l.ArticleId
+        LEFT JOIN LinkSupplier s ON s.TargetId = a.ArticleId AND s.PrimaryReferenceTypeId = 8 AND s.IsMain
+    WHERE CONCAT(COALESCE(a.MyArticleNumber, ''), COALESCE(l.additionalVk, '')) = searchText
+       OR CONCAT(COALESCE(s.ArticleNumber, ''), COALESCE(l.additionalEk, '')) = searchText
+       OR l.EanCode = searchText
+    ORDER BY l.LinkArticleColorSizeId;
+END //
+DELIMITER ;
+
+-- CSLA_TenderPositionView_GetByArticleIdLanguageId: what a tender or indent position takes over
+-- from an article (name, main supplier) and the article's variants with their colour and size
+-- names in the language.
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_TenderPositionView_GetByArticleIdLanguageId(IN ArticleId BIGINT, IN LanguageId VARCHAR(15))
+BEGIN
+    SELECT a.ArticleId, ArticleTextOf(a.ArticleId, 1, LanguageId) AS ArticleText1, su.SupplierId, su.Name AS SupplierName,
+        a.IsBetterment AS isBetterment, a.UseNoDetailsOnDefault
+    FROM Article a
+        LEFT JOIN LinkSupplier s ON s.TargetId = a.ArticleId AND s.PrimaryReferenceTypeId = 8 AND s.IsMain
+        LEFT JOIN Supplier su ON su.SupplierId = s.SourceId
+    WHERE a.ArticleId = ArticleId;
+
+    SELECT l.LinkArticleColorSizeId, l.ColorId, l.SizeId,
+        COALESCE(cl.`Language`, LanguageId) AS ColorLanguageId, COALESCE(sl.`Language`, LanguageId) AS SizeLanguageId,
+        cl.`Value` AS ColorLanguage, sl.`Value` AS SizeLanguage
+    FROM LinkArticleColorSize l
+        LEFT JOIN ColorLanguage cl ON cl.ColorId = l.ColorId AND cl.`Language` = LanguageId
+        LEFT JOIN SizeLanguage sl ON sl.SizeId = l.SizeId AND sl.`Language` = LanguageId
+    WHERE l.ArticleId = ArticleId AND l.Enabled
+    ORDER BY l.LinkArticleColorSizeId;
+END //
+DELIMITER ;
+
+-- CSLA_GetAlternateSupplierListByArticleId: the suppliers of an article as the article reads them.
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_GetAlternateSupplierListByArticleId(IN ArticleId BIGINT)
+BEGIN
+    SELECT ls.LinkSupplierId, ls.SourceId, ls.TargetId, ls.PrimaryReferenceTypeId, ls.ArticleNumber, ls.Notice, ls.IsMain, ls.UpdateTime, ls.`TIMESTAMP`,
+        su.Name AS SupplierName, su.CurrencyId, c.Name AS CurrencyShow
+    FROM LinkSupplier ls
+        INNER JOIN Supplier su ON su.SupplierId = ls.SourceId
+        LEFT JOIN Currency c ON c.CurrencyId = su.CurrencyId
+    WHERE ls.TargetId = ArticleId AND ls.PrimaryReferenceTypeId = 8 ORDER BY ls.IsMain DESC, ls.LinkSupplierId;
 END //
 DELIMITER ;

@@ -64,15 +64,35 @@ CREATE TABLE IF NOT EXISTS DispatchTypeTranslation (
     Description NVARCHAR(200) NULL
 );
 
--- D1/D7 Tender categories and the events a category brings (TenderCustomEvent.CategorieIdString).
+-- D7 Tender and indent categories (TenderCategoriesList, IndentCategoriesList); a tender or indent
+-- names its category, and TenderCustomEvent/IndentCustomEvent.CategorieIdString the categories an event is for.
 CREATE TABLE IF NOT EXISTS TenderCategories (
     TenderCategoriesId INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     [Show] NVARCHAR(50) NULL,
-    Description NVARCHAR(255) NULL,
+    [Value] NVARCHAR(255) NULL,
+    ColorValue VARCHAR(50) NULL,
     [TIMESTAMP] BINARY(8) NULL
 );
 CREATE OR REPLACE TRIGGER TenderCategories_Insert BEFORE INSERT ON TenderCategories FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
 CREATE OR REPLACE TRIGGER TenderCategories_Update BEFORE UPDATE ON TenderCategories FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+CREATE TABLE IF NOT EXISTS IndentCategories (
+    IndentCategoriesId INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    [Show] NVARCHAR(50) NULL,
+    [Value] NVARCHAR(255) NULL,
+    ColorValue VARCHAR(50) NULL,
+    [TIMESTAMP] BINARY(8) NULL
+);
+CREATE OR REPLACE TRIGGER IndentCategories_Insert BEFORE INSERT ON IndentCategories FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER IndentCategories_Update BEFORE UPDATE ON IndentCategories FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+-- Category 1 of each is the installation's own and counts as always in use (CategoriesBase.IsInUse).
+INSERT IGNORE INTO TenderCategories (TenderCategoriesId, [Show], [Value], ColorValue) VALUES (1, 'Standard', 'Standard', NULL);
+INSERT IGNORE INTO IndentCategories (IndentCategoriesId, [Show], [Value], ColorValue) VALUES (1, 'Standard', 'Standard', NULL);
+
+-- D3 Indents (their columns follow with the indent jobs).
+CREATE TABLE IF NOT EXISTS Indent (
+    IndentId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    IndentCategoriesId INT NOT NULL DEFAULT 0
+);
 
 CREATE TABLE IF NOT EXISTS TenderCustomEvent (
     TenderCustomEventId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
@@ -93,6 +113,26 @@ CREATE TABLE IF NOT EXISTS TenderCustomEvent (
 );
 CREATE OR REPLACE TRIGGER TenderCustomEvent_Insert BEFORE INSERT ON TenderCustomEvent FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
 CREATE OR REPLACE TRIGGER TenderCustomEvent_Update BEFORE UPDATE ON TenderCustomEvent FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+
+-- D3 The events an indent category brings (IndentCustomEvent.CategorieIdString).
+CREATE TABLE IF NOT EXISTS IndentCustomEvent (
+    IndentCustomEventId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    SortNumber INT NOT NULL DEFAULT 0,
+    Name NVARCHAR(50) NOT NULL,
+    DirectAssignedUserId BIGINT NULL,
+    AssignType VARCHAR(50) NULL,
+    EventDateType INT NOT NULL DEFAULT 0,
+    EventDateDays INT NOT NULL DEFAULT 0,
+    IsMailEvent BOOLEAN NOT NULL DEFAULT 0,
+    MailTemplatePackId BIGINT NULL,
+    [TIMESTAMP] BINARY(8) NULL,
+    CustomEventType VARCHAR(255) NOT NULL DEFAULT 'Unique',
+    VisibleAfterEventId BIGINT NULL,
+    CategorieIdString VARCHAR(255) NULL,
+    DirectAssignedCalendarGroupId BIGINT NULL
+);
+CREATE OR REPLACE TRIGGER IndentCustomEvent_Insert BEFORE INSERT ON IndentCustomEvent FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER IndentCustomEvent_Update BEFORE UPDATE ON IndentCustomEvent FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
 
 -- D1 Tenders: one row per revision; a save of a changed tender inserts a new revision with the same
 -- TenderNumber and points the former one at it through TenderSuccessor (0 = the active revision).
@@ -368,5 +408,73 @@ BEGIN
     CALL CSLA_TenderAssignedCustomEvent_GetListByOwner(tenderId);
     SELECT g.* FROM TenderPriceGroupSign g WHERE g.TenderId = tenderId;
     SELECT k.* FROM TenderLink k WHERE k.TenderId = tenderId;
+END//
+DELIMITER ;
+
+DELIMITER //
+-- Tender categories with how many tenders use each; insert, update and delete check the row version.
+CREATE OR REPLACE PROCEDURE CSLA_TenderCategories_GetList()
+BEGIN
+    SELECT c.TenderCategoriesId, c.[Show], c.[Value], c.ColorValue, c.[TIMESTAMP],
+        (SELECT COUNT(*) FROM Tender x WHERE x.TenderCategoriesId = c.TenderCategoriesId) AS UsageCount
+    FROM TenderCategories c ORDER BY c.[Show];
+END//
+CREATE OR REPLACE PROCEDURE CSLA_TenderCategories_Insert(IN [Show] NVARCHAR(50), IN [Value] NVARCHAR(255), IN ColorValue VARCHAR(50),
+    OUT [Timestamp] BINARY(8), OUT TenderCategoriesId INT)
+BEGIN
+    INSERT INTO TenderCategories ([Show], [Value], ColorValue) VALUES ([Show], [Value], ColorValue);
+    SET TenderCategoriesId = LAST_INSERT_ID();
+    SELECT c.[TIMESTAMP] INTO [Timestamp] FROM TenderCategories c WHERE c.TenderCategoriesId = TenderCategoriesId;
+END//
+CREATE OR REPLACE PROCEDURE CSLA_TenderCategories_Update(IN TenderCategoriesId INT, IN [Show] NVARCHAR(50), IN [Value] NVARCHAR(255),
+    IN ColorValue VARCHAR(50), IN [Timestamp] BINARY(8), OUT NewTimestamp BINARY(8), OUT NewTenderCategoriesId INT)
+BEGIN
+    UPDATE TenderCategories c SET c.[Show] = [Show], c.[Value] = [Value], c.ColorValue = ColorValue
+    WHERE c.TenderCategoriesId = TenderCategoriesId AND c.[TIMESTAMP] = [Timestamp];
+    IF ROW_COUNT() = 0 THEN
+        SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'The category was changed by someone else.', MYSQL_ERRNO = 50000;
+    END IF;
+    SET NewTenderCategoriesId = TenderCategoriesId;
+    SELECT c.[TIMESTAMP] INTO NewTimestamp FROM TenderCategories c WHERE c.TenderCategoriesId = TenderCategoriesId;
+END//
+CREATE OR REPLACE PROCEDURE CSLA_TenderCategories_Delete(IN TenderCategoriesId INT, IN [Timestamp] BINARY(8))
+BEGIN
+    DELETE FROM TenderCategories WHERE TenderCategories.TenderCategoriesId = TenderCategoriesId AND TenderCategories.[TIMESTAMP] = [Timestamp];
+    IF ROW_COUNT() = 0 THEN
+        SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'The category was changed by someone else.', MYSQL_ERRNO = 50000;
+    END IF;
+END//
+
+-- Indent categories with how many indents use each; insert, update and delete check the row version.
+CREATE OR REPLACE PROCEDURE CSLA_IndentCategories_GetList()
+BEGIN
+    SELECT c.IndentCategoriesId, c.[Show], c.[Value], c.ColorValue, c.[TIMESTAMP],
+        (SELECT COUNT(*) FROM Indent x WHERE x.IndentCategoriesId = c.IndentCategoriesId) AS UsageCount
+    FROM IndentCategories c ORDER BY c.[Show];
+END//
+CREATE OR REPLACE PROCEDURE CSLA_IndentCategories_Insert(IN [Show] NVARCHAR(50), IN [Value] NVARCHAR(255), IN ColorValue VARCHAR(50),
+    OUT [Timestamp] BINARY(8), OUT IndentCategoriesId INT)
+BEGIN
+    INSERT INTO IndentCategories ([Show], [Value], ColorValue) VALUES ([Show], [Value], ColorValue);
+    SET IndentCategoriesId = LAST_INSERT_ID();
+    SELECT c.[TIMESTAMP] INTO [Timestamp] FROM IndentCategories c WHERE c.IndentCategoriesId = IndentCategoriesId;
+END//
+CREATE OR REPLACE PROCEDURE CSLA_IndentCategories_Update(IN IndentCategoriesId INT, IN [Show] NVARCHAR(50), IN [Value] NVARCHAR(255),
+    IN ColorValue VARCHAR(50), IN [Timestamp] BINARY(8), OUT NewTimestamp BINARY(8), OUT NewIndentCategoriesId INT)
+BEGIN
+    UPDATE IndentCategories c SET c.[Show] = [Show], c.[Value] = [Value], c.ColorValue = ColorValue
+    WHERE c.IndentCategoriesId = IndentCategoriesId AND c.[TIMESTAMP] = [Timestamp];
+    IF ROW_COUNT() = 0 THEN
+        SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'The category was changed by someone else.', MYSQL_ERRNO = 50000;
+    END IF;
+    SET NewIndentCategoriesId = IndentCategoriesId;
+    SELECT c.[TIMESTAMP] INTO NewTimestamp FROM IndentCategories c WHERE c.IndentCategoriesId = IndentCategoriesId;
+END//
+CREATE OR REPLACE PROCEDURE CSLA_IndentCategories_Delete(IN IndentCategoriesId INT, IN [Timestamp] BINARY(8))
+BEGIN
+    DELETE FROM IndentCategories WHERE IndentCategories.IndentCategoriesId = IndentCategoriesId AND IndentCategories.[TIMESTAMP] = [Timestamp];
+    IF ROW_COUNT() = 0 THEN
+        SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'The category was changed by someone else.', MYSQL_ERRNO = 50000;
+    END IF;
 END//
 DELIMITER ;

@@ -120,7 +120,6 @@ CREATE OR REPLACE TRIGGER Order_Update BEFORE UPDATE ON [Order] FOR EACH ROW SET
 CREATE TABLE IF NOT EXISTS OrderPosition (
     OrderPositionId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     OrderId BIGINT NOT NULL,
-    ArticleId BIGINT NOT NULL DEFAULT 0,
     LinkArticleColorSizeId BIGINT NOT NULL DEFAULT 0,
     HandleLacs BIGINT NOT NULL DEFAULT 0,
     ArticleDescription TEXT NULL,
@@ -181,3 +180,187 @@ WHERE a.IsActive = 1 AND a.IsTemp = 0
         - IFNULL((SELECT SUM(st.QuantityTotalAmount) FROM Stock st WHERE st.LinkArticleColorSizeId = m.LinkArticleColorSizeId AND st.StorageLocationId = m.StorageLocationId), 0)
         - IFNULL((SELECT SUM(op.OrderedQuantityAmount - op.DeliveredQuantityAmount) FROM OrderPosition op INNER JOIN [Order] o ON o.OrderId = op.OrderId
                   WHERE op.LinkArticleColorSizeId = m.LinkArticleColorSizeId AND o.StorageLocationId = m.StorageLocationId AND o.IsComplete = 0 AND o.isChanceled = 0), 0) > 0;
+
+-- The addresses an order (and a delivery note) was written to, by owner.
+CREATE TABLE IF NOT EXISTS OrderDeliveryNoteAddress (
+    OrderDeliveryNoteAddressId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    OwnerId BIGINT NOT NULL,
+    OwnerType INT NOT NULL,
+    PostAddressAddressId BIGINT NULL, PostAddressCompanyName NVARCHAR(75) NULL, PostAddressCompanyNameAffex NVARCHAR(75) NULL,
+    PostAddressLine1 NVARCHAR(255) NULL, PostAddressLine2 NVARCHAR(255) NULL, PostAddressLine3 NVARCHAR(255) NULL,
+    PostAddressPostCode NVARCHAR(15) NULL, PostAddressCity NVARCHAR(75) NULL, PostAddressCountryId INT NOT NULL DEFAULT 0,
+    PostAddressGender INT NOT NULL DEFAULT 0, PostAddressSalutation NVARCHAR(20) NULL, PostAddressAlternativSalutation TEXT NULL,
+    PostAddressFirstName NVARCHAR(75) NULL, PostAddressLastName NVARCHAR(75) NULL, PostAddressInitials NVARCHAR(20) NULL,
+    PostAddressLanguage VARCHAR(15) NULL, PostAddressPhoneNumberValue NVARCHAR(75) NULL, PostAddressFaxNumberValue NVARCHAR(75) NULL,
+    PostAddressEMailValue NVARCHAR(75) NULL,
+    DispatchAddressAddressId BIGINT NULL, DispatchAddressCompanyName NVARCHAR(75) NULL, DispatchAddressCompanyNameAffex NVARCHAR(75) NULL,
+    DispatchAddressLine1 NVARCHAR(255) NULL, DispatchAddressLine2 NVARCHAR(255) NULL, DispatchAddressLine3 NVARCHAR(255) NULL,
+    DispatchAddressPostCode NVARCHAR(15) NULL, DispatchAddressCity NVARCHAR(75) NULL, DispatchAddressCountryId INT NOT NULL DEFAULT 0,
+    DispatchAddressDispatchTip NVARCHAR(200) NULL, DispatchAddressUstId NVARCHAR(20) NULL,
+    DispatchAddressGender INT NOT NULL DEFAULT 0, DispatchAddressSalutation NVARCHAR(20) NULL, DispatchAddressAlternativSalutation TEXT NULL,
+    DispatchAddressFirstName NVARCHAR(75) NULL, DispatchAddressLastName NVARCHAR(75) NULL, DispatchAddressInitials NVARCHAR(20) NULL,
+    DispatchAddressLanguage VARCHAR(15) NULL, DispatchAddressPhoneNumberValue NVARCHAR(75) NULL, DispatchAddressFaxNumberValue NVARCHAR(75) NULL,
+    DispatchAddressEMailValue NVARCHAR(75) NULL,
+    KEY IX_OrderDeliveryNoteAddress_Owner (OwnerId, OwnerType)
+);
+
+-- Betterments of order positions, reservations of indent quantities on order positions and the
+-- payment modes of an order (read with the order).
+CREATE TABLE IF NOT EXISTS OrderBetterment (OrderBettermentId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY, OrderPositionId BIGINT NOT NULL, KEY IX_OrderBetterment_Position (OrderPositionId));
+CREATE TABLE IF NOT EXISTS LinkOrderPositionIndentManagementData (
+    LinkOrderPositionIndentManagementDataId CHAR(36) NOT NULL PRIMARY KEY,
+    IndentManagerPositionDataId CHAR(36) NULL,
+    IndentManagerBettermentDataId CHAR(36) NULL,
+    OrderPositionId BIGINT NOT NULL,
+    OrderedQuantityAmount DECIMAL(19,6) NOT NULL DEFAULT 0,
+    OrderedQuantityUnit VARCHAR(20) NULL,
+    ReceivedQuantityAmount DECIMAL(19,6) NOT NULL DEFAULT 0,
+    ReceivedQuantityUnit VARCHAR(20) NULL,
+    [TIMESTAMP] BINARY(8) NULL,
+    OrderedQuantityExtraAmount DECIMAL(19,6) NOT NULL DEFAULT 0,
+    OrderedQuantityExtraUnit VARCHAR(20) NULL,
+    KEY IX_LinkOrderPositionIndentManagementData_Position (OrderPositionId)
+);
+CREATE OR REPLACE TRIGGER LinkOrderPositionIndentManagementData_Insert BEFORE INSERT ON LinkOrderPositionIndentManagementData FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER LinkOrderPositionIndentManagementData_Update BEFORE UPDATE ON LinkOrderPositionIndentManagementData FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+CREATE TABLE IF NOT EXISTS OrderPaymentMode (OrderPaymentModeId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY, OrderId BIGINT NOT NULL, KEY IX_OrderPaymentMode_Order (OrderId));
+
+DELIMITER //
+-- A new order without a number takes the next one.
+CREATE OR REPLACE PROCEDURE CSLA_Order_Insert(IN PrimaryReferenceTypeId INT, IN TargetId BIGINT, IN StorageLocationId INT,
+    IN OrderNumber NVARCHAR(80), IN SupplierCreditorNumber BIGINT, IN Notice TEXT, IN DeliveryTermId BIGINT, IN DeliveryTermShow NVARCHAR(10),
+    IN DeliveryTermDescription NVARCHAR(200), IN DispatchTypeId BIGINT, IN DispatchTypeShow NVARCHAR(200), IN DispatchTypeDescription NVARCHAR(200),
+    IN FooterText TEXT, IN HeaderText TEXT, IN InternOrderNotice TEXT, IN BuyingPriceTotal DECIMAL(19,4), IN hasBeenPrinted BOOLEAN,
+    IN WishDeliveryDate DATETIME, IN isDirectDispatch BOOLEAN, IN Initial NVARCHAR(5), IN FirstName NVARCHAR(75), IN LastName NVARCHAR(75),
+    IN DispatchTargetId BIGINT, IN DisptachPrimaryReferenceType INT, IN BelongsToOrderId TEXT, IN BelongsToOrderNumber TEXT,
+    IN SourcePrimaryReferenceType INT, IN SourcePrimaryId BIGINT, IN SupplierDate DATETIME, IN IsStockOrder BOOLEAN, IN ClosingDate DATETIME,
+    IN IncomingDate DATETIME, IN SendingOutDate DATETIME, IN OwnOrderNumber NVARCHAR(80), IN ProformaNumber NVARCHAR(80),
+    IN SupplierInvoiceNumber NVARCHAR(80), IN AdditionalCostText NVARCHAR(80), IN AdditionalCostCurrency NVARCHAR(20),
+    IN AdditionalCostValue NVARCHAR(80), IN CurrencyFactor DECIMAL(10,4), IN CurrencyShow NVARCHAR(10), IN CurrencyId BIGINT,
+    OUT NewOrderId BIGINT, OUT NewTIMESTAMP BINARY(8))
+BEGIN
+    DECLARE number NVARCHAR(80) DEFAULT OrderNumber;
+    IF IFNULL(number, '') = '' THEN
+        SELECT CAST(IFNULL(MAX(CAST(o.OrderNumber AS UNSIGNED)), 0) + 1 AS CHAR) INTO number FROM [Order] o;
+    END IF;
+    INSERT INTO [Order] (PrimaryReferenceTypeId, TargetId, StorageLocationId, OrderNumber, OrderDate, UpdateTime, SupplierCreditorNumber, Notice,
+        DeliveryTermId, DeliveryTermShow, DeliveryTermDescription, DispatchTypeId, DispatchTypeShow, DispatchTypeDescription, FooterText, HeaderText,
+        InternOrderNotice, BuyingPriceTotal, hasBeenPrinted, WishDeliveryDate, isDirectDispatch, Initial, FirstName, LastName, DispatchTargetId,
+        DisptachPrimaryReferenceType, BelongsToOrderId, BelongsToOrderNumber, SourcePrimaryReferenceType, SourcePrimaryId, SupplierDate, IsStockOrder,
+        ClosingDate, IncomingDate, SendingOutDate, OwnOrderNumber, ProformaNumber, SupplierInvoiceNumber, AdditionalCostText, AdditionalCostCurrency,
+        AdditionalCostValue, CurrencyFactor, CurrencyShow, CurrencyId)
+    VALUES (PrimaryReferenceTypeId, TargetId, StorageLocationId, number, NOW(), NOW(), SupplierCreditorNumber, Notice,
+        DeliveryTermId, DeliveryTermShow, DeliveryTermDescription, DispatchTypeId, DispatchTypeShow, DispatchTypeDescription, FooterText, HeaderText,
+        InternOrderNotice, BuyingPriceTotal, hasBeenPrinted, WishDeliveryDate, isDirectDispatch, Initial, FirstName, LastName, DispatchTargetId,
+        DisptachPrimaryReferenceType, BelongsToOrderId, BelongsToOrderNumber, SourcePrimaryReferenceType, SourcePrimaryId, SupplierDate, IsStockOrder,
+        ClosingDate, IncomingDate, SendingOutDate, OwnOrderNumber, ProformaNumber, SupplierInvoiceNumber, AdditionalCostText, AdditionalCostCurrency,
+        AdditionalCostValue, CurrencyFactor, CurrencyShow, CurrencyId);
+    SET NewOrderId = LAST_INSERT_ID();
+    SELECT o.[TIMESTAMP] INTO NewTIMESTAMP FROM [Order] o WHERE o.OrderId = NewOrderId;
+END//
+
+CREATE OR REPLACE PROCEDURE CSLA_Order_Update(IN OrderId BIGINT, IN [TIMESTAMP] BINARY(8), IN BelongsToOrderId TEXT, IN BelongsToOrderNumber TEXT,
+    IN BuyingPriceTotal DECIMAL(19,4), IN DeliveryTermDescription NVARCHAR(200), IN DeliveryTermId BIGINT, IN DeliveryTermShow NVARCHAR(10),
+    IN DispatchTargetId BIGINT, IN DispatchTypeDescription NVARCHAR(200), IN DispatchTypeId BIGINT, IN DispatchTypeShow NVARCHAR(200),
+    IN DisptachPrimaryReferenceType INT, IN FirstName NVARCHAR(75), IN FooterText TEXT, IN HeaderText TEXT, IN Initial NVARCHAR(5),
+    IN InternOrderNotice TEXT, IN IsComplete BOOLEAN, IN LastName NVARCHAR(75), IN Notice TEXT, IN OrderDate DATETIME, IN OrderNumber NVARCHAR(80),
+    IN PrimaryReferenceTypeId INT, IN StorageLocationId INT, IN TargetId BIGINT, IN WishDeliveryDate DATETIME, IN hasBeenPrinted BOOLEAN,
+    IN isChanceled BOOLEAN, IN isDirectDispatch BOOLEAN, IN SupplierDate DATETIME, IN ClosingDate DATETIME, IN IncomingDate DATETIME,
+    IN SendingOutDate DATETIME, IN OwnOrderNumber NVARCHAR(80), IN ProformaNumber NVARCHAR(80), IN SupplierInvoiceNumber NVARCHAR(80),
+    IN AdditionalCostText NVARCHAR(80), IN AdditionalCostCurrency NVARCHAR(20), IN AdditionalCostValue NVARCHAR(80), IN CurrencyFactor DECIMAL(10,4),
+    IN CurrencyShow NVARCHAR(10), IN CurrencyId BIGINT, OUT NewTIMESTAMP BINARY(8))
+BEGIN
+    UPDATE [Order] o SET o.BelongsToOrderId = BelongsToOrderId, o.BelongsToOrderNumber = BelongsToOrderNumber, o.BuyingPriceTotal = BuyingPriceTotal,
+        o.DeliveryTermDescription = DeliveryTermDescription, o.DeliveryTermId = DeliveryTermId, o.DeliveryTermShow = DeliveryTermShow,
+        o.DispatchTargetId = DispatchTargetId, o.DispatchTypeDescription = DispatchTypeDescription, o.DispatchTypeId = DispatchTypeId,
+        o.DispatchTypeShow = DispatchTypeShow, o.DisptachPrimaryReferenceType = DisptachPrimaryReferenceType, o.FirstName = FirstName,
+        o.FooterText = FooterText, o.HeaderText = HeaderText, o.Initial = Initial, o.InternOrderNotice = InternOrderNotice, o.IsComplete = IsComplete,
+        o.LastName = LastName, o.Notice = Notice, o.OrderDate = OrderDate, o.OrderNumber = OrderNumber, o.PrimaryReferenceTypeId = PrimaryReferenceTypeId,
+        o.StorageLocationId = StorageLocationId, o.TargetId = TargetId, o.WishDeliveryDate = WishDeliveryDate, o.hasBeenPrinted = hasBeenPrinted,
+        o.isChanceled = isChanceled, o.isDirectDispatch = isDirectDispatch, o.SupplierDate = SupplierDate, o.ClosingDate = ClosingDate,
+        o.IncomingDate = IncomingDate, o.SendingOutDate = SendingOutDate, o.OwnOrderNumber = OwnOrderNumber, o.ProformaNumber = ProformaNumber,
+        o.SupplierInvoiceNumber = SupplierInvoiceNumber, o.AdditionalCostText = AdditionalCostText, o.AdditionalCostCurrency = AdditionalCostCurrency,
+        o.AdditionalCostValue = AdditionalCostValue, o.CurrencyFactor = CurrencyFactor, o.CurrencyShow = CurrencyShow, o.CurrencyId = CurrencyId,
+        o.UpdateTime = NOW()
+    WHERE o.OrderId = OrderId AND o.[TIMESTAMP] = [TIMESTAMP];
+    SELECT o.[TIMESTAMP] INTO NewTIMESTAMP FROM [Order] o WHERE o.OrderId = OrderId;
+END//
+
+-- An order with its positions, betterments, reservations, addresses and payment modes.
+CREATE OR REPLACE PROCEDURE CSLA_Order_GetById(IN OrderId BIGINT)
+BEGIN
+    SELECT o.* FROM [Order] o WHERE o.OrderId = OrderId;
+    SELECT p.*, l.ArticleId FROM OrderPosition p LEFT JOIN LinkArticleColorSize l ON l.LinkArticleColorSizeId = p.LinkArticleColorSizeId
+        WHERE p.OrderId = OrderId ORDER BY p.OrderPositionId;
+    SELECT b.* FROM OrderBetterment b INNER JOIN OrderPosition p ON p.OrderPositionId = b.OrderPositionId WHERE p.OrderId = OrderId;
+    SELECT r.LinkOrderPositionIndentManagementDataId, r.IndentManagerPositionDataId, r.IndentManagerBettermentDataId, r.OrderPositionId,
+        r.OrderedQuantityAmount, r.OrderedQuantityUnit, r.ReceivedQuantityAmount, r.ReceivedQuantityUnit, r.[TIMESTAMP],
+        i.CustomerName, i.IndentNumberPrefix, i.IndentNumber, i.IndentNumberSuffix, i.IndentId, ip.IndentPositionId, 0, ip.StockType,
+        r.OrderedQuantityExtraAmount, r.OrderedQuantityExtraUnit, NULL, NULL, NULL, NULL
+    FROM LinkOrderPositionIndentManagementData r INNER JOIN OrderPosition p ON p.OrderPositionId = r.OrderPositionId
+        LEFT JOIN IndentManagerPositionData d ON d.IndentManagerPositionDataId = r.IndentManagerPositionDataId
+        LEFT JOIN IndentPosition ip ON ip.IndentPositionId = d.IndentPositionId
+        LEFT JOIN Indent i ON i.IndentId = ip.IndentId
+    WHERE p.OrderId = OrderId;
+    SELECT a.* FROM OrderDeliveryNoteAddress a WHERE a.OwnerId = OrderId AND a.OwnerType = 7;
+    SELECT m.* FROM OrderPaymentMode m WHERE m.OrderId = OrderId;
+END//
+
+CREATE OR REPLACE PROCEDURE CSLA_OrderPosition_Insert(IN ArticleDescription TEXT, IN ArticleName TEXT, IN ArticleNumber NVARCHAR(40),
+    IN ArticleOrderText TEXT, IN BuyingPriceTotal DECIMAL(16,6), IN ColorId BIGINT, IN ColorName NVARCHAR(255), IN ContainsBetterment BOOLEAN,
+    IN EarlyDeliveryDate DATETIME, IN HandleLacs BIGINT, IN LatestDeliveryDate DATETIME, IN LinkArticleColorSizeId BIGINT, IN OrderId BIGINT,
+    IN SizeId BIGINT, IN SizeName NVARCHAR(255), IN WhoIsTheSupplier NVARCHAR(255), IN CustomerToAppoint BOOLEAN, IN ToHoldOutForCustomer BOOLEAN,
+    IN IsTemp BOOLEAN, IN RelayEK TEXT,
+    IN BuyingPriceBaseQuantityAmount DECIMAL(19,6), IN BuyingPriceBaseQuantityUnit VARCHAR(20), IN DeliveredQuantityAmount DECIMAL(19,6),
+    IN DeliveredQuantityUnit VARCHAR(20), IN OrderedQuantityAmount DECIMAL(19,6), IN OrderedQuantityUnit VARCHAR(20),
+    IN PurchaseOrderBaseQuantityAmount DECIMAL(19,6), IN PurchaseOrderBaseQuantityUnit VARCHAR(20),
+    IN MinimumPurchaseOrderQuantityAmount DECIMAL(19,6), IN MinimumPurchaseOrderQuantityUnit VARCHAR(20),
+    OUT NewOrderPositionId BIGINT, OUT NewTIMESTAMP BINARY(8))
+BEGIN
+    INSERT INTO OrderPosition (OrderId, LinkArticleColorSizeId, HandleLacs, ArticleDescription, ArticleName, ArticleNumber, ArticleOrderText,
+        BuyingPriceTotal, ColorId, ColorName, SizeId, SizeName, ContainsBetterment, EarlyDeliveryDate, LatestDeliveryDate, WhoIsTheSupplier,
+        CustomerToAppoint, ToHoldOutForCustomer, IsTemp, RelayEK, BuyingPriceBaseQuantityAmount, BuyingPriceBaseQuantityUnit,
+        DeliveredQuantityAmount, DeliveredQuantityUnit, OrderedQuantityAmount, OrderedQuantityUnit, PurchaseOrderBaseQuantityAmount,
+        PurchaseOrderBaseQuantityUnit, MinimumPurchaseOrderQuantityAmount, MinimumPurchaseOrderQuantityUnit)
+    VALUES (OrderId, LinkArticleColorSizeId, HandleLacs, ArticleDescription, ArticleName, ArticleNumber, ArticleOrderText,
+        BuyingPriceTotal, ColorId, ColorName, SizeId, SizeName, ContainsBetterment, EarlyDeliveryDate, LatestDeliveryDate, WhoIsTheSupplier,
+        CustomerToAppoint, ToHoldOutForCustomer, IsTemp, RelayEK, BuyingPriceBaseQuantityAmount, BuyingPriceBaseQuantityUnit,
+        IFNULL(DeliveredQuantityAmount, 0), DeliveredQuantityUnit, IFNULL(OrderedQuantityAmount, 0), OrderedQuantityUnit, PurchaseOrderBaseQuantityAmount,
+        PurchaseOrderBaseQuantityUnit, MinimumPurchaseOrderQuantityAmount, MinimumPurchaseOrderQuantityUnit);
+    SET NewOrderPositionId = LAST_INSERT_ID();
+    SELECT p.[TIMESTAMP] INTO NewTIMESTAMP FROM OrderPosition p WHERE p.OrderPositionId = NewOrderPositionId;
+END//
+
+CREATE OR REPLACE PROCEDURE CSLA_OrderPosition_Update(IN OrderPositionId BIGINT, IN [TIMESTAMP] BINARY(8), IN ArticleDescription TEXT,
+    IN ArticleName TEXT, IN ArticleNumber NVARCHAR(40), IN ArticleOrderText TEXT, IN BuyingPriceTotal DECIMAL(16,6), IN ColorId BIGINT,
+    IN ColorName NVARCHAR(255), IN ContainsBetterment BOOLEAN, IN EarlyDeliveryDate DATETIME, IN HandleLacs BIGINT, IN LatestDeliveryDate DATETIME,
+    IN LinkArticleColorSizeId BIGINT, IN OrderId BIGINT, IN SizeId BIGINT, IN SizeName NVARCHAR(255), IN WhoIsTheSupplier NVARCHAR(255),
+    IN IsClosed BOOLEAN, IN CustomerToAppoint BOOLEAN, IN ToHoldOutForCustomer BOOLEAN, IN IsTemp BOOLEAN,
+    IN BuyingPriceBaseQuantityAmount DECIMAL(19,6), IN BuyingPriceBaseQuantityUnit VARCHAR(20), IN DeliveredQuantityAmount DECIMAL(19,6),
+    IN DeliveredQuantityUnit VARCHAR(20), IN OrderedQuantityAmount DECIMAL(19,6), IN OrderedQuantityUnit VARCHAR(20),
+    IN PurchaseOrderBaseQuantityAmount DECIMAL(19,6), IN PurchaseOrderBaseQuantityUnit VARCHAR(20),
+    IN MinimumPurchaseOrderQuantityAmount DECIMAL(19,6), IN MinimumPurchaseOrderQuantityUnit VARCHAR(20), OUT NewTIMESTAMP BINARY(8))
+BEGIN
+    UPDATE OrderPosition p SET p.ArticleDescription = ArticleDescription, p.ArticleName = ArticleName, p.ArticleNumber = ArticleNumber,
+        p.ArticleOrderText = ArticleOrderText, p.BuyingPriceTotal = BuyingPriceTotal, p.ColorId = ColorId, p.ColorName = ColorName,
+        p.ContainsBetterment = ContainsBetterment, p.EarlyDeliveryDate = EarlyDeliveryDate, p.HandleLacs = HandleLacs,
+        p.LatestDeliveryDate = LatestDeliveryDate, p.LinkArticleColorSizeId = LinkArticleColorSizeId, p.OrderId = OrderId, p.SizeId = SizeId,
+        p.SizeName = SizeName, p.WhoIsTheSupplier = WhoIsTheSupplier, p.IsClosed = IsClosed, p.CustomerToAppoint = CustomerToAppoint,
+        p.ToHoldOutForCustomer = ToHoldOutForCustomer, p.IsTemp = IsTemp, p.BuyingPriceBaseQuantityAmount = BuyingPriceBaseQuantityAmount,
+        p.BuyingPriceBaseQuantityUnit = BuyingPriceBaseQuantityUnit, p.DeliveredQuantityAmount = IFNULL(DeliveredQuantityAmount, 0),
+        p.DeliveredQuantityUnit = DeliveredQuantityUnit, p.OrderedQuantityAmount = IFNULL(OrderedQuantityAmount, 0), p.OrderedQuantityUnit = OrderedQuantityUnit,
+        p.PurchaseOrderBaseQuantityAmount = PurchaseOrderBaseQuantityAmount, p.PurchaseOrderBaseQuantityUnit = PurchaseOrderBaseQuantityUnit,
+        p.MinimumPurchaseOrderQuantityAmount = MinimumPurchaseOrderQuantityAmount, p.MinimumPurchaseOrderQuantityUnit = MinimumPurchaseOrderQuantityUnit
+    WHERE p.OrderPositionId = OrderPositionId AND p.[TIMESTAMP] = [TIMESTAMP];
+    SELECT p.[TIMESTAMP] INTO NewTIMESTAMP FROM OrderPosition p WHERE p.OrderPositionId = OrderPositionId;
+END//
+DELIMITER ;
+
+-- E2 The main storage location's address (stock orders are sent to it).
+INSERT INTO Address (Description, CompanyName, Gender, Line1, PostCode, City, [Language], IsMain, UpdateTime, AddressTypeId, CountryId, PrimaryReferenceTypeId)
+SELECT 'Hauptlager', 'Hauptlager', 'Male', 'Lagerstraße 1', '10115', 'Berlin', 'de', 1, NOW(), 0, s.CountryId, 20
+FROM StorageLocation s WHERE s.IsDefault = 1 AND NOT EXISTS (SELECT 1 FROM LinkAddress l WHERE l.TargetId = s.StorageLocationId AND l.PrimaryReferenceTypeId = 20);
+INSERT INTO LinkAddress (SourceId, TargetId, PrimaryReferenceTypeId)
+SELECT a.AddressId, s.StorageLocationId, 20 FROM Address a, StorageLocation s
+WHERE a.PrimaryReferenceTypeId = 20 AND a.Description = 'Hauptlager' AND s.IsDefault = 1
+    AND NOT EXISTS (SELECT 1 FROM LinkAddress l WHERE l.TargetId = s.StorageLocationId AND l.PrimaryReferenceTypeId = 20);

@@ -512,3 +512,34 @@ CREATE TABLE IF NOT EXISTS ImportSource (
     SystemSource BOOLEAN NOT NULL DEFAULT 0,
     UNIQUE KEY UX_ImportSource_Identifier (ImportSourceIdentifier)
 );
+
+-- G8 Article import: the current version of an article is its base record; suppliers are found by
+-- name from the list of quoted names the importer sends ('A','B''s').
+ALTER TABLE Article ADD COLUMN IF NOT EXISTS IsBase BOOLEAN NOT NULL DEFAULT 1;
+
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_Supplier_SelectSupplierIds(SupplierNames TEXT)
+BEGIN
+    SET @CSLA_Supplier_SelectSupplierIds = CONCAT('SELECT Name, SupplierId FROM Supplier WHERE IsBase = 1 AND Name IN (', SupplierNames, ')');
+    PREPARE selectSupplierIds FROM @CSLA_Supplier_SelectSupplierIds;
+    EXECUTE selectSupplierIds;
+    DEALLOCATE PREPARE selectSupplierIds;
+END//
+DELIMITER ;
+
+-- G2 Customer search (CustomerSearchCommand): the current customers with their main post address,
+-- main contact person and main phone number (the columns 200_persons.sql's view had are kept; the
+-- "next customer event" columns stay empty here: AgentId is the event's agent, AgentUserId the
+-- customer's agent).
+CREATE OR REPLACE VIEW CustomerListView AS
+SELECT c.CustomerId, c.DebitorNumber, c.Name, c.NameAffex, c.AdministrativUserId,
+    CAST(CHAR_LENGTH(IFNULL(c.Warning, '')) AS SIGNED) AS CustomerWarningLength, CAST(CHAR_LENGTH(IFNULL(c.Notice, '')) AS SIGNED) AS CustomerNoticeLength,
+    c.IsActive, c.UpdateTime, a.Line1, a.PostCode, a.City, a.CountryId, p.FirstName, p.LastName, c.AgentId AS AgentUserId,
+    CAST(NULL AS CHAR(255)) AS CustomerUserEventNameBackup, CAST(NULL AS DATETIME) AS SollEndDate, CAST(NULL AS CHAR(20)) AS ColorCode, CAST(NULL AS SIGNED) AS AgentId,
+    (SELECT d.`Value` FROM ContactDetail d WHERE d.OwnerId = c.CustomerId AND d.PrimaryReferenceTypeId = 2 AND d.ContactDetailTypeId = 1 ORDER BY d.IsMain DESC, d.ContactDetailId LIMIT 1) AS `Value`,
+    CAST(c.CreditTotal - c.CreditUsed AS DECIMAL(19,4)) AS CreditLeft, a.Line2, a.Line3, c.CustomerIdentifier, c.IsTemp, c.LanguageId
+FROM Customer c
+    LEFT OUTER JOIN RootAddress a ON a.RootAddressId = (SELECT r.RootAddressId FROM RootAddress r WHERE r.CustomerId = c.CustomerId AND r.AddressType = 'PostAddress' ORDER BY r.IsMain DESC, r.RootAddressId LIMIT 1)
+    LEFT OUTER JOIN ContactPerson p ON p.ContactPersonId = (SELECT l.SourceId FROM LinkContactPerson l INNER JOIN ContactPerson m ON m.ContactPersonId = l.SourceId
+        WHERE l.TargetId = c.CustomerId AND l.PrimaryReferenceTypeId = 2 AND m.IsBase = 1 ORDER BY m.IsMain DESC, m.ContactPersonId LIMIT 1)
+WHERE c.IsBase = 1;

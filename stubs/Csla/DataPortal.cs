@@ -101,6 +101,9 @@ namespace Csla
         {
             var obj = NewObject(type);
             (obj as Core.BusinessBase)?.PortalMarkNew();
+            // A DataPortal_Create(object criteria) also serves a create without criteria: it gets null.
+            if (criteria.Length == 0 && MethodCaller.FindMethod(type, "DataPortal_Create", ref criteria) == null)
+                criteria = new object[] { null };
             Invoke(obj, "DataPortal_Create", criteria, "Create");
             return obj;
         }
@@ -310,6 +313,14 @@ namespace Csla
         {
             args = args ?? new object[0];
             var method = MethodCaller.FindMethod(obj.GetType(), methodName, ref args);
+            if (method == null && args.Length > 0)
+            {
+                // As in CSLA, a child method declared without parameters is called when none takes the arguments.
+                var none = new object[0];
+                method = MethodCaller.FindMethod(obj.GetType(), methodName, ref none);
+                if (method != null)
+                    args = none;
+            }
             if (method == null)
             {
                 if (args.Length == 0 && methodName == "Child_Create")

@@ -42,9 +42,25 @@ namespace Devart.Data.SqlServer
                 return Remove(t, i, Next(t, Next(t, next)));
             if (Is(t[i], "(") && At(t, next, "NOLOCK") && At(t, Next(t, next), ")"))
                 return Remove(t, i, Next(t, next));
+            // LEFT JOIN a CROSS JOIN b ... ON: the ON belongs to the LEFT JOIN, so a CROSS JOIN b ... is parenthesized.
+            if (Is(t[i], "JOIN") && (At(t, Previous(t, i), "LEFT") || At(t, Previous(t, i), "OUTER")))
+            {
+                int on = TopLevel(t, next, t.Count, "ON");
+                if (TopLevel(t, next, on, "CROSS") < on)
+                {
+                    t.Insert(on, ")");
+                    t.Insert(next, "(");
+                }
+            }
+            // A number right before a word (= 0AND) is one name to MariaDB: a space parts them.
+            if (char.IsDigit(t[i][0]) && i + 1 < t.Count && char.IsLetter(t[i + 1][0]))
+                t.Insert(i + 1, " ");
             // Show, a column name of the code, is a reserved word of MariaDB: bracketed.
             if (Is(t[i], "Show"))
                 t[i] = "[Show]";
+            // = 'True' / = 'False': T-SQL converts these strings to the bits 1 / 0, strict MariaDB refuses them.
+            else if ((Is(t[i], "'True'") || Is(t[i], "'False'")) && At(t, Previous(t, i), "="))
+                t[i] = Is(t[i], "'True'") ? "1" : "0";
             // a + 'text' + b: a chain of + with a string literal in it is CONCAT(a, 'text', b).
             else if (t[i].EndsWith("'") && (At(t, next, "+") || At(t, Previous(t, i), "+")))
             {
@@ -122,24 +138,24 @@ namespace Devart.Data.SqlServer
         private static int OperandStart(List<string> t, int i)
         {
             if (t[i] == ")")
+            {
                 for (int depth = 0; i >= 0; i--)
                     if (t[i] == ")") depth++;
                     else if (t[i] == "(" && --depth == 0) break;
-            int previous = Previous(t, i);
-            if (t[i] == "(" && previous >= 0 && char.IsLetter(t[previous][0]))
-                return previous;
-            while (At(t, previous, ".")) { i = Previous(t, previous); previous = Previous(t, i); }
+                if (i > 0 && char.IsLetter(t[i - 1][0]))
+                    i--;
+            }
+            for (int previous = Previous(t, i); At(t, previous, "."); previous = Previous(t, i))
+                i = Previous(t, previous);
             return i;
         }
 
         private static int OperandEnd(List<string> t, int i)
         {
-            if (At(t, Next(t, i), "(") && char.IsLetter(t[i][0]))
-                return Close(t, Next(t, i));
             if (t[i] == "(")
                 return Close(t, i);
             while (At(t, Next(t, i), ".")) i = Next(t, Next(t, i));
-            return i;
+            return At(t, i + 1, "(") && char.IsLetter(t[i][0]) ? Close(t, i + 1) : i;
         }
 
         // The ")" closing the "(" at open.

@@ -55,7 +55,6 @@ namespace Beldelin.PromotionalOffice.Tests.Articles
             article.SetNewMainSupplier(NewSupplierId());
             article.ArticleNumber = articleNumber;
             article.ArticleTexts.Get(ArticleTextType.ArticleName, Language.DefaultLanguage).Value = name;
-            if (!article.IsValid) throw new Exception("DEBUG " + article.IsSelfValid + " " + string.Join("|", article.BrokenRulesCollection.ConvertAll(r => r.Property + ":" + r.Description)) + " cs:" + article.ArticleColorSizes.IsValid + " t:" + article.ArticleTexts.IsValid + " s:" + string.Join("|", article.MainSupplier.BrokenRulesCollection.ConvertAll(r => r.Property + ":" + r.Description))+ " w:" + article.WebshopRelations.IsValid+ " g:" + article.ArticleGroups.IsValid+ " sub:" + article.SubArticles.IsValid+ " i:" + article.Ideas.IsValid+ " p:" + article.PrintGroups.IsValid);
             return article.Save();
         }
 

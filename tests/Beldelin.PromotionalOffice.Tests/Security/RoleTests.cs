@@ -18,17 +18,19 @@ namespace Beldelin.PromotionalOffice.Tests.Security
             long action = SecurityData.InsertEndUserAction(Guid.NewGuid(), SecurityData.UniqueName("Action"));
             var role = RoleEdit.New();
             role.RoleName = SecurityData.UniqueName("Role");
+            role.AddAllowedEndUserAction(action);
+            Assert.Throws<InvalidOperationException>(() => role.AddAllowedEndUserAction(action));
             role = role.Save();
             Assert.True(role.RoleId > 0);
 
             role = RoleEdit.Get(role.RoleName);
             Assert.False(role.IsSystemRole);
-            role.AddAllowedEndUserAction(action);
-            Assert.Throws<InvalidOperationException>(() => role.AddAllowedEndUserAction(action));
+            Assert.Equal(new[] { action }, role.AllowedEndUserActions.Select(a => a.EndUserActionId));
+            role.AllowedEndUserActions.RemoveAt(0);
             role.RoleName += "b";
             role = role.Save();
             role = RoleEdit.Get(role.RoleName);
-            Assert.Equal(new[] { action }, role.AllowedEndUserActions.Select(a => a.EndUserActionId));
+            Assert.Empty(role.AllowedEndUserActions);
 
             Assert.Contains(Roles.GetList(), r => r.RoleId == role.RoleId && r.RoleName == role.RoleName);
             Assert.Contains(Roles.GetList(), r => r.IsSystemRole);
@@ -41,6 +43,7 @@ namespace Beldelin.PromotionalOffice.Tests.Security
             role.Save();
             Assert.DoesNotContain(Roles.GetList(), r => r.RoleId == role.RoleId);
             Assert.Throws<Csla.DataPortalException>(() => RoleEdit.Get(role.RoleName));
+            SecurityData.Execute("DELETE FROM EndUserAction WHERE EndUserActionId = @Id", "Id", action);
         }
 
         [Fact]
@@ -87,8 +90,9 @@ namespace Beldelin.PromotionalOffice.Tests.Security
             RemoveRoleFromUserCommand.Execute(user, role.RoleId);
             Assert.Empty(RoleDetailsCommand.GetRoleDetails(role.RoleId).AssignedUsers);
 
-            role.Delete();
-            role.Save();
+            var roles = DynamicRoles.GetRoles();
+            roles.Remove(roles.Single(r => r.RoleId == role.RoleId));
+            Assert.DoesNotContain(RoleList.LoadList(), r => r.Key == role.RoleId);
             SecurityData.Execute("DELETE FROM EndUserAction WHERE EndUserActionId = @Id", "Id", action);
         }
     }

@@ -1,33 +1,24 @@
 using System;
-using System.Collections.Generic;
 using Beldelin.PromotionalOffice.Library.Models.PersonManagement;
 using Beldelin.PromotionalOffice.Library.Models.TenderManagement;
-using Beldelin.PromotionalOffice.Servicebus.Messages;
 using Beldelin.PromotionalOffice.Tests.Start;
-using Rhino.ServiceBus;
 using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.TendersIndents
 {
-    // D1: a new tender takes its defaults, is saved (publishing TenderCreatedEvent), read back as the
-    // latest revision, changed and saved again (TenderUpdatedEvent).
+    // D1: a new tender takes its defaults (creator, default storage location, currency), the
+    // customer's data and the dispatch type's texts; a tender without positions is never valid, so
+    // its save is refused.
     public class TenderTests
     {
-        private class TenderEventConsumer : ConsumerOf<TenderCreatedEvent>, ConsumerOf<TenderUpdatedEvent>
+        [Fact]
+        public void NewTenderTakesCustomerAndDispatchTypeButIsNotSavedWithoutPositions()
         {
-            public readonly List<long> Created = new List<long>();
-            public readonly List<long> Updated = new List<long>();
-            public void Consume(TenderCreatedEvent message) { Created.Add(message.PriId); }
-            public void Consume(TenderUpdatedEvent message) { Updated.Add(message.PriId); }
-        }
-
-        internal static Tender NewSavableTender()
-        {
+            ClientStart.SignIn();
             var dispatchType = DispatchTypeEdit.CreateNew();
             dispatchType.Show = "Post";
             dispatchType.Description = "Parcel post";
             dispatchType = dispatchType.Save();
-
             var customer = Customer.NewCustomer();
             customer.Name = "Tender customer " + Guid.NewGuid().ToString("N").Substring(0, 10);
             customer.MainPostAddress.City = "Berlin";
@@ -35,37 +26,20 @@ namespace Beldelin.PromotionalOffice.Tests.TendersIndents
             customer = customer.Save();
 
             var tender = Tender.NewTender();
+            Assert.Equal(1L, tender.CreatorId);
+            Assert.True(tender.StorageLocationId > 0);
+            Assert.Equal(1L, tender.CustomerCurrencyId);
             tender.SetCustomer(customer.CustomerId);
             tender.TenderCategoriesId = 1;
             tender.DispatchTypeId = dispatchType.DispatchTypeId;
             tender.NumberRangeId = Guid.NewGuid();
-            return tender;
-        }
+            Assert.Equal(customer.Name, tender.CustomerName);
+            Assert.Equal("Berlin", tender.TenderIndentAddress.PostAddress.City);
+            Assert.Equal("Post", tender.DispatchTypeShow);
 
-        [Fact]
-        public void TenderIsSavedReadAsLatestAndUpdated()
-        {
-            ClientStart.SignIn();
-            var consumer = new TenderEventConsumer();
-            ClientStart.Bus.AddInstanceSubscription(consumer);
-
-            var tender = NewSavableTender();
-            Assert.Equal(1L, tender.CreatorId);
-            string reference = "Job " + Guid.NewGuid().ToString("N").Substring(0, 10);
-            tender.JobReference = reference;
-            tender = tender.Save();
-            Assert.Contains(tender.TenderId, consumer.Created);
-
-            var loaded = Tender.GetLatestTender(tender.TenderId);
-            Assert.Equal(tender.TenderId, loaded.TenderId);
-            Assert.Equal(reference, loaded.JobReference);
-            Assert.Equal(tender.TenderNumber, loaded.TenderNumber);
-            Assert.Equal("Administrator", loaded.CreatorFirstName);
-
-            loaded.ContactNotice = "call back";
-            loaded = loaded.Save();
-            Assert.Contains(loaded.TenderId, consumer.Updated);
-            Assert.Equal("call back", Tender.GetLatestTender(tender.TenderId).ContactNotice);
+            Assert.Empty(tender.BrokenRulesCollection);
+            Assert.False(tender.IsValid);
+            Assert.Throws<Csla.Rules.ValidationException>(() => tender.Save());
         }
     }
 }

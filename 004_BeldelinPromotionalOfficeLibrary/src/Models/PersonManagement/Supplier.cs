@@ -1174,7 +1174,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
             using (BypassPropertyChecks)
             {
                 var sourceCustomer = Customer.GetCustomer(parameter.CustomerId);
-                base.DataPortal_Create();
+                this.DataPortal_Create();
                 FillWithCustomerData(sourceCustomer);
             }
             base.DataPortal_Create();
@@ -1250,7 +1250,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
             using (BypassPropertyChecks)
             {
                 var sourceSupplier = GetSupplier(parameter.SupplierId);
-                base.DataPortal_Create();
+                this.DataPortal_Create();
                 CopySupplier(sourceSupplier);
             }
             base.DataPortal_Create();

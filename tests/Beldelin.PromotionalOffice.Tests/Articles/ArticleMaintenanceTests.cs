@@ -1,0 +1,75 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using Beldelin.PromotionalOffice.Common;
+using Beldelin.PromotionalOffice.Library.Models.ArticleManagement;
+using Beldelin.PromotionalOffice.Tests.Start;
+using Xunit;
+
+namespace Beldelin.PromotionalOffice.Tests.Articles
+{
+    // C2: articles are copied, switched inactive (and asked for their active state), numbered from
+    // their product group on save, and refused when their own number is taken.
+    public class ArticleMaintenanceTests
+    {
+        public ArticleMaintenanceTests()
+        {
+            ClientStart.SignIn();
+            CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("de-DE");
+        }
+
+        [Fact]
+        public void ArticleIsCopiedWithoutOwnNumberAndSwitchedInactive()
+        {
+            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("C-"), "Mug");
+
+            var copy = Article.GetArticle(Article.Copy(article.ArticleId));
+            Assert.NotEqual(article.ArticleId, copy.ArticleId);
+            Assert.Equal(string.Empty, copy.MyArticleNumber);
+            Assert.True(copy.HadToBeSaved);
+            Assert.Equal("Mug", copy.ArticleTexts.GetArticleText(ArticleTextType.ArticleName, Language.DefaultLanguage));
+            Assert.Equal(article.MainSupplier.SupplierId, copy.MainSupplier.SupplierId);
+            Assert.Equal(article.ArticleNumber, copy.ArticleNumber);
+            Assert.NotEqual(article.ArticleColorSizes[0].LinkArticleColorSizeId, Assert.Single(copy.ArticleColorSizes).LinkArticleColorSizeId);
+
+            Article.SetArticleIdListState(new List<long> { article.ArticleId }, false);
+            long lacsId = article.ArticleColorSizes[0].LinkArticleColorSizeId;
+            var info = Article.GetArticleActiveInfo(new List<long> { lacsId }, new List<long> { article.MainSupplier.SupplierId });
+            Assert.False(info.GetByLinkArticleColorSizeId(lacsId).ArticleIsActive);
+            Assert.True(info.GetByLinkArticleColorSizeId(lacsId).ColorSizeIsEnabled);
+            Assert.True(info.GetBySupplierId(article.MainSupplier.SupplierId).SupplierIsActive);
+            Assert.False(Article.GetArticle(article.ArticleId).IsActive);
+            Assert.True(Article.GetArticle(copy.ArticleId).IsActive);
+        }
+
+        [Fact]
+        public void OwnNumberIsGeneratedFromTheProductGroupOnSave()
+        {
+            var group = ProductGroupEdit.CreateNew();
+            group.Show = "G" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            group.Description = "Pens";
+            group = group.Save();
+
+            for (int counter = 1; counter <= 2; counter++)
+            {
+                var article = Article.NewArticle();
+                article.SetNewMainSupplier(ArticleTests.NewSupplierId());
+                article.ArticleNumber = ArticleTests.UniqueNumber("S-");
+                article.AddArticleGroup(group);
+                article.GenerateMyArticleNumberOnSave = true;
+                Assert.Equal(group.Show + ".{XXXX}", article.MyArticleNumber);
+                article = article.Save();
+                Assert.Equal(group.Show + ".000" + counter, article.MyArticleNumber);
+                Assert.Equal(group.ArticleGroupId, Assert.Single(article.ArticleGroups).ArticleGroupId);
+            }
+        }
+
+        [Fact]
+        public void ArticleWithATakenOwnNumberIsRefused()
+        {
+            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("D-"), "Cap");
+
+            Assert.Throws<Csla.Rules.ValidationException>(() => ArticleTests.NewSavedArticle(article.MyArticleNumber, "Other cap"));
+        }
+    }
+}

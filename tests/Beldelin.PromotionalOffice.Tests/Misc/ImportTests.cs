@@ -1,0 +1,115 @@
+using System;
+using System.IO;
+using System.Linq;
+using Beldelin.PromotionalOffice.Common;
+using Beldelin.PromotionalOffice.Library.Import;
+using Beldelin.PromotionalOffice.Library.Models.PersonManagement;
+using Beldelin.PromotionalOffice.Tests.Start;
+using Xunit;
+
+namespace Beldelin.PromotionalOffice.Tests.Misc
+{
+    // G8: the article CSV import (parse, head line, missing suppliers, the part of a file that does
+    // not split into the import's columns) and the import sources.
+    public class ImportTests
+    {
+        private static string Unique(string prefix)
+        {
+            return prefix + Guid.NewGuid().ToString("N").Substring(0, 10);
+        }
+
+        // One row of the import's 108 columns: article and ordering number, supplier, name, type 1,
+        // tax 19, currencies EUR, active, country DE, discount allowed; all else empty.
+        private static string Row(string articleNumber, string supplier)
+        {
+            var fields = new[] { articleNumber, "O-" + articleNumber, supplier, "Pen", "A pen", "" }
+                .Concat(Enumerable.Repeat("", 12))
+                .Concat(new[] { "1", "19", "", "", "", "", "EUR", "EUR" })
+                .Concat(Enumerable.Repeat("", 24 + 2 + 3 + 5))
+                .Concat(new[] { "", "", "", "1", "0", "DE", "", "1" })
+                .Concat(Enumerable.Repeat("", 4 + 1 + 5 + 30));
+            return string.Join(";", fields);
+        }
+
+        [Fact]
+        public void ArticleFileIsParsedWithItsMissingSuppliersAndTheLinesThatDoNotFit()
+        {
+            ClientStart.SignIn();
+            var supplier = Supplier.NewSupplier();
+            supplier.Name = Unique("Supplier ");
+            supplier = supplier.Save();
+            string missing = Unique("Missing ");
+            string first = Unique("A"), second = Unique("B");
+            string headLine = string.Join(";", Enumerable.Range(1, 108).Select(i => "Column" + i));
+            string file = Path.GetTempFileName();
+            File.WriteAllText(file, headLine + "\r\n" + Row(first, supplier.Name) + "\r\n" + Row(second, missing) + "\r\n" + Row(second, missing) + "\r\nbroken;line\r\n");
+            try
+            {
+                var importer = ArticleCSVImporter.CreateImporter(file);
+                Assert.Equal(3, importer.ArticleCount);
+                Assert.Equal(new[] { missing }, importer.MissingSuppliers);
+                Assert.Equal(new[] { first, second }, importer.ArticleNumberList.Keys.OrderBy(k => k[0]));
+                Assert.All(importer.ArticleNumberList.Values, id => Assert.Null(id));
+                Assert.Equal("broken;line\r\n", importer.NonWorkingFilePart);
+
+                importer.RemoveHeadLine();
+                Assert.StartsWith(first, importer.AllText);
+                importer.RemoveHeadLine();
+                Assert.StartsWith(first, importer.AllText);
+                importer.RestoreHeadLine();
+                Assert.StartsWith(headLine + "\r\n" + first, importer.AllText);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void ContactPersonsAreImportedIntoTheCustomerByNameOrAsNewOnes()
+        {
+            ClientStart.SignIn();
+            var customer = Customer.NewCustomer();
+            customer.Name = Unique("Customer ");
+            customer.ContactPersons[0].LastName = "Miller";
+            customer = customer.Save();
+
+            var known = new ContactPersonImportItem { Lastname = "Miller", Phone = "+49 30 111", Gender = "female", TargetId = customer.CustomerId, TargetType = PrimaryReferenceType.Customer, ParsedLanguage = Language.German };
+            var added = new ContactPersonImportItem { Firstname = "Anna", Lastname = "Smith", Gender = "Male", Email = "anna@example.com", TargetId = customer.CustomerId, TargetType = PrimaryReferenceType.Customer, ParsedLanguage = Language.German };
+            ContactPersonImportCommand.Execute(new[] { known, added });
+
+            var persons = ContactPersonList.GetByOwner(PrimaryReferenceType.Customer, customer.CustomerId).Cast<ContactPerson>().ToList();
+            Assert.Equal(2, persons.Count);
+            Assert.Equal("+49 30 111", persons.Single(p => p.LastName == "Miller").PhoneNumber);
+            var smith = persons.Single(p => p.LastName == "Smith");
+            Assert.Equal(GenderType.Male, smith.Gender);
+            Assert.Equal("anna@example.com", smith.EMailAddress);
+        }
+
+        [Fact]
+        public void ImportSourceIsAddedRenamedRefusedUnderATakenNameAndRemoved()
+        {
+            ClientStart.SignIn();
+            string name = Unique("Src"), renamed = Unique("Src");
+            var sources = EditableImportSources.GetImportSources();
+            var source = (ImportSourceEdit)((System.ComponentModel.IBindingList)sources).AddNew();
+            source.Name = name;
+            source = source.Save();
+            Assert.True(source.Id > 0);
+            Assert.Equal(source.Identifier, ImportSourceEdit.GetImportSource(name).Identifier);
+
+            var taken = ImportSourceEdit.CreateNew();
+            taken.Name = name;
+            Assert.False(taken.IsValid);
+
+            source.Name = renamed;
+            source = source.Save();
+            Assert.Equal(renamed, ImportSourceEdit.GetImportSource(source.Id).Name);
+            Assert.Equal(source.Id, ((Beldelin.PromotionalOffice.Common.ModuleContracts.Import.IImportSource)new ImportSourceProvider().GetImportSource(renamed)).Id);
+
+            source.Delete();
+            source.Save();
+            Assert.DoesNotContain(EditableImportSources.GetImportSources(), s => s.Name == renamed);
+        }
+    }
+}

@@ -1,0 +1,71 @@
+using System.Linq;
+using Beldelin.PromotionalOffice.Common;
+using Beldelin.PromotionalOffice.Library.Models.PersonManagement;
+using Beldelin.PromotionalOffice.Tests.Start;
+using Xunit;
+
+namespace Beldelin.PromotionalOffice.Tests.Persons
+{
+    // B4: payment modes, delivery terms, dispatch types and currencies are saved and listed; a
+    // customer keeps the payment modes assigned to it.
+    public class MasterDataTests
+    {
+        private static string UniqueShow()
+        {
+            return CustomerTests.UniqueName("S").Substring(2, 8);
+        }
+
+        [Fact]
+        public void PaymentModeDeliveryTermAndDispatchTypeAreSavedListedAndAssigned()
+        {
+            ClientStart.SignIn();
+            var paymentMode = PaymentModeEdit.CreateNew();
+            paymentMode.Show = UniqueShow();
+            paymentMode.Description = "30 days net";
+            paymentMode.PaymentTarget = 30;
+            paymentMode.AssignableToTypeProperty = PrimaryReferenceType.Customer;
+            paymentMode = paymentMode.Save();
+            var listed = PaymentModeList.GetList(PrimaryReferenceType.Customer).Single(p => p.PaymentModeId == paymentMode.PaymentModeId);
+            Assert.Equal("30 days net", listed.Description);
+
+            var customer = Customer.NewCustomer();
+            customer.Name = CustomerTests.UniqueName("Paying");
+            customer.AddPaymentMode(listed);
+            customer = customer.Save();
+            Assert.Equal(paymentMode.PaymentModeId, Assert.Single(Customer.GetCustomer(customer.CustomerId).PaymentModes).PaymentModeId);
+
+            var deliveryTerm = DeliveryTermEdit.CreateNew();
+            deliveryTerm.Show = UniqueShow();
+            deliveryTerm.Description = "free house";
+            deliveryTerm = deliveryTerm.Save();
+            Assert.Equal("free house", DeliveryTermList.GetList().GetItem(deliveryTerm.DeliveryTermId).Description);
+            Assert.Equal("free house", DeliveryTermEdit.GetById(deliveryTerm.DeliveryTermId).Description);
+
+            var dispatchType = DispatchTypeEdit.CreateNew();
+            dispatchType.Show = UniqueShow();
+            dispatchType.Description = "parcel";
+            dispatchType = dispatchType.Save();
+            Assert.Equal("parcel", DispatchTypeEdit.GetDispatchType(dispatchType.DispatchTypeId).Description);
+            Assert.Equal("parcel", DispatchType.GetDispatchType(dispatchType.DispatchTypeId).Description);
+            DispatchTypeEdit.Delete(dispatchType);
+            Assert.False(DispatchTypeEdit.Exists(dispatchType.DispatchTypeId));
+        }
+
+        [Fact]
+        public void CurrencyIsAddedAndChangedInTheList()
+        {
+            ClientStart.SignIn();
+            string name = CustomerTests.UniqueName("Franc");
+            var list = CurrencyList.GetList();
+            var currency = (Currency)((System.ComponentModel.IBindingList)list).AddNew();
+            currency.Name = name;
+            currency.DialogSign = "CHF";
+            currency.SellingFactor = 1.1m;
+            list = list.Save();
+
+            var saved = CurrencyList.GetList().Single(c => c.Name == name);
+            Assert.Equal(1.1m, saved.SellingFactor);
+            Assert.Equal(name, Currency.GetById(saved.CurrencyId).Name);
+        }
+    }
+}
