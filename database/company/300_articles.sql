@@ -1067,3 +1067,230 @@ BEGIN
     WHERE ls.TargetId = ArticleId AND ls.PrimaryReferenceTypeId = 8 ORDER BY ls.IsMain DESC, ls.LinkSupplierId;
 END //
 DELIMITER ;
+
+-- ---------------------------------------------------------------------------------------------
+-- Prices (C4): price tiers and their future changes, recalculation, stock prices, minimum
+-- amounts, special prices and the wanted margins. Procedure names longer than MariaDB's 64
+-- characters stand cut to 64 (the Devart replacement calls them so).
+-- ---------------------------------------------------------------------------------------------
+
+-- _Relay_GetByOwner: the price tiers of an owner (a variant: type 14).
+DELIMITER //
+CREATE OR REPLACE PROCEDURE _Relay_GetByOwner(IN OwnerId BIGINT, IN PrimaryReferenceTypeId INT)
+BEGIN
+    SELECT r.RelayId, r.TargetId, r.PrimaryReferenceTypeId, r.Price, r.CurrencyId, r.Quantity, r.IsSellingRelay, r.UpdateTime, r.IsTemp,
+        NULL AS Reserved9, NULL AS Reserved10, r.AllRoundPrice, r.`TIMESTAMP`
+    FROM Relay r WHERE r.TargetId = OwnerId AND r.PrimaryReferenceTypeId = PrimaryReferenceTypeId ORDER BY r.IsSellingRelay, r.Quantity;
+END //
+DELIMITER ;
+
+-- CSLA_Article_CalculateRelaysOnByArticleIdChangeValueIsPercentageIsSellingRelay: raises (or with a
+-- negative value lowers) the buying or selling prices of all variants of an article by an amount
+-- or by a percentage.
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_Article_CalculateRelaysOnByArticleIdChangeValueIsPercentage(IN ArticleId BIGINT,
+    IN ChangeValue DECIMAL(19,6), IN IsPercentage BOOLEAN, IN IsSellingRelay BOOLEAN)
+BEGIN
+    UPDATE Relay r INNER JOIN LinkArticleColorSize l ON l.LinkArticleColorSizeId = r.TargetId
+    SET r.Price = IF(IsPercentage, r.Price * (100 + ChangeValue) / 100, r.Price + ChangeValue), r.UpdateTime = NOW()
+    WHERE l.ArticleId = ArticleId AND r.PrimaryReferenceTypeId = 14 AND r.IsSellingRelay = IsSellingRelay;
+END //
+DELIMITER ;
+
+-- CSLA_Article_CalculateSellingRelaysOnBuyingRelaysByArticleIdPercentage: the selling tiers of all
+-- variants of an article become their buying tiers raised by the percentage.
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_Article_CalculateSellingRelaysOnBuyingRelaysByArticleIdPerc(IN ArticleId BIGINT, IN Percentage INT)
+BEGIN
+    DELETE r FROM Relay r INNER JOIN LinkArticleColorSize l ON l.LinkArticleColorSizeId = r.TargetId
+    WHERE l.ArticleId = ArticleId AND r.PrimaryReferenceTypeId = 14 AND r.IsSellingRelay;
+    INSERT INTO Relay (TargetId, PrimaryReferenceTypeId, Price, CurrencyId, Quantity, IsSellingRelay, UpdateTime, IsTemp, AllRoundPrice)
+    SELECT r.TargetId, 14, r.Price * (100 + Percentage) / 100, r.CurrencyId, r.Quantity, 1, NOW(), 0, r.AllRoundPrice
+    FROM Relay r INNER JOIN LinkArticleColorSize l ON l.LinkArticleColorSizeId = r.TargetId
+    WHERE l.ArticleId = ArticleId AND r.PrimaryReferenceTypeId = 14 AND NOT r.IsSellingRelay;
+END //
+DELIMITER ;
+
+-- CSLA_Article_CalculateBuyingRelaysOnSellingRelaysByArticleIdPercentage: the buying tiers of all
+-- variants of an article become their selling tiers less the percentage (the supplier's discount).
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_Article_CalculateBuyingRelaysOnSellingRelaysByArticleIdPerc(IN ArticleId BIGINT, IN Percentage INT)
+BEGIN
+    DELETE r FROM Relay r INNER JOIN LinkArticleColorSize l ON l.LinkArticleColorSizeId = r.TargetId
+    WHERE l.ArticleId = ArticleId AND r.PrimaryReferenceTypeId = 14 AND NOT r.IsSellingRelay;
+    INSERT INTO Relay (TargetId, PrimaryReferenceTypeId, Price, CurrencyId, Quantity, IsSellingRelay, UpdateTime, IsTemp, AllRoundPrice)
+    SELECT r.TargetId, 14, r.Price * (100 - Percentage) / 100, r.CurrencyId, r.Quantity, 0, NOW(), 0, r.AllRoundPrice
+    FROM Relay r INNER JOIN LinkArticleColorSize l ON l.LinkArticleColorSizeId = r.TargetId
+    WHERE l.ArticleId = ArticleId AND r.PrimaryReferenceTypeId = 14 AND r.IsSellingRelay;
+END //
+DELIMITER ;
+
+-- Price tier changes that take effect on a date (a new tier when RelayId is 0).
+CREATE TABLE IF NOT EXISTS RelayFutureChange (
+    RelayFutureChangeId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    RelayId BIGINT NOT NULL DEFAULT 0,
+    TargetId BIGINT NOT NULL,
+    PrimaryReferenceTypeId INT NOT NULL,
+    DateInsert DATETIME NULL,
+    DateActivate DATETIME NULL,
+    IsDeleted BOOLEAN NOT NULL DEFAULT 0,
+    Price DECIMAL(19,6) NOT NULL DEFAULT 0,
+    DBCurrencyId BIGINT NOT NULL,
+    Quantity INT NOT NULL DEFAULT 0,
+    IsSellingRelay BOOLEAN NOT NULL DEFAULT 0,
+    AllRoundPrice BOOLEAN NOT NULL DEFAULT 0,
+    `TIMESTAMP` BINARY(8) NULL,
+    KEY IX_RelayFutureChange_Target (TargetId, PrimaryReferenceTypeId)
+);
+CREATE OR REPLACE TRIGGER RelayFutureChange_Insert BEFORE INSERT ON RelayFutureChange FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER RelayFutureChange_Update BEFORE UPDATE ON RelayFutureChange FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
+
+-- CSLA_RelayFutureChange_GetByOwner: the currency of the variant's main supplier, then the changes.
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_RelayFutureChange_GetByOwner(IN PrimaryReferenceTypeId INT, IN TargetId BIGINT)
+BEGIN
+    SELECT COALESCE((SELECT su.CurrencyId FROM LinkArticleColorSize l
+        INNER JOIN LinkSupplier s ON s.TargetId = l.ArticleId AND s.PrimaryReferenceTypeId = 8 AND s.IsMain
+        INNER JOIN Supplier su ON su.SupplierId = s.SourceId
+        WHERE l.LinkArticleColorSizeId = TargetId LIMIT 1), 1) AS CurrencyId;
+    SELECT f.RelayFutureChangeId, f.RelayId, f.TargetId, f.PrimaryReferenceTypeId, f.DateInsert, f.DateActivate, f.IsDeleted, f.Price,
+        f.DBCurrencyId, f.DBCurrencyId AS CurrencyId, f.Quantity, f.IsSellingRelay, f.AllRoundPrice, f.`TIMESTAMP`
+    FROM RelayFutureChange f WHERE f.TargetId = TargetId AND f.PrimaryReferenceTypeId = PrimaryReferenceTypeId ORDER BY f.DateActivate, f.RelayFutureChangeId;
+END //
+DELIMITER ;
+
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_RelayFutureChange_Insert(IN RelayId BIGINT, IN DateActivate DATETIME, IN IsDeleted BOOLEAN, IN TargetId BIGINT,
+    IN PrimaryReferenceTypeId INT, IN DBCurrencyId BIGINT, IN IsSellingRelay BOOLEAN, IN Price DECIMAL(19,6), IN Quantity INT, IN AllRoundPrice BOOLEAN,
+    OUT NewRelayFutureChangeId BIGINT, OUT NewTimestamp BINARY(8))
+BEGIN
+    INSERT INTO RelayFutureChange (RelayId, TargetId, PrimaryReferenceTypeId, DateInsert, DateActivate, IsDeleted, Price, DBCurrencyId, Quantity, IsSellingRelay, AllRoundPrice)
+    VALUES (RelayId, TargetId, PrimaryReferenceTypeId, NOW(), DateActivate, IsDeleted, Price, DBCurrencyId, Quantity, IsSellingRelay, AllRoundPrice);
+    SET NewRelayFutureChangeId = LAST_INSERT_ID();
+    SELECT f.`TIMESTAMP` INTO NewTimestamp FROM RelayFutureChange f WHERE f.RelayFutureChangeId = NewRelayFutureChangeId;
+END //
+DELIMITER ;
+
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_RelayFutureChange_Update(IN RelayFutureChangeId BIGINT, IN `Timestamp` BINARY(8), IN DateActivate DATETIME, IN IsDeleted BOOLEAN,
+    IN RelayId BIGINT, IN DBCurrencyId BIGINT, IN IsSellingRelay BOOLEAN, IN Price DECIMAL(19,6), IN Quantity INT, IN AllRoundPrice BOOLEAN, OUT NewTimestamp BINARY(8))
+BEGIN
+    UPDATE RelayFutureChange f SET f.DateActivate = DateActivate, f.IsDeleted = IsDeleted, f.RelayId = RelayId, f.DBCurrencyId = DBCurrencyId,
+        f.IsSellingRelay = IsSellingRelay, f.Price = Price, f.Quantity = Quantity, f.AllRoundPrice = AllRoundPrice
+    WHERE f.RelayFutureChangeId = RelayFutureChangeId AND f.`TIMESTAMP` = `Timestamp`;
+    IF ROW_COUNT() = 0 THEN
+        SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'The price change was changed or deleted by another user.';
+    END IF;
+    SELECT f.`TIMESTAMP` INTO NewTimestamp FROM RelayFutureChange f WHERE f.RelayFutureChangeId = RelayFutureChangeId;
+END //
+DELIMITER ;
+
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_StockPrice_Insert(IN LacsId BIGINT, IN StockPrice DECIMAL(19,6), IN `Date` DATETIME, OUT NewStockPriceId BIGINT, OUT NewTimestamp BINARY(8))
+BEGIN
+    INSERT INTO StockPrice (LacsId, StockPrice, `Date`, IsActive) VALUES (LacsId, StockPrice, COALESCE(`Date`, NOW()), 1);
+    SET NewStockPriceId = LAST_INSERT_ID();
+    SELECT p.`TIMESTAMP` INTO NewTimestamp FROM StockPrice p WHERE p.StockPriceId = NewStockPriceId;
+END //
+DELIMITER ;
+
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_ArticleMinimumAmount_Insert(IN StorageLocationId INT, IN LinkArticleColorSizeId BIGINT, IN QuantityAmount DECIMAL(19,6),
+    IN QuantityUnit NVARCHAR(20), OUT NewArticleMinimumAmountId BIGINT, OUT NewTIMESTAMP BINARY(8))
+BEGIN
+    INSERT INTO ArticleMinimumAmount (StorageLocationId, LinkArticleColorSizeId, QuantityAmount, QuantityUnit)
+    VALUES (StorageLocationId, LinkArticleColorSizeId, QuantityAmount, QuantityUnit);
+    SET NewArticleMinimumAmountId = LAST_INSERT_ID();
+    SELECT m.`TIMESTAMP` INTO NewTIMESTAMP FROM ArticleMinimumAmount m WHERE m.ArticleMinimumAmountId = NewArticleMinimumAmountId;
+END //
+DELIMITER ;
+
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_ArticleMinimumAmount_Update(IN ArticleMinimumAmountId BIGINT, IN `TIMESTAMP` BINARY(8), IN StorageLocationId INT,
+    IN LinkArticleColorSizeId BIGINT, IN QuantityAmount DECIMAL(19,6), IN QuantityUnit NVARCHAR(20), OUT NewTIMESTAMP BINARY(8))
+BEGIN
+    UPDATE ArticleMinimumAmount m SET m.StorageLocationId = StorageLocationId, m.LinkArticleColorSizeId = LinkArticleColorSizeId,
+        m.QuantityAmount = QuantityAmount, m.QuantityUnit = QuantityUnit
+    WHERE m.ArticleMinimumAmountId = ArticleMinimumAmountId AND m.`TIMESTAMP` = `TIMESTAMP`;
+    IF ROW_COUNT() = 0 THEN
+        SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'The minimum amount was changed or deleted by another user.';
+    END IF;
+    SELECT m.`TIMESTAMP` INTO NewTIMESTAMP FROM ArticleMinimumAmount m WHERE m.ArticleMinimumAmountId = ArticleMinimumAmountId;
+END //
+DELIMITER ;
+
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_ArticleMinimumAmount_delete(IN ArticleMinimumAmountId BIGINT, IN `TIMESTAMP` BINARY(8))
+BEGIN
+    DELETE FROM ArticleMinimumAmount WHERE ArticleMinimumAmount.ArticleMinimumAmountId = ArticleMinimumAmountId AND ArticleMinimumAmount.`TIMESTAMP` = `TIMESTAMP`;
+    IF ROW_COUNT() = 0 THEN
+        SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'The minimum amount was changed or deleted by another user.';
+    END IF;
+END //
+DELIMITER ;
+
+-- Customer and price group prices of a variant.
+CREATE TABLE IF NOT EXISTS SpecialPrice (
+    SpecialPriceId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    LacsId BIGINT NOT NULL,
+    CustomerId BIGINT NULL,
+    Quantity BIGINT NOT NULL DEFAULT 0,
+    Price DECIMAL(19,6) NOT NULL DEFAULT 0,
+    UpdateTime DATETIME NULL,
+    `TIMESTAMP` BINARY(8) NULL,
+    IsCompletePrice BOOLEAN NOT NULL DEFAULT 0,
+    ValidFrom DATETIME NULL,
+    ValidTill DATETIME NULL,
+    PriceGroupSignId BIGINT NULL,
+    KEY IX_SpecialPrice_Lacs (LacsId)
+);
+CREATE OR REPLACE TRIGGER SpecialPrice_Insert BEFORE INSERT ON SpecialPrice FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER SpecialPrice_Update BEFORE UPDATE ON SpecialPrice FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
+
+-- The margin wanted from a position's total buying price on (the largest threshold reached).
+CREATE TABLE IF NOT EXISTS MarginCalculation (
+    MarginCalculationId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PositionTotalBuyingPrice DECIMAL(16,4) NOT NULL DEFAULT 0,
+    WantedMargin DECIMAL(16,4) NOT NULL DEFAULT 0,
+    `TIMESTAMP` BINARY(8) NULL
+);
+CREATE OR REPLACE TRIGGER MarginCalculation_Insert BEFORE INSERT ON MarginCalculation FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER MarginCalculation_Update BEFORE UPDATE ON MarginCalculation FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
+
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_MarginCalculation_GetList()
+BEGIN
+    SELECT m.MarginCalculationId, m.PositionTotalBuyingPrice, m.WantedMargin, m.`TIMESTAMP` FROM MarginCalculation m ORDER BY m.PositionTotalBuyingPrice;
+END //
+DELIMITER ;
+
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_MarginCalculation_Insert(IN PositionTotalBuyingPrice DECIMAL(16,4), IN WantedMargin DECIMAL(16,4),
+    OUT MarginCalculationId BIGINT, OUT `TIMESTAMP` BINARY(8))
+BEGIN
+    INSERT INTO MarginCalculation (PositionTotalBuyingPrice, WantedMargin) VALUES (PositionTotalBuyingPrice, WantedMargin);
+    SET MarginCalculationId = LAST_INSERT_ID();
+    SELECT m.`TIMESTAMP` INTO `TIMESTAMP` FROM MarginCalculation m WHERE m.MarginCalculationId = MarginCalculationId;
+END //
+DELIMITER ;
+
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_MarginCalculation_Update(IN MarginCalculationId BIGINT, IN `TIMESTAMP` BINARY(8), IN PositionTotalBuyingPrice DECIMAL(16,4),
+    IN WantedMargin DECIMAL(16,4), OUT NewTIMESTAMP BINARY(8))
+BEGIN
+    UPDATE MarginCalculation m SET m.PositionTotalBuyingPrice = PositionTotalBuyingPrice, m.WantedMargin = WantedMargin
+    WHERE m.MarginCalculationId = MarginCalculationId AND m.`TIMESTAMP` = `TIMESTAMP`;
+    IF ROW_COUNT() = 0 THEN
+        SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'The margin was changed or deleted by another user.';
+    END IF;
+    SELECT m.`TIMESTAMP` INTO NewTIMESTAMP FROM MarginCalculation m WHERE m.MarginCalculationId = MarginCalculationId;
+END //
+DELIMITER ;
+
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_MarginCalculation_GetWantedMargin(IN PositionTotalBuyingPrice DECIMAL(16,4), OUT WantedMargin DECIMAL(16,4))
+BEGIN
+    SET WantedMargin = COALESCE((SELECT m.WantedMargin FROM MarginCalculation m WHERE m.PositionTotalBuyingPrice <= PositionTotalBuyingPrice
+        ORDER BY m.PositionTotalBuyingPrice DESC LIMIT 1), 0);
+END //
+DELIMITER ;

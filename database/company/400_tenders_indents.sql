@@ -478,3 +478,57 @@ BEGIN
     END IF;
 END//
 DELIMITER ;
+
+DELIMITER //
+-- The article columns of a new tender position for a colour/size variant (TenderPosition.FetchNewObject),
+-- texts in the customer's contact language, the supplier's language and the agent's own language.
+CREATE OR REPLACE PROCEDURE CSLA_Tender_SelectArticleForPosition(IN LinkArticleColorSizeId BIGINT, IN tenderId BIGINT,
+    IN AgentLanguageId VARCHAR(15), IN ContactPersonLanguageId VARCHAR(15), IN StorageLocationId INT)
+BEGIN
+    SELECT a.IsBetterment, 0 AS Absolute, cla.[Value] AS AgentColorName, sla.[Value] AS AgentSizeName, a.ArticleId, a.ArticleNumber,
+        l.ColorId, clc.[Value] AS ContactPersonColorName, slc.[Value] AS ContactPersonSizeName, cla.[Value] AS CustomerColorName,
+        sla.[Value] AS CustomerSizeName, a.DateInsert, a.DiscountArticle, l.HasBetterment AS HaveBetterment,
+        EXISTS (SELECT 1 FROM LinkArticleSubArticle x WHERE x.ArticleId = a.ArticleId) AS HaveSubArticle, l.LinkArticleColorSizeId,
+        0 AS MarginValue, a.MyArticleNumber, a.Warning AS ArticleWarning, a.Notice AS ArticleNotice, IFNULL(tenderId, 0) AS TenderId,
+        0 AS ParentArticle, a.PremiumAllowed, 0 AS SalePercent, IFNULL(a.SaleTaxId, 0) AS SaleTaxId, 1 AS SaleTaxIsActive,
+        a.SelfDefined1, a.SelfDefined2, a.SelfDefined3, a.SelfDefined4, a.SelfDefined5, a.ShowBetterment, l.SizeId, 0 AS SortNumber,
+        IFNULL(su.CurrencyId, 1) AS SupplierCurrencyId, IFNULL(cu.BuyingFactor, 1) AS SupplierCurrencyFactor,
+        cu.DialogSign AS SupplierCurrencyDialogSign, IFNULL(su.SupplierId, 0) AS SupplierId, su.Name AS SupplierName,
+        su.NameAffex AS SupplierNameAffex, a.UpdateTime, 1.0 AS WeightUnitFactor, IFNULL(a.WeightUnitId, 0) AS WeightUnitId,
+        NULL AS WeightUnitShow, IFNULL(a.WeightValue, 0) AS WeightValue, 0 AS TenderPositionId, NULL AS QuantityAmount, NULL AS QuantityUnit,
+        a.IsExpense, a.StockType, a.UseMarginCalculation, NULL AS StockPrice, a.ArticleCountryOfOriginId,
+        a.PackageExpenseUnitAmount, a.PackageExpenseUnitUnit, a.MinimumPurchaseOrderQuantityAmount, a.MinimumPurchaseOrderQuantityUnit,
+        a.BuyingPriceBaseQuantityAmount, a.BuyingPriceBaseQuantityUnit, a.SellingPriceBaseQuantityAmount, a.SellingPriceBaseQuantityUnit,
+        a.PurchaseOrderBaseQuantityAmount, a.PurchaseOrderBaseQuantityUnit, a.IsProductionArticle,
+        ArticleTextOf(a.ArticleId, 1, ContactPersonLanguageId) AS CustomerTextArticleName,
+        ArticleTextOf(a.ArticleId, 2, ContactPersonLanguageId) AS CustomerTextArticleDescription,
+        ArticleTextOf(a.ArticleId, 4, ContactPersonLanguageId) AS CustomerTextInternText,
+        ArticleTextOf(a.ArticleId, 5, ContactPersonLanguageId) AS CustomerTextTenderPositionText,
+        ArticleTextOf(a.ArticleId, 7, ContactPersonLanguageId) AS CustomerTextPackingListInvoiceText,
+        ArticleTextOf(a.ArticleId, 6, ContactPersonLanguageId) AS CustomerTextIndentConfirmationText,
+        ContactPersonLanguageId AS CustomerTextLanguage,
+        ArticleTextOf(a.ArticleId, 1, IFNULL(su.[Language], AgentLanguageId)) AS SupplierTextArticleName,
+        ArticleTextOf(a.ArticleId, 2, IFNULL(su.[Language], AgentLanguageId)) AS SupplierTextArticleDescription,
+        ArticleTextOf(a.ArticleId, 4, IFNULL(su.[Language], AgentLanguageId)) AS SupplierTextInternText,
+        ArticleTextOf(a.ArticleId, 3, IFNULL(su.[Language], AgentLanguageId)) AS SupplierTextPurchaseOrderText,
+        IFNULL(su.[Language], AgentLanguageId) AS SupplierTextLanguage,
+        ArticleTextOf(a.ArticleId, 1, AgentLanguageId) AS OwnTextArticleName,
+        ArticleTextOf(a.ArticleId, 2, AgentLanguageId) AS OwnTextArticleDescription,
+        ArticleTextOf(a.ArticleId, 3, AgentLanguageId) AS OwnTextPurchaseOrderText,
+        ArticleTextOf(a.ArticleId, 4, AgentLanguageId) AS OwnTextInternText,
+        ArticleTextOf(a.ArticleId, 5, AgentLanguageId) AS OwnTextTenderPositionText,
+        ArticleTextOf(a.ArticleId, 7, AgentLanguageId) AS OwnTextPackingListInvoiceText,
+        ArticleTextOf(a.ArticleId, 6, AgentLanguageId) AS OwnTextIndentConfirmationText,
+        AgentLanguageId AS OwnTextLanguage
+    FROM LinkArticleColorSize l
+        INNER JOIN Article a ON a.ArticleId = l.ArticleId
+        LEFT JOIN LinkSupplier ls ON ls.TargetId = a.ArticleId AND ls.PrimaryReferenceTypeId = 8 AND ls.IsMain
+        LEFT JOIN Supplier su ON su.SupplierId = ls.SourceId
+        LEFT JOIN Currency cu ON cu.CurrencyId = su.CurrencyId
+        LEFT JOIN ColorLanguage cla ON cla.ColorId = l.ColorId AND cla.[Language] = AgentLanguageId
+        LEFT JOIN SizeLanguage sla ON sla.SizeId = l.SizeId AND sla.[Language] = AgentLanguageId
+        LEFT JOIN ColorLanguage clc ON clc.ColorId = l.ColorId AND clc.[Language] = ContactPersonLanguageId
+        LEFT JOIN SizeLanguage slc ON slc.SizeId = l.SizeId AND slc.[Language] = ContactPersonLanguageId
+    WHERE l.LinkArticleColorSizeId = LinkArticleColorSizeId;
+END//
+DELIMITER ;

@@ -189,7 +189,7 @@ CREATE TABLE IF NOT EXISTS OrderDeliveryNoteAddress (
     PostAddressAddressId BIGINT NULL, PostAddressCompanyName NVARCHAR(75) NULL, PostAddressCompanyNameAffex NVARCHAR(75) NULL,
     PostAddressLine1 NVARCHAR(255) NULL, PostAddressLine2 NVARCHAR(255) NULL, PostAddressLine3 NVARCHAR(255) NULL,
     PostAddressPostCode NVARCHAR(15) NULL, PostAddressCity NVARCHAR(75) NULL, PostAddressCountryId INT NOT NULL DEFAULT 0,
-    PostAddressGender INT NOT NULL DEFAULT 0, PostAddressSalutation NVARCHAR(20) NULL, PostAddressAlternativSalutation TEXT NULL,
+    PostAddressGender VARCHAR(10) NULL, PostAddressSalutation NVARCHAR(20) NULL, PostAddressAlternativSalutation TEXT NULL,
     PostAddressFirstName NVARCHAR(75) NULL, PostAddressLastName NVARCHAR(75) NULL, PostAddressInitials NVARCHAR(20) NULL,
     PostAddressLanguage VARCHAR(15) NULL, PostAddressPhoneNumberValue NVARCHAR(75) NULL, PostAddressFaxNumberValue NVARCHAR(75) NULL,
     PostAddressEMailValue NVARCHAR(75) NULL,
@@ -197,7 +197,7 @@ CREATE TABLE IF NOT EXISTS OrderDeliveryNoteAddress (
     DispatchAddressLine1 NVARCHAR(255) NULL, DispatchAddressLine2 NVARCHAR(255) NULL, DispatchAddressLine3 NVARCHAR(255) NULL,
     DispatchAddressPostCode NVARCHAR(15) NULL, DispatchAddressCity NVARCHAR(75) NULL, DispatchAddressCountryId INT NOT NULL DEFAULT 0,
     DispatchAddressDispatchTip NVARCHAR(200) NULL, DispatchAddressUstId NVARCHAR(20) NULL,
-    DispatchAddressGender INT NOT NULL DEFAULT 0, DispatchAddressSalutation NVARCHAR(20) NULL, DispatchAddressAlternativSalutation TEXT NULL,
+    DispatchAddressGender VARCHAR(10) NULL, DispatchAddressSalutation NVARCHAR(20) NULL, DispatchAddressAlternativSalutation TEXT NULL,
     DispatchAddressFirstName NVARCHAR(75) NULL, DispatchAddressLastName NVARCHAR(75) NULL, DispatchAddressInitials NVARCHAR(20) NULL,
     DispatchAddressLanguage VARCHAR(15) NULL, DispatchAddressPhoneNumberValue NVARCHAR(75) NULL, DispatchAddressFaxNumberValue NVARCHAR(75) NULL,
     DispatchAddressEMailValue NVARCHAR(75) NULL,
@@ -226,7 +226,7 @@ CREATE OR REPLACE TRIGGER LinkOrderPositionIndentManagementData_Update BEFORE UP
 CREATE TABLE IF NOT EXISTS OrderPaymentMode (OrderPaymentModeId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY, OrderId BIGINT NOT NULL, KEY IX_OrderPaymentMode_Order (OrderId));
 
 DELIMITER //
--- A new order without a number takes the next one.
+-- A new order without a number is numbered by its id.
 CREATE OR REPLACE PROCEDURE CSLA_Order_Insert(IN PrimaryReferenceTypeId INT, IN TargetId BIGINT, IN StorageLocationId INT,
     IN OrderNumber NVARCHAR(80), IN SupplierCreditorNumber BIGINT, IN Notice TEXT, IN DeliveryTermId BIGINT, IN DeliveryTermShow NVARCHAR(10),
     IN DeliveryTermDescription NVARCHAR(200), IN DispatchTypeId BIGINT, IN DispatchTypeShow NVARCHAR(200), IN DispatchTypeDescription NVARCHAR(200),
@@ -239,23 +239,20 @@ CREATE OR REPLACE PROCEDURE CSLA_Order_Insert(IN PrimaryReferenceTypeId INT, IN 
     IN AdditionalCostValue NVARCHAR(80), IN CurrencyFactor DECIMAL(10,4), IN CurrencyShow NVARCHAR(10), IN CurrencyId BIGINT,
     OUT NewOrderId BIGINT, OUT NewTIMESTAMP BINARY(8))
 BEGIN
-    DECLARE number NVARCHAR(80) DEFAULT OrderNumber;
-    IF IFNULL(number, '') = '' THEN
-        SELECT CAST(IFNULL(MAX(CAST(o.OrderNumber AS UNSIGNED)), 0) + 1 AS CHAR) INTO number FROM [Order] o;
-    END IF;
     INSERT INTO [Order] (PrimaryReferenceTypeId, TargetId, StorageLocationId, OrderNumber, OrderDate, UpdateTime, SupplierCreditorNumber, Notice,
         DeliveryTermId, DeliveryTermShow, DeliveryTermDescription, DispatchTypeId, DispatchTypeShow, DispatchTypeDescription, FooterText, HeaderText,
         InternOrderNotice, BuyingPriceTotal, hasBeenPrinted, WishDeliveryDate, isDirectDispatch, Initial, FirstName, LastName, DispatchTargetId,
         DisptachPrimaryReferenceType, BelongsToOrderId, BelongsToOrderNumber, SourcePrimaryReferenceType, SourcePrimaryId, SupplierDate, IsStockOrder,
         ClosingDate, IncomingDate, SendingOutDate, OwnOrderNumber, ProformaNumber, SupplierInvoiceNumber, AdditionalCostText, AdditionalCostCurrency,
         AdditionalCostValue, CurrencyFactor, CurrencyShow, CurrencyId)
-    VALUES (PrimaryReferenceTypeId, TargetId, StorageLocationId, number, NOW(), NOW(), SupplierCreditorNumber, Notice,
+    VALUES (PrimaryReferenceTypeId, TargetId, StorageLocationId, OrderNumber, NOW(), NOW(), SupplierCreditorNumber, Notice,
         DeliveryTermId, DeliveryTermShow, DeliveryTermDescription, DispatchTypeId, DispatchTypeShow, DispatchTypeDescription, FooterText, HeaderText,
         InternOrderNotice, BuyingPriceTotal, hasBeenPrinted, WishDeliveryDate, isDirectDispatch, Initial, FirstName, LastName, DispatchTargetId,
         DisptachPrimaryReferenceType, BelongsToOrderId, BelongsToOrderNumber, SourcePrimaryReferenceType, SourcePrimaryId, SupplierDate, IsStockOrder,
         ClosingDate, IncomingDate, SendingOutDate, OwnOrderNumber, ProformaNumber, SupplierInvoiceNumber, AdditionalCostText, AdditionalCostCurrency,
         AdditionalCostValue, CurrencyFactor, CurrencyShow, CurrencyId);
     SET NewOrderId = LAST_INSERT_ID();
+    UPDATE [Order] o SET o.OrderNumber = CAST(NewOrderId AS CHAR) WHERE o.OrderId = NewOrderId AND IFNULL(o.OrderNumber, '') = '';
     SELECT o.[TIMESTAMP] INTO NewTIMESTAMP FROM [Order] o WHERE o.OrderId = NewOrderId;
 END//
 

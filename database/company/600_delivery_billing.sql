@@ -81,6 +81,200 @@ CREATE TABLE IF NOT EXISTS Invoice (
     InvoiceId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     InvoiceNumber BIGINT NOT NULL DEFAULT 0
 );
+ALTER TABLE Invoice ADD COLUMN IF NOT EXISTS InvoiceNumberPrefix NVARCHAR(30) NULL,
+    ADD COLUMN IF NOT EXISTS InvoiceNumberSuffix NVARCHAR(30) NULL,
+    ADD COLUMN IF NOT EXISTS InvoiceSuccessor BOOLEAN NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS DateInsert DATETIME NULL, ADD COLUMN IF NOT EXISTS UpdateTime DATETIME NULL,
+    ADD COLUMN IF NOT EXISTS BuyingPrice DECIMAL(19,4) NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS SellingPrice DECIMAL(19,4) NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS SellingPriceWithTax DECIMAL(19,4) NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS PaymentTotal DECIMAL(19,4) NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS BereitsBezahlt DECIMAL(19,4) NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS AdvanceInvoiceUsedSellingPriceTotal DECIMAL(19,4) NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS AdvanceInvoiceUsedSellingPriceWithTaxTotal DECIMAL(19,4) NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS IsClosed BOOLEAN NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS IsStorno BOOLEAN NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS stornoInvoiceId BIGINT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS stornoInvoiceNumberString NVARCHAR(80) NULL,
+    ADD COLUMN IF NOT EXISTS hasBeenPrinted BOOLEAN NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS LieferscheinIds TEXT NULL,
+    ADD COLUMN IF NOT EXISTS HeaderText TEXT NULL, ADD COLUMN IF NOT EXISTS FooterText TEXT NULL,
+    ADD COLUMN IF NOT EXISTS CustomerText TEXT NULL, ADD COLUMN IF NOT EXISTS OwnText TEXT NULL,
+    ADD COLUMN IF NOT EXISTS Notice TEXT NULL, ADD COLUMN IF NOT EXISTS Warning TEXT NULL,
+    ADD COLUMN IF NOT EXISTS WishDeliveryDate DATETIME NULL, ADD COLUMN IF NOT EXISTS PaymentDueDate DATETIME NULL,
+    ADD COLUMN IF NOT EXISTS StorageLocationId INT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS StorageLocationNameBackup NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS CustomerId BIGINT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS DebitorNumber BIGINT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS CustomerName NVARCHAR(255) NULL, ADD COLUMN IF NOT EXISTS CustomerNameAffex NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS CustomerWarning TEXT NULL, ADD COLUMN IF NOT EXISTS CustomerNotice TEXT NULL,
+    ADD COLUMN IF NOT EXISTS CustomerCreditTotal DECIMAL(19,4) NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS CustomerCurrencyId BIGINT NOT NULL DEFAULT 1,
+    ADD COLUMN IF NOT EXISTS CustomerCurrencyFactor DECIMAL(19,6) NOT NULL DEFAULT 1,
+    ADD COLUMN IF NOT EXISTS CustomerTaxId NVARCHAR(30) NULL,
+    ADD COLUMN IF NOT EXISTS CustomerLanguage VARCHAR(15) NULL, ADD COLUMN IF NOT EXISTS AgentLanguage VARCHAR(15) NULL,
+    ADD COLUMN IF NOT EXISTS CreatorId BIGINT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS CreatorFirstName NVARCHAR(80) NULL, ADD COLUMN IF NOT EXISTS CreatorLastName NVARCHAR(80) NULL,
+    ADD COLUMN IF NOT EXISTS AgentId BIGINT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS AgentFirstName NVARCHAR(80) NULL, ADD COLUMN IF NOT EXISTS AgentLastName NVARCHAR(80) NULL,
+    ADD COLUMN IF NOT EXISTS DeliveryTermId BIGINT NULL, ADD COLUMN IF NOT EXISTS [Show] NVARCHAR(10) NULL,
+    ADD COLUMN IF NOT EXISTS [Description] NVARCHAR(200) NULL,
+    ADD COLUMN IF NOT EXISTS DispatchTypeId BIGINT NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS DispatchTypeShow NVARCHAR(10) NULL,
+    ADD COLUMN IF NOT EXISTS PhoneContactDetailId BIGINT NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS PhoneValue NVARCHAR(75) NULL,
+    ADD COLUMN IF NOT EXISTS FaxContactDetailId BIGINT NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS FaxValue NVARCHAR(75) NULL,
+    ADD COLUMN IF NOT EXISTS MobilContactDetailId BIGINT NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS MobilValue NVARCHAR(75) NULL,
+    ADD COLUMN IF NOT EXISTS SkypeContactDetailId BIGINT NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS SkypeValue NVARCHAR(75) NULL,
+    ADD COLUMN IF NOT EXISTS EMailContactDetailId BIGINT NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS EMailValue NVARCHAR(75) NULL,
+    ADD COLUMN IF NOT EXISTS HomePageContactDetailId BIGINT NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS HomePageValue NVARCHAR(75) NULL,
+    ADD COLUMN IF NOT EXISTS AlternatePaymentDebitorNumber BIGINT NULL,
+    ADD COLUMN IF NOT EXISTS AlternatePaymentDebitorSalesTax NVARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS DispatchSalesTax NVARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS PaymentModeString TEXT NULL,
+    ADD COLUMN IF NOT EXISTS ExportDate DATETIME NULL, ADD COLUMN IF NOT EXISTS ExportNumber NVARCHAR(50) NULL,
+    ADD COLUMN IF NOT EXISTS IsQueued BOOLEAN NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS NumberRangeId CHAR(36) NULL,
+    ADD COLUMN IF NOT EXISTS BankAccountOwner NVARCHAR(255) NULL, ADD COLUMN IF NOT EXISTS BankAccountIBAN NVARCHAR(34) NULL,
+    ADD COLUMN IF NOT EXISTS BankAccountBIC NVARCHAR(11) NULL,
+    ADD COLUMN IF NOT EXISTS [TIMESTAMP] BINARY(8) NULL;
+CREATE OR REPLACE TRIGGER Invoice_Insert BEFORE INSERT ON Invoice FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER Invoice_Update BEFORE UPDATE ON Invoice FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+
+-- The invoice, advance invoice or credit note address as written (InvoiceAddress).
+CREATE TABLE IF NOT EXISTS InvoiceAddress (
+    InvoiceAddressId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    InvoiceId BIGINT NULL, AdvancedInvoiceId BIGINT NULL, CreditNoteId BIGINT NULL,
+    PostAddressAddressId BIGINT NULL,
+    PostAddressCompanyName NVARCHAR(75) NULL, PostAddressCompanyNameAffex NVARCHAR(75) NULL,
+    PostAddressLine1 NVARCHAR(255) NULL, PostAddressLine2 NVARCHAR(255) NULL, PostAddressLine3 NVARCHAR(255) NULL,
+    PostAddressPostCode NVARCHAR(15) NULL, PostAddressCity NVARCHAR(75) NULL, PostAddressCountryId INT NOT NULL DEFAULT 0,
+    PostAddressGender BOOLEAN NOT NULL DEFAULT 0, PostAddressSalutation NVARCHAR(20) NULL,
+    PostAddressAlternativSalutation TEXT NULL, PostAddressFirstName NVARCHAR(75) NULL, PostAddressLastName NVARCHAR(75) NULL,
+    PostAddressInitials NVARCHAR(20) NULL, PostAddressLanguage VARCHAR(15) NULL, PostAddressPhoneNumberValue NVARCHAR(75) NULL,
+    PostAddressFaxNumberValue NVARCHAR(75) NULL, PostAddressEMailValue NVARCHAR(75) NULL, PostAddressUstId NVARCHAR(30) NULL,
+    KEY IX_InvoiceAddress_InvoiceId (InvoiceId), KEY IX_InvoiceAddress_CreditNoteId (CreditNoteId),
+    KEY IX_InvoiceAddress_AdvancedInvoiceId (AdvancedInvoiceId)
+);
+
+CREATE TABLE IF NOT EXISTS InvoicePosition (
+    InvoicePositionId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    InvoiceId BIGINT NOT NULL,
+    IndentPositionId BIGINT NOT NULL DEFAULT 0,
+    LieferscheinPositionId BIGINT NOT NULL DEFAULT 0,
+    KEY IX_InvoicePosition_InvoiceId (InvoiceId)
+);
+CREATE TABLE IF NOT EXISTS InvoicePaymentMode (
+    InvoicePaymentModeId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    InvoiceId BIGINT NOT NULL,
+    KEY IX_InvoicePaymentMode_InvoiceId (InvoiceId)
+);
+CREATE TABLE IF NOT EXISTS LinkInvoiceAdvancedInvoice (
+    LinkInvoiceAdvancedInvoiceId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    InvoiceId BIGINT NOT NULL,
+    AdvancedInvoiceId BIGINT NOT NULL
+);
+CREATE TABLE IF NOT EXISTS LinkIndentInvoice (
+    LinkIndentInvoiceId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    IndentId BIGINT NOT NULL,
+    InvoiceId BIGINT NOT NULL,
+    KEY IX_LinkIndentInvoice_InvoiceId (InvoiceId)
+);
+
+-- Credit notes (Gutschrift) on an invoice (PrimaryReferenceTypeId 11, TargetId the invoice).
+CREATE TABLE IF NOT EXISTS Gutschrift (
+    GutschriftId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    GutschriftNumber BIGINT NOT NULL DEFAULT 0,
+    CustomerId BIGINT NOT NULL DEFAULT 0,
+    PrimaryReferenceTypeId INT NOT NULL DEFAULT 0,
+    TargetId BIGINT NOT NULL DEFAULT 0,
+    BetragNetto DECIMAL(19,4) NOT NULL DEFAULT 0,
+    BetragBrutto DECIMAL(19,4) NOT NULL DEFAULT 0,
+    UnclearedAmount DECIMAL(19,4) NOT NULL DEFAULT 0,
+    IsClosed BOOLEAN NOT NULL DEFAULT 0,
+    IsCanceled BOOLEAN NOT NULL DEFAULT 0,
+    Notice TEXT NULL, Warning TEXT NULL
+);
+
+DELIMITER //
+-- Writes a new invoice; the number continues the invoice numbers.
+CREATE OR REPLACE PROCEDURE CSLA_Invoice_Insert(IN AgentLanguageId VARCHAR(15), IN BuyingPrice DECIMAL(19,4), IN CreatorFirstName NVARCHAR(80),
+    IN CreatorId BIGINT, IN CreatorLastName NVARCHAR(80), IN CustomerCreditTotal DECIMAL(19,4), IN CustomerCurrencyId BIGINT,
+    IN CustomerCurrencyFactor DECIMAL(19,6), IN CustomerId BIGINT, IN CustomerLanguageId VARCHAR(15), IN CustomerName NVARCHAR(255),
+    IN CustomerNameAffex NVARCHAR(255), IN CustomerWarning TEXT, IN CustomerNotice TEXT, IN CustomerText TEXT, IN DebitorNumber BIGINT,
+    IN DeliveryTermId BIGINT, IN [Description] NVARCHAR(200), IN EMailContactDetailId BIGINT, IN EMailValue NVARCHAR(75),
+    IN FaxContactDetailId BIGINT, IN FaxValue NVARCHAR(75), IN HeaderText TEXT, IN FooterText TEXT, IN HomePageContactDetailId BIGINT,
+    IN HomePageValue NVARCHAR(75), IN InvoiceNumberPrefix NVARCHAR(30), IN InvoiceNumberSuffix NVARCHAR(30), IN InvoiceSuccessor BOOLEAN,
+    IN IsStorno BOOLEAN, IN LieferscheinIds TEXT, IN MobilContactDetailId BIGINT, IN MobilValue NVARCHAR(75), IN Notice TEXT, IN Warning TEXT,
+    IN OwnText TEXT, IN PaymentTotal DECIMAL(19,4), IN PhoneContactDetailId BIGINT, IN PhoneValue NVARCHAR(75), IN [Show] NVARCHAR(10),
+    IN SellingPrice DECIMAL(19,4), IN SellingPriceWithTax DECIMAL(19,4), IN SkypeContactDetailId BIGINT, IN SkypeValue NVARCHAR(75),
+    IN StorageLocationId INT, IN StorageLocationNameBackup NVARCHAR(255), IN WishDeliveryDate DATETIME, IN hasBeenPrinted BOOLEAN,
+    IN stornoInvoiceId BIGINT, IN stornoInvoiceNumberString NVARCHAR(80), IN AdvanceInvoiceUsedSellingPriceWithTaxTotal DECIMAL(19,4),
+    IN AdvanceInvoiceUsedSellingPriceTotal DECIMAL(19,4), IN DateInsert DATETIME, IN PaymentDueDate DATETIME, IN AgentId BIGINT,
+    IN AgentFirstName NVARCHAR(80), IN AgentLastName NVARCHAR(80), IN AlternatePaymentDebitorSalesTax NVARCHAR(20),
+    IN AlternatePaymentDebitorNumber BIGINT, IN DispatchSalesTax NVARCHAR(20), IN CustomerTaxId NVARCHAR(30), IN PaymentModeString TEXT,
+    OUT NewInvoiceId BIGINT, OUT NewTimestamp BINARY(8), IN NumberRangeId CHAR(36), IN BankAccountOwner NVARCHAR(255),
+    IN BankAccountIBAN NVARCHAR(34), IN BankAccountBIC NVARCHAR(11))
+BEGIN
+    DECLARE number BIGINT;
+    SELECT IFNULL(MAX(i.InvoiceNumber), 0) + 1 INTO number FROM Invoice i;
+    INSERT INTO Invoice (InvoiceNumberPrefix, InvoiceNumber, InvoiceNumberSuffix, InvoiceSuccessor, DateInsert, UpdateTime, BuyingPrice,
+        SellingPrice, SellingPriceWithTax, PaymentTotal, AdvanceInvoiceUsedSellingPriceTotal, AdvanceInvoiceUsedSellingPriceWithTaxTotal,
+        IsStorno, stornoInvoiceId, stornoInvoiceNumberString, hasBeenPrinted, LieferscheinIds, HeaderText, FooterText, CustomerText, OwnText,
+        Notice, Warning, WishDeliveryDate, PaymentDueDate, StorageLocationId, StorageLocationNameBackup, CustomerId, DebitorNumber,
+        CustomerName, CustomerNameAffex, CustomerWarning, CustomerNotice, CustomerCreditTotal, CustomerCurrencyId, CustomerCurrencyFactor,
+        CustomerTaxId, CustomerLanguage, AgentLanguage, CreatorId, CreatorFirstName, CreatorLastName, AgentId, AgentFirstName, AgentLastName,
+        DeliveryTermId, [Show], [Description], PhoneContactDetailId, PhoneValue, FaxContactDetailId, FaxValue, MobilContactDetailId,
+        MobilValue, SkypeContactDetailId, SkypeValue, EMailContactDetailId, EMailValue, HomePageContactDetailId, HomePageValue,
+        AlternatePaymentDebitorNumber, AlternatePaymentDebitorSalesTax, DispatchSalesTax, PaymentModeString, NumberRangeId,
+        BankAccountOwner, BankAccountIBAN, BankAccountBIC)
+    VALUES (InvoiceNumberPrefix, number, InvoiceNumberSuffix, InvoiceSuccessor, IFNULL(DateInsert, NOW()), NOW(), BuyingPrice,
+        SellingPrice, SellingPriceWithTax, PaymentTotal, AdvanceInvoiceUsedSellingPriceTotal, AdvanceInvoiceUsedSellingPriceWithTaxTotal,
+        IsStorno, stornoInvoiceId, stornoInvoiceNumberString, hasBeenPrinted, LieferscheinIds, HeaderText, FooterText, CustomerText, OwnText,
+        Notice, Warning, WishDeliveryDate, PaymentDueDate, StorageLocationId, StorageLocationNameBackup, CustomerId, DebitorNumber,
+        CustomerName, CustomerNameAffex, CustomerWarning, CustomerNotice, CustomerCreditTotal, CustomerCurrencyId, CustomerCurrencyFactor,
+        CustomerTaxId, CustomerLanguageId, AgentLanguageId, CreatorId, CreatorFirstName, CreatorLastName, AgentId, AgentFirstName, AgentLastName,
+        DeliveryTermId, [Show], [Description], PhoneContactDetailId, PhoneValue, FaxContactDetailId, FaxValue, MobilContactDetailId,
+        MobilValue, SkypeContactDetailId, SkypeValue, EMailContactDetailId, EMailValue, HomePageContactDetailId, HomePageValue,
+        AlternatePaymentDebitorNumber, AlternatePaymentDebitorSalesTax, DispatchSalesTax, PaymentModeString, NumberRangeId,
+        BankAccountOwner, BankAccountIBAN, BankAccountBIC);
+    SET NewInvoiceId = LAST_INSERT_ID();
+    SELECT i.[TIMESTAMP] INTO NewTimestamp FROM Invoice i WHERE i.InvoiceId = NewInvoiceId;
+END//
+
+-- Changes the printed mark, the cancellation link and the customer data while the row version is unchanged.
+CREATE OR REPLACE PROCEDURE CSLA_Invoice_Update(IN InvoiceId BIGINT, IN [Timestamp] BINARY(8), IN hasBeenPrinted BOOLEAN,
+    IN stornoInvoiceId BIGINT, IN CustomerName NVARCHAR(255), IN CustomerNameAffex NVARCHAR(255), IN EMailContactDetailId BIGINT,
+    IN EMailValue NVARCHAR(75), IN BankAccountOwner NVARCHAR(255), IN BankAccountIBAN NVARCHAR(34), IN BankAccountBIC NVARCHAR(11),
+    OUT NewTimestamp BINARY(8))
+BEGIN
+    UPDATE Invoice i SET i.hasBeenPrinted = hasBeenPrinted, i.stornoInvoiceId = stornoInvoiceId, i.CustomerName = CustomerName,
+        i.CustomerNameAffex = CustomerNameAffex, i.EMailContactDetailId = EMailContactDetailId, i.EMailValue = EMailValue,
+        i.BankAccountOwner = BankAccountOwner, i.BankAccountIBAN = BankAccountIBAN, i.BankAccountBIC = BankAccountBIC, i.UpdateTime = NOW()
+    WHERE i.InvoiceId = InvoiceId AND i.[TIMESTAMP] = [Timestamp];
+    IF ROW_COUNT() = 0 THEN
+        SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Invoice was changed or deleted by another user.';
+    END IF;
+    SELECT i.[TIMESTAMP] INTO NewTimestamp FROM Invoice i WHERE i.InvoiceId = InvoiceId;
+END//
+
+-- The invoice, its address, positions, payment modes, advance invoice links and indent numbers.
+CREATE OR REPLACE PROCEDURE CSLA_Invoice_GetDetailsById(IN InvoiceId BIGINT)
+BEGIN
+    SELECT i.*, IFNULL((SELECT SUM(g.BetragNetto) FROM Gutschrift g WHERE g.PrimaryReferenceTypeId = 11 AND g.TargetId = i.InvoiceId AND g.IsCanceled = 0), 0) AS GutschriftSumme,
+        IFNULL((SELECT SUM(g.BetragBrutto) FROM Gutschrift g WHERE g.PrimaryReferenceTypeId = 11 AND g.TargetId = i.InvoiceId AND g.IsCanceled = 0), 0) AS GutschriftSummeBrutto
+    FROM Invoice i WHERE i.InvoiceId = InvoiceId;
+    SELECT a.InvoiceAddressId, a.InvoiceId, a.AdvancedInvoiceId, a.CreditNoteId, IFNULL(a.PostAddressAddressId, 0),
+        a.PostAddressCompanyName, a.PostAddressCompanyNameAffex, a.PostAddressLine1, a.PostAddressLine2, a.PostAddressLine3,
+        a.PostAddressPostCode, a.PostAddressCity, a.PostAddressCountryId, IF(a.PostAddressGender, 'Female', 'Male'),
+        a.PostAddressSalutation, a.PostAddressAlternativSalutation, a.PostAddressFirstName, a.PostAddressLastName,
+        a.PostAddressInitials, a.PostAddressLanguage, a.PostAddressPhoneNumberValue, a.PostAddressFaxNumberValue,
+        a.PostAddressEMailValue, a.PostAddressUstId
+    FROM InvoiceAddress a WHERE a.InvoiceId = InvoiceId;
+    SELECT p.* FROM InvoicePosition p WHERE p.InvoiceId = InvoiceId;
+    SELECT m.* FROM InvoicePaymentMode m WHERE m.InvoiceId = InvoiceId;
+    SELECT l.* FROM LinkInvoiceAdvancedInvoice l WHERE l.InvoiceId = InvoiceId;
+    SELECT n.IndentId FROM LinkIndentInvoice n WHERE n.InvoiceId = InvoiceId;
+END//
+DELIMITER ;
 
 -- The delivery note search list (columns in the order DeliveryNoteSearchResultItem reads them).
 CREATE OR REPLACE VIEW LieferscheinListView AS

@@ -543,3 +543,17 @@ FROM Customer c
     LEFT OUTER JOIN ContactPerson p ON p.ContactPersonId = (SELECT l.SourceId FROM LinkContactPerson l INNER JOIN ContactPerson m ON m.ContactPersonId = l.SourceId
         WHERE l.TargetId = c.CustomerId AND l.PrimaryReferenceTypeId = 2 AND m.IsBase = 1 ORDER BY m.IsMain DESC, m.ContactPersonId LIMIT 1)
 WHERE c.IsBase = 1;
+
+-- G2 Supplier search (SupplierSearchCommand): as CustomerListView, for the current suppliers
+-- (the columns 200_persons.sql's view had are kept; no agent is kept for suppliers, so SourceId stays empty).
+CREATE OR REPLACE VIEW SupplierListView AS
+SELECT s.SupplierId, s.CreditorNumber, s.Name, s.NameAffex, s.PromotionalContentANumber,
+    CAST(CHAR_LENGTH(IFNULL(s.Warning, '')) AS SIGNED) AS SupplierWarningLength, CAST(CHAR_LENGTH(IFNULL(s.Notice, '')) AS SIGNED) AS SupplierNoticeLength,
+    s.IsActive, s.UpdateTime, a.Line1, a.Line2, a.Line3, a.PostCode, a.City, a.CountryId, p.FirstName, p.LastName,
+    (SELECT d.`Value` FROM ContactDetail d WHERE d.OwnerId = s.SupplierId AND d.PrimaryReferenceTypeId = 3 AND d.ContactDetailTypeId = 1 ORDER BY d.IsMain DESC, d.ContactDetailId LIMIT 1) AS `Value`,
+    CAST(s.CurrencyId AS SIGNED) AS CurrencyId, s.ArticleInfo, s.SupplierIdentifier, CAST(NULL AS SIGNED) AS SourceId, s.CustomerNumber, s.`Language`
+FROM Supplier s
+    LEFT OUTER JOIN RootAddress a ON a.RootAddressId = (SELECT r.RootAddressId FROM RootAddress r WHERE r.SupplierId = s.SupplierId AND r.AddressType = 'PostAddress' ORDER BY r.IsMain DESC, r.RootAddressId LIMIT 1)
+    LEFT OUTER JOIN ContactPerson p ON p.ContactPersonId = (SELECT l.SourceId FROM LinkContactPerson l INNER JOIN ContactPerson m ON m.ContactPersonId = l.SourceId
+        WHERE l.TargetId = s.SupplierId AND l.PrimaryReferenceTypeId = 3 AND m.IsBase = 1 ORDER BY m.IsMain DESC, m.ContactPersonId LIMIT 1)
+WHERE s.IsBase = 1;

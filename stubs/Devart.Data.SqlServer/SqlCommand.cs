@@ -160,6 +160,9 @@ namespace Devart.Data.SqlServer
             string name = CommandText.Replace("[", "").Replace("]", "").Trim();
             if (name.StartsWith("dbo.", StringComparison.OrdinalIgnoreCase))
                 name = name.Substring(4);
+            // MariaDB names have at most 64 characters: a longer procedure name stands cut to 64.
+            if (name.Length > 64)
+                name = name.Substring(0, 64);
             List<string> declared;
             if (!ProcedureParameters.TryGetValue(connection.Database + "." + name, out declared))
             {

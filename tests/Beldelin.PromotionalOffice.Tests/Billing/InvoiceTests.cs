@@ -1,5 +1,7 @@
 using System;
 using Beldelin.PromotionalOffice.Library.Factories;
+using Beldelin.PromotionalOffice.Library.Models.Exceptions;
+using Beldelin.PromotionalOffice.Library.Models.InvoiceManagement;
 using Beldelin.PromotionalOffice.Library.Models.PersonManagement;
 using Beldelin.PromotionalOffice.Tests.Start;
 using Xunit;
@@ -26,7 +28,40 @@ namespace Beldelin.PromotionalOffice.Tests.Billing
             ClientStart.SignIn();
             var customer = NewCustomer();
             var e = Assert.Throws<NotSupportedException>(() => InvoiceFactory.CreateInvoiceForCustomer(customer.CustomerId));
-            System.IO.File.WriteAllText("/tmp/billing/err.txt", e.ToString()); Assert.Equal("NothingToCalculate", e.Message);
+            Assert.Equal("NothingToCalculate", e.Message);
+        }
+    
+        internal static Invoice NewSavedInvoice()
+        {
+            var customer = NewCustomer();
+            var invoice = Invoice.NewInvoice();
+            invoice.CustomerId = customer.CustomerId;
+            invoice.CustomerName = customer.Name;
+            invoice.StorageLocationId = 1;
+            invoice.NumberRangeId = Guid.NewGuid();
+            invoice.Address.PostAddress.City = "Hamburg";
+            return invoice.Save();
+        }
+
+        // An invoice is saved with the next number and read back; cancelling it writes a negated
+        // copy that points back to the original, and the original cannot be cancelled twice.
+        [Fact]
+        public void InvoiceIsSavedAndCancelledOnce()
+        {
+            ClientStart.SignIn();
+            var invoice = NewSavedInvoice();
+            Assert.True(invoice.InvoiceNumber > 0);
+            Assert.Equal("Hamburg", invoice.Address.PostAddress.City);
+
+            var storno = Invoice.Storno(invoice.PrimaryId);
+            Assert.True(storno.IsStorno);
+            Assert.Equal(invoice.PrimaryId, storno.StornoInvoiceId);
+            storno = storno.Save();
+            Assert.NotEqual(invoice.PrimaryId, storno.PrimaryId);
+            Assert.Equal(storno.PrimaryId, Invoice.GetByPrimaryId(invoice.PrimaryId).StornoInvoiceId);
+
+            Assert.Equal("AlreadyCanceled", Assert.Throws<NotCancelableException>(() => Invoice.Storno(invoice.PrimaryId)).Message);
+            Assert.Equal("StornoInvoiceNotCancelable", Assert.Throws<NotCancelableException>(() => Invoice.Storno(storno.PrimaryId)).Message);
         }
     }
 }

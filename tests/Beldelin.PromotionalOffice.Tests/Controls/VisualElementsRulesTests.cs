@@ -145,9 +145,9 @@ namespace Beldelin.PromotionalOffice.Tests.Controls
             WinFormsThread.Run(() =>
             {
                 using (var main = new ProbeForm { IsMdiContainer = true })
-                using (var dialog = new GetStringDialog())
                 {
                     main.Show();
+                    var dialog = new GetStringDialog();
                     WinFormsThread.WhenShown(f => f == dialog, f =>
                     {
                         dialogModal = ProbeForm.IsModal(dialog);
@@ -168,6 +168,7 @@ namespace Beldelin.PromotionalOffice.Tests.Controls
                     // Made while an MDI container is open, the dialog is its child until shown modally.
                     childParent = dialog.MdiParent;
                     Assert.Equal(DialogResult.Cancel, dialog.ShowDialog());
+                    dialog.Dispose();
                     Assert.True(ProbeForm.IsModal(main));
                     Assert.DoesNotContain(dialog, OpenWindowsCollection.Windows);
                     Assert.Contains(main, OpenWindowsCollection.Windows);
@@ -179,6 +180,7 @@ namespace Beldelin.PromotionalOffice.Tests.Controls
             Assert.False(mainModal);
             Assert.True(dialogOpen);
             Assert.True(laterShownModal);
+            Assert.IsType<ProbeForm>(childParent);
         }
 
         private static void Raise(Control control, string method, object e)

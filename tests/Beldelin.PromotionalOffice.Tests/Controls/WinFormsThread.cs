@@ -29,6 +29,7 @@ namespace Beldelin.PromotionalOffice.Tests.Controls
                     failure = e;
                 }
             });
+            thread.IsBackground = true;
             thread.SetApartmentState(ApartmentState.STA);
             thread.CurrentCulture = CultureInfo.GetCultureInfo("en-US");
             thread.Start();

@@ -3,6 +3,8 @@ using System.Globalization;
 using System.Linq;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.DataLayer;
+using Beldelin.PromotionalOffice.Library.Models.NoticeManagment;
+using Beldelin.PromotionalOffice.Library.Models.PersonManagement;
 using Beldelin.PromotionalOffice.Library.Models.PreDefindText;
 using Beldelin.PromotionalOffice.Library.Models.Textbausteine;
 using Beldelin.PromotionalOffice.Tests.Start;
@@ -105,6 +107,27 @@ namespace Beldelin.PromotionalOffice.Tests.Misc
             list.Remove(list.Single(i => i.PredefinedTextShow == text));
             list.Save();
             Assert.DoesNotContain(text, PreDefindTextList.GetList().GetStringArray());
+        }
+
+        [Fact]
+        public void CustomersNoticeAndWarningAreUpdatedAndAnUnknownRecordGivesNone()
+        {
+            ClientStart.SignIn();
+            var customer = Customer.NewCustomer();
+            customer.Name = Unique("Noticed ");
+            customer = customer.Save();
+
+            var notice = NoticeInfo.GetNotice(customer.CustomerId, PrimaryReferenceType.Customer);
+            notice.Notice = "call before delivery";
+            notice.Warning = "pays late";
+            NoticeInfo.UpdateNotice(notice);
+            var loaded = NoticeInfo.GetNotice(customer.CustomerId, PrimaryReferenceType.Customer);
+            Assert.Equal("call before delivery", loaded.CustomerNotice);
+            Assert.Equal("pays late", loaded.CustomerWarning);
+            Assert.Equal("", loaded.Notice);
+
+            Assert.Null(NoticeInfo.GetNotice(-1, PrimaryReferenceType.Customer));
+            Assert.Null(NoticeInfo.GetNotice(customer.CustomerId, PrimaryReferenceType.Article));
         }
     }
 }

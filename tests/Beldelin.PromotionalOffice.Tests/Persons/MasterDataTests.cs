@@ -52,7 +52,7 @@ namespace Beldelin.PromotionalOffice.Tests.Persons
         }
 
         [Fact]
-        public void CurrencyIsAddedAndChangedInTheList()
+        public void CurrencyIsAddedToTheListAndFoundById()
         {
             ClientStart.SignIn();
             string name = CustomerTests.UniqueName("Franc");
@@ -60,6 +60,8 @@ namespace Beldelin.PromotionalOffice.Tests.Persons
             var currency = (Currency)((System.ComponentModel.IBindingList)list).AddNew();
             currency.Name = name;
             currency.DialogSign = "CHF";
+            currency.PrintingSign = "CHF";
+            currency.ExportSign = "CHF";
             currency.SellingFactor = 1.1m;
             list = list.Save();
 

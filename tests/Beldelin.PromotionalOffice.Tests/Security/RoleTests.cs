@@ -26,6 +26,7 @@ namespace Beldelin.PromotionalOffice.Tests.Security
             role = RoleEdit.Get(role.RoleName);
             Assert.False(role.IsSystemRole);
             Assert.Equal(new[] { action }, role.AllowedEndUserActions.Select(a => a.EndUserActionId));
+            Assert.Equal(action, DynamicRoles.GetRoles().Single(r => r.RoleId == role.RoleId).AllowedEndUserActions.Single().EndUserActionId);
             role.AllowedEndUserActions.RemoveAt(0);
             role.RoleName += "b";
             role = role.Save();
@@ -36,7 +37,6 @@ namespace Beldelin.PromotionalOffice.Tests.Security
             Assert.Contains(Roles.GetList(), r => r.IsSystemRole);
             Assert.Equal(role.RoleName, RoleList.LoadList().Single(r => r.Key == role.RoleId).Value);
             Assert.DoesNotContain(RoleList.LoadList(), r => r.Key == 1);
-            Assert.Contains(DynamicRoles.GetRoles(), r => r.RoleId == role.RoleId);
             Assert.Contains(UserRolesManagementList.Load(), r => r.RoleId == 1);
 
             role.Delete();

@@ -51,7 +51,7 @@ namespace Beldelin.PromotionalOffice.Tests.Stock
             var loaded = Order.GetByPrimaryId(order.PrimaryId);
             Assert.True(loaded.IsStockOrder);
             Assert.Equal(ArticleToOrderTests.MainStorageLocationId, loaded.StorageLocationId);
-            Assert.Equal(order.OrderNumber, loaded.OrderNumber);
+            Assert.Equal(order.PrimaryId.ToString(), loaded.OrderNumber);
             Assert.Equal("Hauptlager", loaded.Address.DispatchAddress.CompanyName);
             var position = Assert.Single(loaded.OrderPositions);
             Assert.Equal(40m, position.OrderedAmount.Amount);

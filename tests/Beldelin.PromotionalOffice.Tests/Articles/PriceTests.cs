@@ -1,0 +1,118 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using Beldelin.PromotionalOffice.Common;
+using Beldelin.PromotionalOffice.Library.Models.ArticleManagement;
+using Beldelin.PromotionalOffice.Library.Models.Common;
+using Beldelin.PromotionalOffice.Tests.Start;
+using Xunit;
+
+namespace Beldelin.PromotionalOffice.Tests.Articles
+{
+    // C4: a variant's buying tiers are saved, selling tiers calculated from them, prices changed and
+    // buying tiers calculated back; stock prices keep their history; special prices of a price group
+    // and the wanted margin of a buying total are found.
+    public class PriceTests
+    {
+        public PriceTests()
+        {
+            ClientStart.SignIn();
+            CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("de-DE");
+        }
+
+        private static void AddTier(RelayList relays, long amountOfUnits, decimal price)
+        {
+            var relay = (Relay)((System.ComponentModel.IBindingList)relays).AddNew();
+            relay.AmountOfUnits = amountOfUnits;
+            relay.Price = price;
+        }
+
+        private static decimal[] Prices(long lacsId, bool selling)
+        {
+            return RelayList.GetList(lacsId).Where(r => r.IsSellingRelay == selling).OrderBy(r => r.AmountOfUnits).Select(r => r.Price).ToArray();
+        }
+
+        [Fact]
+        public void TiersAreSavedCalculatedAndChanged()
+        {
+            var article = Article.NewArticle();
+            article.SetNewMainSupplier(ArticleTests.NewSupplierId());
+            article.ArticleNumber = ArticleTests.UniqueNumber("P-");
+            AddTier(article.ArticleColorSizes[0].BuyingRelays, 1, 2.00m);
+            AddTier(article.ArticleColorSizes[0].BuyingRelays, 100, 1.50m);
+            article.ArticleColorSizes[0].CurrentStockPrice = 1.20m;
+            article = article.Save();
+            long lacsId = article.ArticleColorSizes[0].LinkArticleColorSizeId;
+            Assert.Equal(new[] { 2.00m, 1.50m }, Prices(lacsId, false));
+            Assert.Equal(1.20m, article.ArticleColorSizes[0].CurrentStockPrice);
+
+            RelayList.CalculateSellingRelays(article.ArticleId, 50);
+            Assert.Equal(new[] { 3.00m, 2.25m }, Prices(lacsId, true));
+            RelayList.ChangePrices(article.ArticleId, 10, true, true);
+            Assert.Equal(new[] { 3.30m, 2.475m }, Prices(lacsId, true));
+            RelayList.ChangePrices(article.ArticleId, -0.5m, false, true);
+            Assert.Equal(new[] { 2.80m, 1.975m }, Prices(lacsId, true));
+            RelayList.CalculateBuyingRelays(article.ArticleId, 40);
+            Assert.Equal(new[] { 1.68m, 1.185m }, Prices(lacsId, false));
+
+            var withFuture = RelayList.GetListWithFuture(lacsId, DateTime.Today);
+            Assert.Equal(1.975m, withFuture.GetPrice(150m, true));
+            Assert.Equal(2.80m, withFuture.GetPrice(99m, true));
+
+            article = Article.GetArticle(article.ArticleId);
+            article.ArticleColorSizes[0].CurrentStockPrice = 1.30m;
+            article = article.Save();
+            Assert.Equal(1.30m, article.ArticleColorSizes[0].CurrentStockPrice);
+            Assert.Equal(new[] { 1.20m, 1.30m }, StockPriceList.GetList(lacsId).Select(p => p.StockPrice).OrderBy(p => p).ToArray());
+        }
+
+        [Fact]
+        public void PriceGroupSpecialPricesApplyWhenTheCustomerHasNone()
+        {
+            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("Q-"), "Shirt");
+            long lacsId = article.ArticleColorSizes[0].LinkArticleColorSizeId;
+            long priceGroupSignId = new Random().Next(1000000, int.MaxValue);
+            var prices = SpecialPriceList.CreateNew();
+            foreach (var tier in new[] { Tuple.Create(1L, 5.00m, false), Tuple.Create(100L, 300.00m, true) })
+            {
+                var item = (SpecialPriceItem)((System.ComponentModel.IBindingList)prices).AddNew();
+                item.LacsId = lacsId;
+                item.PriceGroupSignId = priceGroupSignId;
+                item.Quantity = tier.Item1;
+                item.Price = tier.Item2;
+                item.IsCompletePrice = tier.Item3;
+                item.ValidFrom = new PODate(DateTime.Today.AddDays(-1));
+                item.ValidTill = new PODate(DateTime.Today.AddDays(30));
+            }
+            prices.Save();
+
+            var forCalculation = SpecialPriceList.GetForCalculation(lacsId, 0, new List<long> { priceGroupSignId });
+            Assert.Equal(2, forCalculation.Count);
+            Assert.Equal(5.00m, forCalculation.GetPrice(50, DateTime.Today));
+            Assert.Equal(2.00m, forCalculation.GetPrice(150, DateTime.Today));
+            Assert.Equal(0m, forCalculation.GetPrice(50, DateTime.Today.AddDays(60)));
+            Assert.Empty(SpecialPriceList.GetForCalculation(lacsId, 0, new List<long>()));
+        }
+
+        [Fact]
+        public void WantedMarginIsTheOneOfTheHighestThresholdReached()
+        {
+            var margins = MarginCalculationList.GetList();
+            var item = (MarginCalculationItem)((System.ComponentModel.IBindingList)margins).AddNew();
+            item.PositionTotalBuyingPrice = 900000000m;
+            item.WantedMargin = 12.5m;
+            margins = margins.Save();
+            try
+            {
+                Assert.Equal(12.5m, MarginCalculationList.GetMarginForPositionBuyingPrice(900000001m));
+                Assert.NotEqual(12.5m, MarginCalculationList.GetMarginForPositionBuyingPrice(899999999m));
+            }
+            finally
+            {
+                margins.Remove(margins.Single(m => m.PositionTotalBuyingPrice == 900000000m));
+                margins.Save();
+            }
+        }
+    }
+}
