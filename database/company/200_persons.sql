@@ -220,8 +220,8 @@ CREATE TABLE IF NOT EXISTS LinkDiscount (SourceId BIGINT NOT NULL, TargetId BIGI
 CREATE TABLE IF NOT EXISTS Catalog (
     CatalogId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     [Show] NVARCHAR(50) NULL,
-    Description NVARCHAR(255) NULL,
     UpdateTime DATETIME NULL,
+    PrimaryReferenceTypeId INT NOT NULL DEFAULT 0,
     [TIMESTAMP] BINARY(8) NULL
 );
 CREATE OR REPLACE TRIGGER Catalog_Insert BEFORE INSERT ON Catalog FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
@@ -793,3 +793,253 @@ CREATE TABLE IF NOT EXISTS Currency (
 CREATE OR REPLACE TRIGGER Currency_Insert BEFORE INSERT ON Currency FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
 CREATE OR REPLACE TRIGGER Currency_Update BEFORE UPDATE ON Currency FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
 INSERT INTO Currency (CurrencyId, Name, DialogSign, PrintingSign, ExportSign) SELECT 1, 'Euro', 'EUR', 'EUR', 'EUR' FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM Currency);
+
+-- ---------------------------------------------------------------------------------------------
+-- Mailing signs, catalogs, discounts, collective invoices (B5).
+-- ---------------------------------------------------------------------------------------------
+CREATE TABLE IF NOT EXISTS CollectiveInvoice (
+    CollectiveInvoiceId INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    [Show] NVARCHAR(20) NULL,
+    Description NVARCHAR(255) NULL,
+    UpdateTime DATETIME NULL,
+    IsBase BOOLEAN NOT NULL DEFAULT 1,
+    BaseId INT NULL,
+    [TIMESTAMP] BINARY(8) NULL
+);
+CREATE OR REPLACE TRIGGER CollectiveInvoice_Insert BEFORE INSERT ON CollectiveInvoice FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER CollectiveInvoice_Update BEFORE UPDATE ON CollectiveInvoice FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+
+DELIMITER //
+
+CREATE OR REPLACE PROCEDURE CSLA_MailingSign_CreateNew(IN [Show] NVARCHAR(50), IN Description NVARCHAR(255), IN PrimaryReferenceTypeId INT,
+    OUT [Timestamp] BINARY(8), OUT MailingSignId BIGINT)
+BEGIN
+    INSERT INTO MailingSign ([Show], Description, PrimaryReferenceTypeId, UpdateTime) VALUES ([Show], Description, PrimaryReferenceTypeId, NOW());
+    SET MailingSignId = LAST_INSERT_ID();
+    SELECT m.[TIMESTAMP] INTO [Timestamp] FROM MailingSign m WHERE m.MailingSignId = MailingSignId;
+END//
+
+CREATE OR REPLACE PROCEDURE CSLA_MailingSign_Update(IN MailingSignId BIGINT, IN [Timestamp] BINARY(8), IN [Show] NVARCHAR(50), IN Description NVARCHAR(255),
+    OUT NewTimestamp BINARY(8), OUT NewMailingSignId BIGINT)
+BEGIN
+    UPDATE MailingSign m SET m.[Show] = [Show], m.Description = Description, m.UpdateTime = NOW()
+    WHERE m.MailingSignId = MailingSignId AND m.[TIMESTAMP] = [Timestamp];
+    IF ROW_COUNT() = 0 THEN
+        SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'MailingSign was changed or deleted by another user', MYSQL_ERRNO = 50000;
+    END IF;
+    SET NewMailingSignId = MailingSignId;
+    SELECT m.[TIMESTAMP] INTO NewTimestamp FROM MailingSign m WHERE m.MailingSignId = MailingSignId;
+END//
+
+-- Links of mailing signs and discounts to their owner (PromoDBLinkHelper).
+CREATE OR REPLACE PROCEDURE CSLA_MailingSign_Link(IN SourceId BIGINT, IN OwnerId BIGINT, IN PrimaryReferenceTypeId INT)
+BEGIN
+    INSERT IGNORE INTO LinkMailingSign (SourceId, TargetId, PrimaryReferenceTypeId) VALUES (SourceId, OwnerId, PrimaryReferenceTypeId);
+END//
+
+CREATE OR REPLACE PROCEDURE CSLA_MailingSign_UnLink(IN SourceId BIGINT, IN OwnerId BIGINT, IN PrimaryReferenceTypeId INT)
+BEGIN
+    DELETE l FROM LinkMailingSign l WHERE l.SourceId = SourceId AND l.TargetId = OwnerId AND l.PrimaryReferenceTypeId = PrimaryReferenceTypeId;
+END//
+
+CREATE OR REPLACE PROCEDURE CSLA_Discount_Link(IN SourceId BIGINT, IN OwnerId BIGINT, IN PrimaryReferenceTypeId INT)
+BEGIN
+    INSERT IGNORE INTO LinkDiscount (SourceId, TargetId, PrimaryReferenceTypeId) VALUES (SourceId, OwnerId, PrimaryReferenceTypeId);
+END//
+
+CREATE OR REPLACE PROCEDURE CSLA_Discount_UnLink(IN SourceId BIGINT, IN OwnerId BIGINT, IN PrimaryReferenceTypeId INT)
+BEGIN
+    DELETE l FROM LinkDiscount l WHERE l.SourceId = SourceId AND l.TargetId = OwnerId AND l.PrimaryReferenceTypeId = PrimaryReferenceTypeId;
+END//
+
+CREATE OR REPLACE PROCEDURE CSLA_Catalog_CreateNew(IN [Show] NVARCHAR(50), IN PrimaryReferenceTypeId INT, OUT [Timestamp] BINARY(8), OUT CatalogId BIGINT)
+BEGIN
+    INSERT INTO Catalog ([Show], PrimaryReferenceTypeId, UpdateTime) VALUES ([Show], PrimaryReferenceTypeId, NOW());
+    SET CatalogId = LAST_INSERT_ID();
+    SELECT c.[TIMESTAMP] INTO [Timestamp] FROM Catalog c WHERE c.CatalogId = CatalogId;
+END//
+
+CREATE OR REPLACE PROCEDURE CSLA_Catalog_Update(IN CatalogId BIGINT, IN [Timestamp] BINARY(8), IN [Show] NVARCHAR(50), OUT NewTimestamp BINARY(8), OUT NewCatalogId BIGINT)
+BEGIN
+    UPDATE Catalog c SET c.[Show] = [Show], c.UpdateTime = NOW() WHERE c.CatalogId = CatalogId AND c.[TIMESTAMP] = [Timestamp];
+    IF ROW_COUNT() = 0 THEN
+        SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Catalog was changed or deleted by another user', MYSQL_ERRNO = 50000;
+    END IF;
+    SET NewCatalogId = CatalogId;
+    SELECT c.[TIMESTAMP] INTO NewTimestamp FROM Catalog c WHERE c.CatalogId = CatalogId;
+END//
+
+CREATE OR REPLACE PROCEDURE CSLA_LinkCatalog_Insert(IN OwnerId BIGINT, IN OwnerReferenceTypeId INT, IN CatalogId BIGINT, IN Notice TEXT,
+    OUT NewTimestamp BINARY(8), OUT NewLinkCatalogId BIGINT)
+BEGIN
+    INSERT INTO LinkCatalog (SourceId, TargetId, PrimaryReferenceTypeId, UpdateTime, Notice) VALUES (CatalogId, OwnerId, OwnerReferenceTypeId, NOW(), Notice);
+    SET NewLinkCatalogId = LAST_INSERT_ID();
+    SELECT l.[TIMESTAMP] INTO NewTimestamp FROM LinkCatalog l WHERE l.LinkCatalogId = NewLinkCatalogId;
+END//
+
+CREATE OR REPLACE PROCEDURE CSLA_LinkCatalog_Update(IN LinkCatalogId BIGINT, IN [Timestamp] BINARY(8), IN CatalogId BIGINT, IN Notice TEXT,
+    OUT NewTimestamp BINARY(8), OUT NewLinkCatalogId BIGINT)
+BEGIN
+    UPDATE LinkCatalog l SET l.SourceId = CatalogId, l.Notice = Notice, l.UpdateTime = NOW() WHERE l.LinkCatalogId = LinkCatalogId AND l.[TIMESTAMP] = [Timestamp];
+    IF ROW_COUNT() = 0 THEN
+        SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'LinkCatalog was changed or deleted by another user', MYSQL_ERRNO = 50000;
+    END IF;
+    SET NewLinkCatalogId = LinkCatalogId;
+    SELECT l.[TIMESTAMP] INTO NewTimestamp FROM LinkCatalog l WHERE l.LinkCatalogId = LinkCatalogId;
+END//
+
+CREATE OR REPLACE PROCEDURE CSLA_LinkCatalog_Delete(IN LinkCatalogId BIGINT, IN [TimeStamp] BINARY(8))
+BEGIN
+    DELETE l FROM LinkCatalog l WHERE l.LinkCatalogId = LinkCatalogId AND l.[TIMESTAMP] = [TimeStamp];
+END//
+
+CREATE OR REPLACE PROCEDURE CSLA_CollectiveInvoice_Insert(IN [Show] NVARCHAR(20), IN Description NVARCHAR(255), OUT NewCollectiveInvoiceId INT, OUT NewTIMESTAMP BINARY(8))
+BEGIN
+    INSERT INTO CollectiveInvoice ([Show], Description, UpdateTime) VALUES ([Show], Description, NOW());
+    SET NewCollectiveInvoiceId = LAST_INSERT_ID();
+    SELECT c.[TIMESTAMP] INTO NewTIMESTAMP FROM CollectiveInvoice c WHERE c.CollectiveInvoiceId = NewCollectiveInvoiceId;
+END//
+
+CREATE OR REPLACE PROCEDURE CSLA_CollectiveInvoice_Update(IN CollectiveInvoiceId INT, IN [TIMESTAMP] BINARY(8), IN [Show] NVARCHAR(20), IN Description NVARCHAR(255),
+    OUT NewCollectiveInvoiceId INT, OUT NewTIMESTAMP BINARY(8))
+BEGIN
+    UPDATE CollectiveInvoice c SET c.[Show] = [Show], c.Description = Description, c.UpdateTime = NOW()
+    WHERE c.CollectiveInvoiceId = CollectiveInvoiceId AND c.[TIMESTAMP] = [TIMESTAMP];
+    IF ROW_COUNT() = 0 THEN
+        SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'CollectiveInvoice was changed or deleted by another user', MYSQL_ERRNO = 50000;
+    END IF;
+    SET NewCollectiveInvoiceId = CollectiveInvoiceId;
+    SELECT c.[TIMESTAMP] INTO NewTIMESTAMP FROM CollectiveInvoice c WHERE c.CollectiveInvoiceId = CollectiveInvoiceId;
+END//
+
+DELIMITER ;
+
+-- ---------------------------------------------------------------------------------------------
+-- Customer events and calendar groups (B6).
+-- ---------------------------------------------------------------------------------------------
+CREATE TABLE IF NOT EXISTS CustomerUserEvent (
+    CustomerUserEventId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    Name NVARCHAR(255) NULL,
+    Description TEXT NULL,
+    IsDeleted BOOLEAN NOT NULL DEFAULT 0,
+    [TIMESTAMP] BINARY(8) NULL
+);
+CREATE OR REPLACE TRIGGER CustomerUserEvent_Insert BEFORE INSERT ON CustomerUserEvent FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER CustomerUserEvent_Update BEFORE UPDATE ON CustomerUserEvent FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+CREATE OR REPLACE VIEW CustomerUserEventView AS
+SELECT CustomerUserEventId, Name, Description, [TIMESTAMP], IsDeleted FROM CustomerUserEvent;
+
+-- The events planned for a customer; done ones move to CustomerUserEventHistory.
+CREATE TABLE IF NOT EXISTS LinkCustomerCustomerUserEvent (
+    LinkCustomerCustomerUserEventId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    CustomerUserEventId BIGINT NULL,
+    CustomerId BIGINT NOT NULL,
+    UserId BIGINT NOT NULL,
+    AgentId BIGINT NOT NULL DEFAULT 0,
+    Notiz TEXT NULL,
+    CustomerUserEventNameBackup TEXT NULL,
+    CustomerUserEventDescriptionBackup TEXT NULL,
+    InsertDate DATETIME NULL,
+    SollEndDate DATETIME NULL,
+    EndDate DATETIME NULL,
+    Sortnumber INT NOT NULL DEFAULT 0,
+    KEY IX_LinkCustomerCustomerUserEvent_CustomerId (CustomerId)
+);
+CREATE TABLE IF NOT EXISTS CustomerUserEventHistory (
+    CustomerUserEventHistoryId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    CustomerUserEventId BIGINT NULL,
+    CustomerId BIGINT NOT NULL,
+    UserId BIGINT NULL,
+    UserNameBackup NVARCHAR(255) NULL,
+    UserLastNameBackup NVARCHAR(255) NULL,
+    AgentId BIGINT NULL,
+    AgentNameBackup NVARCHAR(255) NULL,
+    AgentLastNameBackup NVARCHAR(255) NULL,
+    Notiz TEXT NULL,
+    CustomerUserEventNameBackup TEXT NULL,
+    CustomerUserEventDescriptionBackup TEXT NULL,
+    InsertDate DATETIME NULL,
+    SollEndDate DATETIME NULL,
+    EndDate DATETIME NULL,
+    Sortnumber INT NOT NULL DEFAULT 0,
+    KEY IX_CustomerUserEventHistory_CustomerId (CustomerId)
+);
+
+CREATE TABLE IF NOT EXISTS CalendarGroup (
+    CalendarGroupId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    Name NVARCHAR(255) NOT NULL
+);
+CREATE TABLE IF NOT EXISTS User_CalendarGroup (
+    CalendarGroupId BIGINT NOT NULL,
+    UserId BIGINT NOT NULL,
+    PRIMARY KEY (CalendarGroupId, UserId)
+);
+
+DELIMITER //
+
+CREATE OR REPLACE PROCEDURE CSLA_CustomerUserEvent_Insert(IN Name NVARCHAR(255), IN Description TEXT, OUT CustomerUserEventId BIGINT)
+BEGIN
+    INSERT INTO CustomerUserEvent (Name, Description) VALUES (Name, Description);
+    SET CustomerUserEventId = LAST_INSERT_ID();
+END//
+
+CREATE OR REPLACE PROCEDURE CSLA_CustomerUserEvent_Update(IN CustomerUserEventId BIGINT, IN Name NVARCHAR(255), IN Description TEXT, IN IsDeleted BOOLEAN,
+    IN [TIMESTAMP] BINARY(8))
+BEGIN
+    UPDATE CustomerUserEvent e SET e.Name = Name, e.Description = Description, e.IsDeleted = IsDeleted
+    WHERE e.CustomerUserEventId = CustomerUserEventId AND e.[TIMESTAMP] = [TIMESTAMP];
+    IF ROW_COUNT() = 0 THEN
+        SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'CustomerUserEvent was changed or deleted by another user', MYSQL_ERRNO = 50000;
+    END IF;
+END//
+
+DELIMITER ;
+
+-- ---------------------------------------------------------------------------------------------
+-- Automatic delivery conditions and number ranges (B7).
+-- ---------------------------------------------------------------------------------------------
+CREATE TABLE IF NOT EXISTS AutomaticDeliveryCondition (
+    AutomaticDeliveryConditionId CHAR(36) NOT NULL PRIMARY KEY,
+    Description NVARCHAR(200) NULL,
+    ValueOfGoodsFrom DECIMAL(19,4) NULL,
+    ValueOfGoodsTo DECIMAL(19,4) NULL,
+    DeliverCountryEqualsCustomerCountry BOOLEAN NULL,
+    DeliverCountryEqualsStorageCountry BOOLEAN NULL,
+    DispatchTypeId BIGINT NULL,
+    TotalWeightTo BIGINT NULL,
+    NumberOfPackagesTo BIGINT NULL,
+    DeliveryTermId BIGINT NULL,
+    ExpenseLinkArticleColorSizeId BIGINT NULL,
+    SpecialPriceForExpense DECIMAL(19,4) NULL,
+    SpecialPriceForArticle DECIMAL(19,4) NULL
+);
+CREATE TABLE IF NOT EXISTS LinkCountryAutomaticDeliveryCondition (
+    LinkCountryAutomaticDeliveryConditionId CHAR(36) NOT NULL PRIMARY KEY,
+    CountryIdPostAddress INT NOT NULL,
+    CountryIdDeliveryAddress INT NOT NULL,
+    AutomaticDeliveryConditionId CHAR(36) NOT NULL
+);
+
+-- Number ranges of documents and master data, one counter per NumberRangeCounterTypeEnum value;
+-- the default range (NumberRangeList.DefaultNumberRangeId) comes with the installation.
+CREATE TABLE IF NOT EXISTS NumberRange (
+    NumberRangeId CHAR(36) NOT NULL PRIMARY KEY,
+    Name NVARCHAR(255) NOT NULL,
+    Description NVARCHAR(255) NULL,
+    UpdateTime DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP
+);
+CREATE TABLE IF NOT EXISTS NumberRangeCounter (
+    NumberRangeCounterId CHAR(36) NOT NULL PRIMARY KEY,
+    NumberRangeId CHAR(36) NOT NULL,
+    CounterType INT NOT NULL,
+    LastUsedNumber BIGINT NULL,
+    UseOtherRangeId CHAR(36) NULL,
+    UpdateTime DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    Used BOOLEAN NOT NULL DEFAULT 0,
+    FOREIGN KEY (NumberRangeId) REFERENCES NumberRange (NumberRangeId) ON DELETE CASCADE
+);
+INSERT IGNORE INTO NumberRange (NumberRangeId, Name, Description) VALUES ('cc8d5dfa-af3b-43e7-a09c-2b8d73e3f750', 'Standard', NULL);
+INSERT IGNORE INTO NumberRangeCounter (NumberRangeCounterId, NumberRangeId, CounterType)
+SELECT UUID(), 'cc8d5dfa-af3b-43e7-a09c-2b8d73e3f750', t.CounterType
+FROM (SELECT 0 AS CounterType UNION SELECT 1 UNION SELECT 2 UNION SELECT 3 UNION SELECT 4 UNION SELECT 5 UNION SELECT 6 UNION SELECT 7 UNION SELECT 8 UNION SELECT 9) t
+WHERE NOT EXISTS (SELECT * FROM NumberRangeCounter c WHERE c.NumberRangeId = 'cc8d5dfa-af3b-43e7-a09c-2b8d73e3f750');

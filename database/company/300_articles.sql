@@ -761,10 +761,12 @@ CREATE OR REPLACE FUNCTION ArticleTextOf(articleId BIGINT, typeId INT, languageI
     RETURN (SELECT l.`Value` FROM ArticleLanguage l WHERE l.ArticleId = articleId AND l.ArticleLanguageTypeId = typeId
             ORDER BY l.LanguageId = languageId DESC, l.ArticleLanguageId LIMIT 1);
 
--- The current buying or selling price of the smallest tier of a variant.
-CREATE OR REPLACE FUNCTION RelayPriceOf(lacsId BIGINT, selling BOOLEAN) RETURNS DECIMAL(19,6) READS SQL DATA
-    RETURN COALESCE((SELECT r.Price FROM Relay r WHERE r.TargetId = lacsId AND r.PrimaryReferenceTypeId = 14 AND r.IsSellingRelay = selling
-                     ORDER BY r.Quantity LIMIT 1), 0);
+-- The unit buying or selling price of a variant for a quantity: the price of the largest tier the
+-- quantity reaches, else of the smallest tier; an all-round price is spread over the quantity.
+CREATE OR REPLACE FUNCTION RelayPriceOf(lacsId BIGINT, selling BOOLEAN, quantity BIGINT) RETURNS DECIMAL(19,6) READS SQL DATA
+    RETURN COALESCE((SELECT IF(r.AllRoundPrice AND quantity > 0, r.Price / quantity, r.Price) FROM Relay r
+                     WHERE r.TargetId = lacsId AND r.PrimaryReferenceTypeId = 14 AND r.IsSellingRelay = selling
+                     ORDER BY r.Quantity <= quantity DESC, IF(r.Quantity <= quantity, -r.Quantity, r.Quantity) LIMIT 1), 0);
 
 -- CSLA_Article_GetDetailsByArticleId: the article and, one result set each, its texts, print groups,
 -- ideas, product groups, variants, the variants' price tiers, sub-articles, suppliers, minimum
@@ -901,7 +903,7 @@ BEGIN
         (SELECT su.Name FROM LinkSupplier ls INNER JOIN Supplier su ON su.SupplierId = ls.SourceId WHERE ls.TargetId = s.SubArticleId AND ls.IsMain LIMIT 1) AS SupplierName,
         ArticleTextOf(s.SubArticleId, 1, LanguageId) AS ArticleText,
         (SELECT t.`Show` FROM SaleTax t WHERE t.SaleTaxId = sub.SaleTaxId) AS SaleTax,
-        RelayPriceOf(s.LacsId, 0) AS BuyingPrice, RelayPriceOf(s.LacsId, 1) AS SellingPrice
+        RelayPriceOf(s.LacsId, 0, s.Quantity) AS BuyingPrice, RelayPriceOf(s.LacsId, 1, s.Quantity) AS SellingPrice
     FROM LinkArticleSubArticle s
         INNER JOIN Article sub ON sub.ArticleId = s.SubArticleId
         LEFT JOIN LinkArticleColorSize l ON l.LinkArticleColorSizeId = s.LacsId
@@ -1294,3 +1296,121 @@ BEGIN
         ORDER BY m.PositionTotalBuyingPrice DESC LIMIT 1), 0);
 END //
 DELIMITER ;
+
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_MarginCalculation_Delete(IN MarginCalculationId BIGINT, IN `TIMESTAMP` BINARY(8))
+BEGIN
+    DELETE FROM MarginCalculation WHERE MarginCalculation.MarginCalculationId = MarginCalculationId AND MarginCalculation.`TIMESTAMP` = `TIMESTAMP`;
+    IF ROW_COUNT() = 0 THEN
+        SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'The margin was changed or deleted by another user.';
+    END IF;
+END //
+DELIMITER ;
+
+-- ---------------------------------------------------------------------------------------------
+-- Sub-articles of composite articles (C5).
+-- ---------------------------------------------------------------------------------------------
+
+-- CSLA_Article_GetSubArticleByArticleId: a new sub-article row for a variant and quantity, priced
+-- at that quantity.
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_Article_GetSubArticleByArticleId(IN LinkArticleColorSizeId BIGINT, IN LanguageId VARCHAR(15), IN Quantity INT)
+BEGIN
+    SELECT 0 AS LinkArticleSubArticleId, 0 AS ArticleId, a.ArticleId AS SubArticleId, Quantity AS Quantity, FALSE AS Absolute, 0 AS Sortnumber,
+        l.LinkArticleColorSizeId AS LacsId, UNHEX('0000000000000000') AS `TIMESTAMP`,
+        (SELECT cl.`Value` FROM ColorLanguage cl WHERE cl.ColorId = l.ColorId ORDER BY cl.`Language` = LanguageId DESC LIMIT 1) AS ColorName,
+        (SELECT sl.`Value` FROM SizeLanguage sl WHERE sl.SizeId = l.SizeId ORDER BY sl.`Language` = LanguageId DESC LIMIT 1) AS SizeName,
+        EXISTS (SELECT 1 FROM LinkArticleSubArticle x WHERE x.ArticleId = a.ArticleId) AS HasSubArticle,
+        a.MyArticleNumber AS ArticleNumber,
+        (SELECT su.Name FROM LinkSupplier ls INNER JOIN Supplier su ON su.SupplierId = ls.SourceId WHERE ls.TargetId = a.ArticleId AND ls.PrimaryReferenceTypeId = 8 AND ls.IsMain LIMIT 1) AS SupplierName,
+        ArticleTextOf(a.ArticleId, 1, LanguageId) AS ArticleText,
+        (SELECT t.`Show` FROM SaleTax t WHERE t.SaleTaxId = a.SaleTaxId) AS SaleTax,
+        RelayPriceOf(l.LinkArticleColorSizeId, 0, Quantity) AS BuyingPrice, RelayPriceOf(l.LinkArticleColorSizeId, 1, Quantity) AS SellingPrice
+    FROM LinkArticleColorSize l INNER JOIN Article a ON a.ArticleId = l.ArticleId
+    WHERE l.LinkArticleColorSizeId = LinkArticleColorSizeId;
+END //
+DELIMITER ;
+
+-- CSLA_Article_PriceToCalculate: the unit buying and selling price of a variant for a quantity.
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_Article_PriceToCalculate(IN LinkArticleColorSizeId BIGINT, IN Quantity BIGINT, OUT BuyingPrice DECIMAL(11,4), OUT SellingPrice DECIMAL(11,4))
+BEGIN
+    SET BuyingPrice = RelayPriceOf(LinkArticleColorSizeId, 0, Quantity);
+    SET SellingPrice = RelayPriceOf(LinkArticleColorSizeId, 1, Quantity);
+END //
+DELIMITER ;
+
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_LinkArticleSubArticle_Insert(IN ArticleId BIGINT, IN SubArticleId BIGINT, IN Quantity INT, IN Absolute BOOLEAN,
+    IN Sortnumber INT, IN LacsId BIGINT, OUT NewLinkArticleSubArticleId BIGINT, OUT NewTimestamp BINARY(8))
+BEGIN
+    IF ArticleId = SubArticleId THEN
+        SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'An article cannot be its own sub-article.';
+    END IF;
+    INSERT INTO LinkArticleSubArticle (ArticleId, SubArticleId, Quantity, Absolute, Sortnumber, LacsId)
+    VALUES (ArticleId, SubArticleId, Quantity, Absolute, Sortnumber, LacsId);
+    SET NewLinkArticleSubArticleId = LAST_INSERT_ID();
+    SELECT s.`TIMESTAMP` INTO NewTimestamp FROM LinkArticleSubArticle s WHERE s.LinkArticleSubArticleId = NewLinkArticleSubArticleId;
+END //
+DELIMITER ;
+
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_LinkArticleSubArticle_Update(IN LinkArticleSubArticleId BIGINT, IN `Timestamp` BINARY(8), IN Quantity INT, IN Absolute BOOLEAN,
+    IN Sortnumber INT, IN LacsId BIGINT, OUT NewLinkArticleSubArticleId BIGINT, OUT NewTimestamp BINARY(8))
+BEGIN
+    UPDATE LinkArticleSubArticle s SET s.Quantity = Quantity, s.Absolute = Absolute, s.Sortnumber = Sortnumber, s.LacsId = LacsId
+    WHERE s.LinkArticleSubArticleId = LinkArticleSubArticleId AND s.`TIMESTAMP` = `Timestamp`;
+    IF ROW_COUNT() = 0 THEN
+        SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'The sub-article was changed or deleted by another user.';
+    END IF;
+    SET NewLinkArticleSubArticleId = LinkArticleSubArticleId;
+    SELECT s.`TIMESTAMP` INTO NewTimestamp FROM LinkArticleSubArticle s WHERE s.LinkArticleSubArticleId = LinkArticleSubArticleId;
+END //
+DELIMITER ;
+
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_SubArticle_Delete(IN LinkArticleSubArticleId BIGINT)
+BEGIN
+    DELETE FROM LinkArticleSubArticle WHERE LinkArticleSubArticle.LinkArticleSubArticleId = LinkArticleSubArticleId;
+END //
+DELIMITER ;
+
+-- Article combinations: articles configured from a source article (with the colours and sizes
+-- they take over).
+CREATE TABLE IF NOT EXISTS ArticleCombination (
+    ArticleCombinationId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    SourceArticleId BIGINT NOT NULL,
+    SourceLinkArticleColorSizeId BIGINT NULL,
+    TargetArticleId BIGINT NOT NULL,
+    CombinationType INT NOT NULL DEFAULT 0,
+    CombinationNumber BIGINT NULL,
+    QuantityNumeratorAmount DECIMAL(19,6) NULL,
+    QuantityNumeratorUnit NVARCHAR(20) NULL,
+    QuantityDenominatorAmount DECIMAL(19,6) NULL,
+    QuantityDenominatorUnit NVARCHAR(20) NULL,
+    QuantityTypeName VARCHAR(20) NULL,
+    ResultRoundDigits INT NOT NULL DEFAULT 0,
+    UseSizesFromArticleCombinationId BIGINT NULL,
+    UseColorsFromArticleCombinationId BIGINT NULL,
+    SortNumber INT NOT NULL DEFAULT 0,
+    `TIMESTAMP` BINARY(8) NULL,
+    KEY IX_ArticleCombination_Source (SourceArticleId)
+);
+CREATE OR REPLACE TRIGGER ArticleCombination_Insert BEFORE INSERT ON ArticleCombination FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER ArticleCombination_Update BEFORE UPDATE ON ArticleCombination FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
+CREATE TABLE IF NOT EXISTS ArticleCombinationColor (
+    ArticleCombinationColorId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ArticleCombinationId BIGINT NOT NULL,
+    ColorId BIGINT NOT NULL,
+    `TIMESTAMP` BINARY(8) NULL,
+    KEY IX_ArticleCombinationColor_Combination (ArticleCombinationId)
+);
+CREATE OR REPLACE TRIGGER ArticleCombinationColor_Insert BEFORE INSERT ON ArticleCombinationColor FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
+CREATE TABLE IF NOT EXISTS ArticleCombinationSize (
+    ArticleCombinationSizeId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ArticleCombinationId BIGINT NOT NULL,
+    SizeId BIGINT NOT NULL,
+    `TIMESTAMP` BINARY(8) NULL,
+    KEY IX_ArticleCombinationSize_Combination (ArticleCombinationId)
+);
+CREATE OR REPLACE TRIGGER ArticleCombinationSize_Insert BEFORE INSERT ON ArticleCombinationSize FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();

@@ -361,3 +361,215 @@ INSERT INTO LinkAddress (SourceId, TargetId, PrimaryReferenceTypeId)
 SELECT a.AddressId, s.StorageLocationId, 20 FROM Address a, StorageLocation s
 WHERE a.PrimaryReferenceTypeId = 20 AND a.Description = 'Hauptlager' AND s.IsDefault = 1
     AND NOT EXISTS (SELECT 1 FROM LinkAddress l WHERE l.TargetId = s.StorageLocationId AND l.PrimaryReferenceTypeId = 20);
+
+-- E2 Order states and the state an order is in.
+CREATE TABLE IF NOT EXISTS OrderState (
+    OrderStateId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    OrderStateText NVARCHAR(255) NULL,
+    OrderStateColor NVARCHAR(50) NULL,
+    DateInsert DATETIME NULL,
+    [Timestamp] BINARY(8) NULL
+);
+CREATE OR REPLACE TRIGGER OrderState_Insert BEFORE INSERT ON OrderState FOR EACH ROW SET NEW.[Timestamp] = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER OrderState_Update BEFORE UPDATE ON OrderState FOR EACH ROW SET NEW.[Timestamp] = NEWROWVERSION();
+CREATE TABLE IF NOT EXISTS LinkOrderOrderState (
+    LinkOrderOrderStateId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    OrderId BIGINT NOT NULL,
+    OrderStateId BIGINT NOT NULL,
+    DateInsert DATETIME NULL,
+    [TIMESTAMP] BINARY(8) NULL,
+    KEY IX_LinkOrderOrderState_Order (OrderId)
+);
+CREATE OR REPLACE TRIGGER LinkOrderOrderState_Insert BEFORE INSERT ON LinkOrderOrderState FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER LinkOrderOrderState_Update BEFORE UPDATE ON LinkOrderOrderState FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_OrderState_Insert(IN OrderStateText NVARCHAR(255), IN OrderStateColor NVARCHAR(50), OUT [Timestamp] BINARY(8), OUT OrderStateId BIGINT)
+BEGIN
+    INSERT INTO OrderState (OrderStateText, OrderStateColor, DateInsert) VALUES (OrderStateText, OrderStateColor, NOW());
+    SET OrderStateId = LAST_INSERT_ID();
+    SELECT s.[Timestamp] INTO [Timestamp] FROM OrderState s WHERE s.OrderStateId = OrderStateId;
+END//
+CREATE OR REPLACE PROCEDURE CSLA_OrderState_Update(IN OrderStateId BIGINT, IN OrderStateText NVARCHAR(255), IN OrderStateColor NVARCHAR(50), IN [Timestamp] BINARY(8), OUT NewTimestamp BINARY(8))
+BEGIN
+    UPDATE OrderState s SET s.OrderStateText = OrderStateText, s.OrderStateColor = OrderStateColor WHERE s.OrderStateId = OrderStateId AND s.[Timestamp] = [Timestamp];
+    SELECT s.[Timestamp] INTO NewTimestamp FROM OrderState s WHERE s.OrderStateId = OrderStateId;
+END//
+CREATE OR REPLACE PROCEDURE CSLA_OrderState_Delete(IN OrderStateId BIGINT)
+BEGIN
+    DELETE FROM OrderState WHERE OrderState.OrderStateId = OrderStateId;
+END//
+CREATE OR REPLACE PROCEDURE CSLA_LinkOrderOrderState_Insert(IN OrderId BIGINT, IN OrderStateId BIGINT, OUT [Timestamp] BINARY(8), OUT LinkOrderOrderStateId BIGINT)
+BEGIN
+    INSERT INTO LinkOrderOrderState (OrderId, OrderStateId, DateInsert) VALUES (OrderId, OrderStateId, NOW());
+    SET LinkOrderOrderStateId = LAST_INSERT_ID();
+    SELECT l.[TIMESTAMP] INTO [Timestamp] FROM LinkOrderOrderState l WHERE l.LinkOrderOrderStateId = LinkOrderOrderStateId;
+END//
+CREATE OR REPLACE PROCEDURE CSLA_LinkOrderOrderState_Update(IN LinkOrderOrderStateId BIGINT, IN OrderId BIGINT, IN OrderStateId BIGINT, IN [TIMESTAMP] BINARY(8), OUT NewTimestamp BINARY(8))
+BEGIN
+    UPDATE LinkOrderOrderState l SET l.OrderId = OrderId, l.OrderStateId = OrderStateId, l.DateInsert = NOW()
+    WHERE l.LinkOrderOrderStateId = LinkOrderOrderStateId AND l.[TIMESTAMP] = [TIMESTAMP];
+    SELECT l.[TIMESTAMP] INTO NewTimestamp FROM LinkOrderOrderState l WHERE l.LinkOrderOrderStateId = LinkOrderOrderStateId;
+END//
+CREATE OR REPLACE PROCEDURE CSLA_LinkOrderOrderState_Delete(IN LinkOrderOrderStateId BIGINT)
+BEGIN
+    DELETE FROM LinkOrderOrderState WHERE LinkOrderOrderState.LinkOrderOrderStateId = LinkOrderOrderStateId;
+END//
+DELIMITER ;
+
+-- E6 Warehouse: storage locations (created by tenders/indents) get their row version, hold storage
+-- areas; Stock keeps per area the article variant it is reserved for and the quantity on it, and
+-- StockRotation every movement.
+ALTER TABLE StorageLocation ADD COLUMN IF NOT EXISTS [TIMESTAMP] BINARY(8) NULL;
+CREATE OR REPLACE TRIGGER StorageLocation_Insert BEFORE INSERT ON StorageLocation FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER StorageLocation_Update BEFORE UPDATE ON StorageLocation FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+UPDATE StorageLocation SET [TIMESTAMP] = NEWROWVERSION() WHERE [TIMESTAMP] IS NULL;
+ALTER TABLE ArticleLanguage ADD COLUMN IF NOT EXISTS IsBase BOOLEAN NOT NULL DEFAULT 1;
+
+CREATE TABLE IF NOT EXISTS StorageArea (
+    StorageAreaId INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    StorageLocationId INT NOT NULL,
+    Name NVARCHAR(80) NOT NULL,
+    Notice NVARCHAR(80) NULL,
+    IsActiv BOOLEAN NOT NULL DEFAULT 1,
+    [Timestamp] BINARY(8) NULL,
+    KEY IX_StorageArea_Location (StorageLocationId)
+);
+CREATE OR REPLACE TRIGGER StorageArea_Insert BEFORE INSERT ON StorageArea FOR EACH ROW SET NEW.[Timestamp] = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER StorageArea_Update BEFORE UPDATE ON StorageArea FOR EACH ROW SET NEW.[Timestamp] = NEWROWVERSION();
+
+CREATE TABLE IF NOT EXISTS StockRotation (
+    StockRotationId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    StorageLocationId INT NOT NULL,
+    StorageAreaId INT NOT NULL,
+    LinkArticleColorSizeId BIGINT NOT NULL,
+    HandleLACS BIGINT NOT NULL DEFAULT 0,
+    QuantityAmount DECIMAL(19,6) NOT NULL,
+    QuantityUnit VARCHAR(20) NULL,
+    Notice TEXT NULL,
+    UserId BIGINT NULL,
+    DateInsert DATETIME NOT NULL,
+    KEY IX_StockRotation_Lacs (LinkArticleColorSizeId)
+);
+
+-- The stock of the areas, one row per area and variant held on it.
+CREATE OR REPLACE VIEW StockListView AS
+SELECT s.StorageLocationId, l.Name AS StorageLocationName, s.StorageAreaId, a.Name AS StorageAreaName, ar.ArticleNumber, ar.MyArticleNumber,
+    s.QuantityTotalAmount AS StockAmountTotalAmount, s.QuantityTotalUnit AS StockAmountTotalUnit, a.Notice,
+    s.AmountInUseAmount, s.AmountInUseUnit, s.AmountInUseAmount <> 0 AS StockIsInUse, s.LinkArticleColorSizeId, lacs.HasBetterment, s.HandleLACS,
+    lacs.EanCode, lacs.ArticleId, lacs.ColorId, lacs.SizeId,
+    (SELECT p.StockPrice FROM StockPrice p WHERE p.LacsId = s.LinkArticleColorSizeId AND p.IsActive = 1 ORDER BY p.StockPriceId DESC LIMIT 1) AS StockPrice
+FROM Stock s
+    INNER JOIN StorageArea a ON a.StorageAreaId = s.StorageAreaId
+    INNER JOIN StorageLocation l ON l.StorageLocationId = s.StorageLocationId
+    INNER JOIN LinkArticleColorSize lacs ON lacs.LinkArticleColorSizeId = s.LinkArticleColorSizeId
+    INNER JOIN Article ar ON ar.ArticleId = lacs.ArticleId;
+
+DELIMITER //
+-- Storage areas as StorageArea reads them (by ordinal).
+CREATE OR REPLACE PROCEDURE CSLA_StorageLocation_GetDetailById(IN StorageLocationId INT)
+BEGIN
+    SELECT l.StorageLocationId, l.Name, l.IsDefault, l.IsActiv, l.[TIMESTAMP] FROM StorageLocation l WHERE l.StorageLocationId = StorageLocationId;
+    CALL _Address_GetByOwner(StorageLocationId, 20, 0);
+    SELECT a.StorageAreaId, a.StorageLocationId, a.Name, a.[Timestamp], s.QuantityTotalAmount, s.QuantityTotalUnit, s.AmountInUseAmount,
+        s.AmountInUseUnit, s.LinkArticleColorSizeId, s.HandleLACS, a.IsActiv, a.Notice
+    FROM StorageArea a LEFT JOIN Stock s ON s.StorageAreaId = a.StorageAreaId WHERE a.StorageLocationId = StorageLocationId ORDER BY a.StorageAreaId;
+    SELECT 1 FROM DUAL WHERE FALSE;
+END//
+
+-- The areas of a location reserved for a variant.
+CREATE OR REPLACE PROCEDURE CSLA_StorageLocation_GetDetailByThisArticle(IN StorageLocationId INT, IN LacsId BIGINT, IN HandleLacs BIGINT)
+BEGIN
+    SELECT a.StorageAreaId, a.StorageLocationId, a.Name, a.[Timestamp], s.QuantityTotalAmount, s.QuantityTotalUnit, s.AmountInUseAmount,
+        s.AmountInUseUnit, s.LinkArticleColorSizeId, s.HandleLACS, a.IsActiv, a.Notice
+    FROM StorageArea a INNER JOIN Stock s ON s.StorageAreaId = a.StorageAreaId
+    WHERE a.StorageLocationId = StorageLocationId AND s.LinkArticleColorSizeId = LacsId AND s.HandleLACS = HandleLacs ORDER BY a.StorageAreaId;
+END//
+
+-- The areas of a location that hold a quantity of a variant.
+CREATE OR REPLACE PROCEDURE CSLA_StorageAreaList_GetListWithArticle(IN StorageLocationId INT, IN LacsId BIGINT, IN HandleLacs BIGINT)
+BEGIN
+    SELECT a.StorageAreaId, a.StorageLocationId, a.Name, a.[Timestamp], s.QuantityTotalAmount, s.QuantityTotalUnit, s.AmountInUseAmount,
+        s.AmountInUseUnit, s.LinkArticleColorSizeId, s.HandleLACS, a.IsActiv, a.Notice
+    FROM StorageArea a INNER JOIN Stock s ON s.StorageAreaId = a.StorageAreaId
+    WHERE a.StorageLocationId = StorageLocationId AND s.LinkArticleColorSizeId = LacsId AND s.HandleLACS = HandleLacs AND s.QuantityTotalAmount <> 0
+    ORDER BY a.StorageAreaId;
+END//
+
+-- The active areas of a location reserved for no variant.
+CREATE OR REPLACE PROCEDURE CSLA_StorageLocation_GetFreeAreas(IN StorageLocationId INT)
+BEGIN
+    SELECT a.StorageAreaId, a.StorageLocationId, a.Name, a.[Timestamp], NULL, NULL, NULL, NULL, 0, 0, a.IsActiv, a.Notice
+    FROM StorageArea a
+    WHERE a.StorageLocationId = StorageLocationId AND a.IsActiv = 1 AND NOT EXISTS (SELECT 1 FROM Stock s WHERE s.StorageAreaId = a.StorageAreaId)
+    ORDER BY a.StorageAreaId;
+END//
+
+CREATE OR REPLACE PROCEDURE CSLA_StorageLocation_Insert(IN storageLocationName NVARCHAR(100), OUT NewStorageLocationId INT)
+BEGIN
+    INSERT INTO StorageLocation (Name, UpdateTime, IsActiv, IsDefault, IsBase) VALUES (storageLocationName, NOW(), 1, 0, 1);
+    SET NewStorageLocationId = LAST_INSERT_ID();
+END//
+
+CREATE OR REPLACE PROCEDURE CSLA_StorageArea_Insert(IN StorageLocationId INT, IN Name NVARCHAR(80), IN Notice NVARCHAR(80))
+BEGIN
+    INSERT INTO StorageArea (StorageLocationId, Name, Notice) VALUES (StorageLocationId, Name, Notice);
+END//
+
+CREATE OR REPLACE PROCEDURE CSLA_StorageArea_Update(IN StorageLocationId INT, IN StorageAreaId INT, IN Name NVARCHAR(80), IN IsActiv BOOLEAN,
+    IN Notice NVARCHAR(80), IN [Timestamp] BINARY(8))
+BEGIN
+    UPDATE StorageArea a SET a.Name = Name, a.Notice = Notice, a.IsActiv = IFNULL(IsActiv, a.IsActiv)
+    WHERE a.StorageAreaId = StorageAreaId AND a.StorageLocationId = StorageLocationId;
+END//
+
+-- Reserves an area for a variant.
+CREATE OR REPLACE PROCEDURE CSLA_Stock_ToReserve(IN locationId INT, IN areaId INT, IN lacsId BIGINT, IN HandleLACS BIGINT)
+BEGIN
+    INSERT INTO Stock (StorageLocationId, StorageAreaId, LinkArticleColorSizeId, HandleLACS)
+    SELECT locationId, areaId, lacsId, HandleLACS FROM DUAL
+    WHERE NOT EXISTS (SELECT 1 FROM Stock s WHERE s.StorageAreaId = areaId AND s.LinkArticleColorSizeId = lacsId AND s.HandleLACS = HandleLACS);
+END//
+
+-- Frees an area of a variant it no longer holds.
+CREATE OR REPLACE PROCEDURE CSLA_Stock_ToClear(IN locationId INT, IN areaId INT, IN lacsId BIGINT, IN handleLACS BIGINT)
+BEGIN
+    DELETE FROM Stock WHERE Stock.StorageLocationId = locationId AND Stock.StorageAreaId = areaId AND Stock.LinkArticleColorSizeId = lacsId
+        AND Stock.HandleLACS = handleLACS AND Stock.QuantityTotalAmount = 0;
+END//
+
+-- The area of a location reserved for a variant; without one a new area "Auto ..." is made and reserved.
+CREATE OR REPLACE PROCEDURE CSLA_Stock_GetStockLocationsForArticleOrCreateNew(IN LinkArticleColorSizeId BIGINT, IN HandleLACS BIGINT, IN StorageLocationId INT)
+BEGIN
+    DECLARE areaId INT DEFAULT NULL;
+    SELECT s.StorageAreaId INTO areaId FROM Stock s
+    WHERE s.StorageLocationId = StorageLocationId AND s.LinkArticleColorSizeId = LinkArticleColorSizeId AND s.HandleLACS = HandleLACS
+    ORDER BY s.StorageAreaId LIMIT 1;
+    IF areaId IS NULL THEN
+        INSERT INTO StorageArea (StorageLocationId, Name) VALUES (StorageLocationId, CONCAT('Auto ', LinkArticleColorSizeId));
+        SET areaId = LAST_INSERT_ID();
+        CALL CSLA_Stock_ToReserve(StorageLocationId, areaId, LinkArticleColorSizeId, HandleLACS);
+    END IF;
+    SELECT areaId AS StorageAreaId;
+END//
+
+-- Stock taking: the quantity on an area becomes the counted one; the difference is a movement.
+CREATE OR REPLACE PROCEDURE CSLA_StockTaking_ChangeStockAmount(IN linkarticleColorSizeId BIGINT, IN storageAreaId INT, IN storageLocation INT,
+    IN quantityAmount DECIMAL(19,6), IN quantityUnit VARCHAR(20), IN notice TEXT)
+BEGIN
+    DECLARE previous DECIMAL(19,6) DEFAULT 0;
+    CALL CSLA_Stock_ToReserve(storageLocation, storageAreaId, linkarticleColorSizeId, 0);
+    SELECT s.QuantityTotalAmount INTO previous FROM Stock s
+    WHERE s.StorageAreaId = storageAreaId AND s.LinkArticleColorSizeId = linkarticleColorSizeId AND s.HandleLACS = 0;
+    UPDATE Stock s SET s.QuantityTotalAmount = quantityAmount, s.QuantityTotalUnit = quantityUnit
+    WHERE s.StorageAreaId = storageAreaId AND s.LinkArticleColorSizeId = linkarticleColorSizeId AND s.HandleLACS = 0;
+    INSERT INTO StockRotation (StorageLocationId, StorageAreaId, LinkArticleColorSizeId, QuantityAmount, QuantityUnit, Notice, DateInsert)
+    VALUES (storageLocation, storageAreaId, linkarticleColorSizeId, quantityAmount - previous, quantityUnit, notice, NOW());
+END//
+DELIMITER ;
+
+-- The name of a colour / size in a language (the stock search matches them).
+CREATE OR REPLACE FUNCTION GetColorNameByColorId(ColorId BIGINT, LanguageId VARCHAR(15)) RETURNS NVARCHAR(255) READS SQL DATA
+RETURN (SELECT c.Value FROM ColorLanguage c WHERE c.ColorId = ColorId AND c.Language = LanguageId LIMIT 1);
+CREATE OR REPLACE FUNCTION GetSizeNameBySizeId(SizeId BIGINT, LanguageId VARCHAR(15)) RETURNS NVARCHAR(255) READS SQL DATA
+RETURN (SELECT s.Value FROM SizeLanguage s WHERE s.SizeId = SizeId AND s.Language = LanguageId LIMIT 1);

@@ -135,6 +135,7 @@ ALTER TABLE Invoice ADD COLUMN IF NOT EXISTS InvoiceNumberPrefix NVARCHAR(30) NU
     ADD COLUMN IF NOT EXISTS NumberRangeId CHAR(36) NULL,
     ADD COLUMN IF NOT EXISTS BankAccountOwner NVARCHAR(255) NULL, ADD COLUMN IF NOT EXISTS BankAccountIBAN NVARCHAR(34) NULL,
     ADD COLUMN IF NOT EXISTS BankAccountBIC NVARCHAR(11) NULL,
+    ADD COLUMN IF NOT EXISTS LastPaymentDate DATETIME NULL,
     ADD COLUMN IF NOT EXISTS [TIMESTAMP] BINARY(8) NULL;
 CREATE OR REPLACE TRIGGER Invoice_Insert BEFORE INSERT ON Invoice FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
 CREATE OR REPLACE TRIGGER Invoice_Update BEFORE UPDATE ON Invoice FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
@@ -162,6 +163,256 @@ CREATE TABLE IF NOT EXISTS InvoicePosition (
     LieferscheinPositionId BIGINT NOT NULL DEFAULT 0,
     KEY IX_InvoicePosition_InvoiceId (InvoiceId)
 );
+-- Invoice positions (sub-articles have a ParentArticle); columns as CSLA_InvoicePosition_Insert writes them.
+ALTER TABLE InvoicePosition ADD COLUMN IF NOT EXISTS [Absolute] BOOLEAN NULL,
+    ADD COLUMN IF NOT EXISTS [AgentColorName] NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS [AgentSizeName] NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS [ArticleId] BIGINT NULL,
+    ADD COLUMN IF NOT EXISTS [ArticleNumber] NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS [BuyingPriceList] DECIMAL(19,4) NULL,
+    ADD COLUMN IF NOT EXISTS [BuyingPricePosition] DECIMAL(19,4) NULL,
+    ADD COLUMN IF NOT EXISTS [ColorId] BIGINT NULL,
+    ADD COLUMN IF NOT EXISTS [ContactPersonColorName] NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS [ContactPersonSizeName] NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS [CustomerColorName] NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS [CustomerSizeName] NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS [DirectDispatch] BOOLEAN NULL,
+    ADD COLUMN IF NOT EXISTS [DiscountArticle] BOOLEAN NULL,
+    ADD COLUMN IF NOT EXISTS [DiscountType] BOOLEAN NULL,
+    ADD COLUMN IF NOT EXISTS [DiscountValue] DECIMAL(19,4) NULL,
+    ADD COLUMN IF NOT EXISTS [EarlyDeliveryDate] DATETIME NULL,
+    ADD COLUMN IF NOT EXISTS [HandleLacs] BIGINT NULL,
+    ADD COLUMN IF NOT EXISTS [HaveBetterment] BOOLEAN NULL,
+    ADD COLUMN IF NOT EXISTS [HaveSubArticle] BOOLEAN NULL,
+    ADD COLUMN IF NOT EXISTS [LatestDeliveryDate] DATETIME NULL,
+    ADD COLUMN IF NOT EXISTS [LinkArticleColorSizeId] BIGINT NULL,
+    ADD COLUMN IF NOT EXISTS [MarginValue] INT NULL,
+    ADD COLUMN IF NOT EXISTS [MyArticleNumber] NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS [ArticleWarning] TEXT NULL,
+    ADD COLUMN IF NOT EXISTS [ArticleNotice] TEXT NULL,
+    ADD COLUMN IF NOT EXISTS [ParentArticle] BIGINT NULL,
+    ADD COLUMN IF NOT EXISTS [PremiumAllowed] BOOLEAN NULL,
+    ADD COLUMN IF NOT EXISTS [PrintPosition] BOOLEAN NULL,
+    ADD COLUMN IF NOT EXISTS [PrintPositionOnlyPrice] BOOLEAN NULL,
+    ADD COLUMN IF NOT EXISTS [Relay] NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS [RelayComplete] BOOLEAN NULL,
+    ADD COLUMN IF NOT EXISTS [SalePercent] DECIMAL(19,4) NULL,
+    ADD COLUMN IF NOT EXISTS [SaleTaxId] INT NULL,
+    ADD COLUMN IF NOT EXISTS [SaleTaxIsActive] BOOLEAN NULL,
+    ADD COLUMN IF NOT EXISTS [SelfDefined1] NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS [SelfDefined2] NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS [SelfDefined3] NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS [SelfDefined4] NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS [SelfDefined5] NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS [SellingPriceList] DECIMAL(19,4) NULL,
+    ADD COLUMN IF NOT EXISTS [SellingPricePosition] DECIMAL(19,4) NULL,
+    ADD COLUMN IF NOT EXISTS [ShowBetterment] BOOLEAN NULL,
+    ADD COLUMN IF NOT EXISTS [SizeId] BIGINT NULL,
+    ADD COLUMN IF NOT EXISTS [SortNumber] INT NULL,
+    ADD COLUMN IF NOT EXISTS [SupplierId] BIGINT NULL,
+    ADD COLUMN IF NOT EXISTS [SupplierName] NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS [SupplierNameAffex] NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS [WeightUnitFactor] FLOAT NULL,
+    ADD COLUMN IF NOT EXISTS [WeightUnitId] INT NULL,
+    ADD COLUMN IF NOT EXISTS [WeightUnitShow] NVARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS [WeightValue] DECIMAL(19,4) NULL,
+    ADD COLUMN IF NOT EXISTS [IsExpense] BOOLEAN NULL,
+    ADD COLUMN IF NOT EXISTS [IsProductionArticle] BOOLEAN NULL,
+    ADD COLUMN IF NOT EXISTS [BelongsToPosition] BIGINT NULL,
+    ADD COLUMN IF NOT EXISTS [CustomerToAppoint] BOOLEAN NULL,
+    ADD COLUMN IF NOT EXISTS [ToHoldOutForCustomer] BOOLEAN NULL,
+    ADD COLUMN IF NOT EXISTS [IsTemp] BOOLEAN NULL,
+    ADD COLUMN IF NOT EXISTS [RelayEK] NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS [PrintBettermentPriceSummary] BOOLEAN NULL,
+    ADD COLUMN IF NOT EXISTS [SaleTaxFree] BOOLEAN NULL,
+    ADD COLUMN IF NOT EXISTS [StockType] BOOLEAN NULL,
+    ADD COLUMN IF NOT EXISTS [StockPrice] DECIMAL(19,4) NULL,
+    ADD COLUMN IF NOT EXISTS [ArticleCountryOfOriginId] INT NULL,
+    ADD COLUMN IF NOT EXISTS [JobReference] NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS [DeliveryNotice] NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS [ContactNotice] NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS [BuyingPriceBaseQuantityAmount] DECIMAL(19,6) NULL,
+    ADD COLUMN IF NOT EXISTS [BuyingPriceBaseQuantityUnit] VARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS [PurchaseOrderBaseQuantityAmount] DECIMAL(19,6) NULL,
+    ADD COLUMN IF NOT EXISTS [PurchaseOrderBaseQuantityUnit] VARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS [SellingPriceBaseQuantityAmount] DECIMAL(19,6) NULL,
+    ADD COLUMN IF NOT EXISTS [SellingPriceBaseQuantityUnit] VARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS [PackageExpenseUnitAmount] DECIMAL(19,6) NULL,
+    ADD COLUMN IF NOT EXISTS [PackageExpenseUnitUnit] VARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS [QuantityAmount] DECIMAL(19,6) NULL,
+    ADD COLUMN IF NOT EXISTS [QuantityUnit] VARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS [QuantityOnCreditNotesAmount] DECIMAL(19,6) NULL,
+    ADD COLUMN IF NOT EXISTS [QuantityOnCreditNotesUnit] VARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS [BelongsToQuantityNumeratorAmount] DECIMAL(19,6) NULL,
+    ADD COLUMN IF NOT EXISTS [BelongsToQuantityNumeratorUnit] VARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS [BelongsToQuantityDenominatorAmount] DECIMAL(19,6) NULL,
+    ADD COLUMN IF NOT EXISTS [BelongsToQuantityDenominatorUnit] VARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS [MinimumPurchaseOrderQuantityAmount] DECIMAL(19,6) NULL,
+    ADD COLUMN IF NOT EXISTS [MinimumPurchaseOrderQuantityUnit] VARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS [BelongsToResultRoundDigits] INT NULL,
+    ADD COLUMN IF NOT EXISTS [BelongsToQuantityTypeName] VARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS [SupplierCurrencyId] BIGINT NULL,
+    ADD COLUMN IF NOT EXISTS [SupplierCurrencyFactor] DECIMAL(19,6) NULL,
+    ADD COLUMN IF NOT EXISTS [AutoAddWithUseProductSupplier] BOOLEAN NULL,
+    ADD COLUMN IF NOT EXISTS [IndentAdministrativeUserId] BIGINT NULL,
+    ADD COLUMN IF NOT EXISTS [CustomerTextArticleName] TEXT NULL,
+    ADD COLUMN IF NOT EXISTS [CustomerTextArticleDescription] TEXT NULL,
+    ADD COLUMN IF NOT EXISTS [CustomerTextInternText] TEXT NULL,
+    ADD COLUMN IF NOT EXISTS [CustomerTextTenderPositionText] TEXT NULL,
+    ADD COLUMN IF NOT EXISTS [CustomerTextPackingListInvoiceText] TEXT NULL,
+    ADD COLUMN IF NOT EXISTS [CustomerTextIndentConfirmationText] TEXT NULL,
+    ADD COLUMN IF NOT EXISTS [CustomerTextLanguage] TEXT NULL,
+    ADD COLUMN IF NOT EXISTS [SupplierTextArticleName] TEXT NULL,
+    ADD COLUMN IF NOT EXISTS [SupplierTextArticleDescription] TEXT NULL,
+    ADD COLUMN IF NOT EXISTS [SupplierTextInternText] TEXT NULL,
+    ADD COLUMN IF NOT EXISTS [SupplierTextPurchaseOrderText] TEXT NULL,
+    ADD COLUMN IF NOT EXISTS [SupplierTextLanguage] TEXT NULL,
+    ADD COLUMN IF NOT EXISTS [OwnTextArticleName] TEXT NULL,
+    ADD COLUMN IF NOT EXISTS [OwnTextArticleDescription] TEXT NULL,
+    ADD COLUMN IF NOT EXISTS [OwnTextPurchaseOrderText] TEXT NULL,
+    ADD COLUMN IF NOT EXISTS [OwnTextInternText] TEXT NULL,
+    ADD COLUMN IF NOT EXISTS [OwnTextTenderPositionText] TEXT NULL,
+    ADD COLUMN IF NOT EXISTS [OwnTextPackingListInvoiceText] TEXT NULL,
+    ADD COLUMN IF NOT EXISTS [OwnTextIndentConfirmationText] TEXT NULL,
+    ADD COLUMN IF NOT EXISTS [OwnTextLanguage] TEXT NULL,
+    ADD COLUMN IF NOT EXISTS AmountOnCreditNotes DECIMAL(19,4) NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS DateInsert DATETIME NULL, ADD COLUMN IF NOT EXISTS UpdateTime DATETIME NULL,
+    ADD COLUMN IF NOT EXISTS [TIMESTAMP] BINARY(8) NULL;
+CREATE OR REPLACE TRIGGER InvoicePosition_Insert BEFORE INSERT ON InvoicePosition FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER InvoicePosition_Update BEFORE UPDATE ON InvoicePosition FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_InvoicePosition_Insert(
+    IN [Absolute] BOOLEAN,
+    IN [AgentColorName] NVARCHAR(255),
+    IN [AgentSizeName] NVARCHAR(255),
+    IN [ArticleId] BIGINT,
+    IN [ArticleNumber] NVARCHAR(255),
+    IN [BuyingPriceList] DECIMAL(19,4),
+    IN [BuyingPricePosition] DECIMAL(19,4),
+    IN [ColorId] BIGINT,
+    IN [ContactPersonColorName] NVARCHAR(255),
+    IN [ContactPersonSizeName] NVARCHAR(255),
+    IN [CustomerColorName] NVARCHAR(255),
+    IN [CustomerSizeName] NVARCHAR(255),
+    IN [DirectDispatch] BOOLEAN,
+    IN [DiscountArticle] BOOLEAN,
+    IN [DiscountType] BOOLEAN,
+    IN [DiscountValue] DECIMAL(19,4),
+    IN [EarlyDeliveryDate] DATETIME,
+    IN [HandleLacs] BIGINT,
+    IN [HaveBetterment] BOOLEAN,
+    IN [HaveSubArticle] BOOLEAN,
+    IN [IndentPositionId] BIGINT,
+    IN [InvoiceId] BIGINT,
+    IN [LatestDeliveryDate] DATETIME,
+    IN [LieferscheinPositionId] BIGINT,
+    IN [LinkArticleColorSizeId] BIGINT,
+    IN [MarginValue] INT,
+    IN [MyArticleNumber] NVARCHAR(255),
+    IN [ArticleWarning] TEXT,
+    IN [ArticleNotice] TEXT,
+    IN [ParentArticle] BIGINT,
+    IN [PremiumAllowed] BOOLEAN,
+    IN [PrintPosition] BOOLEAN,
+    IN [PrintPositionOnlyPrice] BOOLEAN,
+    IN [Relay] NVARCHAR(255),
+    IN [RelayComplete] BOOLEAN,
+    IN [SalePercent] DECIMAL(19,4),
+    IN [SaleTaxId] INT,
+    IN [SaleTaxIsActive] BOOLEAN,
+    IN [SelfDefined1] NVARCHAR(255),
+    IN [SelfDefined2] NVARCHAR(255),
+    IN [SelfDefined3] NVARCHAR(255),
+    IN [SelfDefined4] NVARCHAR(255),
+    IN [SelfDefined5] NVARCHAR(255),
+    IN [SellingPriceList] DECIMAL(19,4),
+    IN [SellingPricePosition] DECIMAL(19,4),
+    IN [ShowBetterment] BOOLEAN,
+    IN [SizeId] BIGINT,
+    IN [SortNumber] INT,
+    IN [SupplierId] BIGINT,
+    IN [SupplierName] NVARCHAR(255),
+    IN [SupplierNameAffex] NVARCHAR(255),
+    IN [WeightUnitFactor] FLOAT,
+    IN [WeightUnitId] INT,
+    IN [WeightUnitShow] NVARCHAR(20),
+    IN [WeightValue] DECIMAL(19,4),
+    IN [IsExpense] BOOLEAN,
+    IN [IsProductionArticle] BOOLEAN,
+    IN [BelongsToPosition] BIGINT,
+    IN [CustomerToAppoint] BOOLEAN,
+    IN [ToHoldOutForCustomer] BOOLEAN,
+    IN [IsTemp] BOOLEAN,
+    IN [RelayEK] NVARCHAR(255),
+    IN [PrintBettermentPriceSummary] BOOLEAN,
+    IN [SaleTaxFree] BOOLEAN,
+    IN [StockType] BOOLEAN,
+    IN [StockPrice] DECIMAL(19,4),
+    OUT [NewInvoicePositionId] BIGINT,
+    OUT [NewTIMESTAMP] BINARY(8),
+    IN [ArticleCountryOfOriginId] INT,
+    IN [JobReference] NVARCHAR(255),
+    IN [DeliveryNotice] NVARCHAR(255),
+    IN [ContactNotice] NVARCHAR(255),
+    IN [BuyingPriceBaseQuantityAmount] DECIMAL(19,6),
+    IN [BuyingPriceBaseQuantityUnit] VARCHAR(20),
+    IN [PurchaseOrderBaseQuantityAmount] DECIMAL(19,6),
+    IN [PurchaseOrderBaseQuantityUnit] VARCHAR(20),
+    IN [SellingPriceBaseQuantityAmount] DECIMAL(19,6),
+    IN [SellingPriceBaseQuantityUnit] VARCHAR(20),
+    IN [PackageExpenseUnitAmount] DECIMAL(19,6),
+    IN [PackageExpenseUnitUnit] VARCHAR(20),
+    IN [QuantityAmount] DECIMAL(19,6),
+    IN [QuantityUnit] VARCHAR(20),
+    IN [QuantityOnCreditNotesAmount] DECIMAL(19,6),
+    IN [QuantityOnCreditNotesUnit] VARCHAR(20),
+    IN [BelongsToQuantityNumeratorAmount] DECIMAL(19,6),
+    IN [BelongsToQuantityNumeratorUnit] VARCHAR(20),
+    IN [BelongsToQuantityDenominatorAmount] DECIMAL(19,6),
+    IN [BelongsToQuantityDenominatorUnit] VARCHAR(20),
+    IN [MinimumPurchaseOrderQuantityAmount] DECIMAL(19,6),
+    IN [MinimumPurchaseOrderQuantityUnit] VARCHAR(20),
+    IN [BelongsToResultRoundDigits] INT,
+    IN [BelongsToQuantityTypeName] VARCHAR(20),
+    IN [SupplierCurrencyId] BIGINT,
+    IN [SupplierCurrencyFactor] DECIMAL(19,6),
+    IN [AutoAddWithUseProductSupplier] BOOLEAN,
+    IN [IndentAdministrativeUserId] BIGINT,
+    IN [CustomerTextArticleName] TEXT,
+    IN [CustomerTextArticleDescription] TEXT,
+    IN [CustomerTextInternText] TEXT,
+    IN [CustomerTextTenderPositionText] TEXT,
+    IN [CustomerTextPackingListInvoiceText] TEXT,
+    IN [CustomerTextIndentConfirmationText] TEXT,
+    IN [CustomerTextLanguage] TEXT,
+    IN [SupplierTextArticleName] TEXT,
+    IN [SupplierTextArticleDescription] TEXT,
+    IN [SupplierTextInternText] TEXT,
+    IN [SupplierTextPurchaseOrderText] TEXT,
+    IN [SupplierTextLanguage] TEXT,
+    IN [OwnTextArticleName] TEXT,
+    IN [OwnTextArticleDescription] TEXT,
+    IN [OwnTextPurchaseOrderText] TEXT,
+    IN [OwnTextInternText] TEXT,
+    IN [OwnTextTenderPositionText] TEXT,
+    IN [OwnTextPackingListInvoiceText] TEXT,
+    IN [OwnTextIndentConfirmationText] TEXT,
+    IN [OwnTextLanguage] TEXT)
+BEGIN
+    INSERT INTO InvoicePosition (DateInsert, UpdateTime, [Absolute], [AgentColorName], [AgentSizeName], [ArticleId], [ArticleNumber], [BuyingPriceList], [BuyingPricePosition], [ColorId], [ContactPersonColorName], [ContactPersonSizeName], [CustomerColorName], [CustomerSizeName], [DirectDispatch], [DiscountArticle], [DiscountType], [DiscountValue], [EarlyDeliveryDate], [HandleLacs], [HaveBetterment], [HaveSubArticle], [IndentPositionId], [InvoiceId], [LatestDeliveryDate], [LieferscheinPositionId], [LinkArticleColorSizeId], [MarginValue], [MyArticleNumber], [ArticleWarning], [ArticleNotice], [ParentArticle], [PremiumAllowed], [PrintPosition], [PrintPositionOnlyPrice], [Relay], [RelayComplete], [SalePercent], [SaleTaxId], [SaleTaxIsActive], [SelfDefined1], [SelfDefined2], [SelfDefined3], [SelfDefined4], [SelfDefined5], [SellingPriceList], [SellingPricePosition], [ShowBetterment], [SizeId], [SortNumber], [SupplierId], [SupplierName], [SupplierNameAffex], [WeightUnitFactor], [WeightUnitId], [WeightUnitShow], [WeightValue], [IsExpense], [IsProductionArticle], [BelongsToPosition], [CustomerToAppoint], [ToHoldOutForCustomer], [IsTemp], [RelayEK], [PrintBettermentPriceSummary], [SaleTaxFree], [StockType], [StockPrice], [ArticleCountryOfOriginId], [JobReference], [DeliveryNotice], [ContactNotice], [BuyingPriceBaseQuantityAmount], [BuyingPriceBaseQuantityUnit], [PurchaseOrderBaseQuantityAmount], [PurchaseOrderBaseQuantityUnit], [SellingPriceBaseQuantityAmount], [SellingPriceBaseQuantityUnit], [PackageExpenseUnitAmount], [PackageExpenseUnitUnit], [QuantityAmount], [QuantityUnit], [QuantityOnCreditNotesAmount], [QuantityOnCreditNotesUnit], [BelongsToQuantityNumeratorAmount], [BelongsToQuantityNumeratorUnit], [BelongsToQuantityDenominatorAmount], [BelongsToQuantityDenominatorUnit], [MinimumPurchaseOrderQuantityAmount], [MinimumPurchaseOrderQuantityUnit], [BelongsToResultRoundDigits], [BelongsToQuantityTypeName], [SupplierCurrencyId], [SupplierCurrencyFactor], [AutoAddWithUseProductSupplier], [IndentAdministrativeUserId], [CustomerTextArticleName], [CustomerTextArticleDescription], [CustomerTextInternText], [CustomerTextTenderPositionText], [CustomerTextPackingListInvoiceText], [CustomerTextIndentConfirmationText], [CustomerTextLanguage], [SupplierTextArticleName], [SupplierTextArticleDescription], [SupplierTextInternText], [SupplierTextPurchaseOrderText], [SupplierTextLanguage], [OwnTextArticleName], [OwnTextArticleDescription], [OwnTextPurchaseOrderText], [OwnTextInternText], [OwnTextTenderPositionText], [OwnTextPackingListInvoiceText], [OwnTextIndentConfirmationText], [OwnTextLanguage])
+    VALUES (NOW(), NOW(), [Absolute], [AgentColorName], [AgentSizeName], [ArticleId], [ArticleNumber], [BuyingPriceList], [BuyingPricePosition], [ColorId], [ContactPersonColorName], [ContactPersonSizeName], [CustomerColorName], [CustomerSizeName], [DirectDispatch], [DiscountArticle], [DiscountType], [DiscountValue], [EarlyDeliveryDate], [HandleLacs], [HaveBetterment], [HaveSubArticle], [IndentPositionId], [InvoiceId], [LatestDeliveryDate], [LieferscheinPositionId], [LinkArticleColorSizeId], [MarginValue], [MyArticleNumber], [ArticleWarning], [ArticleNotice], [ParentArticle], [PremiumAllowed], [PrintPosition], [PrintPositionOnlyPrice], [Relay], [RelayComplete], [SalePercent], [SaleTaxId], [SaleTaxIsActive], [SelfDefined1], [SelfDefined2], [SelfDefined3], [SelfDefined4], [SelfDefined5], [SellingPriceList], [SellingPricePosition], [ShowBetterment], [SizeId], [SortNumber], [SupplierId], [SupplierName], [SupplierNameAffex], [WeightUnitFactor], [WeightUnitId], [WeightUnitShow], [WeightValue], [IsExpense], [IsProductionArticle], [BelongsToPosition], [CustomerToAppoint], [ToHoldOutForCustomer], [IsTemp], [RelayEK], [PrintBettermentPriceSummary], [SaleTaxFree], [StockType], [StockPrice], [ArticleCountryOfOriginId], [JobReference], [DeliveryNotice], [ContactNotice], [BuyingPriceBaseQuantityAmount], [BuyingPriceBaseQuantityUnit], [PurchaseOrderBaseQuantityAmount], [PurchaseOrderBaseQuantityUnit], [SellingPriceBaseQuantityAmount], [SellingPriceBaseQuantityUnit], [PackageExpenseUnitAmount], [PackageExpenseUnitUnit], [QuantityAmount], [QuantityUnit], [QuantityOnCreditNotesAmount], [QuantityOnCreditNotesUnit], [BelongsToQuantityNumeratorAmount], [BelongsToQuantityNumeratorUnit], [BelongsToQuantityDenominatorAmount], [BelongsToQuantityDenominatorUnit], [MinimumPurchaseOrderQuantityAmount], [MinimumPurchaseOrderQuantityUnit], [BelongsToResultRoundDigits], [BelongsToQuantityTypeName], [SupplierCurrencyId], [SupplierCurrencyFactor], [AutoAddWithUseProductSupplier], [IndentAdministrativeUserId], [CustomerTextArticleName], [CustomerTextArticleDescription], [CustomerTextInternText], [CustomerTextTenderPositionText], [CustomerTextPackingListInvoiceText], [CustomerTextIndentConfirmationText], [CustomerTextLanguage], [SupplierTextArticleName], [SupplierTextArticleDescription], [SupplierTextInternText], [SupplierTextPurchaseOrderText], [SupplierTextLanguage], [OwnTextArticleName], [OwnTextArticleDescription], [OwnTextPurchaseOrderText], [OwnTextInternText], [OwnTextTenderPositionText], [OwnTextPackingListInvoiceText], [OwnTextIndentConfirmationText], [OwnTextLanguage]);
+    SET NewInvoicePositionId = LAST_INSERT_ID();
+    SELECT p.[TIMESTAMP] INTO NewTIMESTAMP FROM InvoicePosition p WHERE p.InvoicePositionId = NewInvoicePositionId;
+END//
+DELIMITER ;
+
+CREATE TABLE IF NOT EXISTS InvoiceBetterment (
+    InvoiceBettermentId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    InvoicePositionId BIGINT NOT NULL,
+    KEY IX_InvoiceBetterment_InvoicePositionId (InvoicePositionId)
+);
+
 CREATE TABLE IF NOT EXISTS InvoicePaymentMode (
     InvoicePaymentModeId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     InvoiceId BIGINT NOT NULL,
@@ -193,8 +444,36 @@ CREATE TABLE IF NOT EXISTS Gutschrift (
     IsCanceled BOOLEAN NOT NULL DEFAULT 0,
     Notice TEXT NULL, Warning TEXT NULL
 );
+ALTER TABLE Gutschrift ADD COLUMN IF NOT EXISTS IsStorno BOOLEAN NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS StornoGutschriftId BIGINT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS StornoGutschriftNumberFull NVARCHAR(80) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS LastPaymentDate DATETIME NULL;
+
+-- Advance invoices of an indent.
+CREATE TABLE IF NOT EXISTS AdvancedInvoice (
+    AdvancedInvoiceId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    InvoiceNumber BIGINT NOT NULL DEFAULT 0,
+    IndentId BIGINT NOT NULL DEFAULT 0,
+    IndentNumber BIGINT NOT NULL DEFAULT 0,
+    CustomerId BIGINT NOT NULL DEFAULT 0,
+    InvoiceBereitsBezahlt DECIMAL(19,4) NOT NULL DEFAULT 0,
+    IsClosed BOOLEAN NOT NULL DEFAULT 0,
+    IsStorno BOOLEAN NOT NULL DEFAULT 0,
+    stornoInvoiceId BIGINT NOT NULL DEFAULT 0,
+    StornoInvoiceNumberFull NVARCHAR(80) NOT NULL DEFAULT '',
+    LastPaymentDate DATETIME NULL,
+    Notice TEXT NULL, Warning TEXT NULL
+);
 
 DELIMITER //
+-- The credit a customer uses: what is open on his invoices (the persons part may define it first).
+CREATE PROCEDURE IF NOT EXISTS CSLA_Creditlimit_Check(IN CustomerId BIGINT)
+BEGIN
+    UPDATE Customer c SET c.CreditUsed = IFNULL((SELECT SUM(i.SellingPriceWithTax - i.BereitsBezahlt) FROM Invoice i
+        WHERE i.CustomerId = c.CustomerId AND i.IsClosed = 0 AND i.IsStorno = 0 AND i.stornoInvoiceId = 0), 0)
+    WHERE c.CustomerId = CustomerId;
+END//
+
 -- Writes a new invoice; the number continues the invoice numbers.
 CREATE OR REPLACE PROCEDURE CSLA_Invoice_Insert(IN AgentLanguageId VARCHAR(15), IN BuyingPrice DECIMAL(19,4), IN CreatorFirstName NVARCHAR(80),
     IN CreatorId BIGINT, IN CreatorLastName NVARCHAR(80), IN CustomerCreditTotal DECIMAL(19,4), IN CustomerCurrencyId BIGINT,
@@ -269,10 +548,48 @@ BEGIN
         a.PostAddressInitials, a.PostAddressLanguage, a.PostAddressPhoneNumberValue, a.PostAddressFaxNumberValue,
         a.PostAddressEMailValue, a.PostAddressUstId
     FROM InvoiceAddress a WHERE a.InvoiceId = InvoiceId;
-    SELECT p.* FROM InvoicePosition p WHERE p.InvoiceId = InvoiceId;
+    SELECT p.*, IFNULL(i.IndentId, 0) AS IndentId, i.IndentNumberPrefix, IFNULL(i.IndentNumber, 0) AS IndentNumber, i.IndentNumberSuffix,
+        c.DialogSign AS SupplierCurrencyDialogSign
+    FROM InvoicePosition p LEFT JOIN IndentPosition ip ON ip.IndentPositionId = p.IndentPositionId LEFT JOIN Indent i ON i.IndentId = ip.IndentId
+        LEFT JOIN Currency c ON c.CurrencyId = p.SupplierCurrencyId
+    WHERE p.InvoiceId = InvoiceId AND IFNULL(p.ParentArticle, 0) = 0 ORDER BY p.SortNumber;
+    SELECT p.*, IFNULL(i.IndentId, 0) AS IndentId, i.IndentNumberPrefix, IFNULL(i.IndentNumber, 0) AS IndentNumber, i.IndentNumberSuffix,
+        c.DialogSign AS SupplierCurrencyDialogSign
+    FROM InvoicePosition p LEFT JOIN IndentPosition ip ON ip.IndentPositionId = p.IndentPositionId LEFT JOIN Indent i ON i.IndentId = ip.IndentId
+        LEFT JOIN Currency c ON c.CurrencyId = p.SupplierCurrencyId
+    WHERE p.InvoiceId = InvoiceId AND IFNULL(p.ParentArticle, 0) <> 0 ORDER BY p.SortNumber;
+    SELECT b.* FROM InvoiceBetterment b JOIN InvoicePosition p ON p.InvoicePositionId = b.InvoicePositionId WHERE p.InvoiceId = InvoiceId;
     SELECT m.* FROM InvoicePaymentMode m WHERE m.InvoiceId = InvoiceId;
     SELECT l.* FROM LinkInvoiceAdvancedInvoice l WHERE l.InvoiceId = InvoiceId;
     SELECT n.IndentId FROM LinkIndentInvoice n WHERE n.InvoiceId = InvoiceId;
+END//
+
+-- Books a payment on an invoice while the paid amount is still the one the caller read; a
+-- cancelled invoice or more than the open amount (total less credit notes) is refused.
+CREATE OR REPLACE PROCEDURE CSLA_InvoiceBezahlen_Update(IN InvoiceId BIGINT, IN OldBereitsBezahlt DECIMAL(19,4),
+    IN AmountToBook DECIMAL(19,4), IN CloseInvoiceAfterBooking BOOLEAN, IN PaymentDate DATETIME)
+BEGIN
+    DECLARE paid DECIMAL(19,4);
+    DECLARE total DECIMAL(19,4);
+    DECLARE customer BIGINT;
+    DECLARE canceled BOOLEAN;
+    SELECT i.BereitsBezahlt, i.SellingPriceWithTax - IFNULL((SELECT SUM(g.BetragBrutto) FROM Gutschrift g
+            WHERE g.PrimaryReferenceTypeId = 11 AND g.TargetId = i.InvoiceId AND g.IsCanceled = 0), 0),
+        i.CustomerId, i.IsStorno OR i.stornoInvoiceId <> 0
+    INTO paid, total, customer, canceled FROM Invoice i WHERE i.InvoiceId = InvoiceId;
+    IF canceled THEN
+        SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = '60004 AlreadyCanceled';
+    END IF;
+    IF paid IS NULL OR paid <> OldBereitsBezahlt THEN
+        SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Invoice was changed or deleted by another user.';
+    END IF;
+    IF paid + AmountToBook > total THEN
+        SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = '60011 SellingPriceNotSoHigh';
+    END IF;
+    UPDATE Invoice i SET i.BereitsBezahlt = paid + AmountToBook, i.LastPaymentDate = PaymentDate,
+        i.IsClosed = i.IsClosed OR CloseInvoiceAfterBooking
+    WHERE i.InvoiceId = InvoiceId;
+    CALL CSLA_Creditlimit_Check(customer);
 END//
 DELIMITER ;
 

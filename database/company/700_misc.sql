@@ -557,3 +557,16 @@ FROM Supplier s
     LEFT OUTER JOIN ContactPerson p ON p.ContactPersonId = (SELECT l.SourceId FROM LinkContactPerson l INNER JOIN ContactPerson m ON m.ContactPersonId = l.SourceId
         WHERE l.TargetId = s.SupplierId AND l.PrimaryReferenceTypeId = 3 AND m.IsBase = 1 ORDER BY m.IsMain DESC, m.ContactPersonId LIMIT 1)
 WHERE s.IsBase = 1;
+
+-- G2 Contact person overview (ContactPersonSearchDashboardCommand): the current contact persons of
+-- customers (OwnerTypeId 2) and suppliers (3) with their main e-mail address and phone number.
+CREATE OR REPLACE VIEW ContactPersonListView AS
+SELECT p.ContactPersonId, p.Birthday, p.FirstName, p.LastName,
+    (SELECT d.`Value` FROM ContactDetail d WHERE d.OwnerId = p.ContactPersonId AND d.PrimaryReferenceTypeId = 4 AND d.ContactDetailTypeId = 5 ORDER BY d.IsMain DESC, d.ContactDetailId LIMIT 1) AS EMailValue,
+    (SELECT d.`Value` FROM ContactDetail d WHERE d.OwnerId = p.ContactPersonId AND d.PrimaryReferenceTypeId = 4 AND d.ContactDetailTypeId = 1 ORDER BY d.IsMain DESC, d.ContactDetailId LIMIT 1) AS PhonenumberValue,
+    l.PrimaryReferenceTypeId AS OwnerTypeId, l.TargetId AS OwnerId, IFNULL(c.Name, s.Name) AS OwnerName
+FROM ContactPerson p
+    INNER JOIN LinkContactPerson l ON l.SourceId = p.ContactPersonId AND l.PrimaryReferenceTypeId IN (2, 3)
+    LEFT OUTER JOIN Customer c ON l.PrimaryReferenceTypeId = 2 AND c.CustomerId = l.TargetId
+    LEFT OUTER JOIN Supplier s ON l.PrimaryReferenceTypeId = 3 AND s.SupplierId = l.TargetId
+WHERE p.IsBase = 1 AND (c.IsBase = 1 OR s.IsBase = 1);

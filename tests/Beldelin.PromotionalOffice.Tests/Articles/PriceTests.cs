@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Articles
 {
-    // C4: a variant's buying tiers are saved, selling tiers calculated from them, prices changed and
+    // C4: a variant's buying tiers and minimum stock amounts are saved, selling tiers calculated from them, prices changed and
     // buying tiers calculated back; stock prices keep their history; special prices of a price group
     // and the wanted margin of a buying total are found.
     public class PriceTests
@@ -42,6 +42,9 @@ namespace Beldelin.PromotionalOffice.Tests.Articles
             AddTier(article.ArticleColorSizes[0].BuyingRelays, 1, 2.00m);
             AddTier(article.ArticleColorSizes[0].BuyingRelays, 100, 1.50m);
             article.ArticleColorSizes[0].CurrentStockPrice = 1.20m;
+            var minimum = article.ArticleColorSizes[0].ArticleMinimumAmounts.AddNew();
+            minimum.StorageLocationId = 7;
+            minimum.MinimumStockQuantity = new Quantity(25, article.ArticleBaseUnit);
             article = article.Save();
             long lacsId = article.ArticleColorSizes[0].LinkArticleColorSizeId;
             Assert.Equal(new[] { 2.00m, 1.50m }, Prices(lacsId, false));
@@ -61,9 +64,12 @@ namespace Beldelin.PromotionalOffice.Tests.Articles
             Assert.Equal(2.80m, withFuture.GetPrice(99m, true));
 
             article = Article.GetArticle(article.ArticleId);
+            Assert.Equal(25m, Assert.Single(article.ArticleColorSizes[0].ArticleMinimumAmounts).MinimumStockQuantity.Amount);
+            article.ArticleColorSizes[0].ArticleMinimumAmounts[0].MinimumStockQuantity = new Quantity(0, article.ArticleBaseUnit);
             article.ArticleColorSizes[0].CurrentStockPrice = 1.30m;
             article = article.Save();
             Assert.Equal(1.30m, article.ArticleColorSizes[0].CurrentStockPrice);
+            Assert.Empty(article.ArticleColorSizes[0].ArticleMinimumAmounts);
             Assert.Equal(new[] { 1.20m, 1.30m }, StockPriceList.GetList(lacsId).Select(p => p.StockPrice).OrderBy(p => p).ToArray());
         }
 

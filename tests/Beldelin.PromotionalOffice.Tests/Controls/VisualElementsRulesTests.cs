@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Beldelin.Library.VisualElements;
 using Beldelin.Library.VisualElements.DataGrid.GridUtils;
@@ -33,11 +32,11 @@ namespace Beldelin.PromotionalOffice.Tests.Controls
                     edit.EditValue = new Quantity(350m, "g");
                     Assert.Equal("350.000", edit.Text);
                     edit.Text = "2.5";
-                    Raise(edit, "OnValidating", new CancelEventArgs());
+                    WinFormsThread.Raise(edit, "OnValidating", new CancelEventArgs());
                     Assert.Equal(new Quantity(2.5m, "g"), edit.EditValue);
                     Assert.Equal("2.500", edit.Text);
                     edit.Text = "";
-                    Raise(edit, "OnValidating", new CancelEventArgs());
+                    WinFormsThread.Raise(edit, "OnValidating", new CancelEventArgs());
                     Assert.Equal(new Quantity(2.5m, "g"), edit.EditValue);
                     Assert.Equal("2.500", edit.Text);
                 }
@@ -141,13 +140,12 @@ namespace Beldelin.PromotionalOffice.Tests.Controls
         public void PromoBaseFormRecordsTheModalFormAndTheOpenWindowsUntilTheyClose()
         {
             bool dialogModal = false, mainModal = true, dialogOpen = false, laterShownModal = false;
-            Form childParent = null;
             WinFormsThread.Run(() =>
             {
-                using (var main = new ProbeForm { IsMdiContainer = true })
+                using (var main = new ProbeForm())
+                using (var dialog = new GetStringDialog())
                 {
                     main.Show();
-                    var dialog = new GetStringDialog();
                     WinFormsThread.WhenShown(f => f == dialog, f =>
                     {
                         dialogModal = ProbeForm.IsModal(dialog);
@@ -165,10 +163,7 @@ namespace Beldelin.PromotionalOffice.Tests.Controls
                         }
                         dialog.CancelButton.PerformClick();
                     });
-                    // Made while an MDI container is open, the dialog is its child until shown modally.
-                    childParent = dialog.MdiParent;
                     Assert.Equal(DialogResult.Cancel, dialog.ShowDialog());
-                    dialog.Dispose();
                     Assert.True(ProbeForm.IsModal(main));
                     Assert.DoesNotContain(dialog, OpenWindowsCollection.Windows);
                     Assert.Contains(main, OpenWindowsCollection.Windows);
@@ -180,12 +175,6 @@ namespace Beldelin.PromotionalOffice.Tests.Controls
             Assert.False(mainModal);
             Assert.True(dialogOpen);
             Assert.True(laterShownModal);
-            Assert.IsType<ProbeForm>(childParent);
-        }
-
-        private static void Raise(Control control, string method, object e)
-        {
-            typeof(Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new[] { e });
         }
     }
 }

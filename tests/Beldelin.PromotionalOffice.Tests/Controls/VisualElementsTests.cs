@@ -124,19 +124,14 @@ namespace Beldelin.PromotionalOffice.Tests.Controls
         private static void Click(ButtonEdit edit, ButtonPredefines kind)
         {
             Button button = edit.Controls.OfType<Button>().Single(b => ((EditorButton)b.Tag).Kind == kind);
-            Raise(button, "OnClick", EventArgs.Empty);
-        }
-
-        private static void Raise(Control control, string method, EventArgs e)
-        {
-            typeof(Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { e });
+            WinFormsThread.Raise(button, "OnClick", EventArgs.Empty);
         }
 
         // Presses the unit button with the mouse; gives the unit menu it opens.
         private static ToolStripDropDown PressUnitButton(QuantityEdit edit, EditorButton unitButton)
         {
             Button button = edit.Controls.OfType<Button>().Single(b => b.Tag == unitButton);
-            Raise(button, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 2, 2, 0));
+            WinFormsThread.Raise(button, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 2, 2, 0));
             var menu = (ToolStripDropDown)typeof(RepositoryItemQuantityEdit)
                 .GetField("_popupMenu1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(edit.Properties);
             Assert.True(menu.Visible);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Windows.Forms;
@@ -63,6 +64,13 @@ namespace Beldelin.PromotionalOffice.Tests.Controls
                 foreach (Control child in AllControls(control))
                     yield return child;
             }
+        }
+
+        // Raises an event of a control as the mouse or the focus raise it (OnClick, OnMouseDown,
+        // OnValidating...).
+        public static void Raise(Control control, string method, EventArgs e)
+        {
+            typeof(Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { e });
         }
     }
 }

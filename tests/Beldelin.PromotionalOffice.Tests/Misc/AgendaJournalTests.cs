@@ -1,6 +1,8 @@
 using System;
+using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Library.Models.AgendaManagement;
+using Beldelin.PromotionalOffice.Library.Models.PersonManagement;
 using Beldelin.PromotionalOffice.Tests.Start;
 using Xunit;
 
@@ -25,6 +27,30 @@ namespace Beldelin.PromotionalOffice.Tests.Misc
                 command.Parameters.AddWithValue("entry", entry);
                 Assert.Equal("tests", command.ExecuteScalar());
             }
+        }
+
+        [Fact]
+        public void AgendaShowsTheBirthdaysOfCustomersContactPersonsInTheMonthsAsked()
+        {
+            ClientStart.SignIn();
+            string lastName = "Born" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var customer = Customer.NewCustomer();
+            customer.Name = "Agenda " + lastName;
+            customer.ContactPersons[0].LastName = lastName;
+            customer.ContactPersons[0].BirthdayInternal = new PODate(new DateTime(1980, 3, 14));
+            customer = customer.Save();
+
+            var parameter = new AgendaFillParameter { ShowBirthdays = true, AgendaStartTime = new DateTime(2026, 3, 1), AgendaEndTime = new DateTime(2026, 4, 30) };
+            var entry = Assert.Single(AgendaFillData.GetList(parameter), e => e.Subject.Contains(lastName));
+            Assert.Equal(4L, entry.StatusId);
+            Assert.Equal("ContactPerson." + customer.CustomerId, entry.Description);
+            Assert.Equal(new DateTime(1980, 3, 14), entry.Start.Date);
+
+            // Only the months count: a range without March leaves the birthday out, and nothing is
+            // asked for without a show flag.
+            parameter.AgendaStartTime = new DateTime(2026, 4, 1);
+            Assert.DoesNotContain(AgendaFillData.GetList(parameter), e => e.Subject.Contains(lastName));
+            Assert.Empty(AgendaFillData.GetList(new AgendaFillParameter()));
         }
     }
 }

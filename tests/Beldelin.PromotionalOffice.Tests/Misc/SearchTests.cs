@@ -1,14 +1,19 @@
 using System;
 using System.Linq;
 using Beldelin.PromotionalOffice.Library.Models.PersonManagement;
+using Beldelin.PromotionalOffice.Library.Models.Views;
+using Beldelin.PromotionalOffice.Library.Models.Views.SearchArguments;
+using Beldelin.PromotionalOffice.Library.SearchModels.AddressSearch;
+using Beldelin.PromotionalOffice.Library.SearchModels.Article;
 using Beldelin.PromotionalOffice.Library.SearchModels.Customer;
+using Beldelin.PromotionalOffice.Library.SearchModels.Supplier;
 using Beldelin.PromotionalOffice.Tests.Start;
 using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Misc
 {
     // G2: the customer search over CustomerListView (text, contact person, state filter, one
-    // customer by id).
+    // customer by id), the searchers, the supplier, address and contact person searches.
     public class SearchTests
     {
         private static string Unique(string prefix)
@@ -42,8 +47,48 @@ namespace Beldelin.PromotionalOffice.Tests.Misc
             onlyNotActive.SelectedFilter = onlyNotActive.FilterList[1];
             Assert.Equal(customer.IsActive ? 0 : 1, CustomerSearchResultList.Search(onlyNotActive).Count);
 
+            var person = Assert.Single(ContactPersonOverviewList.Search(new ContactPersonSearchDashboardArgument(contact, ContactPersonSearchDashboardFilter.OnlyCustomerContactPersons)));
+            Assert.Equal(name, person.OwnerName);
+            Assert.Empty(ContactPersonOverviewList.Search(new ContactPersonSearchDashboardArgument(contact, ContactPersonSearchDashboardFilter.OnlySupplierContactPersons)));
+
             Assert.Equal(name, CustomerSearchResultItem.GetItemById(customer.CustomerId).Name);
             Assert.Null(CustomerSearchResultItem.GetItemById(-1));
+        }
+
+        [Fact]
+        public void SearchersCombineTheirParametersAndSupplierSearchFindsByText()
+        {
+            ClientStart.SignIn();
+            string name = Unique("Searcher "), postCode = Unique("P").Substring(0, 9);
+            var customer = Customer.NewCustomer();
+            customer.Name = name;
+            customer.MainPostAddress.PostCode = postCode;
+            customer = customer.Save();
+            var both = new CustomerSearcherParameterList { new CustomerSearcherParameterItem(CustomerSearcherKeyEnum.CompanyName, name), new CustomerSearcherParameterItem(CustomerSearcherKeyEnum.AnyPostCode, postCode) };
+            Assert.Equal(customer.CustomerId, Assert.Single(CustomerSearcher.DoSearch(both)).CustomerId);
+            var none = new CustomerSearcherParameterList { new CustomerSearcherParameterItem(CustomerSearcherKeyEnum.CompanyName, name), new CustomerSearcherParameterItem(CustomerSearcherKeyEnum.AnyPostCode, "no" + postCode) };
+            Assert.Empty(CustomerSearcher.DoSearch(none));
+            Assert.Equal(AddressType.PostAddress, Assert.Single(AddressSearchResultList.Search(new AddressSearchArgument { SearchString = postCode })).AddressType);
+            Assert.Empty(AddressSearchResultList.Search(new AddressSearchArgument { SearchString = postCode, CountryId = -1 }));
+
+            var supplier = Supplier.NewSupplier();
+            supplier.Name = Unique("Searched supplier ");
+            supplier.ArticleInfo = Unique("pens ");
+            supplier = supplier.Save();
+            Assert.Equal(supplier.SupplierId, Assert.Single(SupplierSearchResultList.Search(SupplierSearchArgument.CreateNonRestrictedDefaultAll(supplier.ArticleInfo))).SupplierId);
+            var byName = new SupplierSearcherParameterList { new SupplierSearcherParameterItem(SupplierSearcherKeyEnum.CompanyName, supplier.Name) };
+            Assert.Equal(supplier.Name, Assert.Single(SupplierSearcher.DoSearch(byName)).Name);
+        }
+
+        [Fact]
+        public void PromotionalContentArticleSearchIsNotOfferedWithoutTheCompanyRight()
+        {
+            ClientStart.SignIn();
+            // The company's rights stay None: neither the filter for the promotional content source
+            // nor the one for production articles is offered.
+            var argument = ArticleSearchArgument.CreateNonRestricted("pen", ShowActivArticleSelectionEnum.ShowAllArticles);
+            Assert.Equal(new[] { "ArticleFilterOption_All", "ArticleFilterOption_OnlySimpleArticles", "ArticleFilterOption_OnlyBetterments", "ArticleFilterOption_OnlyPackets", "ArticleFilterOption_OnlyExpenses" },
+                argument.FilterList.Select(f => f.FilterName));
         }
     }
 }

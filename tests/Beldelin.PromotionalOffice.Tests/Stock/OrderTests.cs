@@ -1,8 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Library.Commands.Factories;
+using Beldelin.PromotionalOffice.Library.Factories;
 using Beldelin.PromotionalOffice.Library.Models.ArticleManagement;
+using Beldelin.PromotionalOffice.Library.Models.Exceptions;
+using Beldelin.PromotionalOffice.Library.Models.OrderManagement;
 using Beldelin.PromotionalOffice.Library.Models.StockManagement;
 using Beldelin.PromotionalOffice.Servicebus.Messages;
 using Beldelin.PromotionalOffice.Tests.Articles;
@@ -28,7 +32,7 @@ namespace Beldelin.PromotionalOffice.Tests.Stock
         internal static Order NewSavedStockOrder(Article article, decimal quantity)
         {
             // The supplier's main post address, which a stock order is written to.
-            ArticleToOrderTests.Execute("INSERT INTO RootAddress (SupplierId, CompanyName, Line1, PostCode, City, IsMain, AddressType, CountryId) VALUES (@SupplierId, 'Pen supplier', 'Hafenweg 2', '20095', 'Hamburg', 1, 'PostAddress', 2)",
+            ArticleToOrderTests.Execute("INSERT INTO RootAddress (SupplierId, CompanyName, Line1, PostCode, City, IsMain, AddressType, CountryId) SELECT @SupplierId, 'Pen supplier', 'Hafenweg 2', '20095', 'Hamburg', 1, 'PostAddress', 2 FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM RootAddress WHERE SupplierId = @SupplierId)",
                 "@SupplierId", article.MainSupplier.SupplierId);
             var dialog = OrderFactory.CreateStockOrderDialogObject(article.MainSupplier.SupplierId);
             var articleItem = OrderFactory.CreateStockOrderDialogArticle(article.ArticleId);
@@ -61,6 +65,60 @@ namespace Beldelin.PromotionalOffice.Tests.Stock
             loaded = loaded.Save();
             Assert.Contains(loaded.PrimaryId, consumer.Updated);
             Assert.Equal("call supplier", Order.GetByPrimaryId(order.PrimaryId).InternOrderNotice);
+        }
+    
+        // An order without a booked stock receipt is not closed but is to be cancelled, and a stock
+        // order (free stock, no indent reservation) is cancelled only when mixed orders are forced.
+        [Fact]
+        public void OrderWithoutReceiptIsNeitherClosedNorCancelledUnforced()
+        {
+            ArticleToOrderTests.SignIn();
+            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("E2-"), "Order pen");
+            var order = NewSavedStockOrder(article, 10);
+
+            var closing = Assert.Throws<NotClosableException>(() => Order.CloseOrder(order.PrimaryId));
+            Assert.Equal("NoStockReceiptBookedPleaseCancelOrder", closing.Message);
+            var cancelling = Assert.Throws<NotCancelableException>(() => Order.Cancel(order.PrimaryId, false, false));
+            Assert.Equal("OrderContainsFreeStockQuantity", cancelling.Message);
+            var loaded = Order.GetByPrimaryId(order.PrimaryId);
+            Assert.False(loaded.IsComplete);
+            Assert.False(loaded.IsCanceled);
+        }
+    
+        // E2 order states: a new state is saved in the state list and set on an order.
+        [Fact]
+        public void OrderStateIsAddedAndSetOnAnOrder()
+        {
+            ArticleToOrderTests.SignIn();
+            var order = NewSavedStockOrder(ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("E2-"), "Order pen"), 5);
+            string text = ArticleTests.UniqueNumber("Sent ");
+            var states = OrderStateList.GetList();
+            var state = OrderState.NewObject();
+            state.OrderStateText = text;
+            states.Add(state);
+            states = states.Save();
+            state = states.First(s => s.OrderStateText == text);
+            Assert.True(state.PrimaryId > 0);
+
+            var link = OrderStateLinkItem.GetByOrderId(order.PrimaryId);
+            Assert.True(link.IsNew);
+            link.OrderStateId = state.PrimaryId;
+            link.Save();
+            Assert.Equal(state.PrimaryId, OrderStateLinkItem.GetByOrderId(order.PrimaryId).OrderStateId);
+        }
+    
+        // Orders to the same supplier and dispatch address are printed as one order, which cannot be saved.
+        [Fact]
+        public void OrdersToOneSupplierArePrintedAsOne()
+        {
+            ArticleToOrderTests.SignIn();
+            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("E2-"), "Order pen");
+            var first = NewSavedStockOrder(article, 5);
+            var second = NewSavedStockOrder(article, 7);
+
+            var printed = Assert.Single(OrderPrintingFactory.GetPrintList(new[] { first.PrimaryId, second.PrimaryId }));
+            Assert.Equal(new[] { 5m, 7m }, printed.OrderPositions.Select(p => p.OrderedAmount.Amount).OrderBy(a => a));
+            Assert.Equal("SaveNotAllowedOnPrintObjects", Assert.Throws<InvalidOperationException>(() => printed.Save()).Message);
         }
     }
 }

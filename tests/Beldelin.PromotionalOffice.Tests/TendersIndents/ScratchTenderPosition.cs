@@ -14,8 +14,10 @@ namespace Beldelin.PromotionalOffice.Tests.TendersIndents
         public void Scratch()
         {
             ClientStart.SignIn();
+            System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.GetCultureInfo("de-DE");
             var dispatchType = DispatchTypeEdit.CreateNew();
             dispatchType.Show = "Post";
+            dispatchType.Description = "Parcel post";
             dispatchType = dispatchType.Save();
             var customer = Customer.NewCustomer();
             customer.Name = "Tender customer " + Guid.NewGuid().ToString("N").Substring(0, 10);

@@ -1,0 +1,66 @@
+using System.ComponentModel;
+using System.Globalization;
+using Beldelin.PromotionalOffice.Common;
+using Beldelin.PromotionalOffice.Library.Factories;
+using Beldelin.PromotionalOffice.Library.Models.ArticleManagement;
+using Beldelin.PromotionalOffice.Tests.Start;
+using Xunit;
+
+namespace Beldelin.PromotionalOffice.Tests.Articles
+{
+    // C5: a composite article takes a sub-article priced at its quantity, is saved and read back,
+    // and prices itself from its sub-articles; an article's combination dialog shows its variants.
+    public class CompositeArticleTests
+    {
+        public CompositeArticleTests()
+        {
+            ClientStart.SignIn();
+            CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("de-DE");
+        }
+
+        [Fact]
+        public void CompositeArticleIsPricedFromItsSubArticles()
+        {
+            var part = Article.NewArticle();
+            part.SetNewMainSupplier(ArticleTests.NewSupplierId());
+            part.ArticleNumber = ArticleTests.UniqueNumber("T-");
+            part.ArticleTexts.Get(ArticleTextType.ArticleName, Language.DefaultLanguage).Value = "Pen refill";
+            foreach (var tier in new[] { new { Units = 1L, Price = 0.40m }, new { Units = 3L, Price = 0.30m } })
+            {
+                var relay = (Relay)((IBindingList)part.ArticleColorSizes[0].SellingRelays).AddNew();
+                relay.AmountOfUnits = tier.Units;
+                relay.Price = tier.Price;
+            }
+            part = part.Save();
+            long partLacsId = part.ArticleColorSizes[0].LinkArticleColorSizeId;
+
+            var composite = Article.NewArticle(PrimaryReferenceType.ComposedArticle);
+            composite.SetNewMainSupplier(ArticleTests.NewSupplierId());
+            composite.ArticleNumber = ArticleTests.UniqueNumber("U-");
+            var sub = composite.SubArticles.GetNewSubArticle(partLacsId, Language.DefaultLanguage, new Quantity(3));
+            Assert.Equal(0.30m, sub.SellingPrice);
+            Assert.Equal("Pen refill", sub.ArticleText);
+            composite = composite.Save();
+
+            Assert.True(composite.IsComposite);
+            var loaded = Assert.Single(composite.SubArticles);
+            Assert.Equal(part.ArticleId, loaded.SubArticleId);
+            Assert.Equal(3m, loaded.Quantity.Amount);
+            Assert.Equal(0.30m, loaded.SellingPrice);
+            Assert.Equal(0.90m, Assert.Single(composite.SubArticles.GetCalculatedRelay(true)).Price);
+        }
+
+        [Fact]
+        public void CombinationDialogShowsTheArticlesVariants()
+        {
+            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("V-"), "Notebook");
+
+            var dialog = ArticleCombinationDialogFactory.GetDialogItem(article.ArticleId);
+            Assert.Equal("Notebook", dialog.Name);
+            Assert.Equal(2, dialog.ColorSizes.Count);
+            Assert.Equal(article.ArticleColorSizes[0].LinkArticleColorSizeId, dialog.ColorSizes[1].LinkArticleColorSizeId);
+            Assert.Empty(ArticleCombinationObject.GetObject(article.ArticleId).ArticleCombinations);
+            Assert.False(Article.IsConfiguratedProduct(article.ArticleId));
+        }
+    }
+}

@@ -1,0 +1,59 @@
+using System.ComponentModel;
+using System.Linq;
+using Beldelin.PromotionalOffice.Common;
+using Beldelin.PromotionalOffice.Library.Models.PersonManagement;
+using Beldelin.PromotionalOffice.Tests.Start;
+using Xunit;
+
+namespace Beldelin.PromotionalOffice.Tests.Persons
+{
+    // B5: discounts, catalogs and collective invoices are kept as lists and assigned to a customer,
+    // who reads them back with its details.
+    public class CustomerAssignmentTests
+    {
+        private static T AddNew<T>(IBindingList list)
+        {
+            return (T)list.AddNew();
+        }
+
+        [Fact]
+        public void DiscountCatalogAndCollectiveInvoiceAreSavedAndAssignedToACustomer()
+        {
+            ClientStart.SignIn();
+            var discounts = DiscountList.GetList(PrimaryReferenceType.Customer);
+            var discount = AddNew<Discount>(discounts);
+            discount.Show = CustomerTests.UniqueName("D").Substring(2, 8);
+            discount.Description = "loyalty";
+            discount.Value = 5;
+            discounts = discounts.Save();
+            discount = discounts.Single(d => d.Show == discount.Show);
+
+            var catalogs = CatalogList.GetList(PrimaryReferenceType.Customer);
+            var catalog = AddNew<Catalog>(catalogs);
+            catalog.Show = CustomerTests.UniqueName("Catalog");
+            catalogs = catalogs.Save();
+            long catalogId = catalogs.Single(c => c.Show == catalog.Show).Id;
+
+            var invoices = CollectiveInvoiceList.GetList();
+            var invoice = AddNew<CollectiveInvoice>(invoices);
+            invoice.Show = CustomerTests.UniqueName("C").Substring(2, 8);
+            invoice.Description = "monthly";
+            invoices = invoices.Save();
+            int invoiceId = invoices.Single(i => i.Show == invoice.Show).CollectiveInvoiceId;
+
+            var customer = Customer.NewCustomer();
+            customer.Name = CustomerTests.UniqueName("Assigned");
+            customer.Discounts.Add(discount);
+            var customerCatalog = AddNew<CustomerCatalog>(customer.CustomerCatalogs);
+            customerCatalog.CatalogId = catalogId;
+            customerCatalog.Notice = "page 12";
+            customer.CollectiveInvoiceId = invoiceId;
+            customer = customer.Save();
+
+            var loaded = Customer.GetCustomer(customer.CustomerId);
+            Assert.Equal("loyalty", Assert.Single(loaded.Discounts).Description);
+            Assert.Equal("page 12", Assert.Single(loaded.CustomerCatalogs).Notice);
+            Assert.Equal(invoiceId, loaded.CollectiveInvoiceId);
+        }
+    }
+}

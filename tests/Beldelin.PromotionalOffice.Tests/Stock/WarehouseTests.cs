@@ -1,0 +1,40 @@
+using System.Linq;
+using Beldelin.PromotionalOffice.Library.Models.StockManagement;
+using Beldelin.PromotionalOffice.Library.Models.Views;
+using Beldelin.PromotionalOffice.Library.Models.Views.SearchArguments;
+using Beldelin.PromotionalOffice.Tests.Articles;
+using Xunit;
+
+namespace Beldelin.PromotionalOffice.Tests.Stock
+{
+    // E6: an area of the main storage location is made and reserved for a new article's variant, its
+    // stock is counted (stock taking) and found in the stock overview and in the location's areas.
+    public class WarehouseTests
+    {
+        private const int Location = ArticleToOrderTests.MainStorageLocationId;
+
+        [Fact]
+        public void AreaIsReservedCountedAndFound()
+        {
+            ArticleToOrderTests.SignIn();
+            string number = ArticleTests.UniqueNumber("E6-");
+            var article = ArticleTests.NewSavedArticle(number, "Warehouse pen");
+            long lacs = article.ArticleColorSizes[0].LinkArticleColorSizeId;
+
+            int areaId = StorageLocation.CreateAndReserveAreaForArticle(Location, lacs, 0);
+            Assert.Equal(areaId, StorageLocation.CreateAndReserveAreaForArticle(Location, lacs, 0));
+            Assert.Equal(areaId, Assert.Single(StorageAreaList.GetListForArticle(Location, lacs, 0)).StorageAreaId);
+            Assert.Empty(StorageAreaList.GetListWithArticle(Location, lacs, 0));
+
+            StockOverviewList.ChangeStockAmount(lacs, areaId, Location, article.PurchaseOrderBaseQuantity.CreateNewWithAmount(12), "stock taking");
+            var item = Assert.Single(StockOverviewList.Search(new StockSearchDialogArgument(number, Location)));
+            Assert.Equal(areaId, item.StorageAreaId);
+            Assert.Equal(12m, item.StockAmountTotal.Amount);
+            Assert.Equal(12m, Assert.Single(StorageAreaList.GetListWithArticle(Location, lacs, 0)).QuantityTotal.Amount);
+
+            var location = StorageLocation.GetStorageLocation(Location);
+            Assert.Contains(location.StorageAreaList, a => a.StorageAreaId == areaId);
+            Assert.Equal(2, StorageLocation.GetStorageLocationCountry(Location));
+        }
+    }
+}
