@@ -124,7 +124,7 @@ CREATE TABLE IF NOT EXISTS ContactPerson (
     IsTemp BOOLEAN NOT NULL DEFAULT 0,
     IsBase BOOLEAN NOT NULL DEFAULT 1,
     BaseId BIGINT NULL,
-    LanguageId VARCHAR(15) NULL,
+    [Language] VARCHAR(15) NULL,
     AlternativeSalutation TEXT NULL,
     Gender BOOLEAN NOT NULL DEFAULT 0,
     [Timestamp] BINARY(8) NULL
@@ -348,7 +348,7 @@ END//
 CREATE OR REPLACE PROCEDURE CSLA_ContactPerson_GetById(IN ContactPersonId BIGINT)
 BEGIN
     SELECT p.ContactPersonId, p.Salutation, p.Initial, p.FirstName, p.LastName, p.NameAffex, p.Birthday, p.Notice, p.IsMailRecipient, p.IsMain,
-           p.UpdateTime, p.IsTemp, p.IsBase, p.BaseId, p.LanguageId, p.AlternativeSalutation, p.Gender, p.[Timestamp]
+           p.UpdateTime, p.IsTemp, p.IsBase, p.BaseId, p.[Language], p.AlternativeSalutation, p.Gender, p.[Timestamp]
     FROM ContactPerson p WHERE p.ContactPersonId = ContactPersonId;
     CALL _ContactDetail_GetByOwner(ContactPersonId, 4);
     SELECT m.MailingSignId, m.[Show], m.Description, m.PrimaryReferenceTypeId, m.UpdateTime, m.[TIMESTAMP]
@@ -386,7 +386,7 @@ CREATE OR REPLACE PROCEDURE CSLA_ContactPerson_Insert(IN OwnerId BIGINT, IN Owne
     IN IsMailRecipient BOOLEAN, IN LanguageId VARCHAR(15), IN AlternativeSalutation TEXT, IN Gender BOOLEAN,
     OUT [Timestamp] BINARY(8), OUT ContactPersonId BIGINT)
 BEGIN
-    INSERT INTO ContactPerson (Salutation, Initial, FirstName, LastName, NameAffex, Birthday, Notice, IsMailRecipient, IsMain, UpdateTime, LanguageId, AlternativeSalutation, Gender)
+    INSERT INTO ContactPerson (Salutation, Initial, FirstName, LastName, NameAffex, Birthday, Notice, IsMailRecipient, IsMain, UpdateTime, [Language], AlternativeSalutation, Gender)
     VALUES (Salutation, Initial, FirstName, LastName, NameAffex, Birthday, Notice, IsMailRecipient, IsMain, NOW(), LanguageId, AlternativeSalutation, Gender);
     SET ContactPersonId = LAST_INSERT_ID();
     INSERT INTO LinkContactPerson (SourceId, TargetId, PrimaryReferenceTypeId) VALUES (ContactPersonId, OwnerId, OwnerReferenceTypeId);
@@ -399,7 +399,7 @@ CREATE OR REPLACE PROCEDURE CSLA_ContactPerson_Update(IN ContactPersonId BIGINT,
     OUT NewTimestamp BINARY(8), OUT NewContactPersonId BIGINT)
 BEGIN
     UPDATE ContactPerson p SET p.Salutation = Salutation, p.Initial = Initial, p.FirstName = FirstName, p.LastName = LastName, p.NameAffex = NameAffex,
-        p.Birthday = Birthday, p.Notice = Notice, p.IsMain = IsMain, p.IsMailRecipient = IsMailRecipient, p.LanguageId = LanguageId,
+        p.Birthday = Birthday, p.Notice = Notice, p.IsMain = IsMain, p.IsMailRecipient = IsMailRecipient, p.[Language] = LanguageId,
         p.AlternativeSalutation = AlternativeSalutation, p.Gender = Gender, p.UpdateTime = NOW()
     WHERE p.ContactPersonId = ContactPersonId AND p.[Timestamp] = [Timestamp];
     IF ROW_COUNT() = 0 THEN
@@ -1043,3 +1043,30 @@ INSERT IGNORE INTO NumberRangeCounter (NumberRangeCounterId, NumberRangeId, Coun
 SELECT UUID(), 'cc8d5dfa-af3b-43e7-a09c-2b8d73e3f750', t.CounterType
 FROM (SELECT 0 AS CounterType UNION SELECT 1 UNION SELECT 2 UNION SELECT 3 UNION SELECT 4 UNION SELECT 5 UNION SELECT 6 UNION SELECT 7 UNION SELECT 8 UNION SELECT 9) t
 WHERE NOT EXISTS (SELECT * FROM NumberRangeCounter c WHERE c.NumberRangeId = 'cc8d5dfa-af3b-43e7-a09c-2b8d73e3f750');
+
+-- ---------------------------------------------------------------------------------------------
+-- Customer export (B8): one row per customer and contact person, columns in the order
+-- CustomerExportMainDataItem reads them; LinkContactDetail is the owner link of contact details as
+-- the export's address query joins it.
+-- ---------------------------------------------------------------------------------------------
+CREATE OR REPLACE VIEW LinkContactDetail AS
+SELECT d.ContactDetailId AS SourceId, d.OwnerId AS TargetId, d.PrimaryReferenceTypeId FROM ContactDetail d;
+
+CREATE OR REPLACE VIEW CustomerExportView AS
+SELECT c.CustomerId, c.Name, c.NameAffex, c.DebitorNumber, c.DateInsert, c.UpdateTime, c.CreditTotal, c.SelfDefined1, c.SelfDefined2,
+       c.SelfDefined3, c.Warning, c.Notice, c.LanguageId, c.IsActive, c.DeliveryTermId, c.DispatchTypeId, c.AgentId, c.AdministrativUserId,
+       (SELECT d.Value FROM ContactDetail d WHERE d.OwnerId = c.CustomerId AND d.PrimaryReferenceTypeId = 2 AND d.ContactDetailTypeId = 1 LIMIT 1) AS Phone,
+       (SELECT d.Value FROM ContactDetail d WHERE d.OwnerId = c.CustomerId AND d.PrimaryReferenceTypeId = 2 AND d.ContactDetailTypeId = 5 LIMIT 1) AS Email,
+       (SELECT d.Value FROM ContactDetail d WHERE d.OwnerId = c.CustomerId AND d.PrimaryReferenceTypeId = 2 AND d.ContactDetailTypeId = 6 LIMIT 1) AS HomePage,
+       (SELECT d.Value FROM ContactDetail d WHERE d.OwnerId = c.CustomerId AND d.PrimaryReferenceTypeId = 2 AND d.ContactDetailTypeId = 2 LIMIT 1) AS Fax,
+       p.ContactPersonId, p.Salutation, p.FirstName, p.LastName, p.IsMain AS ContactPersonIsMain, p.Birthday, p.Notice AS ContactPersonNotice,
+       (SELECT d.Value FROM ContactDetail d WHERE d.OwnerId = p.ContactPersonId AND d.PrimaryReferenceTypeId = 4 AND d.ContactDetailTypeId = 1 LIMIT 1) AS ContactPersonPhone,
+       (SELECT d.ContactDetailId FROM ContactDetail d WHERE d.OwnerId = p.ContactPersonId AND d.PrimaryReferenceTypeId = 4 AND d.ContactDetailTypeId = 5 LIMIT 1) AS ContactPersonEmailContactDetailId,
+       (SELECT d.Value FROM ContactDetail d WHERE d.OwnerId = p.ContactPersonId AND d.PrimaryReferenceTypeId = 4 AND d.ContactDetailTypeId = 5 LIMIT 1) AS ContactPersonEmail,
+       (SELECT d.Value FROM ContactDetail d WHERE d.OwnerId = p.ContactPersonId AND d.PrimaryReferenceTypeId = 4 AND d.ContactDetailTypeId = 2 LIMIT 1) AS ContactPersonFax,
+       (SELECT d.Value FROM ContactDetail d WHERE d.OwnerId = p.ContactPersonId AND d.PrimaryReferenceTypeId = 4 AND d.ContactDetailTypeId = 3 LIMIT 1) AS ContactPersonMobil,
+       p.[Language] AS ContactPersonLanguageId, c.CustomerIdentifier, c.NumberRangeId, p.IsMailRecipient AS ContactPersonIsMailRecipient
+FROM Customer c
+    LEFT OUTER JOIN LinkContactPerson l ON l.TargetId = c.CustomerId AND l.PrimaryReferenceTypeId = 2
+    LEFT OUTER JOIN ContactPerson p ON p.ContactPersonId = l.SourceId AND p.IsBase = 1
+WHERE c.IsBase = 1;

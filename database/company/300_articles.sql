@@ -700,13 +700,19 @@ CREATE TABLE IF NOT EXISTS PrintGroup (
     UpdateTime DATETIME NULL,
     `TIMESTAMP` BINARY(8) NULL
 );
+CREATE OR REPLACE TRIGGER PrintGroup_Insert BEFORE INSERT ON PrintGroup FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER PrintGroup_Update BEFORE UPDATE ON PrintGroup FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
 CREATE TABLE IF NOT EXISTS Idea (
     IdeaId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `Show` NVARCHAR(50) NULL,
     Description NVARCHAR(255) NULL,
     UpdateTime DATETIME NULL,
+    IsBase BOOLEAN NOT NULL DEFAULT 1,
+    BaseId BIGINT NULL,
     `TIMESTAMP` BINARY(8) NULL
 );
+CREATE OR REPLACE TRIGGER Idea_Insert BEFORE INSERT ON Idea FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER Idea_Update BEFORE UPDATE ON Idea FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
 CREATE TABLE IF NOT EXISTS LinkIdea (
     SourceId BIGINT NOT NULL,
     TargetId BIGINT NOT NULL,
@@ -731,10 +737,57 @@ CREATE TABLE IF NOT EXISTS Article_Webshop (
 CREATE TABLE IF NOT EXISTS SaleTax (
     SaleTaxId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `Show` NVARCHAR(50) NULL,
-    Description NVARCHAR(255) NULL,
-    `Value` DECIMAL(19,6) NOT NULL DEFAULT 0,
+    `Percent` DECIMAL(19,6) NOT NULL DEFAULT 0,
+    UpdateTime DATETIME NULL,
+    IsBase BOOLEAN NOT NULL DEFAULT 1,
+    BaseId BIGINT NULL,
     `TIMESTAMP` BINARY(8) NULL
 );
+CREATE OR REPLACE TRIGGER SaleTax_Insert BEFORE INSERT ON SaleTax FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER SaleTax_Update BEFORE UPDATE ON SaleTax FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
+CREATE TABLE IF NOT EXISTS LinkSaleTax (
+    SourceId BIGINT NOT NULL,
+    TargetId BIGINT NOT NULL,
+    PrimaryReferenceTypeId INT NOT NULL,
+    PRIMARY KEY (SourceId, TargetId, PrimaryReferenceTypeId)
+);
+-- Sales tax 1 and weight unit 1 are what a new article starts with.
+INSERT INTO SaleTax (SaleTaxId, `Show`, `Percent`, UpdateTime) SELECT 1, '19 %', 19, NOW() FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM SaleTax WHERE SaleTaxId = 1);
+
+-- Customs duties, quantity and weight units.
+CREATE TABLE IF NOT EXISTS Duty (
+    DutyId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `Show` NVARCHAR(50) NULL,
+    Description NVARCHAR(255) NULL,
+    DutyNumber NVARCHAR(50) NULL,
+    CustomsTariffRate DECIMAL(19,6) NOT NULL DEFAULT 0,
+    MinimumCustomsTariffPrice DECIMAL(19,6) NOT NULL DEFAULT 0,
+    MaximumCustomsTariffPrice DECIMAL(19,6) NOT NULL DEFAULT 0,
+    UpdateTime DATETIME NULL,
+    IsBase BOOLEAN NOT NULL DEFAULT 1,
+    BaseId BIGINT NULL,
+    `TIMESTAMP` BINARY(8) NULL
+);
+CREATE OR REPLACE TRIGGER Duty_Insert BEFORE INSERT ON Duty FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER Duty_Update BEFORE UPDATE ON Duty FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
+CREATE TABLE IF NOT EXISTS QuantityUnit (
+    QuantityUnitId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `Show` NVARCHAR(50) NULL,
+    UpdateTime DATETIME NULL,
+    `TIMESTAMP` BINARY(8) NULL
+);
+CREATE OR REPLACE TRIGGER QuantityUnit_Insert BEFORE INSERT ON QuantityUnit FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER QuantityUnit_Update BEFORE UPDATE ON QuantityUnit FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
+CREATE TABLE IF NOT EXISTS WeightUnit (
+    WeightUnitId INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    `Show` NVARCHAR(50) NULL,
+    Factor DOUBLE NOT NULL DEFAULT 1,
+    UpdateTime DATETIME NULL,
+    `TIMESTAMP` BINARY(8) NULL
+);
+CREATE OR REPLACE TRIGGER WeightUnit_Insert BEFORE INSERT ON WeightUnit FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER WeightUnit_Update BEFORE UPDATE ON WeightUnit FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
+INSERT INTO WeightUnit (WeightUnitId, `Show`, Factor, UpdateTime) SELECT 1, 'kg', 1, NOW() FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM WeightUnit WHERE WeightUnitId = 1);
 CREATE TABLE IF NOT EXISTS LinkArticleSubArticle (
     LinkArticleSubArticleId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     ArticleId BIGINT NOT NULL,
@@ -874,7 +927,7 @@ BEGIN
     -- Print groups have no link to articles: the list is always empty.
     SELECT p.PrintGroupId, p.`Show`, p.Description, p.UpdateTime, p.`TIMESTAMP` FROM PrintGroup p WHERE FALSE;
 
-    SELECT i.IdeaId, i.`Show`, i.Description, i.UpdateTime, li.TargetId, li.PrimaryReferenceTypeId, i.`TIMESTAMP`
+    SELECT i.IdeaId, i.`Show`, i.Description, i.UpdateTime, i.IsBase, i.BaseId, i.`TIMESTAMP`
     FROM Idea i INNER JOIN LinkIdea li ON li.SourceId = i.IdeaId
     WHERE li.TargetId = ArticleId AND li.PrimaryReferenceTypeId = 8;
 
@@ -1414,3 +1467,203 @@ CREATE TABLE IF NOT EXISTS ArticleCombinationSize (
     KEY IX_ArticleCombinationSize_Combination (ArticleCombinationId)
 );
 CREATE OR REPLACE TRIGGER ArticleCombinationSize_Insert BEFORE INSERT ON ArticleCombinationSize FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
+
+-- ---------------------------------------------------------------------------------------------
+-- Finishing restrictions and automatic inserts (C6).
+-- ---------------------------------------------------------------------------------------------
+
+-- The finishings (betterment articles) allowed for an article, each restricted to variants and
+-- positions.
+CREATE TABLE IF NOT EXISTS LinkForBettermentRestriction (
+    LinkForBettermentRestrictionId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ArticleId BIGINT NOT NULL,
+    BettermentId BIGINT NOT NULL,
+    `TIMESTAMP` BINARY(8) NULL,
+    KEY IX_LinkForBettermentRestriction_Article (ArticleId)
+);
+CREATE OR REPLACE TRIGGER LinkForBettermentRestriction_Insert BEFORE INSERT ON LinkForBettermentRestriction FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER LinkForBettermentRestriction_Update BEFORE UPDATE ON LinkForBettermentRestriction FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
+CREATE TABLE IF NOT EXISTS LinkForPositionRestriction (
+    LinkForPositionRestrictionId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    LinkForBettermentRestrictionId BIGINT NOT NULL,
+    LacsId BIGINT NOT NULL,
+    PositionId BIGINT NOT NULL,
+    `TIMESTAMP` BINARY(8) NULL,
+    KEY IX_LinkForPositionRestriction_Restriction (LinkForBettermentRestrictionId)
+);
+CREATE OR REPLACE TRIGGER LinkForPositionRestriction_Insert BEFORE INSERT ON LinkForPositionRestriction FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER LinkForPositionRestriction_Update BEFORE UPDATE ON LinkForPositionRestriction FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
+
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_GetLinkForBettermentRestrictionByArticleId(IN ArticleId BIGINT)
+BEGIN
+    SELECT b.* FROM LinkForBettermentRestriction b WHERE b.ArticleId = ArticleId;
+    SELECT p.* FROM LinkForPositionRestriction p INNER JOIN LinkForBettermentRestriction b ON b.LinkForBettermentRestrictionId = p.LinkForBettermentRestrictionId
+    WHERE b.ArticleId = ArticleId;
+END //
+DELIMITER ;
+
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_GetLinkForBettermentRestrictionByArticleIdAndBettermendId(IN ArticleId BIGINT, IN BettermendId BIGINT)
+BEGIN
+    SELECT b.* FROM LinkForBettermentRestriction b WHERE b.ArticleId = ArticleId AND b.BettermentId = BettermendId;
+    SELECT p.* FROM LinkForPositionRestriction p INNER JOIN LinkForBettermentRestriction b ON b.LinkForBettermentRestrictionId = p.LinkForBettermentRestrictionId
+    WHERE b.ArticleId = ArticleId AND b.BettermentId = BettermendId;
+END //
+DELIMITER ;
+
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_LinkForBettermentRestriction_Insert(IN ArticleId BIGINT, IN BettermentId BIGINT,
+    OUT LinkForBettermentRestrictionId BIGINT, OUT `Timestamp` BINARY(8))
+BEGIN
+    INSERT INTO LinkForBettermentRestriction (ArticleId, BettermentId) VALUES (ArticleId, BettermentId);
+    SET LinkForBettermentRestrictionId = LAST_INSERT_ID();
+    SELECT b.`TIMESTAMP` INTO `Timestamp` FROM LinkForBettermentRestriction b WHERE b.LinkForBettermentRestrictionId = LinkForBettermentRestrictionId;
+END //
+DELIMITER ;
+
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_LinkForBettermentRestriction_Update(IN LinkForBettermentRestrictionId BIGINT, IN `Timestamp` BINARY(8), IN ArticleId BIGINT,
+    IN BettermentId BIGINT, OUT NewTimestamp BINARY(8))
+BEGIN
+    UPDATE LinkForBettermentRestriction b SET b.ArticleId = ArticleId, b.BettermentId = BettermentId
+    WHERE b.LinkForBettermentRestrictionId = LinkForBettermentRestrictionId AND b.`TIMESTAMP` = `Timestamp`;
+    IF ROW_COUNT() = 0 THEN
+        SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'The finishing restriction was changed or deleted by another user.';
+    END IF;
+    SELECT b.`TIMESTAMP` INTO NewTimestamp FROM LinkForBettermentRestriction b WHERE b.LinkForBettermentRestrictionId = LinkForBettermentRestrictionId;
+END //
+DELIMITER ;
+
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_LinkForPositionRestriction_Insert(IN LinkForBettermentRestrictionId BIGINT, IN LacsId BIGINT, IN PositionId BIGINT,
+    OUT LinkForPositionRestrictionId BIGINT, OUT `Timestamp` BINARY(8))
+BEGIN
+    INSERT INTO LinkForPositionRestriction (LinkForBettermentRestrictionId, LacsId, PositionId) VALUES (LinkForBettermentRestrictionId, LacsId, PositionId);
+    SET LinkForPositionRestrictionId = LAST_INSERT_ID();
+    SELECT p.`TIMESTAMP` INTO `Timestamp` FROM LinkForPositionRestriction p WHERE p.LinkForPositionRestrictionId = LinkForPositionRestrictionId;
+END //
+DELIMITER ;
+
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_LinkForPositionRestriction_Update(IN LinkForPositionRestrictionId BIGINT, IN `Timestamp` BINARY(8),
+    IN LinkForBettermentRestrictionId BIGINT, IN LacsId BIGINT, IN PositionId BIGINT, OUT NewTimestamp BINARY(8))
+BEGIN
+    UPDATE LinkForPositionRestriction p SET p.LinkForBettermentRestrictionId = LinkForBettermentRestrictionId, p.LacsId = LacsId, p.PositionId = PositionId
+    WHERE p.LinkForPositionRestrictionId = LinkForPositionRestrictionId AND p.`TIMESTAMP` = `Timestamp`;
+    IF ROW_COUNT() = 0 THEN
+        SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'The position restriction was changed or deleted by another user.';
+    END IF;
+    SELECT p.`TIMESTAMP` INTO NewTimestamp FROM LinkForPositionRestriction p WHERE p.LinkForPositionRestrictionId = LinkForPositionRestrictionId;
+END //
+DELIMITER ;
+
+-- Variants added automatically (with a quantity) when a variant is put on a tender or indent.
+CREATE TABLE IF NOT EXISTS LinkLacsForAutomaticalInsert (
+    LinkLacsForAutomaticalInsertId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    FromLacsId BIGINT NOT NULL,
+    ToLacsId BIGINT NOT NULL,
+    Quantity INT NOT NULL DEFAULT 1,
+    ToArticleId BIGINT NOT NULL,
+    `Timestamp` BINARY(8) NULL,
+    KEY IX_LinkLacsForAutomaticalInsert_From (FromLacsId)
+);
+CREATE OR REPLACE TRIGGER LinkLacsForAutomaticalInsert_Insert BEFORE INSERT ON LinkLacsForAutomaticalInsert FOR EACH ROW SET NEW.`Timestamp` = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER LinkLacsForAutomaticalInsert_Update BEFORE UPDATE ON LinkLacsForAutomaticalInsert FOR EACH ROW SET NEW.`Timestamp` = NEWROWVERSION();
+
+-- ToType: the kind of the article inserted (its PrimaryReferenceType).
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_LinkLacsForAutomaticalInsert_GetByFromLacsId(IN FromLacsId BIGINT)
+BEGIN
+    SELECT i.LinkLacsForAutomaticalInsertId, i.FromLacsId, i.ToLacsId, i.Quantity, i.ToArticleId,
+        CASE WHEN a.IsBetterment THEN 26 WHEN a.IsComposite THEN 9 WHEN a.IsExpense THEN 42 ELSE 8 END AS ToType, i.`Timestamp`
+    FROM LinkLacsForAutomaticalInsert i LEFT JOIN Article a ON a.ArticleId = i.ToArticleId
+    WHERE i.FromLacsId = FromLacsId ORDER BY i.LinkLacsForAutomaticalInsertId;
+END //
+DELIMITER ;
+
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_LinkLacsForAutomaticalInsert_Insert(IN FromLacsId BIGINT, IN ToLacsId BIGINT, IN Quantity INT, IN ToArticleId BIGINT,
+    OUT LinkLacsForAutomaticalInsertId BIGINT, OUT `Timestamp` BINARY(8))
+BEGIN
+    INSERT INTO LinkLacsForAutomaticalInsert (FromLacsId, ToLacsId, Quantity, ToArticleId) VALUES (FromLacsId, ToLacsId, Quantity, ToArticleId);
+    SET LinkLacsForAutomaticalInsertId = LAST_INSERT_ID();
+    SELECT i.`Timestamp` INTO `Timestamp` FROM LinkLacsForAutomaticalInsert i WHERE i.LinkLacsForAutomaticalInsertId = LinkLacsForAutomaticalInsertId;
+END //
+DELIMITER ;
+
+-- The item sends its row version out only, so the update is not checked against it.
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_LinkLacsForAutomaticalInsert_Update(IN LinkLacsForAutomaticalInsertId BIGINT, IN FromLacsId BIGINT, IN ToLacsId BIGINT,
+    IN Quantity INT, IN ToArticleId BIGINT, OUT `Timestamp` BINARY(8))
+BEGIN
+    UPDATE LinkLacsForAutomaticalInsert i SET i.FromLacsId = FromLacsId, i.ToLacsId = ToLacsId, i.Quantity = Quantity, i.ToArticleId = ToArticleId
+    WHERE i.LinkLacsForAutomaticalInsertId = LinkLacsForAutomaticalInsertId;
+    SELECT i.`Timestamp` INTO `Timestamp` FROM LinkLacsForAutomaticalInsert i WHERE i.LinkLacsForAutomaticalInsertId = LinkLacsForAutomaticalInsertId;
+END //
+DELIMITER ;
+
+-- Variants added to every tender and indent automatically.
+CREATE TABLE IF NOT EXISTS ArticleAutoAdd (
+    AutoAddId CHAR(36) NOT NULL PRIMARY KEY,
+    LinkArticleColorSizeId BIGINT NOT NULL,
+    QuantityAmount DECIMAL(19,6) NULL,
+    QuantityUnit NVARCHAR(20) NULL,
+    UseProductSupplier BOOLEAN NOT NULL DEFAULT 0,
+    PrintPositionPredefine BOOLEAN NULL,
+    PrintPricePredefine BOOLEAN NULL
+);
+
+-- A customer's finishing details (finishing type, position, format and colours).
+CREATE TABLE IF NOT EXISTS BettermentDetails (
+    BettermentDetailsId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    CustomerId BIGINT NOT NULL,
+    BettermentTypeName NVARCHAR(255) NULL,
+    BettermentDetailsNotice TEXT NULL,
+    BettermentPosition TEXT NULL,
+    SizeId BIGINT NULL,
+    IsBase BOOLEAN NOT NULL DEFAULT 1,
+    Format TEXT NULL,
+    `TIMESTAMP` BINARY(8) NULL,
+    KEY IX_BettermentDetails_Customer (CustomerId)
+);
+CREATE OR REPLACE TRIGGER BettermentDetails_Insert BEFORE INSERT ON BettermentDetails FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER BettermentDetails_Update BEFORE UPDATE ON BettermentDetails FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
+CREATE TABLE IF NOT EXISTS LinkBettermentDetailsColor (
+    LinkBettermentDetailsColorId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    BettermentDetailsId BIGINT NOT NULL,
+    ColorId BIGINT NOT NULL,
+    `Counter` INT NOT NULL DEFAULT 0,
+    Notice TEXT NULL,
+    `TIMESTAMP` BINARY(8) NULL,
+    KEY IX_LinkBettermentDetailsColor_Details (BettermentDetailsId)
+);
+CREATE OR REPLACE TRIGGER LinkBettermentDetailsColor_Insert BEFORE INSERT ON LinkBettermentDetailsColor FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER LinkBettermentDetailsColor_Update BEFORE UPDATE ON LinkBettermentDetailsColor FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
+
+-- Names of finishing positions per language.
+CREATE TABLE IF NOT EXISTS PositionLanguage (
+    PositionId BIGINT NOT NULL,
+    `Language` VARCHAR(15) NOT NULL,
+    `Value` NVARCHAR(255) NULL,
+    `TIMESTAMP` BINARY(8) NULL,
+    PRIMARY KEY (PositionId, `Language`)
+);
+CREATE OR REPLACE TRIGGER PositionLanguage_Insert BEFORE INSERT ON PositionLanguage FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER PositionLanguage_Update BEFORE UPDATE ON PositionLanguage FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
+
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_PositionLanguage_Insert(IN PositionId BIGINT, IN LanguageId VARCHAR(15), IN `Value` NVARCHAR(255), OUT NewPositionId BIGINT)
+BEGIN
+    INSERT INTO PositionLanguage (PositionId, `Language`, `Value`) VALUES (PositionId, LanguageId, `Value`);
+    SET NewPositionId = PositionId;
+END //
+DELIMITER ;
+
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_PositionLanguage_Update(IN PositionId BIGINT, IN LanguageId VARCHAR(15), IN `Value` NVARCHAR(255), OUT NewPositionId BIGINT)
+BEGIN
+    UPDATE PositionLanguage p SET p.`Value` = `Value` WHERE p.PositionId = PositionId AND p.`Language` = LanguageId;
+    SET NewPositionId = PositionId;
+END //
+DELIMITER ;

@@ -150,7 +150,6 @@ CREATE TABLE IF NOT EXISTS Tender (
     SellingPrice DECIMAL(19,4) NOT NULL DEFAULT 0,
     IsClosed BOOLEAN NOT NULL DEFAULT 0,
     IsDeleted BOOLEAN NOT NULL DEFAULT 0,
-    IsPrinted BOOLEAN NOT NULL DEFAULT 0,
     HeaderText TEXT NULL,
     FooterText TEXT NULL,
     CustomerText TEXT NULL,
@@ -302,7 +301,7 @@ BEGIN
         ContactNotice, ValidUpTo, NumberRangeId, TenderAdministrativeUserId, BankAccountOwner, BankAccountIBAN, BankAccountBIC)
     VALUES (TenderNumberPrefix, number, TenderNumberSuffix, firstInsert, firstCreator, Notice, Warning, BuyingPrice, SellingPrice,
         HeaderText, FooterText, CustomerText, OwnText, NOW(), WishDeliveryDate, StorageLocationId, TargetId, CustomerId, CustomerCreditTotal,
-        CustomerCurrencyId, CustomerCurrencyFactor, CreatorId, AgentId, DeliveryTermId, DeliveryTermShow, DeliveryTermDescription, UUID(),
+        CustomerCurrencyId, CustomerCurrencyFactor, CreatorId, AgentId, DeliveryTermId, DeliveryTermShow, DeliveryTermDescription, NULL,
         TenderCategoriesId, DispatchTypeId, DispatchTypeShow, DispatchTypeDescription, ExpectedIndentValue, SaleTaxFree, CustomerTaxId,
         SetSellingPriceValue, SetSellingPriceType, RejectionReasonId, RejectionReasonNotice, IndentProbability, JobReference, DeliveryNotice,
         ContactNotice, ValidUpTo, NumberRangeId, TenderAdministrativeUserId, BankAccountOwner, BankAccountIBAN, BankAccountBIC);
@@ -351,7 +350,7 @@ SELECT t.TenderId, t.TenderNumberPrefix, t.TenderNumber, t.TenderNumberSuffix, t
     t.ExpectedIndentValue, t.SaleTaxFree, t.CustomerTaxId, t.SetSellingPriceValue, t.SetSellingPriceType, t.RejectionReasonId,
     t.RejectionReasonNotice, t.IndentProbability, t.JobReference, t.DeliveryNotice, t.ContactNotice, fu.FirstName AS FirstCreatorFirstName,
     fu.LastName AS FirstCreatorLastName, t.ValidUpTo, t.CustomerCurrencyFactor, t.NumberRangeId, t.TenderAdministrativeUserId,
-    t.BankAccountOwner, t.BankAccountIBAN, t.BankAccountBIC, t.TenderSuccessor, t.IsDeleted, t.IsPrinted
+    t.BankAccountOwner, t.BankAccountIBAN, t.BankAccountBIC, t.TenderSuccessor, t.IsDeleted
 FROM Tender t
 LEFT JOIN StorageLocation s ON s.StorageLocationId = t.StorageLocationId
 LEFT JOIN Customer c ON c.CustomerId = t.CustomerId
@@ -385,8 +384,8 @@ END//
 -- Positions, sub-articles and betterments of a tender (three result sets).
 CREATE OR REPLACE PROCEDURE _TenderPositions_Select(IN tenderId BIGINT)
 BEGIN
-    SELECT p.* FROM TenderPosition p WHERE p.TenderId = tenderId AND p.ParentArticle = 0 ORDER BY p.SortNumber;
-    SELECT p.* FROM TenderPosition p WHERE p.TenderId = tenderId AND p.ParentArticle <> 0 ORDER BY p.SortNumber;
+    SELECT p.* FROM TenderPositionView p WHERE p.TenderId = tenderId AND p.ParentArticle = 0 ORDER BY p.SortNumber;
+    SELECT p.* FROM TenderPositionView p WHERE p.TenderId = tenderId AND p.ParentArticle <> 0 ORDER BY p.SortNumber;
     SELECT b.* FROM TenderBetterment b INNER JOIN TenderPosition p ON p.TenderPositionId = b.TenderPositionId WHERE p.TenderId = tenderId;
 END//
 
@@ -762,3 +761,16 @@ BEGIN
     SET newTenderPosId = LAST_INSERT_ID();
 END//
 DELIMITER ;
+
+-- A stored position with its colour and size names (agent's and customer's language) and its supplier.
+CREATE OR REPLACE VIEW TenderPositionView AS
+SELECT p.*, cla.[Value] AS AgentColorName, sla.[Value] AS AgentSizeName, clc.[Value] AS ContactPersonColorName,
+    slc.[Value] AS ContactPersonSizeName, clc.[Value] AS CustomerColorName, slc.[Value] AS CustomerSizeName,
+    su.Name AS SupplierName, su.NameAffex AS SupplierNameAffex, cu.DialogSign AS SupplierCurrencyDialogSign
+FROM TenderPosition p
+    LEFT JOIN Supplier su ON su.SupplierId = p.SupplierId
+    LEFT JOIN Currency cu ON cu.CurrencyId = p.SupplierCurrencyId
+    LEFT JOIN ColorLanguage cla ON cla.ColorId = p.ColorId AND cla.[Language] = p.OwnTextLanguage
+    LEFT JOIN SizeLanguage sla ON sla.SizeId = p.SizeId AND sla.[Language] = p.OwnTextLanguage
+    LEFT JOIN ColorLanguage clc ON clc.ColorId = p.ColorId AND clc.[Language] = p.CustomerTextLanguage
+    LEFT JOIN SizeLanguage slc ON slc.SizeId = p.SizeId AND slc.[Language] = p.CustomerTextLanguage;

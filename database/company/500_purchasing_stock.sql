@@ -573,3 +573,56 @@ CREATE OR REPLACE FUNCTION GetColorNameByColorId(ColorId BIGINT, LanguageId VARC
 RETURN (SELECT c.Value FROM ColorLanguage c WHERE c.ColorId = ColorId AND c.Language = LanguageId LIMIT 1);
 CREATE OR REPLACE FUNCTION GetSizeNameBySizeId(SizeId BIGINT, LanguageId VARCHAR(15)) RETURNS NVARCHAR(255) READS SQL DATA
 RETURN (SELECT s.Value FROM SizeLanguage s WHERE s.SizeId = SizeId AND s.Language = LanguageId LIMIT 1);
+
+-- E7 Productions (read only here), their sub-articles and the areas those are taken from.
+CREATE TABLE IF NOT EXISTS Production (
+    ProductionId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    DateCreation DATETIME NULL,
+    QuantityAmount DECIMAL(19,6) NULL,
+    QuantityUnit VARCHAR(20) NULL,
+    UpdateTime DATETIME NULL,
+    LinkArticleColorSizeId BIGINT NOT NULL,
+    ProductionStateId INT NOT NULL DEFAULT 0,
+    ArticleColorSizeName NVARCHAR(255) NULL,
+    ArticleDescription TEXT NULL,
+    ArticleName NVARCHAR(255) NULL,
+    ProductionReasonNumber NVARCHAR(80) NULL,
+    ProductionReasonReservationId BIGINT NOT NULL DEFAULT 0,
+    StorageAreaId INT NOT NULL DEFAULT 0,
+    StorageLocationId INT NOT NULL,
+    StorageLocationName NVARCHAR(100) NULL,
+    CreatorId BIGINT NULL,
+    [TIMESTAMP] BINARY(8) NULL
+);
+CREATE OR REPLACE TRIGGER Production_Insert BEFORE INSERT ON Production FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER Production_Update BEFORE UPDATE ON Production FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+CREATE TABLE IF NOT EXISTS ProductionSubArticle (
+    ProductionSubArticleId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ProductionId BIGINT NOT NULL,
+    Absolute BOOLEAN NOT NULL DEFAULT 0,
+    ArticleName NVARCHAR(255) NULL,
+    QuantityPerPackageAmount DECIMAL(19,6) NULL,
+    QuantityPerPackageUnit VARCHAR(20) NULL,
+    LinkArticleColorSizeId BIGINT NOT NULL,
+    HandleLacs BIGINT NOT NULL DEFAULT 0,
+    ReservationId BIGINT NOT NULL DEFAULT 0,
+    [TIMESTAMP] BINARY(8) NULL,
+    KEY IX_ProductionSubArticle_Production (ProductionId)
+);
+CREATE OR REPLACE TRIGGER ProductionSubArticle_Insert BEFORE INSERT ON ProductionSubArticle FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+CREATE TABLE IF NOT EXISTS LinkProductionSubArticleStorageArea (
+    LinkProductionSubArticleStorageAreaId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ProductionSubArticleId BIGINT NOT NULL,
+    IsFinished BOOLEAN NOT NULL DEFAULT 0,
+    QuantityAmount DECIMAL(19,6) NULL,
+    QuantityUnit VARCHAR(20) NULL,
+    StorageAreaId INT NOT NULL,
+    StorageLocationId INT NOT NULL,
+    [TIMESTAMP] BINARY(8) NULL
+);
+CREATE OR REPLACE TRIGGER LinkProductionSubArticleStorageArea_Insert BEFORE INSERT ON LinkProductionSubArticleStorageArea FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+
+CREATE OR REPLACE VIEW ProductionOverview AS
+SELECT p.ProductionId, p.DateCreation, CAST(p.QuantityAmount AS INT) AS Quantity, p.ProductionStateId, p.ArticleColorSizeName, p.ArticleName,
+    p.ProductionReasonNumber, p.StorageLocationId, p.StorageLocationName
+FROM Production p;

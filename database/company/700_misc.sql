@@ -570,3 +570,10 @@ FROM ContactPerson p
     LEFT OUTER JOIN Customer c ON l.PrimaryReferenceTypeId = 2 AND c.CustomerId = l.TargetId
     LEFT OUTER JOIN Supplier s ON l.PrimaryReferenceTypeId = 3 AND s.SupplierId = l.TargetId
 WHERE p.IsBase = 1 AND (c.IsBase = 1 OR s.IsBase = 1);
+
+-- G7 Turnover on articles of purchase orders: the name of the customer (2) or supplier (3) a record points at.
+CREATE OR REPLACE FUNCTION GetNameByPrimaryReferenceTypeIdTargetId(PrimaryReferenceTypeId INT, TargetId BIGINT) RETURNS NVARCHAR(80) READS SQL DATA
+RETURN CASE PrimaryReferenceTypeId
+    WHEN 2 THEN (SELECT c.Name FROM Customer c WHERE c.CustomerId = TargetId)
+    WHEN 3 THEN (SELECT s.Name FROM Supplier s WHERE s.SupplierId = TargetId)
+END;

@@ -22,3 +22,78 @@ CREATE OR REPLACE VIEW ArticleListView_Part2_de AS SELECT l.ArticleId, l.Article
 CREATE OR REPLACE VIEW ArticleListView_Part2_en AS SELECT l.ArticleId, l.ArticleLanguageTypeId, l.`Value` FROM ArticleLanguage l WHERE l.LanguageId = 'en';
 CREATE OR REPLACE VIEW ArticleListView_Part2_fr AS SELECT l.ArticleId, l.ArticleLanguageTypeId, l.`Value` FROM ArticleLanguage l WHERE l.LanguageId = 'fr';
 CREATE OR REPLACE VIEW ArticleListView_Part2_nl AS SELECT l.ArticleId, l.ArticleLanguageTypeId, l.`Value` FROM ArticleLanguage l WHERE l.LanguageId = 'nl';
+
+-- G3 Tender search (TenderSearchDefaultCommand, TenderSearchResultItem): the tender with its
+-- customer, category (the status shown), current event, agent, creator and post address.
+CREATE OR REPLACE VIEW TenderListView AS
+SELECT t.TenderId, IFNULL(t.TenderNumberPrefix, '') AS TenderNumberPrefix, t.TenderNumber, IFNULL(t.TenderNumberSuffix, '') AS TenderNumberSuffix,
+    t.DateInsert, c.Name AS CustomerName, t.SellingPrice, t.AgentId, au.LastName, au.FirstName, t.ProjectId,
+    tc.`Value` AS ActualStatusName, CAST(t.TenderCategoriesId AS SIGNED) AS ActualStatusId, e.Name AS UserEventName, t.WishDeliveryDate,
+    t.IsClosed, t.TenderSuccessor, t.CreatorId, cu.FirstName AS CreatorFirstName, cu.LastName AS CreatorLastName, t.CustomerId,
+    t.UpdateTime, t.IsDeleted, e.ShouldBeCompletedDate AS SollEndDatum, t.BuyingPrice, t.ExpectedIndentValue, t.CustomerText,
+    c.AdministrativUserId, t.TenderCategoriesId, t.RejectionReasonId, t.RejectionReasonNotice, t.IndentProbability,
+    a.PostAddressEMailValue, a.PostAddressPhoneNumberValue, t.ValidUpTo, t.JobReference,
+    CAST(CHAR_LENGTH(IFNULL(t.Warning, '')) AS SIGNED) AS WarningLength, CAST(CHAR_LENGTH(IFNULL(t.Notice, '')) AS SIGNED) AS NoticeLength,
+    t.FirstCreatorId AS FirstCreatorUserId, a.PostAddressCountryId, t.TenderAdministrativeUserId, t.NumberRangeId
+FROM Tender t
+    LEFT OUTER JOIN Customer c ON c.CustomerId = t.CustomerId
+    LEFT OUTER JOIN TenderCategories tc ON tc.TenderCategoriesId = t.TenderCategoriesId
+    LEFT OUTER JOIN TenderAssignedCustomEvent e ON e.TenderAssignedCustomEventId = (SELECT ce.TenderAssignedCustomEventId FROM TenderAssignedCustomEvent ce
+        WHERE ce.TenderId = t.TenderId AND ce.IsCurrent = 1 ORDER BY ce.SortNumber LIMIT 1)
+    LEFT OUTER JOIN `User` au ON au.UserId = t.AgentId
+    LEFT OUTER JOIN `User` cu ON cu.UserId = t.CreatorId
+    LEFT OUTER JOIN TenderIndentAddress a ON a.OwnerId = t.TenderId AND a.OwnerType = 5;
+
+-- G3 Invoice search (InvoiceSearchDefaultCommand, InvoiceSearchResultItem): invoices, advance
+-- invoices and credit notes, each in the column order its reader reads. The export columns are
+-- those MarkAsExportedCommand writes; no reminders are kept, so the reminder columns stay empty.
+ALTER TABLE Invoice ADD COLUMN IF NOT EXISTS ExportMessage TEXT NULL, ADD COLUMN IF NOT EXISTS ExportState VARCHAR(50) NULL;
+ALTER TABLE AdvancedInvoice ADD COLUMN IF NOT EXISTS InvoiceNumberPrefix NVARCHAR(30) NULL, ADD COLUMN IF NOT EXISTS InvoiceNumberSuffix NVARCHAR(30) NULL,
+    ADD COLUMN IF NOT EXISTS SellingPrice DECIMAL(19,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS SellingPriceWithTax DECIMAL(19,4) NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS CreatorId BIGINT NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS DateInsert DATETIME NULL,
+    ADD COLUMN IF NOT EXISTS hasBeenPrinted BOOLEAN NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS PaymentDueDate DATETIME NULL,
+    ADD COLUMN IF NOT EXISTS PaymentModeString TEXT NULL, ADD COLUMN IF NOT EXISTS NumberRangeId CHAR(36) NULL,
+    ADD COLUMN IF NOT EXISTS ExportDate DATETIME NULL, ADD COLUMN IF NOT EXISTS ExportMessage TEXT NULL,
+    ADD COLUMN IF NOT EXISTS ExportNumber NVARCHAR(50) NULL, ADD COLUMN IF NOT EXISTS ExportState VARCHAR(50) NULL;
+ALTER TABLE Gutschrift ADD COLUMN IF NOT EXISTS CreatorId BIGINT NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS DateInsert DATETIME NULL,
+    ADD COLUMN IF NOT EXISTS hasBeenPrinted BOOLEAN NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS NumberRangeId CHAR(36) NULL,
+    ADD COLUMN IF NOT EXISTS ExportDate DATETIME NULL, ADD COLUMN IF NOT EXISTS ExportMessage TEXT NULL,
+    ADD COLUMN IF NOT EXISTS ExportNumber NVARCHAR(50) NULL, ADD COLUMN IF NOT EXISTS ExportState VARCHAR(50) NULL;
+
+CREATE OR REPLACE VIEW InvoiceListView AS
+SELECT i.InvoiceId AS PrimaryId, 11 AS PrimaryReferenceType, IFNULL(i.InvoiceNumberPrefix, '') AS InvoiceNumberPrefix, i.InvoiceNumber,
+    IFNULL(i.InvoiceNumberSuffix, '') AS InvoiceNumberSuffix, i.CustomerId, i.DebitorNumber, i.CustomerName, i.CustomerNameAffex, i.SellingPrice,
+    i.CreatorId, i.DateInsert, i.IsClosed, i.hasBeenPrinted,
+    (SELECT SUM(g.BetragNetto) FROM Gutschrift g WHERE g.PrimaryReferenceTypeId = 11 AND g.TargetId = i.InvoiceId) AS CreditNoteAmount,
+    i.SellingPriceWithTax,
+    (SELECT SUM(g.BetragBrutto) FROM Gutschrift g WHERE g.PrimaryReferenceTypeId = 11 AND g.TargetId = i.InvoiceId) AS CreditNoteAmountWithTax,
+    i.BereitsBezahlt AS AlreadyPaid, i.BuyingPrice, i.IsStorno, i.stornoInvoiceId, CAST(NULL AS DATETIME) AS MaxReminderTime, 0 AS ReminderCount,
+    i.PhoneValue AS CustomerPhoneNumber, i.ExportDate, i.LastPaymentDate, i.PaymentDueDate, i.ExportMessage, i.ExportNumber, i.ExportState,
+    a.PostAddressCompanyName, a.PostAddressFirstName, a.PostAddressLastName, i.PaymentModeString,
+    CAST(CHAR_LENGTH(IFNULL(i.Warning, '')) AS SIGNED) AS WarningLength, CAST(CHAR_LENGTH(IFNULL(i.Notice, '')) AS SIGNED) AS NoticeLength,
+    CAST(i.SellingPrice + i.AdvanceInvoiceUsedSellingPriceTotal AS SIGNED) AS SellingPriceWithAdvancedInvoiceSellingPrice, i.NumberRangeId
+FROM Invoice i
+    LEFT OUTER JOIN InvoiceAddress a ON a.InvoiceAddressId = (SELECT MIN(x.InvoiceAddressId) FROM InvoiceAddress x WHERE x.InvoiceId = i.InvoiceId);
+
+CREATE OR REPLACE VIEW AdvancedInvoiceListView AS
+SELECT i.AdvancedInvoiceId AS PrimaryId, 41 AS PrimaryReferenceType, IFNULL(i.InvoiceNumberPrefix, '') AS InvoiceNumberPrefix, i.InvoiceNumber,
+    IFNULL(i.InvoiceNumberSuffix, '') AS InvoiceNumberSuffix, i.CustomerId, c.DebitorNumber, c.Name AS CustomerName, c.NameAffex AS CustomerNameAffex,
+    i.SellingPrice, i.CreatorId, i.DateInsert, i.IsClosed, i.hasBeenPrinted, i.SellingPriceWithTax, i.InvoiceBereitsBezahlt AS AlreadyPaid,
+    i.IsStorno, i.stornoInvoiceId, 0 AS ReminderCount, CAST(NULL AS DATETIME) AS MaxReminderTime, a.PostAddressPhoneNumberValue AS CustomerPhoneNumber,
+    i.ExportDate, i.LastPaymentDate, i.PaymentDueDate, i.ExportMessage, i.ExportNumber, i.ExportState,
+    a.PostAddressCompanyName, a.PostAddressFirstName, a.PostAddressLastName, i.PaymentModeString, i.NumberRangeId,
+    CAST(CHAR_LENGTH(IFNULL(i.Warning, '')) AS SIGNED) AS WarningLength, CAST(CHAR_LENGTH(IFNULL(i.Notice, '')) AS SIGNED) AS NoticeLength
+FROM AdvancedInvoice i
+    LEFT OUTER JOIN Customer c ON c.CustomerId = i.CustomerId
+    LEFT OUTER JOIN InvoiceAddress a ON a.InvoiceAddressId = (SELECT MIN(x.InvoiceAddressId) FROM InvoiceAddress x WHERE x.AdvancedInvoiceId = i.AdvancedInvoiceId);
+
+CREATE OR REPLACE VIEW CreditNoteListView AS
+SELECT g.GutschriftId AS PrimaryId, 37 AS PrimaryReferenceType, g.GutschriftNumber, g.CustomerId, c.DebitorNumber, c.Name AS CustomerName,
+    c.NameAffex AS CustomerNameAffex, g.BetragNetto AS SellingPrice, g.CreatorId, g.DateInsert, g.IsClosed, g.hasBeenPrinted,
+    g.BetragBrutto AS SellingPriceWithTax, g.BetragBrutto - g.UnclearedAmount AS AlreadyPaid, g.IsStorno, g.StornoGutschriftId AS stornoInvoiceId,
+    CAST(NULL AS DATETIME) AS MaxReminderTime, 0 AS ReminderCount, a.PostAddressPhoneNumberValue AS CustomerPhoneNumber, g.ExportDate,
+    g.LastPaymentDate, g.ExportMessage, g.ExportNumber, g.ExportState, a.PostAddressCompanyName, a.PostAddressFirstName, a.PostAddressLastName,
+    g.NumberRangeId, CAST(CHAR_LENGTH(IFNULL(g.Warning, '')) AS SIGNED) AS WarningLength, CAST(CHAR_LENGTH(IFNULL(g.Notice, '')) AS SIGNED) AS NoticeLength
+FROM Gutschrift g
+    LEFT OUTER JOIN Customer c ON c.CustomerId = g.CustomerId
+    LEFT OUTER JOIN InvoiceAddress a ON a.InvoiceAddressId = (SELECT MIN(x.InvoiceAddressId) FROM InvoiceAddress x WHERE x.CreditNoteId = g.GutschriftId);

@@ -61,8 +61,8 @@ namespace Devart.Data.SqlServer
             // = 'True' / = 'False': T-SQL converts these strings to the bits 1 / 0, strict MariaDB refuses them.
             else if ((Is(t[i], "'True'") || Is(t[i], "'False'")) && At(t, Previous(t, i), "="))
                 t[i] = Is(t[i], "'True'") ? "1" : "0";
-            // a + 'text' + b: a chain of + with a string literal in it is CONCAT(a, 'text', b).
-            else if (t[i].EndsWith("'") && (At(t, next, "+") || At(t, Previous(t, i), "+")))
+            // a + 'text' + b: a chain of + with a string literal (or CONVERT(varchar, x)) in it is CONCAT(a, 'text', b).
+            else if ((t[i].EndsWith("'") || Is(t[i], "CONVERT") && At(t, next, "(") && Is(t[Next(t, next)], "varchar")) && (At(t, Next(t, OperandEnd(t, i)), "+") || At(t, Previous(t, i), "+")))
             {
                 int first = OperandStart(t, i), last = OperandEnd(t, i);
                 while (At(t, Previous(t, first), "+")) first = OperandStart(t, Previous(t, Previous(t, first)));
@@ -71,7 +71,7 @@ namespace Devart.Data.SqlServer
                     t[plus] = ",";
                 t.Insert(last + 1, ")");
                 t.InsertRange(first, new[] { "CONCAT", "(" });
-                return i + 2;
+                return Is(t[i + 2], "CONVERT") ? i + 1 : i + 2;
             }
             // SCOPE_IDENTITY() is LAST_INSERT_ID().
             else if (Is(t[i], "SCOPE_IDENTITY"))

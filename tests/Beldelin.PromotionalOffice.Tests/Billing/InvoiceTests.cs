@@ -1,4 +1,5 @@
 using System;
+using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Library.Factories;
 using Beldelin.PromotionalOffice.Library.Models.Exceptions;
 using Beldelin.PromotionalOffice.Library.Models.InvoiceManagement;
@@ -31,7 +32,8 @@ namespace Beldelin.PromotionalOffice.Tests.Billing
             Assert.Equal("NothingToCalculate", e.Message);
         }
     
-        internal static Invoice NewSavedInvoice()
+        // An invoice with one position of 2 pieces at the given price, 19 % sales tax.
+        internal static Invoice NewSavedInvoice(decimal price)
         {
             var customer = NewCustomer();
             var invoice = Invoice.NewInvoice();
@@ -40,6 +42,12 @@ namespace Beldelin.PromotionalOffice.Tests.Billing
             invoice.StorageLocationId = 1;
             invoice.NumberRangeId = Guid.NewGuid();
             invoice.Address.PostAddress.City = "Hamburg";
+            var position = invoice.InvoicePositions.AddNew();
+            position.SellingPriceBaseQuantity = new Quantity(1m, "");
+            position.Quantity = new Quantity(2m, "");
+            position.SellingPricePosition = price;
+            position.SaleTaxIsActiv = true;
+            position.SalePercent = 19m;
             return invoice.Save();
         }
 
@@ -49,14 +57,18 @@ namespace Beldelin.PromotionalOffice.Tests.Billing
         public void InvoiceIsSavedAndCancelledOnce()
         {
             ClientStart.SignIn();
-            var invoice = NewSavedInvoice();
+            var invoice = NewSavedInvoice(50m);
             Assert.True(invoice.InvoiceNumber > 0);
+            Assert.Equal(100m, invoice.SellingPrice);
+            Assert.Equal(119m, invoice.SellingPriceWithTax);
+            Assert.Equal(2m, invoice.InvoicePositions[0].Quantity.Amount);
             Assert.Equal("Hamburg", invoice.Address.PostAddress.City);
 
             var storno = Invoice.Storno(invoice.PrimaryId);
             Assert.True(storno.IsStorno);
             Assert.Equal(invoice.PrimaryId, storno.StornoInvoiceId);
             storno = storno.Save();
+            Assert.Equal(-119m, storno.SellingPriceWithTax);
             Assert.NotEqual(invoice.PrimaryId, storno.PrimaryId);
             Assert.Equal(storno.PrimaryId, Invoice.GetByPrimaryId(invoice.PrimaryId).StornoInvoiceId);
 

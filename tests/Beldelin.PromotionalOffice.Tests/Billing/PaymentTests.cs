@@ -17,21 +17,25 @@ namespace Beldelin.PromotionalOffice.Tests.Billing
         public void PaymentCollectionBooksItemsAndReportsRefusals()
         {
             ClientStart.SignIn();
-            var open = InvoiceTests.NewSavedInvoice();
-            var cancelled = InvoiceTests.NewSavedInvoice();
+            var open = InvoiceTests.NewSavedInvoice(50m);
+            var cancelled = InvoiceTests.NewSavedInvoice(50m);
             Invoice.Storno(cancelled.PrimaryId).Save();
 
             var booked = new PaymentBookingCollection
             {
+                new PaymentBookingItem(open.InvoiceNumber, 100m, false, DateTime.Today),
                 new PaymentBookingItem(open.InvoiceNumber, 10m, false, DateTime.Today),
-                new PaymentBookingItem(open.InvoiceNumber, 0m, true, DateTime.Today),
+                new PaymentBookingItem(open.InvoiceNumber, 9.01m, false, DateTime.Today),
+                new PaymentBookingItem(open.InvoiceNumber, 9m, true, DateTime.Today),
                 new PaymentBookingItem(open.InvoiceNumber, 0m, false, DateTime.Today),
                 new PaymentBookingItem(cancelled.InvoiceNumber, 0m, false, DateTime.Today),
                 new PaymentBookingItem(long.MaxValue, 1m, false, DateTime.Today),
             }.Execute();
-            Assert.Equal(new[] { "PaymentHigherThanOpenAmount", "", "AlreadyClosed", "AlreadyCanceled", "InvoiceNotFound" },
+            Assert.Equal(new[] { "", "", "PaymentHigherThanOpenAmount", "", "AlreadyClosed", "AlreadyCanceled", "InvoiceNotFound" },
                 booked.Select(item => item.ErrorMessage));
-            Assert.True(Invoice.GetByPrimaryId(open.PrimaryId).IsClosed);
+            var paid = Invoice.GetByPrimaryId(open.PrimaryId);
+            Assert.Equal(119m, paid.BereitsBezahlt);
+            Assert.True(paid.IsClosed);
 
             Assert.Equal("InvoiceNotChanged", Assert.Throws<InvalidOperationException>(
                 () => InvoiceFactory.CancelPayment(PrimaryReferenceType.Invoice, cancelled.PrimaryId)).Message);

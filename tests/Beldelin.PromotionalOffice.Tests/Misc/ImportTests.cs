@@ -1,10 +1,12 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Xml.Serialization;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Library.Import;
 using Beldelin.PromotionalOffice.Library.Models.PersonManagement;
 using Beldelin.PromotionalOffice.Tests.Start;
+using TenderIndentImporterData = Beldelin.PromotionalOffice.XmlSchemas.TenderIndentImporterData;
 using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Misc
@@ -84,6 +86,27 @@ namespace Beldelin.PromotionalOffice.Tests.Misc
             var smith = persons.Single(p => p.LastName == "Smith");
             Assert.Equal(GenderType.Male, smith.Gender);
             Assert.Equal("anna@example.com", smith.EMailAddress);
+        }
+
+        [Fact]
+        public void TenderIndentImportReportsWhatItCannotFindAndCreatesNothing()
+        {
+            ClientStart.SignIn();
+            TenderIndentImporterData data;
+            using (var stream = File.OpenRead(Path.Combine("Data", "TenderIndentImport.xml")))
+                data = (TenderIndentImporterData)new XmlSerializer(typeof(TenderIndentImporterData), "uri://Beldelin.PromotionalOffice.Import.Xml.2011.12.14").Deserialize(stream);
+            // No customer has this debitor number and no article the file's numbers; the delivery
+            // address stays the customer's.
+            data.DebitorNumber = -DateTime.Now.Ticks % 1000000000L;
+            data.DeliveryAddress = null;
+            var result = TenderIndentImporterCommand.Execute(data);
+            Assert.Contains("Debitornumber not found: " + data.DebitorNumber, result);
+            Assert.Equal("CreatedResultIsInvalid", result.Last());
+
+            data.ImportType = "Offer";
+            result = TenderIndentImporterCommand.Execute(data);
+            Assert.Equal("ImportType not set. Must be 'Tender' or 'Indent'", result.First());
+            Assert.Equal("Could not create, see previous error", result.Last());
         }
 
         [Fact]

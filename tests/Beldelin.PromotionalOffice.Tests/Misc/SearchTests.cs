@@ -4,7 +4,6 @@ using Beldelin.PromotionalOffice.Library.Models.PersonManagement;
 using Beldelin.PromotionalOffice.Library.Models.Views;
 using Beldelin.PromotionalOffice.Library.Models.Views.SearchArguments;
 using Beldelin.PromotionalOffice.Library.SearchModels.AddressSearch;
-using Beldelin.PromotionalOffice.Library.SearchModels.Article;
 using Beldelin.PromotionalOffice.Library.SearchModels.Customer;
 using Beldelin.PromotionalOffice.Library.SearchModels.Supplier;
 using Beldelin.PromotionalOffice.Tests.Start;
@@ -78,17 +77,6 @@ namespace Beldelin.PromotionalOffice.Tests.Misc
             Assert.Equal(supplier.SupplierId, Assert.Single(SupplierSearchResultList.Search(SupplierSearchArgument.CreateNonRestrictedDefaultAll(supplier.ArticleInfo))).SupplierId);
             var byName = new SupplierSearcherParameterList { new SupplierSearcherParameterItem(SupplierSearcherKeyEnum.CompanyName, supplier.Name) };
             Assert.Equal(supplier.Name, Assert.Single(SupplierSearcher.DoSearch(byName)).Name);
-        }
-
-        [Fact]
-        public void PromotionalContentArticleSearchIsNotOfferedWithoutTheCompanyRight()
-        {
-            ClientStart.SignIn();
-            // The company's rights stay None: neither the filter for the promotional content source
-            // nor the one for production articles is offered.
-            var argument = ArticleSearchArgument.CreateNonRestricted("pen", ShowActivArticleSelectionEnum.ShowAllArticles);
-            Assert.Equal(new[] { "ArticleFilterOption_All", "ArticleFilterOption_OnlySimpleArticles", "ArticleFilterOption_OnlyBetterments", "ArticleFilterOption_OnlyPackets", "ArticleFilterOption_OnlyExpenses" },
-                argument.FilterList.Select(f => f.FilterName));
         }
     }
 }

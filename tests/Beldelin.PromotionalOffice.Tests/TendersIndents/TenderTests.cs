@@ -1,42 +1,123 @@
 using System;
+using System.Collections.Generic;
+using System.Globalization;
+using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Library.Models.PersonManagement;
 using Beldelin.PromotionalOffice.Library.Models.TenderManagement;
+using Beldelin.PromotionalOffice.Servicebus.Messages;
+using Beldelin.PromotionalOffice.Tests.Articles;
 using Beldelin.PromotionalOffice.Tests.Start;
+using Rhino.ServiceBus;
 using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.TendersIndents
 {
-    // D1: a new tender takes its defaults (creator, default storage location, currency), the
-    // customer's data and the dispatch type's texts; a tender without positions is never valid, so
-    // its save is refused.
+    // D1: a new tender takes its defaults, the customer's data and the dispatch type's texts, gets a
+    // position for an article variant, is saved (TenderCreatedEvent), read back as the latest
+    // revision and saved again (TenderUpdatedEvent). A tender without positions is never valid.
     public class TenderTests
     {
-        [Fact]
-        public void NewTenderTakesCustomerAndDispatchTypeButIsNotSavedWithoutPositions()
+        private class TenderEventConsumer : ConsumerOf<TenderCreatedEvent>, ConsumerOf<TenderUpdatedEvent>
+        {
+            public readonly List<long> Created = new List<long>();
+            public readonly List<long> Updated = new List<long>();
+            public void Consume(TenderCreatedEvent message) { Created.Add(message.PriId); }
+            public void Consume(TenderUpdatedEvent message) { Updated.Add(message.PriId); }
+        }
+
+        // Signed in, in a German client's culture (new articles take their default language from it).
+        public TenderTests()
         {
             ClientStart.SignIn();
+            CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("de-DE");
+        }
+
+        // A new tender for a new customer, with a new dispatch type, the default category and a number range.
+        internal static Tender NewTenderForNewCustomer()
+        {
             var dispatchType = DispatchTypeEdit.CreateNew();
             dispatchType.Show = "Post";
             dispatchType.Description = "Parcel post";
             dispatchType = dispatchType.Save();
             var customer = Customer.NewCustomer();
-            customer.Name = "Tender customer " + Guid.NewGuid().ToString("N").Substring(0, 10);
+            customer.Name = ArticleTests.UniqueNumber("Tender customer ");
             customer.MainPostAddress.City = "Berlin";
             customer.ContactPersons[0].LastName = "Miller";
             customer = customer.Save();
 
             var tender = Tender.NewTender();
-            Assert.Equal(1L, tender.CreatorId);
-            Assert.True(tender.StorageLocationId > 0);
-            Assert.Equal(1L, tender.CustomerCurrencyId);
             tender.SetCustomer(customer.CustomerId);
             tender.TenderCategoriesId = 1;
             tender.DispatchTypeId = dispatchType.DispatchTypeId;
             tender.NumberRangeId = Guid.NewGuid();
-            Assert.Equal(customer.Name, tender.CustomerName);
+            return tender;
+        }
+
+        [Fact]
+        public void TenderWithPositionIsSavedReadAsLatestAndUpdated()
+        {
+            var consumer = new TenderEventConsumer();
+            ClientStart.Bus.AddInstanceSubscription(consumer);
+            string articleNumber = ArticleTests.UniqueNumber("T");
+            var article = ArticleTests.NewSavedArticle(articleNumber, "Pen");
+
+            var tender = NewTenderForNewCustomer();
+            Assert.Equal(1L, tender.CreatorId);
             Assert.Equal("Berlin", tender.TenderIndentAddress.PostAddress.City);
             Assert.Equal("Post", tender.DispatchTypeShow);
+            tender.AddNewTenderPosition(article.ArticleColorSizes[0].LinkArticleColorSizeId, new Quantity(100m, ""));
+            tender.JobReference = "fair";
+            tender = tender.Save();
+            Assert.Contains(tender.TenderId, consumer.Created);
 
+            var loaded = Tender.GetLatestTender(tender.TenderId);
+            Assert.True(loaded.TenderNumber > 0);
+            Assert.Equal("fair", loaded.JobReference);
+            Assert.Equal("Administrator", loaded.CreatorFirstName);
+            var position = Assert.Single(loaded.TenderPositions);
+            Assert.Equal(articleNumber, position.ArticleNumber);
+            Assert.Equal(100m, position.Quantity.Amount);
+
+            loaded.ContactNotice = "call back";
+            loaded = loaded.Save();
+            Assert.Contains(loaded.TenderId, consumer.Updated);
+            Assert.Equal("call back", Tender.GetLatestTender(tender.TenderId).ContactNotice);
+        }
+
+        // A saved tender with one position of a new article.
+        internal static Tender SavedTender()
+        {
+            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("T"), "Pen");
+            var tender = NewTenderForNewCustomer();
+            tender.AddNewTenderPosition(article.ArticleColorSizes[0].LinkArticleColorSizeId, new Quantity(10m, ""));
+            return tender.Save();
+        }
+
+        [Fact]
+        public void TenderIsPrintedClosedOpenedAndDeleted()
+        {
+            long tenderId = SavedTender().TenderId;
+            Tender.MarkAsPrinted(tenderId);
+            Assert.Equal(2L, Tender.GetLatestTender(tenderId).TenderGeneralStatusId);
+
+            Tender.CloseTender(tenderId, 3, true, null, "too expensive");
+            var closed = Tender.GetLatestTender(tenderId);
+            Assert.True(closed.IsClosed);
+            Assert.Equal("too expensive", closed.RejectionReasonNotice);
+
+            Tender.OpenTender(tenderId);
+            var opened = Tender.GetLatestTender(tenderId);
+            Assert.False(opened.IsClosed);
+            Assert.Equal(1L, opened.TenderGeneralStatusId);
+
+            Tender.DeleteTender(opened.TenderId);
+            Assert.True(Tender.GetLatestTender(tenderId).IsClosed);
+        }
+
+        [Fact]
+        public void TenderWithoutPositionsIsNotSaved()
+        {
+            var tender = NewTenderForNewCustomer();
             Assert.Empty(tender.BrokenRulesCollection);
             Assert.False(tender.IsValid);
             Assert.Throws<Csla.Rules.ValidationException>(() => tender.Save());

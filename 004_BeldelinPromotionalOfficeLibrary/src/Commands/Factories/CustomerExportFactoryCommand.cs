@@ -223,7 +223,7 @@ WHERE
             obj.CompanyName = dr.GetString(9);
             obj.CompanyNameAffex = dr.GetString(10);
             obj.Salutation = dr.GetString(11);
-            obj.Gender = dr.GetBoolean(12) ? GenderType.Male : GenderType.Male;
+            obj.Gender = dr.GetBoolean(12) ? GenderType.Female : GenderType.Male;
             obj.Initial = dr.GetString(13);
             obj.FirstName = dr.GetString(14);
             obj.LastName = dr.GetString(15);

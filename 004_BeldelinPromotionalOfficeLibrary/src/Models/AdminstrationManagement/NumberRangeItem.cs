@@ -275,7 +275,8 @@ WHERE
         protected override void Child_Create()
         {
             // GetCounter throws when a type is missing, so every counter type used in the filters
-            // must be created here.
+            // must be created here. A new range gets its id at once, as its counters do.
+            LoadProperty(NumberRangeIdProperty, Guid.NewGuid());
             NumberRangeCounters = NumberRangeCounterList.Create();
             NumberRangeCounters.Add(NumberRangeCounterItem.Create(NumberRangeCounterTypeEnum.CreditNote));
             NumberRangeCounters.Add(NumberRangeCounterItem.Create(NumberRangeCounterTypeEnum.Customer));

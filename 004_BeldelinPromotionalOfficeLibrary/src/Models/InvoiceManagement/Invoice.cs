@@ -1535,7 +1535,7 @@ FROM [Invoice], [Indent] WHERE [Invoice].[InvoiceId] = @InvoiceId AND [Indent].[
         {
             // Positions are saved through the open connection so they share the insert's
             // transaction.
-            this.InvoicePositions.Update(cn, this);
+            this.InvoicePositions.Update(cn, this, null);
         }
 
         /// <summary>

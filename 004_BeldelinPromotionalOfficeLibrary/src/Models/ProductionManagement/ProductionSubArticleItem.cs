@@ -219,7 +219,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.ProductionManagement
 
             set
             {
-                if (productionQuantity.Equals(value)) return;
+                if (Equals(productionQuantity, value)) return;
                 productionQuantity = value;
                 // Changing the production quantity changes QuantityNeeded, so the storage
                 // assignment is recomputed straight away.

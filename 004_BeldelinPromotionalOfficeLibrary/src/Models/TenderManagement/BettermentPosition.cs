@@ -114,7 +114,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.TenderManagement
                 if (!this.isActive.Equals(value))
                 {
                     this.isActive = value;
-
+                    MarkDirty();
                 }
             }
         }

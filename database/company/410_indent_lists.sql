@@ -1,0 +1,144 @@
+-- Reference lists, open/close, states and overviews of tenders and indents (jobs D4, D5, D7, D8),
+-- written from their callers in 004. Re-runnable; builds on the tables of 400_tenders_indents.sql.
+SET sql_mode = CONCAT(@@sql_mode, ',MSSQL');
+
+-- D7 General statuses of indents and tenders (IndentStatusList, TenderStatusList); the names are
+-- translation keys. Indent and tender take 2 as closed (Indent.IsClosed, Tender.IsClosed).
+CREATE TABLE IF NOT EXISTS IndentGeneralStatus (
+    IndentGeneralStatusId BIGINT NOT NULL PRIMARY KEY,
+    ForerunnerId BIGINT NOT NULL DEFAULT 0,
+    SuccessorId BIGINT NOT NULL DEFAULT 0,
+    Name NVARCHAR(100) NOT NULL
+);
+INSERT IGNORE INTO IndentGeneralStatus (IndentGeneralStatusId, ForerunnerId, SuccessorId, Name) VALUES
+    (1, 0, 2, 'Open'), (2, 1, 0, 'Closed'), (3, 0, 0, 'Deleted');
+CREATE TABLE IF NOT EXISTS TenderGeneralStatus (
+    TenderGeneralStatusId BIGINT NOT NULL PRIMARY KEY,
+    Name NVARCHAR(100) NOT NULL
+);
+INSERT IGNORE INTO TenderGeneralStatus (TenderGeneralStatusId, Name) VALUES (1, 'Open'), (2, 'Closed');
+
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_IndentGeneralStatus_Select()
+BEGIN
+    SELECT s.IndentGeneralStatusId, s.ForerunnerId, s.SuccessorId, s.Name FROM IndentGeneralStatus s ORDER BY s.IndentGeneralStatusId;
+END//
+CREATE OR REPLACE PROCEDURE CSLA_TenderGeneralStatus_Select()
+BEGIN
+    SELECT s.TenderGeneralStatusId, s.Name FROM TenderGeneralStatus s ORDER BY s.TenderGeneralStatusId;
+END//
+DELIMITER ;
+
+-- D7 States of indent positions (PositionStateList reads SELECT * and the colour as RRGGBB from
+-- Color): order states 1-5, delivery 6-8, delivered 9-11 (IndentStateCalculatorPosition), calculated 12-14.
+CREATE TABLE IF NOT EXISTS PositionState (
+    PositionStateId INT NOT NULL PRIMARY KEY,
+    NAME NVARCHAR(100) NOT NULL,
+    Color VARCHAR(6) NOT NULL DEFAULT '000000'
+);
+INSERT IGNORE INTO PositionState (PositionStateId, NAME, Color) VALUES
+    (1, 'Error', 'FF0000'), (2, 'NotNecessary', '808080'), (3, 'Needed', 'FF0000'), (4, 'Partial', 'FF8000'), (5, 'Complete', '008000'),
+    (6, 'Nothing', 'FF0000'), (7, 'Partial', 'FF8000'), (8, 'Complete', '008000'),
+    (9, 'Nothing', 'FF0000'), (10, 'Partial', 'FF8000'), (11, 'Complete', '008000'),
+    (12, 'NotInvoiced', 'FF0000'), (13, 'PartlyInvoiced', 'FF8000'), (14, 'Invoiced', '008000');
+
+-- D7 Finishing positions (BettermentPositionList) with their names per language (PositionLanguage of
+-- 300_articles.sql). The list reads each position as one result set followed by its languages.
+CREATE TABLE IF NOT EXISTS [Position] (
+    PositionId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    IsBase BOOLEAN NOT NULL DEFAULT 0,
+    [TIMESTAMP] BINARY(8) NULL,
+    IsActive BOOLEAN NOT NULL DEFAULT 1
+);
+CREATE OR REPLACE TRIGGER Position_Insert BEFORE INSERT ON [Position] FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER Position_Update BEFORE UPDATE ON [Position] FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_Position_GetList()
+BEGIN
+    DECLARE done BOOLEAN DEFAULT FALSE;
+    DECLARE id BIGINT;
+    DECLARE positions CURSOR FOR SELECT p.PositionId FROM [Position] p ORDER BY p.PositionId;
+    DECLARE CONTINUE HANDLER FOR NOT FOUND SET done = TRUE;
+    OPEN positions;
+    next_position: LOOP
+        FETCH positions INTO id;
+        IF done THEN LEAVE next_position; END IF;
+        SELECT p.PositionId, p.IsBase, p.[TIMESTAMP], p.IsActive FROM [Position] p WHERE p.PositionId = id;
+        SELECT l.PositionId, l.[Language], l.[Value], l.[TIMESTAMP] FROM PositionLanguage l WHERE l.PositionId = id;
+    END LOOP;
+    CLOSE positions;
+END//
+CREATE OR REPLACE PROCEDURE CSLA_Position_Insert(OUT NewPositionId BIGINT, OUT NewTimestamp BINARY(8))
+BEGIN
+    INSERT INTO [Position] (IsBase, IsActive) VALUES (0, 1);
+    SET NewPositionId = LAST_INSERT_ID();
+    SELECT p.[TIMESTAMP] INTO NewTimestamp FROM [Position] p WHERE p.PositionId = NewPositionId;
+END//
+CREATE OR REPLACE PROCEDURE CSLA_Position_Delete(IN PositionId BIGINT, IN [Timestamp] BINARY(8))
+BEGIN
+    DELETE FROM [Position] WHERE [Position].PositionId = PositionId AND [Position].[TIMESTAMP] = [Timestamp];
+    IF ROW_COUNT() = 0 THEN
+        SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'The position was changed by someone else.', MYSQL_ERRNO = 50000;
+    END IF;
+    DELETE FROM PositionLanguage WHERE PositionLanguage.PositionId = PositionId;
+END//
+DELIMITER ;
+
+-- D4 The indent columns that open/close, the active-revision lookup and the indent search row
+-- (IndentSearchResultItem.GetByIndentId) read and write (the indent's owner extends the table).
+-- A save of a changed indent inserts a new revision with the same IndentNumber; IndentSuccessor 0 is the active one.
+ALTER TABLE Indent ADD COLUMN IF NOT EXISTS CustomerId BIGINT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS IndentSuccessor BIGINT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS IndentGeneralStatusId BIGINT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS DateInsert DATETIME NULL,
+    ADD COLUMN IF NOT EXISTS UpdateTime DATETIME NULL,
+    ADD COLUMN IF NOT EXISTS SellingPrice DECIMAL(19,4) NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS BuyingPrice DECIMAL(19,4) NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS CalculatedSellingPrice DECIMAL(19,4) NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS AgentId BIGINT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS AgentFirstName NVARCHAR(100) NULL,
+    ADD COLUMN IF NOT EXISTS AgentLastName NVARCHAR(100) NULL,
+    ADD COLUMN IF NOT EXISTS CreatorId BIGINT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS CreatorFirstName NVARCHAR(100) NULL,
+    ADD COLUMN IF NOT EXISTS CreatorLastName NVARCHAR(100) NULL,
+    ADD COLUMN IF NOT EXISTS FirstCreatorUserId BIGINT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS IndentAdministrativeUserId BIGINT NULL,
+    ADD COLUMN IF NOT EXISTS IndentOrderPositionStateId INT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS IndentDeliveryPositionStateId INT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS IndentDeliveredPositionStateId INT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS IndentCalculatedPositionStateId INT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS CustomerText TEXT NULL,
+    ADD COLUMN IF NOT EXISTS DispatchTypeShow NVARCHAR(10) NULL,
+    ADD COLUMN IF NOT EXISTS JobReference NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS Warning TEXT NULL,
+    ADD COLUMN IF NOT EXISTS Notice TEXT NULL,
+    ADD COLUMN IF NOT EXISTS [TIMESTAMP] BINARY(8) NULL;
+
+-- The events of an indent as closing completes them (owned by the indent jobs, which extend it).
+CREATE TABLE IF NOT EXISTS IndentAssignedCustomEvent (
+    IndentAssignedCustomEventId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    IndentId BIGINT NOT NULL,
+    Name NVARCHAR(50) NULL,
+    ShouldBeCompletedDate DATETIME NULL,
+    IsComplete BOOLEAN NOT NULL DEFAULT 0,
+    DateOfCompletition DATETIME NULL,
+    IsCurrent BOOLEAN NOT NULL DEFAULT 0,
+    KEY IX_IndentAssignedCustomEvent_IndentId (IndentId)
+);
+
+-- T-SQL LEN: the length without trailing blanks (the indent search reads the lengths of notice and warning).
+CREATE OR REPLACE FUNCTION LEN(s LONGTEXT) RETURNS BIGINT DETERMINISTIC RETURN CHAR_LENGTH(RTRIM(s));
+
+DELIMITER //
+-- A new id of a saved indent or indent position takes over what referred to the former one: the
+-- "open in client" marks of the indent and the manager data of the position.
+CREATE OR REPLACE PROCEDURE CSLA_UpdateIndentIds_update(IN OldIntendId BIGINT, IN NewIntendId BIGINT)
+BEGIN
+    UPDATE IndentOpenInClient o SET o.IndentId = NewIntendId WHERE o.IndentId = OldIntendId;
+END//
+CREATE OR REPLACE PROCEDURE CSLA_UpdateIndentPositionIds_update(IN OldIndentPositionId BIGINT, IN NewIndentPositionId BIGINT)
+BEGIN
+    UPDATE IndentManagerPositionData d SET d.IndentPositionId = NewIndentPositionId WHERE d.IndentPositionId = OldIndentPositionId;
+END//
+DELIMITER ;

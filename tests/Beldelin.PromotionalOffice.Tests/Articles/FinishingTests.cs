@@ -1,0 +1,79 @@
+using System;
+using System.ComponentModel;
+using System.Globalization;
+using Beldelin.PromotionalOffice.Common;
+using Beldelin.PromotionalOffice.Library.Models.ArticleManagement;
+using Beldelin.PromotionalOffice.Library.Models.Common;
+using Beldelin.PromotionalOffice.Tests.Start;
+using Xunit;
+
+namespace Beldelin.PromotionalOffice.Tests.Articles
+{
+    // C6: an article's allowed finishing and a variant inserted automatically with it are saved and
+    // read back; a customer's finishing details are saved with their colours, and a second one of
+    // the same type for that customer is refused.
+    public class FinishingTests
+    {
+        public FinishingTests()
+        {
+            ClientStart.SignIn();
+            CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("de-DE");
+        }
+
+        [Fact]
+        public void FinishingRestrictionAndAutomaticInsertAreSaved()
+        {
+            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("W-"), "Towel");
+            var betterment = Article.NewArticle(PrimaryReferenceType.Betterment);
+            betterment.SetNewMainSupplier(ArticleTests.NewSupplierId());
+            betterment.ArticleNumber = ArticleTests.UniqueNumber("X-");
+            betterment = betterment.Save();
+            long lacsId = article.ArticleColorSizes[0].LinkArticleColorSizeId;
+
+            var restrictions = LinkForBettermentRestrictionList.GetListByArticleId(article.ArticleId);
+            Assert.Empty(restrictions);
+            ((LinkForBettermentRestrictionItem)((IBindingList)restrictions).AddNew()).BettermentId = betterment.ArticleId;
+            restrictions.Save();
+            var restriction = Assert.Single(LinkForBettermentRestrictionList.GetListByArticleIdBettermentId(article.ArticleId, betterment.ArticleId));
+            Assert.Equal(article.ArticleId, restriction.ArticleId);
+            Assert.Empty(LinkForBettermentRestrictionList.GetListByArticleIdBettermentId(article.ArticleId, article.ArticleId));
+
+            var inserts = LinkLacsForAutomaticalInsertList.GetListByLinkArticleColorSizeId(lacsId);
+            var insert = (LinkLacsForAutomaticalInsertItem)((IBindingList)inserts).AddNew();
+            insert.ToLacsId = betterment.ArticleColorSizes[0].LinkArticleColorSizeId;
+            insert.ToArticleId = betterment.ArticleId;
+            insert.Quantity = new Quantity(2);
+            inserts.Save();
+            var loaded = Assert.Single(LinkLacsForAutomaticalInsertList.GetListByLinkArticleColorSizeId(lacsId));
+            Assert.Equal(lacsId, loaded.FromLacsId);
+            Assert.Equal(betterment.ArticleId, loaded.ToArticleId);
+            Assert.Equal(2m, loaded.Quantity.Amount);
+            Assert.Equal(PrimaryReferenceType.Betterment, loaded.ToType);
+        }
+
+        [Fact]
+        public void FinishingDetailsAreSavedAndTheirTypeIsUniquePerCustomer()
+        {
+            long customerId = new Random().Next(1000000, int.MaxValue);
+            var details = BettermentDetails.NewBettermentDetails(customerId);
+            details.BettermentTypeName = "Screen print";
+            details.BettermentPositionText = "front";
+            details.Format = "10 x 5 cm";
+            var color = details.BettermentDetailsColors.AddNew();
+            color.ColorId = 1;
+            color.Notice = "Pantone 286";
+            details = details.Save();
+
+            var loaded = BettermentDetails.GetByPrimaryId(details.BettermentDetailsId);
+            Assert.Equal("Screen print", loaded.BettermentTypeName);
+            Assert.Equal("10 x 5 cm", loaded.Format);
+            Assert.Equal("Pantone 286", Assert.Single(loaded.BettermentDetailsColors).Notice);
+
+            var second = BettermentDetails.NewBettermentDetails(customerId);
+            second.BettermentTypeName = "Screen print";
+            Assert.False(second.IsValid);
+            second.BettermentTypeName = "Embroidery";
+            Assert.True(second.IsValid);
+        }
+    }
+}
