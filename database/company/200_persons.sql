@@ -1070,3 +1070,31 @@ FROM Customer c
     LEFT OUTER JOIN LinkContactPerson l ON l.TargetId = c.CustomerId AND l.PrimaryReferenceTypeId = 2
     LEFT OUTER JOIN ContactPerson p ON p.ContactPersonId = l.SourceId AND p.IsBase = 1
 WHERE c.IsBase = 1;
+
+-- ---------------------------------------------------------------------------------------------
+-- Customer replace (CustomerReplace, B1): the customers having a branch, sign, agent or discount
+-- (0 = any), as CustomerListView lists them; and a discount replaced for the chosen customers
+-- (TargetIdArray: the ids joined by "[;]", as StringHelper.CreateFromArray joins them).
+-- ---------------------------------------------------------------------------------------------
+DELIMITER //
+
+CREATE OR REPLACE PROCEDURE _CustomerListView_GetPreviewForReplace(IN BranchId BIGINT, IN SignId BIGINT, IN UserId BIGINT, IN DiscountId BIGINT)
+BEGIN
+    SELECT v.* FROM CustomerListView v JOIN Customer c ON c.CustomerId = v.CustomerId
+    WHERE (BranchId = 0 OR EXISTS (SELECT * FROM LinkCustomerBranch l WHERE l.CustomerId = v.CustomerId AND l.BranchId = BranchId))
+      AND (SignId = 0 OR EXISTS (SELECT * FROM LinkCustomerCustomerSign l WHERE l.CustomerId = v.CustomerId AND l.CustomerSignId = SignId))
+      AND (UserId = 0 OR c.AgentId = UserId)
+      AND (DiscountId = 0 OR EXISTS (SELECT * FROM LinkDiscount l WHERE l.TargetId = v.CustomerId AND l.PrimaryReferenceTypeId = 2 AND l.SourceId = DiscountId));
+END//
+
+CREATE OR REPLACE PROCEDURE _CustomerListView_ReplaceSource(IN TargetIdArray TEXT, IN SourceName VARCHAR(50), IN SourceIdOld BIGINT, IN SourceIdNew BIGINT)
+BEGIN
+    IF SourceName = 'Discount' THEN
+        DELETE l FROM LinkDiscount l WHERE l.SourceId = SourceIdNew AND l.PrimaryReferenceTypeId = 2
+            AND FIND_IN_SET(l.TargetId, REPLACE(TargetIdArray, '[;]', ',')) > 0;
+        UPDATE LinkDiscount l SET l.SourceId = SourceIdNew WHERE l.SourceId = SourceIdOld AND l.PrimaryReferenceTypeId = 2
+            AND FIND_IN_SET(l.TargetId, REPLACE(TargetIdArray, '[;]', ',')) > 0;
+    END IF;
+END//
+
+DELIMITER ;

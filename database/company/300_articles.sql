@@ -723,8 +723,15 @@ CREATE TABLE IF NOT EXISTS LinkIdea (
 -- Webshops an article is exported to.
 CREATE TABLE IF NOT EXISTS Webshop (
     WebshopId INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    Name NVARCHAR(255) NULL
+    WebshopName NVARCHAR(255) NULL,
+    Username NVARCHAR(255) NULL,
+    `Password` NVARCHAR(255) NULL,
+    ServiceUrl NVARCHAR(2083) NULL,
+    ArticleExportTargetId INT NOT NULL DEFAULT 0,
+    `Timestamp` BINARY(8) NULL
 );
+CREATE OR REPLACE TRIGGER Webshop_Insert BEFORE INSERT ON Webshop FOR EACH ROW SET NEW.`Timestamp` = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER Webshop_Update BEFORE UPDATE ON Webshop FOR EACH ROW SET NEW.`Timestamp` = NEWROWVERSION();
 CREATE TABLE IF NOT EXISTS Article_Webshop (
     ArticleId BIGINT NOT NULL,
     WebshopId INT NOT NULL,
@@ -973,7 +980,7 @@ BEGIN
     FROM ArticleMinimumAmount m INNER JOIN LinkArticleColorSize l ON l.LinkArticleColorSizeId = m.LinkArticleColorSizeId
     WHERE l.ArticleId = ArticleId;
 
-    SELECT w.WebshopId, ws.Name, w.`Language`, w.ProductGroupMappingId
+    SELECT w.WebshopId, ws.WebshopName, w.`Language`, w.ProductGroupMappingId
     FROM Article_Webshop w INNER JOIN Webshop ws ON ws.WebshopId = w.WebshopId WHERE w.ArticleId = ArticleId;
 
     SELECT k.LinkArticleColorSizeLinksId, k.LinkArticleColorSizeId, k.LinkName, k.LinkUri
@@ -1667,3 +1674,17 @@ BEGIN
     SET NewPositionId = PositionId;
 END //
 DELIMITER ;
+
+-- ---------------------------------------------------------------------------------------------
+-- Webshop export (C8): mappings of product groups to a webshop's own product groups.
+-- ---------------------------------------------------------------------------------------------
+CREATE TABLE IF NOT EXISTS ProductGroupMapping (
+    ProductGroupMappingId INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    Name NVARCHAR(255) NULL
+);
+CREATE TABLE IF NOT EXISTS ProductGroupMappingItems (
+    ProductGroupMappingId INT NOT NULL,
+    ProductGroupId BIGINT NOT NULL,
+    ExternalProductGroup NVARCHAR(255) NULL,
+    PRIMARY KEY (ProductGroupMappingId, ProductGroupId)
+);

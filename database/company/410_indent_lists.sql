@@ -142,3 +142,122 @@ BEGIN
     UPDATE IndentManagerPositionData d SET d.IndentPositionId = NewIndentPositionId WHERE d.IndentPositionId = OldIndentPositionId;
 END//
 DELIMITER ;
+
+-- D8 What the indent overviews and the customer info report read: the customer's debitor number and
+-- the discount as the indent keeps them, its deleted flag, the position prices and quantities and
+-- the events' notice, position and assignee; the customer's agent is read as AgentUserId.
+ALTER TABLE Indent ADD COLUMN IF NOT EXISTS IsDeleted BOOLEAN NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS DebitorNumber BIGINT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS DiscountValue DECIMAL(19,4) NOT NULL DEFAULT 0;
+ALTER TABLE IndentPosition ADD COLUMN IF NOT EXISTS MyArticleNumber NVARCHAR(40) NULL,
+    ADD COLUMN IF NOT EXISTS SellingPricePosition DECIMAL(19,4) NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS QuantityAmount DECIMAL(19,6) NULL,
+    ADD COLUMN IF NOT EXISTS QuantityUnit NVARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS SellingPriceBaseQuantityAmount DECIMAL(19,6) NULL;
+ALTER TABLE IndentAssignedCustomEvent ADD COLUMN IF NOT EXISTS Notice TEXT NULL,
+    ADD COLUMN IF NOT EXISTS IndentPositionId BIGINT NULL,
+    ADD COLUMN IF NOT EXISTS AssignType VARCHAR(50) NULL,
+    ADD COLUMN IF NOT EXISTS DirectAssignedUserId BIGINT NULL,
+    ADD COLUMN IF NOT EXISTS DirectAssignedCalendarGroupId BIGINT NULL;
+ALTER TABLE Customer ADD COLUMN IF NOT EXISTS AgentUserId BIGINT AS (AgentId) VIRTUAL;
+
+-- D8 The position-state overview (IndentPositionStateOverviewCollection) reads the indent with its
+-- positions and their finishings, 25 free fields each (IndentPositionStateCustomerDefinedFieldSettings).
+ALTER TABLE Indent ADD COLUMN IF NOT EXISTS CustomerNameAffex NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS DispatchTypeDescription NVARCHAR(200) NULL,
+    ADD COLUMN IF NOT EXISTS DeliveryTermId BIGINT NULL;
+ALTER TABLE IndentPosition ADD COLUMN IF NOT EXISTS IsExpense BOOLEAN NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS ArticleNumber NVARCHAR(40) NULL,
+    ADD COLUMN IF NOT EXISTS CustomerTextArticleName TEXT NULL,
+    ADD COLUMN IF NOT EXISTS CustomerTextArticleDescription TEXT NULL,
+    ADD COLUMN IF NOT EXISTS CustomerTextInternText TEXT NULL,
+    ADD COLUMN IF NOT EXISTS ColorId BIGINT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS SizeId BIGINT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS EarlyDeliveryDate DATETIME NULL,
+    ADD COLUMN IF NOT EXISTS LatestDeliveryDate DATETIME NULL,
+    ADD COLUMN IF NOT EXISTS OrderPositionStateId INT NOT NULL DEFAULT 1,
+    ADD COLUMN IF NOT EXISTS DeliveryPositionStateId INT NOT NULL DEFAULT 1,
+    ADD COLUMN IF NOT EXISTS DeliveredPositionStateId INT NOT NULL DEFAULT 1,
+    ADD COLUMN IF NOT EXISTS CalculatedPositionStateId INT NOT NULL DEFAULT 1,
+    ADD COLUMN IF NOT EXISTS BelongsToPosition BIGINT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS SortNumber INT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS SupplierName NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField1 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField2 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField3 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField4 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField5 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField6 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField7 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField8 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField9 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField10 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField11 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField12 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField13 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField14 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField15 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField16 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField17 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField18 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField19 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField20 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField21 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField22 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField23 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField24 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField25 NVARCHAR(255) NULL;
+CREATE TABLE IF NOT EXISTS IndentBetterment (
+    IndentBettermentId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    IndentPositionId BIGINT NOT NULL,
+    KEY IX_IndentBetterment_IndentPositionId (IndentPositionId)
+);
+ALTER TABLE IndentBetterment ADD COLUMN IF NOT EXISTS CustomerTextArticleName TEXT NULL,
+    ADD COLUMN IF NOT EXISTS CustomerTextArticleDescription TEXT NULL,
+    ADD COLUMN IF NOT EXISTS CustomerTextInternText TEXT NULL,
+    ADD COLUMN IF NOT EXISTS ColorId BIGINT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS SizeId BIGINT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS OrderedState INT NOT NULL DEFAULT 1,
+    ADD COLUMN IF NOT EXISTS DeliveredState INT NOT NULL DEFAULT 1,
+    ADD COLUMN IF NOT EXISTS ReceivedState INT NOT NULL DEFAULT 1,
+    ADD COLUMN IF NOT EXISTS BettermentDetailsLinkLacsPositionId BIGINT NULL,
+    ADD COLUMN IF NOT EXISTS ArticleNumber NVARCHAR(40) NULL,
+    ADD COLUMN IF NOT EXISTS MyArticleNumber NVARCHAR(40) NULL,
+    ADD COLUMN IF NOT EXISTS DirectDispatch BOOLEAN NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS SortNumber INT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS SupplierName NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField1 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField2 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField3 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField4 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField5 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField6 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField7 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField8 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField9 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField10 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField11 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField12 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField13 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField14 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField15 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField16 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField17 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField18 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField19 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField20 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField21 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField22 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField23 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField24 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField25 NVARCHAR(255) NULL;
+-- The finishing details and position a finishing is done with (owned by the articles).
+CREATE TABLE IF NOT EXISTS LinkLACSPosition (
+    LinkLACSPositionId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PositionId BIGINT NOT NULL
+);
+CREATE TABLE IF NOT EXISTS BettermentDetailsLinkLacsPosition (
+    BettermentDetailsLinkLacsPositionId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    BettermentDetailsId BIGINT NOT NULL,
+    LinkLACSPositionId BIGINT NOT NULL
+);

@@ -443,14 +443,19 @@ CREATE TABLE IF NOT EXISTS StockRotation (
     StorageLocationId INT NOT NULL,
     StorageAreaId INT NOT NULL,
     LinkArticleColorSizeId BIGINT NOT NULL,
-    HandleLACS BIGINT NOT NULL DEFAULT 0,
-    QuantityAmount DECIMAL(19,6) NOT NULL,
-    QuantityUnit VARCHAR(20) NULL,
-    Notice TEXT NULL,
-    UserId BIGINT NULL,
-    DateInsert DATETIME NOT NULL,
-    KEY IX_StockRotation_Lacs (LinkArticleColorSizeId)
+    PrimaryReferenceTypeId INT NOT NULL,
+    TargetId BIGINT NOT NULL DEFAULT 0,
+    Description TEXT NULL,
+    DifferenceAmount DECIMAL(19,6) NOT NULL,
+    DifferenceUnit VARCHAR(20) NULL,
+    NewQuantityAmount DECIMAL(19,6) NOT NULL,
+    NewQuantityUnit VARCHAR(20) NULL,
+    UpdateTime DATETIME NOT NULL,
+    HandleLacs BIGINT NOT NULL DEFAULT 0,
+    [TIMESTAMP] BINARY(8) NULL,
+    KEY IX_StockRotation_Owner (TargetId, PrimaryReferenceTypeId)
 );
+CREATE OR REPLACE TRIGGER StockRotation_Insert BEFORE INSERT ON StockRotation FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
 
 -- The stock of the areas, one row per area and variant held on it.
 CREATE OR REPLACE VIEW StockListView AS
@@ -486,13 +491,13 @@ BEGIN
     WHERE a.StorageLocationId = StorageLocationId AND s.LinkArticleColorSizeId = LacsId AND s.HandleLACS = HandleLacs ORDER BY a.StorageAreaId;
 END//
 
--- The areas of a location that hold a quantity of a variant.
+-- The areas of a location with a variant on them (reserved for it).
 CREATE OR REPLACE PROCEDURE CSLA_StorageAreaList_GetListWithArticle(IN StorageLocationId INT, IN LacsId BIGINT, IN HandleLacs BIGINT)
 BEGIN
     SELECT a.StorageAreaId, a.StorageLocationId, a.Name, a.[Timestamp], s.QuantityTotalAmount, s.QuantityTotalUnit, s.AmountInUseAmount,
         s.AmountInUseUnit, s.LinkArticleColorSizeId, s.HandleLACS, a.IsActiv, a.Notice
     FROM StorageArea a INNER JOIN Stock s ON s.StorageAreaId = a.StorageAreaId
-    WHERE a.StorageLocationId = StorageLocationId AND s.LinkArticleColorSizeId = LacsId AND s.HandleLACS = HandleLacs AND s.QuantityTotalAmount <> 0
+    WHERE a.StorageLocationId = StorageLocationId AND s.LinkArticleColorSizeId = LacsId AND s.HandleLACS = HandleLacs
     ORDER BY a.StorageAreaId;
 END//
 
@@ -553,18 +558,43 @@ BEGIN
     SELECT areaId AS StorageAreaId;
 END//
 
--- Stock taking: the quantity on an area becomes the counted one; the difference is a movement.
+-- Books a quantity onto (or off) the area reserved for a variant and notes the movement for its cause
+-- (reference type and id).
+CREATE OR REPLACE PROCEDURE _Stock_Book(IN StorageLocationId INT, IN StorageAreaId INT, IN LinkArticleColorSizeId BIGINT, IN HandleLacs BIGINT,
+    IN DifferenceAmount DECIMAL(19,6), IN DifferenceUnit VARCHAR(20), IN PrimaryReferenceTypeId INT, IN TargetId BIGINT, IN Description TEXT)
+BEGIN
+    CALL CSLA_Stock_ToReserve(StorageLocationId, StorageAreaId, LinkArticleColorSizeId, HandleLacs);
+    UPDATE Stock s SET s.QuantityTotalAmount = s.QuantityTotalAmount + DifferenceAmount, s.QuantityTotalUnit = DifferenceUnit
+    WHERE s.StorageAreaId = StorageAreaId AND s.LinkArticleColorSizeId = LinkArticleColorSizeId AND s.HandleLACS = HandleLacs;
+    INSERT INTO StockRotation (StorageLocationId, StorageAreaId, LinkArticleColorSizeId, PrimaryReferenceTypeId, TargetId, Description,
+        DifferenceAmount, DifferenceUnit, NewQuantityAmount, NewQuantityUnit, UpdateTime, HandleLacs)
+    SELECT StorageLocationId, StorageAreaId, LinkArticleColorSizeId, PrimaryReferenceTypeId, TargetId, Description, DifferenceAmount, DifferenceUnit,
+        s.QuantityTotalAmount, s.QuantityTotalUnit, NOW(), HandleLacs
+    FROM Stock s WHERE s.StorageAreaId = StorageAreaId AND s.LinkArticleColorSizeId = LinkArticleColorSizeId AND s.HandleLACS = HandleLacs;
+END//
+
+-- Stock taking (reference type 18): the quantity on an area becomes the counted one.
 CREATE OR REPLACE PROCEDURE CSLA_StockTaking_ChangeStockAmount(IN linkarticleColorSizeId BIGINT, IN storageAreaId INT, IN storageLocation INT,
     IN quantityAmount DECIMAL(19,6), IN quantityUnit VARCHAR(20), IN notice TEXT)
 BEGIN
     DECLARE previous DECIMAL(19,6) DEFAULT 0;
-    CALL CSLA_Stock_ToReserve(storageLocation, storageAreaId, linkarticleColorSizeId, 0);
     SELECT s.QuantityTotalAmount INTO previous FROM Stock s
     WHERE s.StorageAreaId = storageAreaId AND s.LinkArticleColorSizeId = linkarticleColorSizeId AND s.HandleLACS = 0;
-    UPDATE Stock s SET s.QuantityTotalAmount = quantityAmount, s.QuantityTotalUnit = quantityUnit
-    WHERE s.StorageAreaId = storageAreaId AND s.LinkArticleColorSizeId = linkarticleColorSizeId AND s.HandleLACS = 0;
-    INSERT INTO StockRotation (StorageLocationId, StorageAreaId, LinkArticleColorSizeId, QuantityAmount, QuantityUnit, Notice, DateInsert)
-    VALUES (storageLocation, storageAreaId, linkarticleColorSizeId, quantityAmount - previous, quantityUnit, notice, NOW());
+    CALL _Stock_Book(storageLocation, storageAreaId, linkarticleColorSizeId, 0, quantityAmount - previous, quantityUnit, 18, 0, notice);
+END//
+
+-- Moves a quantity of a variant from one area to another (reference type 21: the other area).
+CREATE OR REPLACE PROCEDURE CSLA_Stock_ArticleSwitching(IN locationId INT, IN oldAreaId INT, IN newAreaId INT, IN lacsId BIGINT,
+    IN quantityAmount DECIMAL(19,6), IN quantityUnit VARCHAR(20), IN handleLACS BIGINT)
+BEGIN
+    CALL _Stock_Book(locationId, oldAreaId, lacsId, handleLACS, -quantityAmount, quantityUnit, 21, newAreaId, NULL);
+    CALL _Stock_Book(locationId, newAreaId, lacsId, handleLACS, quantityAmount, quantityUnit, 21, oldAreaId, NULL);
+END//
+
+-- The movements a document (reference type and id) caused.
+CREATE OR REPLACE PROCEDURE CSLA_StockRotation_GetByOwner(IN TargetId BIGINT, IN PrimaryReferenceTypeId INT)
+BEGIN
+    SELECT r.* FROM StockRotation r WHERE r.TargetId = TargetId AND r.PrimaryReferenceTypeId = PrimaryReferenceTypeId ORDER BY r.StockRotationId;
 END//
 DELIMITER ;
 
@@ -626,3 +656,91 @@ CREATE OR REPLACE VIEW ProductionOverview AS
 SELECT p.ProductionId, p.DateCreation, CAST(p.QuantityAmount AS INT) AS Quantity, p.ProductionStateId, p.ArticleColorSizeName, p.ArticleName,
     p.ProductionReasonNumber, p.StorageLocationId, p.StorageLocationName
 FROM Production p;
+
+-- E4/E5 Stock receipts: a collection per delivery, a receipt per variant, the quantities it offsets
+-- against indents and orders per area.
+CREATE TABLE IF NOT EXISTS StockReceiptCollection (
+    StockReceiptCollectionId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    Notice TEXT NULL,
+    DeliveryReceiptNummer NVARCHAR(25) NULL,
+    [Date] DATETIME NULL,
+    PrimaryReferenceTypeId INT NOT NULL DEFAULT 0,
+    TargetId BIGINT NOT NULL DEFAULT 0,
+    SupplierNameBackup NVARCHAR(80) NULL,
+    SupplierCreditNumber NVARCHAR(80) NULL,
+    StorageLocationId INT NOT NULL DEFAULT 0,
+    StorageLocationNameBackup NVARCHAR(80) NULL,
+    OrderId BIGINT NULL,
+    [TIMESTAMP] BINARY(8) NULL
+);
+CREATE OR REPLACE TRIGGER StockReceiptCollection_Insert BEFORE INSERT ON StockReceiptCollection FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER StockReceiptCollection_Update BEFORE UPDATE ON StockReceiptCollection FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+CREATE TABLE IF NOT EXISTS StockReceipt (
+    StockReceiptId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    QuantityAmount DECIMAL(19,6) NULL,
+    QuantityUnit VARCHAR(20) NULL,
+    Notice TEXT NULL,
+    DeliveryReceiptNummer NVARCHAR(25) NULL,
+    [Date] DATETIME NULL,
+    ArticleId BIGINT NOT NULL DEFAULT 0,
+    CopyArticleText1 TEXT NULL,
+    CopyArticleText2 TEXT NULL,
+    SizeId BIGINT NOT NULL DEFAULT 0,
+    SizeNameBackup NVARCHAR(255) NULL,
+    ColorId BIGINT NOT NULL DEFAULT 0,
+    ColorNameBackup NVARCHAR(255) NULL,
+    PrimaryReferenceTypeId INT NOT NULL DEFAULT 0,
+    TargetId BIGINT NOT NULL DEFAULT 0,
+    SupplierNameBackup NVARCHAR(80) NULL,
+    SupplierCreditNumber NVARCHAR(80) NULL,
+    StorageLocationId INT NOT NULL DEFAULT 0,
+    StorageLocationNameBackup NVARCHAR(80) NULL,
+    UpdateTime DATETIME NULL,
+    LinkArticleColorSizeId BIGINT NOT NULL DEFAULT 0,
+    HandleLacs BIGINT NOT NULL DEFAULT 0,
+    StockReceiptCollectionId BIGINT NULL,
+    IsCanceled BOOLEAN NOT NULL DEFAULT 0,
+    StockValueChange DECIMAL(19,4) NULL,
+    [TIMESTAMP] BINARY(8) NULL,
+    KEY IX_StockReceipt_Collection (StockReceiptCollectionId)
+);
+CREATE OR REPLACE TRIGGER StockReceipt_Insert BEFORE INSERT ON StockReceipt FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER StockReceipt_Update BEFORE UPDATE ON StockReceipt FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+CREATE TABLE IF NOT EXISTS StockReceiptToOffset (
+    StockReceiptToOffsetId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    StockReceiptId BIGINT NOT NULL,
+    IndentManagerPositionDataId CHAR(36) NULL,
+    IndentManagerBettermentDataItemId CHAR(36) NULL,
+    QuantityAmount DECIMAL(19,6) NULL,
+    QuantityUnit VARCHAR(20) NULL,
+    StorageLocationId INT NOT NULL,
+    StorageAreaId INT NOT NULL,
+    OrderPositionId BIGINT NULL,
+    QuantityCorrectionAmount DECIMAL(19,6) NULL,
+    QuantityCorrectionUnit VARCHAR(20) NULL,
+    KEY IX_StockReceiptToOffset_Receipt (StockReceiptId)
+);
+
+-- IDENT_CURRENT('t'): the id this connection inserted last.
+CREATE OR REPLACE FUNCTION IDENT_CURRENT(TableName VARCHAR(128)) RETURNS BIGINT NOT DETERMINISTIC RETURN LAST_INSERT_ID();
+
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_StockReceiptCollection_Insert(IN Notice TEXT, IN DeliveryReceiptNummer NVARCHAR(25), IN PrimaryReferenceTypeId INT,
+    IN TargetId BIGINT, IN SupplierNameBackup NVARCHAR(80), IN SupplierCreditNumber NVARCHAR(80), IN StorageLocationId INT,
+    IN StorageLocationNameBackup NVARCHAR(80), IN OrderId BIGINT, OUT NewStockReceiptCollectionId BIGINT, OUT NewTIMESTAMP BINARY(8))
+BEGIN
+    INSERT INTO StockReceiptCollection (Notice, DeliveryReceiptNummer, [Date], PrimaryReferenceTypeId, TargetId, SupplierNameBackup, SupplierCreditNumber,
+        StorageLocationId, StorageLocationNameBackup, OrderId)
+    VALUES (Notice, DeliveryReceiptNummer, NOW(), PrimaryReferenceTypeId, TargetId, SupplierNameBackup, SupplierCreditNumber, StorageLocationId,
+        StorageLocationNameBackup, OrderId);
+    SET NewStockReceiptCollectionId = LAST_INSERT_ID();
+    SELECT c.[TIMESTAMP] INTO NewTIMESTAMP FROM StockReceiptCollection c WHERE c.StockReceiptCollectionId = NewStockReceiptCollectionId;
+END//
+
+-- A stock movement of a document (reference type and id) onto an area.
+CREATE OR REPLACE PROCEDURE StockChanging(IN StorageLocationId INT, IN StorageAreaId INT, IN LinkArticleColorSizeId BIGINT, IN PrimaryReferenceTypeId INT,
+    IN TargetId BIGINT, IN Description TEXT, IN AmountAmount DECIMAL(19,6), IN AmountUnit VARCHAR(20), IN HandleLacs BIGINT)
+BEGIN
+    CALL _Stock_Book(StorageLocationId, StorageAreaId, LinkArticleColorSizeId, HandleLacs, AmountAmount, AmountUnit, PrimaryReferenceTypeId, TargetId, Description);
+END//
+DELIMITER ;

@@ -61,7 +61,7 @@ ALTER TABLE Gutschrift ADD COLUMN IF NOT EXISTS CreatorId BIGINT NOT NULL DEFAUL
     ADD COLUMN IF NOT EXISTS ExportNumber NVARCHAR(50) NULL, ADD COLUMN IF NOT EXISTS ExportState VARCHAR(50) NULL;
 
 CREATE OR REPLACE VIEW InvoiceListView AS
-SELECT i.InvoiceId AS PrimaryId, 11 AS PrimaryReferenceType, IFNULL(i.InvoiceNumberPrefix, '') AS InvoiceNumberPrefix, i.InvoiceNumber,
+SELECT i.InvoiceId AS PrimaryId, 11 AS PrimaryReferenceTypeId, IFNULL(i.InvoiceNumberPrefix, '') AS InvoiceNumberPrefix, i.InvoiceNumber,
     IFNULL(i.InvoiceNumberSuffix, '') AS InvoiceNumberSuffix, i.CustomerId, i.DebitorNumber, i.CustomerName, i.CustomerNameAffex, i.SellingPrice,
     i.CreatorId, i.DateInsert, i.IsClosed, i.hasBeenPrinted,
     (SELECT SUM(g.BetragNetto) FROM Gutschrift g WHERE g.PrimaryReferenceTypeId = 11 AND g.TargetId = i.InvoiceId) AS CreditNoteAmount,
@@ -76,7 +76,7 @@ FROM Invoice i
     LEFT OUTER JOIN InvoiceAddress a ON a.InvoiceAddressId = (SELECT MIN(x.InvoiceAddressId) FROM InvoiceAddress x WHERE x.InvoiceId = i.InvoiceId);
 
 CREATE OR REPLACE VIEW AdvancedInvoiceListView AS
-SELECT i.AdvancedInvoiceId AS PrimaryId, 41 AS PrimaryReferenceType, IFNULL(i.InvoiceNumberPrefix, '') AS InvoiceNumberPrefix, i.InvoiceNumber,
+SELECT i.AdvancedInvoiceId AS PrimaryId, 41 AS PrimaryReferenceTypeId, IFNULL(i.InvoiceNumberPrefix, '') AS InvoiceNumberPrefix, i.InvoiceNumber,
     IFNULL(i.InvoiceNumberSuffix, '') AS InvoiceNumberSuffix, i.CustomerId, c.DebitorNumber, c.Name AS CustomerName, c.NameAffex AS CustomerNameAffex,
     i.SellingPrice, i.CreatorId, i.DateInsert, i.IsClosed, i.hasBeenPrinted, i.SellingPriceWithTax, i.InvoiceBereitsBezahlt AS AlreadyPaid,
     i.IsStorno, i.stornoInvoiceId, 0 AS ReminderCount, CAST(NULL AS DATETIME) AS MaxReminderTime, a.PostAddressPhoneNumberValue AS CustomerPhoneNumber,
@@ -88,7 +88,7 @@ FROM AdvancedInvoice i
     LEFT OUTER JOIN InvoiceAddress a ON a.InvoiceAddressId = (SELECT MIN(x.InvoiceAddressId) FROM InvoiceAddress x WHERE x.AdvancedInvoiceId = i.AdvancedInvoiceId);
 
 CREATE OR REPLACE VIEW CreditNoteListView AS
-SELECT g.GutschriftId AS PrimaryId, 37 AS PrimaryReferenceType, g.GutschriftNumber, g.CustomerId, c.DebitorNumber, c.Name AS CustomerName,
+SELECT g.GutschriftId AS PrimaryId, 37 AS PrimaryReferenceTypeId, g.GutschriftNumber, g.CustomerId, c.DebitorNumber, c.Name AS CustomerName,
     c.NameAffex AS CustomerNameAffex, g.BetragNetto AS SellingPrice, g.CreatorId, g.DateInsert, g.IsClosed, g.hasBeenPrinted,
     g.BetragBrutto AS SellingPriceWithTax, g.BetragBrutto - g.UnclearedAmount AS AlreadyPaid, g.IsStorno, g.StornoGutschriftId AS stornoInvoiceId,
     CAST(NULL AS DATETIME) AS MaxReminderTime, 0 AS ReminderCount, a.PostAddressPhoneNumberValue AS CustomerPhoneNumber, g.ExportDate,
@@ -97,3 +97,45 @@ SELECT g.GutschriftId AS PrimaryId, 37 AS PrimaryReferenceType, g.GutschriftNumb
 FROM Gutschrift g
     LEFT OUTER JOIN Customer c ON c.CustomerId = g.CustomerId
     LEFT OUTER JOIN InvoiceAddress a ON a.InvoiceAddressId = (SELECT MIN(x.InvoiceAddressId) FROM InvoiceAddress x WHERE x.CreditNoteId = g.GutschriftId);
+
+-- G3 Purchase order search (OrderSearchDefaultCommand, OrderSearchResultItem): the order with its
+-- supplier (TargetId of type 3) and the supplier's main phone number and the order's latest state.
+CREATE OR REPLACE VIEW OrderListView AS
+SELECT o.OrderId, o.PrimaryReferenceTypeId, o.TargetId, o.StorageLocationId, IFNULL(o.OrderNumber, '') AS OrderNumber, o.OrderDate, o.IsComplete,
+    o.UpdateTime, s.Name AS SupplierName, s.NameAffex AS SupplierName1, o.SupplierCreditorNumber,
+    (SELECT d.`Value` FROM ContactDetail d WHERE d.OwnerId = s.SupplierId AND d.PrimaryReferenceTypeId = 3 AND d.ContactDetailTypeId = 1 ORDER BY d.IsMain DESC, d.ContactDetailId LIMIT 1) AS SupplierPhone,
+    o.BuyingPriceTotal, o.hasBeenPrinted, o.WishDeliveryDate, o.isDirectDispatch, o.isChanceled, o.DispatchTargetId, o.DisptachPrimaryReferenceType,
+    (SELECT l.OrderStateId FROM LinkOrderOrderState l WHERE l.OrderId = o.OrderId ORDER BY l.DateInsert DESC, l.LinkOrderOrderStateId DESC LIMIT 1) AS OrderStateId,
+    o.SupplierDate, o.IncomingDate, o.ClosingDate, o.SendingOutDate, o.IsStockOrder, o.OwnOrderNumber, o.ProformaNumber, o.SupplierInvoiceNumber, o.CurrencyId
+FROM `Order` o
+    LEFT OUTER JOIN Supplier s ON o.PrimaryReferenceTypeId = 3 AND s.SupplierId = o.TargetId;
+
+-- G3 Packing list search (PackingListSearchCommand, PackingListSearchResultItem): the packing list
+-- head as the search reads it (the delivery area keeps the packing lists' other data).
+CREATE TABLE IF NOT EXISTS PackingList (
+    PackingListId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PackingListNumber BIGINT NOT NULL DEFAULT 0,
+    DateInsert DATETIME NULL,
+    IsClosed BOOLEAN NOT NULL DEFAULT 0,
+    WishDeliveryDate DATETIME NULL,
+    StorageLocationId INT NOT NULL DEFAULT 0,
+    StorageLocationNameBackup NVARCHAR(80) NULL,
+    PackerName NVARCHAR(255) NULL,
+    hasBeenPrinted BOOLEAN NOT NULL DEFAULT 0,
+    LieferscheinId BIGINT NOT NULL DEFAULT 0,
+    IndentId BIGINT NOT NULL DEFAULT 0,
+    IsCanceled BOOLEAN NOT NULL DEFAULT 0
+);
+CREATE OR REPLACE VIEW PackingListListView AS
+SELECT p.PackingListId, p.PackingListNumber, p.DateInsert, p.IsClosed, p.WishDeliveryDate, p.StorageLocationId, p.StorageLocationNameBackup,
+    p.PackerName, p.hasBeenPrinted, p.LieferscheinId, p.IndentId, p.IsCanceled
+FROM PackingList p;
+
+-- G3 Stock receipt search (StockReceiptSearchCommand, StockReceiptSearchResultItem): the stock
+-- receipts; the text search also compares the amount (Quantity).
+CREATE OR REPLACE VIEW StockReceiptOverview AS
+SELECT r.StockReceiptId, r.QuantityAmount AS Quantity, r.QuantityAmount, r.QuantityUnit, r.Notice, r.DeliveryReceiptNummer, r.`Date`, r.ArticleId,
+    r.CopyArticleText1, r.CopyArticleText2, r.SizeId, r.SizeNameBackup, r.ColorId, r.ColorNameBackup, r.PrimaryReferenceTypeId, r.TargetId,
+    r.SupplierNameBackup, r.SupplierCreditNumber, r.StorageLocationId, r.StorageLocationNameBackup, r.UpdateTime, r.LinkArticleColorSizeId,
+    r.HandleLacs, r.StockReceiptCollectionId, r.IsCanceled
+FROM StockReceipt r;

@@ -18,7 +18,7 @@ namespace Devart.Data.SqlServer
 
         private static readonly HashSet<string> StatementStarts = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
         {
-            "SELECT", "INSERT", "UPDATE", "DELETE", "SET", "DECLARE", "IF", "BEGIN", "RAISERROR", "EXEC", "EXECUTE", "PRINT", "RETURN", "WHILE"
+            "SELECT", "INSERT", "UPDATE", "DELETE", "SET", "DECLARE", "IF", "BEGIN", "RAISERROR", "EXEC", "EXECUTE", "PRINT", "RETURN", "WHILE", "CREATE", "DROP"
         };
 
         internal static string Rewrite(string sql)
@@ -76,6 +76,13 @@ namespace Devart.Data.SqlServer
             // SCOPE_IDENTITY() is LAST_INSERT_ID().
             else if (Is(t[i], "SCOPE_IDENTITY"))
                 t[i] = "LAST_INSERT_ID";
+            // #temp tables: bracketed (# opens a comment in MariaDB); CREATE TABLE #t makes a TEMPORARY table.
+            else if (t[i].StartsWith("#") && !t[i].StartsWith("##"))
+            {
+                if (At(t, Previous(t, i), "TABLE") && At(t, Previous(t, Previous(t, i)), "CREATE"))
+                    t[Previous(t, i)] = "TEMPORARY TABLE";
+                t[i] = "[" + t[i] + "]";
+            }
             // COUNT(...) is an int in T-SQL: INT32() of 000_functions.sql makes it one.
             else if (Is(t[i], "COUNT") && At(t, next, "("))
             {

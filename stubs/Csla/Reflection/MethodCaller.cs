@@ -1,6 +1,7 @@
 // Replacement for CSLA written for this project: finds and calls the data portal methods of
 // business objects by name and argument types.
 using System;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 
@@ -52,6 +53,19 @@ namespace Csla.Reflection
                 {
                     args = bestArgs;
                     return best;
+                }
+            }
+            // As CSLA's dynamic calls: the one method of that name taking fewer parameters gets the leading arguments.
+            var named = new System.Collections.Generic.List<System.Reflection.MethodInfo>();
+            for (var t = type; t != null; t = t.BaseType)
+                named.AddRange(t.GetMethods(MethodFlags).Where(m => m.Name == name && !m.IsGenericMethodDefinition));
+            if (named.Count == 1 && named[0].GetParameters().Length < args.Length)
+            {
+                var leading = args.Take(named[0].GetParameters().Length).ToArray();
+                if (Score(named[0].GetParameters(), ref leading) >= 0)
+                {
+                    args = leading;
+                    return named[0];
                 }
             }
             if (args.Length == 1 && args[0] == null)

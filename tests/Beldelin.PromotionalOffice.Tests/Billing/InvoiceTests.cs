@@ -32,7 +32,7 @@ namespace Beldelin.PromotionalOffice.Tests.Billing
             Assert.Equal("NothingToCalculate", e.Message);
         }
     
-        // An invoice with one position of 2 pieces at the given price, 19 % sales tax.
+        // An invoice with one expense position of 2 pieces at the given price, 19 % sales tax.
         internal static Invoice NewSavedInvoice(decimal price)
         {
             var customer = NewCustomer();
@@ -42,12 +42,15 @@ namespace Beldelin.PromotionalOffice.Tests.Billing
             invoice.StorageLocationId = 1;
             invoice.NumberRangeId = Guid.NewGuid();
             invoice.Address.PostAddress.City = "Hamburg";
-            var position = invoice.InvoicePositions.AddNew();
-            position.SellingPriceBaseQuantity = new Quantity(1m, "");
-            position.Quantity = new Quantity(2m, "");
-            position.SellingPricePosition = price;
-            position.SaleTaxIsActiv = true;
-            position.SalePercent = 19m;
+            var expense = InvoiceCostAssignItem.CreateNew(new Quantity(1m, "").Unit);
+            expense.CostPosition.SellingPriceBaseQuantity = new Quantity(1m, "");
+            expense.CostPosition.BuyingPriceBaseQuantity = new Quantity(1m, "");
+            expense.CostPosition.SellingPricePosition = price;
+            expense.CostPosition.SaleTaxIsActiv = true;
+            expense.CostPosition.SalePercent = 19m;
+            expense.QuantityNowToCalculate = new Quantity(2m, "");
+            invoice.PossibleInvoiceExpenses.Add(expense);
+            invoice.InsertExpensesFromPossibleExpensesList();
             return invoice.Save();
         }
 

@@ -61,6 +61,36 @@ namespace Beldelin.PromotionalOffice.Tests.Misc
         }
 
         [Fact]
+        public void DirectoryIsRenamedOnlyWithItsRowVersionAndAPartialUploadIsMarked()
+        {
+            ClientStart.SignIn();
+            using (var manager = Database.GetConnectionManager())
+            {
+                var connection = manager.Connection;
+                Guid directory = Guid.NewGuid(), partial = Guid.NewGuid();
+                DateTime createdAt;
+                byte[] timestamp;
+                new Directory_Insert(connection).Execute(directory, Guid.Empty, "drafts", "", 1, out createdAt, out timestamp);
+                var rename = new Directory_Update(connection) { DirectoryId = directory, DirectoryName = "final", Timestamp = timestamp };
+                rename.ExecuteNonQuery();
+                Assert.Equal("final", new TreeNodeInfo_GetInfo(connection).Execute(directory).Name);
+                Assert.Equal(rename.NewTimestamp, new TreeNode_GetById(connection) { TreeNodeId = directory }.Execute().Timestamp);
+                // The row version read before the rename is stale now.
+                Assert.ThrowsAny<Exception>(() => new Directory_Update(connection) { DirectoryId = directory, DirectoryName = "other", Timestamp = timestamp }.ExecuteNonQuery());
+
+                new TreeNode_CreatePartialFileEntry(connection).Execute(partial, directory, "scan.pdf", "", 1, FileType.PdfDocument, 99, "pdf", out createdAt);
+                Assert.True(new TreeNode_GetById(connection) { TreeNodeId = partial }.Execute().PartialUpload);
+                Guid file = Guid.NewGuid();
+                new File_Insert(connection).Execute(file, "scan2.pdf", "", "store/scan2.pdf", directory, 99, 1, FileType.PdfDocument, "pdf", out timestamp, out createdAt);
+                Assert.False(new TreeNode_GetById(connection) { TreeNodeId = file }.Execute().PartialUpload);
+                new CreatePartialFile(connection) { FileId = file, CreatorId = 1 }.Execute();
+                Assert.True(new TreeNode_GetById(connection) { TreeNodeId = file }.Execute().PartialUpload);
+                new TreeNode_DeleteRecursive(connection).Execute(directory);
+                Assert.Throws<DataNotFoundException>(() => new TreeNode_GetById(connection) { TreeNodeId = partial }.Execute());
+            }
+        }
+
+        [Fact]
         public void RecordsDirectoryIsMadeFromItsTemplateAndItsFilesAreCopied()
         {
             ClientStart.SignIn();

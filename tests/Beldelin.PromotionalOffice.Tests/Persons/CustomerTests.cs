@@ -54,6 +54,10 @@ namespace Beldelin.PromotionalOffice.Tests.Persons
             loaded = loaded.Save();
             Assert.Contains(customer.CustomerId, consumer.Updated);
             Assert.Equal("updated", Customer.GetCustomer(loaded.CustomerIdentifier).Notice);
+
+            // Without invoices the credit limit check leaves nothing used.
+            Customer.CalculateCreditLimit(customer.CustomerId);
+            Assert.Equal(0m, Customer.GetCustomer(customer.CustomerId).CreditUsed);
         }
 
         [Fact]

@@ -5,6 +5,11 @@ using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Library.Models.Common;
 using Beldelin.PromotionalOffice.Library.SearchModels.DeliveryNote;
 using Beldelin.PromotionalOffice.Library.SearchModels.Invoice;
+using Beldelin.PromotionalOffice.Library.SearchModels.Article;
+using Beldelin.PromotionalOffice.Library.SearchModels.Order;
+using Beldelin.PromotionalOffice.Library.SearchModels.PackingList;
+using Beldelin.PromotionalOffice.Library.SearchModels.StockReceipt;
+using Beldelin.PromotionalOffice.Tests.Articles;
 using Beldelin.PromotionalOffice.Library.SearchModels.Tender;
 using Beldelin.PromotionalOffice.Tests.Billing;
 using Beldelin.PromotionalOffice.Tests.Start;
@@ -87,7 +92,7 @@ namespace Beldelin.PromotionalOffice.Tests.Searches
                 "@Number", UniqueNumber(), "@CustomerId", customer.CustomerId, "@InvoiceId", invoice.PrimaryId);
 
             var found = InvoiceSearchResultList.Search(InvoiceSearchArgument.CreateCustomerRestricted(customer.CustomerId, customer.Name));
-            Assert.Equal(new[] { PrimaryReferenceType.Invoice, PrimaryReferenceType.AdvancedInvoice, PrimaryReferenceType.Gutschrift }, found.Select(i => i.PrimaryReferenceType));
+            Assert.Equal(new[] { PrimaryReferenceType.Invoice, PrimaryReferenceType.AdvancedInvoice, PrimaryReferenceType.Gutschrift }, found.Select(i => i.PrimaryReferenceType).ToArray());
             Assert.Equal(invoiceNumber, found[0].InvoiceBaseNumber);
             Assert.Equal(10m, found[0].CreditNoteAmount);
             Assert.Equal(customer.Name, found[1].CustomerName);
@@ -96,6 +101,76 @@ namespace Beldelin.PromotionalOffice.Tests.Searches
             var creditNotes = InvoiceSearchArgument.CreateOnlyCreditNote();
             creditNotes.SearchString = customer.Name;
             Assert.Equal(PrimaryReferenceType.Gutschrift, Assert.Single(InvoiceSearchResultList.Search(creditNotes)).PrimaryReferenceType);
+        }
+
+        // A stock order is found by its supplier's name and by the article on its position.
+        [Fact]
+        public void PurchaseOrderIsFoundBySupplierAndArticle()
+        {
+            ArticleToOrderTests.SignIn();
+            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("G3-"), "Order search pen");
+            var order = OrderTests.NewSavedStockOrder(article, 10);
+
+            var bySupplier = OrderSearchArgument.CreateNonRestrictedDefaultAll();
+            bySupplier.SearchString = article.MainSupplier.SupplierName;
+            var found = Assert.Single(OrderSearchResultList.Search(bySupplier));
+            Assert.Equal(order.PrimaryId, found.OrderId);
+            Assert.Equal(article.MainSupplier.SupplierName, found.SupplierName);
+            Assert.True(found.IsStockOrder);
+            Assert.Equal(order.PrimaryId, Assert.Single(OrderSearchResultList.Search(OrderSearchArgument.CreateArticleRestricted(article.ArticleId, article.ArticleNumber))).OrderId);
+        }
+
+        // G2 searchers: an article by its own number; a purchase order by its supplier's name
+        // while open, and none for another supplier name.
+        [Fact]
+        public void ProductAndPurchaseOrderSearchersFindByTheirParameters()
+        {
+            ArticleToOrderTests.SignIn();
+            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("G2-"), "Searcher pen");
+            var byNumber = new ProductSearcherParameterList { new ProductSearcherParameterItem(ProductSearcherKeyEnum.OwnProductNumber, article.MyArticleNumber) };
+            Assert.Equal(article.ArticleId, Assert.Single(ProductSearcher.DoSearch(byNumber)).ArticleId);
+
+            var order = OrderTests.NewSavedStockOrder(article, 5);
+            var open = new PurchaseOrderSearcherParameterList { new PurchaseOrderSearcherParameterItem(PurchaseOrderSearcherKeyEnum.SupplierName, article.MainSupplier.SupplierName), new PurchaseOrderSearcherParameterItem(PurchaseOrderSearcherKeyEnum.IsClosed, false) };
+            Assert.Equal(order.PrimaryId, Assert.Single(PurchaseOrderSearcher.DoSearch(open)).OrderId);
+            var otherSupplier = new PurchaseOrderSearcherParameterList { new PurchaseOrderSearcherParameterItem(PurchaseOrderSearcherKeyEnum.SupplierName, "no " + article.MainSupplier.SupplierName) };
+            Assert.Empty(PurchaseOrderSearcher.DoSearch(otherSupplier));
+        }
+
+        // The goods received on a stock order are found as the order's stock receipt, with the
+        // received amount; no receipt of it is cancelled.
+        [Fact]
+        public void StockReceiptOfAnOrderIsFound()
+        {
+            ArticleToOrderTests.SignIn();
+            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("G3-"), "Received search pen");
+            var order = OrderTests.NewSavedStockOrder(article, 20);
+            ArticleToOrderTests.Execute("INSERT INTO StockReceipt (QuantityAmount, QuantityUnit, ArticleId, StorageLocationId, `Date`) VALUES (20, '', @ArticleId, 1, NOW()); " +
+                "INSERT INTO StockReceiptToOffset (StockReceiptId, StorageLocationId, StorageAreaId, OrderPositionId) VALUES (LAST_INSERT_ID(), 1, 0, @PositionId)",
+                "@ArticleId", article.ArticleId, "@PositionId", order.OrderPositions[0].OrderPositionId);
+
+            var receipt = Assert.Single(StockReceiptSearchResultList.Search(StockReceiptSearchArgument.CreateOrderRestricted(order.PrimaryId, order.OrderNumber)));
+            Assert.Equal(20m, receipt.Quantity.Amount);
+            var cancelled = StockReceiptSearchArgument.CreateOrderRestricted(order.PrimaryId, order.OrderNumber);
+            cancelled.SelectedFilter = cancelled.FilterList.Single(f => f.FilterName == "StockReceiptFilterOption_OnlyCanceled");
+            Assert.Empty(StockReceiptSearchResultList.Search(cancelled));
+        }
+
+        // A packing list is found by its packer and as the packing list of its indent.
+        [Fact]
+        public void PackingListIsFoundByPackerAndIndent()
+        {
+            ClientStart.SignIn();
+            string packer = "Packer " + UniqueNumber();
+            long indentId = UniqueNumber();
+            ArticleToOrderTests.Execute("INSERT INTO PackingList (PackingListNumber, PackerName, IndentId, DateInsert) VALUES (@Number, @Packer, @IndentId, NOW())",
+                "@Number", UniqueNumber(), "@Packer", packer, "@IndentId", indentId);
+
+            var byPacker = PackingListSearchArgument.CreateNonRestrictedDefaultAll();
+            byPacker.SearchString = packer;
+            var found = Assert.Single(PackingListSearchResultList.Search(byPacker));
+            Assert.Equal(indentId, found.IndentId);
+            Assert.Equal(found.PackingListId, Assert.Single(PackingListSearchResultList.Search(PackingListSearchArgument.CreateIndentRestricted(indentId, "A1"))).PackingListId);
         }
     }
 }

@@ -120,5 +120,25 @@ namespace Beldelin.PromotionalOffice.Tests.Stock
             Assert.Equal(new[] { 5m, 7m }, printed.OrderPositions.Select(p => p.OrderedAmount.Amount).OrderBy(a => a));
             Assert.Equal("SaveNotAllowedOnPrintObjects", Assert.Throws<InvalidOperationException>(() => printed.Save()).Message);
         }
+    
+        // E1 to E2: the stock quantity listed to order becomes a stock order position for the
+        // article's main supplier, sent to the storage location.
+        [Fact]
+        public void ArticlesToOrderBecomeAnOrder()
+        {
+            ArticleToOrderTests.SignIn();
+            string number = ArticleTests.UniqueNumber("E2-");
+            var article = ArticleToOrderTests.NewArticleWithMinimumAmount(number, 25);
+            ArticleToOrderTests.Execute("INSERT INTO RootAddress (SupplierId, CompanyName, IsMain, AddressType, CountryId) VALUES (@SupplierId, 'Pen supplier', 1, 'PostAddress', 2)",
+                "@SupplierId", article.MainSupplier.SupplierId);
+            var list = ArticleToOrderList.GetList(new ArticleToOrderSearchFilter { ArticleNumber = number });
+            list[0].ShouldBeOrderd = true;
+
+            var order = Assert.Single(OrderFactory.CreateFromArticleToOrderList(list));
+            Assert.Equal(article.MainSupplier.SupplierId, order.TargetId);
+            Assert.Equal("Hauptlager", order.Address.DispatchAddress.CompanyName);
+            var position = Assert.Single(order.OrderPositions);
+            Assert.Equal(25m, position.OrderedAmount.Amount);
+        }
     }
 }

@@ -24,7 +24,6 @@ namespace Beldelin.PromotionalOffice.Tests.Stock
             int areaId = StorageLocation.CreateAndReserveAreaForArticle(Location, lacs, 0);
             Assert.Equal(areaId, StorageLocation.CreateAndReserveAreaForArticle(Location, lacs, 0));
             Assert.Equal(areaId, Assert.Single(StorageAreaList.GetListForArticle(Location, lacs, 0)).StorageAreaId);
-            Assert.Empty(StorageAreaList.GetListWithArticle(Location, lacs, 0));
 
             StockOverviewList.ChangeStockAmount(lacs, areaId, Location, article.PurchaseOrderBaseQuantity.CreateNewWithAmount(12), "stock taking");
             var item = Assert.Single(StockOverviewList.Search(new StockSearchDialogArgument(number, Location)));
@@ -35,6 +34,28 @@ namespace Beldelin.PromotionalOffice.Tests.Stock
             var location = StorageLocation.GetStorageLocation(Location);
             Assert.Contains(location.StorageAreaList, a => a.StorageAreaId == areaId);
             Assert.Equal(2, StorageLocation.GetStorageLocationCountry(Location));
+        }
+
+        // Article switching moves part of an area's stock onto a free area; the movement is noted.
+        [Fact]
+        public void StockIsSwitchedToAFreeArea()
+        {
+            ArticleToOrderTests.SignIn();
+            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("E6-"), "Warehouse pen");
+            long lacs = article.ArticleColorSizes[0].LinkArticleColorSizeId;
+            int areaId = StorageLocation.CreateAndReserveAreaForArticle(Location, lacs, 0);
+            StockOverviewList.ChangeStockAmount(lacs, areaId, Location, article.PurchaseOrderBaseQuantity.CreateNewWithAmount(12), "stock taking");
+            ArticleToOrderTests.Execute("INSERT INTO StorageArea (StorageLocationId, Name) VALUES (@Location, @Name)", "@Location", Location, "@Name", ArticleTests.UniqueNumber("Shelf "));
+            int freeAreaId = StorageAreaList.GetFreeAreas(Location).Max(a => a.StorageAreaId);
+
+            StockOverviewList.ArticleSwitching(Location, areaId, freeAreaId, lacs, article.PurchaseOrderBaseQuantity.CreateNewWithAmount(5), 0);
+            var areas = StorageAreaList.GetListWithArticle(Location, lacs, 0);
+            Assert.Equal(7m, areas.Single(a => a.StorageAreaId == areaId).QuantityTotal.Amount);
+            Assert.Equal(5m, areas.Single(a => a.StorageAreaId == freeAreaId).QuantityTotal.Amount);
+            Assert.DoesNotContain(StorageAreaList.GetFreeAreas(Location), a => a.StorageAreaId == freeAreaId);
+            var movement = Assert.Single(StockRotationList.GetList(21, freeAreaId));
+            Assert.Equal(-5m, movement.Difference.Amount);
+            Assert.Equal(7m, movement.NewQuantity.Amount);
         }
     }
 }

@@ -7,7 +7,7 @@ using Xunit;
 namespace Beldelin.PromotionalOffice.Tests.TendersIndents
 {
     // D7: tender categories are added, changed and removed through their list and read back with
-    // their usage.
+    // their usage; the tender states are listed after the "no status" entry.
     public class CategoryTests
     {
         [Fact]
@@ -34,6 +34,15 @@ namespace Beldelin.PromotionalOffice.Tests.TendersIndents
             list.Remove(list.Single(c => c.Show == show));
             list.Save();
             Assert.DoesNotContain(TenderCategoriesList.GetList(), c => c.Show == show);
+        }
+
+        [Fact]
+        public void TenderStatesFollowTheNoStatusEntry()
+        {
+            ClientStart.SignIn();
+            var states = TenderStatusList.GetList();
+            Assert.Equal(0L, states[0].TenderStatusId);
+            Assert.Contains(states, s => s.TenderStatusId == 2);
         }
     }
 }

@@ -14,7 +14,8 @@ namespace Beldelin.PromotionalOffice.Tests.TendersIndents
 {
     // D1: a new tender takes its defaults, the customer's data and the dispatch type's texts, gets a
     // position for an article variant, is saved (TenderCreatedEvent), read back as the latest
-    // revision and saved again (TenderUpdatedEvent). A tender without positions is never valid.
+    // revision and saved again (TenderUpdatedEvent); tenders are printed, closed, opened, deleted,
+    // copied, listed by id and combined. A tender without positions is never valid.
     public class TenderTests
     {
         private class TenderEventConsumer : ConsumerOf<TenderCreatedEvent>, ConsumerOf<TenderUpdatedEvent>
@@ -112,6 +113,42 @@ namespace Beldelin.PromotionalOffice.Tests.TendersIndents
 
             Tender.DeleteTender(opened.TenderId);
             Assert.True(Tender.GetLatestTender(tenderId).IsClosed);
+        }
+
+        [Fact]
+        public void TenderIsCopied()
+        {
+            var original = SavedTender();
+            var copy = Tender.Copy(original.TenderId);
+            Assert.True(copy.IsNew);
+            copy = copy.Save();
+            var loaded = Tender.GetLatestTender(copy.TenderId);
+            Assert.NotEqual(Tender.GetLatestTender(original.TenderId).TenderNumber, loaded.TenderNumber);
+            Assert.Equal(original.TenderPositions[0].ArticleNumber, Assert.Single(loaded.TenderPositions).ArticleNumber);
+        }
+
+        [Fact]
+        public void TendersOfOneCustomerAreCombined()
+        {
+            var first = SavedTender();
+            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("T"), "Cup");
+            var second = Tender.NewTender();
+            second.SetCustomer(first.CustomerId);
+            second.TenderCategoriesId = 1;
+            second.DispatchTypeId = first.DispatchTypeId;
+            second.NumberRangeId = first.NumberRangeId;
+            second.AddNewTenderPosition(article.ArticleColorSizes[0].LinkArticleColorSizeId, new Quantity(5m, ""));
+            second = second.Save();
+
+            Assert.Equal(new[] { first.TenderId, second.TenderId },
+                System.Linq.Enumerable.Select(Tender.GetTenderListByTenderIds(new[] { first.TenderId, second.TenderId }), t => t.TenderId));
+            var combined = Tender.CombineTenders(new[] { first.TenderId, second.TenderId });
+            Assert.Equal(first.CustomerId, combined.CustomerId);
+            // Category and number range come from the settings' defaults, which name none here.
+            combined.TenderCategoriesId = 1;
+            combined.NumberRangeId = first.NumberRangeId;
+            combined = combined.Save();
+            Assert.Equal(2, Tender.GetLatestTender(combined.TenderId).TenderPositions.Count);
         }
 
         [Fact]

@@ -1,0 +1,57 @@
+using System.Globalization;
+using System.Linq;
+using Beldelin.PromotionalOffice.Common;
+using Beldelin.PromotionalOffice.Module.Export;
+using Beldelin.PromotionalOffice.Library.Models;
+using Beldelin.PromotionalOffice.Library.Models.ArticleManagement;
+using Beldelin.PromotionalOffice.Tests.Start;
+using Xunit;
+
+namespace Beldelin.PromotionalOffice.Tests.Articles
+{
+    // C8: a webshop is saved and listed, a product group mapping names a webshop's own group; exporting articles to it links them to the webshop and then
+    // hands them to the export module the program registers - none is registered here, so the
+    // export itself is refused.
+    public class WebshopExportTests
+    {
+        public WebshopExportTests()
+        {
+            ClientStart.SignIn();
+            CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("de-DE");
+        }
+
+        [Fact]
+        public void ExportLinksTheArticleButIsRefusedWithoutAnExportModule()
+        {
+            var webshop = Webshop.CreateNew(ArticleTests.UniqueNumber("Shop "), "https://shop.example.org/api", "user", "secret");
+            webshop.ExportTargetId = ExportTargets.BeldelinWebshop;
+            webshop = webshop.Save();
+            Assert.Contains(WebshopList.GetList(), w => w.Key == webshop.WebshopId);
+            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("E-"), "Lanyard");
+
+            Assert.Throws<ArticleExportException>(() => ArticleExportCommand.ExportArticle(webshop, new[] { article.ArticleId }, Language.GetLanguage("de"), null));
+
+            var relation = Assert.Single(Article.GetArticle(article.ArticleId).WebshopRelations);
+            Assert.Equal(webshop.WebshopId, relation.WebshopId);
+        }
+        [Fact]
+        public void ProductGroupMappingNamesTheWebshopsGroup()
+        {
+            var group = ProductGroupEdit.CreateNew();
+            group.Show = "M" + System.Guid.NewGuid().ToString("N").Substring(0, 8);
+            group.Description = "Caps";
+            group = group.Save();
+            var mapping = ProductGroupMapping.CreateNew();
+            mapping.Name = ArticleTests.UniqueNumber("Mapping ");
+            mapping.Items[0].ProductGroupId = group.ArticleGroupId;
+            mapping.Items[0].ExternalProductGroup = "shop-caps";
+            mapping = mapping.Save();
+
+            var loaded = ProductGroupMapping.Load(mapping.ProductGroupMapId);
+            Assert.Equal(mapping.Name, loaded.Name);
+            var articleGroups = ArticleGroupList.GetList();
+            Assert.Equal("shop-caps", loaded.GetValue(articleGroups.Single(g => g.ArticleGroupId == group.ArticleGroupId)));
+            Assert.Equal(articleGroups.First(g => g.ArticleGroupId != group.ArticleGroupId).Show, loaded.GetValue(articleGroups.First(g => g.ArticleGroupId != group.ArticleGroupId)));
+        }
+    }
+}
