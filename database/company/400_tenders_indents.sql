@@ -774,16 +774,3 @@ FROM TenderPosition p
     LEFT JOIN SizeLanguage sla ON sla.SizeId = p.SizeId AND sla.[Language] = p.OwnTextLanguage
     LEFT JOIN ColorLanguage clc ON clc.ColorId = p.ColorId AND clc.[Language] = p.CustomerTextLanguage
     LEFT JOIN SizeLanguage slc ON slc.SizeId = p.SizeId AND slc.[Language] = p.CustomerTextLanguage;
-
--- D7 The general states of tenders (TenderStatusList): OpenTender sets 1, MarkAsPrinted sets 2.
-CREATE TABLE IF NOT EXISTS TenderGeneralStatus (
-    TenderGeneralStatusId BIGINT NOT NULL PRIMARY KEY,
-    Name NVARCHAR(100) NOT NULL
-);
-INSERT IGNORE INTO TenderGeneralStatus (TenderGeneralStatusId, Name) VALUES (1, 'Offen'), (2, 'Gedruckt');
-DELIMITER //
-CREATE OR REPLACE PROCEDURE CSLA_TenderGeneralStatus_Select()
-BEGIN
-    SELECT s.TenderGeneralStatusId, s.Name FROM TenderGeneralStatus s ORDER BY s.TenderGeneralStatusId;
-END//
-DELIMITER ;

@@ -1,6 +1,6 @@
--- Searches (jobs G1-G3): the views the article, customer/supplier/address and document searches of
--- 004 SearchModels read, written from the columns the search commands select. Tables of other
--- areas come from the earlier files. Re-runnable.
+-- Searches (jobs G1, G3): the views the article and document searches of 004 SearchModels read,
+-- written from the columns the search commands select (the customer, supplier and address views are
+-- in 700_misc.sql). Tables of other areas come from the earlier files. Re-runnable.
 
 -- G1 Article search (ArticleSearchDefaultCommand): one row per current article with its main
 -- supplier; the price and text joins are the command's own (they take the variants of HandleLacs 0).
@@ -24,11 +24,11 @@ CREATE OR REPLACE VIEW ArticleListView_Part2_fr AS SELECT l.ArticleId, l.Article
 CREATE OR REPLACE VIEW ArticleListView_Part2_nl AS SELECT l.ArticleId, l.ArticleLanguageTypeId, l.`Value` FROM ArticleLanguage l WHERE l.LanguageId = 'nl';
 
 -- G3 Tender search (TenderSearchDefaultCommand, TenderSearchResultItem): the tender with its
--- customer, category (the status shown), current event, agent, creator and post address.
+-- customer, general status, current event, agent, creator and post address.
 CREATE OR REPLACE VIEW TenderListView AS
 SELECT t.TenderId, IFNULL(t.TenderNumberPrefix, '') AS TenderNumberPrefix, t.TenderNumber, IFNULL(t.TenderNumberSuffix, '') AS TenderNumberSuffix,
     t.DateInsert, c.Name AS CustomerName, t.SellingPrice, t.AgentId, au.LastName, au.FirstName, t.ProjectId,
-    tc.`Value` AS ActualStatusName, CAST(t.TenderCategoriesId AS SIGNED) AS ActualStatusId, e.Name AS UserEventName, t.WishDeliveryDate,
+    gs.Name AS ActualStatusName, t.TenderGeneralStatusId AS ActualStatusId, e.Name AS UserEventName, t.WishDeliveryDate,
     t.IsClosed, t.TenderSuccessor, t.CreatorId, cu.FirstName AS CreatorFirstName, cu.LastName AS CreatorLastName, t.CustomerId,
     t.UpdateTime, t.IsDeleted, e.ShouldBeCompletedDate AS SollEndDatum, t.BuyingPrice, t.ExpectedIndentValue, t.CustomerText,
     c.AdministrativUserId, t.TenderCategoriesId, t.RejectionReasonId, t.RejectionReasonNotice, t.IndentProbability,
@@ -37,7 +37,7 @@ SELECT t.TenderId, IFNULL(t.TenderNumberPrefix, '') AS TenderNumberPrefix, t.Ten
     t.FirstCreatorId AS FirstCreatorUserId, a.PostAddressCountryId, t.TenderAdministrativeUserId, t.NumberRangeId
 FROM Tender t
     LEFT OUTER JOIN Customer c ON c.CustomerId = t.CustomerId
-    LEFT OUTER JOIN TenderCategories tc ON tc.TenderCategoriesId = t.TenderCategoriesId
+    LEFT OUTER JOIN TenderGeneralStatus gs ON gs.TenderGeneralStatusId = t.TenderGeneralStatusId
     LEFT OUTER JOIN TenderAssignedCustomEvent e ON e.TenderAssignedCustomEventId = (SELECT ce.TenderAssignedCustomEventId FROM TenderAssignedCustomEvent ce
         WHERE ce.TenderId = t.TenderId AND ce.IsCurrent = 1 ORDER BY ce.SortNumber LIMIT 1)
     LEFT OUTER JOIN `User` au ON au.UserId = t.AgentId
@@ -139,3 +139,26 @@ SELECT r.StockReceiptId, r.QuantityAmount AS Quantity, r.QuantityAmount, r.Quant
     r.SupplierNameBackup, r.SupplierCreditNumber, r.StorageLocationId, r.StorageLocationNameBackup, r.UpdateTime, r.LinkArticleColorSizeId,
     r.HandleLacs, r.StockReceiptCollectionId, r.IsCanceled
 FROM StockReceipt r;
+
+-- G3 Indent search (IndentSearchDefaultCommand, IndentSearchResultItem): the indent with its
+-- general status, current event, category, customer and post address; IndentSuccessor set marks a
+-- replaced version (only the history filter shows those).
+ALTER TABLE Indent ADD COLUMN IF NOT EXISTS NumberRangeId CHAR(36) NULL;
+CREATE OR REPLACE VIEW IndentListView AS
+SELECT i.IndentId, CONCAT(IFNULL(i.IndentNumberPrefix, ''), i.IndentNumber, IFNULL(i.IndentNumberSuffix, '')) AS IndentNumberFull,
+    IFNULL(i.IndentNumberPrefix, '') AS IndentNumberPrefix, i.IndentNumber, IFNULL(i.IndentNumberSuffix, '') AS IndentNumberSuffix, i.DateInsert,
+    i.CustomerName, i.SellingPrice, i.AgentId, i.AgentLastName AS LastName, i.AgentFirstName AS FirstName, i.IndentGeneralStatusId,
+    gs.Name AS IndentGeneralStatusName, e.Name AS IndentUserEventName, i.WishDeliveryDate, i.IsClosed, i.IndentSuccessor, i.CreatorId,
+    i.CreatorFirstName, i.CreatorLastName, i.IndentDeliveryPositionStateId, i.IndentOrderPositionStateId, i.IndentDeliveredPositionStateId,
+    i.IndentCalculatedPositionStateId, i.IndentCategoriesId, i.CustomerId, e.ShouldBeCompletedDate AS SollEndDatum, i.BuyingPrice, i.CustomerText,
+    i.UpdateTime, i.DispatchTypeShow AS DispatchType, ic.`Value` AS IndentCategories, c.AdministrativUserId, i.CalculatedSellingPrice,
+    i.DepositBlocked, i.DepositManualUnblocked, a.PostAddressEMailValue, a.PostAddressPhoneNumberValue, i.JobReference,
+    CAST(CHAR_LENGTH(IFNULL(i.Warning, '')) AS SIGNED) AS WarningLength, CAST(CHAR_LENGTH(IFNULL(i.Notice, '')) AS SIGNED) AS NoticeLength,
+    i.FirstCreatorUserId, a.PostAddressCountryId, i.IndentAdministrativeUserId, i.NumberRangeId
+FROM Indent i
+    LEFT OUTER JOIN Customer c ON c.CustomerId = i.CustomerId
+    LEFT OUTER JOIN IndentGeneralStatus gs ON gs.IndentGeneralStatusId = i.IndentGeneralStatusId
+    LEFT OUTER JOIN IndentCategories ic ON ic.IndentCategoriesId = i.IndentCategoriesId
+    LEFT OUTER JOIN IndentAssignedCustomEvent e ON e.IndentAssignedCustomEventId = (SELECT ce.IndentAssignedCustomEventId FROM IndentAssignedCustomEvent ce
+        WHERE ce.IndentId = i.IndentId AND ce.IsCurrent = 1 ORDER BY ce.IndentAssignedCustomEventId LIMIT 1)
+    LEFT OUTER JOIN TenderIndentAddress a ON a.OwnerId = i.IndentId AND a.OwnerType = 15;

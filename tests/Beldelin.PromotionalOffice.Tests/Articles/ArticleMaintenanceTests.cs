@@ -3,13 +3,14 @@ using System.Collections.Generic;
 using System.Globalization;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Library.Models.ArticleManagement;
+using Beldelin.PromotionalOffice.Library.SearchModels.Article;
 using Beldelin.PromotionalOffice.Tests.Start;
 using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Articles
 {
     // C2: articles are copied, switched inactive (and asked for their active state), numbered from
-    // their product group on save, and refused when their own number is taken.
+    // their product group on save, refused when their own number is taken, and deleted.
     public class ArticleMaintenanceTests
     {
         public ArticleMaintenanceTests()
@@ -70,6 +71,21 @@ namespace Beldelin.PromotionalOffice.Tests.Articles
             var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("D-"), "Cap");
 
             Assert.Throws<Csla.Rules.ValidationException>(() => ArticleTests.NewSavedArticle(article.MyArticleNumber, "Other cap"));
+        }
+
+        [Fact]
+        public void ArticlesFoundBySearchAreDeleted()
+        {
+            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("E-"), "Umbrella");
+            var argument = ArticleSearchArgument.CreateNonRestricted();
+            argument.SearchString = article.MyArticleNumber;
+            var found = Assert.Single(ArticleSearchResultList.Search(argument));
+            Assert.Equal(article.ArticleId, found.ArticleId);
+
+            Article.DeleteArticles(new[] { found });
+
+            Assert.Empty(ArticleSearchResultList.Search(argument));
+            Assert.ThrowsAny<System.Exception>(() => Article.GetArticle(article.ArticleId));
         }
     }
 }

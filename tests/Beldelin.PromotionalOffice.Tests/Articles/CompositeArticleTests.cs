@@ -3,13 +3,14 @@ using System.Globalization;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Library.Factories;
 using Beldelin.PromotionalOffice.Library.Models.ArticleManagement;
+using Beldelin.PromotionalOffice.Library.SearchModels.Article;
 using Beldelin.PromotionalOffice.Tests.Start;
 using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Articles
 {
     // C5: a composite article takes a sub-article priced at its quantity, is saved and read back,
-    // and prices itself from its sub-articles; an article's combination dialog shows its variants.
+    // and prices itself from its sub-articles, which cannot be deleted while it uses them; an article's combination dialog shows its variants.
     public class CompositeArticleTests
     {
         public CompositeArticleTests()
@@ -48,6 +49,12 @@ namespace Beldelin.PromotionalOffice.Tests.Articles
             Assert.Equal(3m, loaded.Quantity.Amount);
             Assert.Equal(0.30m, loaded.SellingPrice);
             Assert.Equal(0.90m, Assert.Single(composite.SubArticles.GetCalculatedRelay(true)).Price);
+
+            // A sub-article is in use: deleting it is skipped (error 60003), it stays.
+            var argument = ArticleSearchArgument.CreateNonRestricted();
+            argument.SearchString = part.MyArticleNumber;
+            Article.DeleteArticles(ArticleSearchResultList.Search(argument));
+            Assert.Equal(part.ArticleId, Article.GetArticle(part.ArticleId).ArticleId);
         }
 
         [Fact]

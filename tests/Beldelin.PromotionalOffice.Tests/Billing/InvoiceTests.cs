@@ -43,6 +43,8 @@ namespace Beldelin.PromotionalOffice.Tests.Billing
             invoice.NumberRangeId = Guid.NewGuid();
             invoice.Address.PostAddress.City = "Hamburg";
             var expense = InvoiceCostAssignItem.CreateNew(new Quantity(1m, "").Unit);
+            expense.CostPosition.ArticleNumber = "Freight";
+            expense.CostPosition.MyArticleNumber = "Freight";
             expense.CostPosition.SellingPriceBaseQuantity = new Quantity(1m, "");
             expense.CostPosition.BuyingPriceBaseQuantity = new Quantity(1m, "");
             expense.CostPosition.SellingPricePosition = price;

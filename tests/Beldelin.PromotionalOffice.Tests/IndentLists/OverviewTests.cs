@@ -74,7 +74,6 @@ namespace Beldelin.PromotionalOffice.Tests.IndentLists
             Assert.Equal(groupId.ToString(), groupInfo.Number);
             Assert.Equal(270m, groupInfo.Preis);
         }
-    }
 
         [Fact]
         public void PositionStateOverviewGivesPositionsAndFinishingsTheirRootProductionArticle()

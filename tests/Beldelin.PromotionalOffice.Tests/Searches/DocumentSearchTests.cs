@@ -3,14 +3,15 @@ using System.Collections.Generic;
 using System.Linq;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Library.Models.Common;
-using Beldelin.PromotionalOffice.Library.SearchModels.DeliveryNote;
-using Beldelin.PromotionalOffice.Library.SearchModels.Invoice;
 using Beldelin.PromotionalOffice.Library.SearchModels.Article;
+using Beldelin.PromotionalOffice.Library.SearchModels.DeliveryNote;
+using Beldelin.PromotionalOffice.Library.SearchModels.Indent;
+using Beldelin.PromotionalOffice.Library.SearchModels.Invoice;
 using Beldelin.PromotionalOffice.Library.SearchModels.Order;
 using Beldelin.PromotionalOffice.Library.SearchModels.PackingList;
 using Beldelin.PromotionalOffice.Library.SearchModels.StockReceipt;
-using Beldelin.PromotionalOffice.Tests.Articles;
 using Beldelin.PromotionalOffice.Library.SearchModels.Tender;
+using Beldelin.PromotionalOffice.Tests.Articles;
 using Beldelin.PromotionalOffice.Tests.Billing;
 using Beldelin.PromotionalOffice.Tests.Start;
 using Beldelin.PromotionalOffice.Tests.Stock;
@@ -18,7 +19,8 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Searches
 {
-    // G3: the document searches over the documents' list views.
+    // G3: the document searches over the documents' list views (and the G2 product and purchase
+    // order searchers, which end in the article and order searches).
     public class DocumentSearchTests
     {
         private static readonly Random Numbers = new Random();
@@ -171,6 +173,25 @@ namespace Beldelin.PromotionalOffice.Tests.Searches
             var found = Assert.Single(PackingListSearchResultList.Search(byPacker));
             Assert.Equal(indentId, found.IndentId);
             Assert.Equal(found.PackingListId, Assert.Single(PackingListSearchResultList.Search(PackingListSearchArgument.CreateIndentRestricted(indentId, "A1"))).PackingListId);
+        }
+
+        // An indent and its replaced version: the search finds the current one by its full number
+        // and customer, the history search both.
+        [Fact]
+        public void IndentIsFoundByNumberAndCustomerAndItsHistoryKeepsTheReplacedVersion()
+        {
+            ClientStart.SignIn();
+            var customer = InvoiceTests.NewCustomer();
+            long number = UniqueNumber();
+            const string insert = "INSERT INTO Indent (IndentNumberPrefix, IndentNumber, IndentNumberSuffix, IndentSuccessor, CustomerId, CustomerName, IndentGeneralStatusId, DateInsert) VALUES ('I', @Number, '-S', @Successor, @CustomerId, @CustomerName, 1, NOW())";
+            ArticleToOrderTests.Execute(insert, "@Number", number, "@Successor", 1L, "@CustomerId", customer.CustomerId, "@CustomerName", customer.Name);
+            ArticleToOrderTests.Execute(insert, "@Number", number, "@Successor", 0L, "@CustomerId", customer.CustomerId, "@CustomerName", customer.Name);
+
+            var found = Assert.Single(IndentSearchResultList.Search(IndentSearchArgument.CreateNonRestrictedDefaultAll("I" + number + "-")));
+            Assert.Equal("I" + number + "-S", found.IndentNumberFull);
+            Assert.Equal(found.PrimaryId, Assert.Single(IndentSearchResultList.Search(IndentSearchArgument.CreateNonRestrictedDefaultAll(customer.Name))).PrimaryId);
+            Assert.Equal(2, IndentSearchResultList.Search(IndentSearchArgument.HistoryRestricted(found.IndentNumberFull)).Count);
+            Assert.Equal(customer.CustomerId, IndentSearchResultItem.GetByIndentId(found.PrimaryId).CustomerId);
         }
     }
 }

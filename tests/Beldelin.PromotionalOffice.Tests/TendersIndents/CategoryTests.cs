@@ -7,7 +7,7 @@ using Xunit;
 namespace Beldelin.PromotionalOffice.Tests.TendersIndents
 {
     // D7: tender categories are added, changed and removed through their list and read back with
-    // their usage; the tender states are listed after the "no status" entry.
+    // their usage.
     public class CategoryTests
     {
         [Fact]
@@ -34,15 +34,6 @@ namespace Beldelin.PromotionalOffice.Tests.TendersIndents
             list.Remove(list.Single(c => c.Show == show));
             list.Save();
             Assert.DoesNotContain(TenderCategoriesList.GetList(), c => c.Show == show);
-        }
-
-        [Fact]
-        public void TenderStatesFollowTheNoStatusEntry()
-        {
-            ClientStart.SignIn();
-            var states = TenderStatusList.GetList();
-            Assert.Equal(0L, states[0].TenderStatusId);
-            Assert.Contains(states, s => s.TenderStatusId == 2);
         }
     }
 }

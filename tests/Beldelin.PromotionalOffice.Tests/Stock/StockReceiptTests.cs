@@ -1,0 +1,73 @@
+using System.Linq;
+using Beldelin.PromotionalOffice.Library.Commands.Factories;
+using Beldelin.PromotionalOffice.Library.Models.Exceptions;
+using Beldelin.PromotionalOffice.Library.Models.StockManagement;
+using Beldelin.PromotionalOffice.Tests.Articles;
+using Xunit;
+
+namespace Beldelin.PromotionalOffice.Tests.Stock
+{
+    // E4: the goods of a stock order are received onto the area reserved for the article: the order
+    // position counts them as delivered and the area holds them.
+    public class StockReceiptTests
+    {
+        private const int Location = ArticleToOrderTests.MainStorageLocationId;
+
+        [Fact]
+        public void OrderedGoodsAreReceivedOntoTheirArea()
+        {
+            ArticleToOrderTests.SignIn();
+            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("E4-"), "Received pen");
+            long lacs = article.ArticleColorSizes[0].LinkArticleColorSizeId;
+            int areaId = StorageLocation.CreateAndReserveAreaForArticle(Location, lacs, 0);
+            var order = OrderTests.NewSavedStockOrder(article, 40);
+
+            var dialog = StockReceiptFactory.CreateStockReceiptDialogObjectByOrderId(order.PrimaryId);
+            var position = Assert.Single(dialog.Positions);
+            Assert.Equal(40m, position.OpenQuantityOnOrder.Amount);
+            var freeStorage = Assert.Single(position.ReservationList);
+            freeStorage.StorageAreas.Single(a => a.StorageAreaId == areaId).QuantityToBook = position.OpenQuantityOnOrder.CreateNewWithAmount(30);
+            Assert.True(StockReceiptFactory.BookStockReceipts(dialog) > 0);
+
+            Assert.Equal(30m, Order.GetByPrimaryId(order.PrimaryId).OrderPositions[0].DeliveredAmount.Amount);
+            Assert.Equal(30m, Assert.Single(StorageAreaList.GetListWithArticle(Location, lacs, 0)).QuantityTotal.Amount);
+        }
+
+        // E5: goods of a supplier come in without an order: the article's dialog places them onto
+        // the area reserved for the variant, and booking puts them in stock as a receipt of the supplier.
+        [Fact]
+        public void GoodsWithoutOrderAreReceivedOntoTheirArea()
+        {
+            ArticleToOrderTests.SignIn();
+            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("E5-"), "Received pen");
+            long lacs = article.ArticleColorSizes[0].LinkArticleColorSizeId;
+            int areaId = StorageLocation.CreateAndReserveAreaForArticle(Location, lacs, 0);
+
+            var dialog = StockReceiptFactory.CreateStockReceiptWithoutOrderDialogObjectByArticleId(article.ArticleId, lacs, Location, article.PurchaseOrderBaseQuantity.CreateNewWithAmount(15));
+            Assert.Equal(15m, Assert.Single(dialog.Positions).StorageAreaList.Single(a => a.StorageAreaId == areaId).QuantityToBook.Amount);
+            StockReceiptFactory.BookStockReceipts(dialog);
+
+            Assert.Equal(15m, Assert.Single(StorageAreaList.GetListWithArticle(Location, lacs, 0)).QuantityTotal.Amount);
+        }
+
+        // E5: cancelling the receipt of an order takes the goods off the area and off the position's delivered quantity.
+        [Fact]
+        public void CancelledReceiptIsTakenBackFromOrderAndArea()
+        {
+            ArticleToOrderTests.SignIn();
+            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("E5-"), "Received pen");
+            long lacs = article.ArticleColorSizes[0].LinkArticleColorSizeId;
+            int areaId = StorageLocation.CreateAndReserveAreaForArticle(Location, lacs, 0);
+            var order = OrderTests.NewSavedStockOrder(article, 40);
+            var dialog = StockReceiptFactory.CreateStockReceiptDialogObjectByOrderId(order.PrimaryId);
+            var position = dialog.Positions[0];
+            position.ReservationList[0].StorageAreas.Single(a => a.StorageAreaId == areaId).QuantityToBook = position.OpenQuantityOnOrder.CreateNewWithAmount(30);
+            long collectionId = StockReceiptFactory.BookStockReceipts(dialog);
+
+            StockReceiptCollection.CancelStockReceiptCollection(collectionId);
+            Assert.Equal(0m, Order.GetByPrimaryId(order.PrimaryId).OrderPositions[0].DeliveredAmount.Amount);
+            Assert.Equal(0m, Assert.Single(StorageAreaList.GetListWithArticle(Location, lacs, 0)).QuantityTotal.Amount);
+            Assert.Equal("AlreadyCanceled", Assert.Throws<NotCancelableException>(() => StockReceiptCollection.CancelStockReceiptCollection(collectionId)).Message);
+        }
+    }
+}
