@@ -12,6 +12,7 @@ CREATE OR REPLACE FUNCTION IDENT_CURRENT(TableName VARCHAR(128)) RETURNS BIGINT 
 -- ---------------------------------------------------------------------------------------------
 -- Customers (B1)
 -- ---------------------------------------------------------------------------------------------
+-- The customer's agent is AgentUserId, as the code's own SQL names it; AgentId reads it too.
 CREATE TABLE IF NOT EXISTS Customer (
     CustomerId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     DebitorNumber BIGINT NOT NULL DEFAULT 0,
@@ -49,7 +50,8 @@ CREATE TABLE IF NOT EXISTS Customer (
     DeliveryTermId BIGINT NULL,
     ExternId NVARCHAR(75) NULL,
     ImportSourceId INT NULL,
-    AgentId BIGINT NOT NULL DEFAULT 0,
+    AgentUserId BIGINT NOT NULL DEFAULT 0,
+    AgentId BIGINT AS (AgentUserId) VIRTUAL,
     CustomerIdentifier CHAR(36) NOT NULL DEFAULT (UUID()),
     NumberRangeId CHAR(36) NULL,
     AccountingNumber NVARCHAR(255) NULL,
@@ -298,11 +300,13 @@ CREATE TABLE IF NOT EXISTS Supplier (
 CREATE OR REPLACE TRIGGER Supplier_Insert BEFORE INSERT ON Supplier FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
 CREATE OR REPLACE TRIGGER Supplier_Update BEFORE UPDATE ON Supplier FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
 
-CREATE OR REPLACE VIEW SupplierListView AS
+-- The list views as the lookups by creditor and debitor number read them (700_misc.sql widens them
+-- for the searches).
+CREATE VIEW IF NOT EXISTS SupplierListView AS
 SELECT SupplierId, CreditorNumber, Name, NameAffex, CustomerNumber, IsActive, [Language], SupplierIdentifier
 FROM Supplier WHERE IsBase = 1;
 
-CREATE OR REPLACE VIEW CustomerListView AS
+CREATE VIEW IF NOT EXISTS CustomerListView AS
 SELECT CustomerId, DebitorNumber, Name, NameAffex, IsActive, IsTemp, LanguageId, AgentId, CustomerIdentifier
 FROM Customer WHERE IsBase = 1;
 
@@ -428,7 +432,7 @@ BEGIN
     INSERT INTO Customer (DebitorNumber, Name, NameAffex, SupplierNumber, CreditTotal, Notice, Warning, UpdateTime, DateInsert, IsActive,
         SelfDefined1, SelfDefined2, SelfDefined3, InvoiceCopyCount, CurrencyId, LanguageId, IsTemp, UstIdCheckDateTime,
         IsStatemailSendingAllowed, IsNewsletterSendingAllowed, SaleTaxFree, AdministrativUserId, TaxId, CollectiveInvoiceId,
-        AlternatePaymentDebitorNumber, DispatchTypeId, DeliveryTermId, ExternId, ImportSourceId, AgentId, NumberRangeId,
+        AlternatePaymentDebitorNumber, DispatchTypeId, DeliveryTermId, ExternId, ImportSourceId, AgentUserId, NumberRangeId,
         AccountingNumber, BankAccountOwner, BankAccountIBAN, BankAccountBIC)
     VALUES (debitor, Name, NameAffex, SupplierNumber, CreditTotal, Notice, Warning, NOW(), NOW(), IsActive,
         SelfDefined1, SelfDefined2, SelfDefined3, InvoiceCopyCount, CurrencyId, LanguageId, IsTemp, UstIdCheckDateTime,
@@ -454,7 +458,7 @@ BEGIN
         c.IsStatemailSendingAllowed = IsStatemailSendingAllowed, c.IsNewsletterSendingAllowed = IsNewsletterSendingAllowed,
         c.SaleTaxFree = SaleTaxFree, c.AdministrativUserId = AdministrativUserId, c.UstIdCheckDateTime = UstIdCheckDateTime,
         c.DispatchTypeId = DispatchTypeId, c.DeliveryTermId = DeliveryTermId, c.TaxId = TaxId, c.CollectiveInvoiceId = CollectiveInvoiceId,
-        c.AlternatePaymentDebitorNumber = AlternatePaymentDebitorNumber, c.AgentId = AgentId, c.NumberRangeId = NumberRangeId,
+        c.AlternatePaymentDebitorNumber = AlternatePaymentDebitorNumber, c.AgentUserId = AgentId, c.NumberRangeId = NumberRangeId,
         c.AccountingNumber = AccountingNumber, c.BankAccountOwner = BankAccountOwner, c.BankAccountIBAN = BankAccountIBAN,
         c.BankAccountBIC = BankAccountBIC, c.UpdateTime = NOW()
     WHERE c.CustomerId = CustomerId AND c.[Timestamp] = [timestamp];

@@ -124,7 +124,8 @@ CREATE TABLE IF NOT EXISTS Article (
 CREATE OR REPLACE TRIGGER Article_Insert BEFORE INSERT ON Article FOR EACH ROW SET NEW.`Timestamp` = NEWROWVERSION();
 CREATE OR REPLACE TRIGGER Article_Update BEFORE UPDATE ON Article FOR EACH ROW SET NEW.`Timestamp` = NEWROWVERSION();
 
--- CSLA_Article_Insert: a new article row; gives back its id, row version and the id of its file-system folder.
+-- CSLA_Article_Insert: a new article row, linked to its sales tax and duty (LinkSaleTax, LinkDuty, as
+-- the export reads them); gives back its id, row version and the id of its file-system folder.
 DELIMITER //
 CREATE OR REPLACE PROCEDURE CSLA_Article_Insert(
     IN ArticleNumber NVARCHAR(40),
@@ -222,6 +223,10 @@ BEGIN
     INSERT INTO Article (ArticleNumber, MyArticleNumber, IsBetterment, IsProductionArticle, ShowBetterment, IsActive, CatalogPage, WeightValue, WeightUnitId, SelfDefined1, SelfDefined2, SelfDefined3, SelfDefined4, SelfDefined5, Notice, Warning, StockType, IsStockArticle, PremiumAllowed, DiscountArticle, IsTemp, DutyId, SaleTaxId, PrintPosition, PrintPositionOnlyPrice, IsComposite, UseNoDetailsOnDefault, ImportSourceId, ExternId, UseMarginCalculation, ArticleUserDefindedField30, ArticleUserDefindedField01, ArticleUserDefindedField02, ArticleUserDefindedField03, ArticleUserDefindedField04, ArticleUserDefindedField05, ArticleUserDefindedField06, ArticleUserDefindedField07, ArticleUserDefindedField08, ArticleUserDefindedField09, ArticleUserDefindedField10, ArticleUserDefindedField11, ArticleUserDefindedField12, ArticleUserDefindedField13, ArticleUserDefindedField14, ArticleUserDefindedField15, ArticleUserDefindedField16, ArticleUserDefindedField17, ArticleUserDefindedField18, ArticleUserDefindedField19, ArticleUserDefindedField20, ArticleUserDefindedField21, ArticleUserDefindedField22, ArticleUserDefindedField23, ArticleUserDefindedField24, ArticleUserDefindedField25, ArticleUserDefindedField26, ArticleUserDefindedField27, ArticleUserDefindedField28, ArticleUserDefindedField29, DeliveryDateCalculationDaysAway, DeliveryDateCalculationDaysOff, ArticleSingleCartonHeight, ArticleSingleCartonWidth, ArticleSingleCartonDepth, ArticleCollectingCartonHeight, ArticleCollectingCartonWidth, ArticleCollectingCartonDepth, ArticleSingleCartonWeight, ArticleCollectingCartonWeight, ArticleSinglePackagingUnit, ArticleCountryOfOriginId, BuyingPriceBaseQuantityAmount, BuyingPriceBaseQuantityUnit, PurchaseOrderBaseQuantityAmount, PurchaseOrderBaseQuantityUnit, MinimumPurchaseOrderQuantityAmount, MinimumPurchaseOrderQuantityUnit, SellingPriceBaseQuantityAmount, SellingPriceBaseQuantityUnit, PackageExpenseUnitAmount, PackageExpenseUnitUnit, ArticleCollectingPackagingUnitAmount, ArticleCollectingPackagingUnitUnit, ArticleBaseUnit, IsExpense, IsImported, DateInsert, UpdateTime, FileSystemId, ProductIdentifier)
     VALUES (ArticleNumber, MyArticleNumber, IsBetterment, IsProductionArticle, ShowBetterment, IsActive, CatalogPage, WeightValue, WeightUnitId, SelfDefined1, SelfDefined2, SelfDefined3, SelfDefined4, SelfDefined5, Notice, Warning, StockType, IsStockArticle, PremiumAllowed, DiscountArticle, IsTemp, DutyId, SaleTaxId, PrintPosition, PrintPositionOnlyPrice, IsComposite, UseNoDetailsOnDefault, ImportSourceId, ExternId, UseMarginCalculation, ArticleUserDefindedField30, ArticleUserDefindedField01, ArticleUserDefindedField02, ArticleUserDefindedField03, ArticleUserDefindedField04, ArticleUserDefindedField05, ArticleUserDefindedField06, ArticleUserDefindedField07, ArticleUserDefindedField08, ArticleUserDefindedField09, ArticleUserDefindedField10, ArticleUserDefindedField11, ArticleUserDefindedField12, ArticleUserDefindedField13, ArticleUserDefindedField14, ArticleUserDefindedField15, ArticleUserDefindedField16, ArticleUserDefindedField17, ArticleUserDefindedField18, ArticleUserDefindedField19, ArticleUserDefindedField20, ArticleUserDefindedField21, ArticleUserDefindedField22, ArticleUserDefindedField23, ArticleUserDefindedField24, ArticleUserDefindedField25, ArticleUserDefindedField26, ArticleUserDefindedField27, ArticleUserDefindedField28, ArticleUserDefindedField29, DeliveryDateCalculationDaysAway, DeliveryDateCalculationDaysOff, ArticleSingleCartonHeight, ArticleSingleCartonWidth, ArticleSingleCartonDepth, ArticleCollectingCartonHeight, ArticleCollectingCartonWidth, ArticleCollectingCartonDepth, ArticleSingleCartonWeight, ArticleCollectingCartonWeight, ArticleSinglePackagingUnit, ArticleCountryOfOriginId, BuyingPriceBaseQuantityAmount, BuyingPriceBaseQuantityUnit, PurchaseOrderBaseQuantityAmount, PurchaseOrderBaseQuantityUnit, MinimumPurchaseOrderQuantityAmount, MinimumPurchaseOrderQuantityUnit, SellingPriceBaseQuantityAmount, SellingPriceBaseQuantityUnit, PackageExpenseUnitAmount, PackageExpenseUnitUnit, ArticleCollectingPackagingUnitAmount, ArticleCollectingPackagingUnitUnit, ArticleBaseUnit, IsExpense, IsImported, NOW(), NOW(), FileSystemId, UUID());
     SET ArticleId = LAST_INSERT_ID();
+    INSERT INTO LinkSaleTax (SourceId, TargetId, PrimaryReferenceTypeId) VALUES (SaleTaxId, ArticleId, 8);
+    IF DutyId IS NOT NULL THEN
+        INSERT INTO LinkDuty (SourceId, TargetId, PrimaryReferenceTypeId) VALUES (DutyId, ArticleId, 8);
+    END IF;
     SELECT a.`Timestamp` INTO `Timestamp` FROM Article a WHERE a.ArticleId = ArticleId;
 END //
 DELIMITER ;
@@ -410,6 +415,12 @@ BEGIN
     IF ROW_COUNT() = 0 THEN
         SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'The article was changed or deleted by another user.';
     END IF;
+    DELETE FROM LinkSaleTax WHERE LinkSaleTax.TargetId = ArticleId AND LinkSaleTax.PrimaryReferenceTypeId = 8;
+    DELETE FROM LinkDuty WHERE LinkDuty.TargetId = ArticleId AND LinkDuty.PrimaryReferenceTypeId = 8;
+    INSERT INTO LinkSaleTax (SourceId, TargetId, PrimaryReferenceTypeId) VALUES (SaleTaxId, ArticleId, 8);
+    IF DutyId IS NOT NULL THEN
+        INSERT INTO LinkDuty (SourceId, TargetId, PrimaryReferenceTypeId) VALUES (DutyId, ArticleId, 8);
+    END IF;
     SET NewArticleId = ArticleId;
     SELECT a.`Timestamp` INTO NewTimestamp FROM Article a WHERE a.ArticleId = ArticleId;
 END //
@@ -464,6 +475,8 @@ CREATE TABLE IF NOT EXISTS ArticleLanguage (
     `TIMESTAMP` BINARY(8) NULL,
     KEY IX_ArticleLanguage_ArticleId (ArticleId)
 );
+-- The code reads the language under both names (procedure parameters LanguageId, given SQL Language).
+ALTER TABLE ArticleLanguage ADD COLUMN IF NOT EXISTS `Language` VARCHAR(15) AS (LanguageId) VIRTUAL;
 CREATE OR REPLACE TRIGGER ArticleLanguage_Insert BEFORE INSERT ON ArticleLanguage FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
 CREATE OR REPLACE TRIGGER ArticleLanguage_Update BEFORE UPDATE ON ArticleLanguage FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
 
@@ -509,6 +522,8 @@ CREATE TABLE IF NOT EXISTS LinkArticleColorSize (
     ColorSizeFreeText2 TEXT NULL,
     ColorSizeFreeText3 TEXT NULL,
     Enabled BOOLEAN NOT NULL DEFAULT 1,
+    HandleLacs BOOLEAN NOT NULL DEFAULT 0,
+    MainLACSId BIGINT NULL,
     KEY IX_LinkArticleColorSize_ArticleId (ArticleId),
     KEY IX_LinkArticleColorSize_EanCode (EanCode)
 );
@@ -775,6 +790,12 @@ CREATE TABLE IF NOT EXISTS Duty (
     BaseId BIGINT NULL,
     `TIMESTAMP` BINARY(8) NULL
 );
+CREATE TABLE IF NOT EXISTS LinkDuty (
+    SourceId BIGINT NOT NULL,
+    TargetId BIGINT NOT NULL,
+    PrimaryReferenceTypeId INT NOT NULL,
+    PRIMARY KEY (SourceId, TargetId, PrimaryReferenceTypeId)
+);
 CREATE OR REPLACE TRIGGER Duty_Insert BEFORE INSERT ON Duty FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
 CREATE OR REPLACE TRIGGER Duty_Update BEFORE UPDATE ON Duty FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
 CREATE TABLE IF NOT EXISTS QuantityUnit (
@@ -1016,6 +1037,8 @@ BEGIN
     INSERT INTO LinkSupplier (SourceId, TargetId, PrimaryReferenceTypeId, ArticleNumber, Notice, IsMain, UpdateTime)
     SELECT s.SourceId, NewArticleId, s.PrimaryReferenceTypeId, s.ArticleNumber, s.Notice, s.IsMain, NOW() FROM LinkSupplier s WHERE s.TargetId = ArticleId AND s.PrimaryReferenceTypeId = 8;
     INSERT INTO Article_ProductGroup (ArticleId, ProductGroupId) SELECT NewArticleId, g.ProductGroupId FROM Article_ProductGroup g WHERE g.ArticleId = ArticleId;
+    INSERT INTO LinkSaleTax (SourceId, TargetId, PrimaryReferenceTypeId) SELECT t.SourceId, NewArticleId, 8 FROM LinkSaleTax t WHERE t.TargetId = ArticleId AND t.PrimaryReferenceTypeId = 8;
+    INSERT INTO LinkDuty (SourceId, TargetId, PrimaryReferenceTypeId) SELECT d.SourceId, NewArticleId, 8 FROM LinkDuty d WHERE d.TargetId = ArticleId AND d.PrimaryReferenceTypeId = 8;
     INSERT INTO LinkIdea (SourceId, TargetId, PrimaryReferenceTypeId) SELECT i.SourceId, NewArticleId, i.PrimaryReferenceTypeId FROM LinkIdea i WHERE i.TargetId = ArticleId AND i.PrimaryReferenceTypeId = 8;
     INSERT INTO LinkArticleSubArticle (ArticleId, SubArticleId, Quantity, Absolute, Sortnumber, LacsId)
     SELECT NewArticleId, s.SubArticleId, s.Quantity, s.Absolute, s.Sortnumber, s.LacsId FROM LinkArticleSubArticle s WHERE s.ArticleId = ArticleId;
@@ -1057,6 +1080,8 @@ BEGIN
     DELETE FROM ArticleLanguage WHERE ArticleLanguage.ArticleId = ArticleId;
     DELETE FROM LinkSupplier WHERE LinkSupplier.TargetId = ArticleId AND LinkSupplier.PrimaryReferenceTypeId = 8;
     DELETE FROM Article_ProductGroup WHERE Article_ProductGroup.ArticleId = ArticleId;
+    DELETE FROM LinkSaleTax WHERE LinkSaleTax.TargetId = ArticleId AND LinkSaleTax.PrimaryReferenceTypeId = 8;
+    DELETE FROM LinkDuty WHERE LinkDuty.TargetId = ArticleId AND LinkDuty.PrimaryReferenceTypeId = 8;
     DELETE FROM LinkIdea WHERE LinkIdea.TargetId = ArticleId AND LinkIdea.PrimaryReferenceTypeId = 8;
     DELETE FROM LinkArticleSubArticle WHERE LinkArticleSubArticle.ArticleId = ArticleId;
     DELETE FROM Article_Webshop WHERE Article_Webshop.ArticleId = ArticleId;

@@ -774,3 +774,569 @@ FROM TenderPosition p
     LEFT JOIN SizeLanguage sla ON sla.SizeId = p.SizeId AND sla.[Language] = p.OwnTextLanguage
     LEFT JOIN ColorLanguage clc ON clc.ColorId = p.ColorId AND clc.[Language] = p.CustomerTextLanguage
     LEFT JOIN SizeLanguage slc ON slc.SizeId = p.SizeId AND slc.[Language] = p.CustomerTextLanguage;
+
+-- D3 Indents: one row per revision like tenders; a save of a changed indent inserts a new revision with
+-- the same IndentNumber and points the former one at it through IndentSuccessor (0 = the active revision).
+-- The customer's, agent's and creator's names are kept on the row as the indent lists read them.
+ALTER TABLE Indent ADD COLUMN IF NOT EXISTS IndentNumberPrefix NVARCHAR(30) NULL,
+    ADD COLUMN IF NOT EXISTS IndentNumber BIGINT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS IndentNumberSuffix NVARCHAR(30) NULL,
+    ADD COLUMN IF NOT EXISTS IndentSuccessor BIGINT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS DateInsert DATETIME NULL,
+    ADD COLUMN IF NOT EXISTS UpdateTime DATETIME NULL,
+    ADD COLUMN IF NOT EXISTS Notice TEXT NULL,
+    ADD COLUMN IF NOT EXISTS Warning TEXT NULL,
+    ADD COLUMN IF NOT EXISTS IndentGeneralStatusId BIGINT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS BuyingPrice DECIMAL(19,4) NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS SellingPrice DECIMAL(19,4) NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS IsClosed BOOLEAN NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS IsDeleted BOOLEAN NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS HeaderText TEXT NULL,
+    ADD COLUMN IF NOT EXISTS FooterText TEXT NULL,
+    ADD COLUMN IF NOT EXISTS CustomerText TEXT NULL,
+    ADD COLUMN IF NOT EXISTS OwnText TEXT NULL,
+    ADD COLUMN IF NOT EXISTS WishDeliveryDate DATETIME NULL,
+    ADD COLUMN IF NOT EXISTS StorageLocationId INT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS CustomerId BIGINT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS DebitorNumber BIGINT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS CustomerName NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS CustomerNameAffex NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS CustomerCreditTotal DECIMAL(19,4) NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS CustomerCurrencyId BIGINT NOT NULL DEFAULT 1,
+    ADD COLUMN IF NOT EXISTS CustomerCurrencyFactor DECIMAL(19,6) NOT NULL DEFAULT 1,
+    ADD COLUMN IF NOT EXISTS DeliveryTermId BIGINT NULL,
+    ADD COLUMN IF NOT EXISTS DeliveryTermShow NVARCHAR(10) NULL,
+    ADD COLUMN IF NOT EXISTS DeliveryTermDescription NVARCHAR(200) NULL,
+    ADD COLUMN IF NOT EXISTS [TIMESTAMP] BINARY(8) NULL,
+    ADD COLUMN IF NOT EXISTS DispatchTypeId BIGINT NULL,
+    ADD COLUMN IF NOT EXISTS DispatchTypeShow NVARCHAR(10) NULL,
+    ADD COLUMN IF NOT EXISTS DispatchTypeDescription NVARCHAR(200) NULL,
+    ADD COLUMN IF NOT EXISTS IndentOrderPositionStateId INT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS IndentDeliveryPositionStateId INT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS IndentDeliveredPositionStateId INT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS IndentCalculatedPositionStateId INT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS FileSystemId CHAR(36) NULL,
+    ADD COLUMN IF NOT EXISTS AgentId BIGINT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS AgentFirstName NVARCHAR(100) NULL,
+    ADD COLUMN IF NOT EXISTS AgentLastName NVARCHAR(100) NULL,
+    ADD COLUMN IF NOT EXISTS CreatorId BIGINT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS CreatorFirstName NVARCHAR(100) NULL,
+    ADD COLUMN IF NOT EXISTS CreatorLastName NVARCHAR(100) NULL,
+    ADD COLUMN IF NOT EXISTS FirstCreatorUserId BIGINT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS SaleTaxFree BOOLEAN NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS CalculationCorrectionBuyingPrice DECIMAL(19,4) NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS CalculationCorrectionSellingPrice DECIMAL(19,4) NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS CalculatedSellingPrice DECIMAL(19,4) NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS CalculatedNumberOfPackages BIGINT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS CalculatedTotalWeight BIGINT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS CalculatedTotalVolume BIGINT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS CustomerTaxId NVARCHAR(30) NULL,
+    ADD COLUMN IF NOT EXISTS SetSellingPriceValue DECIMAL(19,4) NULL,
+    ADD COLUMN IF NOT EXISTS SetSellingPriceType VARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS DepositBlocked BOOLEAN NULL,
+    ADD COLUMN IF NOT EXISTS DepositManualUnblocked BOOLEAN NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS JobReference NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS DeliveryNotice NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS ContactNotice NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS NumberRangeId CHAR(36) NULL,
+    ADD COLUMN IF NOT EXISTS IndentAdministrativeUserId BIGINT NULL,
+    ADD COLUMN IF NOT EXISTS BankAccountOwner NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS BankAccountIBAN NVARCHAR(34) NULL,
+    ADD COLUMN IF NOT EXISTS BankAccountBIC NVARCHAR(11) NULL;
+CREATE OR REPLACE TRIGGER Indent_Insert BEFORE INSERT ON Indent FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER Indent_Update BEFORE UPDATE ON Indent FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_Indent_Insert(IN IndentNumberPrefix NVARCHAR(30), IN IndentNumberSuffix NVARCHAR(30), IN Notice TEXT,
+    IN Warning TEXT, IN BuyingPrice DECIMAL(19,4), IN SellingPrice DECIMAL(19,4), IN HeaderText TEXT, IN FooterText TEXT, IN CustomerText TEXT,
+    IN OwnText TEXT, IN WishDeliveryDate DATETIME, IN CustomerId BIGINT, IN CustomerCreditTotal DECIMAL(19,4), IN CreatorId BIGINT,
+    IN DeliveryTermId BIGINT, IN DeliveryTermShow NVARCHAR(10), IN DeliveryTermDescription NVARCHAR(200), IN IndentCategoriesId INT,
+    IN StorageLocationId INT, IN IndentNumberId BIGINT, IN DispatchTypeId BIGINT, IN DispatchTypeShow NVARCHAR(10),
+    IN DispatchTypeDescription NVARCHAR(200), IN IndentDeliveryPositionStateId INT, IN IndentOrderPositionStateId INT,
+    IN IndentDeliveredPositionStateId INT, IN IndentCalculatedPositionStateId INT, IN SaleTaxFree BOOLEAN,
+    IN CalculationCorrectionBuyingPrice DECIMAL(19,4), IN CalculationCorrectionSellingPrice DECIMAL(19,4), IN CalculatedSellingPrice DECIMAL(19,4),
+    IN CalculatedNumberOfPackages BIGINT, IN CalculatedTotalWeight BIGINT, IN CalculatedTotalVolume BIGINT, IN CustomerTaxId NVARCHAR(30),
+    IN SetSellingPriceType VARCHAR(255), IN SetSellingPriceValue DECIMAL(19,4), IN DepositManualUnblocked BOOLEAN, IN AgentId BIGINT,
+    IN JobReference NVARCHAR(255), IN DeliveryNotice NVARCHAR(255), IN ContactNotice NVARCHAR(255), IN CustomerCurrencyId BIGINT,
+    IN CustomerCurrencyFactor DECIMAL(19,6), IN NumberRangeId CHAR(36), IN IndentAdministrativeUserId BIGINT, IN BankAccountOwner NVARCHAR(255),
+    IN BankAccountIBAN NVARCHAR(34), IN BankAccountBIC NVARCHAR(11), OUT NewIndentId BIGINT)
+BEGIN
+    DECLARE number BIGINT DEFAULT IndentNumberId;
+    DECLARE firstCreator BIGINT DEFAULT CreatorId;
+    DECLARE firstInsert DATETIME DEFAULT NOW();
+    IF number = 0 THEN
+        SELECT IFNULL(MAX(i.IndentNumber), 0) + 1 INTO number FROM Indent i;
+    ELSE
+        SELECT i.FirstCreatorUserId, i.DateInsert INTO firstCreator, firstInsert FROM Indent i WHERE i.IndentNumber = number ORDER BY i.IndentId LIMIT 1;
+    END IF;
+    INSERT INTO Indent (IndentNumberPrefix, IndentNumber, IndentNumberSuffix, DateInsert, UpdateTime, FirstCreatorUserId, Notice, Warning,
+        BuyingPrice, SellingPrice, HeaderText, FooterText, CustomerText, OwnText, WishDeliveryDate, CustomerId, DebitorNumber, CustomerName,
+        CustomerNameAffex, CustomerCreditTotal, CreatorId, CreatorFirstName, CreatorLastName, DeliveryTermId, DeliveryTermShow,
+        DeliveryTermDescription, IndentCategoriesId, StorageLocationId, DispatchTypeId, DispatchTypeShow, DispatchTypeDescription,
+        IndentDeliveryPositionStateId, IndentOrderPositionStateId, IndentDeliveredPositionStateId, IndentCalculatedPositionStateId, SaleTaxFree,
+        CalculationCorrectionBuyingPrice, CalculationCorrectionSellingPrice, CalculatedSellingPrice, CalculatedNumberOfPackages,
+        CalculatedTotalWeight, CalculatedTotalVolume, CustomerTaxId, SetSellingPriceType, SetSellingPriceValue, DepositManualUnblocked, AgentId,
+        AgentFirstName, AgentLastName, JobReference, DeliveryNotice, ContactNotice, CustomerCurrencyId, CustomerCurrencyFactor, NumberRangeId,
+        IndentAdministrativeUserId, BankAccountOwner, BankAccountIBAN, BankAccountBIC)
+    VALUES (IndentNumberPrefix, number, IndentNumberSuffix, firstInsert, NOW(), firstCreator, Notice, Warning,
+        BuyingPrice, SellingPrice, HeaderText, FooterText, CustomerText, OwnText, WishDeliveryDate, CustomerId, IFNULL((SELECT c.DebitorNumber FROM Customer c WHERE c.CustomerId = CustomerId), 0),
+        (SELECT c.Name FROM Customer c WHERE c.CustomerId = CustomerId), (SELECT c.NameAffex FROM Customer c WHERE c.CustomerId = CustomerId), CustomerCreditTotal, CreatorId, (SELECT u.FirstName FROM [User] u WHERE u.UserId = CreatorId), (SELECT u.LastName FROM [User] u WHERE u.UserId = CreatorId), DeliveryTermId, DeliveryTermShow,
+        DeliveryTermDescription, IndentCategoriesId, StorageLocationId, DispatchTypeId, DispatchTypeShow, DispatchTypeDescription,
+        IndentDeliveryPositionStateId, IndentOrderPositionStateId, IndentDeliveredPositionStateId, IndentCalculatedPositionStateId, SaleTaxFree,
+        CalculationCorrectionBuyingPrice, CalculationCorrectionSellingPrice, CalculatedSellingPrice, CalculatedNumberOfPackages,
+        CalculatedTotalWeight, CalculatedTotalVolume, CustomerTaxId, SetSellingPriceType, SetSellingPriceValue, DepositManualUnblocked, AgentId,
+        (SELECT u.FirstName FROM [User] u WHERE u.UserId = AgentId), (SELECT u.LastName FROM [User] u WHERE u.UserId = AgentId), JobReference, DeliveryNotice, ContactNotice, CustomerCurrencyId, CustomerCurrencyFactor, NumberRangeId,
+        IndentAdministrativeUserId, BankAccountOwner, BankAccountIBAN, BankAccountBIC);
+    SET NewIndentId = LAST_INSERT_ID();
+    UPDATE Indent i SET i.IndentSuccessor = NewIndentId WHERE i.IndentNumber = number AND i.IndentId <> NewIndentId AND i.IndentSuccessor = 0;
+END//
+
+-- Updates the header of the active revision while its row version is unchanged.
+CREATE OR REPLACE PROCEDURE CSLA_Indent_Update(IN IndentId BIGINT, IN [TIMESTAMP] BINARY(8), IN DeliveryTermId BIGINT, IN [Show] NVARCHAR(10),
+    IN Description NVARCHAR(200), IN IsClosed BOOLEAN, IN HeaderText TEXT, IN FooterText TEXT, IN CustomerText TEXT, IN OwnText TEXT,
+    IN IndentGeneralStatusId BIGINT, IN IndentCategoriesId INT, IN DispatchTypeId BIGINT, IN DispatchTypeShow NVARCHAR(10),
+    IN DispatchTypeDescription NVARCHAR(200), IN IndentDeliveryPositionStateId INT, IN IndentOrderPositionStateId INT,
+    IN IndentDeliveredPositionStateId INT, IN IndentCalculatedPositionStateId INT, IN AgentId BIGINT, IN CalculatedNumberOfPackages BIGINT,
+    IN CalculatedTotalWeight BIGINT, IN CalculatedTotalVolume BIGINT, IN DepositManualUnblocked BOOLEAN, IN JobReference NVARCHAR(255),
+    IN DeliveryNotice NVARCHAR(255), IN ContactNotice NVARCHAR(255), IN IndentAdministrativeUserId BIGINT, IN BankAccountOwner NVARCHAR(255),
+    IN BankAccountIBAN NVARCHAR(34), IN BankAccountBIC NVARCHAR(11), OUT NewTIMESTAMP BINARY(8))
+BEGIN
+    UPDATE Indent i LEFT JOIN [User] au ON au.UserId = AgentId
+    SET i.DeliveryTermId = DeliveryTermId, i.DeliveryTermShow = [Show], i.DeliveryTermDescription = Description, i.IsClosed = IsClosed,
+        i.HeaderText = HeaderText, i.FooterText = FooterText, i.CustomerText = CustomerText, i.OwnText = OwnText,
+        i.IndentGeneralStatusId = IndentGeneralStatusId, i.IndentCategoriesId = IndentCategoriesId, i.DispatchTypeId = DispatchTypeId,
+        i.DispatchTypeShow = DispatchTypeShow, i.DispatchTypeDescription = DispatchTypeDescription,
+        i.IndentDeliveryPositionStateId = IndentDeliveryPositionStateId, i.IndentOrderPositionStateId = IndentOrderPositionStateId,
+        i.IndentDeliveredPositionStateId = IndentDeliveredPositionStateId, i.IndentCalculatedPositionStateId = IndentCalculatedPositionStateId,
+        i.AgentId = AgentId, i.AgentFirstName = au.FirstName, i.AgentLastName = au.LastName, i.CalculatedNumberOfPackages = CalculatedNumberOfPackages,
+        i.CalculatedTotalWeight = CalculatedTotalWeight, i.CalculatedTotalVolume = CalculatedTotalVolume, i.DepositManualUnblocked = DepositManualUnblocked,
+        i.JobReference = JobReference, i.DeliveryNotice = DeliveryNotice, i.ContactNotice = ContactNotice,
+        i.IndentAdministrativeUserId = IndentAdministrativeUserId, i.BankAccountOwner = BankAccountOwner, i.BankAccountIBAN = BankAccountIBAN,
+        i.BankAccountBIC = BankAccountBIC, i.UpdateTime = NOW()
+    WHERE i.IndentId = IndentId AND i.[TIMESTAMP] = [TIMESTAMP];
+    IF ROW_COUNT() = 0 THEN
+        SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'The indent was changed by someone else.', MYSQL_ERRNO = 50000;
+    END IF;
+    SELECT i.[TIMESTAMP] INTO NewTIMESTAMP FROM Indent i WHERE i.IndentId = IndentId;
+END//
+DELIMITER ;
+
+-- Indent positions as IndentPosition writes them (CSLA_IndentPosition_Insert) and reads them (by column name),
+-- with what the position states and the indent manager keep on them.
+CREATE TABLE IF NOT EXISTS IndentPosition (
+    IndentPositionId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    IndentId BIGINT NOT NULL DEFAULT 0,
+    KEY IX_IndentPosition_IndentId (IndentId)
+);
+ALTER TABLE IndentPosition ADD COLUMN IF NOT EXISTS Absolute BOOLEAN NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS ArticleId BIGINT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS ArticleNumber NVARCHAR(40) NULL,
+    ADD COLUMN IF NOT EXISTS BuyingPriceList DECIMAL(19,4) NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS BuyingPricePosition DECIMAL(19,4) NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS ColorId BIGINT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS DiscountArticle BOOLEAN NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS DiscountType BOOLEAN NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS DiscountValue DECIMAL(19,4) NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS EarlyDeliveryDate DATETIME NULL,
+    ADD COLUMN IF NOT EXISTS HaveBetterment BOOLEAN NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS HaveSubArticle BOOLEAN NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS LatestDeliveryDate DATETIME NULL,
+    ADD COLUMN IF NOT EXISTS LinkArticleColorSizeId BIGINT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS MarginValue INT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS MyArticleNumber NVARCHAR(40) NULL,
+    ADD COLUMN IF NOT EXISTS ArticleWarning TEXT NULL,
+    ADD COLUMN IF NOT EXISTS ArticleNotice TEXT NULL,
+    ADD COLUMN IF NOT EXISTS ParentArticle BIGINT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS PremiumAllowed BOOLEAN NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS PrintPosition BOOLEAN NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS PrintPositionOnlyPrice BOOLEAN NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS Relay TEXT NULL,
+    ADD COLUMN IF NOT EXISTS RelayComplete BOOLEAN NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS SalePercent DECIMAL(19,4) NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS SaleTaxId BIGINT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS SaleTaxIsActive BOOLEAN NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS SelfDefined1 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS SelfDefined2 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS SelfDefined3 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS SelfDefined4 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS SelfDefined5 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS SellingPriceList DECIMAL(19,4) NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS SellingPricePosition DECIMAL(19,4) NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS ShowBetterment BOOLEAN NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS SizeId BIGINT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS SortNumber INT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS SupplierId BIGINT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS WeightUnitFactor FLOAT NOT NULL DEFAULT 1,
+    ADD COLUMN IF NOT EXISTS WeightUnitId INT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS WeightUnitShow NVARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS WeightValue DECIMAL(19,4) NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS IsExpense BOOLEAN NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS IsProductionArticle BOOLEAN NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS CustomerToAppoint BOOLEAN NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS ToHoldOutForCustomer BOOLEAN NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS IsTemp BOOLEAN NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS RelayEK TEXT NULL,
+    ADD COLUMN IF NOT EXISTS StockType BOOLEAN NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS BelongsToPosition BIGINT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS UseMarginCalculation BOOLEAN NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS PrintBettermentPriceSummary BOOLEAN NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS DirectDispatch BOOLEAN NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS StockPrice DECIMAL(19,4) NULL,
+    ADD COLUMN IF NOT EXISTS TreeNodeId CHAR(36) NULL,
+    ADD COLUMN IF NOT EXISTS ArticleCountryOfOriginId INT NULL,
+    ADD COLUMN IF NOT EXISTS BelongsToResultRoundDigits INT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS BelongsToQuantityTypeName NVARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS SupplierCurrencyId BIGINT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS SupplierCurrencyFactor DECIMAL(19,6) NOT NULL DEFAULT 1,
+    ADD COLUMN IF NOT EXISTS AutoAddWithUseProductSupplier BOOLEAN NULL,
+    ADD COLUMN IF NOT EXISTS CustomerTextArticleName TEXT NULL,
+    ADD COLUMN IF NOT EXISTS CustomerTextArticleDescription TEXT NULL,
+    ADD COLUMN IF NOT EXISTS CustomerTextInternText TEXT NULL,
+    ADD COLUMN IF NOT EXISTS CustomerTextTenderPositionText TEXT NULL,
+    ADD COLUMN IF NOT EXISTS CustomerTextPackingListInvoiceText TEXT NULL,
+    ADD COLUMN IF NOT EXISTS CustomerTextIndentConfirmationText TEXT NULL,
+    ADD COLUMN IF NOT EXISTS CustomerTextLanguage NVARCHAR(15) NULL,
+    ADD COLUMN IF NOT EXISTS SupplierTextArticleName TEXT NULL,
+    ADD COLUMN IF NOT EXISTS SupplierTextArticleDescription TEXT NULL,
+    ADD COLUMN IF NOT EXISTS SupplierTextInternText TEXT NULL,
+    ADD COLUMN IF NOT EXISTS SupplierTextPurchaseOrderText TEXT NULL,
+    ADD COLUMN IF NOT EXISTS SupplierTextLanguage NVARCHAR(15) NULL,
+    ADD COLUMN IF NOT EXISTS OwnTextArticleName TEXT NULL,
+    ADD COLUMN IF NOT EXISTS OwnTextArticleDescription TEXT NULL,
+    ADD COLUMN IF NOT EXISTS OwnTextPurchaseOrderText TEXT NULL,
+    ADD COLUMN IF NOT EXISTS OwnTextInternText TEXT NULL,
+    ADD COLUMN IF NOT EXISTS OwnTextTenderPositionText TEXT NULL,
+    ADD COLUMN IF NOT EXISTS OwnTextPackingListInvoiceText TEXT NULL,
+    ADD COLUMN IF NOT EXISTS OwnTextIndentConfirmationText TEXT NULL,
+    ADD COLUMN IF NOT EXISTS OwnTextLanguage NVARCHAR(15) NULL,
+    ADD COLUMN IF NOT EXISTS SyncArticleText BOOLEAN NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS BuyingPriceBaseQuantityAmount DECIMAL(19,6) NULL,
+    ADD COLUMN IF NOT EXISTS BuyingPriceBaseQuantityUnit NVARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS PurchaseOrderBaseQuantityAmount DECIMAL(19,6) NULL,
+    ADD COLUMN IF NOT EXISTS PurchaseOrderBaseQuantityUnit NVARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS SellingPriceBaseQuantityAmount DECIMAL(19,6) NULL,
+    ADD COLUMN IF NOT EXISTS SellingPriceBaseQuantityUnit NVARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS PackageExpenseUnitAmount DECIMAL(19,6) NULL,
+    ADD COLUMN IF NOT EXISTS PackageExpenseUnitUnit NVARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS QuantityAmount DECIMAL(19,6) NULL,
+    ADD COLUMN IF NOT EXISTS QuantityUnit NVARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS BelongsToQuantityNumeratorAmount DECIMAL(19,6) NULL,
+    ADD COLUMN IF NOT EXISTS BelongsToQuantityNumeratorUnit NVARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS BelongsToQuantityDenominatorAmount DECIMAL(19,6) NULL,
+    ADD COLUMN IF NOT EXISTS BelongsToQuantityDenominatorUnit NVARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS MinimumPurchaseOrderQuantityAmount DECIMAL(19,6) NULL,
+    ADD COLUMN IF NOT EXISTS MinimumPurchaseOrderQuantityUnit NVARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS DateInsert DATETIME NULL,
+    ADD COLUMN IF NOT EXISTS UpdateTime DATETIME NULL,
+    ADD COLUMN IF NOT EXISTS HandleLacs BIGINT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS CalculationCorrectionBuyingPrice DECIMAL(19,4) NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS CalculationCorrectionSellingPrice DECIMAL(19,4) NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS CalculationCorrectionQuantityAmount DECIMAL(19,6) NULL,
+    ADD COLUMN IF NOT EXISTS CalculationCorrectionQuantityUnit NVARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS ExpenseQuantityUsedAmount DECIMAL(19,6) NULL,
+    ADD COLUMN IF NOT EXISTS ExpenseQuantityUsedUnit NVARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS DeliveredQuantityAmount DECIMAL(19,6) NULL,
+    ADD COLUMN IF NOT EXISTS DeliveredQuantityUnit NVARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS OrderedQuantityAmount DECIMAL(19,6) NULL,
+    ADD COLUMN IF NOT EXISTS OrderedQuantityUnit NVARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS OrderPositionStateId INT NOT NULL DEFAULT 1,
+    ADD COLUMN IF NOT EXISTS DeliveryPositionStateId INT NOT NULL DEFAULT 1,
+    ADD COLUMN IF NOT EXISTS DeliveredPositionStateId INT NOT NULL DEFAULT 1,
+    ADD COLUMN IF NOT EXISTS CalculatedPositionStateId INT NOT NULL DEFAULT 1,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField1 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField2 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField3 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField4 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField5 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField6 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField7 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField8 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField9 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField10 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField11 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField12 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField13 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField14 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField15 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField16 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField17 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField18 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField19 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField20 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField21 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField22 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField23 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField24 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField25 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS SupplierName NVARCHAR(255) NULL;
+
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_IndentPosition_Insert(IN IndentId BIGINT, IN Absolute BOOLEAN, IN ArticleId BIGINT, IN ArticleNumber NVARCHAR(40), IN BuyingPriceList DECIMAL(19,6), IN BuyingPricePosition DECIMAL(19,6), IN ColorId BIGINT, IN DiscountArticle BOOLEAN, IN DiscountType BOOLEAN, IN DiscountValue DECIMAL(19,6), IN EarlyDeliveryDate DATETIME, IN HaveBetterment BOOLEAN, IN HaveSubArticle BOOLEAN, IN LatestDeliveryDate DATETIME, IN LinkArticleColorSizeId BIGINT, IN MarginValue INT, IN MyArticleNumber NVARCHAR(40), IN ArticleWarning TEXT, IN ArticleNotice TEXT, IN ParentArticle BIGINT, IN PremiumAllowed BOOLEAN, IN PrintPosition BOOLEAN, IN PrintPositionOnlyPrice BOOLEAN, IN Relay TEXT, IN RelayComplete BOOLEAN, IN SalePercent DECIMAL(19,6), IN SaleTaxId BIGINT, IN SaleTaxIsActive BOOLEAN, IN SelfDefined1 NVARCHAR(255), IN SelfDefined2 NVARCHAR(255), IN SelfDefined3 NVARCHAR(255), IN SelfDefined4 NVARCHAR(255), IN SelfDefined5 NVARCHAR(255), IN SellingPriceList DECIMAL(19,6), IN SellingPricePosition DECIMAL(19,6), IN ShowBetterment BOOLEAN, IN SizeId BIGINT, IN SortNumber INT, IN SupplierId BIGINT, IN WeightUnitFactor FLOAT, IN WeightUnitId INT, IN WeightUnitShow NVARCHAR(20), IN WeightValue DECIMAL(19,6), IN IsExpense BOOLEAN, IN IsProductionArticle BOOLEAN, IN CustomerToAppoint BOOLEAN, IN ToHoldOutForCustomer BOOLEAN, IN IsTemp BOOLEAN, IN RelayEK TEXT, IN StockType BOOLEAN, IN BelongsToPosition BIGINT, IN UseMarginCalculation BOOLEAN, IN PrintBettermentPriceSummary BOOLEAN, IN DirectDispatch BOOLEAN, IN StockPrice DECIMAL(19,6), IN TreeNodeId CHAR(36), IN ArticleCountryOfOriginId INT, IN languageContactPersonId NVARCHAR(15), IN BelongsToResultRoundDigits INT, IN BelongsToQuantityTypeName NVARCHAR(20), IN SupplierCurrencyId BIGINT, IN SupplierCurrencyFactor DECIMAL(19,6), IN AutoAddWithUseProductSupplier BOOLEAN, IN CustomerTextArticleName TEXT, IN CustomerTextArticleDescription TEXT, IN CustomerTextInternText TEXT, IN CustomerTextTenderPositionText TEXT, IN CustomerTextPackingListInvoiceText TEXT, IN CustomerTextIndentConfirmationText TEXT, IN CustomerTextLanguage NVARCHAR(15), IN SupplierTextArticleName TEXT, IN SupplierTextArticleDescription TEXT, IN SupplierTextInternText TEXT, IN SupplierTextPurchaseOrderText TEXT, IN SupplierTextLanguage NVARCHAR(15), IN OwnTextArticleName TEXT, IN OwnTextArticleDescription TEXT, IN OwnTextPurchaseOrderText TEXT, IN OwnTextInternText TEXT, IN OwnTextTenderPositionText TEXT, IN OwnTextPackingListInvoiceText TEXT, IN OwnTextIndentConfirmationText TEXT, IN OwnTextLanguage NVARCHAR(15), IN SyncArticleText BOOLEAN, IN BuyingPriceBaseQuantityAmount DECIMAL(19,6), IN BuyingPriceBaseQuantityUnit NVARCHAR(20), IN PurchaseOrderBaseQuantityAmount DECIMAL(19,6), IN PurchaseOrderBaseQuantityUnit NVARCHAR(20), IN SellingPriceBaseQuantityAmount DECIMAL(19,6), IN SellingPriceBaseQuantityUnit NVARCHAR(20), IN PackageExpenseUnitAmount DECIMAL(19,6), IN PackageExpenseUnitUnit NVARCHAR(20), IN QuantityAmount DECIMAL(19,6), IN QuantityUnit NVARCHAR(20), IN BelongsToQuantityNumeratorAmount DECIMAL(19,6), IN BelongsToQuantityNumeratorUnit NVARCHAR(20), IN BelongsToQuantityDenominatorAmount DECIMAL(19,6), IN BelongsToQuantityDenominatorUnit NVARCHAR(20), IN MinimumPurchaseOrderQuantityAmount DECIMAL(19,6), IN MinimumPurchaseOrderQuantityUnit NVARCHAR(20), IN OrderPositionStateId INT, IN DeliveryPositionStateId INT, IN DeliveredPositionStateId INT, IN CalculatedPositionStateId INT, IN CalculationCorrectionBuyingPrice DECIMAL(19,4), IN CalculationCorrectionSellingPrice DECIMAL(19,4), IN CalculationCorrectionQuantityAmount DECIMAL(19,6), IN CalculationCorrectionQuantityUnit NVARCHAR(20), IN ExpenseQuantityUsedAmount DECIMAL(19,6), IN ExpenseQuantityUsedUnit NVARCHAR(20), IN IndentStateOverviewCustomerDefinedField1 NVARCHAR(1024), IN IndentStateOverviewCustomerDefinedField2 NVARCHAR(1024), IN IndentStateOverviewCustomerDefinedField3 NVARCHAR(1024), IN IndentStateOverviewCustomerDefinedField4 NVARCHAR(1024), IN IndentStateOverviewCustomerDefinedField5 NVARCHAR(1024), IN IndentStateOverviewCustomerDefinedField6 NVARCHAR(1024), IN IndentStateOverviewCustomerDefinedField7 NVARCHAR(1024), IN IndentStateOverviewCustomerDefinedField8 NVARCHAR(1024), IN IndentStateOverviewCustomerDefinedField9 NVARCHAR(1024), IN IndentStateOverviewCustomerDefinedField10 NVARCHAR(1024), IN IndentStateOverviewCustomerDefinedField11 NVARCHAR(1024), IN IndentStateOverviewCustomerDefinedField12 NVARCHAR(1024), IN IndentStateOverviewCustomerDefinedField13 NVARCHAR(1024), IN IndentStateOverviewCustomerDefinedField14 NVARCHAR(1024), IN IndentStateOverviewCustomerDefinedField15 NVARCHAR(1024), IN IndentStateOverviewCustomerDefinedField16 NVARCHAR(1024), IN IndentStateOverviewCustomerDefinedField17 NVARCHAR(1024), IN IndentStateOverviewCustomerDefinedField18 NVARCHAR(1024), IN IndentStateOverviewCustomerDefinedField19 NVARCHAR(1024), IN IndentStateOverviewCustomerDefinedField20 NVARCHAR(1024), IN IndentStateOverviewCustomerDefinedField21 NVARCHAR(1024), IN IndentStateOverviewCustomerDefinedField22 NVARCHAR(1024), IN IndentStateOverviewCustomerDefinedField23 NVARCHAR(1024), IN IndentStateOverviewCustomerDefinedField24 NVARCHAR(1024), IN IndentStateOverviewCustomerDefinedField25 NVARCHAR(1024), OUT newIndentPosId BIGINT)
+BEGIN
+    INSERT INTO IndentPosition (IndentId, Absolute, ArticleId, ArticleNumber, BuyingPriceList, BuyingPricePosition, ColorId, DiscountArticle, DiscountType, DiscountValue, EarlyDeliveryDate, HaveBetterment, HaveSubArticle, LatestDeliveryDate, LinkArticleColorSizeId, MarginValue, MyArticleNumber, ArticleWarning, ArticleNotice, ParentArticle, PremiumAllowed, PrintPosition, PrintPositionOnlyPrice, Relay, RelayComplete, SalePercent, SaleTaxId, SaleTaxIsActive, SelfDefined1, SelfDefined2, SelfDefined3, SelfDefined4, SelfDefined5, SellingPriceList, SellingPricePosition, ShowBetterment, SizeId, SortNumber, SupplierId, WeightUnitFactor, WeightUnitId, WeightUnitShow, WeightValue, IsExpense, IsProductionArticle, CustomerToAppoint, ToHoldOutForCustomer, IsTemp, RelayEK, StockType, BelongsToPosition, UseMarginCalculation, PrintBettermentPriceSummary, DirectDispatch, StockPrice, TreeNodeId, ArticleCountryOfOriginId, BelongsToResultRoundDigits, BelongsToQuantityTypeName, SupplierCurrencyId, SupplierCurrencyFactor, AutoAddWithUseProductSupplier, CustomerTextArticleName, CustomerTextArticleDescription, CustomerTextInternText, CustomerTextTenderPositionText, CustomerTextPackingListInvoiceText, CustomerTextIndentConfirmationText, CustomerTextLanguage, SupplierTextArticleName, SupplierTextArticleDescription, SupplierTextInternText, SupplierTextPurchaseOrderText, SupplierTextLanguage, OwnTextArticleName, OwnTextArticleDescription, OwnTextPurchaseOrderText, OwnTextInternText, OwnTextTenderPositionText, OwnTextPackingListInvoiceText, OwnTextIndentConfirmationText, OwnTextLanguage, SyncArticleText, BuyingPriceBaseQuantityAmount, BuyingPriceBaseQuantityUnit, PurchaseOrderBaseQuantityAmount, PurchaseOrderBaseQuantityUnit, SellingPriceBaseQuantityAmount, SellingPriceBaseQuantityUnit, PackageExpenseUnitAmount, PackageExpenseUnitUnit, QuantityAmount, QuantityUnit, BelongsToQuantityNumeratorAmount, BelongsToQuantityNumeratorUnit, BelongsToQuantityDenominatorAmount, BelongsToQuantityDenominatorUnit, MinimumPurchaseOrderQuantityAmount, MinimumPurchaseOrderQuantityUnit, OrderPositionStateId, DeliveryPositionStateId, DeliveredPositionStateId, CalculatedPositionStateId, CalculationCorrectionBuyingPrice, CalculationCorrectionSellingPrice, CalculationCorrectionQuantityAmount, CalculationCorrectionQuantityUnit, ExpenseQuantityUsedAmount, ExpenseQuantityUsedUnit, IndentStateOverviewCustomerDefinedField1, IndentStateOverviewCustomerDefinedField2, IndentStateOverviewCustomerDefinedField3, IndentStateOverviewCustomerDefinedField4, IndentStateOverviewCustomerDefinedField5, IndentStateOverviewCustomerDefinedField6, IndentStateOverviewCustomerDefinedField7, IndentStateOverviewCustomerDefinedField8, IndentStateOverviewCustomerDefinedField9, IndentStateOverviewCustomerDefinedField10, IndentStateOverviewCustomerDefinedField11, IndentStateOverviewCustomerDefinedField12, IndentStateOverviewCustomerDefinedField13, IndentStateOverviewCustomerDefinedField14, IndentStateOverviewCustomerDefinedField15, IndentStateOverviewCustomerDefinedField16, IndentStateOverviewCustomerDefinedField17, IndentStateOverviewCustomerDefinedField18, IndentStateOverviewCustomerDefinedField19, IndentStateOverviewCustomerDefinedField20, IndentStateOverviewCustomerDefinedField21, IndentStateOverviewCustomerDefinedField22, IndentStateOverviewCustomerDefinedField23, IndentStateOverviewCustomerDefinedField24, IndentStateOverviewCustomerDefinedField25, DateInsert, UpdateTime)
+    VALUES (IndentId, Absolute, ArticleId, ArticleNumber, BuyingPriceList, BuyingPricePosition, ColorId, DiscountArticle, DiscountType, DiscountValue, EarlyDeliveryDate, HaveBetterment, HaveSubArticle, LatestDeliveryDate, LinkArticleColorSizeId, MarginValue, MyArticleNumber, ArticleWarning, ArticleNotice, ParentArticle, PremiumAllowed, PrintPosition, PrintPositionOnlyPrice, Relay, RelayComplete, SalePercent, SaleTaxId, SaleTaxIsActive, SelfDefined1, SelfDefined2, SelfDefined3, SelfDefined4, SelfDefined5, SellingPriceList, SellingPricePosition, ShowBetterment, SizeId, SortNumber, SupplierId, WeightUnitFactor, WeightUnitId, WeightUnitShow, WeightValue, IsExpense, IsProductionArticle, CustomerToAppoint, ToHoldOutForCustomer, IsTemp, RelayEK, StockType, BelongsToPosition, UseMarginCalculation, PrintBettermentPriceSummary, DirectDispatch, StockPrice, TreeNodeId, ArticleCountryOfOriginId, BelongsToResultRoundDigits, BelongsToQuantityTypeName, SupplierCurrencyId, SupplierCurrencyFactor, AutoAddWithUseProductSupplier, CustomerTextArticleName, CustomerTextArticleDescription, CustomerTextInternText, CustomerTextTenderPositionText, CustomerTextPackingListInvoiceText, CustomerTextIndentConfirmationText, CustomerTextLanguage, SupplierTextArticleName, SupplierTextArticleDescription, SupplierTextInternText, SupplierTextPurchaseOrderText, SupplierTextLanguage, OwnTextArticleName, OwnTextArticleDescription, OwnTextPurchaseOrderText, OwnTextInternText, OwnTextTenderPositionText, OwnTextPackingListInvoiceText, OwnTextIndentConfirmationText, OwnTextLanguage, SyncArticleText, BuyingPriceBaseQuantityAmount, BuyingPriceBaseQuantityUnit, PurchaseOrderBaseQuantityAmount, PurchaseOrderBaseQuantityUnit, SellingPriceBaseQuantityAmount, SellingPriceBaseQuantityUnit, PackageExpenseUnitAmount, PackageExpenseUnitUnit, QuantityAmount, QuantityUnit, BelongsToQuantityNumeratorAmount, BelongsToQuantityNumeratorUnit, BelongsToQuantityDenominatorAmount, BelongsToQuantityDenominatorUnit, MinimumPurchaseOrderQuantityAmount, MinimumPurchaseOrderQuantityUnit, OrderPositionStateId, DeliveryPositionStateId, DeliveredPositionStateId, CalculatedPositionStateId, CalculationCorrectionBuyingPrice, CalculationCorrectionSellingPrice, CalculationCorrectionQuantityAmount, CalculationCorrectionQuantityUnit, ExpenseQuantityUsedAmount, ExpenseQuantityUsedUnit, IndentStateOverviewCustomerDefinedField1, IndentStateOverviewCustomerDefinedField2, IndentStateOverviewCustomerDefinedField3, IndentStateOverviewCustomerDefinedField4, IndentStateOverviewCustomerDefinedField5, IndentStateOverviewCustomerDefinedField6, IndentStateOverviewCustomerDefinedField7, IndentStateOverviewCustomerDefinedField8, IndentStateOverviewCustomerDefinedField9, IndentStateOverviewCustomerDefinedField10, IndentStateOverviewCustomerDefinedField11, IndentStateOverviewCustomerDefinedField12, IndentStateOverviewCustomerDefinedField13, IndentStateOverviewCustomerDefinedField14, IndentStateOverviewCustomerDefinedField15, IndentStateOverviewCustomerDefinedField16, IndentStateOverviewCustomerDefinedField17, IndentStateOverviewCustomerDefinedField18, IndentStateOverviewCustomerDefinedField19, IndentStateOverviewCustomerDefinedField20, IndentStateOverviewCustomerDefinedField21, IndentStateOverviewCustomerDefinedField22, IndentStateOverviewCustomerDefinedField23, IndentStateOverviewCustomerDefinedField24, IndentStateOverviewCustomerDefinedField25, NOW(), NOW());
+    SET newIndentPosId = LAST_INSERT_ID();
+    UPDATE IndentPosition p SET p.SupplierName = (SELECT s.Name FROM Supplier s WHERE s.SupplierId = p.SupplierId) WHERE p.IndentPositionId = newIndentPosId;
+END//
+DELIMITER ;
+
+-- A stored indent position with its colour and size names (agent's and customer's language) and its supplier.
+CREATE OR REPLACE VIEW IndentPositionView AS
+SELECT p.*, cla.[Value] AS AgentColorName, sla.[Value] AS AgentSizeName, clc.[Value] AS ContactPersonColorName,
+    slc.[Value] AS ContactPersonSizeName, clc.[Value] AS CustomerColorName, slc.[Value] AS CustomerSizeName,
+    su.NameAffex AS SupplierNameAffex, cu.DialogSign AS SupplierCurrencyDialogSign
+FROM IndentPosition p
+    LEFT JOIN Supplier su ON su.SupplierId = p.SupplierId
+    LEFT JOIN Currency cu ON cu.CurrencyId = p.SupplierCurrencyId
+    LEFT JOIN ColorLanguage cla ON cla.ColorId = p.ColorId AND cla.[Language] = p.OwnTextLanguage
+    LEFT JOIN SizeLanguage sla ON sla.SizeId = p.SizeId AND sla.[Language] = p.OwnTextLanguage
+    LEFT JOIN ColorLanguage clc ON clc.ColorId = p.ColorId AND clc.[Language] = p.CustomerTextLanguage
+    LEFT JOIN SizeLanguage slc ON slc.SizeId = p.SizeId AND slc.[Language] = p.CustomerTextLanguage;
+
+-- The events assigned to an indent (IndentAssignedCustomEventList), copied from IndentCustomEvent.
+ALTER TABLE IndentAssignedCustomEvent ADD COLUMN IF NOT EXISTS IndentCustomEventId BIGINT NULL,
+    ADD COLUMN IF NOT EXISTS SortNumber INT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS EventDateType INT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS EventDateDays INT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS Notice TEXT NULL,
+    ADD COLUMN IF NOT EXISTS IndentPositionId BIGINT NULL,
+    ADD COLUMN IF NOT EXISTS AssignType VARCHAR(50) NULL,
+    ADD COLUMN IF NOT EXISTS DirectAssignedUserId BIGINT NULL,
+    ADD COLUMN IF NOT EXISTS DirectAssignedCalendarGroupId BIGINT NULL,
+    ADD COLUMN IF NOT EXISTS VisibleAfterEventId BIGINT NULL,
+    ADD COLUMN IF NOT EXISTS VisibleInCalender BOOLEAN NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS [TIMESTAMP] BINARY(8) NULL;
+CREATE OR REPLACE TRIGGER IndentAssignedCustomEvent_Insert BEFORE INSERT ON IndentAssignedCustomEvent FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER IndentAssignedCustomEvent_Update BEFORE UPDATE ON IndentAssignedCustomEvent FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+
+-- What the indent manager keeps per position and finishing (IndentManagerPositionDataItem, IndentManagerBettermentDataItem).
+ALTER TABLE IndentManagerPositionData ADD COLUMN IF NOT EXISTS IndentPositionId BIGINT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS IndentPositionSortNumber INT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS LinkArticleColorSizeId BIGINT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS HandleLacs BIGINT NULL,
+    ADD COLUMN IF NOT EXISTS IsClosed BOOLEAN NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS IndentQuantityAmount DECIMAL(19,6) NULL, ADD COLUMN IF NOT EXISTS IndentQuantityUnit VARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS IndentQuantityCorrectionAmount DECIMAL(19,6) NULL, ADD COLUMN IF NOT EXISTS IndentQuantityCorrectionUnit VARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS ArticleQuantityMissingAmount DECIMAL(19,6) NULL, ADD COLUMN IF NOT EXISTS ArticleQuantityMissingUnit VARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS ArticleQuantityReservatedAmount DECIMAL(19,6) NULL, ADD COLUMN IF NOT EXISTS ArticleQuantityReservatedUnit VARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS ArticleQuantityOrderedAmount DECIMAL(19,6) NULL, ADD COLUMN IF NOT EXISTS ArticleQuantityOrderedUnit VARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS CustomerQuantityPackableAmount DECIMAL(19,6) NULL, ADD COLUMN IF NOT EXISTS CustomerQuantityPackableUnit VARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS CustomerQuantityDeliverableAmount DECIMAL(19,6) NULL, ADD COLUMN IF NOT EXISTS CustomerQuantityDeliverableUnit VARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS CustomerQuantityDeliveredAmount DECIMAL(19,6) NULL, ADD COLUMN IF NOT EXISTS CustomerQuantityDeliveredUnit VARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS [Timestamp] BINARY(8) NULL;
+CREATE OR REPLACE TRIGGER IndentManagerPositionData_Insert BEFORE INSERT ON IndentManagerPositionData FOR EACH ROW SET NEW.[Timestamp] = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER IndentManagerPositionData_Update BEFORE UPDATE ON IndentManagerPositionData FOR EACH ROW SET NEW.[Timestamp] = NEWROWVERSION();
+CREATE TABLE IF NOT EXISTS IndentManagerBettermentData (
+    IndentManagerBettermentDataId CHAR(36) NOT NULL PRIMARY KEY,
+    IndentManagerPositionDataId CHAR(36) NOT NULL,
+    IndentBettermentId BIGINT NOT NULL DEFAULT 0,
+    IndentBettermentSortNumber INT NOT NULL DEFAULT 0,
+    LinkArticleColorSizeId BIGINT NOT NULL DEFAULT 0,
+    BettermentQuantityToOrderAmount DECIMAL(19,6) NULL, BettermentQuantityToOrderUnit VARCHAR(20) NULL,
+    BettermentQuantityOrderableAmount DECIMAL(19,6) NULL, BettermentQuantityOrderableUnit VARCHAR(20) NULL,
+    BettermentQuantityOrderedAmount DECIMAL(19,6) NULL, BettermentQuantityOrderedUnit VARCHAR(20) NULL,
+    BettermentQuantityNotDeliveredAmount DECIMAL(19,6) NULL, BettermentQuantityNotDeliveredUnit VARCHAR(20) NULL,
+    [Timestamp] BINARY(8) NULL,
+    KEY IX_IndentManagerBettermentData_PositionData (IndentManagerPositionDataId)
+);
+CREATE OR REPLACE TRIGGER IndentManagerBettermentData_Insert BEFORE INSERT ON IndentManagerBettermentData FOR EACH ROW SET NEW.[Timestamp] = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER IndentManagerBettermentData_Update BEFORE UPDATE ON IndentManagerBettermentData FOR EACH ROW SET NEW.[Timestamp] = NEWROWVERSION();
+ALTER TABLE IndentBetterment ADD COLUMN IF NOT EXISTS RatioToPositionNumeratorAmount DECIMAL(19,6) NULL,
+    ADD COLUMN IF NOT EXISTS RatioToPositionNumeratorUnit NVARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS RatioToPositionDenominatorAmount DECIMAL(19,6) NULL,
+    ADD COLUMN IF NOT EXISTS RatioToPositionDenominatorUnit NVARCHAR(20) NULL;
+
+-- Payment modes of an indent (IndentPaymentMode reads them by ordinal up to UseOwnShowValue, then Deposit).
+CREATE TABLE IF NOT EXISTS IndentPaymentMode (
+    IndentPaymentModeId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    IndentId BIGINT NOT NULL,
+    PaymentModeId BIGINT NULL,
+    PaymentTarget TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    Skonto TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    [Show] NVARCHAR(10) NULL,
+    Description NVARCHAR(200) NULL,
+    [TIMESTAMP] BINARY(8) NULL,
+    UseOwnShowValue BOOLEAN NOT NULL DEFAULT 0,
+    Deposit DECIMAL(18,0) NOT NULL DEFAULT 0,
+    KEY IX_IndentPaymentMode_IndentId (IndentId)
+);
+CREATE OR REPLACE TRIGGER IndentPaymentMode_Insert BEFORE INSERT ON IndentPaymentMode FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER IndentPaymentMode_Update BEFORE UPDATE ON IndentPaymentMode FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+
+-- The lists an indent carries, and the tenders whose events change when the indent is saved.
+CREATE TABLE IF NOT EXISTS LinkIndentArticleGroup (IndentId BIGINT NOT NULL, ArticleGroupId BIGINT NOT NULL, PRIMARY KEY (IndentId, ArticleGroupId));
+CREATE TABLE IF NOT EXISTS IndentBranch (IndentId BIGINT NOT NULL, BranchId BIGINT NOT NULL, PRIMARY KEY (IndentId, BranchId));
+CREATE TABLE IF NOT EXISTS IndentSign (IndentId BIGINT NOT NULL, IndentSignId BIGINT NOT NULL, PRIMARY KEY (IndentId, IndentSignId));
+CREATE TABLE IF NOT EXISTS IndentDiscount (IndentId BIGINT NOT NULL, DiscountId BIGINT NOT NULL, PRIMARY KEY (IndentId, DiscountId));
+CREATE TABLE IF NOT EXISTS IndentPriceGroupSign (IndentPriceGroupSignId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY, IndentId BIGINT NOT NULL, PriceGroupSignId BIGINT NOT NULL);
+CREATE TABLE IF NOT EXISTS IndentLink (IndentLinkId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY, IndentId BIGINT NOT NULL);
+CREATE TABLE IF NOT EXISTS TenderToChangeIndent (
+    TenderToChangeIndentId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    TenderId BIGINT NOT NULL,
+    IndentId BIGINT NOT NULL,
+    DateToChange DATETIME NULL,
+    Notice TEXT NULL,
+    KEY IX_TenderToChangeIndent_IndentId (IndentId)
+);
+
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_Indent_SelectArticleForPosition(IN LinkArticleColorSizeId BIGINT, IN indentId BIGINT,
+    IN AgentLanguageId VARCHAR(15), IN ContactPersonLanguageId VARCHAR(15), IN StorageLocationId INT)
+BEGIN
+    SELECT a.IsBetterment, 0 AS Absolute, cla.[Value] AS AgentColorName, sla.[Value] AS AgentSizeName, a.ArticleId, a.ArticleNumber,
+        l.ColorId, clc.[Value] AS ContactPersonColorName, slc.[Value] AS ContactPersonSizeName, cla.[Value] AS CustomerColorName,
+        sla.[Value] AS CustomerSizeName, a.DateInsert, a.DiscountArticle, l.HasBetterment AS HaveBetterment,
+        EXISTS (SELECT 1 FROM LinkArticleSubArticle x WHERE x.ArticleId = a.ArticleId) AS HaveSubArticle, l.LinkArticleColorSizeId,
+        0 AS MarginValue, a.MyArticleNumber, a.Warning AS ArticleWarning, a.Notice AS ArticleNotice, IFNULL(indentId, 0) AS IndentId,
+        0 AS ParentArticle, a.PremiumAllowed, CAST(0 AS DECIMAL(19,4)) AS SalePercent, IFNULL(a.SaleTaxId, 0) AS SaleTaxId, 1 AS SaleTaxIsActive,
+        a.SelfDefined1, a.SelfDefined2, a.SelfDefined3, a.SelfDefined4, a.SelfDefined5, a.ShowBetterment, l.SizeId, 0 AS SortNumber,
+        IFNULL(su.CurrencyId, 1) AS SupplierCurrencyId, IFNULL(cu.BuyingFactor, 1) AS SupplierCurrencyFactor,
+        cu.DialogSign AS SupplierCurrencyDialogSign, IFNULL(su.SupplierId, 0) AS SupplierId, su.Name AS SupplierName,
+        su.NameAffex AS SupplierNameAffex, a.UpdateTime, CAST(1 AS FLOAT) AS WeightUnitFactor, IFNULL(a.WeightUnitId, 0) AS WeightUnitId,
+        NULL AS WeightUnitShow, IFNULL(a.WeightValue, CAST(0 AS DECIMAL(19,6))) AS WeightValue, 0 AS IndentPositionId, NULL AS QuantityAmount, NULL AS QuantityUnit,
+        a.IsExpense, a.StockType, a.UseMarginCalculation, NULL AS StockPrice, a.ArticleCountryOfOriginId,
+        a.PackageExpenseUnitAmount, a.PackageExpenseUnitUnit, a.MinimumPurchaseOrderQuantityAmount, a.MinimumPurchaseOrderQuantityUnit,
+        a.BuyingPriceBaseQuantityAmount, a.BuyingPriceBaseQuantityUnit, a.SellingPriceBaseQuantityAmount, a.SellingPriceBaseQuantityUnit,
+        a.PurchaseOrderBaseQuantityAmount, a.PurchaseOrderBaseQuantityUnit, a.IsProductionArticle,
+        ArticleTextOf(a.ArticleId, 1, ContactPersonLanguageId) AS CustomerTextArticleName,
+        ArticleTextOf(a.ArticleId, 2, ContactPersonLanguageId) AS CustomerTextArticleDescription,
+        ArticleTextOf(a.ArticleId, 4, ContactPersonLanguageId) AS CustomerTextInternText,
+        ArticleTextOf(a.ArticleId, 5, ContactPersonLanguageId) AS CustomerTextTenderPositionText,
+        ArticleTextOf(a.ArticleId, 7, ContactPersonLanguageId) AS CustomerTextPackingListInvoiceText,
+        ArticleTextOf(a.ArticleId, 6, ContactPersonLanguageId) AS CustomerTextIndentConfirmationText,
+        ContactPersonLanguageId AS CustomerTextLanguage,
+        ArticleTextOf(a.ArticleId, 1, IFNULL(su.[Language], AgentLanguageId)) AS SupplierTextArticleName,
+        ArticleTextOf(a.ArticleId, 2, IFNULL(su.[Language], AgentLanguageId)) AS SupplierTextArticleDescription,
+        ArticleTextOf(a.ArticleId, 4, IFNULL(su.[Language], AgentLanguageId)) AS SupplierTextInternText,
+        ArticleTextOf(a.ArticleId, 3, IFNULL(su.[Language], AgentLanguageId)) AS SupplierTextPurchaseOrderText,
+        IFNULL(su.[Language], AgentLanguageId) AS SupplierTextLanguage,
+        ArticleTextOf(a.ArticleId, 1, AgentLanguageId) AS OwnTextArticleName,
+        ArticleTextOf(a.ArticleId, 2, AgentLanguageId) AS OwnTextArticleDescription,
+        ArticleTextOf(a.ArticleId, 3, AgentLanguageId) AS OwnTextPurchaseOrderText,
+        ArticleTextOf(a.ArticleId, 4, AgentLanguageId) AS OwnTextInternText,
+        ArticleTextOf(a.ArticleId, 5, AgentLanguageId) AS OwnTextTenderPositionText,
+        ArticleTextOf(a.ArticleId, 7, AgentLanguageId) AS OwnTextPackingListInvoiceText,
+        ArticleTextOf(a.ArticleId, 6, AgentLanguageId) AS OwnTextIndentConfirmationText,
+        AgentLanguageId AS OwnTextLanguage
+    FROM LinkArticleColorSize l
+        INNER JOIN Article a ON a.ArticleId = l.ArticleId
+        LEFT JOIN LinkSupplier ls ON ls.TargetId = a.ArticleId AND ls.PrimaryReferenceTypeId = 8 AND ls.IsMain
+        LEFT JOIN Supplier su ON su.SupplierId = ls.SourceId
+        LEFT JOIN Currency cu ON cu.CurrencyId = su.CurrencyId
+        LEFT JOIN ColorLanguage cla ON cla.ColorId = l.ColorId AND cla.[Language] = AgentLanguageId
+        LEFT JOIN SizeLanguage sla ON sla.SizeId = l.SizeId AND sla.[Language] = AgentLanguageId
+        LEFT JOIN ColorLanguage clc ON clc.ColorId = l.ColorId AND clc.[Language] = ContactPersonLanguageId
+        LEFT JOIN SizeLanguage slc ON slc.SizeId = l.SizeId AND slc.[Language] = ContactPersonLanguageId
+    WHERE l.LinkArticleColorSizeId = LinkArticleColorSizeId;
+END//
+
+-- Payment modes of an indent: insert and update check nothing but the row version of the update.
+CREATE OR REPLACE PROCEDURE CSLA_IndentPaymentMode_Insert(IN IndentId BIGINT, IN PaymentModeId BIGINT, IN PaymentTarget TINYINT UNSIGNED,
+    IN Skonto TINYINT UNSIGNED, IN [Show] NVARCHAR(10), IN Description NVARCHAR(200), IN UseOwnShowValue BOOLEAN, IN Deposit DECIMAL(18,0),
+    OUT NewIndentPaymentModeId BIGINT, OUT NewTIMESTAMP BINARY(8))
+BEGIN
+    INSERT INTO IndentPaymentMode (IndentId, PaymentModeId, PaymentTarget, Skonto, [Show], Description, UseOwnShowValue, Deposit)
+    VALUES (IndentId, PaymentModeId, PaymentTarget, Skonto, [Show], Description, UseOwnShowValue, IFNULL(Deposit, 0));
+    SET NewIndentPaymentModeId = LAST_INSERT_ID();
+    SELECT m.[TIMESTAMP] INTO NewTIMESTAMP FROM IndentPaymentMode m WHERE m.IndentPaymentModeId = NewIndentPaymentModeId;
+END//
+CREATE OR REPLACE PROCEDURE CSLA_IndentPaymentMode_Update(IN IndentPaymentModeId BIGINT, IN [TIMESTAMP] BINARY(8), IN PaymentModeId BIGINT,
+    IN PaymentTarget TINYINT UNSIGNED, IN Skonto TINYINT UNSIGNED, IN [Show] NVARCHAR(10), IN Description NVARCHAR(200), IN UseOwnShowValue BOOLEAN,
+    IN Deposit DECIMAL(18,0), OUT NewTIMESTAMP BINARY(8))
+BEGIN
+    UPDATE IndentPaymentMode m SET m.PaymentModeId = PaymentModeId, m.PaymentTarget = PaymentTarget, m.Skonto = Skonto, m.[Show] = [Show],
+        m.Description = Description, m.UseOwnShowValue = UseOwnShowValue, m.Deposit = IFNULL(Deposit, 0)
+    WHERE m.IndentPaymentModeId = IndentPaymentModeId AND m.[TIMESTAMP] = [TIMESTAMP];
+    IF ROW_COUNT() = 0 THEN
+        SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'The payment mode was changed by someone else.', MYSQL_ERRNO = 50000;
+    END IF;
+    SELECT m.[TIMESTAMP] INTO NewTIMESTAMP FROM IndentPaymentMode m WHERE m.IndentPaymentModeId = IndentPaymentModeId;
+END//
+
+-- A tender converted into the indent: its events are changed when the indent is saved.
+CREATE OR REPLACE PROCEDURE CSLA_TenderToChangeIndent_Insert(IN TenderId BIGINT, IN IndentId BIGINT, IN Notice TEXT, OUT NewTenderToChangeIndentId BIGINT)
+BEGIN
+    INSERT INTO TenderToChangeIndent (TenderId, IndentId, DateToChange, Notice) VALUES (TenderId, IndentId, NOW(), Notice);
+    SET NewTenderToChangeIndentId = LAST_INSERT_ID();
+END//
+
+-- Event header (dates, indent, row version, category) and the events, as IndentAssignedCustomEventList reads them.
+CREATE OR REPLACE PROCEDURE CSLA_IndentAssignedCustomEvent_GetListByOwner(IN IndentId BIGINT)
+BEGIN
+    SELECT i.WishDeliveryDate, i.DateInsert, i.IndentId, i.[TIMESTAMP], i.IndentCategoriesId FROM Indent i WHERE i.IndentId = IndentId;
+    SELECT e.IndentAssignedCustomEventId, e.IndentCustomEventId, e.IndentId, e.SortNumber, e.Name, e.DirectAssignedUserId, e.AssignType,
+        e.EventDateType, e.EventDateDays, NULL, NULL, e.ShouldBeCompletedDate, e.IsComplete, e.DateOfCompletition, e.IsCurrent, e.[TIMESTAMP],
+        e.Notice, NULL, e.IndentPositionId, p.MyArticleNumber, e.VisibleAfterEventId, e.VisibleInCalender, e.DirectAssignedCalendarGroupId
+    FROM IndentAssignedCustomEvent e LEFT JOIN IndentPosition p ON p.IndentPositionId = e.IndentPositionId
+    WHERE e.IndentId = IndentId ORDER BY e.SortNumber;
+END//
+
+-- Header, positions, sub-articles, betterments, address, article groups, payment modes, branches, signs, discounts,
+-- event header and events, tenders to change, price groups, the manager's position and finishing data (only the
+-- position data of a former revision, which has no manager) and links, in the order Indent.FetchChildren reads them.
+CREATE OR REPLACE PROCEDURE CSLA_Indent_GetDetailsById(IN IndentId BIGINT)
+BEGIN
+    SELECT i.IndentId, i.IndentNumberPrefix, i.IndentNumber, i.IndentNumberSuffix, i.DateInsert, i.Notice, i.Warning, i.IndentGeneralStatusId,
+        i.BuyingPrice, i.SellingPrice, i.IsClosed, i.HeaderText, i.FooterText, i.CustomerText, i.OwnText, i.UpdateTime, i.WishDeliveryDate,
+        i.StorageLocationId, s.Name AS StorageLocationName, i.CustomerId, IFNULL(c.DebitorNumber, 0) AS DebitorNumber, c.Name AS CustomerName,
+        c.NameAffex AS CustomerNameAffex, i.CustomerCreditTotal, c.Notice AS CustomerNotice, c.Warning AS CustomerWarning, i.CustomerCurrencyId,
+        IFNULL(c.LanguageId, 'de') AS CustomerLanguageId, i.DeliveryTermId, i.DeliveryTermShow, i.DeliveryTermDescription,
+        0 AS PhoneContactDetailId, NULL AS PhoneValue, 0 AS FaxContactDetailId, NULL AS FaxValue, 0 AS MobilContactDetailId, NULL AS MobilValue,
+        0 AS SkypeContactDetailId, NULL AS SkypeValue, 0 AS EMailContactDetailId, NULL AS EMailValue, 0 AS HomePageContactDetailId,
+        NULL AS HomePageValue, IFNULL(au.[Language], 'de') AS AgentLanguageId, i.[TIMESTAMP], IFNULL(i.IndentCategoriesId, 0), i.DispatchTypeId,
+        i.DispatchTypeShow, i.DispatchTypeDescription, i.IndentDeliveryPositionStateId, i.IndentOrderPositionStateId,
+        i.IndentDeliveredPositionStateId, i.IndentCalculatedPositionStateId, i.IndentSuccessor <> 0 AS HasSuccessor, i.FileSystemId, i.AgentId,
+        au.FirstName AS AgentFirstName, au.LastName AS AgentLastName, i.CreatorId, cu.FirstName AS CreatorFirstName, cu.LastName AS CreatorLastName,
+        fu.FirstName AS FirstCreatorFirstName, fu.LastName AS FirstCreatorLastName, i.SaleTaxFree, i.CalculationCorrectionBuyingPrice,
+        i.CalculationCorrectionSellingPrice, i.CalculatedSellingPrice, i.CalculatedNumberOfPackages, i.CalculatedTotalWeight,
+        i.CalculatedTotalVolume, i.CustomerTaxId, i.SetSellingPriceValue, i.SetSellingPriceType, IFNULL(c.CreditUsed, 0) AS CustomerCreditUsed,
+        i.DepositBlocked, i.DepositManualUnblocked, i.JobReference, i.DeliveryNotice, i.ContactNotice, i.CustomerCurrencyFactor, i.NumberRangeId,
+        i.IndentAdministrativeUserId, i.BankAccountOwner, i.BankAccountIBAN, i.BankAccountBIC
+    FROM Indent i
+        LEFT JOIN StorageLocation s ON s.StorageLocationId = i.StorageLocationId
+        LEFT JOIN Customer c ON c.CustomerId = i.CustomerId
+        LEFT JOIN [User] cu ON cu.UserId = i.CreatorId
+        LEFT JOIN [User] au ON au.UserId = i.AgentId
+        LEFT JOIN [User] fu ON fu.UserId = i.FirstCreatorUserId
+    WHERE i.IndentId = IndentId;
+    SELECT p.* FROM IndentPositionView p WHERE p.IndentId = IndentId AND p.ParentArticle = 0 ORDER BY p.SortNumber;
+    SELECT p.* FROM IndentPositionView p WHERE p.IndentId = IndentId AND p.ParentArticle <> 0 ORDER BY p.SortNumber;
+    SELECT b.* FROM IndentBetterment b INNER JOIN IndentPosition p ON p.IndentPositionId = b.IndentPositionId WHERE p.IndentId = IndentId;
+    SELECT * FROM TenderIndentAddress a WHERE a.OwnerId = IndentId AND a.OwnerType = 15;
+    SELECT l.* FROM LinkIndentArticleGroup l WHERE l.IndentId = IndentId;
+    SELECT m.IndentPaymentModeId, m.IndentId, m.PaymentModeId, m.PaymentTarget, m.Skonto, m.[Show], m.Description, m.[TIMESTAMP],
+        m.UseOwnShowValue, m.Deposit FROM IndentPaymentMode m WHERE m.IndentId = IndentId;
+    SELECT b.* FROM IndentBranch b WHERE b.IndentId = IndentId;
+    SELECT s.* FROM IndentSign s WHERE s.IndentId = IndentId;
+    SELECT d.* FROM IndentDiscount d WHERE d.IndentId = IndentId;
+    CALL CSLA_IndentAssignedCustomEvent_GetListByOwner(IndentId);
+    SELECT t.TenderToChangeIndentId, t.TenderId, t.IndentId, t.DateToChange, t.Notice FROM TenderToChangeIndent t WHERE t.IndentId = IndentId;
+    SELECT g.* FROM IndentPriceGroupSign g WHERE g.IndentId = IndentId;
+    SELECT d.IndentManagerPositionDataId, d.IndentPositionId, d.IndentPositionSortNumber, d.LinkArticleColorSizeId, d.HandleLacs, d.IsClosed,
+        d.IndentQuantityAmount, d.IndentQuantityUnit, d.IndentQuantityCorrectionAmount, d.IndentQuantityCorrectionUnit,
+        d.ArticleQuantityMissingAmount, d.ArticleQuantityMissingUnit, d.ArticleQuantityReservatedAmount, d.ArticleQuantityReservatedUnit,
+        d.ArticleQuantityOrderedAmount, d.ArticleQuantityOrderedUnit, d.CustomerQuantityPackableAmount, d.CustomerQuantityPackableUnit,
+        d.CustomerQuantityDeliverableAmount, d.CustomerQuantityDeliverableUnit, d.CustomerQuantityDeliveredAmount, d.CustomerQuantityDeliveredUnit,
+        d.[Timestamp]
+    FROM IndentManagerPositionData d INNER JOIN IndentPosition p ON p.IndentPositionId = d.IndentPositionId WHERE p.IndentId = IndentId;
+    IF NOT EXISTS (SELECT 1 FROM Indent i WHERE i.IndentId = IndentId AND i.IndentSuccessor <> 0) THEN
+        SELECT m.IndentManagerBettermentDataId, m.IndentManagerPositionDataId, m.IndentBettermentId, m.IndentBettermentSortNumber,
+            m.LinkArticleColorSizeId, m.BettermentQuantityToOrderAmount, m.BettermentQuantityToOrderUnit, m.BettermentQuantityOrderableAmount,
+            m.BettermentQuantityOrderableUnit, m.BettermentQuantityOrderedAmount, m.BettermentQuantityOrderedUnit,
+            m.BettermentQuantityNotDeliveredAmount, m.BettermentQuantityNotDeliveredUnit, m.[Timestamp], b.RatioToPositionNumeratorAmount,
+            b.RatioToPositionNumeratorUnit, b.RatioToPositionDenominatorAmount, b.RatioToPositionDenominatorUnit
+        FROM IndentManagerBettermentData m INNER JOIN IndentBetterment b ON b.IndentBettermentId = m.IndentBettermentId
+            INNER JOIN IndentPosition p ON p.IndentPositionId = b.IndentPositionId
+        WHERE p.IndentId = IndentId;
+    END IF;
+    SELECT k.* FROM IndentLink k WHERE k.IndentId = IndentId;
+END//
+DELIMITER ;
+
+DELIMITER //
+-- A deleted indent stays as a closed row marked deleted (as a deleted tender does).
+CREATE OR REPLACE PROCEDURE CSLA_Indent_Delete(IN IndentId BIGINT)
+BEGIN
+    UPDATE Indent i SET i.IsClosed = 1, i.IsDeleted = 1 WHERE i.IndentId = IndentId;
+END//
+DELIMITER ;

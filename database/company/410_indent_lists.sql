@@ -261,3 +261,80 @@ CREATE TABLE IF NOT EXISTS BettermentDetailsLinkLacsPosition (
     BettermentDetailsId BIGINT NOT NULL,
     LinkLACSPositionId BIGINT NOT NULL
 );
+
+-- D5 The stock manager's data of a position and its finishings (IndentManagerPositionDataItem) that
+-- the state calculation reads, and the states and quantities it writes to the position.
+ALTER TABLE IndentManagerPositionData ADD COLUMN IF NOT EXISTS IndentPositionSortNumber INT NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS HandleLacs BIGINT NULL,
+    ADD COLUMN IF NOT EXISTS IndentQuantityAmount DECIMAL(19,6) NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS IndentQuantityUnit VARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS IndentQuantityCorrectionAmount DECIMAL(19,6) NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS IndentQuantityCorrectionUnit VARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS CustomerQuantityPackableAmount DECIMAL(19,6) NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS CustomerQuantityPackableUnit VARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS CustomerQuantityDeliverableAmount DECIMAL(19,6) NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS CustomerQuantityDeliverableUnit VARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS CustomerQuantityDeliveredAmount DECIMAL(19,6) NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS CustomerQuantityDeliveredUnit VARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS [timestamp] BINARY(8) NULL;
+CREATE TABLE IF NOT EXISTS IndentManagerBettermentData (
+    IndentManagerBettermentDataId CHAR(36) NOT NULL PRIMARY KEY,
+    IndentManagerPositionDataId CHAR(36) NOT NULL,
+    IndentBettermentId BIGINT NOT NULL,
+    IndentBettermentSortNumber INT NOT NULL DEFAULT 0,
+    LinkArticleColorSizeId BIGINT NOT NULL DEFAULT 0,
+    BettermentQuantityToOrderAmount DECIMAL(19,6) NULL, BettermentQuantityToOrderUnit VARCHAR(20) NULL,
+    BettermentQuantityOrderableAmount DECIMAL(19,6) NULL, BettermentQuantityOrderableUnit VARCHAR(20) NULL,
+    BettermentQuantityOrderedAmount DECIMAL(19,6) NULL, BettermentQuantityOrderedUnit VARCHAR(20) NULL,
+    BettermentQuantityNotDeliveredAmount DECIMAL(19,6) NULL, BettermentQuantityNotDeliveredUnit VARCHAR(20) NULL,
+    [timestamp] BINARY(8) NULL
+);
+ALTER TABLE IndentBetterment ADD COLUMN IF NOT EXISTS RatioToPositionNumeratorAmount DECIMAL(19,6) NULL,
+    ADD COLUMN IF NOT EXISTS RatioToPositionNumeratorUnit VARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS RatioToPositionDenominatorAmount DECIMAL(19,6) NULL,
+    ADD COLUMN IF NOT EXISTS RatioToPositionDenominatorUnit VARCHAR(20) NULL;
+ALTER TABLE IndentPosition ADD COLUMN IF NOT EXISTS DeliveredQuantityAmount DECIMAL(19,6) NULL,
+    ADD COLUMN IF NOT EXISTS DeliveredQuantityUnit VARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS OrderedQuantityAmount DECIMAL(19,6) NULL,
+    ADD COLUMN IF NOT EXISTS OrderedQuantityUnit VARCHAR(20) NULL;
+
+-- The state of many positions as one (an indent's): none counted 0, any error 1 (Error), all in the
+-- "nothing" state that one, all complete the complete one, else the partial one.
+CREATE OR REPLACE FUNCTION _IndentState(total INT, errors INT, nothing INT, complete INT, nothingState INT, partialState INT, completeState INT)
+    RETURNS INT DETERMINISTIC
+    RETURN CASE WHEN total = 0 THEN 0 WHEN errors > 0 THEN 1 WHEN nothing = total THEN nothingState
+        WHEN complete = total THEN completeState ELSE partialState END;
+
+DELIMITER //
+-- The calculated (invoiced) state of a position: 12 nothing invoiced, 13 partly, 14 its indent
+-- quantity with correction invoiced (invoices not cancelled, less credit notes).
+CREATE OR REPLACE PROCEDURE _BerechnetStatusPosition_Update(IN IndentPositionId BIGINT)
+BEGIN
+    DECLARE needed DECIMAL(19,6);
+    DECLARE invoiced DECIMAL(19,6);
+    SELECT IFNULL(MAX(d.IndentQuantityAmount + d.IndentQuantityCorrectionAmount), MAX(p.QuantityAmount)) INTO needed
+    FROM IndentPosition p LEFT JOIN IndentManagerPositionData d ON d.IndentPositionId = p.IndentPositionId
+    WHERE p.IndentPositionId = IndentPositionId;
+    SELECT IFNULL(SUM(ip.QuantityAmount - IFNULL(ip.QuantityOnCreditNotesAmount, 0)), 0) INTO invoiced
+    FROM InvoicePosition ip INNER JOIN Invoice i ON i.InvoiceId = ip.InvoiceId
+    WHERE ip.IndentPositionId = IndentPositionId AND i.IsStorno = 0;
+    UPDATE IndentPosition p SET p.CalculatedPositionStateId = CASE WHEN invoiced <= 0 THEN 12 WHEN invoiced >= needed THEN 14 ELSE 13 END
+    WHERE p.IndentPositionId = IndentPositionId;
+END//
+-- An indent's states from its positions' (order 2/5 count complete; with no positions 0, 0, 0, 12).
+CREATE OR REPLACE PROCEDURE CSLA_Indent_RefreshState(IN indentId BIGINT)
+BEGIN
+    UPDATE Indent i INNER JOIN (
+        SELECT COUNT(*) AS total,
+            SUM(p.OrderPositionStateId = 1) AS oe, SUM(p.OrderPositionStateId = 3) AS o0, SUM(p.OrderPositionStateId IN (2, 5)) AS o1,
+            SUM(p.DeliveryPositionStateId = 1) AS ye, SUM(p.DeliveryPositionStateId = 6) AS y0, SUM(p.DeliveryPositionStateId = 8) AS y1,
+            SUM(p.DeliveredPositionStateId = 1) AS de, SUM(p.DeliveredPositionStateId = 9) AS d0, SUM(p.DeliveredPositionStateId = 11) AS d1,
+            SUM(p.CalculatedPositionStateId = 12) AS c0, SUM(p.CalculatedPositionStateId = 14) AS c1
+        FROM IndentPosition p WHERE p.IndentId = indentId) s
+    SET i.IndentOrderPositionStateId = _IndentState(s.total, s.oe, s.o0, s.o1, 3, 4, 5),
+        i.IndentDeliveryPositionStateId = _IndentState(s.total, s.ye, s.y0, s.y1, 6, 7, 8),
+        i.IndentDeliveredPositionStateId = _IndentState(s.total, s.de, s.d0, s.d1, 9, 10, 11),
+        i.IndentCalculatedPositionStateId = IF(s.total = 0, 12, _IndentState(s.total, 0, s.c0, s.c1, 12, 13, 14))
+    WHERE i.IndentId = indentId;
+END//
+DELIMITER ;

@@ -2,6 +2,20 @@
 -- (Models/StockManagement, Commands, Factories). Re-runnable.
 SET sql_mode = CONCAT(@@sql_mode, ',MSSQL');
 
+-- The storage corrections of a stock receipt (read with the receipt).
+CREATE TABLE IF NOT EXISTS StockReceiptStorageCorrection (
+    StockReceiptStorageCorrectionId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    StockReceiptId BIGINT NOT NULL,
+    IndentManagerPositionDataId CHAR(36) NULL,
+    IndentManagerBettermentDataItemId CHAR(36) NULL,
+    QuantityAmount DECIMAL(19,6) NULL,
+    QuantityUnit VARCHAR(20) NULL,
+    StorageLocationId INT NOT NULL,
+    StorageAreaId INT NOT NULL,
+    OrderPositionId BIGINT NULL,
+    KEY IX_StockReceiptStorageCorrection_Receipt (StockReceiptId)
+);
+
 DELIMITER //
 -- The state of an indent from the states of its positions (IndentStateCalculator: after the
 -- positions): per kind the state all its positions share, else the kind's partial state

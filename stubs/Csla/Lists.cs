@@ -212,6 +212,14 @@ namespace Csla
             base.ClearItems();
         }
 
+        // A new child is made through the data portal (its constructor may be private) and added.
+        protected override object AddNewCore()
+        {
+            var item = Csla.DataPortal.CreateChild<C>();
+            Add(item);
+            return item;
+        }
+
         private void Unhook(C item)
         {
             if (item is INotifyPropertyChanged notify)

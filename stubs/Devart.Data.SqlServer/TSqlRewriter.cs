@@ -76,12 +76,12 @@ namespace Devart.Data.SqlServer
             // SCOPE_IDENTITY() is LAST_INSERT_ID().
             else if (Is(t[i], "SCOPE_IDENTITY"))
                 t[i] = "LAST_INSERT_ID";
-            // #temp tables: bracketed (# opens a comment in MariaDB); CREATE TABLE #t makes a TEMPORARY table.
-            else if (t[i].StartsWith("#") && !t[i].StartsWith("##"))
+            // #temp tables: named temp_t (# opens a comment to MariaDB and MySqlConnector); CREATE TABLE #t makes a TEMPORARY table.
+            else if (Regex.IsMatch(t[i], @"^\[?#\w"))
             {
                 if (At(t, Previous(t, i), "TABLE") && At(t, Previous(t, Previous(t, i)), "CREATE"))
                     t[Previous(t, i)] = "TEMPORARY TABLE";
-                t[i] = "[" + t[i] + "]";
+                t[i] = "[temp_" + t[i].Trim('[', ']').Substring(1) + "]";
             }
             // COUNT(...) is an int in T-SQL: INT32() of 000_functions.sql makes it one.
             else if (Is(t[i], "COUNT") && At(t, next, "("))

@@ -53,7 +53,7 @@ namespace Beldelin.PromotionalOffice.Tests.Articles
             // A sub-article is in use: deleting it is skipped (error 60003), it stays.
             var argument = ArticleSearchArgument.CreateNonRestricted();
             argument.SearchString = part.MyArticleNumber;
-            Article.DeleteArticles(ArticleSearchResultList.Search(argument));
+            Article.DeleteArticles(new[] { Assert.Single(ArticleSearchResultList.Search(argument)) });
             Assert.Equal(part.ArticleId, Article.GetArticle(part.ArticleId).ArticleId);
         }
 

@@ -9,7 +9,8 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Articles
 {
-    // C8: a webshop is saved and listed, a product group mapping names a webshop's own group; exporting articles to it links them to the webshop and then
+    // C8: articles are exported to CSV rows, a webshop is saved and listed, a product group mapping
+    // names a webshop's own group; exporting articles to it links them to the webshop and then
     // hands them to the export module the program registers - none is registered here, so the
     // export itself is refused.
     public class WebshopExportTests
@@ -52,6 +53,16 @@ namespace Beldelin.PromotionalOffice.Tests.Articles
             var articleGroups = ArticleGroupList.GetList();
             Assert.Equal("shop-caps", loaded.GetValue(articleGroups.Single(g => g.ArticleGroupId == group.ArticleGroupId)));
             Assert.Equal(articleGroups.First(g => g.ArticleGroupId != group.ArticleGroupId).Show, loaded.GetValue(articleGroups.First(g => g.ArticleGroupId != group.ArticleGroupId)));
+        }
+        [Fact]
+        public void ArticlesAreExportedToCsvRows()
+        {
+            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("F-"), "Kugelschreiber");
+
+            var row = Assert.Single(ArticleExportToCsvCommand.Execute(new[] { article.ArticleId }));
+            Assert.Equal(article.MyArticleNumber, row.ArticleNumber);
+            Assert.Equal("Kugelschreiber", row.ArticleNameDE);
+            Assert.Equal(article.SupplierName, row.SupplierName);
         }
     }
 }

@@ -39,6 +39,7 @@ namespace Beldelin.PromotionalOffice.Tests.Billing
             var invoice = Invoice.NewInvoice();
             invoice.CustomerId = customer.CustomerId;
             invoice.CustomerName = customer.Name;
+            invoice.CustomerCurrencyId = customer.CurrencyId;
             invoice.StorageLocationId = 1;
             invoice.NumberRangeId = Guid.NewGuid();
             invoice.Address.PostAddress.City = "Hamburg";

@@ -1,8 +1,10 @@
 using System;
 using System.Linq;
 using Beldelin.PromotionalOffice.Common;
+using Beldelin.PromotionalOffice.Library.DialogModels;
 using Beldelin.PromotionalOffice.Library.Factories;
 using Beldelin.PromotionalOffice.Library.Models.InvoiceManagement;
+using Beldelin.PromotionalOffice.Library.SearchModels.Invoice;
 using Beldelin.PromotionalOffice.Tests.Start;
 using Xunit;
 
@@ -39,6 +41,28 @@ namespace Beldelin.PromotionalOffice.Tests.Billing
 
             Assert.Equal("InvoiceNotChanged", Assert.Throws<InvalidOperationException>(
                 () => InvoiceFactory.CancelPayment(PrimaryReferenceType.Invoice, cancelled.PrimaryId)).Message);
+        }
+    
+        // The booking dialog proposes the open amount of the invoice found by the search and books
+        // it; a document type without a payment command is refused before anything is booked.
+        [Fact]
+        public void BookPaymentBooksTheProposedOpenAmount()
+        {
+            ClientStart.SignIn();
+            var invoice = InvoiceTests.NewSavedInvoice(50m);
+            var found = InvoiceSearchResultList.Search(InvoiceSearchArgument.CreateCustomerRestricted(invoice.CustomerId, invoice.CustomerName))
+                .Single(item => item.PrimaryId == invoice.PrimaryId && item.PrimaryReferenceType == PrimaryReferenceType.Invoice);
+            var dialog = BookPaymentOnInvoiceDialogObject.CreateDialogObject(found);
+            Assert.Equal(119m, dialog.AmountToBook);
+
+            dialog.CloseInvoiceAfterBooking = true;
+            InvoiceFactory.BookPayment(dialog);
+            var paid = Invoice.GetByPrimaryId(invoice.PrimaryId);
+            Assert.Equal(119m, paid.BereitsBezahlt);
+            Assert.True(paid.IsClosed);
+
+            dialog.InvoiceType = PrimaryReferenceType.Customer;
+            Assert.Throws<System.IO.InvalidDataException>(() => InvoiceFactory.BookPayment(dialog));
         }
     }
 }

@@ -7,12 +7,12 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Persons
 {
-    // B1: CustomerReplace previews the customers having a discount and replaces it by another one
-    // for the customers chosen.
+    // B1: CustomerReplace previews the customers having a discount and an agent and replaces both by
+    // others for the customers chosen.
     public class CustomerReplaceTests
     {
         [Fact]
-        public void DiscountOfThePreviewedCustomersIsReplaced()
+        public void DiscountAndAgentOfThePreviewedCustomersAreReplaced()
         {
             ClientStart.SignIn();
             var discounts = DiscountList.GetList(PrimaryReferenceType.Customer);
@@ -36,11 +36,15 @@ namespace Beldelin.PromotionalOffice.Tests.Persons
             var replace = CustomerReplace.CreateNewCustomerReplace();
             replace.SourceDiscountId = oldDiscount.DiscountId;
             replace.TargetDiscountId = newDiscount.DiscountId;
+            replace.SourceUserId = customer.AgentId;
+            replace.TargetUserId = 1;
             replace.UpdatePreviewList();
             var previewed = replace.PreviewList.Single(i => i.CustomerId == customer.CustomerId);
             replace.DoReplace(new System.Collections.Generic.List<Beldelin.PromotionalOffice.Library.SearchModels.Customer.CustomerSearchResultItem> { previewed });
 
-            Assert.Equal(newDiscount.DiscountId, Assert.Single(Customer.GetCustomer(customer.CustomerId).Discounts).DiscountId);
+            var loaded = Customer.GetCustomer(customer.CustomerId);
+            Assert.Equal(newDiscount.DiscountId, Assert.Single(loaded.Discounts).DiscountId);
+            Assert.Equal(1, loaded.AgentId);
         }
     }
 }

@@ -1,0 +1,126 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using Beldelin.PromotionalOffice.Common;
+using Beldelin.PromotionalOffice.Library.Models.IndentManagement;
+using Beldelin.PromotionalOffice.Library.Models.PersonManagement;
+using Beldelin.PromotionalOffice.Servicebus.Messages;
+using Beldelin.PromotionalOffice.Tests.Articles;
+using Beldelin.PromotionalOffice.Tests.Start;
+using Rhino.ServiceBus;
+using Xunit;
+
+namespace Beldelin.PromotionalOffice.Tests.TendersIndents
+{
+    public class ZzScratchD3
+    {
+        private class IndentEventConsumer : ConsumerOf<IndentCreatedEvent>, ConsumerOf<IndentUpdatedEvent>
+        {
+            public readonly List<long> Created = new List<long>();
+            public readonly List<long> Updated = new List<long>();
+            public void Consume(IndentCreatedEvent message) { Created.Add(message.PriId); }
+            public void Consume(IndentUpdatedEvent message) { Updated.Add(message.PriId); }
+        }
+
+        public ZzScratchD3()
+        {
+            ClientStart.SignIn();
+            CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("de-DE");
+        }
+
+        [Fact]
+        public void IndentWithPositionIsSavedReadAndUpdated()
+        {
+            var consumer = new IndentEventConsumer();
+            ClientStart.Bus.AddInstanceSubscription(consumer);
+            string articleNumber = ArticleTests.UniqueNumber("I");
+            var article = ArticleTests.NewSavedArticle(articleNumber, "Pen");
+            var customer = Customer.NewCustomer();
+            customer.Name = ArticleTests.UniqueNumber("Indent customer ");
+            customer.MainPostAddress.City = "Hamburg";
+            customer.ContactPersons[0].LastName = "Meier";
+            customer = customer.Save();
+
+            var indent = Indent.NewIndent();
+            indent.SetCustomer(customer.CustomerId);
+            indent.IndentCategoriesId = 1;
+            indent.NumberRangeId = Guid.NewGuid();
+            indent.AddNewIndentPosition(article.ArticleColorSizes[0].LinkArticleColorSizeId, new Quantity(100m, ""));
+            indent.JobReference = "fair";
+            Assert.Empty(indent.BrokenRulesCollection);
+            indent = indent.Save();
+            Assert.Contains(indent.IndentId, consumer.Created);
+
+            var loaded = Indent.GetByPrimaryId(indent.IndentId);
+            Assert.True(loaded.IndentNumber > 0);
+            Assert.Equal("fair", loaded.JobReference);
+            var position = Assert.Single(loaded.IndentPositions);
+            Assert.Equal(articleNumber, position.ArticleNumber);
+            Assert.Equal(100m, position.Quantity.Amount);
+
+            loaded.ContactNotice = "call back";
+            loaded = loaded.Save();
+            Assert.Contains(loaded.IndentId, consumer.Updated);
+            Assert.Equal("call back", Indent.GetByPrimaryId(loaded.IndentId).ContactNotice);
+        }
+            internal static Indent SavedIndent()
+        {
+            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("I"), "Pen");
+            var customer = Customer.NewCustomer();
+            customer.Name = ArticleTests.UniqueNumber("Indent customer ");
+            customer.ContactPersons[0].LastName = "Meier";
+            customer = customer.Save();
+            var indent = Indent.NewIndent();
+            indent.SetCustomer(customer.CustomerId);
+            indent.IndentCategoriesId = 1;
+            indent.NumberRangeId = Guid.NewGuid();
+            indent.AddNewIndentPosition(article.ArticleColorSizes[0].LinkArticleColorSizeId, new Quantity(10m, ""));
+            return indent.Save();
+        }
+
+        [Fact]
+        public void IndentIsPrintedAndDeleted()
+        {
+            long indentId = SavedIndent().IndentId;
+            Indent.MarkAsPrinted(indentId);
+            Assert.True(Indent.GetByPrimaryId(indentId).HasBeenPrinted);
+            Indent.DeleteIndent(indentId);
+            var deleted = Indent.GetByPrimaryId(indentId);
+            Assert.True(deleted.IsClosed);
+        }
+
+        [Fact]
+        public void IndentIsCopied()
+        {
+            var original = SavedIndent();
+            var copy = Indent.Copy(original.IndentId);
+            Assert.True(copy.IsNew);
+            copy = copy.Save();
+            var loaded = Indent.GetByPrimaryId(copy.IndentId);
+            Assert.NotEqual(original.IndentNumber, loaded.IndentNumber);
+            Assert.Equal(original.IndentPositions[0].ArticleNumber, Assert.Single(loaded.IndentPositions).ArticleNumber);
+        }
+
+        [Fact]
+        public void IndentsOfOneCustomerAreCombined()
+        {
+            var first = SavedIndent();
+            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("I"), "Cup");
+            var second = Indent.NewIndent();
+            second.SetCustomer(first.CustomerId);
+            second.IndentCategoriesId = 1;
+            second.NumberRangeId = first.NumberRangeId;
+            second.AddNewIndentPosition(article.ArticleColorSizes[0].LinkArticleColorSizeId, new Quantity(5m, ""));
+            second = second.Save();
+
+            Assert.Equal(new[] { first.IndentId, second.IndentId },
+                System.Linq.Enumerable.Select(Indent.GetIndentListByPrimaryIds(new[] { first.IndentId, second.IndentId }), i => i.IndentId));
+            var combined = Indent.CombineIndents(new[] { first.IndentId, second.IndentId });
+            Assert.Equal(first.CustomerId, combined.CustomerId);
+            combined.IndentCategoriesId = 1;
+            combined.NumberRangeId = first.NumberRangeId;
+            combined = combined.Save();
+            Assert.Equal(2, Indent.GetByPrimaryId(combined.IndentId).IndentPositions.Count);
+        }
+    }
+}
