@@ -879,8 +879,8 @@ END//
 -- The invoice, its address, positions, payment modes, advance invoice links and indent numbers.
 CREATE OR REPLACE PROCEDURE CSLA_Invoice_GetDetailsById(IN InvoiceId BIGINT)
 BEGIN
-    SELECT i.*, IFNULL((SELECT SUM(g.BetragNetto) FROM Gutschrift g WHERE g.PrimaryReferenceTypeId = 11 AND g.TargetId = i.InvoiceId AND g.IsCanceled = 0), 0) AS GutschriftSumme,
-        IFNULL((SELECT SUM(g.BetragBrutto) FROM Gutschrift g WHERE g.PrimaryReferenceTypeId = 11 AND g.TargetId = i.InvoiceId AND g.IsCanceled = 0), 0) AS GutschriftSummeBrutto
+    SELECT i.*, IFNULL((SELECT SUM(g.BetragNetto) FROM Gutschrift g WHERE g.PrimaryReferenceTypeId = 11 AND g.TargetId = i.InvoiceId), 0) AS GutschriftSumme,
+        IFNULL((SELECT SUM(g.BetragBrutto) FROM Gutschrift g WHERE g.PrimaryReferenceTypeId = 11 AND g.TargetId = i.InvoiceId), 0) AS GutschriftSummeBrutto
     FROM Invoice i WHERE i.InvoiceId = InvoiceId;
     SELECT a.InvoiceAddressId, a.InvoiceId, a.AdvancedInvoiceId, a.CreditNoteId, IFNULL(a.PostAddressAddressId, 0),
         a.PostAddressCompanyName, a.PostAddressCompanyNameAffex, a.PostAddressLine1, a.PostAddressLine2, a.PostAddressLine3,
@@ -915,7 +915,7 @@ BEGIN
     DECLARE customer BIGINT;
     DECLARE canceled BOOLEAN;
     SELECT i.BereitsBezahlt, i.SellingPriceWithTax - IFNULL((SELECT SUM(g.BetragBrutto) FROM Gutschrift g
-            WHERE g.PrimaryReferenceTypeId = 11 AND g.TargetId = i.InvoiceId AND g.IsCanceled = 0), 0),
+            WHERE g.PrimaryReferenceTypeId = 11 AND g.TargetId = i.InvoiceId), 0),
         i.CustomerId, i.IsStorno OR i.stornoInvoiceId <> 0
     INTO paid, total, customer, canceled FROM Invoice i WHERE i.InvoiceId = InvoiceId;
     IF canceled THEN

@@ -19,9 +19,10 @@ namespace Beldelin.PromotionalOffice.Tests.IndentLists
             ClientStart.SignIn();
             long indentId = InsertIndent(SavedCustomer(), NewIndentNumber(), 0, false, 0);
             long positionId = Convert.ToInt64(SecurityData.Execute("INSERT INTO IndentPosition (IndentId, QuantityAmount, QuantityUnit) VALUES (@Id, 10, ''); SELECT SCOPE_IDENTITY()", "Id", indentId));
-            SecurityData.Execute("INSERT INTO IndentManagerPositionData (IndentManagerPositionDataId, IndentPositionId, IndentQuantityAmount, IndentQuantityUnit, IndentQuantityCorrectionUnit, " +
-                "ArticleQuantityMissingAmount, ArticleQuantityMissingUnit, ArticleQuantityOrderedUnit, ArticleQuantityReservatedUnit, CustomerQuantityPackableUnit, CustomerQuantityDeliverableUnit, CustomerQuantityDeliveredUnit) " +
-                "VALUES (UUID(), @Id, 10, '', '', 10, '', '', '', '', '', '')", "Id", positionId);
+            SecurityData.Execute("INSERT INTO IndentManagerPositionData (IndentManagerPositionDataId, IndentPositionId, IndentQuantityAmount, IndentQuantityUnit, IndentQuantityCorrectionAmount, IndentQuantityCorrectionUnit, " +
+                "ArticleQuantityMissingAmount, ArticleQuantityMissingUnit, ArticleQuantityOrderedAmount, ArticleQuantityOrderedUnit, ArticleQuantityReservatedAmount, ArticleQuantityReservatedUnit, " +
+                "CustomerQuantityPackableAmount, CustomerQuantityPackableUnit, CustomerQuantityDeliverableAmount, CustomerQuantityDeliverableUnit, CustomerQuantityDeliveredAmount, CustomerQuantityDeliveredUnit) " +
+                "VALUES (UUID(), @Id, 10, '', 0, '', 10, '', 0, '', 0, '', 0, '', 0, '', 0, '')", "Id", positionId);
 
             IndentStateCalculator.UpdatePositionState(IndentManagerPositionDataItem.GetByIndentPositionId(positionId));
             IndentStateCalculator.UpdateIndentState(indentId);

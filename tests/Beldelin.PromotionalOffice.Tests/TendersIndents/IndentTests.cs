@@ -1,19 +1,40 @@
 using System;
+using System.Collections.Generic;
+using System.Globalization;
+using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Library.Models.IndentManagement;
 using Beldelin.PromotionalOffice.Library.Models.PersonManagement;
+using Beldelin.PromotionalOffice.Servicebus.Messages;
+using Beldelin.PromotionalOffice.Tests.Articles;
 using Beldelin.PromotionalOffice.Tests.Start;
+using Rhino.ServiceBus;
 using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.TendersIndents
 {
     // D3: a new indent takes its defaults (creator, default storage location, currency) and the
-    // customer's data; an indent without positions is never valid, so its save is refused.
+    // customer's data, gets a position for an article variant, is saved (IndentCreatedEvent), read
+    // back and saved again (IndentUpdatedEvent); indents are printed, deleted, listed by id and
+    // combined. An indent without positions is never valid, so its save is refused.
     public class IndentTests
     {
+        private class IndentEventConsumer : ConsumerOf<IndentCreatedEvent>, ConsumerOf<IndentUpdatedEvent>
+        {
+            public readonly List<long> Created = new List<long>();
+            public readonly List<long> Updated = new List<long>();
+            public void Consume(IndentCreatedEvent message) { Created.Add(message.PriId); }
+            public void Consume(IndentUpdatedEvent message) { Updated.Add(message.PriId); }
+        }
+
+        public IndentTests()
+        {
+            ClientStart.SignIn();
+            CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("de-DE");
+        }
+
         [Fact]
         public void NewIndentTakesCustomerButIsNotSavedWithoutPositions()
         {
-            ClientStart.SignIn();
             var customer = Customer.NewCustomer();
             customer.Name = "Indent customer " + Guid.NewGuid().ToString("N").Substring(0, 10);
             customer.MainPostAddress.City = "Hamburg";
@@ -29,6 +50,89 @@ namespace Beldelin.PromotionalOffice.Tests.TendersIndents
 
             Assert.False(indent.IsValid);
             Assert.Throws<Csla.Rules.ValidationException>(() => indent.Save());
+        }
+
+        [Fact]
+        public void IndentWithPositionIsSavedReadAndUpdated()
+        {
+            var consumer = new IndentEventConsumer();
+            ClientStart.Bus.AddInstanceSubscription(consumer);
+            string articleNumber = ArticleTests.UniqueNumber("I");
+            var article = ArticleTests.NewSavedArticle(articleNumber, "Pen");
+            var customer = Customer.NewCustomer();
+            customer.Name = ArticleTests.UniqueNumber("Indent customer ");
+            customer.MainPostAddress.City = "Hamburg";
+            customer.ContactPersons[0].LastName = "Meier";
+            customer = customer.Save();
+
+            var indent = Indent.NewIndent();
+            indent.SetCustomer(customer.CustomerId);
+            indent.IndentCategoriesId = 1;
+            indent.NumberRangeId = Guid.NewGuid();
+            indent.AddNewIndentPosition(article.ArticleColorSizes[0].LinkArticleColorSizeId, new Quantity(100m, ""));
+            indent.JobReference = "fair";
+            Assert.Empty(indent.BrokenRulesCollection);
+            indent = indent.Save();
+            Assert.Contains(indent.IndentId, consumer.Created);
+
+            var loaded = Indent.GetByPrimaryId(indent.IndentId);
+            Assert.True(loaded.IndentNumber > 0);
+            Assert.Equal("fair", loaded.JobReference);
+            var position = Assert.Single(loaded.IndentPositions);
+            Assert.Equal(articleNumber, position.ArticleNumber);
+            Assert.Equal(100m, position.Quantity.Amount);
+
+            loaded.ContactNotice = "call back";
+            loaded = loaded.Save();
+            Assert.Contains(loaded.IndentId, consumer.Updated);
+            Assert.Equal("call back", Indent.GetByPrimaryId(loaded.IndentId).ContactNotice);
+        }
+            internal static Indent SavedIndent()
+        {
+            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("I"), "Pen");
+            var customer = Customer.NewCustomer();
+            customer.Name = ArticleTests.UniqueNumber("Indent customer ");
+            customer.ContactPersons[0].LastName = "Meier";
+            customer = customer.Save();
+            var indent = Indent.NewIndent();
+            indent.SetCustomer(customer.CustomerId);
+            indent.IndentCategoriesId = 1;
+            indent.NumberRangeId = Guid.NewGuid();
+            indent.AddNewIndentPosition(article.ArticleColorSizes[0].LinkArticleColorSizeId, new Quantity(10m, ""));
+            return indent.Save();
+        }
+
+        [Fact]
+        public void IndentIsPrintedAndDeleted()
+        {
+            long indentId = SavedIndent().IndentId;
+            Indent.MarkAsPrinted(indentId);
+            Assert.True(Indent.GetByPrimaryId(indentId).HasBeenPrinted);
+            Indent.DeleteIndent(indentId);
+            var deleted = Indent.GetByPrimaryId(indentId);
+            Assert.True(deleted.IsClosed);
+        }
+
+        [Fact]
+        public void IndentsOfOneCustomerAreCombined()
+        {
+            var first = SavedIndent();
+            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("I"), "Cup");
+            var second = Indent.NewIndent();
+            second.SetCustomer(first.CustomerId);
+            second.IndentCategoriesId = 1;
+            second.NumberRangeId = first.NumberRangeId;
+            second.AddNewIndentPosition(article.ArticleColorSizes[0].LinkArticleColorSizeId, new Quantity(5m, ""));
+            second = second.Save();
+
+            Assert.Equal(new[] { first.IndentId, second.IndentId },
+                System.Linq.Enumerable.Select(Indent.GetIndentListByPrimaryIds(new[] { first.IndentId, second.IndentId }), i => i.IndentId));
+            var combined = Indent.CombineIndents(new[] { first.IndentId, second.IndentId });
+            Assert.Equal(first.CustomerId, combined.CustomerId);
+            combined.IndentCategoriesId = 1;
+            combined.NumberRangeId = first.NumberRangeId;
+            combined = combined.Save();
+            Assert.Equal(2, Indent.GetByPrimaryId(combined.IndentId).IndentPositions.Count);
         }
     }
 }
