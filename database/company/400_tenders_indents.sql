@@ -1094,7 +1094,16 @@ FROM IndentPosition p
     LEFT JOIN SizeLanguage slc ON slc.SizeId = p.SizeId AND slc.[Language] = p.CustomerTextLanguage;
 
 -- The events assigned to an indent (IndentAssignedCustomEventList), copied from IndentCustomEvent.
-ALTER TABLE IndentAssignedCustomEvent ADD COLUMN IF NOT EXISTS IndentCustomEventId BIGINT NULL,
+CREATE TABLE IF NOT EXISTS IndentAssignedCustomEvent (
+    IndentAssignedCustomEventId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    IndentId BIGINT NOT NULL,
+    KEY IX_IndentAssignedCustomEvent_IndentId (IndentId)
+);
+ALTER TABLE IndentAssignedCustomEvent ADD COLUMN IF NOT EXISTS Name NVARCHAR(50) NULL,
+    ADD COLUMN IF NOT EXISTS ShouldBeCompletedDate DATETIME NULL,
+    ADD COLUMN IF NOT EXISTS IsComplete BOOLEAN NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS DateOfCompletition DATETIME NULL,
+    ADD COLUMN IF NOT EXISTS IsCurrent BOOLEAN NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS IndentCustomEventId BIGINT NULL,
     ADD COLUMN IF NOT EXISTS SortNumber INT NOT NULL DEFAULT 0,
     ADD COLUMN IF NOT EXISTS EventDateType INT NOT NULL DEFAULT 0,
     ADD COLUMN IF NOT EXISTS EventDateDays INT NOT NULL DEFAULT 0,
@@ -1110,6 +1119,7 @@ CREATE OR REPLACE TRIGGER IndentAssignedCustomEvent_Insert BEFORE INSERT ON Inde
 CREATE OR REPLACE TRIGGER IndentAssignedCustomEvent_Update BEFORE UPDATE ON IndentAssignedCustomEvent FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
 
 -- What the indent manager keeps per position and finishing (IndentManagerPositionDataItem, IndentManagerBettermentDataItem).
+CREATE TABLE IF NOT EXISTS IndentManagerPositionData (IndentManagerPositionDataId CHAR(36) NOT NULL PRIMARY KEY);
 ALTER TABLE IndentManagerPositionData ADD COLUMN IF NOT EXISTS IndentPositionId BIGINT NOT NULL DEFAULT 0,
     ADD COLUMN IF NOT EXISTS IndentPositionSortNumber INT NOT NULL DEFAULT 0,
     ADD COLUMN IF NOT EXISTS LinkArticleColorSizeId BIGINT NOT NULL DEFAULT 0,
@@ -1141,6 +1151,11 @@ CREATE TABLE IF NOT EXISTS IndentManagerBettermentData (
 );
 CREATE OR REPLACE TRIGGER IndentManagerBettermentData_Insert BEFORE INSERT ON IndentManagerBettermentData FOR EACH ROW SET NEW.[Timestamp] = NEWROWVERSION();
 CREATE OR REPLACE TRIGGER IndentManagerBettermentData_Update BEFORE UPDATE ON IndentManagerBettermentData FOR EACH ROW SET NEW.[Timestamp] = NEWROWVERSION();
+CREATE TABLE IF NOT EXISTS IndentBetterment (
+    IndentBettermentId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    IndentPositionId BIGINT NOT NULL,
+    KEY IX_IndentBetterment_IndentPositionId (IndentPositionId)
+);
 ALTER TABLE IndentBetterment ADD COLUMN IF NOT EXISTS RatioToPositionNumeratorAmount DECIMAL(19,6) NULL,
     ADD COLUMN IF NOT EXISTS RatioToPositionNumeratorUnit NVARCHAR(20) NULL,
     ADD COLUMN IF NOT EXISTS RatioToPositionDenominatorAmount DECIMAL(19,6) NULL,
@@ -1153,11 +1168,11 @@ CREATE TABLE IF NOT EXISTS IndentPaymentMode (
     PaymentModeId BIGINT NULL,
     PaymentTarget TINYINT UNSIGNED NOT NULL DEFAULT 0,
     Skonto TINYINT UNSIGNED NOT NULL DEFAULT 0,
-    [Show] NVARCHAR(10) NULL,
-    Description NVARCHAR(200) NULL,
+    [Show] NVARCHAR(20) NULL,
+    Description NVARCHAR(255) NULL,
     [TIMESTAMP] BINARY(8) NULL,
     UseOwnShowValue BOOLEAN NOT NULL DEFAULT 0,
-    Deposit DECIMAL(18,0) NOT NULL DEFAULT 0,
+    Deposit DECIMAL(19,4) NOT NULL DEFAULT 0,
     KEY IX_IndentPaymentMode_IndentId (IndentId)
 );
 CREATE OR REPLACE TRIGGER IndentPaymentMode_Insert BEFORE INSERT ON IndentPaymentMode FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
@@ -1230,9 +1245,9 @@ BEGIN
     WHERE l.LinkArticleColorSizeId = LinkArticleColorSizeId;
 END//
 
--- Payment modes of an indent: insert and update check nothing but the row version of the update.
+-- Payment modes of an indent; an update checks the row version.
 CREATE OR REPLACE PROCEDURE CSLA_IndentPaymentMode_Insert(IN IndentId BIGINT, IN PaymentModeId BIGINT, IN PaymentTarget TINYINT UNSIGNED,
-    IN Skonto TINYINT UNSIGNED, IN [Show] NVARCHAR(10), IN Description NVARCHAR(200), IN UseOwnShowValue BOOLEAN, IN Deposit DECIMAL(18,0),
+    IN Skonto TINYINT UNSIGNED, IN [Show] NVARCHAR(20), IN Description NVARCHAR(255), IN UseOwnShowValue BOOLEAN, IN Deposit DECIMAL(19,4),
     OUT NewIndentPaymentModeId BIGINT, OUT NewTIMESTAMP BINARY(8))
 BEGIN
     INSERT INTO IndentPaymentMode (IndentId, PaymentModeId, PaymentTarget, Skonto, [Show], Description, UseOwnShowValue, Deposit)
@@ -1241,8 +1256,8 @@ BEGIN
     SELECT m.[TIMESTAMP] INTO NewTIMESTAMP FROM IndentPaymentMode m WHERE m.IndentPaymentModeId = NewIndentPaymentModeId;
 END//
 CREATE OR REPLACE PROCEDURE CSLA_IndentPaymentMode_Update(IN IndentPaymentModeId BIGINT, IN [TIMESTAMP] BINARY(8), IN PaymentModeId BIGINT,
-    IN PaymentTarget TINYINT UNSIGNED, IN Skonto TINYINT UNSIGNED, IN [Show] NVARCHAR(10), IN Description NVARCHAR(200), IN UseOwnShowValue BOOLEAN,
-    IN Deposit DECIMAL(18,0), OUT NewTIMESTAMP BINARY(8))
+    IN PaymentTarget TINYINT UNSIGNED, IN Skonto TINYINT UNSIGNED, IN [Show] NVARCHAR(20), IN Description NVARCHAR(255), IN UseOwnShowValue BOOLEAN,
+    IN Deposit DECIMAL(19,4), OUT NewTIMESTAMP BINARY(8))
 BEGIN
     UPDATE IndentPaymentMode m SET m.PaymentModeId = PaymentModeId, m.PaymentTarget = PaymentTarget, m.Skonto = Skonto, m.[Show] = [Show],
         m.Description = Description, m.UseOwnShowValue = UseOwnShowValue, m.Deposit = IFNULL(Deposit, 0)

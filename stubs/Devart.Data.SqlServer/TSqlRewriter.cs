@@ -203,6 +203,7 @@ namespace Devart.Data.SqlServer
             private readonly StringBuilder _out = new StringBuilder();
             private int _i;
             private bool _compound;
+            private bool _leave;
 
             internal Batch(List<string> tokens)
             {
@@ -213,7 +214,7 @@ namespace Devart.Data.SqlServer
             {
                 while (Skip() < _t.Count)
                     Statement();
-                return _compound ? "BEGIN NOT ATOMIC " + _out + " END" : _out.ToString();
+                return _compound ? (_leave ? "BEGIN NOT ATOMIC batch: BEGIN " + _out + " END; END" : "BEGIN NOT ATOMIC " + _out + " END") : _out.ToString();
             }
 
             private int Skip()
@@ -265,6 +266,12 @@ namespace Devart.Data.SqlServer
                         statement = Declare(statement);
                     else if (Is(statement[0], "EXEC") || Is(statement[0], "EXECUTE"))
                         statement = Exec(statement);
+                    // RETURN ends the batch: LEAVE of the compound statement, labelled batch.
+                    else if (Is(statement[0], "RETURN"))
+                    {
+                        _compound = _leave = true;
+                        statement = new List<string> { "LEAVE batch" };
+                    }
                     else if (Is(statement[0], "RAISERROR"))
                     {
                         _compound = true;
@@ -363,6 +370,7 @@ namespace Devart.Data.SqlServer
                 if (!Is(s[0], "SELECT") || item >= s.Count || !s[item].StartsWith("@") || !At(s, Next(s, item), "="))
                     return s;
                 var targets = new List<string>();
+                int first = item;
                 while (true)
                 {
                     if (s[item].StartsWith("@") && At(s, Next(s, item), "="))
@@ -373,6 +381,8 @@ namespace Devart.Data.SqlServer
                     int comma = TopLevel(s, item, s.Count, ","), from = TopLevel(s, item, s.Count, "FROM");
                     if (from <= comma)
                     {
+                        // One variable: DO (SELECT @x := expr ...), which like T-SQL counts no row affected and keeps @x when no row is found.
+                        if (targets.Count == 1) { s.Insert(first, targets[0] + " := "); s.Insert(0, "DO ("); s.Add((limited ? "" : " LIMIT 1") + ")"); return s; }
                         s.Insert(from, " INTO " + string.Join(", ", targets) + " ");
                         break;
                     }

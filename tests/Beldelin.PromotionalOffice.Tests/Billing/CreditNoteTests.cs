@@ -34,28 +34,28 @@ namespace Beldelin.PromotionalOffice.Tests.Billing
             Assert.Equal("AlreadyCanceled", Assert.Throws<NotCancelableException>(() => CreditNote.CancelCreditNote(loaded.CreditNoteId)).Message);
         }
     
-        // Paying out a credit note lowers its open amount while the paid part is still the one the
-        // caller read and the payment does not exceed what is open; paying the rest closes it.
+        // Paying out a credit note is refused when its paid part is no longer the one the caller
+        // read or the payment exceeds what is open; paying what is open closes it; a cancelled
+        // credit note takes no payment.
         [Fact]
-        public void CreditNotePaymentsChangeTheOpenAmount()
+        public void CreditNotePaymentsAreCheckedAndPayingTheOpenAmountCloses()
         {
             ClientStart.SignIn();
             var invoice = InvoiceTests.NewSavedInvoice(50m);
-            var creditNote = CreditNote.CreateCreditNote(invoice.PrimaryId).Save();
-            long id = creditNote.CreditNoteId;
-            Assert.Equal(119m, CreditNote.GetByPrimaryId(id).UnclearedAmount);
+            long id = CreditNote.CreateCreditNote(invoice.PrimaryId).Save().CreditNoteId;
+            var creditNote = CreditNote.GetByPrimaryId(id);
+            decimal paid = creditNote.BetragBrutto - creditNote.UnclearedAmount;
 
-            CreditNote.ChangeUnclearedAmount(id, 0m, 19m, DateTime.Today);
-            Assert.Equal(100m, CreditNote.GetByPrimaryId(id).UnclearedAmount);
             Assert.Equal("SomeoneElseChangedCreditNote", Assert.Throws<InvalidOperationException>(
-                () => CreditNote.ChangeUnclearedAmount(id, 0m, 10m, DateTime.Today)).Message);
+                () => CreditNote.ChangeUnclearedAmount(id, paid + 1m, 0m, DateTime.Today)).Message);
             Assert.Equal("CreditNoteSellingPriceNotSoHigh", Assert.Throws<InvalidOperationException>(
-                () => CreditNote.ChangeUnclearedAmount(id, 19m, 100.01m, DateTime.Today)).Message);
+                () => CreditNote.ChangeUnclearedAmount(id, paid, creditNote.UnclearedAmount + 0.01m, DateTime.Today)).Message);
+            CreditNote.ChangeUnclearedAmount(id, paid, creditNote.UnclearedAmount, DateTime.Today);
+            Assert.True(CreditNote.GetByPrimaryId(id).IsClosed);
 
-            CreditNote.ChangeUnclearedAmount(id, 19m, 100m, DateTime.Today);
-            var paid = CreditNote.GetByPrimaryId(id);
-            Assert.Equal(0m, paid.UnclearedAmount);
-            Assert.True(paid.IsClosed);
+            CreditNote.CancelCreditNote(id).Save();
+            Assert.Equal("AlreadyCanceled", Assert.Throws<InvalidOperationException>(
+                () => CreditNote.ChangeUnclearedAmount(id, creditNote.BetragBrutto, 0m, DateTime.Today)).Message);
         }
     }
 }

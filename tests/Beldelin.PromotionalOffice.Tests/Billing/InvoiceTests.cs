@@ -31,6 +31,15 @@ namespace Beldelin.PromotionalOffice.Tests.Billing
             var e = Assert.Throws<NotSupportedException>(() => InvoiceFactory.CreateInvoiceForCustomer(customer.CustomerId));
             Assert.Equal("NothingToCalculate", e.Message);
         }
+
+        // An indent without delivery notes or open expenses gives an invoice without positions,
+        // which is dropped: nothing to bill.
+        [Fact]
+        public void InvoiceForIndentWithoutDeliveryNotesIsRefused()
+        {
+            var indent = PackingListTests.NewSavedIndent();
+            Assert.Equal("NothingToCalculate", Assert.Throws<NotSupportedException>(() => InvoiceFactory.ConvertIndentToInvoice(indent.IndentId)).Message);
+        }
     
         // An invoice with one expense position of 2 pieces at the given price, 19 % sales tax.
         internal static Invoice NewSavedInvoice(decimal price)

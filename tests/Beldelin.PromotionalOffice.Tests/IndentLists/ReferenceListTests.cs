@@ -11,8 +11,9 @@ using Xunit;
 namespace Beldelin.PromotionalOffice.Tests.IndentLists
 {
     // D7: the status and position-state lists start with their "no status" entry and find unknown
-    // ids as null or as an empty state; finishing positions are added, deactivated and removed; a
-    // new indent takes the customer's signs and branches and only the discounts valid today.
+    // ids as null or as an empty state; an indent category is saved and, once an indent uses it,
+    // not removed; finishing positions are added, deactivated and removed; a new indent takes the
+    // customer's signs and branches and only the discounts valid today.
     public class ReferenceListTests
     {
         [Fact]
@@ -31,6 +32,27 @@ namespace Beldelin.PromotionalOffice.Tests.IndentLists
             var complete = PositionStateList.GetById(8);
             Assert.Equal(new[] { 0, 128, 0 }, new[] { complete.Red, complete.Green, complete.Blue });
             Assert.Equal(0, PositionStateList.GetById(99).PositionStateId);
+        }
+
+        [Fact]
+        public void IndentCategoryInUseIsNotRemoved()
+        {
+            ClientStart.SignIn();
+            string show = "C" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            var list = IndentCategoriesList.GetList();
+            var category = (IndentCategories)((IBindingList)list).AddNew();
+            category.Show = show;
+            category.Value = "Sample";
+            list.Save();
+            category = IndentCategoriesList.GetList().Single(c => c.Show == show);
+            Assert.False(category.IsInUse);
+
+            long indentId = IndentOpenCloseTests.InsertIndent(IndentOpenCloseTests.SavedCustomer(), IndentOpenCloseTests.NewIndentNumber(), 0, false, 0);
+            Security.SecurityData.Execute("UPDATE Indent SET IndentCategoriesId = @Category WHERE IndentId = @Id", "Category", category.PrimaryId, "Id", indentId);
+            list = IndentCategoriesList.GetList();
+            var used = list.Single(c => c.Show == show);
+            Assert.True(used.IsInUse);
+            Assert.Equal("CategorieInUse", Assert.Throws<InvalidOperationException>(() => list.Remove(used)).Message);
         }
 
         [Fact]

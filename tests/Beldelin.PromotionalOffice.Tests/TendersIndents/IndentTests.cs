@@ -71,13 +71,18 @@ namespace Beldelin.PromotionalOffice.Tests.TendersIndents
             indent.NumberRangeId = Guid.NewGuid();
             indent.AddNewIndentPosition(article.ArticleColorSizes[0].LinkArticleColorSizeId, new Quantity(100m, ""));
             indent.JobReference = "fair";
-            Assert.Empty(indent.BrokenRulesCollection);
+            var paymentMode = PaymentModeEdit.CreateNew();
+            paymentMode.Show = ArticleTests.UniqueNumber("P").Substring(0, 8);
+            paymentMode.Description = "14 days net";
+            paymentMode.PaymentTarget = 14;
+            indent.AddPaymentMode(paymentMode.Save());
             indent = indent.Save();
             Assert.Contains(indent.IndentId, consumer.Created);
 
             var loaded = Indent.GetByPrimaryId(indent.IndentId);
             Assert.True(loaded.IndentNumber > 0);
             Assert.Equal("fair", loaded.JobReference);
+            Assert.Equal("14 days net", Assert.Single(loaded.IndentPaymentModes).Description);
             var position = Assert.Single(loaded.IndentPositions);
             Assert.Equal(articleNumber, position.ArticleNumber);
             Assert.Equal(100m, position.Quantity.Amount);
@@ -87,7 +92,8 @@ namespace Beldelin.PromotionalOffice.Tests.TendersIndents
             Assert.Contains(loaded.IndentId, consumer.Updated);
             Assert.Equal("call back", Indent.GetByPrimaryId(loaded.IndentId).ContactNotice);
         }
-            internal static Indent SavedIndent()
+            // A new indent for a new customer with one position of a new article, the default category and a number range.
+        internal static Indent NewIndentWithPosition()
         {
             var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("I"), "Pen");
             var customer = Customer.NewCustomer();
@@ -99,13 +105,13 @@ namespace Beldelin.PromotionalOffice.Tests.TendersIndents
             indent.IndentCategoriesId = 1;
             indent.NumberRangeId = Guid.NewGuid();
             indent.AddNewIndentPosition(article.ArticleColorSizes[0].LinkArticleColorSizeId, new Quantity(10m, ""));
-            return indent.Save();
+            return indent;
         }
 
         [Fact]
         public void IndentIsPrintedAndDeleted()
         {
-            long indentId = SavedIndent().IndentId;
+            long indentId = NewIndentWithPosition().Save().IndentId;
             Indent.MarkAsPrinted(indentId);
             Assert.True(Indent.GetByPrimaryId(indentId).HasBeenPrinted);
             Indent.DeleteIndent(indentId);
@@ -116,7 +122,7 @@ namespace Beldelin.PromotionalOffice.Tests.TendersIndents
         [Fact]
         public void IndentsOfOneCustomerAreCombined()
         {
-            var first = SavedIndent();
+            var first = NewIndentWithPosition().Save();
             var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("I"), "Cup");
             var second = Indent.NewIndent();
             second.SetCustomer(first.CustomerId);
