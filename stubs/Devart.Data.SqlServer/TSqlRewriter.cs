@@ -55,6 +55,19 @@ namespace Devart.Data.SqlServer
             // A number right before a word (= 0AND) is one name to MariaDB: a space parts them.
             if (char.IsDigit(t[i][0]) && i + 1 < t.Count && char.IsLetter(t[i + 1][0]))
                 t.Insert(i + 1, " ");
+            // CAST(expr AS varchar) is CONVERT(varchar, expr): a string to the + chains below, then CAST(expr AS CHAR).
+            if (Is(t[i], "CAST") && At(t, next, "(") && TopLevel(t, next + 1, Close(t, next), "AS") is int cast && cast < Close(t, next) && Is(t[Next(t, cast)], "varchar"))
+            {
+                int close = Close(t, next);
+                var rewritten = new List<string> { "CONVERT", "(" };
+                rewritten.AddRange(t.GetRange(cast + 1, close - cast - 1));
+                rewritten.Add(",");
+                rewritten.AddRange(t.GetRange(next + 1, cast - next - 1));
+                rewritten.Add(")");
+                t.RemoveRange(i, close - i + 1);
+                t.InsertRange(i, rewritten);
+                next = Next(t, i);
+            }
             // Show, a column name of the code, is a reserved word of MariaDB: bracketed.
             if (Is(t[i], "Show"))
                 t[i] = "[Show]";

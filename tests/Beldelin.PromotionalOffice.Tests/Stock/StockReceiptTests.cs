@@ -1,4 +1,6 @@
+using System;
 using System.Linq;
+using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Library.Commands.Factories;
 using Beldelin.PromotionalOffice.Library.Models.Exceptions;
 using Beldelin.PromotionalOffice.Library.Models.StockManagement;
@@ -48,6 +50,35 @@ namespace Beldelin.PromotionalOffice.Tests.Stock
             StockReceiptFactory.BookStockReceipts(dialog);
 
             Assert.Equal(15m, Assert.Single(StorageAreaList.GetListWithArticle(Location, lacs, 0)).QuantityTotal.Amount);
+        }
+
+        // E5 purchasing costs: received goods worth 15 x 2 plus costs of 10 on an empty stock make
+        // the stock price 40 / 15 and the receipt's stock value change 40.
+        [Fact]
+        public void PurchasingCostsOfAReceiptGoIntoTheStockPrice()
+        {
+            ArticleToOrderTests.SignIn();
+            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("E5-"), "Received pen");
+            long lacs = article.ArticleColorSizes[0].LinkArticleColorSizeId;
+            StorageLocation.CreateAndReserveAreaForArticle(Location, lacs, 0);
+            var dialog = StockReceiptFactory.CreateStockReceiptWithoutOrderDialogObjectByArticleId(article.ArticleId, lacs, Location, article.PurchaseOrderBaseQuantity.CreateNewWithAmount(15));
+            dialog.Positions[0].BuyingPricePerUnit = 2;
+            dialog.Positions[0].PurchasingCosts = 10;
+            StockReceiptFactory.BookStockReceipts(dialog);
+
+            Assert.Equal(2.6667m, Scalar("SELECT StockPrice FROM StockPrice WHERE LacsId = @Lacs AND IsActive = 1 ORDER BY StockPriceId DESC LIMIT 1", lacs));
+            Assert.Equal(40m, Scalar("SELECT StockValueChange FROM StockReceipt WHERE LinkArticleColorSizeId = @Lacs", lacs));
+        }
+
+        private static decimal Scalar(string sql, long lacs)
+        {
+            using (var cm = Database.GetConnectionManager())
+            using (var cmd = cm.Connection.CreateCommand())
+            {
+                cmd.CommandText = sql;
+                cmd.Parameters.AddWithValue("@Lacs", lacs);
+                return Convert.ToDecimal(cmd.ExecuteScalar());
+            }
         }
 
         // E5: cancelling the receipt of an order takes the goods off the area and off the position's delivered quantity.

@@ -13,9 +13,10 @@ using Xunit;
 namespace Beldelin.PromotionalOffice.Tests.TendersIndents
 {
     // D3: a new indent takes its defaults (creator, default storage location, currency) and the
-    // customer's data, gets a position for an article variant, is saved (IndentCreatedEvent), read
-    // back and saved again (IndentUpdatedEvent); indents are printed, deleted, listed by id and
-    // combined. An indent without positions is never valid, so its save is refused.
+    // customer's data, gets a position for an article variant and a payment mode, is saved
+    // (IndentCreatedEvent), read back and saved again (IndentUpdatedEvent); a changed position saves
+    // a new revision; indents are printed, deleted, listed by id and combined. An indent without
+    // positions is never valid, so its save is refused.
     public class IndentTests
     {
         private class IndentEventConsumer : ConsumerOf<IndentCreatedEvent>, ConsumerOf<IndentUpdatedEvent>
@@ -92,7 +93,8 @@ namespace Beldelin.PromotionalOffice.Tests.TendersIndents
             Assert.Contains(loaded.IndentId, consumer.Updated);
             Assert.Equal("call back", Indent.GetByPrimaryId(loaded.IndentId).ContactNotice);
         }
-            // A new indent for a new customer with one position of a new article, the default category and a number range.
+
+        // A new indent for a new customer with one position of a new article, the default category and a number range.
         internal static Indent NewIndentWithPosition()
         {
             var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("I"), "Pen");
@@ -109,14 +111,27 @@ namespace Beldelin.PromotionalOffice.Tests.TendersIndents
         }
 
         [Fact]
+        public void ChangedPositionIsSavedAsNewRevision()
+        {
+            var indent = NewIndentWithPosition().Save();
+            var loaded = Indent.GetByPrimaryId(indent.IndentId);
+            loaded.IndentPositions[0].Quantity = new Quantity(20m, "");
+            var revised = loaded.Save();
+            Assert.NotEqual(indent.IndentId, revised.IndentId);
+            Assert.Equal(loaded.IndentNumber, Indent.GetByPrimaryId(revised.IndentId).IndentNumber);
+            Assert.Equal(revised.IndentId, Indent.GetActiveIndentId(indent.IndentId));
+            Assert.True(Indent.GetByPrimaryId(indent.IndentId).HasSuccessor);
+            Assert.Equal(20m, Indent.GetByPrimaryId(revised.IndentId).IndentPositions[0].Quantity.Amount);
+        }
+
+        [Fact]
         public void IndentIsPrintedAndDeleted()
         {
             long indentId = NewIndentWithPosition().Save().IndentId;
             Indent.MarkAsPrinted(indentId);
             Assert.True(Indent.GetByPrimaryId(indentId).HasBeenPrinted);
             Indent.DeleteIndent(indentId);
-            var deleted = Indent.GetByPrimaryId(indentId);
-            Assert.True(deleted.IsClosed);
+            Assert.True(Indent.GetByPrimaryId(indentId).IsClosed);
         }
 
         [Fact]
