@@ -17,26 +17,6 @@ CREATE TABLE IF NOT EXISTS StockReceiptStorageCorrection (
 );
 
 DELIMITER //
--- The state of an indent from the states of its positions (IndentStateCalculator: after the
--- positions): per kind the state all its positions share, else the kind's partial state
--- (order 4, delivery 7, delivered 10, calculated 13); positions that need no order are left out
--- of the order state. An indent without positions, or an unknown id (0: free stock), stays as it is.
-CREATE OR REPLACE PROCEDURE CSLA_Indent_RefreshState(IN indentId BIGINT)
-BEGIN
-    UPDATE Indent i
-        INNER JOIN (SELECT p.IndentId,
-                CASE WHEN MIN(NULLIF(p.OrderPositionStateId, 2)) IS NULL THEN 2
-                    WHEN MIN(NULLIF(p.OrderPositionStateId, 2)) = MAX(NULLIF(p.OrderPositionStateId, 2)) THEN MIN(NULLIF(p.OrderPositionStateId, 2)) ELSE 4 END AS OrderState,
-                CASE WHEN MIN(p.DeliveryPositionStateId) = MAX(p.DeliveryPositionStateId) THEN MIN(p.DeliveryPositionStateId) ELSE 7 END AS DeliveryState,
-                CASE WHEN MIN(p.DeliveredPositionStateId) = MAX(p.DeliveredPositionStateId) THEN MIN(p.DeliveredPositionStateId) ELSE 10 END AS DeliveredState,
-                CASE WHEN MIN(p.CalculatedPositionStateId) = MAX(p.CalculatedPositionStateId) THEN MIN(p.CalculatedPositionStateId) ELSE 13 END AS CalculatedState
-            FROM IndentPosition p WHERE p.IndentId = indentId AND p.IsExpense = 0 GROUP BY p.IndentId) s ON s.IndentId = i.IndentId
-    SET i.IndentOrderPositionStateId = s.OrderState, i.IndentDeliveryPositionStateId = s.DeliveryState,
-        i.IndentDeliveredPositionStateId = s.DeliveredState, i.IndentCalculatedPositionStateId = s.CalculatedState;
-END//
-DELIMITER ;
-
-DELIMITER //
 -- E5 A receipt of a variant without an order (from a supplier, reference type 3): one receipt row
 -- with the article's texts and the backups of supplier and location, and its quantities booked onto
 -- the areas (arrays joined by "[;]", amounts as the client wrote them: a decimal comma is read as a
@@ -71,5 +51,32 @@ BEGIN
             SUBSTRING_INDEX(SUBSTRING_INDEX(QuantityUnitArray, '[;]', i), '[;]', -1), 17, StockReceiptId, DeliveryReceiptNummer);
         SET i = i + 1;
     END WHILE;
+END//
+DELIMITER ;
+
+-- E3 The locations of the areas (the article info reads the areas with stock through it).
+CREATE OR REPLACE VIEW LinkStorageAreaStorageLocation AS
+SELECT a.StorageAreaId, a.StorageLocationId, a.IsActiv, a.Notice FROM StorageArea a;
+-- The amount of an area's stock in use (reserved for productions and packing lists).
+CREATE OR REPLACE FUNCTION CalculateUsedAmountInProductionAndPackingList(StorageLocationId INT, StorageAreaId INT) RETURNS DECIMAL(19,6) READS SQL DATA
+RETURN IFNULL((SELECT SUM(s.AmountInUseAmount) FROM Stock s WHERE s.StorageLocationId = StorageLocationId AND s.StorageAreaId = StorageAreaId), 0);
+
+-- E3 A link of an order position with an indent position's (or finishing's) management data, as
+-- the reservation writes it.
+ALTER TABLE LinkOrderPositionIndentManagementData ADD COLUMN IF NOT EXISTS IndentManagerBettermentDataItemId CHAR(36) NULL,
+    ADD COLUMN IF NOT EXISTS JobReference NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS DeliveryNotice TEXT NULL,
+    ADD COLUMN IF NOT EXISTS ContactNotice TEXT NULL,
+    ADD COLUMN IF NOT EXISTS IndentAdministrativeUserId BIGINT NULL;
+
+DELIMITER //
+-- E4 The orders with positions linked to indent positions (ids joined by commas).
+CREATE OR REPLACE PROCEDURE CSLA_OrderIds_GetByIndentPositionIds(IN IndentPositionList TEXT)
+BEGIN
+    SELECT DISTINCT op.OrderId FROM LinkOrderPositionIndentManagementData l
+        INNER JOIN IndentManagerPositionData d ON d.IndentManagerPositionDataId = l.IndentManagerPositionDataId
+        INNER JOIN OrderPosition op ON op.OrderPositionId = l.OrderPositionId
+    WHERE FIND_IN_SET(d.IndentPositionId, IndentPositionList) > 0
+    ORDER BY op.OrderId;
 END//
 DELIMITER ;

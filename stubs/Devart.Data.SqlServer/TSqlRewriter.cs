@@ -279,6 +279,9 @@ namespace Devart.Data.SqlServer
                         statement = Declare(statement);
                     else if (Is(statement[0], "EXEC") || Is(statement[0], "EXECUTE"))
                         statement = Exec(statement);
+                    // PRINT x is DO x: evaluated, shown nowhere.
+                    else if (Is(statement[0], "PRINT"))
+                        statement[0] = "DO";
                     // RETURN ends the batch: LEAVE of the compound statement, labelled batch.
                     else if (Is(statement[0], "RETURN"))
                     {
@@ -348,7 +351,11 @@ namespace Devart.Data.SqlServer
                     int equals = s.FindIndex(start, comma - start, token => token == "=");
                     arguments.Add(Text(s, equals < 0 ? start : equals + 1, comma).Trim());
                 }
-                return new List<string> { "CALL ", s[name], "(", string.Join(", ", arguments.Where(a => a.Length > 0)), ")" };
+                // A value that is no variable goes in a variable @__argN: MariaDB wants one for an OUT parameter.
+                arguments = arguments.Where(a => a.Length > 0).ToList();
+                var values = Enumerable.Range(0, arguments.Count).Where(n => !arguments[n].StartsWith("@")).Select(n => "@__arg" + n + " = " + arguments[n]).ToList();
+                arguments = arguments.Select((a, n) => a.StartsWith("@") ? a : "@__arg" + n).ToList();
+                return new List<string> { values.Count > 0 ? "SET " + string.Join(", ", values) + "; CALL " : "CALL ", s[name], "(", string.Join(", ", arguments), ")" };
             }
 
             // RAISERROR(message, severity, state) is SIGNAL with SQL Server's number 50000.

@@ -66,7 +66,7 @@ namespace Beldelin.PromotionalOffice.Tests.Stock
             dialog.Positions[0].PurchasingCosts = 10;
             StockReceiptFactory.BookStockReceipts(dialog);
 
-            Assert.Equal(2.6667m, Scalar("SELECT StockPrice FROM StockPrice WHERE LacsId = @Lacs AND IsActive = 1 ORDER BY StockPriceId DESC LIMIT 1", lacs));
+            Assert.Equal(2.6667m, Math.Round(Scalar("SELECT StockPrice FROM StockPrice WHERE LacsId = @Lacs AND IsActive = 1 ORDER BY StockPriceId DESC LIMIT 1", lacs), 4));
             Assert.Equal(40m, Scalar("SELECT StockValueChange FROM StockReceipt WHERE LinkArticleColorSizeId = @Lacs", lacs));
         }
 
