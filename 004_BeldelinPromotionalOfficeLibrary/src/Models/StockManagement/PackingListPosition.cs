@@ -957,8 +957,9 @@ END CATCH;";
         /// <param name="dr">The data reader containing the source record.</param>
         protected PackingListPosition(SafeDataReader dr)
         {
-            // Rows are loaded through FetchObject, which also runs validation.
+            // Rows are loaded through FetchObject, which also runs validation; a loaded row is stored.
             FetchObject(dr);
+            MarkOld();
         }
 
         /// <summary>
