@@ -12,3 +12,7 @@ CREATE FUNCTION INT32(n BIGINT) RETURNS INT DETERMINISTIC RETURN n;
 -- tables keep it in a BINARY(8) column, set by their triggers on insert and update.
 CREATE SEQUENCE RowVersion;
 CREATE FUNCTION NEWROWVERSION() RETURNS BINARY(8) NOT DETERMINISTIC RETURN UNHEX(LPAD(HEX(NEXTVAL(RowVersion)), 16, '0'));
+
+-- IDENT_CURRENT('Table'): the identity the code's batches read right after their insert on the same
+-- connection (Currency, Discount, stock receipts, ...).
+CREATE OR REPLACE FUNCTION IDENT_CURRENT(TableName VARCHAR(128)) RETURNS BIGINT NOT DETERMINISTIC RETURN LAST_INSERT_ID();

@@ -5,9 +5,6 @@
 -- runs the code's SQL.
 SET sql_mode = CONCAT(@@sql_mode, ',MSSQL');
 
--- IDENT_CURRENT('Table'): the identity the code's batches read right after their insert on the same
--- connection (Currency, Discount, ...).
-CREATE OR REPLACE FUNCTION IDENT_CURRENT(TableName VARCHAR(128)) RETURNS BIGINT NOT DETERMINISTIC RETURN LAST_INSERT_ID();
 
 -- ---------------------------------------------------------------------------------------------
 -- Customers (B1)

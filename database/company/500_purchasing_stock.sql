@@ -721,8 +721,6 @@ CREATE TABLE IF NOT EXISTS StockReceiptToOffset (
     KEY IX_StockReceiptToOffset_Receipt (StockReceiptId)
 );
 
--- IDENT_CURRENT('t'): the id this connection inserted last.
-CREATE OR REPLACE FUNCTION IDENT_CURRENT(TableName VARCHAR(128)) RETURNS BIGINT NOT DETERMINISTIC RETURN LAST_INSERT_ID();
 
 DELIMITER //
 CREATE OR REPLACE PROCEDURE CSLA_StockReceiptCollection_Insert(IN Notice TEXT, IN DeliveryReceiptNummer NVARCHAR(25), IN PrimaryReferenceTypeId INT,
