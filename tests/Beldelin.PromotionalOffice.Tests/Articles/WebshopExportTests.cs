@@ -42,6 +42,10 @@ namespace Beldelin.PromotionalOffice.Tests.Articles
             group.Show = "M" + System.Guid.NewGuid().ToString("N").Substring(0, 8);
             group.Description = "Caps";
             group = group.Save();
+            var unmapped = ProductGroupEdit.CreateNew();
+            unmapped.Show = "U" + System.Guid.NewGuid().ToString("N").Substring(0, 8);
+            unmapped.Description = "Mugs";
+            unmapped = unmapped.Save();
             var mapping = ProductGroupMapping.CreateNew();
             mapping.Name = ArticleTests.UniqueNumber("Mapping ");
             mapping.Items[0].ProductGroupId = group.ArticleGroupId;
@@ -52,7 +56,7 @@ namespace Beldelin.PromotionalOffice.Tests.Articles
             Assert.Equal(mapping.Name, loaded.Name);
             var articleGroups = ArticleGroupList.GetList();
             Assert.Equal("shop-caps", loaded.GetValue(articleGroups.Single(g => g.ArticleGroupId == group.ArticleGroupId)));
-            Assert.Equal(articleGroups.First(g => g.ArticleGroupId != group.ArticleGroupId).Show, loaded.GetValue(articleGroups.First(g => g.ArticleGroupId != group.ArticleGroupId)));
+            Assert.Equal(unmapped.Show, loaded.GetValue(articleGroups.Single(g => g.ArticleGroupId == unmapped.ArticleGroupId)));
         }
         [Fact]
         public void ArticlesAreExportedToCsvRows()
