@@ -372,6 +372,23 @@ namespace Devart.Data.SqlServer
                 // DELETE [Table] WHERE ... needs its FROM in MariaDB.
                 if (Is(s[0], "DELETE") && TopLevel(s, 1, s.Count, "FROM") == s.Count)
                     s.Insert(1, " FROM");
+                // UPDATE t SET c = ... FROM t JOIN ... WHERE ... is UPDATE t JOIN ... SET t.c = ... WHERE ... in MariaDB.
+                int where = TopLevel(s, 1, s.Count, "WHERE"), source = TopLevel(s, 1, where, "FROM");
+                if (Is(s[0], "UPDATE") && source < where)
+                {
+                    int set = TopLevel(s, 1, source, "SET");
+                    string target = Text(s, 1, set).Trim();
+                    var assignments = s.GetRange(set, source - set);
+                    for (int column = Next(assignments, 0); column < assignments.Count; column = Next(assignments, TopLevel(assignments, column, assignments.Count, ",")))
+                        if (!At(assignments, Next(assignments, column), "."))
+                            assignments[column] = target + "." + assignments[column];
+                    var rewritten = new List<string> { "UPDATE" };
+                    rewritten.AddRange(s.GetRange(source + 1, where - source - 1));
+                    rewritten.AddRange(assignments);
+                    rewritten.Add(" ");
+                    rewritten.AddRange(s.GetRange(where, s.Count - where));
+                    s = rewritten;
+                }
                 bool limited = false;
                 for (int i = s.FindIndex(token => Is(token, "TOP")); i >= 0; i = s.FindIndex(token => Is(token, "TOP")))
                 {

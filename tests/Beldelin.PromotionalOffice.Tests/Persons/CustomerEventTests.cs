@@ -10,7 +10,7 @@ using Xunit;
 namespace Beldelin.PromotionalOffice.Tests.Persons
 {
     // B6: customer events are defined, planned for a customer, moved to another date and, when
-    // done, moved to the customer's history; calendar groups are kept and users linked to them.
+    // done, moved to the customer's history; calendar groups are kept, users linked to them and deleted.
     public class CustomerEventTests
     {
         [Fact]
@@ -63,6 +63,9 @@ namespace Beldelin.PromotionalOffice.Tests.Persons
             Assert.Contains(UserToCalendarGroupList.GetList(), l => l.CalendarGroupId == groupId && l.UserId == 1);
             UserToCalendarGroup.UnLink(1, groupId);
             Assert.DoesNotContain(UserToCalendarGroupList.GetList(), l => l.CalendarGroupId == groupId);
+
+            CalendarGroup.DeleteById(groupId);
+            Assert.DoesNotContain(CalendarGroupList.GetList(), g => g.CalendarGroupId == groupId);
         }
     }
 }

@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Beldelin.PromotionalOffice.Library.Models.Exceptions;
 using Beldelin.PromotionalOffice.Library.Models.PersonManagement;
 using Beldelin.PromotionalOffice.Servicebus.Messages;
 using Beldelin.PromotionalOffice.Tests.Start;
+using Beldelin.PromotionalOffice.Tests.TendersIndents;
 using Rhino.ServiceBus;
 using Xunit;
 
@@ -107,6 +109,22 @@ namespace Beldelin.PromotionalOffice.Tests.Persons
 
             Customer.DeleteCustomer(copy.CustomerId);
             Assert.Null(Customer.GetCustomer(copy.CustomerIdentifier));
+        }
+
+        [Fact]
+        public void CustomerOfAnIndentIsReportedActiveUntilDeactivated()
+        {
+            ClientStart.SignIn();
+            // A new article takes its language from the culture, as IndentTests sets it.
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("de-DE");
+            var indent = IndentTests.NewIndentWithPosition().Save();
+            CultureInfo.CurrentCulture = culture;
+            Assert.True(Customer.IsCustomerActivByIndentId(indent.IndentId));
+            var customer = Customer.GetCustomer(indent.CustomerId);
+            customer.IsActive = false;
+            customer.Save();
+            Assert.False(Customer.IsCustomerActivByIndentId(indent.IndentId));
         }
     }
 }

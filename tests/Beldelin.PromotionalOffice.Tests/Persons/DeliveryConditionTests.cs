@@ -61,5 +61,25 @@ namespace Beldelin.PromotionalOffice.Tests.Persons
             Assert.Equal("second branch", saved.Description);
             Assert.Equal(Enum.GetValues(typeof(NumberRangeCounterTypeEnum)).Length, saved.NumberRangeCounters.Count);
         }
+
+        [Fact]
+        public void DeletedNumberRangeHandsItsBorrowersToTheDefaultRange()
+        {
+            ClientStart.SignIn();
+            var ranges = NumberRangeList.GetList();
+            var lender = (NumberRangeItem)((IBindingList)ranges).AddNew();
+            lender.Name = CustomerTests.UniqueName("Lender");
+            var borrower = (NumberRangeItem)((IBindingList)ranges).AddNew();
+            borrower.Name = CustomerTests.UniqueName("Borrower");
+            borrower.GetCounter(NumberRangeCounterTypeEnum.Invoice).UseOtherRangeId = lender.GetCounter(NumberRangeCounterTypeEnum.Invoice).NumberRangeCounterId;
+            ranges = ranges.Save();
+            ranges.Remove(ranges.GetItemById(lender.NumberRangeId));
+            ranges.Save();
+
+            ranges = NumberRangeList.GetList();
+            Assert.DoesNotContain(ranges, r => r.NumberRangeId == lender.NumberRangeId);
+            Assert.Equal(ranges.GetItemById(NumberRangeList.DefaultNumberRangeId).GetCounter(NumberRangeCounterTypeEnum.Invoice).NumberRangeCounterId,
+                ranges.GetItemById(borrower.NumberRangeId).GetCounter(NumberRangeCounterTypeEnum.Invoice).UseOtherRangeId);
+        }
     }
 }

@@ -8,7 +8,7 @@ using Xunit;
 namespace Beldelin.PromotionalOffice.Tests.Persons
 {
     // B5 (and B1's batch replace): customer signs are kept as a list, assigned to a customer and
-    // replaced by another sign for chosen customers.
+    // replaced by another sign for chosen customers; so are branches.
     public class SignTests
     {
         private static long AddSign(ShowDescriptionList list, string description)
@@ -40,6 +40,27 @@ namespace Beldelin.PromotionalOffice.Tests.Persons
             var signs = Customer.GetCustomer(customer.CustomerId).CustomerAssignedCustomerSigns;
             Assert.False(signs.Contains(oldId));
             Assert.True(signs.Contains(newId));
+        }
+
+        [Fact]
+        public void CustomerBranchIsReplaced()
+        {
+            ClientStart.SignIn();
+            var list = ShowDescriptionList.GetList(ShowDescriptionSourceEnum.Branch);
+            AddSign(list, "old branch");
+            AddSign(list, "new branch");
+            list = list.Save();
+            long oldId = list[list.Count - 2].PrimaryId, newId = list[list.Count - 1].PrimaryId;
+
+            var customer = Customer.NewCustomer();
+            customer.Name = CustomerTests.UniqueName("Branched");
+            customer.CustomerAssignedBranchs.AddId(oldId);
+            customer = customer.Save();
+
+            ReplaceBrachesForCustomerCommand.Execute(new List<long> { customer.CustomerId }, oldId, newId);
+            var branches = Customer.GetCustomer(customer.CustomerId).CustomerAssignedBranchs;
+            Assert.False(branches.Contains(oldId));
+            Assert.True(branches.Contains(newId));
         }
     }
 }
