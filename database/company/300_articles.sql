@@ -1713,3 +1713,194 @@ CREATE TABLE IF NOT EXISTS ProductGroupMappingItems (
     ExternalProductGroup NVARCHAR(255) NULL,
     PRIMARY KEY (ProductGroupMappingId, ProductGroupId)
 );
+
+-- ---------------------------------------------------------------------------------------------
+-- Small lookup tables (C7): duties, sales taxes, quantity and weight units, ideas and print
+-- groups, written by their editable lists. An update is refused when the row version read is
+-- no longer the row's.
+-- ---------------------------------------------------------------------------------------------
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_Duty_Insert(IN `Show` NVARCHAR(50), IN Description NVARCHAR(255), IN DutyNumber NVARCHAR(50),
+    OUT NewDutyId BIGINT, OUT NewTIMESTAMP BINARY(8), IN CustomsTariffRate DECIMAL(5,2), IN MinimumCustomsTariffPrice DECIMAL(16,4),
+    IN MaximumCustomsTariffPrice DECIMAL(16,4))
+BEGIN
+    INSERT INTO Duty (`Show`, Description, DutyNumber, CustomsTariffRate, MinimumCustomsTariffPrice, MaximumCustomsTariffPrice, UpdateTime)
+    VALUES (`Show`, Description, DutyNumber, CustomsTariffRate, MinimumCustomsTariffPrice, MaximumCustomsTariffPrice, NOW());
+    SET NewDutyId = LAST_INSERT_ID();
+    SELECT d.`TIMESTAMP` INTO NewTIMESTAMP FROM Duty d WHERE d.DutyId = NewDutyId;
+END //
+DELIMITER ;
+
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_Duty_Update(IN DutyId BIGINT, IN `TIMESTAMP` BINARY(8), IN `Show` NVARCHAR(50), IN Description NVARCHAR(255),
+    IN DutyNumber NVARCHAR(50), OUT NewDutyId BIGINT, OUT NewTIMESTAMP BINARY(8), IN CustomsTariffRate DECIMAL(5,2),
+    IN MinimumCustomsTariffPrice DECIMAL(16,4), IN MaximumCustomsTariffPrice DECIMAL(16,4))
+BEGIN
+    UPDATE Duty d SET d.`Show` = `Show`, d.Description = Description, d.DutyNumber = DutyNumber, d.CustomsTariffRate = CustomsTariffRate,
+        d.MinimumCustomsTariffPrice = MinimumCustomsTariffPrice, d.MaximumCustomsTariffPrice = MaximumCustomsTariffPrice, d.UpdateTime = NOW()
+    WHERE d.DutyId = DutyId AND d.`TIMESTAMP` = `TIMESTAMP`;
+    IF ROW_COUNT() = 0 THEN
+        SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'The duty was changed or deleted by another user.';
+    END IF;
+    SET NewDutyId = DutyId;
+    SELECT d.`TIMESTAMP` INTO NewTIMESTAMP FROM Duty d WHERE d.DutyId = DutyId;
+END //
+DELIMITER ;
+
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_SaleTax_Insert(IN `Show` NVARCHAR(50), IN `Percent` DECIMAL(19,6), OUT NewTimestamp BINARY(8), OUT NewSaleTaxId BIGINT)
+BEGIN
+    INSERT INTO SaleTax (`Show`, `Percent`, UpdateTime) VALUES (`Show`, `Percent`, NOW());
+    SET NewSaleTaxId = LAST_INSERT_ID();
+    SELECT s.`TIMESTAMP` INTO NewTimestamp FROM SaleTax s WHERE s.SaleTaxId = NewSaleTaxId;
+END //
+DELIMITER ;
+
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_SaleTax_Update(IN `Timestamp` BINARY(8), IN SaleTaxId BIGINT, IN `Show` NVARCHAR(50), IN `Percent` DECIMAL(19,6),
+    OUT NewTimestamp BINARY(8), OUT NewSaleTaxId BIGINT)
+BEGIN
+    UPDATE SaleTax s SET s.`Show` = `Show`, s.`Percent` = `Percent`, s.UpdateTime = NOW() WHERE s.SaleTaxId = SaleTaxId AND s.`TIMESTAMP` = `Timestamp`;
+    IF ROW_COUNT() = 0 THEN
+        SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'The sales tax was changed or deleted by another user.';
+    END IF;
+    SET NewSaleTaxId = SaleTaxId;
+    SELECT s.`TIMESTAMP` INTO NewTimestamp FROM SaleTax s WHERE s.SaleTaxId = SaleTaxId;
+END //
+DELIMITER ;
+
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_QuantityUnit_Insert(IN `Show` NVARCHAR(50), OUT NewQuantityUnitId BIGINT, OUT NewTIMESTAMP BINARY(8))
+BEGIN
+    INSERT INTO QuantityUnit (`Show`, UpdateTime) VALUES (`Show`, NOW());
+    SET NewQuantityUnitId = LAST_INSERT_ID();
+    SELECT q.`TIMESTAMP` INTO NewTIMESTAMP FROM QuantityUnit q WHERE q.QuantityUnitId = NewQuantityUnitId;
+END //
+DELIMITER ;
+
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_QuantityUnit_Update(IN QuantityUnitId BIGINT, IN `Timestamp` BINARY(8), IN `Show` NVARCHAR(50),
+    OUT NewQuantityUnitId BIGINT, OUT NewTIMESTAMP BINARY(8))
+BEGIN
+    UPDATE QuantityUnit q SET q.`Show` = `Show`, q.UpdateTime = NOW() WHERE q.QuantityUnitId = QuantityUnitId AND q.`TIMESTAMP` = `Timestamp`;
+    IF ROW_COUNT() = 0 THEN
+        SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'The quantity unit was changed or deleted by another user.';
+    END IF;
+    SET NewQuantityUnitId = QuantityUnitId;
+    SELECT q.`TIMESTAMP` INTO NewTIMESTAMP FROM QuantityUnit q WHERE q.QuantityUnitId = QuantityUnitId;
+END //
+DELIMITER ;
+
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_WeightUnit_Insert(IN `Show` NVARCHAR(50), IN Factor DOUBLE, OUT NewWeightUnitId INT, OUT NewTimestamp BINARY(8))
+BEGIN
+    INSERT INTO WeightUnit (`Show`, Factor, UpdateTime) VALUES (`Show`, Factor, NOW());
+    SET NewWeightUnitId = LAST_INSERT_ID();
+    SELECT w.`TIMESTAMP` INTO NewTimestamp FROM WeightUnit w WHERE w.WeightUnitId = NewWeightUnitId;
+END //
+DELIMITER ;
+
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_WeightUnit_Update(IN WeightUnitId INT, IN `Timestamp` BINARY(8), IN `Show` NVARCHAR(50), IN Factor DOUBLE,
+    OUT NewWeightUnitId INT, OUT NewTimestamp BINARY(8))
+BEGIN
+    UPDATE WeightUnit w SET w.`Show` = `Show`, w.Factor = Factor, w.UpdateTime = NOW() WHERE w.WeightUnitId = WeightUnitId AND w.`TIMESTAMP` = `Timestamp`;
+    IF ROW_COUNT() = 0 THEN
+        SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'The weight unit was changed or deleted by another user.';
+    END IF;
+    SET NewWeightUnitId = WeightUnitId;
+    SELECT w.`TIMESTAMP` INTO NewTimestamp FROM WeightUnit w WHERE w.WeightUnitId = WeightUnitId;
+END //
+DELIMITER ;
+
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_Idea_Insert(IN `Show` NVARCHAR(50), IN Description NVARCHAR(255), OUT NewIdeaId BIGINT, OUT NewTIMESTAMP BINARY(8))
+BEGIN
+    INSERT INTO Idea (`Show`, Description, UpdateTime) VALUES (`Show`, Description, NOW());
+    SET NewIdeaId = LAST_INSERT_ID();
+    SELECT i.`TIMESTAMP` INTO NewTIMESTAMP FROM Idea i WHERE i.IdeaId = NewIdeaId;
+END //
+DELIMITER ;
+
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_Idea_Update(IN IdeaId BIGINT, IN `TIMESTAMP` BINARY(8), IN `Show` NVARCHAR(50), IN Description NVARCHAR(255),
+    OUT NewIdeaId BIGINT, OUT NewTIMESTAMP BINARY(8))
+BEGIN
+    UPDATE Idea i SET i.`Show` = `Show`, i.Description = Description, i.UpdateTime = NOW() WHERE i.IdeaId = IdeaId AND i.`TIMESTAMP` = `TIMESTAMP`;
+    IF ROW_COUNT() = 0 THEN
+        SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'The idea was changed or deleted by another user.';
+    END IF;
+    SET NewIdeaId = IdeaId;
+    SELECT i.`TIMESTAMP` INTO NewTIMESTAMP FROM Idea i WHERE i.IdeaId = IdeaId;
+END //
+DELIMITER ;
+
+-- An article's ideas are linked (and unlinked) when the article is saved.
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_Idea_Link(IN SourceId BIGINT, IN OwnerId BIGINT, IN PrimaryReferenceTypeId INT)
+BEGIN
+    INSERT IGNORE INTO LinkIdea (SourceId, TargetId, PrimaryReferenceTypeId) VALUES (SourceId, OwnerId, PrimaryReferenceTypeId);
+END //
+DELIMITER ;
+
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_Idea_UnLink(IN SourceId BIGINT, IN OwnerId BIGINT, IN PrimaryReferenceTypeId INT)
+BEGIN
+    DELETE FROM LinkIdea WHERE LinkIdea.SourceId = SourceId AND LinkIdea.TargetId = OwnerId AND LinkIdea.PrimaryReferenceTypeId = PrimaryReferenceTypeId;
+END //
+DELIMITER ;
+
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_PrintGroup_CreateNew(IN `Show` NVARCHAR(50), IN Description NVARCHAR(255), OUT `Timestamp` BINARY(8), OUT PrintGroupId BIGINT)
+BEGIN
+    INSERT INTO PrintGroup (`Show`, Description, UpdateTime) VALUES (`Show`, Description, NOW());
+    SET PrintGroupId = LAST_INSERT_ID();
+    SELECT p.`TIMESTAMP` INTO `Timestamp` FROM PrintGroup p WHERE p.PrintGroupId = PrintGroupId;
+END //
+DELIMITER ;
+
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_PrintGroup_Update(IN PrintGroupId BIGINT, IN `Timestamp` BINARY(8), IN `Show` NVARCHAR(50), IN Description NVARCHAR(255),
+    OUT NewTimestamp BINARY(8))
+BEGIN
+    UPDATE PrintGroup p SET p.`Show` = `Show`, p.Description = Description, p.UpdateTime = NOW() WHERE p.PrintGroupId = PrintGroupId AND p.`TIMESTAMP` = `Timestamp`;
+    IF ROW_COUNT() = 0 THEN
+        SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'The print group was changed or deleted by another user.';
+    END IF;
+    SELECT p.`TIMESTAMP` INTO NewTimestamp FROM PrintGroup p WHERE p.PrintGroupId = PrintGroupId;
+END //
+DELIMITER ;
+
+-- ---------------------------------------------------------------------------------------------
+-- Turnover data (C4): the turnover rows that invoices write (billing area; created here if
+-- missing), read by date range (start inclusive, end exclusive) and by customer.
+-- ---------------------------------------------------------------------------------------------
+CREATE TABLE IF NOT EXISTS TurnoverData (
+    TurnoverDataId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    DateInsert DATETIME NULL,
+    TurnoverSourceTypeId INT NOT NULL,
+    TurnoverSourceId BIGINT NOT NULL,
+    TurnoverSourceNumber VARCHAR(256) NULL,
+    BuyingPrice DECIMAL(16,4) NOT NULL DEFAULT 0,
+    SellingPrice DECIMAL(16,4) NOT NULL DEFAULT 0,
+    CustomerId BIGINT NOT NULL,
+    AgentId BIGINT NULL,
+    KEY IX_TurnoverData_DateInsert (DateInsert),
+    KEY IX_TurnoverData_CustomerId (CustomerId)
+);
+
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_TurnoverData_GetByDateRange(IN startDate DATETIME, IN endDate DATETIME)
+BEGIN
+    SELECT t.TurnoverDataId, t.DateInsert, t.TurnoverSourceTypeId, t.TurnoverSourceId, t.TurnoverSourceNumber, t.BuyingPrice, t.SellingPrice, t.CustomerId
+    FROM TurnoverData t WHERE t.DateInsert >= startDate AND t.DateInsert < endDate ORDER BY t.DateInsert, t.TurnoverDataId;
+END //
+DELIMITER ;
+
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_TurnoverData_GetByCustomer(IN CustomerId BIGINT)
+BEGIN
+    SELECT t.TurnoverDataId, t.DateInsert, t.TurnoverSourceTypeId, t.TurnoverSourceId, t.TurnoverSourceNumber, t.BuyingPrice, t.SellingPrice, t.CustomerId
+    FROM TurnoverData t WHERE t.CustomerId = CustomerId ORDER BY t.DateInsert, t.TurnoverDataId;
+END //
+DELIMITER ;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using Beldelin.PromotionalOffice.Common;
+using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Library.Models.ArticleManagement;
 using Beldelin.PromotionalOffice.Library.SearchModels.Article;
 using Beldelin.PromotionalOffice.Tests.Start;
@@ -10,7 +11,8 @@ using Xunit;
 namespace Beldelin.PromotionalOffice.Tests.Articles
 {
     // C2: articles are copied, switched inactive (and asked for their active state), numbered from
-    // their product group on save, refused when their own number is taken, and deleted.
+    // their product group on save, refused when their own number is taken, deleted, and converted
+    // from temporary articles.
     public class ArticleMaintenanceTests
     {
         public ArticleMaintenanceTests()
@@ -86,6 +88,39 @@ namespace Beldelin.PromotionalOffice.Tests.Articles
 
             Assert.Empty(ArticleSearchResultList.Search(argument));
             Assert.ThrowsAny<System.Exception>(() => Article.GetArticle(article.ArticleId));
+        }
+
+        // A temporary article is made a normal one; one whose own number another article has is
+        // left temporary.
+        [Fact]
+        public void TemporaryArticleIsConvertedUnlessItsOwnNumberIsTaken()
+        {
+            var taken = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("T-"), "Bag");
+            var articles = new Article[2];
+            for (int i = 0; i < 2; i++)
+            {
+                var article = Article.NewArticle();
+                article.SetNewMainSupplier(ArticleTests.NewSupplierId());
+                article.ArticleNumber = ArticleTests.UniqueNumber("T-");
+                article.IsTemp = true;
+                articles[i] = article.Save();
+                Assert.True(articles[i].IsTemp);
+            }
+            using (var cm = Database.GetConnectionManager())
+            using (var cmd = cm.Connection.CreateCommand())
+            {
+                cmd.CommandText = "UPDATE Article SET MyArticleNumber = @Number WHERE ArticleId = @ArticleId";
+                cmd.Parameters.AddWithValue("@Number", taken.MyArticleNumber);
+                cmd.Parameters.AddWithValue("@ArticleId", articles[1].ArticleId);
+                cmd.ExecuteNonQuery();
+            }
+
+            Assert.True(Article.ConvertTempArticle(articles[0].ArticleId).Success);
+            Assert.False(Article.GetArticle(articles[0].ArticleId).IsTemp);
+            var refused = Article.ConvertTempArticle(articles[1].ArticleId);
+            Assert.False(refused.Success);
+            Assert.Equal("DuplicateMyArticleNotAllowed", refused.Error);
+            Assert.True(Article.GetArticle(articles[1].ArticleId).IsTemp);
         }
     }
 }

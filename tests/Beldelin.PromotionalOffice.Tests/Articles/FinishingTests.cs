@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;
+using System.Linq;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Library.Models.ArticleManagement;
 using Beldelin.PromotionalOffice.Library.Models.Common;
@@ -10,8 +12,9 @@ using Xunit;
 namespace Beldelin.PromotionalOffice.Tests.Articles
 {
     // C6: an article's allowed finishing and a variant inserted automatically with it are saved and
-    // read back; a customer's finishing details are saved with their colours, and a second one of
-    // the same type for that customer is refused.
+    // read back, with its position restrictions; variants added to every tender are kept; a
+    // customer's finishing details are saved with their colours, and a second one of the same type
+    // for that customer is refused.
     public class FinishingTests
     {
         public FinishingTests()
@@ -49,6 +52,71 @@ namespace Beldelin.PromotionalOffice.Tests.Articles
             Assert.Equal(betterment.ArticleId, loaded.ToArticleId);
             Assert.Equal(2m, loaded.Quantity.Amount);
             Assert.Equal(PrimaryReferenceType.Betterment, loaded.ToType);
+        }
+
+        // A finishing allowed for an article is restricted to a variant and position; the
+        // restriction is saved with it, changed and removed.
+        [Fact]
+        public void PositionRestrictionsAreSavedWithTheFinishing()
+        {
+            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("V-"), "Shirt");
+            var betterment = Article.NewArticle(PrimaryReferenceType.Betterment);
+            betterment.SetNewMainSupplier(ArticleTests.NewSupplierId());
+            betterment.ArticleNumber = ArticleTests.UniqueNumber("X-");
+            betterment = betterment.Save();
+            long lacsId = article.ArticleColorSizes[0].LinkArticleColorSizeId;
+
+            var restrictions = LinkForBettermentRestrictionList.GetListByArticleId(article.ArticleId);
+            var restriction = (LinkForBettermentRestrictionItem)((IBindingList)restrictions).AddNew();
+            restriction.BettermentId = betterment.ArticleId;
+            var position = (LinkForPositionRestrictionItem)((IBindingList)restriction.PositionRestrictionList).AddNew();
+            position.LacsId = lacsId;
+            position.PositionId = 3;
+            restrictions.Save();
+
+            restrictions = LinkForBettermentRestrictionList.GetListByArticleId(article.ArticleId);
+            Assert.Single(restrictions).PositionRestrictionList.GetItem(lacsId, 3).PositionId = 4;
+            restrictions.Save();
+            var byList = Assert.Single(LinkForBettermentRestrictionList.GetListByArticleId(new List<long> { article.ArticleId }));
+            Assert.Equal(betterment.ArticleId, byList.BettermentId);
+            Assert.NotNull(byList.PositionRestrictionList.GetItem(lacsId, 4));
+
+            restrictions = LinkForBettermentRestrictionList.GetListByArticleId(article.ArticleId);
+            restrictions[0].PositionRestrictionList.Remove(restrictions[0].PositionRestrictionList.GetItem(lacsId, 4));
+            restrictions.Save();
+            Assert.Empty(Assert.Single(LinkForBettermentRestrictionList.GetListByArticleId(article.ArticleId)).PositionRestrictionList);
+        }
+
+        // A variant added to every tender and indent is saved with its quantity and print
+        // defaults, changed and removed again (removed in any case: tenders of other tests read it).
+        [Fact]
+        public void AutomaticallyAddedVariantIsSavedChangedAndRemoved()
+        {
+            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("U-"), "Flyer");
+            long lacsId = article.ArticleColorSizes[0].LinkArticleColorSizeId;
+            var items = ArticleAutoAddItemCollection.GetList();
+            var item = items.AddNew();
+            item.LinkArticleColorSizeId = lacsId;
+            item.Quantity = new Quantity(3);
+            items.Save();
+            try
+            {
+                items = ArticleAutoAddItemCollection.GetList();
+                var loaded = items.Single(i => i.LinkArticleColorSizeId == lacsId);
+                Assert.Equal(3m, loaded.Quantity.Amount);
+                Assert.True(loaded.PrintPositionPredefine);
+                Assert.False(loaded.UseProductSupplier);
+                loaded.UseProductSupplier = true;
+                items.Save();
+                Assert.True(ArticleAutoAddItemCollection.GetList().Single(i => i.LinkArticleColorSizeId == lacsId).UseProductSupplier);
+            }
+            finally
+            {
+                items = ArticleAutoAddItemCollection.GetList();
+                items.Remove(items.Single(i => i.LinkArticleColorSizeId == lacsId));
+                items.Save();
+            }
+            Assert.DoesNotContain(ArticleAutoAddItemCollection.GetList(), i => i.LinkArticleColorSizeId == lacsId);
         }
 
         [Fact]

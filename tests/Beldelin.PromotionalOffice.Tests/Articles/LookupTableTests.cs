@@ -4,6 +4,7 @@ using System.Linq;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Library.Models;
 using Beldelin.PromotionalOffice.Library.Models.ArticleManagement;
+using Beldelin.PromotionalOffice.Library.Models.SelectionLists;
 using Beldelin.PromotionalOffice.Tests.Start;
 using Xunit;
 
@@ -11,7 +12,7 @@ namespace Beldelin.PromotionalOffice.Tests.Articles
 {
     // C7: colours and sizes are created with their names per language and found by key and id, a
     // product group gets a translation and is listed in it and by article, and the small lookup
-    // lists are read.
+    // lists are read, their rows inserted and updated, and an idea linked to an article.
     public class LookupTableTests
     {
         public LookupTableTests()
@@ -34,6 +35,7 @@ namespace Beldelin.PromotionalOffice.Tests.Articles
             Assert.Equal(color.ColorId, ColorKeys.GetColor(key).ColorId);
             Assert.Equal("Red", Colors.GetList(Language.GetLanguage("en")).GetItemByKey(color.ColorId).Value);
             Assert.Equal("Rot", ColorHelper.GetColorName(color.ColorId));
+            Assert.Equal("Rot", ColorSelectionList.GetList(Language.GetLanguage("de")).GetItem(color.ColorId).Text);
 
             var size = SizeEdit.CreateNew();
             size.SizeKey = key;
@@ -55,6 +57,7 @@ namespace Beldelin.PromotionalOffice.Tests.Articles
             group = group.Save();
 
             Assert.Equal("Textiles and bags", ProductGroupEdit.GetById(group.ArticleGroupId).Description);
+            Assert.Equal("Textiles and bags", ArticleGroupSelectionList.GetList().Single(g => g.ArticleGroupId == group.ArticleGroupId).Description);
             Assert.Equal("Textiles EN", ArticleGroupList.GetList(Language.GetLanguage("en")).Single(g => g.ArticleGroupId == group.ArticleGroupId).Description);
 
             var article = Article.NewArticle();
@@ -74,6 +77,74 @@ namespace Beldelin.PromotionalOffice.Tests.Articles
             Assert.NotNull(QuantityUnitList.GetList());
             Assert.NotNull(IdeaList.GetList());
             Assert.NotNull(PrintGroupList.GetList());
+        }
+
+        // Each lookup list inserts a new row and updates it against its row version; the selection
+        // lists show the base rows.
+        [Fact]
+        public void LookupRowsAreInsertedAndUpdated()
+        {
+            string show = "L" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var duties = DutyList.GetList();
+            var duty = duties.AddNew();
+            duty.Show = show;
+            duty.Description = "Duty";
+            duty.DutyNumber = "6109";
+            duty.CustomsTariffRate = 12m;
+            duties = duties.Save();
+            duties.Single(d => d.Show == show).Description = "Duty 2";
+            duties = duties.Save();
+            Assert.Equal(12m, DutyList.GetList().Single(d => d.Show == show).CustomsTariffRate);
+            Assert.Equal("Duty 2", DutySelectionList.GetList().Single(d => d.Show == show).Description);
+
+            var taxes = SalesTaxList.GetList();
+            taxes.AddNew().Show = show;
+            taxes = taxes.Save();
+            taxes.Single(t => t.Show == show).Percent = 7m;
+            taxes.Save();
+            Assert.Equal(7m, SalesTaxList.GetList().Single(t => t.Show == show).Percent);
+
+            var quantityUnits = QuantityUnitList.GetList();
+            quantityUnits.AddNew().Show = show;
+            quantityUnits = quantityUnits.Save();
+            quantityUnits.Single(u => u.Show == show).Show = show + "Q";
+            quantityUnits.Save();
+            Assert.Contains(QuantityUnitList.GetList(), u => u.Show == show + "Q");
+
+            var weightUnits = WeightUnitList.GetList();
+            var weightUnit = weightUnits.AddNew();
+            weightUnit.Show = show;
+            weightUnit.Factor = 1000;
+            weightUnits = weightUnits.Save();
+            weightUnits.Single(u => u.Show == show).Factor = 0.001;
+            weightUnits.Save();
+            Assert.Equal(0.001, WeightUnitList.GetList().Single(u => u.Show == show).Factor);
+
+            var ideas = IdeaList.GetList();
+            var idea = ideas.AddNew();
+            idea.Show = show;
+            idea.Description = "Idea";
+            ideas = ideas.Save();
+            ideas.Single(i => i.Show == show).Description = "Idea 2";
+            ideas.Save();
+            Assert.Equal("Idea 2", IdeaSelectionList.GetList().Single(i => i.Show == show).Description);
+            var article = Article.NewArticle();
+            article.SetNewMainSupplier(ArticleTests.NewSupplierId());
+            article.ArticleNumber = ArticleTests.UniqueNumber("L-");
+            idea = IdeaList.GetList().Single(i => i.Show == show);
+            idea.MakeNew();
+            article.Ideas.Add(idea);
+            article = article.Save();
+            Assert.Equal(idea.IdeaId, Assert.Single(article.Ideas).IdeaId);
+
+            var printGroups = PrintGroupList.GetList();
+            var printGroup = printGroups.AddNew();
+            printGroup.Show = show;
+            printGroup.Description = "Print group";
+            printGroups = printGroups.Save();
+            printGroups.Single(g => g.Show == show).Description = "Print group 2";
+            printGroups.Save();
+            Assert.Equal("Print group 2", PrintGroupList.GetList().Single(g => g.Show == show).Description);
         }
     }
 }

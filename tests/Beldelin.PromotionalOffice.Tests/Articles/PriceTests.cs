@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using Beldelin.PromotionalOffice.Common;
+using Beldelin.PromotionalOffice.DataLayer;
+using Beldelin.PromotionalOffice.Library.DialogModels.FutureRelayDialog;
 using Beldelin.PromotionalOffice.Library.Models.ArticleManagement;
 using Beldelin.PromotionalOffice.Library.Models.Common;
 using Beldelin.PromotionalOffice.Tests.Start;
@@ -12,7 +14,8 @@ namespace Beldelin.PromotionalOffice.Tests.Articles
 {
     // C4: a variant's buying tiers and minimum stock amounts are saved, selling tiers calculated from them, prices changed and
     // buying tiers calculated back; stock prices keep their history; special prices of a price group
-    // and the wanted margin of a buying total are found.
+    // and the wanted margin of a buying total are found; future price changes apply from their date;
+    // turnover is listed by date and customer.
     public class PriceTests
     {
         public PriceTests()
@@ -71,6 +74,68 @@ namespace Beldelin.PromotionalOffice.Tests.Articles
             Assert.Equal(1.30m, article.ArticleColorSizes[0].CurrentStockPrice);
             Assert.Empty(article.ArticleColorSizes[0].ArticleMinimumAmounts);
             Assert.Equal(new[] { 1.20m, 1.30m }, StockPriceList.GetList(lacsId).Select(p => p.StockPrice).OrderBy(p => p).ToArray());
+        }
+
+        // Changes planned in the future-price dialog (a new price, a removed tier, a new tier) apply
+        // from their date on.
+        [Fact]
+        public void FuturePriceChangesApplyFromTheirDate()
+        {
+            var article = Article.NewArticle();
+            article.SetNewMainSupplier(ArticleTests.NewSupplierId());
+            article.ArticleNumber = ArticleTests.UniqueNumber("F-");
+            AddTier(article.ArticleColorSizes[0].BuyingRelays, 1, 2.00m);
+            AddTier(article.ArticleColorSizes[0].BuyingRelays, 100, 1.50m);
+            article = article.Save();
+            long lacsId = article.ArticleColorSizes[0].LinkArticleColorSizeId;
+            DateTime changeDate = DateTime.Today.AddDays(10);
+
+            var dialog = FutureRelayDialogFactory.CreateByLacsId(lacsId);
+            var first = dialog.BuyingRelays.Single(r => r.CurrentAmount == 1);
+            first.ChangeDate = changeDate;
+            first.FuturePrice = 1.80m;
+            var second = dialog.BuyingRelays.Single(r => r.CurrentAmount == 100);
+            second.ChangeDate = changeDate;
+            second.ToDelete = true;
+            var added = dialog.BuyingRelays.AddNew();
+            added.FutureAmount = 500;
+            added.FuturePrice = 1.00m;
+            added.ChangeDate = changeDate;
+            dialog = dialog.Save();
+            Assert.Equal(1.80m, dialog.BuyingRelays.Single(r => r.CurrentAmount == 1).FuturePrice);
+
+            Assert.Equal(1.50m, RelayList.GetListWithFuture(lacsId, DateTime.Today).GetPrice(150m, false));
+            var future = RelayList.GetListWithFuture(lacsId, changeDate);
+            Assert.Equal(new[] { 1L, 500L }, future.Select(r => r.AmountOfUnits).OrderBy(a => a).ToArray());
+            Assert.Equal(1.80m, future.GetPrice(150m, false));
+            Assert.Equal(1.00m, future.GetPrice(600m, false));
+        }
+
+        // Turnover rows (as invoices write them) are listed by date range, the end date excluded,
+        // and by customer.
+        [Fact]
+        public void TurnoverIsListedByDateRangeAndCustomer()
+        {
+            long customerId = new Random().Next(1000000, int.MaxValue);
+            foreach (int day in new[] { 1, 15, 31 })
+            {
+                using (var cm = Database.GetConnectionManager())
+                using (var cmd = cm.Connection.CreateCommand())
+                {
+                    cmd.CommandText = "INSERT INTO TurnoverData (DateInsert, TurnoverSourceTypeId, TurnoverSourceId, TurnoverSourceNumber, BuyingPrice, SellingPrice, CustomerId) VALUES (@DateInsert, 11, @Day, 'R', 10, 15, @CustomerId)";
+                    cmd.Parameters.AddWithValue("@DateInsert", new DateTime(1990, 1, day));
+                    cmd.Parameters.AddWithValue("@Day", day);
+                    cmd.Parameters.AddWithValue("@CustomerId", customerId);
+                    cmd.ExecuteNonQuery();
+                }
+            }
+
+            var byDate = TurnoverDataList.GetListByDate(new TurnoverDataList.TurnoverDataListGetListByDateParameter
+                { StartDate = (PODate)new DateTime(1990, 1, 1), EndDate = (PODate)new DateTime(1990, 1, 31) });
+            Assert.Equal(new[] { 1L, 15L }, byDate.Where(t => t.CustomerId == customerId).Select(t => t.TurnoverSourceId).ToArray());
+            var byCustomer = TurnoverDataList.GetListByDate(new TurnoverDataList.TurnoverDataListGetListByCustomerId { CustomerId = customerId });
+            Assert.Equal(3, byCustomer.Count);
+            Assert.Equal(5m, byCustomer[2].MarginEuro);
         }
 
         [Fact]

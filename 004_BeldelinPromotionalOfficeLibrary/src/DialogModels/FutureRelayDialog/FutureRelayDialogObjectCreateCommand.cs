@@ -45,8 +45,8 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.FutureRelayDialog
                     item = result.BuyingRelays.AddNew();
                 }
 
-                item.RelayId = relay.RelayId;
                 item.CurrentAmount = relay.AmountOfUnits;
+                item.RelayId = relay.RelayId;
                 item.CurrentCompletePrice = relay.IsCompletePrice;
                 // The price is formatted with the invariant culture so the text does not depend on
                 // the server's locale.
