@@ -355,7 +355,7 @@ DELIMITER ;
 
 -- E2 The main storage location's address (stock orders are sent to it).
 INSERT INTO Address (Description, CompanyName, Gender, Line1, PostCode, City, [Language], IsMain, UpdateTime, AddressTypeId, CountryId, PrimaryReferenceTypeId)
-SELECT 'Hauptlager', 'Hauptlager', 'Male', 'Lagerstraße 1', '10115', 'Berlin', 'de', 1, NOW(), 0, s.CountryId, 20
+SELECT 'Hauptlager', 'Hauptlager', 'Male', 'Lagerstraße 1', '10115', 'Berlin', 'de', 1, NOW(), 3, s.CountryId, 20
 FROM StorageLocation s WHERE s.IsDefault = 1 AND NOT EXISTS (SELECT 1 FROM LinkAddress l WHERE l.TargetId = s.StorageLocationId AND l.PrimaryReferenceTypeId = 20);
 INSERT INTO LinkAddress (SourceId, TargetId, PrimaryReferenceTypeId)
 SELECT a.AddressId, s.StorageLocationId, 20 FROM Address a, StorageLocation s
@@ -514,6 +514,15 @@ CREATE OR REPLACE PROCEDURE CSLA_StorageLocation_Insert(IN storageLocationName N
 BEGIN
     INSERT INTO StorageLocation (Name, UpdateTime, IsActiv, IsDefault, IsBase) VALUES (storageLocationName, NOW(), 1, 0, 1);
     SET NewStorageLocationId = LAST_INSERT_ID();
+END//
+
+-- E6 An edited storage location: its name and whether it is active (the IsDefault parameter carries
+-- the address id; the default location stays as it is).
+CREATE OR REPLACE PROCEDURE CSLA_StorageLocation_Update(IN StorageLocationId INT, IN [Timestamp] BINARY(8), IN Name NVARCHAR(100),
+    IN IsDefault BIGINT, IN IsActiv BOOLEAN)
+BEGIN
+    UPDATE StorageLocation l SET l.Name = Name, l.IsActiv = IsActiv, l.UpdateTime = NOW()
+    WHERE l.StorageLocationId = StorageLocationId AND l.[TIMESTAMP] = [Timestamp];
 END//
 
 CREATE OR REPLACE PROCEDURE CSLA_StorageArea_Insert(IN StorageLocationId INT, IN Name NVARCHAR(80), IN Notice NVARCHAR(80))

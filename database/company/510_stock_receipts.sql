@@ -80,3 +80,32 @@ BEGIN
     ORDER BY op.OrderId;
 END//
 DELIMITER ;
+
+-- E5 The open positions of open orders per indent reservation (the automatic receipt of a variant
+-- spreads the received quantity over them): the position's ordered and received totals and the
+-- reservation's ordered (with extra) and received quantities, with the indent's number and dates.
+CREATE OR REPLACE VIEW OpenOrderPostionsView AS
+SELECT o.OrderId, p.OrderPositionId, p.OrderedQuantityAmount AS TotalOrderedQuantityAmount, p.OrderedQuantityUnit AS TotalOrderedQuantityUnit,
+    p.DeliveredQuantityAmount AS TotalReceiptQuantityAmount, p.DeliveredQuantityUnit AS TotalReceiptQuantityUnit,
+    p.LinkArticleColorSizeId, p.HandleLacs, p.ArticleName, o.OrderNumber, i.IndentNumberPrefix, i.IndentNumber, i.IndentNumberSuffix,
+    i.CustomerName, i.WishDeliveryDate AS IndentWishDeliveryDate, i.DateInsert AS IndentInsertDate, o.StorageLocationId,
+    r.OrderedQuantityAmount + r.OrderedQuantityExtraAmount AS IndentOrderedQuantityAmount, r.OrderedQuantityUnit AS IndentOrderedQuantityUnit,
+    r.ReceivedQuantityAmount AS IndentReceiptQuantityAmount, r.ReceivedQuantityUnit AS IndentReceiptQuantityUnit,
+    r.IndentManagerPositionDataId, r.IndentManagerBettermentDataId
+FROM LinkOrderPositionIndentManagementData r INNER JOIN OrderPosition p ON p.OrderPositionId = r.OrderPositionId
+    INNER JOIN [Order] o ON o.OrderId = p.OrderId
+    LEFT JOIN IndentManagerPositionData d ON d.IndentManagerPositionDataId = r.IndentManagerPositionDataId
+    LEFT JOIN IndentPosition ip ON ip.IndentPositionId = d.IndentPositionId
+    LEFT JOIN Indent i ON i.IndentId = ip.IndentId
+WHERE o.IsComplete = 0 AND o.isChanceled = 0 AND p.DeliveredQuantityAmount < p.OrderedQuantityAmount;
+
+DELIMITER //
+-- E2 The packing list made for an order (a cancelled order cancels it; a betterment order is received
+-- only once it is delivered): the newest not cancelled one, read as by its id (none: no rows).
+CREATE OR REPLACE PROCEDURE CSLA_PackingList_GetByOrderId(IN OrderId BIGINT)
+BEGIN
+    DECLARE id BIGINT;
+    SELECT MAX(p.PackingListId) INTO id FROM PackingList p WHERE p.OrderId = OrderId AND p.IsCanceled = 0;
+    CALL CSLA_PackingList_GetDetailsById(id);
+END//
+DELIMITER ;

@@ -1,7 +1,10 @@
 using System.Collections.Generic;
 using Beldelin.PromotionalOffice.Library.Commands.Factories;
 using Beldelin.PromotionalOffice.Library.DialogModels.OrderPositionChanges;
+using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Library.Models.ArticleManagement;
+using Beldelin.PromotionalOffice.Library.Models.OrderManagement;
+using Beldelin.PromotionalOffice.Library.Models.StockManagement;
 using Beldelin.PromotionalOffice.Tests.TendersIndents;
 using Xunit;
 
@@ -29,6 +32,29 @@ namespace Beldelin.PromotionalOffice.Tests.Stock
             linked.ShouldBeDisconnected = true;
             OrderFactory.DisconnectPositions(new List<DisconnectablePosition> { linked });
             Assert.Empty(OrderFactory.GetDisconnectablePositions(order.PrimaryId));
+        }
+
+        // Goods the customer provides are ordered from the customer to the storage location; the
+        // position's rule makes them held out for the customer, so the order position reserves the
+        // indent's quantity (the older link items, for positions not held out, are not reached).
+        [Fact]
+        public void GoodsTheCustomerProvidesAreOrderedFromTheCustomerAndReserved()
+        {
+            ArticleToOrderTests.SignIn();
+            var indent = IndentTests.NewIndentWithPosition();
+            indent.IndentPositions[0].CustomerToAppoint = true;
+            Assert.True(indent.IndentPositions[0].ToHoldOutForCustomer);
+            indent = indent.Save();
+            var list = ArticleToOrderList.GetList(new ArticleToOrderSearchFilter { ArticleNumber = Article.GetArticle(indent.IndentPositions[0].ArticleId).MyArticleNumber });
+            Assert.Equal(10m, Assert.Single(list).AmountForIndent.Amount);
+            list[0].ShouldBeOrderd = true;
+
+            var order = Assert.Single(OrderFactory.CreateFromArticleToOrderList(list)).Save();
+            Assert.Equal(PrimaryReferenceType.Customer, order.PrimaryReferenceType);
+            Assert.Equal(indent.CustomerId, order.TargetId);
+            var position = Assert.Single(Order.GetByPrimaryId(order.PrimaryId).OrderPositions);
+            Assert.Equal(10m, Assert.Single(position.OrderPositionReservations).OrderedQuantity.Amount);
+            Assert.Empty(position.MyLinkIndentPositionOrderPositionList);
         }
     }
 }

@@ -70,7 +70,7 @@ namespace Beldelin.PromotionalOffice.Tests.Stock
         // An order without a booked stock receipt is not closed but is to be cancelled, and a stock
         // order (free stock, no indent reservation) is cancelled only when mixed orders are forced.
         [Fact]
-        public void OrderWithoutReceiptIsNeitherClosedNorCancelledUnforced()
+        public void OrderWithoutReceiptIsNotClosedAndCancelledOnlyForced()
         {
             ArticleToOrderTests.SignIn();
             var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("E2-"), "Order pen");
@@ -83,6 +83,14 @@ namespace Beldelin.PromotionalOffice.Tests.Stock
             var loaded = Order.GetByPrimaryId(order.PrimaryId);
             Assert.False(loaded.IsComplete);
             Assert.False(loaded.IsCanceled);
+
+            // Forced, the order (without a packing list) is cancelled and its quantity taken back.
+            Order.Cancel(order.PrimaryId, false, true);
+            loaded = Order.GetByPrimaryId(order.PrimaryId);
+            Assert.True(loaded.IsCanceled);
+            Assert.True(loaded.IsComplete);
+            Assert.Equal(0m, loaded.OrderPositions[0].OrderedAmount.Amount);
+            Assert.Equal("AlreadyCanceled", Assert.Throws<NotCancelableException>(() => Order.Cancel(order.PrimaryId, false, true)).Message);
         }
     
         // E2 order states: a new state is saved in the state list and set on an order.

@@ -1,10 +1,16 @@
 using System;
 using System.Linq;
+using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Library.Commands.Factories;
+using Beldelin.PromotionalOffice.Library.Factories;
+using Beldelin.PromotionalOffice.Library.Models.ArticleManagement;
+using Beldelin.PromotionalOffice.Library.Models.IndentManagement;
 using Beldelin.PromotionalOffice.Library.Models.Exceptions;
 using Beldelin.PromotionalOffice.Library.Models.StockManagement;
 using Beldelin.PromotionalOffice.Tests.Articles;
+using Beldelin.PromotionalOffice.Tests.TendersIndents;
+using Csla.Rules;
 using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Stock
@@ -25,6 +31,7 @@ namespace Beldelin.PromotionalOffice.Tests.Stock
             var order = OrderTests.NewSavedStockOrder(article, 40);
 
             var dialog = StockReceiptFactory.CreateStockReceiptDialogObjectByOrderId(order.PrimaryId);
+            Assert.Equal("Hauptlager", dialog.StorageLocationName);
             var position = Assert.Single(dialog.Positions);
             Assert.Equal(40m, position.OpenQuantityOnOrder.Amount);
             var freeStorage = Assert.Single(position.ReservationList);
@@ -33,6 +40,69 @@ namespace Beldelin.PromotionalOffice.Tests.Stock
 
             Assert.Equal(30m, Order.GetByPrimaryId(order.PrimaryId).OrderPositions[0].DeliveredAmount.Amount);
             Assert.Equal(30m, Assert.Single(StorageAreaList.GetListWithArticle(Location, lacs, 0)).QuantityTotal.Amount);
+        }
+
+        // E4 simulation: the indent position's quantity linked to a stock order is received for the
+        // customer onto an automatic area; the order is then fully delivered and closed.
+        [Fact]
+        public void SimulatedReceiptOfAnIndentBooksItsLinkedOrder()
+        {
+            var (indent, order) = NewIndentLinkedToStockOrder(10);
+            var simulation = StockReceiptSimulationDialogFactory.CreateByIndentId(indent.IndentId);
+            Assert.Equal(10m, Assert.Single(simulation.PositionList).WantedDeliverQuantityToCustomer.Amount);
+            Assert.Single(StockReceiptSimulationDialogFactory.BookStockReceipts(simulation));
+
+            var loaded = Order.GetByPrimaryId(order.PrimaryId);
+            Assert.True(loaded.IsComplete);
+            Assert.Equal(10m, loaded.OrderPositions[0].DeliveredAmount.Amount);
+            Assert.Equal(10m, Assert.Single(StorageAreaList.GetListWithArticle(Location, indent.IndentPositions[0].LinkArticleColorSizeId, 0)).QuantityTotal.Amount);
+        }
+
+        // A stock order only partly linked to an indent holds free quantity beside the reservation:
+        // without the company right AllowDirectDispatches (it stays None) the order position's rule
+        // refuses to save it, so the simulated receipt is refused.
+        [Fact]
+        public void SimulatedReceiptOfAPartlyLinkedStockOrderIsRefusedWithoutDirectDispatchRight()
+        {
+            var (indent, _) = NewIndentLinkedToStockOrder(40);
+            var simulation = StockReceiptSimulationDialogFactory.CreateByIndentId(indent.IndentId);
+            var refusal = Assert.Throws<POExceptionBase>(() => StockReceiptSimulationDialogFactory.BookStockReceipts(simulation));
+            Assert.IsType<ValidationException>(refusal.InnerException);
+        }
+
+        // E5 automatic receipt: goods of a variant come in; the dialog lists the open order position
+        // reserved for the indent and the area of the variant, spreads the 6 received onto it and books them.
+        [Fact]
+        public void AutomaticReceiptIsSpreadOntoTheOpenReservation()
+        {
+            var (indent, order) = NewIndentLinkedToStockOrder(10);
+            long lacs = indent.IndentPositions[0].LinkArticleColorSizeId;
+            int areaId = StorageLocation.CreateAndReserveAreaForArticle(Location, lacs, 0);
+
+            var dialog = StockReceiptFactory.CreateBookStockReceiptAutomaticByOrderDialogObjectByArticleId(lacs, Location, new Quantity(6m, ""));
+            Assert.Equal(areaId, dialog.SelectedStorageAreaId);
+            dialog.Distibute();
+            var line = Assert.Single(dialog.SubList);
+            Assert.Equal(6m, line.QuantityToBookOnIndent.Amount);
+            Assert.True(StockReceiptFactory.BookStockReceipts(line, dialog.QuantityForFreeStorage));
+
+            var position = Order.GetByPrimaryId(order.PrimaryId).OrderPositions[0];
+            Assert.Equal(6m, position.DeliveredAmount.Amount);
+            Assert.Equal(6m, position.OrderPositionReservations[0].ReceivedQuantity.Amount);
+            Assert.Equal(6m, Assert.Single(StorageAreaList.GetListWithArticle(Location, lacs, 0)).QuantityTotal.Amount);
+        }
+
+        // A saved indent whose position of 10 is linked to a new stock order of the given quantity.
+        private static (Indent, Order) NewIndentLinkedToStockOrder(decimal orderQuantity)
+        {
+            ArticleToOrderTests.SignIn();
+            var indent = IndentTests.NewIndentWithPosition().Save();
+            var order = OrderTests.NewSavedStockOrder(Article.GetArticle(indent.IndentPositions[0].ArticleId), orderQuantity);
+            var connectable = OrderFactory.GetConnectablePositions(indent.IndentId);
+            var orderPosition = connectable[0].OrderPositions[0];
+            orderPosition.QuantityToUse = orderPosition.FreeAmount.CreateNewWithAmount(10);
+            OrderFactory.ConnectPositions(connectable);
+            return (indent, order);
         }
 
         // E5: goods of a supplier come in without an order: the article's dialog places them onto
@@ -47,9 +117,12 @@ namespace Beldelin.PromotionalOffice.Tests.Stock
 
             var dialog = StockReceiptFactory.CreateStockReceiptWithoutOrderDialogObjectByArticleId(article.ArticleId, lacs, Location, article.PurchaseOrderBaseQuantity.CreateNewWithAmount(15));
             Assert.Equal(15m, Assert.Single(dialog.Positions).StorageAreaList.Single(a => a.StorageAreaId == areaId).QuantityToBook.Amount);
+            Assert.Null(StockRotationList.GetLastStockMovement(areaId, Location));
             StockReceiptFactory.BookStockReceipts(dialog);
 
             Assert.Equal(15m, Assert.Single(StorageAreaList.GetListWithArticle(Location, lacs, 0)).QuantityTotal.Amount);
+            // The receipt is the area's last incoming stock movement.
+            Assert.True(DateTime.Now - StockRotationList.GetLastStockMovement(areaId, Location).Value < TimeSpan.FromMinutes(5));
         }
 
         // E5 purchasing costs: received goods worth 15 x 2 plus costs of 10 on an empty stock make

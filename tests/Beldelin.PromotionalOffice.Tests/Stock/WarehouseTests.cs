@@ -57,5 +57,39 @@ namespace Beldelin.PromotionalOffice.Tests.Stock
             Assert.Equal(-5m, movement.Difference.Amount);
             Assert.Equal(7m, movement.NewQuantity.Amount);
         }
+
+        // A new area is added to the main storage location and saved with it, its notice is edited;
+        // reserved with an amount for a variant it holds it, and counted empty it is cleared and free again.
+        [Fact]
+        public void AreaIsAddedReservedAndCleared()
+        {
+            ArticleToOrderTests.SignIn();
+            string name = ArticleTests.UniqueNumber("Shelf ");
+            var location = StorageLocation.GetStorageLocation(Location);
+            var area = StorageArea.NewStorageArea();
+            area.Name = name;
+            location.StorageAreaList.Add(area);
+            location.Save();
+
+            location = StorageLocation.GetStorageLocation(Location);
+            location.StorageAreaList.Single(a => a.Name == name).Notice = "top shelf";
+            location.Save();
+            var saved = StorageLocation.GetStorageLocation(Location).StorageAreaList.Single(a => a.Name == name);
+            Assert.Equal("top shelf", saved.Notice);
+            int areaId = saved.StorageAreaId;
+            Assert.Equal(name, StorageArea.GetStorageAreaName(areaId));
+            Assert.Contains(StorageAreaList.GetFreeAreas(Location), a => a.StorageAreaId == areaId);
+
+            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("E6-"), "Warehouse pen");
+            long lacs = article.ArticleColorSizes[0].LinkArticleColorSizeId;
+            StorageArea.ToReserveWithAmount(Location, areaId, lacs, 0, article.PurchaseOrderBaseQuantity.CreateNewWithAmount(4), "counted");
+            Assert.Equal(4m, Assert.Single(StorageAreaList.GetListWithArticle(Location, lacs, 0)).QuantityTotal.Amount);
+            Assert.DoesNotContain(StorageAreaList.GetFreeAreas(Location), a => a.StorageAreaId == areaId);
+
+            StockOverviewList.ChangeStockAmount(lacs, areaId, Location, article.PurchaseOrderBaseQuantity.CreateNewWithAmount(0), "counted");
+            StorageArea.ToClear(Location, areaId, lacs, 0);
+            Assert.Empty(StorageAreaList.GetListWithArticle(Location, lacs, 0));
+            Assert.Contains(StorageAreaList.GetFreeAreas(Location), a => a.StorageAreaId == areaId);
+        }
     }
 }

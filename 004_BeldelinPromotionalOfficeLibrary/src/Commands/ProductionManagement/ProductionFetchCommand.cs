@@ -112,7 +112,7 @@ namespace Beldelin.PromotionalOffice.Library.Commands.ProductionManagement
                     {
                         production.StorageAreaSelectList.Add(item);
                     }
-                    var filteredList = production.StorageAreaSelectList.GetAreasForArticle(production.LinkArticleColorSizeId);
+                    var filteredList = production.StorageAreaSelectList.GetAreasWithArticle(production.LinkArticleColorSizeId);
                     if (filteredList.Count >= 1)
                     {
                         production.StorageAreaId = filteredList[0].StorageAreaId;
