@@ -384,7 +384,7 @@ CREATE OR REPLACE PROCEDURE _TenderPositions_Select(IN tenderId BIGINT)
 BEGIN
     SELECT p.* FROM TenderPositionView p WHERE p.TenderId = tenderId AND p.ParentArticle = 0 ORDER BY p.SortNumber;
     SELECT p.* FROM TenderPositionView p WHERE p.TenderId = tenderId AND p.ParentArticle <> 0 ORDER BY p.SortNumber;
-    SELECT b.* FROM TenderBetterment b INNER JOIN TenderPosition p ON p.TenderPositionId = b.TenderPositionId WHERE p.TenderId = tenderId;
+    SELECT b.* FROM TenderBettermentView b INNER JOIN TenderPosition p ON p.TenderPositionId = b.TenderPositionId WHERE p.TenderId = tenderId ORDER BY b.SortNumber;
 END//
 
 -- Article groups, payment modes, branches, signs, discounts, events (header and items), price groups and links.
@@ -1193,6 +1193,7 @@ CREATE TABLE IF NOT EXISTS TenderToChangeIndent (
 );
 
 DELIMITER //
+-- A new position or finishing of an article variant; a finishing starts at no quantity in its selling unit.
 CREATE OR REPLACE PROCEDURE CSLA_Indent_SelectArticleForPosition(IN LinkArticleColorSizeId BIGINT, IN indentId BIGINT,
     IN AgentLanguageId VARCHAR(15), IN ContactPersonLanguageId VARCHAR(15), IN StorageLocationId INT)
 BEGIN
@@ -1206,7 +1207,7 @@ BEGIN
         IFNULL(su.CurrencyId, 1) AS SupplierCurrencyId, IFNULL(cu.BuyingFactor, 1) AS SupplierCurrencyFactor,
         cu.DialogSign AS SupplierCurrencyDialogSign, IFNULL(su.SupplierId, 0) AS SupplierId, su.Name AS SupplierName,
         su.NameAffex AS SupplierNameAffex, a.UpdateTime, CAST(1 AS FLOAT) AS WeightUnitFactor, IFNULL(a.WeightUnitId, 0) AS WeightUnitId,
-        NULL AS WeightUnitShow, IFNULL(a.WeightValue, CAST(0 AS DECIMAL(19,6))) AS WeightValue, 0 AS IndentPositionId, NULL AS QuantityAmount, NULL AS QuantityUnit,
+        NULL AS WeightUnitShow, IFNULL(a.WeightValue, CAST(0 AS DECIMAL(19,6))) AS WeightValue, 0 AS IndentPositionId, CAST(0 AS DECIMAL(19,6)) AS QuantityAmount, a.SellingPriceBaseQuantityUnit AS QuantityUnit,
         a.IsExpense, a.StockType, a.UseMarginCalculation, NULL AS StockPrice, a.ArticleCountryOfOriginId,
         a.PackageExpenseUnitAmount, a.PackageExpenseUnitUnit, a.MinimumPurchaseOrderQuantityAmount, a.MinimumPurchaseOrderQuantityUnit,
         a.BuyingPriceBaseQuantityAmount, a.BuyingPriceBaseQuantityUnit, a.SellingPriceBaseQuantityAmount, a.SellingPriceBaseQuantityUnit,
@@ -1314,7 +1315,7 @@ BEGIN
     WHERE i.IndentId = IndentId;
     SELECT p.* FROM IndentPositionView p WHERE p.IndentId = IndentId AND p.ParentArticle = 0 ORDER BY p.SortNumber;
     SELECT p.* FROM IndentPositionView p WHERE p.IndentId = IndentId AND p.ParentArticle <> 0 ORDER BY p.SortNumber;
-    SELECT b.* FROM IndentBetterment b INNER JOIN IndentPosition p ON p.IndentPositionId = b.IndentPositionId WHERE p.IndentId = IndentId;
+    SELECT b.* FROM IndentBettermentView b INNER JOIN IndentPosition p ON p.IndentPositionId = b.IndentPositionId WHERE p.IndentId = IndentId ORDER BY b.SortNumber;
     SELECT * FROM TenderIndentAddress a WHERE a.OwnerId = IndentId AND a.OwnerType = 15;
     SELECT l.* FROM LinkIndentArticleGroup l WHERE l.IndentId = IndentId;
     SELECT m.IndentPaymentModeId, m.IndentId, m.PaymentModeId, m.PaymentTarget, m.Skonto, m.[Show], m.Description, m.[TIMESTAMP],

@@ -338,3 +338,311 @@ BEGIN
     WHERE i.IndentId = indentId;
 END//
 DELIMITER ;
+
+-- D1/D3 Finishings (betterments) of tender and indent positions: the columns the inserts write, and a view that
+-- adds the colour/size names, the supplier and the finishing details and print position the CheckAndSet procedures link.
+ALTER TABLE TenderBetterment ADD COLUMN IF NOT EXISTS ArticleId BIGINT NULL,
+    ADD COLUMN IF NOT EXISTS ArticleNumber NVARCHAR(40) NULL,
+    ADD COLUMN IF NOT EXISTS BettermentTime INT NULL,
+    ADD COLUMN IF NOT EXISTS BuyingPriceList DECIMAL(19,4) NULL,
+    ADD COLUMN IF NOT EXISTS BuyingPricePosition DECIMAL(19,4) NULL,
+    ADD COLUMN IF NOT EXISTS ColorId BIGINT NULL,
+    ADD COLUMN IF NOT EXISTS DiscountArticle BOOLEAN NULL,
+    ADD COLUMN IF NOT EXISTS DiscountType BOOLEAN NULL,
+    ADD COLUMN IF NOT EXISTS DiscountValue DECIMAL(19,4) NULL,
+    ADD COLUMN IF NOT EXISTS LinkArticleColorSizeId BIGINT NULL,
+    ADD COLUMN IF NOT EXISTS MarginValue INT NULL,
+    ADD COLUMN IF NOT EXISTS MyArticleNumber NVARCHAR(40) NULL,
+    ADD COLUMN IF NOT EXISTS ArticleWarning TEXT NULL,
+    ADD COLUMN IF NOT EXISTS ArticleNotice TEXT NULL,
+    ADD COLUMN IF NOT EXISTS PremiumAllowed BOOLEAN NULL,
+    ADD COLUMN IF NOT EXISTS PrintPosition BOOLEAN NULL,
+    ADD COLUMN IF NOT EXISTS PrintPositionOnlyPrice BOOLEAN NULL,
+    ADD COLUMN IF NOT EXISTS Relay TEXT NULL,
+    ADD COLUMN IF NOT EXISTS RelayComplete BOOLEAN NULL,
+    ADD COLUMN IF NOT EXISTS SalePercent DECIMAL(19,4) NULL,
+    ADD COLUMN IF NOT EXISTS SaleTaxId BIGINT NULL,
+    ADD COLUMN IF NOT EXISTS SaleTaxIsActive BOOLEAN NULL,
+    ADD COLUMN IF NOT EXISTS SelfDefined1 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS SelfDefined2 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS SelfDefined3 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS SelfDefined4 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS SelfDefined5 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS SellingPriceList DECIMAL(19,4) NULL,
+    ADD COLUMN IF NOT EXISTS SellingPricePosition DECIMAL(19,4) NULL,
+    ADD COLUMN IF NOT EXISTS SetupCostDescription TEXT NULL,
+    ADD COLUMN IF NOT EXISTS SetupCostEK DECIMAL(19,4) NULL,
+    ADD COLUMN IF NOT EXISTS SetupCostVK DECIMAL(19,4) NULL,
+    ADD COLUMN IF NOT EXISTS ShowBetterment BOOLEAN NULL,
+    ADD COLUMN IF NOT EXISTS SizeId BIGINT NULL,
+    ADD COLUMN IF NOT EXISTS SortNumber INT NULL,
+    ADD COLUMN IF NOT EXISTS SupplierId BIGINT NULL,
+    ADD COLUMN IF NOT EXISTS TenderId BIGINT NULL,
+    ADD COLUMN IF NOT EXISTS UseMarginCalculation BOOLEAN NULL,
+    ADD COLUMN IF NOT EXISTS DoNotPrintIfPriceSummaryOnPosition BOOLEAN NULL,
+    ADD COLUMN IF NOT EXISTS DirectDispatch BOOLEAN NULL,
+    ADD COLUMN IF NOT EXISTS TreeNodeId CHAR(36) NULL,
+    ADD COLUMN IF NOT EXISTS RelayEK TEXT NULL,
+    ADD COLUMN IF NOT EXISTS BuyingPriceBaseQuantityAmount DECIMAL(19,6) NULL,
+    ADD COLUMN IF NOT EXISTS BuyingPriceBaseQuantityUnit NVARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS PurchaseOrderBaseQuantityAmount DECIMAL(19,6) NULL,
+    ADD COLUMN IF NOT EXISTS PurchaseOrderBaseQuantityUnit NVARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS SellingPriceBaseQuantityAmount DECIMAL(19,6) NULL,
+    ADD COLUMN IF NOT EXISTS SellingPriceBaseQuantityUnit NVARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS QuantityAmount DECIMAL(19,6) NULL,
+    ADD COLUMN IF NOT EXISTS QuantityUnit NVARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS RatioToPositionNumeratorAmount DECIMAL(19,6) NULL,
+    ADD COLUMN IF NOT EXISTS RatioToPositionNumeratorUnit NVARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS RatioToPositionDenominatorAmount DECIMAL(19,6) NULL,
+    ADD COLUMN IF NOT EXISTS RatioToPositionDenominatorUnit NVARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS SupplierCurrencyId BIGINT NULL,
+    ADD COLUMN IF NOT EXISTS SupplierCurrencyFactor DECIMAL(19,6) NULL,
+    ADD COLUMN IF NOT EXISTS BelongsToResultRoundDigits INT NULL,
+    ADD COLUMN IF NOT EXISTS BelongsToQuantityTypeName NVARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS CustomerTextArticleName TEXT NULL,
+    ADD COLUMN IF NOT EXISTS CustomerTextArticleDescription TEXT NULL,
+    ADD COLUMN IF NOT EXISTS CustomerTextInternText TEXT NULL,
+    ADD COLUMN IF NOT EXISTS CustomerTextTenderPositionText TEXT NULL,
+    ADD COLUMN IF NOT EXISTS CustomerTextPackingListInvoiceText TEXT NULL,
+    ADD COLUMN IF NOT EXISTS CustomerTextIndentConfirmationText TEXT NULL,
+    ADD COLUMN IF NOT EXISTS CustomerTextLanguage NVARCHAR(15) NULL,
+    ADD COLUMN IF NOT EXISTS SupplierTextArticleName TEXT NULL,
+    ADD COLUMN IF NOT EXISTS SupplierTextArticleDescription TEXT NULL,
+    ADD COLUMN IF NOT EXISTS SupplierTextInternText TEXT NULL,
+    ADD COLUMN IF NOT EXISTS SupplierTextPurchaseOrderText TEXT NULL,
+    ADD COLUMN IF NOT EXISTS SupplierTextLanguage NVARCHAR(15) NULL,
+    ADD COLUMN IF NOT EXISTS OwnTextArticleName TEXT NULL,
+    ADD COLUMN IF NOT EXISTS OwnTextArticleDescription TEXT NULL,
+    ADD COLUMN IF NOT EXISTS OwnTextPurchaseOrderText TEXT NULL,
+    ADD COLUMN IF NOT EXISTS OwnTextInternText TEXT NULL,
+    ADD COLUMN IF NOT EXISTS OwnTextTenderPositionText TEXT NULL,
+    ADD COLUMN IF NOT EXISTS OwnTextPackingListInvoiceText TEXT NULL,
+    ADD COLUMN IF NOT EXISTS OwnTextIndentConfirmationText TEXT NULL,
+    ADD COLUMN IF NOT EXISTS OwnTextLanguage NVARCHAR(15) NULL,
+    ADD COLUMN IF NOT EXISTS SyncArticleText BOOLEAN NULL,
+    ADD COLUMN IF NOT EXISTS BettermentDetailsLinkLacsPositionId BIGINT NULL,
+    ADD COLUMN IF NOT EXISTS DateInsert DATETIME NULL,
+    ADD COLUMN IF NOT EXISTS UpdateTime DATETIME NULL;
+ALTER TABLE IndentBetterment ADD COLUMN IF NOT EXISTS ArticleId BIGINT NULL,
+    ADD COLUMN IF NOT EXISTS BettermentTime INT NULL,
+    ADD COLUMN IF NOT EXISTS BuyingPriceList DECIMAL(19,4) NULL,
+    ADD COLUMN IF NOT EXISTS BuyingPricePosition DECIMAL(19,4) NULL,
+    ADD COLUMN IF NOT EXISTS DiscountArticle BOOLEAN NULL,
+    ADD COLUMN IF NOT EXISTS DiscountType BOOLEAN NULL,
+    ADD COLUMN IF NOT EXISTS DiscountValue DECIMAL(19,4) NULL,
+    ADD COLUMN IF NOT EXISTS IndentId BIGINT NULL,
+    ADD COLUMN IF NOT EXISTS LinkArticleColorSizeId BIGINT NULL,
+    ADD COLUMN IF NOT EXISTS MarginValue INT NULL,
+    ADD COLUMN IF NOT EXISTS ArticleWarning TEXT NULL,
+    ADD COLUMN IF NOT EXISTS ArticleNotice TEXT NULL,
+    ADD COLUMN IF NOT EXISTS PremiumAllowed BOOLEAN NULL,
+    ADD COLUMN IF NOT EXISTS PrintPosition BOOLEAN NULL,
+    ADD COLUMN IF NOT EXISTS PrintPositionOnlyPrice BOOLEAN NULL,
+    ADD COLUMN IF NOT EXISTS Relay TEXT NULL,
+    ADD COLUMN IF NOT EXISTS RelayComplete BOOLEAN NULL,
+    ADD COLUMN IF NOT EXISTS SalePercent DECIMAL(19,4) NULL,
+    ADD COLUMN IF NOT EXISTS SaleTaxId BIGINT NULL,
+    ADD COLUMN IF NOT EXISTS SaleTaxIsActive BOOLEAN NULL,
+    ADD COLUMN IF NOT EXISTS SelfDefined1 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS SelfDefined2 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS SelfDefined3 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS SelfDefined4 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS SelfDefined5 NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS SellingPriceList DECIMAL(19,4) NULL,
+    ADD COLUMN IF NOT EXISTS SellingPricePosition DECIMAL(19,4) NULL,
+    ADD COLUMN IF NOT EXISTS SetupCostDescription TEXT NULL,
+    ADD COLUMN IF NOT EXISTS SetupCostEK DECIMAL(19,4) NULL,
+    ADD COLUMN IF NOT EXISTS SetupCostVK DECIMAL(19,4) NULL,
+    ADD COLUMN IF NOT EXISTS ShowBetterment BOOLEAN NULL,
+    ADD COLUMN IF NOT EXISTS SupplierId BIGINT NULL,
+    ADD COLUMN IF NOT EXISTS UseMarginCalculation BOOLEAN NULL,
+    ADD COLUMN IF NOT EXISTS DoNotPrintIfPriceSummaryOnPosition BOOLEAN NULL,
+    ADD COLUMN IF NOT EXISTS CalculationCorrectionBuyingPrice DECIMAL(19,4) NULL,
+    ADD COLUMN IF NOT EXISTS CalculationCorrectionSellingPrice DECIMAL(19,4) NULL,
+    ADD COLUMN IF NOT EXISTS TreeNodeId CHAR(36) NULL,
+    ADD COLUMN IF NOT EXISTS RelayEK TEXT NULL,
+    ADD COLUMN IF NOT EXISTS BuyingPriceBaseQuantityAmount DECIMAL(19,6) NULL,
+    ADD COLUMN IF NOT EXISTS BuyingPriceBaseQuantityUnit NVARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS PurchaseOrderBaseQuantityAmount DECIMAL(19,6) NULL,
+    ADD COLUMN IF NOT EXISTS PurchaseOrderBaseQuantityUnit NVARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS SellingPriceBaseQuantityAmount DECIMAL(19,6) NULL,
+    ADD COLUMN IF NOT EXISTS SellingPriceBaseQuantityUnit NVARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS QuantityAmount DECIMAL(19,6) NULL,
+    ADD COLUMN IF NOT EXISTS QuantityUnit NVARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS CalculationCorrectionQuantityAmount DECIMAL(19,6) NULL,
+    ADD COLUMN IF NOT EXISTS CalculationCorrectionQuantityUnit NVARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS SupplierCurrencyId BIGINT NULL,
+    ADD COLUMN IF NOT EXISTS SupplierCurrencyFactor DECIMAL(19,6) NULL,
+    ADD COLUMN IF NOT EXISTS BelongsToResultRoundDigits INT NULL,
+    ADD COLUMN IF NOT EXISTS BelongsToQuantityTypeName NVARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS CustomerTextTenderPositionText TEXT NULL,
+    ADD COLUMN IF NOT EXISTS CustomerTextPackingListInvoiceText TEXT NULL,
+    ADD COLUMN IF NOT EXISTS CustomerTextIndentConfirmationText TEXT NULL,
+    ADD COLUMN IF NOT EXISTS CustomerTextLanguage NVARCHAR(15) NULL,
+    ADD COLUMN IF NOT EXISTS SupplierTextArticleName TEXT NULL,
+    ADD COLUMN IF NOT EXISTS SupplierTextArticleDescription TEXT NULL,
+    ADD COLUMN IF NOT EXISTS SupplierTextInternText TEXT NULL,
+    ADD COLUMN IF NOT EXISTS SupplierTextPurchaseOrderText TEXT NULL,
+    ADD COLUMN IF NOT EXISTS SupplierTextLanguage NVARCHAR(15) NULL,
+    ADD COLUMN IF NOT EXISTS OwnTextArticleName TEXT NULL,
+    ADD COLUMN IF NOT EXISTS OwnTextArticleDescription TEXT NULL,
+    ADD COLUMN IF NOT EXISTS OwnTextPurchaseOrderText TEXT NULL,
+    ADD COLUMN IF NOT EXISTS OwnTextInternText TEXT NULL,
+    ADD COLUMN IF NOT EXISTS OwnTextTenderPositionText TEXT NULL,
+    ADD COLUMN IF NOT EXISTS OwnTextPackingListInvoiceText TEXT NULL,
+    ADD COLUMN IF NOT EXISTS OwnTextIndentConfirmationText TEXT NULL,
+    ADD COLUMN IF NOT EXISTS OwnTextLanguage NVARCHAR(15) NULL,
+    ADD COLUMN IF NOT EXISTS SyncArticleText BOOLEAN NULL,
+    ADD COLUMN IF NOT EXISTS DateInsert DATETIME NULL,
+    ADD COLUMN IF NOT EXISTS UpdateTime DATETIME NULL;
+ALTER TABLE LinkLACSPosition ADD COLUMN IF NOT EXISTS LinkArticleColorSizeId BIGINT NOT NULL DEFAULT 0;
+-- A handle stands for one combination of finishings (their detail links, sorted); stock of a finished
+-- article is kept under its article and this handle.
+CREATE TABLE IF NOT EXISTS HandleLacsCombination (
+    HandleLacs BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    Combination VARCHAR(700) NOT NULL,
+    UNIQUE KEY UX_HandleLacsCombination (Combination)
+);
+
+CREATE OR REPLACE VIEW TenderBettermentView AS
+SELECT b.*, cla.[Value] AS AgentColorName, sla.[Value] AS AgentSizeName, clc.[Value] AS ContactPersonColorName,
+    slc.[Value] AS ContactPersonSizeName, clc.[Value] AS CustomerColorName, slc.[Value] AS CustomerSizeName,
+    su.Name AS SupplierName, su.NameAffex AS SupplierNameAffex, cu.DialogSign AS SupplierCurrencyDialogSign,
+    IFNULL(d.BettermentDetailsId, 0) AS BettermentDetailsId, IFNULL(l.PositionId, 0) AS PositionId
+FROM TenderBetterment b
+    LEFT JOIN Supplier su ON su.SupplierId = b.SupplierId
+    LEFT JOIN Currency cu ON cu.CurrencyId = b.SupplierCurrencyId
+    LEFT JOIN ColorLanguage cla ON cla.ColorId = b.ColorId AND cla.[Language] = b.OwnTextLanguage
+    LEFT JOIN SizeLanguage sla ON sla.SizeId = b.SizeId AND sla.[Language] = b.OwnTextLanguage
+    LEFT JOIN ColorLanguage clc ON clc.ColorId = b.ColorId AND clc.[Language] = b.CustomerTextLanguage
+    LEFT JOIN SizeLanguage slc ON slc.SizeId = b.SizeId AND slc.[Language] = b.CustomerTextLanguage
+    LEFT JOIN BettermentDetailsLinkLacsPosition d ON d.BettermentDetailsLinkLacsPositionId = b.BettermentDetailsLinkLacsPositionId
+    LEFT JOIN LinkLACSPosition l ON l.LinkLACSPositionId = d.LinkLACSPositionId;
+
+CREATE OR REPLACE VIEW IndentBettermentView AS
+SELECT b.*, cla.[Value] AS AgentColorName, sla.[Value] AS AgentSizeName, clc.[Value] AS ContactPersonColorName,
+    slc.[Value] AS ContactPersonSizeName, clc.[Value] AS CustomerColorName, slc.[Value] AS CustomerSizeName,
+    su.NameAffex AS SupplierNameAffex, cu.DialogSign AS SupplierCurrencyDialogSign,
+    IFNULL(d.BettermentDetailsId, 0) AS BettermentDetailsId, IFNULL(l.PositionId, 0) AS PositionId
+FROM IndentBetterment b
+    LEFT JOIN Supplier su ON su.SupplierId = b.SupplierId
+    LEFT JOIN Currency cu ON cu.CurrencyId = b.SupplierCurrencyId
+    LEFT JOIN ColorLanguage cla ON cla.ColorId = b.ColorId AND cla.[Language] = b.OwnTextLanguage
+    LEFT JOIN SizeLanguage sla ON sla.SizeId = b.SizeId AND sla.[Language] = b.OwnTextLanguage
+    LEFT JOIN ColorLanguage clc ON clc.ColorId = b.ColorId AND clc.[Language] = b.CustomerTextLanguage
+    LEFT JOIN SizeLanguage slc ON slc.SizeId = b.SizeId AND slc.[Language] = b.CustomerTextLanguage
+    LEFT JOIN BettermentDetailsLinkLacsPosition d ON d.BettermentDetailsLinkLacsPositionId = b.BettermentDetailsLinkLacsPositionId
+    LEFT JOIN LinkLACSPosition l ON l.LinkLACSPositionId = d.LinkLACSPositionId;
+
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_TenderBetterment_Insert(IN ArticleId BIGINT, IN ArticleNumber NVARCHAR(40), IN BettermentTime INT, IN BuyingPriceList DECIMAL(19,4), IN BuyingPricePosition DECIMAL(19,4), IN ColorId BIGINT, IN DiscountArticle BOOLEAN, IN DiscountType BOOLEAN, IN DiscountValue DECIMAL(19,4), IN LinkArticleColorSizeId BIGINT, IN MarginValue INT, IN MyArticleNumber NVARCHAR(40), IN ArticleWarning TEXT, IN ArticleNotice TEXT, IN PremiumAllowed BOOLEAN, IN PrintPosition BOOLEAN, IN PrintPositionOnlyPrice BOOLEAN, IN Relay TEXT, IN RelayComplete BOOLEAN, IN SalePercent DECIMAL(19,4), IN SaleTaxId BIGINT, IN SaleTaxIsActive BOOLEAN, IN SelfDefined1 NVARCHAR(255), IN SelfDefined2 NVARCHAR(255), IN SelfDefined3 NVARCHAR(255), IN SelfDefined4 NVARCHAR(255), IN SelfDefined5 NVARCHAR(255), IN SellingPriceList DECIMAL(19,4), IN SellingPricePosition DECIMAL(19,4), IN SetupCostDescription TEXT, IN SetupCostEK DECIMAL(19,4), IN SetupCostVK DECIMAL(19,4), IN ShowBetterment BOOLEAN, IN SizeId BIGINT, IN SortNumber INT, IN SupplierId BIGINT, IN TenderId BIGINT, IN TenderPositionId BIGINT, IN UseMarginCalculation BOOLEAN, IN DoNotPrintIfPriceSummaryOnPosition BOOLEAN, IN DirectDispatch BOOLEAN, IN TreeNodeId CHAR(36), IN RelayEK TEXT, IN languageContactPersonId NVARCHAR(15), IN BuyingPriceBaseQuantityAmount DECIMAL(19,6), IN BuyingPriceBaseQuantityUnit NVARCHAR(20), IN PurchaseOrderBaseQuantityAmount DECIMAL(19,6), IN PurchaseOrderBaseQuantityUnit NVARCHAR(20), IN SellingPriceBaseQuantityAmount DECIMAL(19,6), IN SellingPriceBaseQuantityUnit NVARCHAR(20), IN QuantityAmount DECIMAL(19,6), IN QuantityUnit NVARCHAR(20), IN RatioToPositionNumeratorAmount DECIMAL(19,6), IN RatioToPositionNumeratorUnit NVARCHAR(20), IN RatioToPositionDenominatorAmount DECIMAL(19,6), IN RatioToPositionDenominatorUnit NVARCHAR(20), IN SupplierCurrencyId BIGINT, IN SupplierCurrencyFactor DECIMAL(19,6), IN BelongsToResultRoundDigits INT, IN BelongsToQuantityTypeName NVARCHAR(20), IN CustomerTextArticleName TEXT, IN CustomerTextArticleDescription TEXT, IN CustomerTextInternText TEXT, IN CustomerTextTenderPositionText TEXT, IN CustomerTextPackingListInvoiceText TEXT, IN CustomerTextIndentConfirmationText TEXT, IN CustomerTextLanguage NVARCHAR(15), IN SupplierTextArticleName TEXT, IN SupplierTextArticleDescription TEXT, IN SupplierTextInternText TEXT, IN SupplierTextPurchaseOrderText TEXT, IN SupplierTextLanguage NVARCHAR(15), IN OwnTextArticleName TEXT, IN OwnTextArticleDescription TEXT, IN OwnTextPurchaseOrderText TEXT, IN OwnTextInternText TEXT, IN OwnTextTenderPositionText TEXT, IN OwnTextPackingListInvoiceText TEXT, IN OwnTextIndentConfirmationText TEXT, IN OwnTextLanguage NVARCHAR(15), IN SyncArticleText BOOLEAN, OUT newTenderBettermentId BIGINT)
+BEGIN
+    INSERT INTO TenderBetterment (ArticleId, ArticleNumber, BettermentTime, BuyingPriceList, BuyingPricePosition, ColorId, DiscountArticle, DiscountType, DiscountValue, LinkArticleColorSizeId, MarginValue, MyArticleNumber, ArticleWarning, ArticleNotice, PremiumAllowed, PrintPosition, PrintPositionOnlyPrice, Relay, RelayComplete, SalePercent, SaleTaxId, SaleTaxIsActive, SelfDefined1, SelfDefined2, SelfDefined3, SelfDefined4, SelfDefined5, SellingPriceList, SellingPricePosition, SetupCostDescription, SetupCostEK, SetupCostVK, ShowBetterment, SizeId, SortNumber, SupplierId, TenderId, TenderPositionId, UseMarginCalculation, DoNotPrintIfPriceSummaryOnPosition, DirectDispatch, TreeNodeId, RelayEK, BuyingPriceBaseQuantityAmount, BuyingPriceBaseQuantityUnit, PurchaseOrderBaseQuantityAmount, PurchaseOrderBaseQuantityUnit, SellingPriceBaseQuantityAmount, SellingPriceBaseQuantityUnit, QuantityAmount, QuantityUnit, RatioToPositionNumeratorAmount, RatioToPositionNumeratorUnit, RatioToPositionDenominatorAmount, RatioToPositionDenominatorUnit, SupplierCurrencyId, SupplierCurrencyFactor, BelongsToResultRoundDigits, BelongsToQuantityTypeName, CustomerTextArticleName, CustomerTextArticleDescription, CustomerTextInternText, CustomerTextTenderPositionText, CustomerTextPackingListInvoiceText, CustomerTextIndentConfirmationText, CustomerTextLanguage, SupplierTextArticleName, SupplierTextArticleDescription, SupplierTextInternText, SupplierTextPurchaseOrderText, SupplierTextLanguage, OwnTextArticleName, OwnTextArticleDescription, OwnTextPurchaseOrderText, OwnTextInternText, OwnTextTenderPositionText, OwnTextPackingListInvoiceText, OwnTextIndentConfirmationText, OwnTextLanguage, SyncArticleText, DateInsert, UpdateTime)
+    VALUES (ArticleId, ArticleNumber, BettermentTime, BuyingPriceList, BuyingPricePosition, ColorId, DiscountArticle, DiscountType, DiscountValue, LinkArticleColorSizeId, MarginValue, MyArticleNumber, ArticleWarning, ArticleNotice, PremiumAllowed, PrintPosition, PrintPositionOnlyPrice, Relay, RelayComplete, SalePercent, SaleTaxId, SaleTaxIsActive, SelfDefined1, SelfDefined2, SelfDefined3, SelfDefined4, SelfDefined5, SellingPriceList, SellingPricePosition, SetupCostDescription, SetupCostEK, SetupCostVK, ShowBetterment, SizeId, SortNumber, SupplierId, TenderId, TenderPositionId, UseMarginCalculation, DoNotPrintIfPriceSummaryOnPosition, DirectDispatch, TreeNodeId, RelayEK, BuyingPriceBaseQuantityAmount, BuyingPriceBaseQuantityUnit, PurchaseOrderBaseQuantityAmount, PurchaseOrderBaseQuantityUnit, SellingPriceBaseQuantityAmount, SellingPriceBaseQuantityUnit, QuantityAmount, QuantityUnit, RatioToPositionNumeratorAmount, RatioToPositionNumeratorUnit, RatioToPositionDenominatorAmount, RatioToPositionDenominatorUnit, SupplierCurrencyId, SupplierCurrencyFactor, BelongsToResultRoundDigits, BelongsToQuantityTypeName, CustomerTextArticleName, CustomerTextArticleDescription, CustomerTextInternText, CustomerTextTenderPositionText, CustomerTextPackingListInvoiceText, CustomerTextIndentConfirmationText, CustomerTextLanguage, SupplierTextArticleName, SupplierTextArticleDescription, SupplierTextInternText, SupplierTextPurchaseOrderText, SupplierTextLanguage, OwnTextArticleName, OwnTextArticleDescription, OwnTextPurchaseOrderText, OwnTextInternText, OwnTextTenderPositionText, OwnTextPackingListInvoiceText, OwnTextIndentConfirmationText, OwnTextLanguage, SyncArticleText, NOW(), NOW());
+    SET newTenderBettermentId = LAST_INSERT_ID();
+END//
+CREATE OR REPLACE PROCEDURE CSLA_IndentBetterment_Insert(IN ArticleId BIGINT, IN ArticleNumber NVARCHAR(40), IN BettermentTime INT, IN BuyingPriceList DECIMAL(19,4), IN BuyingPricePosition DECIMAL(19,4), IN ColorId BIGINT, IN DirectDispatch BOOLEAN, IN DiscountArticle BOOLEAN, IN DiscountType BOOLEAN, IN DiscountValue DECIMAL(19,4), IN IndentId BIGINT, IN IndentPositionId BIGINT, IN LinkArticleColorSizeId BIGINT, IN MarginValue INT, IN MyArticleNumber NVARCHAR(40), IN ArticleWarning TEXT, IN ArticleNotice TEXT, IN PremiumAllowed BOOLEAN, IN PrintPosition BOOLEAN, IN PrintPositionOnlyPrice BOOLEAN, IN Relay TEXT, IN RelayComplete BOOLEAN, IN SalePercent DECIMAL(19,4), IN SaleTaxId BIGINT, IN SaleTaxIsActive BOOLEAN, IN SelfDefined1 NVARCHAR(255), IN SelfDefined2 NVARCHAR(255), IN SelfDefined3 NVARCHAR(255), IN SelfDefined4 NVARCHAR(255), IN SelfDefined5 NVARCHAR(255), IN SellingPriceList DECIMAL(19,4), IN SellingPricePosition DECIMAL(19,4), IN SetupCostDescription TEXT, IN SetupCostEK DECIMAL(19,4), IN SetupCostVK DECIMAL(19,4), IN ShowBetterment BOOLEAN, IN SizeId BIGINT, IN SortNumber INT, IN SupplierId BIGINT, IN UseMarginCalculation BOOLEAN, IN DoNotPrintIfPriceSummaryOnPosition BOOLEAN, IN CalculationCorrectionBuyingPrice DECIMAL(19,4), IN CalculationCorrectionSellingPrice DECIMAL(19,4), IN TreeNodeId CHAR(36), IN IndentStateOverviewCustomerDefinedField1 NVARCHAR(255), IN IndentStateOverviewCustomerDefinedField2 NVARCHAR(255), IN IndentStateOverviewCustomerDefinedField3 NVARCHAR(255), IN IndentStateOverviewCustomerDefinedField4 NVARCHAR(255), IN IndentStateOverviewCustomerDefinedField5 NVARCHAR(255), IN IndentStateOverviewCustomerDefinedField6 NVARCHAR(255), IN IndentStateOverviewCustomerDefinedField7 NVARCHAR(255), IN IndentStateOverviewCustomerDefinedField8 NVARCHAR(255), IN IndentStateOverviewCustomerDefinedField9 NVARCHAR(255), IN IndentStateOverviewCustomerDefinedField10 NVARCHAR(255), IN IndentStateOverviewCustomerDefinedField11 NVARCHAR(255), IN IndentStateOverviewCustomerDefinedField12 NVARCHAR(255), IN IndentStateOverviewCustomerDefinedField13 NVARCHAR(255), IN IndentStateOverviewCustomerDefinedField14 NVARCHAR(255), IN IndentStateOverviewCustomerDefinedField15 NVARCHAR(255), IN IndentStateOverviewCustomerDefinedField16 NVARCHAR(255), IN IndentStateOverviewCustomerDefinedField17 NVARCHAR(255), IN IndentStateOverviewCustomerDefinedField18 NVARCHAR(255), IN IndentStateOverviewCustomerDefinedField19 NVARCHAR(255), IN IndentStateOverviewCustomerDefinedField20 NVARCHAR(255), IN IndentStateOverviewCustomerDefinedField21 NVARCHAR(255), IN IndentStateOverviewCustomerDefinedField22 NVARCHAR(255), IN IndentStateOverviewCustomerDefinedField23 NVARCHAR(255), IN IndentStateOverviewCustomerDefinedField24 NVARCHAR(255), IN IndentStateOverviewCustomerDefinedField25 NVARCHAR(255), IN RelayEK TEXT, IN languageContactPersonId NVARCHAR(15), IN BuyingPriceBaseQuantityAmount DECIMAL(19,6), IN BuyingPriceBaseQuantityUnit NVARCHAR(20), IN PurchaseOrderBaseQuantityAmount DECIMAL(19,6), IN PurchaseOrderBaseQuantityUnit NVARCHAR(20), IN SellingPriceBaseQuantityAmount DECIMAL(19,6), IN SellingPriceBaseQuantityUnit NVARCHAR(20), IN QuantityAmount DECIMAL(19,6), IN QuantityUnit NVARCHAR(20), IN RatioToPositionNumeratorAmount DECIMAL(19,6), IN RatioToPositionNumeratorUnit NVARCHAR(20), IN RatioToPositionDenominatorAmount DECIMAL(19,6), IN RatioToPositionDenominatorUnit NVARCHAR(20), IN CalculationCorrectionQuantityAmount DECIMAL(19,6), IN CalculationCorrectionQuantityUnit NVARCHAR(20), IN SupplierCurrencyId BIGINT, IN SupplierCurrencyFactor DECIMAL(19,6), IN BelongsToResultRoundDigits INT, IN BelongsToQuantityTypeName NVARCHAR(20), IN CustomerTextArticleName TEXT, IN CustomerTextArticleDescription TEXT, IN CustomerTextInternText TEXT, IN CustomerTextTenderPositionText TEXT, IN CustomerTextPackingListInvoiceText TEXT, IN CustomerTextIndentConfirmationText TEXT, IN CustomerTextLanguage NVARCHAR(15), IN SupplierTextArticleName TEXT, IN SupplierTextArticleDescription TEXT, IN SupplierTextInternText TEXT, IN SupplierTextPurchaseOrderText TEXT, IN SupplierTextLanguage NVARCHAR(15), IN OwnTextArticleName TEXT, IN OwnTextArticleDescription TEXT, IN OwnTextPurchaseOrderText TEXT, IN OwnTextInternText TEXT, IN OwnTextTenderPositionText TEXT, IN OwnTextPackingListInvoiceText TEXT, IN OwnTextIndentConfirmationText TEXT, IN OwnTextLanguage NVARCHAR(15), IN SyncArticleText BOOLEAN, OUT newIndentBettermentId BIGINT)
+BEGIN
+    INSERT INTO IndentBetterment (ArticleId, ArticleNumber, BettermentTime, BuyingPriceList, BuyingPricePosition, ColorId, DirectDispatch, DiscountArticle, DiscountType, DiscountValue, IndentId, IndentPositionId, LinkArticleColorSizeId, MarginValue, MyArticleNumber, ArticleWarning, ArticleNotice, PremiumAllowed, PrintPosition, PrintPositionOnlyPrice, Relay, RelayComplete, SalePercent, SaleTaxId, SaleTaxIsActive, SelfDefined1, SelfDefined2, SelfDefined3, SelfDefined4, SelfDefined5, SellingPriceList, SellingPricePosition, SetupCostDescription, SetupCostEK, SetupCostVK, ShowBetterment, SizeId, SortNumber, SupplierId, UseMarginCalculation, DoNotPrintIfPriceSummaryOnPosition, CalculationCorrectionBuyingPrice, CalculationCorrectionSellingPrice, TreeNodeId, IndentStateOverviewCustomerDefinedField1, IndentStateOverviewCustomerDefinedField2, IndentStateOverviewCustomerDefinedField3, IndentStateOverviewCustomerDefinedField4, IndentStateOverviewCustomerDefinedField5, IndentStateOverviewCustomerDefinedField6, IndentStateOverviewCustomerDefinedField7, IndentStateOverviewCustomerDefinedField8, IndentStateOverviewCustomerDefinedField9, IndentStateOverviewCustomerDefinedField10, IndentStateOverviewCustomerDefinedField11, IndentStateOverviewCustomerDefinedField12, IndentStateOverviewCustomerDefinedField13, IndentStateOverviewCustomerDefinedField14, IndentStateOverviewCustomerDefinedField15, IndentStateOverviewCustomerDefinedField16, IndentStateOverviewCustomerDefinedField17, IndentStateOverviewCustomerDefinedField18, IndentStateOverviewCustomerDefinedField19, IndentStateOverviewCustomerDefinedField20, IndentStateOverviewCustomerDefinedField21, IndentStateOverviewCustomerDefinedField22, IndentStateOverviewCustomerDefinedField23, IndentStateOverviewCustomerDefinedField24, IndentStateOverviewCustomerDefinedField25, RelayEK, BuyingPriceBaseQuantityAmount, BuyingPriceBaseQuantityUnit, PurchaseOrderBaseQuantityAmount, PurchaseOrderBaseQuantityUnit, SellingPriceBaseQuantityAmount, SellingPriceBaseQuantityUnit, QuantityAmount, QuantityUnit, RatioToPositionNumeratorAmount, RatioToPositionNumeratorUnit, RatioToPositionDenominatorAmount, RatioToPositionDenominatorUnit, CalculationCorrectionQuantityAmount, CalculationCorrectionQuantityUnit, SupplierCurrencyId, SupplierCurrencyFactor, BelongsToResultRoundDigits, BelongsToQuantityTypeName, CustomerTextArticleName, CustomerTextArticleDescription, CustomerTextInternText, CustomerTextTenderPositionText, CustomerTextPackingListInvoiceText, CustomerTextIndentConfirmationText, CustomerTextLanguage, SupplierTextArticleName, SupplierTextArticleDescription, SupplierTextInternText, SupplierTextPurchaseOrderText, SupplierTextLanguage, OwnTextArticleName, OwnTextArticleDescription, OwnTextPurchaseOrderText, OwnTextInternText, OwnTextTenderPositionText, OwnTextPackingListInvoiceText, OwnTextIndentConfirmationText, OwnTextLanguage, SyncArticleText, SupplierName, DateInsert, UpdateTime)
+    VALUES (ArticleId, ArticleNumber, BettermentTime, BuyingPriceList, BuyingPricePosition, ColorId, DirectDispatch, DiscountArticle, DiscountType, DiscountValue, IndentId, IndentPositionId, LinkArticleColorSizeId, MarginValue, MyArticleNumber, ArticleWarning, ArticleNotice, PremiumAllowed, PrintPosition, PrintPositionOnlyPrice, Relay, RelayComplete, SalePercent, SaleTaxId, SaleTaxIsActive, SelfDefined1, SelfDefined2, SelfDefined3, SelfDefined4, SelfDefined5, SellingPriceList, SellingPricePosition, SetupCostDescription, SetupCostEK, SetupCostVK, ShowBetterment, SizeId, SortNumber, SupplierId, UseMarginCalculation, DoNotPrintIfPriceSummaryOnPosition, CalculationCorrectionBuyingPrice, CalculationCorrectionSellingPrice, TreeNodeId, IndentStateOverviewCustomerDefinedField1, IndentStateOverviewCustomerDefinedField2, IndentStateOverviewCustomerDefinedField3, IndentStateOverviewCustomerDefinedField4, IndentStateOverviewCustomerDefinedField5, IndentStateOverviewCustomerDefinedField6, IndentStateOverviewCustomerDefinedField7, IndentStateOverviewCustomerDefinedField8, IndentStateOverviewCustomerDefinedField9, IndentStateOverviewCustomerDefinedField10, IndentStateOverviewCustomerDefinedField11, IndentStateOverviewCustomerDefinedField12, IndentStateOverviewCustomerDefinedField13, IndentStateOverviewCustomerDefinedField14, IndentStateOverviewCustomerDefinedField15, IndentStateOverviewCustomerDefinedField16, IndentStateOverviewCustomerDefinedField17, IndentStateOverviewCustomerDefinedField18, IndentStateOverviewCustomerDefinedField19, IndentStateOverviewCustomerDefinedField20, IndentStateOverviewCustomerDefinedField21, IndentStateOverviewCustomerDefinedField22, IndentStateOverviewCustomerDefinedField23, IndentStateOverviewCustomerDefinedField24, IndentStateOverviewCustomerDefinedField25, RelayEK, BuyingPriceBaseQuantityAmount, BuyingPriceBaseQuantityUnit, PurchaseOrderBaseQuantityAmount, PurchaseOrderBaseQuantityUnit, SellingPriceBaseQuantityAmount, SellingPriceBaseQuantityUnit, QuantityAmount, QuantityUnit, RatioToPositionNumeratorAmount, RatioToPositionNumeratorUnit, RatioToPositionDenominatorAmount, RatioToPositionDenominatorUnit, CalculationCorrectionQuantityAmount, CalculationCorrectionQuantityUnit, SupplierCurrencyId, SupplierCurrencyFactor, BelongsToResultRoundDigits, BelongsToQuantityTypeName, CustomerTextArticleName, CustomerTextArticleDescription, CustomerTextInternText, CustomerTextTenderPositionText, CustomerTextPackingListInvoiceText, CustomerTextIndentConfirmationText, CustomerTextLanguage, SupplierTextArticleName, SupplierTextArticleDescription, SupplierTextInternText, SupplierTextPurchaseOrderText, SupplierTextLanguage, OwnTextArticleName, OwnTextArticleDescription, OwnTextPurchaseOrderText, OwnTextInternText, OwnTextTenderPositionText, OwnTextPackingListInvoiceText, OwnTextIndentConfirmationText, OwnTextLanguage, SyncArticleText, (SELECT su.Name FROM Supplier su WHERE su.SupplierId = SupplierId), NOW(), NOW());
+    SET newIndentBettermentId = LAST_INSERT_ID();
+END//
+-- Links the i-th finishing of a position (ids in the "[;]"-separated lists: finishing article, print position,
+-- finishing details, finishing row) to its details and print position, and returns the handle of the
+-- combination. OnlyCheck only looks the handle up (0 when there is none) and writes nothing.
+CREATE OR REPLACE PROCEDURE _BettermentDetails_CheckAndSet(IN tableName VARCHAR(30), IN BettermentIds TEXT, IN PositionIds TEXT,
+    IN DetailsIds TEXT, IN RowIds TEXT, IN OnlyCheck BOOLEAN, OUT NewHandleLacs BIGINT)
+BEGIN
+    DECLARE i INT DEFAULT 1;
+    DECLARE n INT DEFAULT IF(IFNULL(BettermentIds, '') = '', 0, 1 + (CHAR_LENGTH(BettermentIds) - CHAR_LENGTH(REPLACE(BettermentIds, '[;]', ''))) DIV 3);
+    DECLARE lacsId, positionId, detailsId, rowId, linkId, detailsLinkId BIGINT;
+    DECLARE combination VARCHAR(700) DEFAULT '';
+    DROP TEMPORARY TABLE IF EXISTS _DetailLinks;
+    CREATE TEMPORARY TABLE _DetailLinks (LinkId BIGINT);
+    WHILE i <= n DO
+        SET lacsId = SUBSTRING_INDEX(SUBSTRING_INDEX(BettermentIds, '[;]', i), '[;]', -1);
+        SET positionId = SUBSTRING_INDEX(SUBSTRING_INDEX(PositionIds, '[;]', i), '[;]', -1);
+        SET detailsId = SUBSTRING_INDEX(SUBSTRING_INDEX(DetailsIds, '[;]', i), '[;]', -1);
+        SET rowId = SUBSTRING_INDEX(SUBSTRING_INDEX(RowIds, '[;]', i), '[;]', -1);
+        SET linkId = NULL, detailsLinkId = NULL;
+        SELECT l.LinkLACSPositionId INTO linkId FROM LinkLACSPosition l
+            WHERE l.LinkArticleColorSizeId = lacsId AND l.PositionId = positionId LIMIT 1;
+        IF linkId IS NULL AND NOT OnlyCheck THEN
+            INSERT INTO LinkLACSPosition (LinkArticleColorSizeId, PositionId) VALUES (lacsId, positionId);
+            SET linkId = LAST_INSERT_ID();
+        END IF;
+        SELECT d.BettermentDetailsLinkLacsPositionId INTO detailsLinkId FROM BettermentDetailsLinkLacsPosition d
+            WHERE d.BettermentDetailsId = detailsId AND d.LinkLACSPositionId = linkId LIMIT 1;
+        IF detailsLinkId IS NULL AND NOT OnlyCheck THEN
+            INSERT INTO BettermentDetailsLinkLacsPosition (BettermentDetailsId, LinkLACSPositionId) VALUES (detailsId, linkId);
+            SET detailsLinkId = LAST_INSERT_ID();
+        END IF;
+        IF NOT OnlyCheck AND tableName = 'TenderBetterment' THEN
+            UPDATE TenderBetterment SET BettermentDetailsLinkLacsPositionId = detailsLinkId WHERE TenderBettermentId = rowId;
+        ELSEIF NOT OnlyCheck AND tableName = 'IndentBetterment' THEN
+            UPDATE IndentBetterment SET BettermentDetailsLinkLacsPositionId = detailsLinkId WHERE IndentBettermentId = rowId;
+        END IF;
+        INSERT INTO _DetailLinks VALUES (IFNULL(detailsLinkId, 0));
+        SET i = i + 1;
+    END WHILE;
+    SELECT IFNULL(GROUP_CONCAT(LinkId ORDER BY LinkId SEPARATOR ','), '') INTO combination FROM _DetailLinks;
+    DROP TEMPORARY TABLE _DetailLinks;
+    SET NewHandleLacs = 0;
+    IF combination <> '' THEN
+        SELECT h.HandleLacs INTO NewHandleLacs FROM HandleLacsCombination h WHERE h.Combination = combination;
+        IF NewHandleLacs = 0 AND NOT OnlyCheck THEN
+            INSERT INTO HandleLacsCombination (Combination) VALUES (combination);
+            SET NewHandleLacs = LAST_INSERT_ID();
+        END IF;
+    END IF;
+END//
+
+CREATE OR REPLACE PROCEDURE CSLA_TenderBettermentTenderDetails_CheckAndSet(IN TargetId BIGINT, IN PrimeryreferenceId INT,
+    IN BettermentIds TEXT, IN PositionIds TEXT, IN DetailsIds TEXT, IN TenderBettermentIdArray TEXT)
+BEGIN
+    CALL _BettermentDetails_CheckAndSet('TenderBetterment', BettermentIds, PositionIds, DetailsIds, TenderBettermentIdArray, 0, @handleLacs);
+END//
+
+-- For an indent position (not OnlyCheck) the position keeps the handle of its finishings.
+CREATE OR REPLACE PROCEDURE CSLA_IndentBettermentIndentDetails_CheckAndSet(IN TargetId BIGINT, IN PrimeryreferenceId INT,
+    IN BettermentIds TEXT, IN PositionIds TEXT, IN DetailsIds TEXT, IN IndentBettermentIdArray TEXT, IN OnlyCheck BOOLEAN, OUT NewHandleLacs BIGINT)
+BEGIN
+    CALL _BettermentDetails_CheckAndSet('IndentBetterment', BettermentIds, PositionIds, DetailsIds, IndentBettermentIdArray, IFNULL(OnlyCheck, 0), NewHandleLacs);
+    IF NOT IFNULL(OnlyCheck, 0) THEN
+        UPDATE IndentPosition SET HandleLacs = NewHandleLacs WHERE IndentPositionId = TargetId;
+    END IF;
+END//
+
+-- Payment modes of a tender (read by ordinal like the indent's); an update checks the row version.
+CREATE OR REPLACE PROCEDURE CSLA_TenderPaymentMode_Insert(IN TenderId BIGINT, IN PaymentModeId BIGINT, IN PaymentTarget TINYINT UNSIGNED,
+    IN Skonto TINYINT UNSIGNED, IN [Show] NVARCHAR(20), IN Description NVARCHAR(255), IN UseOwnShowValue BOOLEAN, IN Deposit DECIMAL(19,4),
+    OUT NewTenderPaymentModeId BIGINT, OUT NewTIMESTAMP BINARY(8))
+BEGIN
+    INSERT INTO TenderPaymentMode (TenderId, PaymentModeId, PaymentTarget, Skonto, [Show], Description, UseOwnShowValue, Deposit)
+    VALUES (TenderId, PaymentModeId, PaymentTarget, Skonto, [Show], Description, UseOwnShowValue, IFNULL(Deposit, 0));
+    SET NewTenderPaymentModeId = LAST_INSERT_ID();
+    SELECT m.[TIMESTAMP] INTO NewTIMESTAMP FROM TenderPaymentMode m WHERE m.TenderPaymentModeId = NewTenderPaymentModeId;
+END//
+CREATE OR REPLACE PROCEDURE CSLA_TenderPaymentMode_Update(IN TenderPaymentModeId BIGINT, IN [TIMESTAMP] BINARY(8), IN PaymentModeId BIGINT,
+    IN PaymentTarget TINYINT UNSIGNED, IN Skonto TINYINT UNSIGNED, IN [Show] NVARCHAR(20), IN Description NVARCHAR(255), IN UseOwnShowValue BOOLEAN,
+    IN Deposit DECIMAL(19,4), OUT NewTIMESTAMP BINARY(8))
+BEGIN
+    UPDATE TenderPaymentMode m SET m.PaymentModeId = PaymentModeId, m.PaymentTarget = PaymentTarget, m.Skonto = Skonto, m.[Show] = [Show],
+        m.Description = Description, m.UseOwnShowValue = UseOwnShowValue, m.Deposit = IFNULL(Deposit, 0)
+    WHERE m.TenderPaymentModeId = TenderPaymentModeId AND m.[TIMESTAMP] = [TIMESTAMP];
+    IF ROW_COUNT() = 0 THEN
+        SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'The payment mode was changed by someone else.', MYSQL_ERRNO = 50000;
+    END IF;
+    SELECT m.[TIMESTAMP] INTO NewTIMESTAMP FROM TenderPaymentMode m WHERE m.TenderPaymentModeId = TenderPaymentModeId;
+END//
+DELIMITER ;
+ALTER TABLE TenderPaymentMode ADD COLUMN IF NOT EXISTS PaymentModeId BIGINT NULL,
+    ADD COLUMN IF NOT EXISTS PaymentTarget TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS Skonto TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS [Show] NVARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS Description NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS [TIMESTAMP] BINARY(8) NULL,
+    ADD COLUMN IF NOT EXISTS UseOwnShowValue BOOLEAN NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS Deposit DECIMAL(19,4) NOT NULL DEFAULT 0;
+CREATE OR REPLACE TRIGGER TenderPaymentMode_Insert BEFORE INSERT ON TenderPaymentMode FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER TenderPaymentMode_Update BEFORE UPDATE ON TenderPaymentMode FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();

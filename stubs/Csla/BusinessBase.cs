@@ -21,7 +21,6 @@ namespace Csla.Core
         private IParent _parent;
         private BusinessRules _businessRules;
         [NonSerialized] private int _bypassPropertyChecks;
-        [NonSerialized] private bool _portalFetching;
         [NonSerialized] private Stack<object[]> _undoStates;
         [NonSerialized] private bool _bindingEdit;
         [NonSerialized] private PropertyChangedEventHandler _propertyChanged;
@@ -139,12 +138,6 @@ namespace Csla.Core
 
         internal void PortalDelete() => MarkDeleted();
 
-        /// <summary>While the data portal fetches the object, values set into it do not make it dirty.</summary>
-        internal bool PortalFetching
-        {
-            set => _portalFetching = value;
-        }
-
         /// <summary>Marks a root object for deletion; the next Save deletes it.</summary>
         public void Delete()
         {
@@ -222,7 +215,7 @@ namespace Csla.Core
             if (_bypassPropertyChecks > 0)
             {
                 StoreValue(propertyInfo, newValue);
-                if (changed && !_portalFetching)
+                if (changed)
                     MarkDirty(true);
                 return;
             }
@@ -236,8 +229,7 @@ namespace Csla.Core
         /// <summary>Marks the object dirty, runs the property's rules and raises PropertyChanged.</summary>
         protected virtual void PropertyHasChanged(IPropertyInfo propertyInfo)
         {
-            if (!_portalFetching)
-                MarkDirty(true);
+            MarkDirty(true);
             var affected = BusinessRules.CheckRules(propertyInfo);
             OnPropertyChanged(propertyInfo);
             foreach (var name in affected)

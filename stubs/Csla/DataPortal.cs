@@ -117,15 +117,7 @@ namespace Csla
             var obj = NewObject(typeof(T));
             var business = obj as Core.BusinessBase;
             business?.PortalMarkOld();
-            SetFetching(business, true);
-            try
-            {
-                Invoke(obj, "DataPortal_Fetch", criteria, "Fetch");
-            }
-            finally
-            {
-                SetFetching(business, false);
-            }
+            Invoke(obj, "DataPortal_Fetch", criteria, "Fetch");
             return (T)obj;
         }
 
@@ -180,7 +172,6 @@ namespace Csla
             MarkAsChild(obj);
             var business = obj as Core.BusinessBase;
             business?.PortalMarkOld();
-            SetFetching(business, true);
             try
             {
                 CallChild(obj, "Child_Fetch", parameters);
@@ -189,10 +180,6 @@ namespace Csla
             {
                 // As CSLA's child data portal: a failed child fetch comes back as DataPortalException.
                 throw new DataPortalException("ChildDataPortal.Fetch failed (" + ex.Message + ")", ex, obj);
-            }
-            finally
-            {
-                SetFetching(business, false);
             }
             return (T)obj;
         }
@@ -256,12 +243,6 @@ namespace Csla
         }
 
         private static object NewObject(Type type) => Activator.CreateInstance(type, true);
-
-        private static void SetFetching(Core.BusinessBase business, bool fetching)
-        {
-            if (business != null)
-                business.PortalFetching = fetching;
-        }
 
         private static void MarkAsChild(object obj) => (obj as IPortalChild)?.PortalMarkAsChild();
 

@@ -73,7 +73,7 @@ namespace Csla.Core
         private static string PropertyName(LambdaExpression expression)
         {
             var body = expression.Body;
-            if (body is UnaryExpression unary)
+            while (body is UnaryExpression unary)
                 body = unary.Operand;
             if (body is MemberExpression member)
                 return member.Member.Name;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using Beldelin.PromotionalOffice.Common;
+using Beldelin.PromotionalOffice.Library.Models.Common;
 using Beldelin.PromotionalOffice.Library.Models.IndentManagement;
 using Beldelin.PromotionalOffice.Library.Models.PersonManagement;
 using Beldelin.PromotionalOffice.Servicebus.Messages;
@@ -15,7 +16,7 @@ namespace Beldelin.PromotionalOffice.Tests.TendersIndents
     // D3: a new indent takes its defaults (creator, default storage location, currency) and the
     // customer's data, gets a position for an article variant and a payment mode, is saved
     // (IndentCreatedEvent), read back and saved again (IndentUpdatedEvent); a changed position saves
-    // a new revision; indents are printed, deleted, listed by id and combined. An indent without
+    // a new revision; indents are copied, printed, deleted, listed by id and combined. An indent without
     // positions is never valid, so its save is refused.
     public class IndentTests
     {
@@ -95,9 +96,9 @@ namespace Beldelin.PromotionalOffice.Tests.TendersIndents
         }
 
         // A new indent for a new customer with one position of a new article, the default category and a number range.
-        internal static Indent NewIndentWithPosition()
+        internal static Indent NewIndentWithPosition(Library.Models.ArticleManagement.Article article = null)
         {
-            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("I"), "Pen");
+            article = article ?? ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("I"), "Pen");
             var customer = Customer.NewCustomer();
             customer.Name = ArticleTests.UniqueNumber("Indent customer ");
             customer.ContactPersons[0].LastName = "Meier";
@@ -122,6 +123,41 @@ namespace Beldelin.PromotionalOffice.Tests.TendersIndents
             Assert.Equal(revised.IndentId, Indent.GetActiveIndentId(indent.IndentId));
             Assert.True(Indent.GetByPrimaryId(indent.IndentId).HasSuccessor);
             Assert.Equal(20m, Indent.GetByPrimaryId(revised.IndentId).IndentPositions[0].Quantity.Amount);
+        }
+
+        // The copy reads the ordered and delivered quantities the state calculation stored for the
+        // original's positions.
+        [Fact]
+        public void IndentIsCopiedWithItsPositions()
+        {
+            var indent = NewIndentWithPosition().Save();
+            var copy = Indent.GetByPrimaryId(Indent.Copy(indent.IndentId).Save().IndentId);
+            Assert.NotEqual(Indent.GetByPrimaryId(indent.IndentId).IndentNumber, copy.IndentNumber);
+            Assert.Equal(10m, Assert.Single(copy.IndentPositions).Quantity.Amount);
+        }
+
+        // D3/D5: the finishing is linked to its details and the position keeps the handle of its
+        // finishings; a changed position's new revision carries both over.
+        [Fact]
+        public void IndentWithFinishingIsSavedAndRevised()
+        {
+            var indent = NewIndentWithPosition();
+            var details = BettermentDetails.NewBettermentDetails(indent.CustomerId);
+            details.BettermentTypeName = "Engraving";
+            details = details.Save();
+            indent.IndentPositions[0].AddNewIndentBetterment(TenderTests.NewSavedFinishing().ArticleColorSizes[0].LinkArticleColorSizeId,
+                indent.AgentLanguageId, indent.TenderIndentAddress.PostAddress.Language, 9000000L, details.BettermentDetailsId, indent.StorageLocationId, "", 0m, 0m);
+            indent = indent.Save();
+
+            var position = Assert.Single(Indent.GetByPrimaryId(indent.IndentId).IndentPositions);
+            Assert.Equal(details.BettermentDetailsId, Assert.Single(position.IndentBetterments).BettermentDetailsId);
+            Assert.True(position.HandleLacs > 0);
+
+            var loaded = Indent.GetByPrimaryId(indent.IndentId);
+            loaded.IndentPositions[0].Quantity = new Quantity(20m, "");
+            var revised = Assert.Single(Indent.GetByPrimaryId(loaded.Save().IndentId).IndentPositions);
+            Assert.Equal(position.HandleLacs, revised.HandleLacs);
+            Assert.Equal(details.BettermentDetailsId, Assert.Single(revised.IndentBetterments).BettermentDetailsId);
         }
 
         [Fact]

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using Beldelin.PromotionalOffice.Common;
+using Beldelin.PromotionalOffice.Library.Models.ArticleManagement;
+using Beldelin.PromotionalOffice.Library.Models.Common;
 using Beldelin.PromotionalOffice.Library.Models.PersonManagement;
 using Beldelin.PromotionalOffice.Library.Models.TenderManagement;
 using Beldelin.PromotionalOffice.Servicebus.Messages;
@@ -14,8 +16,9 @@ namespace Beldelin.PromotionalOffice.Tests.TendersIndents
 {
     // D1: a new tender takes its defaults, the customer's data and the dispatch type's texts, gets a
     // position for an article variant, is saved (TenderCreatedEvent), read back as the latest
-    // revision and saved again (TenderUpdatedEvent); tenders are printed, closed, opened, deleted,
-    // copied, listed by id and combined. A tender without positions is never valid.
+    // revision and saved again (TenderUpdatedEvent); a finishing and a payment mode are saved with
+    // it; tenders are printed, closed, opened, deleted, copied, listed by id and combined. A tender
+    // without positions is never valid.
     public class TenderTests
     {
         private class TenderEventConsumer : ConsumerOf<TenderCreatedEvent>, ConsumerOf<TenderUpdatedEvent>
@@ -83,6 +86,44 @@ namespace Beldelin.PromotionalOffice.Tests.TendersIndents
             loaded = loaded.Save();
             Assert.Contains(loaded.TenderId, consumer.Updated);
             Assert.Equal("call back", Tender.GetLatestTender(tender.TenderId).ContactNotice);
+        }
+
+        // A new finishing article (a betterment) of a new supplier.
+        internal static Article NewSavedFinishing()
+        {
+            var finishing = Article.NewArticle();
+            finishing.SetNewMainSupplier(ArticleTests.NewSupplierId());
+            finishing.ArticleNumber = ArticleTests.UniqueNumber("F");
+            finishing.IsBetterment = true;
+            finishing.ArticleTexts.Get(ArticleTextType.ArticleName, Language.DefaultLanguage).Value = "Print";
+            return finishing.Save();
+        }
+
+        [Fact]
+        public void TenderWithFinishingAndPaymentModeIsSavedAndRead()
+        {
+            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("T"), "Pen");
+            var finishing = NewSavedFinishing();
+            var tender = NewTenderForNewCustomer();
+            var position = tender.AddNewTenderPosition(article.ArticleColorSizes[0].LinkArticleColorSizeId, new Quantity(10m, ""));
+            var details = BettermentDetails.NewBettermentDetails(tender.CustomerId);
+            details.BettermentTypeName = "Screen print";
+            details = details.Save();
+            position.AddNewTenderBetterment(finishing.ArticleColorSizes[0].LinkArticleColorSizeId, tender.AgentLanguageId,
+                tender.TenderIndentAddress.PostAddress.Language, 9000000L, details.BettermentDetailsId, tender.StorageLocationId);
+            var paymentMode = PaymentModeEdit.CreateNew();
+            paymentMode.Show = ArticleTests.UniqueNumber("P").Substring(0, 8);
+            paymentMode.Description = "30 days net";
+            paymentMode.PaymentTarget = 30;
+            tender.AddPaymentMode(paymentMode.Save());
+            tender = tender.Save();
+
+            var loaded = Tender.GetLatestTender(tender.TenderId);
+            Assert.Equal("30 days net", Assert.Single(loaded.TenderPaymentModes).Description);
+            var betterment = Assert.Single(Assert.Single(loaded.TenderPositions).TenderBetterments);
+            Assert.Equal(finishing.ArticleColorSizes[0].LinkArticleColorSizeId, betterment.LinkArticleColorSizeId);
+            Assert.Equal(9000000L, betterment.BettermentPositionId);
+            Assert.Equal(details.BettermentDetailsId, betterment.BettermentDetailsId);
         }
 
         // A saved tender with one position of a new article.
