@@ -129,7 +129,10 @@ BEGIN
     SELECT l.*, c.DialogSign AS SupplierCurrencyDialogSign
     FROM PackingListPosition l LEFT OUTER JOIN Currency c ON c.CurrencyId = l.SupplierCurrencyId
     WHERE l.PackingListId = PackingListId ORDER BY l.SortNumber;
-    SELECT 0 AS PackingListBettermentId FROM DUAL WHERE FALSE;
+    SELECT b.*, c.DialogSign AS SupplierCurrencyDialogSign
+    FROM PackingListBetterment b INNER JOIN PackingListPosition l ON l.PackingListPositionId = b.PackingListPositionId
+        LEFT OUTER JOIN Currency c ON c.CurrencyId = b.SupplierCurrencyId
+    WHERE l.PackingListId = PackingListId ORDER BY b.SortNumber;
     SELECT s.StorageAreaPackingListPositionId, s.PackingListPositionId, s.StorageLocationId, s.StorageAreaId, s.QuantityAmount, s.QuantityUnit,
         s.IsClosed, s.[TIMESTAMP]
     FROM StorageAreaPackingListPosition s INNER JOIN PackingListPosition l ON l.PackingListPositionId = s.PackingListPositionId
@@ -234,3 +237,148 @@ BEGIN
         AND StorageAreaPackingListPosition.[TIMESTAMP] = [TIMESTAMP];
 END //
 DELIMITER ;
+
+-- Finishings of packing list positions (packing lists for finishing orders), with the columns their insert writes.
+CREATE TABLE IF NOT EXISTS PackingListBetterment (
+    PackingListBettermentId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PackingListPositionId BIGINT NOT NULL,
+    LinkArticleColorSizeId BIGINT NOT NULL DEFAULT 0,
+    KEY IX_PackingListBetterment_PackingListPositionId (PackingListPositionId)
+);
+ALTER TABLE PackingListBetterment ADD COLUMN IF NOT EXISTS DateInsert DATETIME NULL, ADD COLUMN IF NOT EXISTS UpdateTime DATETIME NULL,
+    ADD COLUMN IF NOT EXISTS [TIMESTAMP] BINARY(8) NULL,
+    ADD COLUMN IF NOT EXISTS [ArticleId] BIGINT NULL,
+    ADD COLUMN IF NOT EXISTS [ArticleNumber] NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS [BettermenpositionId] BIGINT NULL,
+    ADD COLUMN IF NOT EXISTS [BettermentDetailsLinkLacsPositionId] BIGINT NULL,
+    ADD COLUMN IF NOT EXISTS [BettermentTime] INT NULL,
+    ADD COLUMN IF NOT EXISTS [BuyingPriceList] DECIMAL(19,4) NULL,
+    ADD COLUMN IF NOT EXISTS [BuyingPricePosition] DECIMAL(19,4) NULL,
+    ADD COLUMN IF NOT EXISTS [ColorId] BIGINT NULL,
+    ADD COLUMN IF NOT EXISTS [ColorName] NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS [DetailsId] BIGINT NULL,
+    ADD COLUMN IF NOT EXISTS [DirectDispatch] BOOLEAN NULL,
+    ADD COLUMN IF NOT EXISTS [MarginValue] INT NULL,
+    ADD COLUMN IF NOT EXISTS [MyArticleNumber] NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS [PrintPosition] BOOLEAN NULL,
+    ADD COLUMN IF NOT EXISTS [PrintPositionOnlyPrice] BOOLEAN NULL,
+    ADD COLUMN IF NOT EXISTS [Relay] NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS [RelayComplete] BOOLEAN NULL,
+    ADD COLUMN IF NOT EXISTS [SalePercent] DECIMAL(19,4) NULL,
+    ADD COLUMN IF NOT EXISTS [SaleTaxId] INT NULL,
+    ADD COLUMN IF NOT EXISTS [SaleTaxIsActive] BOOLEAN NULL,
+    ADD COLUMN IF NOT EXISTS [SellingPriceDiscountType] BOOLEAN NULL,
+    ADD COLUMN IF NOT EXISTS [SellingPriceDiscountValue] DECIMAL(19,4) NULL,
+    ADD COLUMN IF NOT EXISTS [SellingPriceList] DECIMAL(19,4) NULL,
+    ADD COLUMN IF NOT EXISTS [SellingPricePosition] DECIMAL(19,4) NULL,
+    ADD COLUMN IF NOT EXISTS [SetupCostDescription] TEXT NULL,
+    ADD COLUMN IF NOT EXISTS [SetupCostEK] DECIMAL(19,4) NULL,
+    ADD COLUMN IF NOT EXISTS [SetupCostVK] DECIMAL(19,4) NULL,
+    ADD COLUMN IF NOT EXISTS [ShowBetterment] BOOLEAN NULL,
+    ADD COLUMN IF NOT EXISTS [SizeId] BIGINT NULL,
+    ADD COLUMN IF NOT EXISTS [SizeName] NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS [SortNumber] INT NULL,
+    ADD COLUMN IF NOT EXISTS [SupplierId] BIGINT NULL,
+    ADD COLUMN IF NOT EXISTS [SupplierName] NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS [SupplierNameAffex] NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS [RelayEK] NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS [BuyingPriceBaseQuantityAmount] DECIMAL(19,6) NULL,
+    ADD COLUMN IF NOT EXISTS [BuyingPriceBaseQuantityUnit] VARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS [PurchaseOrderBaseQuantityAmount] DECIMAL(19,6) NULL,
+    ADD COLUMN IF NOT EXISTS [PurchaseOrderBaseQuantityUnit] VARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS [SellingPriceBaseQuantityAmount] DECIMAL(19,6) NULL,
+    ADD COLUMN IF NOT EXISTS [SellingPriceBaseQuantityUnit] VARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS [QuantityAmount] DECIMAL(19,6) NULL,
+    ADD COLUMN IF NOT EXISTS [QuantityUnit] VARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS [RatioToPositionNumeratorAmount] DECIMAL(19,6) NULL,
+    ADD COLUMN IF NOT EXISTS [RatioToPositionNumeratorUnit] VARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS [RatioToPositionDenominatorAmount] DECIMAL(19,6) NULL,
+    ADD COLUMN IF NOT EXISTS [RatioToPositionDenominatorUnit] VARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS [SupplierCurrencyId] BIGINT NULL,
+    ADD COLUMN IF NOT EXISTS [SupplierCurrencyFactor] DECIMAL(19,6) NULL,
+    ADD COLUMN IF NOT EXISTS [BelongsToResultRoundDigits] INT NULL,
+    ADD COLUMN IF NOT EXISTS [BelongsToQuantityTypeName] VARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS [OwnTextArticleName] TEXT NULL,
+    ADD COLUMN IF NOT EXISTS [OwnTextArticleDescription] TEXT NULL,
+    ADD COLUMN IF NOT EXISTS [OwnTextPurchaseOrderText] TEXT NULL,
+    ADD COLUMN IF NOT EXISTS [OwnTextInternText] TEXT NULL,
+    ADD COLUMN IF NOT EXISTS [OwnTextTenderPositionText] TEXT NULL,
+    ADD COLUMN IF NOT EXISTS [OwnTextPackingListInvoiceText] TEXT NULL,
+    ADD COLUMN IF NOT EXISTS [OwnTextIndentConfirmationText] TEXT NULL,
+    ADD COLUMN IF NOT EXISTS [OwnTextLanguage] TEXT NULL;
+CREATE OR REPLACE TRIGGER PackingListBetterment_Insert BEFORE INSERT ON PackingListBetterment FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER PackingListBetterment_Update BEFORE UPDATE ON PackingListBetterment FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+
+DELIMITER //
+-- Writes a new row with the values as sent; the id and row version come back.
+CREATE OR REPLACE PROCEDURE CSLA_PackingListBetterment_Insert(
+    IN [ArticleId] BIGINT,
+    IN [ArticleNumber] NVARCHAR(255),
+    IN [BettermenpositionId] BIGINT,
+    IN [BettermentDetailsLinkLacsPositionId] BIGINT,
+    IN [BettermentTime] INT,
+    IN [BuyingPriceList] DECIMAL(19,4),
+    IN [BuyingPricePosition] DECIMAL(19,4),
+    IN [ColorId] BIGINT,
+    IN [ColorName] NVARCHAR(255),
+    IN [DetailsId] BIGINT,
+    IN [DirectDispatch] BOOLEAN,
+    IN [LinkArticleColorSizeId] BIGINT,
+    IN [MarginValue] INT,
+    IN [MyArticleNumber] NVARCHAR(255),
+    IN [PackingListPositionId] BIGINT,
+    IN [PrintPosition] BOOLEAN,
+    IN [PrintPositionOnlyPrice] BOOLEAN,
+    IN [Relay] NVARCHAR(255),
+    IN [RelayComplete] BOOLEAN,
+    IN [SalePercent] DECIMAL(19,4),
+    IN [SaleTaxId] INT,
+    IN [SaleTaxIsActive] BOOLEAN,
+    IN [SellingPriceDiscountType] BOOLEAN,
+    IN [SellingPriceDiscountValue] DECIMAL(19,4),
+    IN [SellingPriceList] DECIMAL(19,4),
+    IN [SellingPricePosition] DECIMAL(19,4),
+    IN [SetupCostDescription] TEXT,
+    IN [SetupCostEK] DECIMAL(19,4),
+    IN [SetupCostVK] DECIMAL(19,4),
+    IN [ShowBetterment] BOOLEAN,
+    IN [SizeId] BIGINT,
+    IN [SizeName] NVARCHAR(255),
+    IN [SortNumber] INT,
+    IN [SupplierId] BIGINT,
+    IN [SupplierName] NVARCHAR(255),
+    IN [SupplierNameAffex] NVARCHAR(255),
+    IN [RelayEK] NVARCHAR(255),
+    IN [BuyingPriceBaseQuantityAmount] DECIMAL(19,6),
+    IN [BuyingPriceBaseQuantityUnit] VARCHAR(20),
+    IN [PurchaseOrderBaseQuantityAmount] DECIMAL(19,6),
+    IN [PurchaseOrderBaseQuantityUnit] VARCHAR(20),
+    IN [SellingPriceBaseQuantityAmount] DECIMAL(19,6),
+    IN [SellingPriceBaseQuantityUnit] VARCHAR(20),
+    IN [QuantityAmount] DECIMAL(19,6),
+    IN [QuantityUnit] VARCHAR(20),
+    IN [RatioToPositionNumeratorAmount] DECIMAL(19,6),
+    IN [RatioToPositionNumeratorUnit] VARCHAR(20),
+    IN [RatioToPositionDenominatorAmount] DECIMAL(19,6),
+    IN [RatioToPositionDenominatorUnit] VARCHAR(20),
+    IN [SupplierCurrencyId] BIGINT,
+    IN [SupplierCurrencyFactor] DECIMAL(19,6),
+    IN [BelongsToResultRoundDigits] INT,
+    IN [BelongsToQuantityTypeName] VARCHAR(20),
+    IN [OwnTextArticleName] TEXT,
+    IN [OwnTextArticleDescription] TEXT,
+    IN [OwnTextPurchaseOrderText] TEXT,
+    IN [OwnTextInternText] TEXT,
+    IN [OwnTextTenderPositionText] TEXT,
+    IN [OwnTextPackingListInvoiceText] TEXT,
+    IN [OwnTextIndentConfirmationText] TEXT,
+    IN [OwnTextLanguage] TEXT,
+    OUT NewPackingListBettermentId BIGINT, OUT NewTIMESTAMP BINARY(8))
+BEGIN
+    INSERT INTO PackingListBetterment (DateInsert, UpdateTime, [ArticleId], [ArticleNumber], [BettermenpositionId], [BettermentDetailsLinkLacsPositionId], [BettermentTime], [BuyingPriceList], [BuyingPricePosition], [ColorId], [ColorName], [DetailsId], [DirectDispatch], [LinkArticleColorSizeId], [MarginValue], [MyArticleNumber], [PackingListPositionId], [PrintPosition], [PrintPositionOnlyPrice], [Relay], [RelayComplete], [SalePercent], [SaleTaxId], [SaleTaxIsActive], [SellingPriceDiscountType], [SellingPriceDiscountValue], [SellingPriceList], [SellingPricePosition], [SetupCostDescription], [SetupCostEK], [SetupCostVK], [ShowBetterment], [SizeId], [SizeName], [SortNumber], [SupplierId], [SupplierName], [SupplierNameAffex], [RelayEK], [BuyingPriceBaseQuantityAmount], [BuyingPriceBaseQuantityUnit], [PurchaseOrderBaseQuantityAmount], [PurchaseOrderBaseQuantityUnit], [SellingPriceBaseQuantityAmount], [SellingPriceBaseQuantityUnit], [QuantityAmount], [QuantityUnit], [RatioToPositionNumeratorAmount], [RatioToPositionNumeratorUnit], [RatioToPositionDenominatorAmount], [RatioToPositionDenominatorUnit], [SupplierCurrencyId], [SupplierCurrencyFactor], [BelongsToResultRoundDigits], [BelongsToQuantityTypeName], [OwnTextArticleName], [OwnTextArticleDescription], [OwnTextPurchaseOrderText], [OwnTextInternText], [OwnTextTenderPositionText], [OwnTextPackingListInvoiceText], [OwnTextIndentConfirmationText], [OwnTextLanguage])
+    VALUES (NOW(), NOW(), [ArticleId], [ArticleNumber], [BettermenpositionId], [BettermentDetailsLinkLacsPositionId], [BettermentTime], [BuyingPriceList], [BuyingPricePosition], [ColorId], [ColorName], [DetailsId], [DirectDispatch], [LinkArticleColorSizeId], [MarginValue], [MyArticleNumber], [PackingListPositionId], [PrintPosition], [PrintPositionOnlyPrice], [Relay], [RelayComplete], [SalePercent], [SaleTaxId], [SaleTaxIsActive], [SellingPriceDiscountType], [SellingPriceDiscountValue], [SellingPriceList], [SellingPricePosition], [SetupCostDescription], [SetupCostEK], [SetupCostVK], [ShowBetterment], [SizeId], [SizeName], [SortNumber], [SupplierId], [SupplierName], [SupplierNameAffex], [RelayEK], [BuyingPriceBaseQuantityAmount], [BuyingPriceBaseQuantityUnit], [PurchaseOrderBaseQuantityAmount], [PurchaseOrderBaseQuantityUnit], [SellingPriceBaseQuantityAmount], [SellingPriceBaseQuantityUnit], [QuantityAmount], [QuantityUnit], [RatioToPositionNumeratorAmount], [RatioToPositionNumeratorUnit], [RatioToPositionDenominatorAmount], [RatioToPositionDenominatorUnit], [SupplierCurrencyId], [SupplierCurrencyFactor], [BelongsToResultRoundDigits], [BelongsToQuantityTypeName], [OwnTextArticleName], [OwnTextArticleDescription], [OwnTextPurchaseOrderText], [OwnTextInternText], [OwnTextTenderPositionText], [OwnTextPackingListInvoiceText], [OwnTextIndentConfirmationText], [OwnTextLanguage]);
+    SET NewPackingListBettermentId = LAST_INSERT_ID();
+    SELECT t.[TIMESTAMP] INTO NewTIMESTAMP FROM PackingListBetterment t WHERE t.PackingListBettermentId = NewPackingListBettermentId;
+END//
+DELIMITER ;
+

@@ -11,6 +11,7 @@ using System.Data.Common;
 using System.Globalization;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using MySqlConnector;
 
 namespace Devart.Data.SqlServer
@@ -19,6 +20,9 @@ namespace Devart.Data.SqlServer
     {
         // Parameter names of each procedure, in declared order, by database and procedure name.
         private static readonly ConcurrentDictionary<string, List<string>> ProcedureParameters = new ConcurrentDictionary<string, List<string>>(StringComparer.OrdinalIgnoreCase);
+
+        // Parts of MariaDB text: quoted strings and names, words, ";" and what lies between.
+        private static readonly Regex Part = new Regex(@"'(?:[^'\\]|''|\\.)*'|""[^""]*""|`[^`]*`|\[[^\]]*\]|\w+|;|[^\w;'""`\[]+", RegexOptions.Singleline | RegexOptions.Compiled);
 
         private readonly SqlParameterCollection _parameters = new SqlParameterCollection();
         private MySqlCommand _running;
@@ -80,9 +84,35 @@ namespace Devart.Data.SqlServer
 
         public override int ExecuteNonQuery()
         {
-            int count = Run(command => command.ExecuteNonQuery());
+            int count = Run(command => command.ExecuteNonQuery(), CommandType == CommandType.Text);
+            if (CommandType == CommandType.Text)
+                count = Convert.ToInt32(new MySqlCommand("SELECT @__rows", Connection.Inner).ExecuteScalar());
             ReadOutputs();
             return count;
+        }
+
+        // T-SQL counts the rows of the batch's own INSERT, UPDATE and DELETE statements; the procedures
+        // it calls (SET NOCOUNT ON) and SELECT @x = ... count none. Each of those adds its ROW_COUNT() to @__rows.
+        private static string Counted(string sql)
+        {
+            var counted = new StringBuilder("SET @__rows = 0; ");
+            bool start = true, changes = false;
+            foreach (Match part in Part.Matches(sql))
+            {
+                counted.Append(part.Value);
+                if (part.Value == ";")
+                {
+                    counted.Append(changes ? " SET @__rows = @__rows + ROW_COUNT();" : "");
+                    start = true;
+                    changes = false;
+                }
+                else if (char.IsLetterOrDigit(part.Value[0]) || part.Value[0] == '_')
+                {
+                    changes = changes || start && Regex.IsMatch(part.Value, "^(INSERT|UPDATE|DELETE)$", RegexOptions.IgnoreCase);
+                    start = !changes && Regex.IsMatch(part.Value, "^(THEN|ELSE|BEGIN|ATOMIC)$", RegexOptions.IgnoreCase);
+                }
+            }
+            return counted.Append(changes ? "; SET @__rows = @__rows + ROW_COUNT();" : "").ToString();
         }
 
         public override object ExecuteScalar()
@@ -113,7 +143,7 @@ namespace Devart.Data.SqlServer
             return _parameters.Cast<SqlParameter>().Where(p => p.Direction != ParameterDirection.Input).ToList();
         }
 
-        private T Run<T>(Func<MySqlCommand, T> execute)
+        private T Run<T>(Func<MySqlCommand, T> execute, bool counted = false)
         {
             var connection = Connection.Inner;
             try
@@ -126,7 +156,7 @@ namespace Devart.Data.SqlServer
                         set.Parameters.AddWithValue("@__output" + i, outputs[i].Direction == ParameterDirection.InputOutput ? ToMariaDb(outputs[i].Value) : DBNull.Value);
                     set.ExecuteNonQuery();
                 }
-                _running = new MySqlCommand(CommandType == CommandType.StoredProcedure ? Call(connection) : TSqlRewriter.Rewrite(CommandText), connection);
+                _running = new MySqlCommand(CommandType == CommandType.StoredProcedure ? Call(connection) : counted ? Counted(TSqlRewriter.Rewrite(CommandText, connection)) : TSqlRewriter.Rewrite(CommandText, connection), connection);
                 _running.CommandTimeout = CommandTimeout;
                 foreach (SqlParameter parameter in _parameters)
                     if (parameter.Direction == ParameterDirection.Input)

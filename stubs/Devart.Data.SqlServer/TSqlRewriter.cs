@@ -3,10 +3,12 @@
 // MariaDB does not parse are touched; GETDATE() is served by a MariaDB function of that name
 // (database/company/000_functions.sql) and stays as it is.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
+using MySqlConnector;
 
 namespace Devart.Data.SqlServer
 {
@@ -21,17 +23,20 @@ namespace Devart.Data.SqlServer
             "SELECT", "INSERT", "UPDATE", "DELETE", "SET", "DECLARE", "IF", "BEGIN", "RAISERROR", "EXEC", "EXECUTE", "PRINT", "RETURN", "WHILE", "CREATE", "DROP"
         };
 
-        internal static string Rewrite(string sql)
+        // Whether a [Table].[Column] of a database is of a character type, by database, table and column.
+        private static readonly ConcurrentDictionary<string, bool> Characters = new ConcurrentDictionary<string, bool>();
+
+        internal static string Rewrite(string sql, MySqlConnection connection = null)
         {
             // Comments go: MariaDB wants a space after "--", T-SQL does not.
             var tokens = Token.Matches(sql).Cast<Match>().Select(m => m.Groups["comment"].Success ? " " : m.Value).ToList();
             for (int i = 0; i < tokens.Count; i++)
-                i = RewriteAt(tokens, i);
+                i = RewriteAt(tokens, i, connection);
             return new Batch(tokens).Emit();
         }
 
         // Rewrites the construct starting at token i; returns the index to go on after.
-        private static int RewriteAt(List<string> t, int i)
+        private static int RewriteAt(List<string> t, int i, MySqlConnection connection)
         {
             int next = Next(t, i);
             // dbo. prefixes: MariaDB has no schema dbo.
@@ -68,6 +73,9 @@ namespace Devart.Data.SqlServer
                 t.InsertRange(i, rewritten);
                 next = Next(t, i);
             }
+            // A [name] longer than MariaDB's 64 characters (T-SQL allows 128) is cut to its first 64.
+            if (t[i].StartsWith("[") && t[i].Length > 66)
+                t[i] = t[i].Substring(0, 65) + "]";
             // Show, a column name of the code, is a reserved word of MariaDB: bracketed.
             if (Is(t[i], "Show"))
                 t[i] = "[Show]";
@@ -117,7 +125,42 @@ namespace Devart.Data.SqlServer
                 t.RemoveRange(i, close - i + 1);
                 t.InsertRange(i, rewritten);
             }
+            // [T].[a] + [T].[b]: + of character columns (as information_schema types them) is concatenation in T-SQL, CONCAT(a, b) in MariaDB.
+            else if (connection != null && Column(t, i) > i && !At(t, Previous(t, i), "+") && !At(t, Previous(t, i), "."))
+            {
+                var columns = new List<int> { i };
+                for (int plus = Next(t, Column(t, i)); At(t, plus, "+") && Column(t, Next(t, plus)) > 0; plus = Next(t, Column(t, columns.Last())))
+                    columns.Add(Next(t, plus));
+                if (columns.Count > 1 && columns.All(c => IsCharacter(connection, t[c], t[Column(t, c)])))
+                {
+                    int last = Column(t, columns.Last());
+                    foreach (int column in columns.Skip(1))
+                        t[Previous(t, column)] = ",";
+                    t.Insert(last + 1, ")");
+                    t.InsertRange(i, new[] { "CONCAT", "(" });
+                    return i + 2;
+                }
+            }
             return i;
+        }
+
+        // The [Column] of a [Table].[Column] starting at i, or -1.
+        private static int Column(List<string> t, int i)
+        {
+            int dot = Next(t, i), column = Next(t, dot);
+            return i < t.Count && t[i].StartsWith("[") && At(t, dot, ".") && column < t.Count && t[column].StartsWith("[") && !At(t, Next(t, column), ".") ? column : -1;
+        }
+
+        // Whether [Table].[Column] of the connection's database is of a character type; looked up once.
+        private static bool IsCharacter(MySqlConnection connection, string table, string column)
+        {
+            return Characters.GetOrAdd(connection.Database + "." + table + "." + column, key =>
+            {
+                var query = new MySqlCommand("SELECT DATA_TYPE FROM information_schema.COLUMNS WHERE TABLE_SCHEMA = DATABASE() AND TABLE_NAME = @table AND COLUMN_NAME = @column", connection);
+                query.Parameters.AddWithValue("@table", table.Trim('[', ']'));
+                query.Parameters.AddWithValue("@column", column.Trim('[', ']'));
+                return Regex.IsMatch(Convert.ToString(query.ExecuteScalar()), "char|text");
+            });
         }
 
         // Removes tokens first to last; the token after them is looked at next.

@@ -1,6 +1,8 @@
 using System.Globalization;
 using Beldelin.PromotionalOffice.Library.Factories;
+using Beldelin.PromotionalOffice.Library.Models.Common;
 using Beldelin.PromotionalOffice.Library.Models.IndentManagement;
+using Beldelin.PromotionalOffice.Library.Models.StockManagement;
 using Beldelin.PromotionalOffice.Tests.Start;
 using Beldelin.PromotionalOffice.Tests.TendersIndents;
 using Xunit;
@@ -10,12 +12,15 @@ namespace Beldelin.PromotionalOffice.Tests.Billing
     // F1: packing lists from indents.
     public class PackingListTests
     {
-        // A saved indent with one position of a new article and a new customer.
-        internal static Indent NewSavedIndent()
+        // A saved indent with one position (10 pieces at the given price) of a new article and a
+        // new customer.
+        internal static Indent NewSavedIndent(decimal price = 0m)
         {
             ClientStart.SignIn();
             CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("de-DE");
-            return IndentTests.NewIndentWithPosition().Save();
+            var indent = IndentTests.NewIndentWithPosition();
+            ((IndentPosition)indent.IndentPositions[0]).SellingPricePosition = price;
+            return indent.Save();
         }
 
         // The packing list proposed for an indent takes the indent and its position.
@@ -27,6 +32,29 @@ namespace Beldelin.PromotionalOffice.Tests.Billing
             Assert.Equal(indent.IndentId, packingList.IndentId);
             var position = Assert.Single(packingList.PackingListPositions);
             Assert.Equal(((IndentPosition)indent.IndentPositions[0]).ArticleNumber, position.ArticleNumber);
+        }
+    
+        // The packing list for the order of an indent position's first finishing carries the
+        // position with that finishing, under the position's finishing article combination.
+        [Fact]
+        public void PackingListForBettermentOrderTakesTheFinishing()
+        {
+            ClientStart.SignIn();
+            CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("de-DE");
+            var indent = IndentTests.NewIndentWithPosition();
+            var details = BettermentDetails.NewBettermentDetails(indent.CustomerId);
+            details.BettermentTypeName = "Engraving";
+            details = details.Save();
+            indent.IndentPositions[0].AddNewIndentBetterment(TenderTests.NewSavedFinishing().ArticleColorSizes[0].LinkArticleColorSizeId,
+                indent.AgentLanguageId, indent.TenderIndentAddress.PostAddress.Language, 9000000L, details.BettermentDetailsId, indent.StorageLocationId, "", 0m, 0m);
+            indent = indent.Save();
+            var indentPosition = (IndentPosition)indent.IndentPositions[0];
+
+            var packingList = PackingList.CreateForBettermentOrder(indent, indentPosition, 1);
+            var position = Assert.Single(packingList.PackingListPositions);
+            Assert.True(position.HaveBetterment);
+            Assert.Equal(indentPosition.HandleLacs, position.HandleLacs);
+            Assert.Equal(details.BettermentDetailsId, Assert.Single(position.PackingListBetterments).BettermentDetailsId);
         }
     }
 }

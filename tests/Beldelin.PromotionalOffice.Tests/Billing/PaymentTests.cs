@@ -14,7 +14,7 @@ namespace Beldelin.PromotionalOffice.Tests.Billing
     public class PaymentTests
     {
         // Each item of a payment collection is booked on its own; a refused item carries its
-        // reason and the rest go on. A payment on a cancelled invoice cannot be cancelled.
+        // reason and the rest go on. The payment is cancelled again; on a cancelled invoice it cannot be.
         [Fact]
         public void PaymentCollectionBooksItemsAndReportsRefusals()
         {
@@ -39,6 +39,10 @@ namespace Beldelin.PromotionalOffice.Tests.Billing
             Assert.Equal(119m, paid.BereitsBezahlt);
             Assert.True(paid.IsClosed);
 
+            InvoiceFactory.CancelPayment(PrimaryReferenceType.Invoice, open.PrimaryId);
+            var reopened = Invoice.GetByPrimaryId(open.PrimaryId);
+            Assert.Equal(0m, reopened.BereitsBezahlt);
+            Assert.False(reopened.IsClosed);
             Assert.Equal("InvoiceNotChanged", Assert.Throws<InvalidOperationException>(
                 () => InvoiceFactory.CancelPayment(PrimaryReferenceType.Invoice, cancelled.PrimaryId)).Message);
         }

@@ -1,9 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Globalization;
+using Beldelin.PromotionalOffice.Library.Models.ArticleManagement;
 using Beldelin.PromotionalOffice.Library.Models.Exceptions;
 using Beldelin.PromotionalOffice.Library.Models.PersonManagement;
 using Beldelin.PromotionalOffice.Servicebus.Messages;
+using Beldelin.PromotionalOffice.Tests.Articles;
 using Beldelin.PromotionalOffice.Tests.Start;
 using Beldelin.PromotionalOffice.Tests.TendersIndents;
 using Rhino.ServiceBus;
@@ -125,6 +128,33 @@ namespace Beldelin.PromotionalOffice.Tests.Persons
             customer.IsActive = false;
             customer.Save();
             Assert.False(Customer.IsCustomerActivByIndentId(indent.IndentId));
+        }
+
+        // The price list names a variant by the article number with the variant's selling suffix
+        // appended ([MyArticleNumber] + [additionalVk], two character columns).
+        [Fact]
+        public void PriceListNamesTheVariantByArticleNumberAndSellingSuffix()
+        {
+            ClientStart.SignIn();
+            var customer = Customer.NewCustomer();
+            customer.Name = UniqueName("Price list");
+            customer = customer.Save();
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("de-DE");
+            var article = Article.NewArticle();
+            article.SetNewMainSupplier(ArticleTests.NewSupplierId());
+            article.ArticleNumber = ArticleTests.UniqueNumber("PL-");
+            article.IsActive = true;
+            article.ArticleColorSizes[0].AdditionalVk = "-XL";
+            var tier = (Relay)((IBindingList)article.ArticleColorSizes[0].SellingRelays).AddNew();
+            tier.AmountOfUnits = 10;
+            tier.Price = 2.50m;
+            article = article.Save();
+            CultureInfo.CurrentCulture = culture;
+
+            var item = Customer.GetCustomerPriceList(customer.CustomerId)[article.ArticleColorSizes[0].LinkArticleColorSizeId];
+            Assert.Equal(article.MyArticleNumber + "-XL", item.ArticleCombinationNumber);
+            Assert.Equal(2.50m, item.RelayPrice);
         }
     }
 }

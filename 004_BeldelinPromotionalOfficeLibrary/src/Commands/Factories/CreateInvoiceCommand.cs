@@ -56,10 +56,10 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
 			{
 				var lieferschein = Lieferschein.GetByPrimaryIdOnServer(lieferscheinId);
 
-				// Delivery notes that are canceled, already invoiced or not based on an order are
+				// Delivery notes that are canceled, already invoiced or not sent to the customer are
 				// skipped without error.
 				if (lieferschein.IsCanceled || lieferschein.InvoiceId != 0 ||
-				    lieferschein.DispatchPrimaryReferenceType != PrimaryReferenceType.Indent)
+				    lieferschein.DispatchPrimaryReferenceType != PrimaryReferenceType.Customer)
 				{
 					continue;
 				}

@@ -81,7 +81,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.Canceling
         {
             switch (cancelItem.ItemType)
             {
-                case PrimaryReferenceType.Reservation:
+                case PrimaryReferenceType.PackingListPosition:
                     DoCancelingReservation(cancelItem);
                     return;
                 case PrimaryReferenceType.Order:
@@ -96,8 +96,8 @@ namespace Beldelin.PromotionalOffice.Library.Models.Canceling
                 case PrimaryReferenceType.Lieferschein:
                     DoCancelingLieferschein(cancelItem);
                     return;
-                // Order nodes only group their children, so there is nothing to cancel for them.
-                case PrimaryReferenceType.Indent:
+                // Indent position nodes only group their children, so there is nothing to cancel for them.
+                case PrimaryReferenceType.IndentPosition:
                     return;
             }
             throw new NotImplementedException("Cancel not Implemented: " + cancelItem.ItemType);

@@ -1,0 +1,48 @@
+using Beldelin.PromotionalOffice.Library.Factories;
+using Beldelin.PromotionalOffice.Library.Models.Exceptions;
+using Beldelin.PromotionalOffice.Library.Models.IndentManagement;
+using Beldelin.PromotionalOffice.Library.Models.StockManagement;
+using Xunit;
+
+namespace Beldelin.PromotionalOffice.Tests.Billing
+{
+    // F2: delivery notes from packing lists.
+    public class DeliveryNoteTests
+    {
+        // A saved packing list of one piece of the indent (a new one if none is given).
+        internal static PackingList NewSavedPackingList(Indent indent = null)
+        {
+            indent = indent ?? PackingListTests.NewSavedIndent();
+            var proposal = PackingListFactory.CreateFromIndent(indent.IndentId);
+            var position = proposal.PackingListPositions[0];
+            var one = position.IndentDeliveryQuantity.CreateNewWithAmount(1);
+            position.SetQuantity(one);
+            position.StorageAreaList[0].AssignedValue = one;
+            return proposal.Save();
+        }
+
+        // The delivery note made from a packing list closes the list; read back (also for printing)
+        // it carries the list's position. Sent from the storage location it can be cancelled, once; its list is
+        // then cancelled too, as the company does not use the packing module (right None).
+        [Fact]
+        public void DeliveryNoteFromPackingListIsSavedReadBackAndCancelled()
+        {
+            var packingList = NewSavedPackingList();
+            var note = Lieferschein.CreateFromPackingList(packingList.PrimaryId).Save();
+
+            var loaded = Lieferschein.GetByPrimaryId(note.PrimaryId);
+            Assert.Equal(packingList.PrimaryId, loaded.PackingListId);
+            Assert.Equal(packingList.PackingListPositions[0].ArticleNumber, Assert.Single(loaded.LieferscheinPositions).ArticleNumber);
+            Assert.True(PackingList.GetByPrimaryId(packingList.PrimaryId).IsClosed);
+            Assert.True(Assert.Single(LieferscheinPrintingFactory.GetPrintList(new[] { note.PrimaryId })).PrintOnly);
+            Assert.Equal("LieferscheinAllreadyCreated", Assert.Throws<System.InvalidOperationException>(
+                () => Lieferschein.CreateFromPackingList(packingList.PrimaryId)).Message);
+
+            Lieferschein.CancelLieferschein(note.PrimaryId);
+            Assert.True(Lieferschein.GetByPrimaryId(note.PrimaryId).IsCanceled);
+            Assert.Equal("AlreadyCanceled", Assert.Throws<NotCancelableException>(
+                () => Lieferschein.CancelLieferschein(note.PrimaryId)).Message);
+            Assert.True(PackingList.GetByPrimaryId(packingList.PrimaryId).IsCanceled);
+        }
+    }
+}
