@@ -580,3 +580,108 @@ RETURN CASE PrimaryReferenceTypeId
     WHEN 2 THEN (SELECT c.Name FROM Customer c WHERE c.CustomerId = TargetId)
     WHEN 3 THEN (SELECT s.Name FROM Supplier s WHERE s.SupplierId = TargetId)
 END;
+
+-- G7 T-SQL's DATEPART(part, d) and DATEADD(part, n, d) for the parts the statistics name; the
+-- replacement passes the part as a string ('year'). Weeks start on Monday, as GetMonday counts them,
+-- and week 1 is the week of 1 January.
+CREATE OR REPLACE FUNCTION DATEPART(part VARCHAR(20), d DATETIME) RETURNS INT DETERMINISTIC
+RETURN CASE LOWER(part)
+    WHEN 'year' THEN YEAR(d)
+    WHEN 'month' THEN MONTH(d)
+    WHEN 'week' THEN WEEK(d, 5) + IF(WEEKDAY(MAKEDATE(YEAR(d), 1)) = 0, 0, 1)
+    WHEN 'day' THEN DAY(d)
+END;
+
+CREATE OR REPLACE FUNCTION DATEADD(part VARCHAR(20), n INT, d DATETIME) RETURNS DATETIME DETERMINISTIC
+RETURN CASE LOWER(part)
+    WHEN 'year' THEN d + INTERVAL n YEAR
+    WHEN 'month' THEN d + INTERVAL n MONTH
+    WHEN 'week' THEN d + INTERVAL n WEEK
+    WHEN 'day' THEN d + INTERVAL n DAY
+END;
+
+-- G7 Indent statistics (GetIndentStatisticCommand): the open current indents, and the indents of the
+-- last year per day with the year of their (Monday, first-four-day) week.
+CREATE OR REPLACE VIEW IndentStatisticView AS
+SELECT INT32(COUNT(*)) AS IndentCount, IFNULL(SUM(i.SellingPrice), 0) AS IndentSellingPrice
+FROM Indent i WHERE i.IndentSuccessor = 0 AND i.IsDeleted = 0 AND i.IsClosed = 0;
+
+CREATE OR REPLACE VIEW IndentStatisticListView AS
+SELECT DATE(i.DateInsert) AS DateInsert, INT32(YEARWEEK(i.DateInsert, 3) DIV 100) AS WeekYear, SUM(i.SellingPrice) AS IndentSellingPrice, INT32(COUNT(*)) AS IndentCount
+FROM Indent i WHERE i.IndentSuccessor = 0 AND i.IsDeleted = 0 AND i.DateInsert >= CURDATE() - INTERVAL 1 YEAR
+GROUP BY DATE(i.DateInsert), YEARWEEK(i.DateInsert, 3) DIV 100;
+
+-- G7 Stock statistic (CreateStorageStatisticCommand): the stock movements of each article variant
+-- per year and month, without (1) and with (2) betterment handling.
+CREATE OR REPLACE VIEW StockStatistikView1 AS
+SELECT r.LinkArticleColorSizeId, SUM(r.DifferenceAmount) AS DiffenenceSumAmount, MAX(r.DifferenceUnit) AS DiffenenceSumUnit, MONTH(r.UpdateTime) AS `Month`, YEAR(r.UpdateTime) AS `Year`
+FROM StockRotation r WHERE r.HandleLacs = 0 GROUP BY r.LinkArticleColorSizeId, YEAR(r.UpdateTime), MONTH(r.UpdateTime);
+
+CREATE OR REPLACE VIEW StockStatistikView2 AS
+SELECT r.LinkArticleColorSizeId, SUM(r.DifferenceAmount) AS DiffenenceSumAmount, MAX(r.DifferenceUnit) AS DiffenenceSumUnit, MONTH(r.UpdateTime) AS `Month`, YEAR(r.UpdateTime) AS `Year`
+FROM StockRotation r WHERE r.HandleLacs != 0 GROUP BY r.LinkArticleColorSizeId, YEAR(r.UpdateTime), MONTH(r.UpdateTime);
+
+-- G7 Turnover on articles of tenders: a tender position keeps its supplier's name, as indent positions do
+-- (invisible, so that the views over TenderPosition's * keep their own SupplierName).
+ALTER TABLE TenderPosition ADD COLUMN IF NOT EXISTS SupplierName NVARCHAR(255) NULL INVISIBLE;
+CREATE OR REPLACE TRIGGER TenderPosition_SupplierName BEFORE INSERT ON TenderPosition FOR EACH ROW
+SET NEW.SupplierName = (SELECT s.Name FROM Supplier s WHERE s.SupplierId = NEW.SupplierId);
+
+-- G7/G3 Invoice betterment statistic (CreateInvoiceBettermentStatisticCommand) and invoice searches: the columns they read.
+ALTER TABLE InvoiceBetterment ADD COLUMN IF NOT EXISTS OwnTextArticleName TEXT NULL,
+    ADD COLUMN IF NOT EXISTS OwnTextArticleDescription TEXT NULL,
+    ADD COLUMN IF NOT EXISTS AgentColorName NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS AgentSizeName NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS ArticleNumber NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS MyArticleNumber NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS SellingPricePosition DECIMAL(19,4) NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS BuyingPricePosition DECIMAL(19,4) NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS DiscountValue DECIMAL(19,4) NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS SetupCostDescription TEXT NULL,
+    ADD COLUMN IF NOT EXISTS SetupCostVK DECIMAL(19,4) NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS SetupCostEK DECIMAL(19,4) NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS QuantityAmount DECIMAL(19,6) NULL,
+    ADD COLUMN IF NOT EXISTS QuantityUnit VARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS SellingPriceBaseQuantityAmount DECIMAL(19,6) NULL,
+    ADD COLUMN IF NOT EXISTS SellingPriceBaseQuantityUnit VARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS BuyingPriceBaseQuantityAmount DECIMAL(19,6) NULL,
+    ADD COLUMN IF NOT EXISTS BuyingPriceBaseQuantityUnit VARCHAR(20) NULL,
+    ADD COLUMN IF NOT EXISTS ArticleId BIGINT NULL,
+    ADD COLUMN IF NOT EXISTS CustomerColorName NVARCHAR(255) NULL,
+    ADD COLUMN IF NOT EXISTS CustomerTextArticleDescription TEXT NULL,
+    ADD COLUMN IF NOT EXISTS CustomerTextIndentConfirmationText TEXT NULL,
+    ADD COLUMN IF NOT EXISTS CustomerTextInternText TEXT NULL,
+    ADD COLUMN IF NOT EXISTS CustomerTextPackingListInvoiceText TEXT NULL,
+    ADD COLUMN IF NOT EXISTS CustomerTextTenderPositionText TEXT NULL,
+    ADD COLUMN IF NOT EXISTS SupplierTextArticleName TEXT NULL,
+    ADD COLUMN IF NOT EXISTS SupplierTextArticleDescription TEXT NULL,
+    ADD COLUMN IF NOT EXISTS SupplierTextInternText TEXT NULL,
+    ADD COLUMN IF NOT EXISTS SupplierTextPurchaseOrderText TEXT NULL,
+    ADD COLUMN IF NOT EXISTS OwnTextPurchaseOrderText TEXT NULL,
+    ADD COLUMN IF NOT EXISTS OwnTextInternText TEXT NULL,
+    ADD COLUMN IF NOT EXISTS OwnTextTenderPositionText TEXT NULL,
+    ADD COLUMN IF NOT EXISTS OwnTextPackingListInvoiceText TEXT NULL,
+    ADD COLUMN IF NOT EXISTS OwnTextIndentConfirmationText TEXT NULL;
+
+-- G3 Article text and number searches of tenders, indents and purchase orders: the columns they
+-- read that the documents' tables lack (invisible to their views over *).
+ALTER TABLE TenderPosition ADD COLUMN IF NOT EXISTS CustomerColorName NVARCHAR(255) NULL INVISIBLE;
+ALTER TABLE IndentPosition ADD COLUMN IF NOT EXISTS CustomerColorName NVARCHAR(255) NULL INVISIBLE;
+ALTER TABLE TenderBetterment ADD COLUMN IF NOT EXISTS CustomerColorName NVARCHAR(255) NULL INVISIBLE;
+ALTER TABLE IndentBetterment ADD COLUMN IF NOT EXISTS CustomerColorName NVARCHAR(255) NULL INVISIBLE;
+ALTER TABLE OrderBetterment ADD COLUMN IF NOT EXISTS ArticleNumber NVARCHAR(255) NULL INVISIBLE,
+    ADD COLUMN IF NOT EXISTS ArticleName TEXT NULL INVISIBLE,
+    ADD COLUMN IF NOT EXISTS ArticleDescription TEXT NULL INVISIBLE,
+    ADD COLUMN IF NOT EXISTS ArticleOrderText TEXT NULL INVISIBLE;
+
+-- G7 Start screen (StartScreenStatistikObject), G3 tender search by debitor number: a tender keeps
+-- its customer's name and debitor number and names its first creator as indents do (invisible to Tender's *).
+ALTER TABLE Tender ADD COLUMN IF NOT EXISTS CustomerName NVARCHAR(255) NULL INVISIBLE,
+    ADD COLUMN IF NOT EXISTS DebitorNumber BIGINT NULL INVISIBLE,
+    ADD COLUMN IF NOT EXISTS FirstCreatorUserId BIGINT AS (FirstCreatorId) VIRTUAL INVISIBLE;
+CREATE OR REPLACE TRIGGER Tender_CustomerName_Insert BEFORE INSERT ON Tender FOR EACH ROW
+SET NEW.CustomerName = (SELECT c.Name FROM Customer c WHERE c.CustomerId = NEW.CustomerId),
+    NEW.DebitorNumber = (SELECT c.DebitorNumber FROM Customer c WHERE c.CustomerId = NEW.CustomerId);
+CREATE OR REPLACE TRIGGER Tender_CustomerName_Update BEFORE UPDATE ON Tender FOR EACH ROW
+SET NEW.CustomerName = (SELECT c.Name FROM Customer c WHERE c.CustomerId = NEW.CustomerId),
+    NEW.DebitorNumber = (SELECT c.DebitorNumber FROM Customer c WHERE c.CustomerId = NEW.CustomerId);

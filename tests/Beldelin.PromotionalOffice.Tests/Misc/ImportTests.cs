@@ -1,12 +1,19 @@
 using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Library.Import;
+using Beldelin.PromotionalOffice.Library.Models.AdminstrationManagement;
+using Beldelin.PromotionalOffice.Library.Models.ArticleManagement;
 using Beldelin.PromotionalOffice.Library.Models.PersonManagement;
+using Beldelin.PromotionalOffice.Library.Models.SettingsManagement;
+using Beldelin.PromotionalOffice.Library.Models.TenderManagement;
 using Beldelin.PromotionalOffice.Tests.Start;
 using TenderIndentImporterData = Beldelin.PromotionalOffice.XmlSchemas.TenderIndentImporterData;
+using TenderIndentImporterPositionData = Beldelin.PromotionalOffice.XmlSchemas.TenderIndentImporterPositionData;
 using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Misc
@@ -67,6 +74,39 @@ namespace Beldelin.PromotionalOffice.Tests.Misc
             }
         }
 
+        // An imported row makes its article and its missing supplier, one progress event a row; the
+        // next import of the file finds both and updates the article.
+        [Fact]
+        public void ArticleIsImportedWithItsNewSupplierAndUpdatedOnTheNextImport()
+        {
+            ClientStart.SignIn();
+            CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("de-DE");
+            string number = Unique("N"), supplier = Unique("New supplier ");
+            string file = Path.GetTempFileName();
+            File.WriteAllText(file, Row(number, supplier) + "\r\n");
+            try
+            {
+                var importer = ArticleCSVImporter.CreateImporter(file);
+                var progress = new List<int>();
+                importer.ArticleImportedEvent += (sender, e) => progress.Add(e.Progress);
+                importer.StartImport();
+                Assert.Equal(new[] { 1 }, progress);
+
+                var again = ArticleCSVImporter.CreateImporter(file);
+                Assert.Empty(again.MissingSuppliers);
+                long articleId = again.ArticleNumberList[number].Value;
+                var article = Article.GetArticle(articleId);
+                Assert.Equal("O-" + number, article.ArticleNumber);
+                Assert.Equal(supplier, article.MainSupplier.SupplierName);
+                again.StartImport();
+                Assert.Equal(articleId, ArticleCSVImporter.CreateImporter(file).ArticleNumberList[number]);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
         [Fact]
         public void ContactPersonsAreImportedIntoTheCustomerByNameOrAsNewOnes()
         {
@@ -109,6 +149,39 @@ namespace Beldelin.PromotionalOffice.Tests.Misc
             Assert.Equal("Could not create, see previous error", result.Last());
         }
 
+        // With the installation's number range as the default, a tender is made for the customer of
+        // the debitor number with the article of its own number.
+        [Fact]
+        public void TenderIsImportedForTheDebitorNumberWithItsArticle()
+        {
+            ClientStart.SignIn();
+            CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("de-DE");
+            var customer = Customer.NewCustomer();
+            customer.Name = Unique("Xml customer ");
+            customer.ContactPersons[0].LastName = "Weber";
+            customer.DebitorNumber = DateTime.Now.Ticks % 1000000000L;
+            customer = customer.Save();
+            var article = Articles.ArticleTests.NewSavedArticle(Unique("X"), "Xml pen");
+            var data = new TenderIndentImporterData
+            {
+                DebitorNumber = customer.DebitorNumber, ImportType = "Tender", Categorie = TenderCategoriesList.GetList().First().Show,
+                PositionList = new List<TenderIndentImporterPositionData> { new TenderIndentImporterPositionData { MyArticleNumber = article.MyArticleNumber, Quantity = 25, QuantityUnit = "" } }
+            };
+            var settings = POSettings.GetSettingObject(true);
+            string numberRange = settings.GetItem("DefaultValues", "DefaultNumberRangeId").SettingsValueString;
+            settings.GetItem("DefaultValues", "DefaultNumberRangeId").SettingsValueString = NumberRangeList.DefaultNumberRangeId.ToString();
+            settings.Save();
+            try
+            {
+                Assert.StartsWith("Tender created: ", Assert.Single(TenderIndentImporterCommand.Execute(data)));
+            }
+            finally
+            {
+                settings.GetItem("DefaultValues", "DefaultNumberRangeId").SettingsValueString = numberRange;
+                settings.Save();
+            }
+        }
+
         [Fact]
         public void ImportSourceIsAddedRenamedRefusedUnderATakenNameAndRemoved()
         {
@@ -133,6 +206,24 @@ namespace Beldelin.PromotionalOffice.Tests.Misc
             source.Delete();
             source.Save();
             Assert.DoesNotContain(EditableImportSources.GetImportSources(), s => s.Name == renamed);
+        }
+
+        // A system source (installed with the database, made here by SQL) keeps its name and stays.
+        [Fact]
+        public void SystemImportSourceIsNeitherRenamedNorRemoved()
+        {
+            ClientStart.SignIn();
+            string name = Unique("System");
+            Stock.ArticleToOrderTests.Execute("INSERT INTO ImportSource (Name, ImportSourceIdentifier, SystemSource) VALUES (@Name, @Identifier, 1)", "@Name", name, "@Identifier", Guid.NewGuid());
+            var source = ImportSourceEdit.GetImportSource(name);
+            Assert.True(source.IsSystemSource);
+            Assert.Throws<NotSupportedException>(() => source.Name = "other");
+            source.Delete();
+            Exception refused = Assert.ThrowsAny<Exception>(() => source.Save());
+            Assert.Equal("CannotDeleteSystemSource", refused.GetBaseException().Message);
+
+            var sources = EditableImportSources.GetImportSources();
+            Assert.Throws<InvalidOperationException>(() => sources.RemoveAt(sources.IndexOf(sources.Single(s => s.Name == name))));
         }
     }
 }

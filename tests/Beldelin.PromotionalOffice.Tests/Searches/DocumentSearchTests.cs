@@ -31,13 +31,14 @@ namespace Beldelin.PromotionalOffice.Tests.Searches
         }
 
         // A tender and its earlier version (replaced by it: TenderSuccessor set): the search finds
-        // the current one by its full number and customer, the history search both.
+        // the current one by its full number, customer and debitor number, the history search both.
         [Fact]
         public void TenderIsFoundByNumberAndCustomerAndItsHistoryKeepsTheReplacedVersion()
         {
             ClientStart.SignIn();
             var customer = InvoiceTests.NewCustomer();
             long number = UniqueNumber();
+            ArticleToOrderTests.Execute("UPDATE Customer SET DebitorNumber = @Number WHERE CustomerId = @CustomerId", "@Number", number, "@CustomerId", customer.CustomerId);
             const string insert = "INSERT INTO Tender (TenderNumberPrefix, TenderNumber, TenderNumberSuffix, TenderSuccessor, CustomerId, DateInsert) VALUES ('T', @Number, '-S', @Successor, @CustomerId, NOW())";
             ArticleToOrderTests.Execute(insert, "@Number", number, "@Successor", 1L, "@CustomerId", customer.CustomerId);
             ArticleToOrderTests.Execute(insert, "@Number", number, "@Successor", 0L, "@CustomerId", customer.CustomerId);
@@ -50,6 +51,9 @@ namespace Beldelin.PromotionalOffice.Tests.Searches
             var byCustomer = TenderSearchArgument.CreateNonRestrictedDefaultAll();
             byCustomer.SearchString = customer.Name;
             Assert.Equal(found.TenderId, Assert.Single(TenderSearchResultList.Search(byCustomer)).TenderId);
+            var byDebitorNumber = TenderSearchArgument.CreateNonRestrictedDefaultAll();
+            byDebitorNumber.AdvancedSearchOption.DebitorNumber = number.ToString();
+            Assert.Equal(found.TenderId, Assert.Single(TenderSearchResultList.Search(byDebitorNumber)).TenderId);
 
             Assert.Equal(2, TenderSearchResultList.Search(TenderSearchArgument.HistoryRestricted(found.TenderNumberFull)).Count);
             Assert.Equal(customer.CustomerId, TenderSearchResultItem.GetByTenderId(found.TenderId).CustomerId);
@@ -105,7 +109,8 @@ namespace Beldelin.PromotionalOffice.Tests.Searches
             Assert.Equal(PrimaryReferenceType.Gutschrift, Assert.Single(InvoiceSearchResultList.Search(creditNotes)).PrimaryReferenceType);
         }
 
-        // A stock order is found by its supplier's name and by the article on its position.
+        // A stock order is found by its supplier's name and by the article on its position (also by
+        // its number in the advanced search, which looks at the order's betterments too).
         [Fact]
         public void PurchaseOrderIsFoundBySupplierAndArticle()
         {
@@ -120,10 +125,13 @@ namespace Beldelin.PromotionalOffice.Tests.Searches
             Assert.Equal(article.MainSupplier.SupplierName, found.SupplierName);
             Assert.True(found.IsStockOrder);
             Assert.Equal(order.PrimaryId, Assert.Single(OrderSearchResultList.Search(OrderSearchArgument.CreateArticleRestricted(article.ArticleId, article.ArticleNumber))).OrderId);
+            var byArticleNumber = OrderSearchArgument.CreateNonRestrictedDefaultAll();
+            byArticleNumber.AdvancedSearchOption.ArticleOrderNumber = article.ArticleNumber;
+            Assert.Equal(order.PrimaryId, Assert.Single(OrderSearchResultList.Search(byArticleNumber)).OrderId);
         }
 
         // G2 searchers: an article by its own number; a purchase order by its supplier's name
-        // while open, and none for another supplier name.
+        // while open, not among the closed ones, and none for another supplier name.
         [Fact]
         public void ProductAndPurchaseOrderSearchersFindByTheirParameters()
         {
@@ -135,6 +143,8 @@ namespace Beldelin.PromotionalOffice.Tests.Searches
             var order = OrderTests.NewSavedStockOrder(article, 5);
             var open = new PurchaseOrderSearcherParameterList { new PurchaseOrderSearcherParameterItem(PurchaseOrderSearcherKeyEnum.SupplierName, article.MainSupplier.SupplierName), new PurchaseOrderSearcherParameterItem(PurchaseOrderSearcherKeyEnum.IsClosed, false) };
             Assert.Equal(order.PrimaryId, Assert.Single(PurchaseOrderSearcher.DoSearch(open)).OrderId);
+            var closed = new PurchaseOrderSearcherParameterList { new PurchaseOrderSearcherParameterItem(PurchaseOrderSearcherKeyEnum.SupplierName, article.MainSupplier.SupplierName), new PurchaseOrderSearcherParameterItem(PurchaseOrderSearcherKeyEnum.IsClosed, true) };
+            Assert.Empty(PurchaseOrderSearcher.DoSearch(closed));
             var otherSupplier = new PurchaseOrderSearcherParameterList { new PurchaseOrderSearcherParameterItem(PurchaseOrderSearcherKeyEnum.SupplierName, "no " + article.MainSupplier.SupplierName) };
             Assert.Empty(PurchaseOrderSearcher.DoSearch(otherSupplier));
         }

@@ -169,7 +169,7 @@ WHERE
 
         /// <summary>
         /// Returns ids of orders whose IsComplete equals the search value and whose isChanceled
-        /// flag is 0. The value is sent as its string form.
+        /// flag is 0. The value is sent as a bool ("True" as text is no bit to MariaDB).
         /// </summary>
         private List<long> DoIdSearchForIsClosed(ConnectionManager<SqlConnection> connectionManager, PurchaseOrderSearcherParameterItem customerSearchParameter)
         {
@@ -185,7 +185,7 @@ FROM
 	[Order] 
 WHERE 
 	[Order].[IsComplete] = @Completed AND [Order].[isChanceled] = 0";
-                command.Parameters.AddWithValue("@Completed", string.Format("{0}", customerSearchParameter.SearchValue));
+                command.Parameters.AddWithValue("@Completed", Convert.ToBoolean(customerSearchParameter.SearchValue));
 
                 using (var safeReader = new SafeDataReader(command.ExecuteReader()))
                 {
