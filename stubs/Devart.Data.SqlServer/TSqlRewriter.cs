@@ -73,6 +73,31 @@ namespace Devart.Data.SqlServer
                 t.InsertRange(i, rewritten);
                 next = Next(t, i);
             }
+            // DATEPART(year, x), DATEADD(day, n, x): the part, a word to T-SQL, is a string to the MariaDB functions of these names.
+            if ((Is(t[i], "DATEPART") || Is(t[i], "DATEADD")) && At(t, next, "(") && char.IsLetter(t[Next(t, next)][0]) && At(t, Next(t, Next(t, next)), ","))
+                t[Next(t, next)] = "'" + t[Next(t, next)] + "'";
+            // DATEDIFF(DAY, a, b) is MariaDB's DATEDIFF(b, a).
+            if (Is(t[i], "DATEDIFF") && At(t, next, "(") && At(t, Next(t, next), "DAY"))
+            {
+                int close = Close(t, next), first = TopLevel(t, next + 1, close, ","), second = TopLevel(t, first + 1, close, ",");
+                var rewritten = t.GetRange(second + 1, close - second - 1);
+                rewritten.Add(",");
+                rewritten.AddRange(t.GetRange(first + 1, second - first - 1));
+                t.RemoveRange(next + 1, close - next - 1);
+                t.InsertRange(next + 1, rewritten);
+            }
+            // DECLARE @t TABLE (...): the table variable is the temporary table temp_t, and so is every @t of the batch.
+            if (Is(t[i], "DECLARE") && t[next].StartsWith("@") && At(t, Next(t, next), "TABLE"))
+            {
+                for (int n = t.Count - 1; n > next; n--)
+                    if (Is(t[n], t[next])) t[n] = "[temp_" + t[next].Substring(1) + "]";
+                t[Next(t, next)] = "[temp_" + t[next].Substring(1) + "]";
+                t[i] = "CREATE";
+                t[next] = "OR REPLACE TEMPORARY TABLE";
+            }
+            // SELECT a, * FROM t: MariaDB takes a bare * only as the first select item; it is t.*.
+            if (t[i] == "*" && At(t, Previous(t, i), ",") && TopLevel(t, next, t.Count, "FROM") is int from && from < t.Count)
+                t[i] = t[Next(t, from)] + ".*";
             // A [name] longer than MariaDB's 64 characters (T-SQL allows 128) is cut to its first 64.
             if (t[i].StartsWith("[") && t[i].Length > 66)
                 t[i] = t[i].Substring(0, 65) + "]";
@@ -376,8 +401,6 @@ namespace Devart.Data.SqlServer
                 {
                     comma = TopLevel(s, start, s.Count, ",");
                     int name = Next(s, start - 1), equals = s.FindIndex(start, comma - start, token => token == "=");
-                    if (At(s, Next(s, name), "TABLE"))
-                        return s;
                     parts.Add(s[name] + " = " + (equals < 0 ? "NULL" : Text(s, equals + 1, comma).Trim()));
                 }
                 return new List<string> { "SET ", string.Join(", ", parts), " " };

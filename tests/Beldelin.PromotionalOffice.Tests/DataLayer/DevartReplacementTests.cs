@@ -44,5 +44,25 @@ namespace Beldelin.PromotionalOffice.Tests.DataLayer
                 Assert.Equal(1, found.Value);
             }
         }
+
+        // DATEDIFF(DAY, a, b) counts the day boundaries from a to b, whatever the times of day.
+        [Fact]
+        public void DateDiffOfDaysRunsAsMariaDbsDateDiff()
+        {
+            using (var connection = new SqlConnection("Data Source=SRV1;Initial Catalog=PromotionalOfficeCompany;Integrated Security=True"))
+            {
+                connection.Open();
+                var select = connection.CreateCommand();
+                select.CommandText = "SELECT DATEDIFF(DAY,@a, @b), DATEDIFF(DAY, @b, @a)";
+                select.Parameters.AddWithValue("@a", new DateTime(2026, 1, 5, 22, 0, 0));
+                select.Parameters.AddWithValue("@b", new DateTime(2026, 1, 7, 1, 0, 0));
+                using (var reader = select.ExecuteReader())
+                {
+                    Assert.True(reader.Read());
+                    Assert.Equal(2L, Convert.ToInt64(reader.GetValue(0)));
+                    Assert.Equal(-2L, Convert.ToInt64(reader.GetValue(1)));
+                }
+            }
+        }
     }
 }

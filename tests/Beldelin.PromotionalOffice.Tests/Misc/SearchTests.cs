@@ -69,6 +69,9 @@ namespace Beldelin.PromotionalOffice.Tests.Misc
             Assert.Empty(CustomerSearcher.DoSearch(none));
             Assert.Equal(AddressType.PostAddress, Assert.Single(AddressSearchResultList.Search(new AddressSearchArgument { SearchString = postCode })).AddressType);
             Assert.Empty(AddressSearchResultList.Search(new AddressSearchArgument { SearchString = postCode, CountryId = -1 }));
+            var byAddress = CustomerSearchArgument.CreateNonRestrictedDefaultAll(string.Empty);
+            byAddress.AdvancedSearchOption.AddressSearchString = postCode;
+            Assert.Equal(customer.CustomerId, Assert.Single(CustomerSearchResultList.Search(byAddress)).CustomerId);
 
             var supplier = Supplier.NewSupplier();
             supplier.Name = Unique("Searched supplier ");
@@ -77,6 +80,25 @@ namespace Beldelin.PromotionalOffice.Tests.Misc
             Assert.Equal(supplier.SupplierId, Assert.Single(SupplierSearchResultList.Search(SupplierSearchArgument.CreateNonRestrictedDefaultAll(supplier.ArticleInfo))).SupplierId);
             var byName = new SupplierSearcherParameterList { new SupplierSearcherParameterItem(SupplierSearcherKeyEnum.CompanyName, supplier.Name) };
             Assert.Equal(supplier.Name, Assert.Single(SupplierSearcher.DoSearch(byName)).Name);
+        }
+
+        [Fact]
+        public void CustomerAndSupplierAreFoundByTheirEmailAddress()
+        {
+            ClientStart.SignIn();
+            string mail = Unique("m") + "@example.com";
+            var customer = Customer.NewCustomer();
+            customer.Name = Unique("Mail ");
+            customer.EMailAddress = mail;
+            customer.ContactPersons[0].LastName = "Mailer";
+            customer = customer.Save();
+            var supplier = Supplier.NewSupplier();
+            supplier.Name = Unique("Mail supplier ");
+            supplier.EMailAddress = "s" + mail;
+            supplier = supplier.Save();
+
+            Assert.Equal(customer.CustomerId, Assert.Single(CustomerSearcher.DoSearch(new CustomerSearcherParameterList { new CustomerSearcherParameterItem(CustomerSearcherKeyEnum.AnyEmail, mail) })).CustomerId);
+            Assert.Equal(supplier.SupplierId, Assert.Single(SupplierSearcher.DoSearch(new SupplierSearcherParameterList { new SupplierSearcherParameterItem(SupplierSearcherKeyEnum.AnyEmail, "s" + mail) })).SupplierId);
         }
     }
 }

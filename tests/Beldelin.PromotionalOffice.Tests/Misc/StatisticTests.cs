@@ -3,6 +3,7 @@ using System.Globalization;
 using System.Linq;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Library.Models.Common;
+using Beldelin.PromotionalOffice.Library.Models.StartScreen;
 using Beldelin.PromotionalOffice.Library.Models.StatisticManagement;
 using Beldelin.PromotionalOffice.Library.Models.StockManagement;
 using Beldelin.PromotionalOffice.Library.Models.Views;
@@ -112,6 +113,23 @@ namespace Beldelin.PromotionalOffice.Tests.Misc
             Assert.Equal(100m, turnover.SellingPrice);
             var byDate = TurnoverDataList.GetListByDate(new TurnoverDataList.TurnoverDataListGetListByDateParameter { StartDate = day, EndDate = day.AddDays(1) });
             Assert.Equal(60m, Assert.Single(byDate, t => t.CustomerId == customer.CustomerId).BuyingPrice);
+        }
+
+        [Fact]
+        public void StartScreenListsTheUsersDueCustomerEventAndControlDataAreRead()
+        {
+            var customer = InvoiceTests.NewCustomer();
+            string eventName = ArticleTests.UniqueNumber("Call ");
+            ArticleToOrderTests.Execute("INSERT INTO LinkCustomerCustomerUserEvent (CustomerId, UserId, AgentId, CustomerUserEventNameBackup, SollEndDate) VALUES (@CustomerId, 1, 1, @Name, @Due)",
+                "@CustomerId", customer.CustomerId, "@Name", eventName, "@Due", DateTime.Today.AddDays(-1));
+            TenderTests.SavedTender();
+
+            var start = StartScreenStatistikObject.Get();
+            var task = Assert.Single(start.TaskList, t => t.TaskName == eventName);
+            Assert.Equal(customer.CustomerId, task.TaskOwnerId);
+            Assert.Equal(PrimaryReferenceType.CustomerUserEvent, task.TaskOwnerType);
+            Assert.Contains(start.TenderDayStatisticList, d => d.Date == DateTime.Today);
+            Assert.True(StatisticFactory.GetTurnoverStatisticControlData().TotalNotDeletedTenders >= 1);
         }
     }
 }
