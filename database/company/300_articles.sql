@@ -427,7 +427,8 @@ END //
 DELIMITER ;
 
 -- Colours and sizes with their names per language; colour 1 and size 1 stand for "none", the
--- variant every new article starts with.
+-- variant every new article of any type starts with, so they belong to reference type 1 (Empty),
+-- which the colour and size lists of every type include.
 CREATE TABLE IF NOT EXISTS Color (
     ColorId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     UpdateTime DATETIME NULL,
@@ -461,8 +462,8 @@ CREATE TABLE IF NOT EXISTS SizeLanguage (
     `Value` NVARCHAR(255) NULL,
     KEY IX_SizeLanguage_SizeId (SizeId)
 );
-INSERT INTO Color (ColorId, UpdateTime, ColorKey) SELECT 1, NOW(), '' FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM Color WHERE ColorId = 1);
-INSERT INTO Size (SizeId, UpdateTime, SizeKey) SELECT 1, NOW(), '' FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM Size WHERE SizeId = 1);
+INSERT INTO Color (ColorId, UpdateTime, PrimaryReferenceTypeId, ColorKey) SELECT 1, NOW(), 1, '' FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM Color WHERE ColorId = 1);
+INSERT INTO Size (SizeId, UpdateTime, PrimaryReferenceTypeId, SizeKey) SELECT 1, NOW(), 1, '' FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM Size WHERE SizeId = 1);
 
 -- Texts of an article (name, descriptions, ...) per language and type.
 CREATE TABLE IF NOT EXISTS ArticleLanguage (

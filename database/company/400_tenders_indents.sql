@@ -304,7 +304,10 @@ BEGIN
         SetSellingPriceValue, SetSellingPriceType, RejectionReasonId, RejectionReasonNotice, IndentProbability, JobReference, DeliveryNotice,
         ContactNotice, ValidUpTo, NumberRangeId, TenderAdministrativeUserId, BankAccountOwner, BankAccountIBAN, BankAccountBIC);
     SET NewTenderId = LAST_INSERT_ID();
-    UPDATE Tender t SET t.TenderSuccessor = NewTenderId WHERE t.TenderNumber = number AND t.TenderId <> NewTenderId AND t.TenderSuccessor = 0;
+    -- Only a revision (saved under its number) supersedes the revisions before it; a new tender has none.
+    IF TenderNumberId <> 0 THEN
+        UPDATE Tender t SET t.TenderSuccessor = NewTenderId WHERE t.TenderNumber = number AND t.TenderId <> NewTenderId AND t.TenderSuccessor = 0;
+    END IF;
 END//
 
 -- Updates the header of the active revision while its row version is unchanged.
@@ -886,7 +889,10 @@ BEGIN
         (SELECT u.FirstName FROM [User] u WHERE u.UserId = AgentId), (SELECT u.LastName FROM [User] u WHERE u.UserId = AgentId), JobReference, DeliveryNotice, ContactNotice, CustomerCurrencyId, CustomerCurrencyFactor, NumberRangeId,
         IndentAdministrativeUserId, BankAccountOwner, BankAccountIBAN, BankAccountBIC);
     SET NewIndentId = LAST_INSERT_ID();
-    UPDATE Indent i SET i.IndentSuccessor = NewIndentId WHERE i.IndentNumber = number AND i.IndentId <> NewIndentId AND i.IndentSuccessor = 0;
+    -- Only a revision (saved under its number) supersedes the revisions before it; a new indent has none.
+    IF IndentNumberId <> 0 THEN
+        UPDATE Indent i SET i.IndentSuccessor = NewIndentId WHERE i.IndentNumber = number AND i.IndentId <> NewIndentId AND i.IndentSuccessor = 0;
+    END IF;
 END//
 
 -- Updates the header of the active revision while its row version is unchanged.
@@ -1288,8 +1294,11 @@ END//
 -- Header, positions, sub-articles, betterments, address, article groups, payment modes, branches, signs, discounts,
 -- event header and events, tenders to change, price groups, the manager's position and finishing data (only the
 -- position data of a former revision, which has no manager) and links, in the order Indent.FetchChildren reads them.
+-- Whether there is a successor is read once, so the header's HasSuccessor and the result sets sent agree even
+-- when a revision is saved while the indent is read.
 CREATE OR REPLACE PROCEDURE CSLA_Indent_GetDetailsById(IN IndentId BIGINT)
 BEGIN
+    DECLARE hasSuccessor BOOLEAN DEFAULT IFNULL((SELECT i.IndentSuccessor <> 0 FROM Indent i WHERE i.IndentId = IndentId), 0);
     SELECT i.IndentId, i.IndentNumberPrefix, i.IndentNumber, i.IndentNumberSuffix, i.DateInsert, i.Notice, i.Warning, i.IndentGeneralStatusId,
         i.BuyingPrice, i.SellingPrice, i.IsClosed, i.HeaderText, i.FooterText, i.CustomerText, i.OwnText, i.UpdateTime, i.WishDeliveryDate,
         i.StorageLocationId, s.Name AS StorageLocationName, i.CustomerId, IFNULL(c.DebitorNumber, 0) AS DebitorNumber, c.Name AS CustomerName,
@@ -1299,7 +1308,7 @@ BEGIN
         0 AS SkypeContactDetailId, NULL AS SkypeValue, 0 AS EMailContactDetailId, NULL AS EMailValue, 0 AS HomePageContactDetailId,
         NULL AS HomePageValue, IFNULL(au.[Language], 'de') AS AgentLanguageId, i.[TIMESTAMP], IFNULL(i.IndentCategoriesId, 0), i.DispatchTypeId,
         i.DispatchTypeShow, i.DispatchTypeDescription, i.IndentDeliveryPositionStateId, i.IndentOrderPositionStateId,
-        i.IndentDeliveredPositionStateId, i.IndentCalculatedPositionStateId, i.IndentSuccessor <> 0 AS HasSuccessor, i.FileSystemId, i.AgentId,
+        i.IndentDeliveredPositionStateId, i.IndentCalculatedPositionStateId, hasSuccessor AS HasSuccessor, i.FileSystemId, i.AgentId,
         au.FirstName AS AgentFirstName, au.LastName AS AgentLastName, i.CreatorId, cu.FirstName AS CreatorFirstName, cu.LastName AS CreatorLastName,
         fu.FirstName AS FirstCreatorFirstName, fu.LastName AS FirstCreatorLastName, i.SaleTaxFree, i.CalculationCorrectionBuyingPrice,
         i.CalculationCorrectionSellingPrice, i.CalculatedSellingPrice, i.CalculatedNumberOfPackages, i.CalculatedTotalWeight,
@@ -1333,7 +1342,7 @@ BEGIN
         d.CustomerQuantityDeliverableAmount, d.CustomerQuantityDeliverableUnit, d.CustomerQuantityDeliveredAmount, d.CustomerQuantityDeliveredUnit,
         d.[Timestamp]
     FROM IndentManagerPositionData d INNER JOIN IndentPosition p ON p.IndentPositionId = d.IndentPositionId WHERE p.IndentId = IndentId;
-    IF NOT EXISTS (SELECT 1 FROM Indent i WHERE i.IndentId = IndentId AND i.IndentSuccessor <> 0) THEN
+    IF NOT hasSuccessor THEN
         SELECT m.IndentManagerBettermentDataId, m.IndentManagerPositionDataId, m.IndentBettermentId, m.IndentBettermentSortNumber,
             m.LinkArticleColorSizeId, m.BettermentQuantityToOrderAmount, m.BettermentQuantityToOrderUnit, m.BettermentQuantityOrderableAmount,
             m.BettermentQuantityOrderableUnit, m.BettermentQuantityOrderedAmount, m.BettermentQuantityOrderedUnit,

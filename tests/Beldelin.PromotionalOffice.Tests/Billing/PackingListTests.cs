@@ -35,23 +35,27 @@ namespace Beldelin.PromotionalOffice.Tests.Billing
         }
     
         // The packing list for the order of an indent position's first finishing carries the
-        // position with that finishing, under the position's finishing article combination.
+        // position with that finishing, under the position's finishing article combination, and
+        // is saved and read back with it.
         [Fact]
         public void PackingListForBettermentOrderTakesTheFinishing()
         {
-            ClientStart.SignIn();
-            CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("de-DE");
-            var indent = IndentTests.NewIndentWithPosition();
+            // The packing list sends the reserved pieces: 4 of the 6 on stock are reserved.
+            var indent = IndentLists.ReservationTests.NewSavedIndentOnStock(6m);
+            var reservations = IndentReservationFactory.CreateIndentReservationList(indent.IndentId);
+            reservations[0].QuantityReservatedNew = reservations[0].QuantityReservatedNew.CreateNewWithAmount(4);
+            IndentReservationFactory.SaveReservations(reservations);
+            indent = Indent.GetByPrimaryId(indent.IndentId);
             var details = BettermentDetails.NewBettermentDetails(indent.CustomerId);
             details.BettermentTypeName = "Engraving";
             details = details.Save();
             indent.IndentPositions[0].AddNewIndentBetterment(TenderTests.NewSavedFinishing().ArticleColorSizes[0].LinkArticleColorSizeId,
                 indent.AgentLanguageId, indent.TenderIndentAddress.PostAddress.Language, 9000000L, details.BettermentDetailsId, indent.StorageLocationId, "", 0m, 0m);
-            indent = indent.Save();
+            indent = Indent.GetByPrimaryId(indent.Save().IndentId);
             var indentPosition = (IndentPosition)indent.IndentPositions[0];
 
-            var packingList = PackingList.CreateForBettermentOrder(indent, indentPosition, 1);
-            var position = Assert.Single(packingList.PackingListPositions);
+            var packingList = PackingList.CreateForBettermentOrder(indent, indentPosition, 1).Save();
+            var position = Assert.Single(PackingList.GetByPrimaryId(packingList.PrimaryId).PackingListPositions);
             Assert.True(position.HaveBetterment);
             Assert.Equal(indentPosition.HandleLacs, position.HandleLacs);
             Assert.Equal(details.BettermentDetailsId, Assert.Single(position.PackingListBetterments).BettermentDetailsId);
