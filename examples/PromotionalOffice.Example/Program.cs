@@ -6,6 +6,8 @@ using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Library.DataStore;
 using Beldelin.PromotionalOffice.Library.Models.ArticleManagement;
 using Beldelin.PromotionalOffice.Library.Models.PersonManagement;
+using Beldelin.PromotionalOffice.Library.Security;
+using Beldelin.PromotionalOffice.Module.Security;
 using Beldelin.PromotionalOffice.Module.Translator;
 using Beldelin.PromotionalOffice.ServiceBus;
 using Rhino.ServiceBus;
@@ -33,6 +35,7 @@ namespace PromotionalOffice.Example
                 var context = new ClientApplicationContext("Example");
                 context.Services.RegisterInstance(typeof(ITranslatorModule), new DummyTranslator());
                 context.Services.RegisterInstance(typeof(IUnitDataAccess), new UnitDataAccessDatabase());
+                context.Services.RegisterInstance(typeof(IAuthorizationService), new RoleAuthorizationService());
                 var bus = new InProcessServiceBus(new TransactionalMessageModule());
                 bus.Start();
                 context.Services.RegisterInstance(typeof(IServiceBus), bus);

@@ -4,6 +4,8 @@ using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Library.DataStore;
 using Beldelin.PromotionalOffice.Library.Models.ArticleManagement;
 using Beldelin.PromotionalOffice.Library.Models.PersonManagement;
+using Beldelin.PromotionalOffice.Library.Security;
+using Beldelin.PromotionalOffice.Module.Security;
 using Beldelin.PromotionalOffice.Module.Translator;
 using Beldelin.PromotionalOffice.ServiceBus;
 using Rhino.ServiceBus;
@@ -47,6 +49,7 @@ namespace Beldelin.PromotionalOffice.Tests.Start
             bus.Start();
             context.Services.RegisterInstance(typeof(IServiceBus), bus);
             context.Services.RegisterInstance(typeof(IUnitDataAccess), new UnitDataAccessDatabase());
+            context.Services.RegisterInstance(typeof(IAuthorizationService), new RoleAuthorizationService());
             DataStoreSessionProviderFactory.DefaultDataStoreConnectionProvider = new CslaDataStoreConnectionProvider();
             DefaultApplicationContext.SetContext(context);
             DefaultBusinessRulesContext.SetContext(context);

@@ -3,14 +3,17 @@ using System.Collections.Generic;
 using System.Globalization;
 using Beldelin.PromotionalOffice.Library.Models.IndentManagement;
 using Beldelin.PromotionalOffice.Library.Models.TenderManagement;
+using Beldelin.PromotionalOffice.Library.Security.Authorization;
+using Beldelin.PromotionalOffice.Tests.Security;
 using Beldelin.PromotionalOffice.Tests.Start;
 using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.TendersIndents
 {
     // D2: an indent saved for a tender closes the tender (CloseTendersCommand through the tenders to
-    // change); a sample indent is made from a tender, an indent converted to a tender. Converting an
-    // empty selection is refused.
+    // change); a sample indent is made from a tender, an indent converted to a tender and a tender to an
+    // indent, an expired one only when a role of the user grants that action. Converting an empty
+    // selection is refused.
     public class ConversionTests
     {
         public ConversionTests()
@@ -49,6 +52,32 @@ namespace Beldelin.PromotionalOffice.Tests.TendersIndents
             var loaded = Tender.GetLatestTender(tender.TenderId);
             Assert.Equal(indent.CustomerId, loaded.CustomerId);
             Assert.Equal(indent.IndentPositions[0].ArticleNumber, Assert.Single(loaded.TenderPositions).ArticleNumber);
+        }
+
+        [Fact]
+        public void TenderIsConvertedToIndentAndAnExpiredOneOnlyWithTheRight()
+        {
+            var tender = TenderTests.SavedTender();
+            var indent = Indent.ConvertTenderToIndent(new List<long> { tender.TenderId });
+            Assert.Equal(tender.CustomerId, indent.CustomerId);
+            Assert.Equal(tender.TenderPositions[0].ArticleNumber, Assert.Single(indent.IndentPositions).ArticleNumber);
+
+            var expired = Tender.GetLatestTender(TenderTests.SavedTender().TenderId);
+            expired.ValidUpToDateTime = DateTime.Today.AddDays(-1);
+            expired = expired.Save();
+            var ids = new List<long> { expired.TenderId };
+            Assert.Equal("TenderExpiredMessageOnConvert", Assert.Throws<System.IO.InvalidDataException>(() => Indent.ConvertTenderToIndent(ids)).Message);
+            SecurityData.Execute("INSERT IGNORE INTO EndUserAction (EndUserActionGuid, EndUserActionName) VALUES (@Guid, 'ConvertExpiredTender')", "Guid", EndUserActions.ConvertExpiredTenderActionId);
+            // The administrator's role 1 is granted the action for this conversion only.
+            SecurityData.Execute("INSERT INTO UserRoles_EndUserActions (RoleId, EndUserActionId) SELECT 1, EndUserActionId FROM EndUserAction WHERE EndUserActionGuid = @Guid", "Guid", EndUserActions.ConvertExpiredTenderActionId);
+            try
+            {
+                Assert.Equal(expired.CustomerId, Indent.ConvertTenderToIndent(ids).CustomerId);
+            }
+            finally
+            {
+                SecurityData.Execute("DELETE FROM UserRoles_EndUserActions WHERE RoleId = 1 AND EndUserActionId IN (SELECT EndUserActionId FROM EndUserAction WHERE EndUserActionGuid = @Guid)", "Guid", EndUserActions.ConvertExpiredTenderActionId);
+            }
         }
 
         [Fact]
