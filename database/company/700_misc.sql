@@ -669,6 +669,10 @@ ALTER TABLE TenderPosition ADD COLUMN IF NOT EXISTS CustomerColorName NVARCHAR(2
 ALTER TABLE IndentPosition ADD COLUMN IF NOT EXISTS CustomerColorName NVARCHAR(255) NULL INVISIBLE;
 ALTER TABLE TenderBetterment ADD COLUMN IF NOT EXISTS CustomerColorName NVARCHAR(255) NULL INVISIBLE;
 ALTER TABLE IndentBetterment ADD COLUMN IF NOT EXISTS CustomerColorName NVARCHAR(255) NULL INVISIBLE;
+-- A tender finishing keeps its supplier's name, as indent finishings do (supplier name search).
+ALTER TABLE TenderBetterment ADD COLUMN IF NOT EXISTS SupplierName NVARCHAR(255) NULL INVISIBLE;
+CREATE OR REPLACE TRIGGER TenderBetterment_SupplierName BEFORE INSERT ON TenderBetterment FOR EACH ROW
+SET NEW.SupplierName = (SELECT s.Name FROM Supplier s WHERE s.SupplierId = NEW.SupplierId);
 ALTER TABLE OrderBetterment ADD COLUMN IF NOT EXISTS ArticleNumber NVARCHAR(255) NULL INVISIBLE,
     ADD COLUMN IF NOT EXISTS ArticleName TEXT NULL INVISIBLE,
     ADD COLUMN IF NOT EXISTS ArticleDescription TEXT NULL INVISIBLE,

@@ -31,7 +31,8 @@ namespace Beldelin.PromotionalOffice.Tests.Searches
         }
 
         // A tender and its earlier version (replaced by it: TenderSuccessor set): the search finds
-        // the current one by its full number, customer and debitor number, the history search both.
+        // the current one by its full number, customer, debitor number and the article number of a
+        // finishing (reached through its position), the history search both.
         [Fact]
         public void TenderIsFoundByNumberAndCustomerAndItsHistoryKeepsTheReplacedVersion()
         {
@@ -54,6 +55,12 @@ namespace Beldelin.PromotionalOffice.Tests.Searches
             var byDebitorNumber = TenderSearchArgument.CreateNonRestrictedDefaultAll();
             byDebitorNumber.AdvancedSearchOption.DebitorNumber = number.ToString();
             Assert.Equal(found.TenderId, Assert.Single(TenderSearchResultList.Search(byDebitorNumber)).TenderId);
+            string finishingNumber = "F" + UniqueNumber();
+            ArticleToOrderTests.Execute("INSERT INTO TenderPosition (TenderId, ArticleNumber) VALUES (@TenderId, 'P'); INSERT INTO TenderBetterment (TenderPositionId, ArticleNumber) VALUES (LAST_INSERT_ID(), @Number)",
+                "@TenderId", found.TenderId, "@Number", finishingNumber);
+            var byFinishingNumber = TenderSearchArgument.CreateNonRestrictedDefaultAll();
+            byFinishingNumber.AdvancedSearchOption.ArticleNumbers = finishingNumber;
+            Assert.Equal(found.TenderId, Assert.Single(TenderSearchResultList.Search(byFinishingNumber)).TenderId);
 
             Assert.Equal(2, TenderSearchResultList.Search(TenderSearchArgument.HistoryRestricted(found.TenderNumberFull)).Count);
             Assert.Equal(customer.CustomerId, TenderSearchResultItem.GetByTenderId(found.TenderId).CustomerId);
@@ -185,8 +192,8 @@ namespace Beldelin.PromotionalOffice.Tests.Searches
             Assert.Equal(found.PackingListId, Assert.Single(PackingListSearchResultList.Search(PackingListSearchArgument.CreateIndentRestricted(indentId, "A1"))).PackingListId);
         }
 
-        // An indent and its replaced version: the search finds the current one by its full number
-        // and customer, the history search both.
+        // An indent and its replaced version: the search finds the current one by its full number,
+        // customer and the supplier of a finishing (reached through its position), the history search both.
         [Fact]
         public void IndentIsFoundByNumberAndCustomerAndItsHistoryKeepsTheReplacedVersion()
         {
@@ -200,6 +207,12 @@ namespace Beldelin.PromotionalOffice.Tests.Searches
             var found = Assert.Single(IndentSearchResultList.Search(IndentSearchArgument.CreateNonRestrictedDefaultAll("I" + number + "-")));
             Assert.Equal("I" + number + "-S", found.IndentNumberFull);
             Assert.Equal(found.PrimaryId, Assert.Single(IndentSearchResultList.Search(IndentSearchArgument.CreateNonRestrictedDefaultAll(customer.Name))).PrimaryId);
+            string finishingSupplier = "Finisher " + UniqueNumber();
+            ArticleToOrderTests.Execute("INSERT INTO IndentPosition (IndentId) VALUES (@IndentId); INSERT INTO IndentBetterment (IndentPositionId, SupplierName) VALUES (LAST_INSERT_ID(), @SupplierName)",
+                "@IndentId", found.PrimaryId, "@SupplierName", finishingSupplier);
+            var byFinishingSupplier = IndentSearchArgument.CreateNonRestrictedDefaultAll(null);
+            byFinishingSupplier.AdvancedSearchOption.SupplierName = finishingSupplier;
+            Assert.Equal(found.PrimaryId, Assert.Single(IndentSearchResultList.Search(byFinishingSupplier)).PrimaryId);
             Assert.Equal(2, IndentSearchResultList.Search(IndentSearchArgument.HistoryRestricted(found.IndentNumberFull)).Count);
             Assert.Equal(customer.CustomerId, IndentSearchResultItem.GetByIndentId(found.PrimaryId).CustomerId);
         }
