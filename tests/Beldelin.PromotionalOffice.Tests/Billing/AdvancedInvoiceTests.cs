@@ -1,5 +1,6 @@
 using Beldelin.PromotionalOffice.Library.Factories;
 using Beldelin.PromotionalOffice.Library.Models.AdvancedInvoice;
+using Beldelin.PromotionalOffice.Library.Models.IndentManagement;
 using Beldelin.PromotionalOffice.Library.Models.InvoiceManagement;
 using Beldelin.PromotionalOffice.Library.Models.StockManagement;
 using Beldelin.PromotionalOffice.Library.Statics;
@@ -23,7 +24,8 @@ namespace Beldelin.PromotionalOffice.Tests.Billing
             var loaded = AdvancedInvoice.GetByPrimaryId(advance.PrimaryId);
             Assert.Equal(indent.IndentId, loaded.IndentId);
             Assert.Equal(10m, loaded.InvoiceSellingPrice);
-            Assert.True(AdvancedInvoice.AdvancedInvoiceAlreadyExist(indent.IndentNumber));
+            // The saved indent keeps number 0; its number is drawn by the insert and read back with it.
+            Assert.True(AdvancedInvoice.AdvancedInvoiceAlreadyExist(Indent.GetByPrimaryId(indent.IndentId).IndentNumber));
             Assert.Equal(10m, AdvancedInvoice.SumAdvancedInvoices(indent.IndentId));
 
             var reversal = AdvancedInvoice.Cancel(advance.PrimaryId).Save();
