@@ -297,15 +297,8 @@ CREATE TABLE IF NOT EXISTS Supplier (
 CREATE OR REPLACE TRIGGER Supplier_Insert BEFORE INSERT ON Supplier FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
 CREATE OR REPLACE TRIGGER Supplier_Update BEFORE UPDATE ON Supplier FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
 
--- The list views as the lookups by creditor and debitor number read them (700_misc.sql widens them
--- for the searches).
-CREATE VIEW IF NOT EXISTS SupplierListView AS
-SELECT SupplierId, CreditorNumber, Name, NameAffex, CustomerNumber, IsActive, [Language], SupplierIdentifier
-FROM Supplier WHERE IsBase = 1;
-
-CREATE VIEW IF NOT EXISTS CustomerListView AS
-SELECT CustomerId, DebitorNumber, Name, NameAffex, IsActive, IsTemp, LanguageId, AgentId, CustomerIdentifier
-FROM Customer WHERE IsBase = 1;
+-- CustomerListView and SupplierListView, which the lookups by debitor and creditor number read, are
+-- made with the searches' columns in 700_misc.sql.
 
 DELIMITER //
 

@@ -526,27 +526,6 @@ BEGIN
 END//
 DELIMITER ;
 
--- Articles a position adds by itself (owned by the articles; created here if they are not there yet,
--- as adding a tender or indent position asks for them).
-CREATE TABLE IF NOT EXISTS LinkLacsForAutomaticalInsert (
-    LinkLacsForAutomaticalInsertId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    FromLacsId BIGINT NOT NULL,
-    ToLacsId BIGINT NOT NULL,
-    Quantity INT NOT NULL DEFAULT 1,
-    ToArticleId BIGINT NOT NULL,
-    [TIMESTAMP] BINARY(8) NULL,
-    KEY IX_LinkLacsForAutomaticalInsert_FromLacsId (FromLacsId)
-);
-DELIMITER //
-CREATE PROCEDURE IF NOT EXISTS CSLA_LinkLacsForAutomaticalInsert_GetByFromLacsId(IN FromLacsId BIGINT)
-BEGIN
-    SELECT l.LinkLacsForAutomaticalInsertId, l.FromLacsId, l.ToLacsId, l.Quantity, l.ToArticleId,
-        CASE WHEN a.IsBetterment THEN 26 ELSE 8 END AS ToType, l.[TIMESTAMP]
-    FROM LinkLacsForAutomaticalInsert l INNER JOIN Article a ON a.ArticleId = l.ToArticleId
-    WHERE l.FromLacsId = FromLacsId;
-END//
-DELIMITER ;
-
 -- Tender positions as TenderPosition writes them (CSLA_TenderPosition_Insert) and reads them (by column name).
 CREATE TABLE IF NOT EXISTS TenderPosition (
     TenderPositionId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,

@@ -531,7 +531,7 @@ END//
 DELIMITER ;
 
 -- G2 Customer search (CustomerSearchCommand): the current customers with their main post address,
--- main contact person and main phone number (the columns 200_persons.sql's view had are kept; the
+-- main contact person and main phone number (and the columns the lookups by debitor number read; the
 -- "next customer event" columns stay empty here: AgentId is the event's agent, AgentUserId the
 -- customer's agent).
 CREATE OR REPLACE VIEW CustomerListView AS
@@ -548,7 +548,7 @@ FROM Customer c
 WHERE c.IsBase = 1;
 
 -- G2 Supplier search (SupplierSearchCommand): as CustomerListView, for the current suppliers
--- (the columns 200_persons.sql's view had are kept; no agent is kept for suppliers, so SourceId stays empty).
+-- (and the columns the lookups by creditor number read; no agent is kept for suppliers, so SourceId stays empty).
 CREATE OR REPLACE VIEW SupplierListView AS
 SELECT s.SupplierId, s.CreditorNumber, s.Name, s.NameAffex, s.PromotionalContentANumber,
     CAST(CHAR_LENGTH(IFNULL(s.Warning, '')) AS SIGNED) AS SupplierWarningLength, CAST(CHAR_LENGTH(IFNULL(s.Notice, '')) AS SIGNED) AS SupplierNoticeLength,
