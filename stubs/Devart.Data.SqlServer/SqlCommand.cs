@@ -156,7 +156,8 @@ namespace Devart.Data.SqlServer
                         set.Parameters.AddWithValue("@__output" + i, outputs[i].Direction == ParameterDirection.InputOutput ? ToMariaDb(outputs[i].Value) : DBNull.Value);
                     set.ExecuteNonQuery();
                 }
-                _running = new MySqlCommand(CommandType == CommandType.StoredProcedure ? Call(connection) : counted ? Counted(TSqlRewriter.Rewrite(CommandText, connection)) : TSqlRewriter.Rewrite(CommandText, connection), connection);
+                string sql = CommandType == CommandType.StoredProcedure ? Call(connection) : TSqlRewriter.Rewrite(CommandText, connection);
+                _running = new MySqlCommand(counted ? Counted(sql) : sql, connection);
                 _running.CommandTimeout = CommandTimeout;
                 foreach (SqlParameter parameter in _parameters)
                     if (parameter.Direction == ParameterDirection.Input)
