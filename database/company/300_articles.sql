@@ -1,22 +1,8 @@
 -- Articles (jobs C1-C9): the article master record with its texts, colour/size variants, prices,
 -- suppliers, sub-articles and lookup tables, and the procedures the article classes of
--- 004 Models/ArticleManagement call. Tables of other areas that these need and that earlier files do
--- not create (currencies) are created here only if missing.
+-- 004 Models/ArticleManagement call, and the first currency (200_persons.sql creates the table).
 -- Re-runnable. Columns inside procedures are always qualified: parameters share their names.
 
--- Currencies (persons area): what the article's supplier links read.
-CREATE TABLE IF NOT EXISTS Currency (
-    CurrencyId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    Name NVARCHAR(50) NULL,
-    DialogSign NVARCHAR(10) NULL,
-    PrintingSign NVARCHAR(10) NULL,
-    ExportSign NVARCHAR(10) NULL,
-    LastChangedDate DATETIME NULL,
-    LastChangedUserId BIGINT NULL,
-    BuyingFactor DECIMAL(19,6) NOT NULL DEFAULT 1,
-    SellingFactor DECIMAL(19,6) NOT NULL DEFAULT 1,
-    `TIMESTAMP` BINARY(8) NULL
-);
 INSERT INTO Currency (CurrencyId, Name, DialogSign, PrintingSign, ExportSign) SELECT 1, 'Euro', 'EUR', 'EUR', 'EUR' FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM Currency);
 
 

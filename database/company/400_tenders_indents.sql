@@ -46,22 +46,6 @@ CREATE TABLE IF NOT EXISTS CountryToCountryForVat (
     PRIMARY KEY (FromCountryId, ToCountryId)
 );
 
--- Dispatch types (owned by the master data, created here as a tender or indent loads its dispatch type).
-CREATE TABLE IF NOT EXISTS DispatchType (
-    DispatchTypeId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    [Show] NVARCHAR(10) NULL,
-    Description NVARCHAR(200) NULL,
-    UpdateTime DATETIME NULL,
-    [TIMESTAMP] BINARY(8) NULL
-);
-CREATE TABLE IF NOT EXISTS DispatchTypeTranslation (
-    DispatchTypeTranslationId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    DispatchTypeId BIGINT NOT NULL,
-    [Language] VARCHAR(15) NOT NULL,
-    [Show] NVARCHAR(10) NULL,
-    Description NVARCHAR(200) NULL
-);
-
 -- D7 Tender and indent categories (TenderCategoriesList, IndentCategoriesList); a tender or indent
 -- names its category, and TenderCustomEvent/IndentCustomEvent.CategorieIdString the categories an event is for.
 CREATE TABLE IF NOT EXISTS TenderCategories (

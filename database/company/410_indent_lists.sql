@@ -115,18 +115,6 @@ ALTER TABLE Indent ADD COLUMN IF NOT EXISTS CustomerId BIGINT NOT NULL DEFAULT 0
     ADD COLUMN IF NOT EXISTS Notice TEXT NULL,
     ADD COLUMN IF NOT EXISTS [TIMESTAMP] BINARY(8) NULL;
 
--- The events of an indent as closing completes them (owned by the indent jobs, which extend it).
-CREATE TABLE IF NOT EXISTS IndentAssignedCustomEvent (
-    IndentAssignedCustomEventId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    IndentId BIGINT NOT NULL,
-    Name NVARCHAR(50) NULL,
-    ShouldBeCompletedDate DATETIME NULL,
-    IsComplete BOOLEAN NOT NULL DEFAULT 0,
-    DateOfCompletition DATETIME NULL,
-    IsCurrent BOOLEAN NOT NULL DEFAULT 0,
-    KEY IX_IndentAssignedCustomEvent_IndentId (IndentId)
-);
-
 -- T-SQL LEN: the length without trailing blanks (the indent search reads the lengths of notice and warning).
 CREATE OR REPLACE FUNCTION LEN(s LONGTEXT) RETURNS BIGINT DETERMINISTIC RETURN CHAR_LENGTH(RTRIM(s));
 
@@ -207,11 +195,6 @@ ALTER TABLE IndentPosition ADD COLUMN IF NOT EXISTS IsExpense BOOLEAN NOT NULL D
     ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField23 NVARCHAR(255) NULL,
     ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField24 NVARCHAR(255) NULL,
     ADD COLUMN IF NOT EXISTS IndentStateOverviewCustomerDefinedField25 NVARCHAR(255) NULL;
-CREATE TABLE IF NOT EXISTS IndentBetterment (
-    IndentBettermentId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    IndentPositionId BIGINT NOT NULL,
-    KEY IX_IndentBetterment_IndentPositionId (IndentPositionId)
-);
 ALTER TABLE IndentBetterment ADD COLUMN IF NOT EXISTS CustomerTextArticleName TEXT NULL,
     ADD COLUMN IF NOT EXISTS CustomerTextArticleDescription TEXT NULL,
     ADD COLUMN IF NOT EXISTS CustomerTextInternText TEXT NULL,
@@ -277,18 +260,6 @@ ALTER TABLE IndentManagerPositionData ADD COLUMN IF NOT EXISTS IndentPositionSor
     ADD COLUMN IF NOT EXISTS CustomerQuantityDeliveredAmount DECIMAL(19,6) NOT NULL DEFAULT 0,
     ADD COLUMN IF NOT EXISTS CustomerQuantityDeliveredUnit VARCHAR(20) NULL,
     ADD COLUMN IF NOT EXISTS [timestamp] BINARY(8) NULL;
-CREATE TABLE IF NOT EXISTS IndentManagerBettermentData (
-    IndentManagerBettermentDataId CHAR(36) NOT NULL PRIMARY KEY,
-    IndentManagerPositionDataId CHAR(36) NOT NULL,
-    IndentBettermentId BIGINT NOT NULL,
-    IndentBettermentSortNumber INT NOT NULL DEFAULT 0,
-    LinkArticleColorSizeId BIGINT NOT NULL DEFAULT 0,
-    BettermentQuantityToOrderAmount DECIMAL(19,6) NULL, BettermentQuantityToOrderUnit VARCHAR(20) NULL,
-    BettermentQuantityOrderableAmount DECIMAL(19,6) NULL, BettermentQuantityOrderableUnit VARCHAR(20) NULL,
-    BettermentQuantityOrderedAmount DECIMAL(19,6) NULL, BettermentQuantityOrderedUnit VARCHAR(20) NULL,
-    BettermentQuantityNotDeliveredAmount DECIMAL(19,6) NULL, BettermentQuantityNotDeliveredUnit VARCHAR(20) NULL,
-    [timestamp] BINARY(8) NULL
-);
 ALTER TABLE IndentBetterment ADD COLUMN IF NOT EXISTS RatioToPositionNumeratorAmount DECIMAL(19,6) NULL,
     ADD COLUMN IF NOT EXISTS RatioToPositionNumeratorUnit VARCHAR(20) NULL,
     ADD COLUMN IF NOT EXISTS RatioToPositionDenominatorAmount DECIMAL(19,6) NULL,

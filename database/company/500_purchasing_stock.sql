@@ -7,11 +7,7 @@ ALTER TABLE Article ADD COLUMN IF NOT EXISTS IsBase BOOLEAN NOT NULL DEFAULT 1;
 -- Article names are joined by [ArticleLanguage].[Language] (the two-letter language).
 ALTER TABLE ArticleLanguage ADD COLUMN IF NOT EXISTS [Language] VARCHAR(15) AS (LanguageId) VIRTUAL;
 
--- Indents as the lists of what to order read them (owned by tenders/indents, created here as
--- purchasing needs them; the owner extends them).
-CREATE TABLE IF NOT EXISTS Indent (
-    IndentId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY
-);
+-- Indents as the lists of what to order read them (the tender/indent area creates these tables).
 ALTER TABLE Indent ADD COLUMN IF NOT EXISTS StorageLocationId INT NOT NULL DEFAULT 0,
     ADD COLUMN IF NOT EXISTS CustomerName NVARCHAR(255) NULL,
     ADD COLUMN IF NOT EXISTS IndentNumberPrefix NVARCHAR(30) NULL,
@@ -23,9 +19,6 @@ ALTER TABLE Indent ADD COLUMN IF NOT EXISTS StorageLocationId INT NOT NULL DEFAU
     ADD COLUMN IF NOT EXISTS DepositManualUnblocked BOOLEAN NOT NULL DEFAULT 0,
     ADD COLUMN IF NOT EXISTS IsClosed BOOLEAN NOT NULL DEFAULT 0;
 
-CREATE TABLE IF NOT EXISTS IndentPosition (
-    IndentPositionId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY
-);
 ALTER TABLE IndentPosition ADD COLUMN IF NOT EXISTS IndentId BIGINT NOT NULL DEFAULT 0,
     ADD COLUMN IF NOT EXISTS ArticleId BIGINT NOT NULL DEFAULT 0,
     ADD COLUMN IF NOT EXISTS LinkArticleColorSizeId BIGINT NOT NULL DEFAULT 0,
@@ -35,9 +28,6 @@ ALTER TABLE IndentPosition ADD COLUMN IF NOT EXISTS IndentId BIGINT NOT NULL DEF
     ADD COLUMN IF NOT EXISTS HaveSubArticle BOOLEAN NOT NULL DEFAULT 0,
     ADD COLUMN IF NOT EXISTS IsProductionArticle BOOLEAN NOT NULL DEFAULT 0;
 
-CREATE TABLE IF NOT EXISTS IndentManagerPositionData (
-    IndentManagerPositionDataId CHAR(36) NOT NULL PRIMARY KEY
-);
 ALTER TABLE IndentManagerPositionData ADD COLUMN IF NOT EXISTS IndentPositionId BIGINT NOT NULL DEFAULT 0,
     ADD COLUMN IF NOT EXISTS LinkArticleColorSizeId BIGINT NOT NULL DEFAULT 0,
     ADD COLUMN IF NOT EXISTS ArticleQuantityMissingAmount DECIMAL(19,6) NOT NULL DEFAULT 0,

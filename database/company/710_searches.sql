@@ -110,22 +110,6 @@ SELECT o.OrderId, o.PrimaryReferenceTypeId, o.TargetId, o.StorageLocationId, IFN
 FROM `Order` o
     LEFT OUTER JOIN Supplier s ON o.PrimaryReferenceTypeId = 3 AND s.SupplierId = o.TargetId;
 
--- G3 Packing list search (PackingListSearchCommand, PackingListSearchResultItem): the packing list
--- head as the search reads it (the delivery area keeps the packing lists' other data).
-CREATE TABLE IF NOT EXISTS PackingList (
-    PackingListId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    PackingListNumber BIGINT NOT NULL DEFAULT 0,
-    DateInsert DATETIME NULL,
-    IsClosed BOOLEAN NOT NULL DEFAULT 0,
-    WishDeliveryDate DATETIME NULL,
-    StorageLocationId INT NOT NULL DEFAULT 0,
-    StorageLocationNameBackup NVARCHAR(80) NULL,
-    PackerName NVARCHAR(255) NULL,
-    hasBeenPrinted BOOLEAN NOT NULL DEFAULT 0,
-    LieferscheinId BIGINT NOT NULL DEFAULT 0,
-    IndentId BIGINT NOT NULL DEFAULT 0,
-    IsCanceled BOOLEAN NOT NULL DEFAULT 0
-);
 CREATE OR REPLACE VIEW PackingListListView AS
 SELECT p.PackingListId, p.PackingListNumber, p.DateInsert, p.IsClosed, p.WishDeliveryDate, p.StorageLocationId, p.StorageLocationNameBackup,
     p.PackerName, p.hasBeenPrinted, p.LieferscheinId, p.IndentId, p.IsCanceled
