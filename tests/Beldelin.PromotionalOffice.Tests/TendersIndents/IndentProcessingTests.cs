@@ -4,10 +4,8 @@ using System.Linq;
 using Beldelin.PromotionalOffice.Library.Commands.Factories;
 using Beldelin.PromotionalOffice.Library.DialogModels.IndentProcessing;
 using Beldelin.PromotionalOffice.Library.Factories;
-using Beldelin.PromotionalOffice.Library.Models.ArticleManagement;
 using Beldelin.PromotionalOffice.Library.Models.IndentManagement;
 using Beldelin.PromotionalOffice.Library.Models.StockManagement;
-using Beldelin.PromotionalOffice.Tests.Articles;
 using Beldelin.PromotionalOffice.Tests.Start;
 using Beldelin.PromotionalOffice.Tests.Stock;
 using Xunit;
@@ -25,28 +23,12 @@ namespace Beldelin.PromotionalOffice.Tests.TendersIndents
             CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("de-DE");
         }
 
-        // A saved indent for a new customer with one position of 10 of a new stock article whose
-        // variant has the given quantity on an area of the indent's storage location.
-        private static Indent NewIndentWithStock(decimal stock)
-        {
-            var article = Article.GetArticle(ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("D6-"), "Stock pen").ArticleId);
-            article.IsStockArticle = true;
-            article = article.Save();
-            long lacs = article.ArticleColorSizes[0].LinkArticleColorSizeId;
-            var indent = IndentTests.NewIndentWithPosition(article).Save();
-            StorageLocation.CreateAndReserveAreaForArticle(indent.StorageLocationId, lacs, 0);
-            var dialog = StockReceiptFactory.CreateStockReceiptWithoutOrderDialogObjectByArticleId(article.ArticleId, lacs, indent.StorageLocationId,
-                article.PurchaseOrderBaseQuantity.CreateNewWithAmount(stock));
-            StockReceiptFactory.BookStockReceipts(dialog);
-            return indent;
-        }
-
         // The mass reservation lists the position's missing 10, which the free 15 of the variant
         // cover, and reserves them.
         [Fact]
         public void MassReservationReservesTheMissingQuantity()
         {
-            var indent = NewIndentWithStock(15);
+            var indent = IndentLists.ReservationTests.NewSavedIndentOnStock(15);
             var dialog = IndentFactory.CreateMassReservationDialogObject(DateTime.Today.AddYears(5));
             var line = dialog.MassReservationDialogObjectPositions.Single(p => p.IndentId == indent.IndentId);
             Assert.Equal(10m, line.ArticleQuantityMissing.Amount);
@@ -81,7 +63,7 @@ namespace Beldelin.PromotionalOffice.Tests.TendersIndents
         [Fact]
         public void WizardReservesNothingWithoutStorageRight()
         {
-            var position = Assert.Single(IndentFactory.GetIndentProcessDialogObject(NewIndentWithStock(15).IndentId).Positions);
+            var position = Assert.Single(IndentFactory.GetIndentProcessDialogObject(IndentLists.ReservationTests.NewSavedIndentOnStock(15).IndentId).Positions);
             Assert.Equal(15m, position.FreeStockQuantity.Amount);
             Assert.Equal(0m, position.QuantityToReserve.Amount);
         }
@@ -92,7 +74,7 @@ namespace Beldelin.PromotionalOffice.Tests.TendersIndents
         public void FastBookingIsRefusedWithoutStock()
         {
             Assert.Equal("IndentHasNonStockArticle", IndentFactory.CheckFastBookingPossible(IndentTests.NewIndentWithPosition().Save().IndentId).Result);
-            var indent = NewIndentWithStock(5);
+            var indent = IndentLists.ReservationTests.NewSavedIndentOnStock(5);
             Assert.Equal("ArticleNotAvailableNow", IndentFactory.CheckFastBookingPossible(indent.IndentId).Result);
             Assert.Equal("IndentNotFastBookable", Assert.Throws<InvalidOperationException>(() => IndentFactory.DoFastBooking(indent.IndentId, false)).Message);
         }
@@ -102,7 +84,7 @@ namespace Beldelin.PromotionalOffice.Tests.TendersIndents
         [Fact]
         public void DeliveryDateIsCalculatedFromStock()
         {
-            var indent = NewIndentWithStock(15);
+            var indent = IndentLists.ReservationTests.NewSavedIndentOnStock(15);
             var position = indent.IndentPositions[0];
             var rotation = IndentFactory.GetFutureStockRotationInfoCollection(position.ArticleId, position.LinkArticleColorSizeId, indent.StorageLocationId, indent.IndentId);
             var dialog = IndentFactory.GetDeliverDateCalculationDialogObject(rotation, position.Quantity.CreateNewWithAmount(20));
