@@ -521,12 +521,20 @@ CREATE TABLE IF NOT EXISTS ImportSource (
 ALTER TABLE Article ADD COLUMN IF NOT EXISTS IsBase BOOLEAN NOT NULL DEFAULT 1;
 
 DELIMITER //
+-- SupplierNames is one value: the names quoted, their quotes doubled, comma-separated ('O''Neil','Acme');
+-- each name is taken out of it as data and compared as a value (an empty value gives no rows).
 CREATE OR REPLACE PROCEDURE CSLA_Supplier_SelectSupplierIds(SupplierNames TEXT)
 BEGIN
-    SET @CSLA_Supplier_SelectSupplierIds = CONCAT('SELECT Name, SupplierId FROM Supplier WHERE IsBase = 1 AND Name IN (', SupplierNames, ')');
-    PREPARE selectSupplierIds FROM @CSLA_Supplier_SelectSupplierIds;
-    EXECUTE selectSupplierIds;
-    DEALLOCATE PREPARE selectSupplierIds;
+    DECLARE rest TEXT DEFAULT IFNULL(SupplierNames, '');
+    DECLARE quoted TEXT;
+    CREATE OR REPLACE TEMPORARY TABLE SelectedSupplierName (Name VARCHAR(255));
+    WHILE rest <> '' DO
+        SET quoted = REGEXP_SUBSTR(rest, '^\'([^\']|\'\')*\'');
+        INSERT INTO SelectedSupplierName (Name) VALUES (REPLACE(SUBSTRING(quoted, 2, CHAR_LENGTH(quoted) - 2), '\'\'', '\''));
+        SET rest = SUBSTRING(rest, CHAR_LENGTH(quoted) + 2);
+    END WHILE;
+    SELECT Name, SupplierId FROM Supplier WHERE IsBase = 1 AND Name IN (SELECT Name FROM SelectedSupplierName);
+    DROP TEMPORARY TABLE SelectedSupplierName;
 END//
 DELIMITER ;
 

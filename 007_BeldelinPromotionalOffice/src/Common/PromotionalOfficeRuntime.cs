@@ -34,7 +34,7 @@ namespace Beldelin.PromotionalOffice.Common
             var location = LicenseSettings.Default.LicenseCertificateStoreLocation;
             var searchValue =  LicenseSettings.Default.LicenseCertificateSearchValue;
             var findType = LicenseSettings.Default.LicenseCertificateFindType;
-            var store = new CertificateStoreSource(name, location, searchValue, findType);
+            var store = new CertificateStoreSource();
             DefaultCertificateStoreSource.SetStore(store);
         }
 

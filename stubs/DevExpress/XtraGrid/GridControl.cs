@@ -1,7 +1,9 @@
 // Replacement for DevExpress written for this project: GridControl on
 // System.Windows.Forms.DataGridView. It shows its main view: one grid row per item of DataSource,
 // the view's columns, the cells' display text from the columns' DisplayFormat, and below an
-// expanded master row the rows of its detail lists (LevelTree). Exports write real files.
+// expanded master row the rows of its detail lists (LevelTree). Exports write the grid's text:
+// ExportToText as CSV with its separator; the Excel and PDF exports write that text tab-separated,
+// not real Excel or PDF files.
 using System;
 using System.Collections;
 using System.ComponentModel;

@@ -45,7 +45,7 @@ namespace Beldelin.PromotionalOffice.Tests.Misc
         {
             ClientStart.SignIn();
             var supplier = Supplier.NewSupplier();
-            supplier.Name = Unique("Supplier ");
+            supplier.Name = Unique("O'Neil, Supplier ");
             supplier = supplier.Save();
             string missing = Unique("Missing ");
             string first = Unique("A"), second = Unique("B");
