@@ -163,7 +163,7 @@ namespace Csla.Core
 
         #region Properties
 
-        /// <summary>While the returned object is not disposed, SetProperty stores values without rules or events.</summary>
+        /// <summary>While the returned object is not disposed, SetProperty loads values as LoadProperty does: without rules, events or marking the object dirty.</summary>
         protected BypassPropertyChecksObject BypassPropertyChecks
         {
             get
@@ -215,8 +215,6 @@ namespace Csla.Core
             if (_bypassPropertyChecks > 0)
             {
                 StoreValue(propertyInfo, newValue);
-                if (changed)
-                    MarkDirty(true);
                 return;
             }
             CanWriteProperty(propertyInfo, true);

@@ -72,7 +72,9 @@ namespace Beldelin.PromotionalOffice.Tests.Persons
             var borrower = (NumberRangeItem)((IBindingList)ranges).AddNew();
             borrower.Name = CustomerTests.UniqueName("Borrower");
             borrower.GetCounter(NumberRangeCounterTypeEnum.Invoice).UseOtherRangeId = lender.GetCounter(NumberRangeCounterTypeEnum.Invoice).NumberRangeCounterId;
-            ranges = ranges.Save();
+            ranges.Save();
+            // A freshly read list is clean: saving it rewrites no counter with the values it read.
+            ranges = NumberRangeList.GetList();
             ranges.Remove(ranges.GetItemById(lender.NumberRangeId));
             ranges.Save();
 
