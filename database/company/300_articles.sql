@@ -734,12 +734,18 @@ CREATE TABLE IF NOT EXISTS Webshop (
 );
 CREATE OR REPLACE TRIGGER Webshop_Insert BEFORE INSERT ON Webshop FOR EACH ROW SET NEW.`Timestamp` = NEWROWVERSION();
 CREATE OR REPLACE TRIGGER Webshop_Update BEFORE UPDATE ON Webshop FOR EACH ROW SET NEW.`Timestamp` = NEWROWVERSION();
+-- The product group mapping an article's webshop link uses cannot be deleted while the link stands.
+CREATE TABLE IF NOT EXISTS ProductGroupMapping (
+    ProductGroupMappingId INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    Name NVARCHAR(255) NULL
+);
 CREATE TABLE IF NOT EXISTS Article_Webshop (
     ArticleId BIGINT NOT NULL,
     WebshopId INT NOT NULL,
     `Language` VARCHAR(15) NULL,
     ProductGroupMappingId INT NULL,
-    PRIMARY KEY (ArticleId, WebshopId)
+    PRIMARY KEY (ArticleId, WebshopId),
+    FOREIGN KEY (ProductGroupMappingId) REFERENCES ProductGroupMapping (ProductGroupMappingId)
 );
 
 -- Sub-articles of a composite article and the sales taxes.
@@ -1262,6 +1268,8 @@ DELIMITER ;
 DELIMITER //
 CREATE OR REPLACE PROCEDURE CSLA_StockPrice_Insert(IN LacsId BIGINT, IN StockPrice DECIMAL(19,6), IN `Date` DATETIME, OUT NewStockPriceId BIGINT, OUT NewTimestamp BINARY(8))
 BEGIN
+    -- The new price is the variant's one active price.
+    UPDATE StockPrice p SET p.IsActive = 0 WHERE p.LacsId = LacsId AND p.IsActive = 1;
     INSERT INTO StockPrice (LacsId, StockPrice, `Date`, IsActive) VALUES (LacsId, StockPrice, COALESCE(`Date`, NOW()), 1);
     SET NewStockPriceId = LAST_INSERT_ID();
     SELECT p.`TIMESTAMP` INTO NewTimestamp FROM StockPrice p WHERE p.StockPriceId = NewStockPriceId;
@@ -1688,17 +1696,15 @@ END //
 DELIMITER ;
 
 -- ---------------------------------------------------------------------------------------------
--- Webshop export (C8): mappings of product groups to a webshop's own product groups.
+-- Webshop export (C8): mappings of product groups to a webshop's own product groups (the
+-- mapping table itself is above, with the webshop links); a mapping's items go with it.
 -- ---------------------------------------------------------------------------------------------
-CREATE TABLE IF NOT EXISTS ProductGroupMapping (
-    ProductGroupMappingId INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    Name NVARCHAR(255) NULL
-);
 CREATE TABLE IF NOT EXISTS ProductGroupMappingItems (
     ProductGroupMappingId INT NOT NULL,
     ProductGroupId BIGINT NOT NULL,
     ExternalProductGroup NVARCHAR(255) NULL,
-    PRIMARY KEY (ProductGroupMappingId, ProductGroupId)
+    PRIMARY KEY (ProductGroupMappingId, ProductGroupId),
+    FOREIGN KEY (ProductGroupMappingId) REFERENCES ProductGroupMapping (ProductGroupMappingId) ON DELETE CASCADE
 );
 
 -- ---------------------------------------------------------------------------------------------

@@ -89,7 +89,7 @@ SELECT 'AutomaticSettings' g, 'BookLastStockReceiptOnDirectDispatch' t, 'Ask' v
     UNION ALL SELECT 'DefaultValues', 'DefaultCountry', '2'
     UNION ALL SELECT 'DefaultValues', 'DefaultDeliverytermForCreatingTenderIndent', ''
     UNION ALL SELECT 'DefaultValues', 'DefaultDispatchTypeForCreatingTenderIndent', ''
-    UNION ALL SELECT 'DefaultValues', 'DefaultNumberRangeId', ''
+    UNION ALL SELECT 'DefaultValues', 'DefaultNumberRangeId', 'cc8d5dfa-af3b-43e7-a09c-2b8d73e3f750' -- the installed default range (NumberRangeList.DefaultNumberRangeId)
     UNION ALL SELECT 'DefaultValues', 'DefaultPaymentModeForCreatingTenderIndent', ''
     UNION ALL SELECT 'DefaultValues', 'DefaultUseOwnShowValue', 'False'
     UNION ALL SELECT 'DefaultValues', 'DeliveryCorrectionDaysForOrder', '0'

@@ -1,6 +1,7 @@
 using System.Globalization;
 using System.Linq;
 using Beldelin.PromotionalOffice.Common;
+using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Module.Export;
 using Beldelin.PromotionalOffice.Library.Models;
 using Beldelin.PromotionalOffice.Library.Models.ArticleManagement;
@@ -57,6 +58,48 @@ namespace Beldelin.PromotionalOffice.Tests.Articles
             var articleGroups = ArticleGroupList.GetList();
             Assert.Equal("shop-caps", loaded.GetValue(articleGroups.Single(g => g.ArticleGroupId == group.ArticleGroupId)));
             Assert.Equal(unmapped.Show, loaded.GetValue(articleGroups.Single(g => g.ArticleGroupId == unmapped.ArticleGroupId)));
+        }
+        // A mapping that an article's webshop link uses is refused deletion; one that none uses is
+        // deleted with its items.
+        [Fact]
+        public void MappingInUseIsNotDeleted()
+        {
+            var webshop = Webshop.CreateNew(ArticleTests.UniqueNumber("Shop "), "https://shop.example.org/api", "user", "secret");
+            webshop.ExportTargetId = ExportTargets.BeldelinWebshop;
+            webshop = webshop.Save();
+            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("E-"), "Lanyard");
+            var mapping = NewSavedMapping();
+            Assert.Throws<ArticleExportException>(() => ArticleExportCommand.ExportArticle(webshop, new[] { article.ArticleId }, Language.GetLanguage("de"), mapping.ProductGroupMapId));
+
+            Assert.Throws<ReferenceIntegrityException>(() => ProductGroupMapping.Delete(mapping.ProductGroupMapId));
+            Assert.Equal(mapping.ProductGroupMapId, Assert.Single(Article.GetArticle(article.ArticleId).WebshopRelations).ProductGroupMappingId);
+        }
+        [Fact]
+        public void UnusedMappingIsDeletedWithItsItems()
+        {
+            var mapping = NewSavedMapping();
+            ProductGroupMapping.Delete(mapping.ProductGroupMapId);
+            using (var manager = Database.GetConnectionManager())
+            using (var command = manager.Connection.CreateCommand())
+            {
+                command.CommandText = "SELECT COUNT(*) FROM ProductGroupMappingItems WHERE ProductGroupMappingId = @Id";
+                command.Parameters.AddWithValue("@Id", mapping.ProductGroupMapId);
+                Assert.Equal(0L, System.Convert.ToInt64(command.ExecuteScalar()));
+            }
+        }
+
+        // A saved mapping of a new product group.
+        private static ProductGroupMapping NewSavedMapping()
+        {
+            var group = ProductGroupEdit.CreateNew();
+            group.Show = "M" + System.Guid.NewGuid().ToString("N").Substring(0, 8);
+            group.Description = "Caps";
+            group = group.Save();
+            var mapping = ProductGroupMapping.CreateNew();
+            mapping.Name = ArticleTests.UniqueNumber("Mapping ");
+            mapping.Items[0].ProductGroupId = group.ArticleGroupId;
+            mapping.Items[0].ExternalProductGroup = "shop-caps";
+            return mapping.Save();
         }
         [Fact]
         public void ArticlesAreExportedToCsvRows()

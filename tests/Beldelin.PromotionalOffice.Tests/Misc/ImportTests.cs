@@ -6,10 +6,8 @@ using System.Linq;
 using System.Xml.Serialization;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Library.Import;
-using Beldelin.PromotionalOffice.Library.Models.AdminstrationManagement;
 using Beldelin.PromotionalOffice.Library.Models.ArticleManagement;
 using Beldelin.PromotionalOffice.Library.Models.PersonManagement;
-using Beldelin.PromotionalOffice.Library.Models.SettingsManagement;
 using Beldelin.PromotionalOffice.Library.Models.TenderManagement;
 using Beldelin.PromotionalOffice.Tests.Start;
 using TenderIndentImporterData = Beldelin.PromotionalOffice.XmlSchemas.TenderIndentImporterData;
@@ -149,7 +147,7 @@ namespace Beldelin.PromotionalOffice.Tests.Misc
             Assert.Equal("Could not create, see previous error", result.Last());
         }
 
-        // With the installation's number range as the default, a tender is made for the customer of
+        // On the installed settings (the default number range), a tender is made for the customer of
         // the debitor number with the article of its own number.
         [Fact]
         public void TenderIsImportedForTheDebitorNumberWithItsArticle()
@@ -167,19 +165,7 @@ namespace Beldelin.PromotionalOffice.Tests.Misc
                 DebitorNumber = customer.DebitorNumber, ImportType = "Tender", Categorie = TenderCategoriesList.GetList().First().Show,
                 PositionList = new List<TenderIndentImporterPositionData> { new TenderIndentImporterPositionData { MyArticleNumber = article.MyArticleNumber, Quantity = 25, QuantityUnit = "" } }
             };
-            var settings = POSettings.GetSettingObject(true);
-            string numberRange = settings.GetItem("DefaultValues", "DefaultNumberRangeId").SettingsValueString;
-            settings.GetItem("DefaultValues", "DefaultNumberRangeId").SettingsValueString = NumberRangeList.DefaultNumberRangeId.ToString();
-            settings.Save();
-            try
-            {
-                Assert.StartsWith("Tender created: ", Assert.Single(TenderIndentImporterCommand.Execute(data)));
-            }
-            finally
-            {
-                settings.GetItem("DefaultValues", "DefaultNumberRangeId").SettingsValueString = numberRange;
-                settings.Save();
-            }
+            Assert.StartsWith("Tender created: ", Assert.Single(TenderIndentImporterCommand.Execute(data)));
         }
 
         [Fact]

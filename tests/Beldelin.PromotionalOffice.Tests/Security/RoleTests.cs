@@ -8,14 +8,14 @@ using Xunit;
 namespace Beldelin.PromotionalOffice.Tests.Security
 {
     // A6: roles, the end-user actions granted to them and the rights a user gets through them. The
-    // actions are a catalogue of the database; the tests add their own rows to it.
+    // actions are the catalogue the installation brings.
     public class RoleTests
     {
         [Fact]
         public void RoleIsCreatedGrantedRenamedListedAndDeleted()
         {
             ClientStart.SignIn();
-            long action = SecurityData.InsertEndUserAction(Guid.NewGuid(), SecurityData.UniqueName("Action"));
+            long action = EndUserActionList.GetList().GetEndUserAction(EndUserActions.CreateCustomerActionId.ToString()).EndUserActionId;
             var role = RoleEdit.New();
             role.RoleName = SecurityData.UniqueName("Role");
             role.AddAllowedEndUserAction(action);
@@ -43,7 +43,6 @@ namespace Beldelin.PromotionalOffice.Tests.Security
             role.Save();
             Assert.DoesNotContain(Roles.GetList(), r => r.RoleId == role.RoleId);
             Assert.Throws<Csla.DataPortalException>(() => RoleEdit.Get(role.RoleName));
-            SecurityData.Execute("DELETE FROM EndUserAction WHERE EndUserActionId = @Id", "Id", action);
         }
 
         [Fact]
@@ -65,8 +64,8 @@ namespace Beldelin.PromotionalOffice.Tests.Security
         public void UserGetsTheActionsOfItsRolesUntilTheyAreTakenAway()
         {
             ClientStart.SignIn();
-            var guid = Guid.NewGuid();
-            long action = SecurityData.InsertEndUserAction(guid, "UserAdministrationAction");
+            var guid = EndUserActions.UserAdministrationActionId;
+            long action = EndUserActionList.GetList().GetEndUserAction(guid.ToString()).EndUserActionId;
             long user = SecurityData.InsertUser(SecurityData.UniqueName("rol"), false, false);
             var role = RoleEdit.New();
             role.RoleName = SecurityData.UniqueName("Role");
@@ -82,7 +81,6 @@ namespace Beldelin.PromotionalOffice.Tests.Security
 
             Assert.Equal("User administration", EndUserActions.GetTranslatedList().Single(a => a.Key == action).Value);
             Assert.Equal("UserAdministrationAction", EndUserActions.GetList().Single(a => a.Key == action).Value);
-            Assert.Equal(action, EndUserActionList.GetList().GetEndUserAction(guid.ToString()).EndUserActionId);
             Assert.Equal(guid, EndUserActionGuidList.GetList().Single(a => a.Key == action).Value);
 
             RemoveEndUserActionFromRoleCommand.Execute(action, role.RoleId);
@@ -93,7 +91,6 @@ namespace Beldelin.PromotionalOffice.Tests.Security
             var roles = DynamicRoles.GetRoles();
             roles.Remove(roles.Single(r => r.RoleId == role.RoleId));
             Assert.DoesNotContain(RoleList.LoadList(), r => r.Key == role.RoleId);
-            SecurityData.Execute("DELETE FROM EndUserAction WHERE EndUserActionId = @Id", "Id", action);
         }
     }
 }

@@ -5,8 +5,7 @@ using Devart.Data.SqlServer;
 namespace Beldelin.PromotionalOffice.Tests.Security
 {
     // Rows the security tests start from, written straight into the company database of the
-    // signed-in user: saving a user through User is refused without a licence, and the end-user
-    // actions are a catalogue the program only reads.
+    // signed-in user: saving a user through User is refused without a licence.
     internal static class SecurityData
     {
         public static string UniqueName(string prefix)
@@ -20,13 +19,6 @@ namespace Beldelin.PromotionalOffice.Tests.Security
                 "INSERT INTO [User] (LoginName, FirstName, LastName, ShortName, EmailAddress, IsAgent, IsSystemAccount, IsBase, LoginAllowed) " +
                 "VALUES (@LoginName, 'First', 'Last', 'FL', 'first.last@example.com', @IsAgent, @IsSystemAccount, 1, 1); SELECT SCOPE_IDENTITY()",
                 "LoginName", loginName, "IsAgent", isAgent, "IsSystemAccount", isSystemAccount));
-        }
-
-        public static long InsertEndUserAction(Guid guid, string name)
-        {
-            return Convert.ToInt64(Execute(
-                "INSERT INTO EndUserAction (EndUserActionGuid, EndUserActionName) VALUES (@Guid, @Name); SELECT SCOPE_IDENTITY()",
-                "Guid", guid, "Name", name));
         }
 
         public static object Execute(string sql, params object[] parameters)

@@ -143,6 +143,44 @@ namespace Beldelin.PromotionalOffice.Tests.Stock
             Assert.Equal(40m, Scalar("SELECT StockValueChange FROM StockReceipt WHERE LinkArticleColorSizeId = @Lacs", lacs));
         }
 
+        // E5: each priced receipt makes the stock price the average of the stock's value, so three
+        // receipts of 10 at 2, 4 and 6 make it 4; the earlier prices are no longer the active one.
+        [Fact]
+        public void PricedReceiptsAverageTheStockPrice()
+        {
+            long lacs = NewArticleWithPricedReceipts(2, 4, 6);
+            Assert.Equal(4m, Math.Round(Scalar("SELECT StockPrice FROM StockPrice WHERE LacsId = @Lacs AND IsActive = 1", lacs), 4));
+            Assert.Equal(1m, Scalar("SELECT COUNT(*) FROM StockPrice WHERE LacsId = @Lacs AND IsActive = 1", lacs));
+        }
+
+        // E5: cancelling a priced receipt takes its value out of the active stock price: receipts of
+        // 10 at 2 and 6 make it 4, one more at 4 keeps it, and cancelling that one leaves it at 4.
+        [Fact]
+        public void CancelledReceiptIsTakenOutOfTheStockPrice()
+        {
+            long lacs = NewArticleWithPricedReceipts(2, 6, 4);
+            StockReceipt.CancelStockReceipt((long)Scalar("SELECT MAX(StockReceiptId) FROM StockReceipt WHERE LinkArticleColorSizeId = @Lacs", lacs));
+            Assert.Equal(1m, Scalar("SELECT COUNT(*) FROM StockPrice WHERE LacsId = @Lacs AND IsActive = 1", lacs));
+            Assert.Equal(4m, Math.Round(Scalar("SELECT StockPrice FROM StockPrice WHERE LacsId = @Lacs AND IsActive = 1", lacs), 4));
+        }
+
+        // A new article whose variant received 10 pieces without an order at each of the given prices.
+        private static long NewArticleWithPricedReceipts(params decimal[] prices)
+        {
+            ArticleToOrderTests.SignIn();
+            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("E5-"), "Received pen");
+            long lacs = article.ArticleColorSizes[0].LinkArticleColorSizeId;
+            StorageLocation.CreateAndReserveAreaForArticle(Location, lacs, 0);
+            foreach (var price in prices)
+            {
+                var dialog = StockReceiptFactory.CreateStockReceiptWithoutOrderDialogObjectByArticleId(article.ArticleId, lacs, Location, article.PurchaseOrderBaseQuantity.CreateNewWithAmount(10));
+                dialog.Positions[0].BuyingPricePerUnit = price;
+                dialog.Positions[0].PurchasingCosts = 0;
+                StockReceiptFactory.BookStockReceipts(dialog);
+            }
+            return lacs;
+        }
+
         private static decimal Scalar(string sql, long lacs)
         {
             using (var cm = Database.GetConnectionManager())

@@ -67,7 +67,6 @@ namespace Beldelin.PromotionalOffice.Tests.TendersIndents
             expired = expired.Save();
             var ids = new List<long> { expired.TenderId };
             Assert.Equal("TenderExpiredMessageOnConvert", Assert.Throws<System.IO.InvalidDataException>(() => Indent.ConvertTenderToIndent(ids)).Message);
-            SecurityData.Execute("INSERT IGNORE INTO EndUserAction (EndUserActionGuid, EndUserActionName) VALUES (@Guid, 'ConvertExpiredTender')", "Guid", EndUserActions.ConvertExpiredTenderActionId);
             // The administrator's role 1 is granted the action for this conversion only.
             SecurityData.Execute("INSERT INTO UserRoles_EndUserActions (RoleId, EndUserActionId) SELECT 1, EndUserActionId FROM EndUserAction WHERE EndUserActionGuid = @Guid", "Guid", EndUserActions.ConvertExpiredTenderActionId);
             try
