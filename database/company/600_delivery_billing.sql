@@ -449,9 +449,10 @@ ALTER TABLE Gutschrift ADD COLUMN IF NOT EXISTS IsStorno BOOLEAN NOT NULL DEFAUL
     ADD COLUMN IF NOT EXISTS StornoGutschriftNumberFull NVARCHAR(80) NOT NULL DEFAULT '',
     ADD COLUMN IF NOT EXISTS LastPaymentDate DATETIME NULL;
 
--- Credit note positions, their betterments and storage corrections, with the columns the credit note reads.
+-- Credit note positions, their betterments and storage corrections, with the columns the credit note reads;
+-- their ids are the Guids the code makes and inserts (CHAR(36)).
 CREATE TABLE IF NOT EXISTS CreditNotePosition (
-    CreditNotePositionId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    CreditNotePositionId CHAR(36) NOT NULL PRIMARY KEY,
     [CreditNoteId] BIGINT NULL,
     [ArticleId] BIGINT NULL,
     [LinkArticleColorSizeId] BIGINT NULL,
@@ -462,7 +463,7 @@ CREATE TABLE IF NOT EXISTS CreditNotePosition (
     [HaveSubArticle] BOOLEAN NULL,
     [ShowBetterment] BOOLEAN NULL,
     [DateInsert] DATETIME NULL,
-    [ParentArticle] NVARCHAR(255) NULL,
+    [ParentArticle] BIGINT NULL,
     [WeightValue] DECIMAL(19,4) NULL,
     [WeightUnitId] INT NULL,
     [WeightUnitShow] NVARCHAR(20) NULL,
@@ -525,7 +526,7 @@ CREATE TABLE IF NOT EXISTS CreditNotePosition (
     [IsProductionArticle] BOOLEAN NULL,
     [BelongsToQuantityNumeratorAmount] DECIMAL(19,6) NULL,
     [BelongsToQuantityNumeratorUnit] VARCHAR(20) NULL,
-    [BelongsToPosition] NVARCHAR(255) NULL,
+    [BelongsToPosition] BIGINT NULL,
     [StockPrice] DECIMAL(19,4) NULL,
     [StockType] BOOLEAN NULL,
     [InvoicePositionId] BIGINT NULL,
@@ -569,8 +570,8 @@ CREATE TABLE IF NOT EXISTS CreditNotePosition (
     KEY IX_CreditNotePosition_CreditNoteId (CreditNoteId)
 );
 CREATE TABLE IF NOT EXISTS CreditNoteBetterment (
-    CreditNoteBettermentId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    [CreditNotePositionId] BIGINT NULL,
+    CreditNoteBettermentId CHAR(36) NOT NULL PRIMARY KEY,
+    [CreditNotePositionId] CHAR(36) NULL,
     [InvoiceBettermentId] BIGINT NULL,
     [ArticleId] BIGINT NULL,
     [LinkArticleColorSizeId] BIGINT NULL,
@@ -611,7 +612,7 @@ CREATE TABLE IF NOT EXISTS CreditNoteBetterment (
     [SupplierName] NVARCHAR(255) NULL,
     [SupplierNameAffex] NVARCHAR(255) NULL,
     [SupplierCurrencyId] BIGINT NULL,
-    [BettermentTime] NVARCHAR(255) NULL,
+    [BettermentTime] INT NULL,
     [MarginValue] INT NULL,
     [TIMESTAMP] BINARY(8) NULL,
     [SaleTaxId] INT NULL,
@@ -662,17 +663,21 @@ CREATE TABLE IF NOT EXISTS CreditNoteBetterment (
     KEY IX_CreditNoteBetterment_CreditNotePositionId (CreditNotePositionId)
 );
 CREATE TABLE IF NOT EXISTS CreditNoteStorageCorrection (
-    CreditNoteStorageCorrectionId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    [CreditNotePositionId] BIGINT NULL,
+    CreditNoteStorageCorrectionId CHAR(36) NOT NULL PRIMARY KEY,
+    [CreditNotePositionId] CHAR(36) NULL,
     [LinkArticleColorSizeId] BIGINT NULL,
     [HandleLacs] BIGINT NULL,
     [StorageLocationId] INT NULL,
-    [StorageAreaId] BIGINT NULL,
+    [StorageAreaId] INT NULL,
     [QuantityAmount] DECIMAL(19,6) NULL,
     [QuantityUnit] VARCHAR(20) NULL,
     [UpdateTime] DATETIME NULL,
     KEY IX_CreditNoteStorageCorrection_CreditNotePositionId (CreditNotePositionId)
 );
+CREATE OR REPLACE TRIGGER CreditNotePosition_Insert BEFORE INSERT ON CreditNotePosition FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER CreditNotePosition_Update BEFORE UPDATE ON CreditNotePosition FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER CreditNoteBetterment_Insert BEFORE INSERT ON CreditNoteBetterment FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER CreditNoteBetterment_Update BEFORE UPDATE ON CreditNoteBetterment FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
 CREATE TABLE IF NOT EXISTS CreditNotePaymentMode (
     CreditNotePaymentModeId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     CreditNoteId BIGINT NOT NULL,
@@ -1620,5 +1625,50 @@ CREATE OR REPLACE PROCEDURE CSLA_LinkIndentInvoice_Insert(IN InvoiceId BIGINT, I
 BEGIN
     INSERT INTO LinkIndentInvoice (InvoiceId, IndentId, IndentCustomerText) VALUES (InvoiceId, IndentId, IndentCustomerText);
     SET NewLinkIndentInvoiceId = LAST_INSERT_ID();
+END//
+DELIMITER ;
+
+-- Reminders (F6 dunning, ReminderList/ReminderItem): the reminders of one owner, an invoice (11), advance
+-- invoice (41) or credit note (37) by PrimaryReferenceTypeId and TargetId.
+CREATE TABLE IF NOT EXISTS Reminder (
+    ReminderId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    TargetId BIGINT NOT NULL,
+    PrimaryReferenceTypeId INT NOT NULL,
+    ReminderTime DATETIME NULL,
+    InsertTime DATETIME NULL,
+    UpdateTime DATETIME NULL,
+    [TIMESTAMP] BINARY(8) NULL,
+    KEY IX_Reminder_Target (TargetId, PrimaryReferenceTypeId)
+);
+CREATE OR REPLACE TRIGGER Reminder_Insert BEFORE INSERT ON Reminder FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+CREATE OR REPLACE TRIGGER Reminder_Update BEFORE UPDATE ON Reminder FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
+DELIMITER //
+CREATE OR REPLACE PROCEDURE CSLA_Reminder_GetByOwner(IN TargetId BIGINT, IN TargetType INT)
+BEGIN
+    SELECT r.ReminderId, r.InsertTime, r.UpdateTime, r.ReminderTime, r.[TIMESTAMP]
+    FROM Reminder r WHERE r.TargetId = TargetId AND r.PrimaryReferenceTypeId = TargetType ORDER BY r.ReminderTime, r.ReminderId;
+END//
+CREATE OR REPLACE PROCEDURE CSLA_Reminder_Insert(IN TargetId BIGINT, IN PrimaryReferenceTypeId INT, IN ReminderTime DATETIME,
+    OUT ReminderId BIGINT, OUT [Timestamp] BINARY(8))
+BEGIN
+    INSERT INTO Reminder (TargetId, PrimaryReferenceTypeId, ReminderTime, InsertTime, UpdateTime)
+    VALUES (TargetId, PrimaryReferenceTypeId, ReminderTime, NOW(), NOW());
+    SET ReminderId = LAST_INSERT_ID();
+    SELECT r.[TIMESTAMP] INTO [Timestamp] FROM Reminder r WHERE r.ReminderId = ReminderId;
+END//
+-- Changes a reminder while its row version is unchanged.
+CREATE OR REPLACE PROCEDURE CSLA_Reminder_Update(IN ReminderId BIGINT, IN TargetId BIGINT, IN PrimaryReferenceTypeId INT, IN ReminderTime DATETIME,
+    IN [Timestamp] BINARY(8), OUT NewTimestamp BINARY(8))
+BEGIN
+    UPDATE Reminder r SET r.TargetId = TargetId, r.PrimaryReferenceTypeId = PrimaryReferenceTypeId, r.ReminderTime = ReminderTime, r.UpdateTime = NOW()
+    WHERE r.ReminderId = ReminderId AND r.[TIMESTAMP] = [Timestamp];
+    IF ROW_COUNT() = 0 THEN
+        SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Reminder was changed or deleted by another user.';
+    END IF;
+    SELECT r.[TIMESTAMP] INTO NewTimestamp FROM Reminder r WHERE r.ReminderId = ReminderId;
+END//
+CREATE OR REPLACE PROCEDURE CSLA_Reminder_Delete(IN ReminderId BIGINT, IN [Timestamp] BINARY(8))
+BEGIN
+    DELETE r FROM Reminder r WHERE r.ReminderId = ReminderId AND r.[TIMESTAMP] = [Timestamp];
 END//
 DELIMITER ;

@@ -1,5 +1,5 @@
--- F1 Packing lists (PackingList, PackingListPosition, StorageAreaPackingListPosition): save, fetch
--- by id or number, update (close/cancel). Re-runnable.
+-- F1 Packing lists (PackingList, PackingListPosition, StorageAreaPackingListPosition,
+-- PackingListExpense): save, fetch by id or number, update (close/cancel). Re-runnable.
 SET sql_mode = CONCAT(@@sql_mode, ',MSSQL');
 CREATE TABLE IF NOT EXISTS PackingList (
     PackingListId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
@@ -85,6 +85,25 @@ CREATE TABLE IF NOT EXISTS StorageAreaPackingListPosition (
 CREATE OR REPLACE TRIGGER StorageAreaPackingListPosition_Insert BEFORE INSERT ON StorageAreaPackingListPosition FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
 CREATE OR REPLACE TRIGGER StorageAreaPackingListPosition_Update BEFORE UPDATE ON StorageAreaPackingListPosition FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
 
+-- Expenses of the indent taken onto the packing list (PackingListExpenseItem writes them and adds
+-- their quantity to the indent position's ExpenseQuantityUsed).
+CREATE TABLE IF NOT EXISTS PackingListExpense (
+    PackingListExpenseId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PackingListId BIGINT NOT NULL,
+    ArticleId BIGINT NOT NULL DEFAULT 0,
+    LinkArticleColorSizeId BIGINT NOT NULL DEFAULT 0,
+    ArticleNumber NVARCHAR(40) NULL,
+    MyArticleNumber NVARCHAR(40) NULL,
+    ArticleName TEXT NULL,
+    ArticleDescription TEXT NULL,
+    IndentPositionId BIGINT NOT NULL DEFAULT 0,
+    QuantityAmount DECIMAL(19,6) NULL,
+    QuantityUnit NVARCHAR(20) NULL,
+    ColorName NVARCHAR(255) NULL,
+    SizeName NVARCHAR(255) NULL,
+    KEY IX_PackingListExpense_PackingList (PackingListId)
+);
+
 DELIMITER //
 -- The number is the next one after the highest given so far.
 CREATE OR REPLACE PROCEDURE CSLA_PackingList_CreateNew(IN OwnText TEXT, IN WishDeliveryDate DATETIME, IN StorageLocationId INT,
@@ -117,8 +136,8 @@ BEGIN
     SELECT p.[Timestamp] INTO NewTIMESTAMP FROM PackingList p WHERE p.PackingListId = PackingListId;
 END //
 
--- Head, positions, betterments, storage area positions, expenses (betterments and expenses are
--- not kept for packing lists here: empty result sets).
+-- Head, positions, betterments, storage area positions, expenses (each with what its indent
+-- position still has free: quantity less the expense quantity used).
 CREATE OR REPLACE PROCEDURE CSLA_PackingList_GetDetailsById(IN PackingListId BIGINT)
 BEGIN
     SELECT p.PackingListId, p.PackingListNumber, p.IndentId, p.DateInsert, p.IsClosed, p.OwnText, p.UpdateTime, p.WishDeliveryDate,
@@ -137,7 +156,11 @@ BEGIN
         s.IsClosed, s.[TIMESTAMP]
     FROM StorageAreaPackingListPosition s INNER JOIN PackingListPosition l ON l.PackingListPositionId = s.PackingListPositionId
     WHERE l.PackingListId = PackingListId;
-    SELECT 0 AS PackingListExpenseId FROM DUAL WHERE FALSE;
+    SELECT e.PackingListExpenseId, e.ArticleId, e.LinkArticleColorSizeId, e.ArticleNumber, e.MyArticleNumber, e.ArticleName, e.ArticleDescription,
+        e.IndentPositionId, e.QuantityAmount, e.QuantityUnit, e.ColorName, e.SizeName,
+        ip.QuantityAmount - IFNULL(ip.ExpenseQuantityUsedAmount, 0) AS FreeQuantityAmount, ip.QuantityUnit AS FreeQuantityUnit
+    FROM PackingListExpense e LEFT OUTER JOIN IndentPosition ip ON ip.IndentPositionId = e.IndentPositionId
+    WHERE e.PackingListId = PackingListId ORDER BY e.PackingListExpenseId;
 END //
 
 CREATE OR REPLACE PROCEDURE CSLA_PackingListPosition_CreateNew(IN PackingListId BIGINT, IN Absolute BOOLEAN, IN ArticleId BIGINT,

@@ -46,7 +46,8 @@ FROM Tender t
 
 -- G3 Invoice search (InvoiceSearchDefaultCommand, InvoiceSearchResultItem): invoices, advance
 -- invoices and credit notes, each in the column order its reader reads. The export columns are
--- those MarkAsExportedCommand writes; no reminders are kept, so the reminder columns stay empty.
+-- those MarkAsExportedCommand writes; the reminder count and latest reminder date come from the
+-- document's reminders (Reminder, 600_delivery_billing.sql).
 ALTER TABLE Invoice ADD COLUMN IF NOT EXISTS ExportMessage TEXT NULL, ADD COLUMN IF NOT EXISTS ExportState VARCHAR(50) NULL;
 ALTER TABLE AdvancedInvoice ADD COLUMN IF NOT EXISTS InvoiceNumberPrefix NVARCHAR(30) NULL, ADD COLUMN IF NOT EXISTS InvoiceNumberSuffix NVARCHAR(30) NULL,
     ADD COLUMN IF NOT EXISTS SellingPrice DECIMAL(19,4) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS SellingPriceWithTax DECIMAL(19,4) NOT NULL DEFAULT 0,
@@ -67,7 +68,9 @@ SELECT i.InvoiceId AS PrimaryId, 11 AS PrimaryReferenceTypeId, IFNULL(i.InvoiceN
     (SELECT SUM(g.BetragNetto) FROM Gutschrift g WHERE g.PrimaryReferenceTypeId = 11 AND g.TargetId = i.InvoiceId) AS CreditNoteAmount,
     i.SellingPriceWithTax,
     (SELECT SUM(g.BetragBrutto) FROM Gutschrift g WHERE g.PrimaryReferenceTypeId = 11 AND g.TargetId = i.InvoiceId) AS CreditNoteAmountWithTax,
-    i.BereitsBezahlt AS AlreadyPaid, i.BuyingPrice, i.IsStorno, i.stornoInvoiceId, CAST(NULL AS DATETIME) AS MaxReminderTime, 0 AS ReminderCount,
+    i.BereitsBezahlt AS AlreadyPaid, i.BuyingPrice, i.IsStorno, i.stornoInvoiceId,
+    (SELECT MAX(r.ReminderTime) FROM Reminder r WHERE r.PrimaryReferenceTypeId = 11 AND r.TargetId = i.InvoiceId) AS MaxReminderTime,
+    INT32((SELECT COUNT(*) FROM Reminder r WHERE r.PrimaryReferenceTypeId = 11 AND r.TargetId = i.InvoiceId)) AS ReminderCount,
     i.PhoneValue AS CustomerPhoneNumber, i.ExportDate, i.LastPaymentDate, i.PaymentDueDate, i.ExportMessage, i.ExportNumber, i.ExportState,
     a.PostAddressCompanyName, a.PostAddressFirstName, a.PostAddressLastName, i.PaymentModeString,
     CAST(CHAR_LENGTH(IFNULL(i.Warning, '')) AS SIGNED) AS WarningLength, CAST(CHAR_LENGTH(IFNULL(i.Notice, '')) AS SIGNED) AS NoticeLength,
@@ -79,7 +82,10 @@ CREATE OR REPLACE VIEW AdvancedInvoiceListView AS
 SELECT i.AdvancedInvoiceId AS PrimaryId, 41 AS PrimaryReferenceTypeId, IFNULL(i.InvoiceNumberPrefix, '') AS InvoiceNumberPrefix, i.InvoiceNumber,
     IFNULL(i.InvoiceNumberSuffix, '') AS InvoiceNumberSuffix, i.CustomerId, c.DebitorNumber, c.Name AS CustomerName, c.NameAffex AS CustomerNameAffex,
     i.SellingPrice, i.CreatorId, i.DateInsert, i.IsClosed, i.hasBeenPrinted, i.SellingPriceWithTax, i.InvoiceBereitsBezahlt AS AlreadyPaid,
-    i.IsStorno, i.stornoInvoiceId, 0 AS ReminderCount, CAST(NULL AS DATETIME) AS MaxReminderTime, a.PostAddressPhoneNumberValue AS CustomerPhoneNumber,
+    i.IsStorno, i.stornoInvoiceId,
+    INT32((SELECT COUNT(*) FROM Reminder r WHERE r.PrimaryReferenceTypeId = 41 AND r.TargetId = i.AdvancedInvoiceId)) AS ReminderCount,
+    (SELECT MAX(r.ReminderTime) FROM Reminder r WHERE r.PrimaryReferenceTypeId = 41 AND r.TargetId = i.AdvancedInvoiceId) AS MaxReminderTime,
+    a.PostAddressPhoneNumberValue AS CustomerPhoneNumber,
     i.ExportDate, i.LastPaymentDate, i.PaymentDueDate, i.ExportMessage, i.ExportNumber, i.ExportState,
     a.PostAddressCompanyName, a.PostAddressFirstName, a.PostAddressLastName, i.PaymentModeString, i.NumberRangeId,
     CAST(CHAR_LENGTH(IFNULL(i.Warning, '')) AS SIGNED) AS WarningLength, CAST(CHAR_LENGTH(IFNULL(i.Notice, '')) AS SIGNED) AS NoticeLength
@@ -91,7 +97,9 @@ CREATE OR REPLACE VIEW CreditNoteListView AS
 SELECT g.GutschriftId AS PrimaryId, 37 AS PrimaryReferenceTypeId, g.GutschriftNumber, g.CustomerId, c.DebitorNumber, c.Name AS CustomerName,
     c.NameAffex AS CustomerNameAffex, g.BetragNetto AS SellingPrice, g.CreatorId, g.DateInsert, g.IsClosed, g.hasBeenPrinted,
     g.BetragBrutto AS SellingPriceWithTax, g.BetragBrutto - g.UnclearedAmount AS AlreadyPaid, g.IsStorno, g.StornoGutschriftId AS stornoInvoiceId,
-    CAST(NULL AS DATETIME) AS MaxReminderTime, 0 AS ReminderCount, a.PostAddressPhoneNumberValue AS CustomerPhoneNumber, g.ExportDate,
+    (SELECT MAX(r.ReminderTime) FROM Reminder r WHERE r.PrimaryReferenceTypeId = 37 AND r.TargetId = g.GutschriftId) AS MaxReminderTime,
+    INT32((SELECT COUNT(*) FROM Reminder r WHERE r.PrimaryReferenceTypeId = 37 AND r.TargetId = g.GutschriftId)) AS ReminderCount,
+    a.PostAddressPhoneNumberValue AS CustomerPhoneNumber, g.ExportDate,
     g.LastPaymentDate, g.ExportMessage, g.ExportNumber, g.ExportState, a.PostAddressCompanyName, a.PostAddressFirstName, a.PostAddressLastName,
     g.NumberRangeId, CAST(CHAR_LENGTH(IFNULL(g.Warning, '')) AS SIGNED) AS WarningLength, CAST(CHAR_LENGTH(IFNULL(g.Notice, '')) AS SIGNED) AS NoticeLength
 FROM Gutschrift g

@@ -1,7 +1,13 @@
 using System;
+using System.Globalization;
+using System.Linq;
+using Beldelin.PromotionalOffice.Common;
+using Beldelin.PromotionalOffice.Library.DialogModels;
 using Beldelin.PromotionalOffice.Library.Models.Exceptions;
 using Beldelin.PromotionalOffice.Library.Models.GutschriftManagement;
 using Beldelin.PromotionalOffice.Library.Models.InvoiceManagement;
+using Beldelin.PromotionalOffice.Library.SearchModels.Invoice;
+using Beldelin.PromotionalOffice.Tests.Articles;
 using Beldelin.PromotionalOffice.Tests.Start;
 using Xunit;
 
@@ -56,6 +62,40 @@ namespace Beldelin.PromotionalOffice.Tests.Billing
             CreditNote.CancelCreditNote(id).Save();
             Assert.Equal("AlreadyCanceled", Assert.Throws<InvalidOperationException>(
                 () => CreditNote.ChangeUnclearedAmount(id, creditNote.BetragBrutto, 0m, DateTime.Today)).Message);
+        }
+
+        // A customer's credit note with two article positions (1 piece at 10 and 2 at 5, 19 %
+        // sales tax) is saved with them and opens their gross amount; the offset dialog proposes
+        // that amount against the customer's invoice and books it on both.
+        [Fact]
+        public void CustomerCreditNoteWithPositionsIsOffsetAgainstAnInvoice()
+        {
+            ClientStart.SignIn();
+            CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("de-DE");
+            var invoice = InvoiceTests.NewSavedInvoice(50m);
+            var creditNote = CreditNote.CreateCreditNoteByCustomer(invoice.CustomerId);
+            foreach (var amountAndPrice in new[] { Tuple.Create(1m, 10m), Tuple.Create(2m, 5m) })
+            {
+                var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("C-"), "Returned pen");
+                var position = creditNote.AddPosition(article.ArticleColorSizes[0].LinkArticleColorSizeId, new Quantity(amountAndPrice.Item1, ""));
+                position.SellingPricePosition = amountAndPrice.Item2;
+                position.SalePercent = 19m;
+            }
+            long id = creditNote.Save().CreditNoteId;
+
+            var loaded = CreditNote.GetByPrimaryId(id);
+            Assert.Equal(2, loaded.CreditNotePositions.Count);
+            Assert.Equal(23.8m, loaded.BetragBrutto);
+            Assert.Equal(23.8m, loaded.UnclearedAmount);
+
+            var found = InvoiceSearchResultList.Search(InvoiceSearchArgument.CreateCustomerRestricted(invoice.CustomerId, invoice.CustomerName));
+            var dialog = OffsetCreditNoteWithInvoiceDialogObject.Create(
+                found.Single(item => item.PrimaryId == id && item.PrimaryReferenceType == PrimaryReferenceType.Gutschrift),
+                found.Single(item => item.PrimaryId == invoice.PrimaryId && item.PrimaryReferenceType == PrimaryReferenceType.Invoice));
+            Assert.Equal(23.8m, dialog.AmountToOffset);
+            dialog.Save();
+            Assert.True(CreditNote.GetByPrimaryId(id).IsClosed);
+            Assert.Equal(23.8m, Invoice.GetByPrimaryId(invoice.PrimaryId).BereitsBezahlt);
         }
     }
 }
