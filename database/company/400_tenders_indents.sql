@@ -245,9 +245,17 @@ CREATE TABLE IF NOT EXISTS TenderBetterment (
 );
 CREATE TABLE IF NOT EXISTS LinkTenderArticleGroup (TenderId BIGINT NOT NULL, ArticleGroupId BIGINT NOT NULL, PRIMARY KEY (TenderId, ArticleGroupId));
 CREATE TABLE IF NOT EXISTS TenderPaymentMode (TenderPaymentModeId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY, TenderId BIGINT NOT NULL, KEY IX_TenderPaymentMode_TenderId (TenderId));
-CREATE TABLE IF NOT EXISTS TenderBranch (TenderId BIGINT NOT NULL, BranchId BIGINT NOT NULL, PRIMARY KEY (TenderId, BranchId));
-CREATE TABLE IF NOT EXISTS TenderSign (TenderId BIGINT NOT NULL, TenderSignId BIGINT NOT NULL, PRIMARY KEY (TenderId, TenderSignId));
-CREATE TABLE IF NOT EXISTS TenderDiscount (TenderId BIGINT NOT NULL, DiscountId BIGINT NOT NULL, PRIMARY KEY (TenderId, DiscountId));
+-- Branches, signs and discounts of a tender are copies of the customer's (columns as TenderBranch,
+-- TenderSign and TenderDiscount read them); CSLA_Tender_Insert writes them.
+CREATE TABLE IF NOT EXISTS TenderBranch (TenderBranchId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY, BranchId BIGINT NOT NULL,
+    [Show] NVARCHAR(50) NULL, Description NVARCHAR(255) NULL, TenderId BIGINT NOT NULL, KEY IX_TenderBranch_TenderId (TenderId));
+CREATE TABLE IF NOT EXISTS TenderSign (TenderSignId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY, SignId BIGINT NOT NULL,
+    [Show] NVARCHAR(50) NULL, Description NVARCHAR(255) NULL, TenderId BIGINT NOT NULL, UpdateTime DATETIME NULL, KEY IX_TenderSign_TenderId (TenderId));
+CREATE TABLE IF NOT EXISTS TenderDiscount (TenderDiscountId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY, TenderId BIGINT NOT NULL,
+    ArticleGroupId BIGINT NOT NULL DEFAULT 0, DiscountId BIGINT NOT NULL, [Show] NVARCHAR(50) NULL, Description NVARCHAR(255) NULL,
+    OrderQuantityMin INT NOT NULL DEFAULT 0, OrderQuantityMax INT NOT NULL DEFAULT 0, OrderValueMin INT NOT NULL DEFAULT 0,
+    OrderValueMax INT NOT NULL DEFAULT 0, Value TINYINT UNSIGNED NOT NULL DEFAULT 0, DiscountType BOOLEAN NOT NULL DEFAULT 1,
+    KEY IX_TenderDiscount_TenderId (TenderId));
 CREATE TABLE IF NOT EXISTS TenderPriceGroupSign (TenderPriceGroupSignId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY, TenderId BIGINT NOT NULL, PriceGroupSignId BIGINT NOT NULL);
 CREATE TABLE IF NOT EXISTS TenderLink (TenderLinkId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY, TenderId BIGINT NOT NULL);
 
@@ -288,6 +296,22 @@ BEGIN
         SetSellingPriceValue, SetSellingPriceType, RejectionReasonId, RejectionReasonNotice, IndentProbability, JobReference, DeliveryNotice,
         ContactNotice, ValidUpTo, NumberRangeId, TenderAdministrativeUserId, BankAccountOwner, BankAccountIBAN, BankAccountBIC);
     SET NewTenderId = LAST_INSERT_ID();
+    -- The customer's branches and signs and its discounts valid on the tender's date; a new revision, dated as the
+    -- first one, takes them again.
+    INSERT INTO TenderBranch (BranchId, [Show], Description, TenderId)
+    SELECT b.BranchId, b.[Show], b.Description, NewTenderId FROM LinkCustomerBranch l INNER JOIN Branch b ON b.BranchId = l.BranchId
+    WHERE l.CustomerId = CustomerId;
+    INSERT INTO TenderSign (SignId, [Show], Description, TenderId, UpdateTime)
+    SELECT s.CustomerSignId, s.[Show], s.Description, NewTenderId, NOW() FROM LinkCustomerCustomerSign l
+        INNER JOIN CustomerSign s ON s.CustomerSignId = l.CustomerSignId
+    WHERE l.CustomerId = CustomerId;
+    INSERT INTO TenderDiscount (TenderId, ArticleGroupId, DiscountId, [Show], Description, OrderQuantityMin, OrderQuantityMax, OrderValueMin,
+        OrderValueMax, Value, DiscountType)
+    SELECT NewTenderId, IFNULL(d.ProductGroupId, 0), d.DiscountId, d.[Show], d.Description, d.OrderQuantityMin, d.OrderQuantityMax, d.OrderValueMin,
+        d.OrderValueMax, d.Value, d.DiscountType
+    FROM LinkDiscount l INNER JOIN Discount d ON d.DiscountId = l.SourceId
+    WHERE l.TargetId = CustomerId AND l.PrimaryReferenceTypeId = 2 AND (d.ValidFrom IS NULL OR d.ValidFrom <= firstInsert)
+        AND (d.ValidTill IS NULL OR d.ValidTill >= firstInsert);
     -- Only a revision (saved under its number) supersedes the revisions before it; a new tender has none.
     IF TenderNumberId <> 0 THEN
         UPDATE Tender t SET t.TenderSuccessor = NewTenderId WHERE t.TenderNumber = number AND t.TenderId <> NewTenderId AND t.TenderSuccessor = 0;
@@ -320,6 +344,12 @@ END//
 
 DELIMITER ;
 
+-- The customer's contact detail of a type (1 phone, 2 fax, 3 mobile, 4 Skype, 5 e-mail, 6 homepage) as
+-- ContactDetailList.GetContactDetail finds it: the first by id; tenders and indents show the customer's.
+CREATE OR REPLACE FUNCTION CustomerContactDetailId(customerId BIGINT, typeId INT) RETURNS BIGINT READS SQL DATA
+    RETURN (SELECT MIN(d.ContactDetailId) FROM ContactDetail d WHERE d.OwnerId = customerId AND d.PrimaryReferenceTypeId = 2
+            AND d.ContactDetailTypeId = typeId);
+
 -- The header of a tender in the order Tender.FetchObject reads it.
 CREATE OR REPLACE VIEW TenderDetailView AS
 SELECT t.TenderId, t.TenderNumberPrefix, t.TenderNumber, t.TenderNumberSuffix, t.DateInsert, t.Notice, t.Warning, t.BuyingPrice,
@@ -328,9 +358,11 @@ SELECT t.TenderId, t.TenderNumberPrefix, t.TenderNumber, t.TenderNumberSuffix, t
     c.Name AS CustomerName, c.NameAffex AS CustomerNameAffex, t.CustomerCreditTotal, c.Notice AS CustomerNotice, c.Warning AS CustomerWarning,
     t.CustomerCurrencyId, t.CreatorId, cu.FirstName AS CreatorFirstName, cu.LastName AS CreatorLastName, t.AgentId,
     au.FirstName AS AgentFirstName, au.LastName AS AgentLastName, t.DeliveryTermId, t.DeliveryTermShow, t.DeliveryTermDescription,
-    0 AS PhoneContactDetailId, NULL AS PhoneValue, 0 AS FaxContactDetailId, NULL AS FaxValue, 0 AS MobilContactDetailId, NULL AS MobilValue,
-    0 AS SkypeContactDetailId, NULL AS SkypeValue, 0 AS EMailContactDetailId, NULL AS EMailValue, 0 AS HomePageContactDetailId,
-    NULL AS HomePageValue, IFNULL(c.LanguageId, 'de') AS CustomerLanguageId, t.FileSystemId, IFNULL(au.[Language], 'de') AS AgentLanguageId,
+    IFNULL(ph.ContactDetailId, 0) AS PhoneContactDetailId, ph.Value AS PhoneValue, IFNULL(fa.ContactDetailId, 0) AS FaxContactDetailId,
+    fa.Value AS FaxValue, IFNULL(mo.ContactDetailId, 0) AS MobilContactDetailId, mo.Value AS MobilValue,
+    IFNULL(sk.ContactDetailId, 0) AS SkypeContactDetailId, sk.Value AS SkypeValue, IFNULL(em.ContactDetailId, 0) AS EMailContactDetailId,
+    em.Value AS EMailValue, IFNULL(hp.ContactDetailId, 0) AS HomePageContactDetailId, hp.Value AS HomePageValue,
+    IFNULL(c.LanguageId, 'de') AS CustomerLanguageId, t.FileSystemId, IFNULL(au.[Language], 'de') AS AgentLanguageId,
     t.TenderGeneralStatusId, t.[TIMESTAMP], t.TenderCategoriesId, t.DispatchTypeId, t.DispatchTypeShow, t.DispatchTypeDescription,
     t.ExpectedIndentValue, t.SaleTaxFree, t.CustomerTaxId, t.SetSellingPriceValue, t.SetSellingPriceType, t.RejectionReasonId,
     t.RejectionReasonNotice, t.IndentProbability, t.JobReference, t.DeliveryNotice, t.ContactNotice, fu.FirstName AS FirstCreatorFirstName,
@@ -341,7 +373,13 @@ LEFT JOIN StorageLocation s ON s.StorageLocationId = t.StorageLocationId
 LEFT JOIN Customer c ON c.CustomerId = t.CustomerId
 LEFT JOIN [User] cu ON cu.UserId = t.CreatorId
 LEFT JOIN [User] au ON au.UserId = t.AgentId
-LEFT JOIN [User] fu ON fu.UserId = t.FirstCreatorId;
+LEFT JOIN [User] fu ON fu.UserId = t.FirstCreatorId
+LEFT JOIN ContactDetail ph ON ph.ContactDetailId = CustomerContactDetailId(t.CustomerId, 1)
+LEFT JOIN ContactDetail fa ON fa.ContactDetailId = CustomerContactDetailId(t.CustomerId, 2)
+LEFT JOIN ContactDetail mo ON mo.ContactDetailId = CustomerContactDetailId(t.CustomerId, 3)
+LEFT JOIN ContactDetail sk ON sk.ContactDetailId = CustomerContactDetailId(t.CustomerId, 4)
+LEFT JOIN ContactDetail em ON em.ContactDetailId = CustomerContactDetailId(t.CustomerId, 5)
+LEFT JOIN ContactDetail hp ON hp.ContactDetailId = CustomerContactDetailId(t.CustomerId, 6);
 
 DELIMITER //
 -- Header, positions, sub-articles, betterments, address, article groups, payment modes, branches, signs,
@@ -458,7 +496,9 @@ DELIMITER ;
 
 DELIMITER //
 -- The article columns of a new tender position for a colour/size variant (TenderPosition.FetchNewObject),
--- texts in the customer's contact language, the supplier's language and the agent's own language.
+-- texts in the customer's contact language, the supplier's language and the agent's own language; the main
+-- supplier's mark-up, the sales tax's percentage and the variant's current stock price. SaleTaxIsActive is 1:
+-- nothing stores it for an article, the tender sets it from its own UseMwst on each new position.
 CREATE OR REPLACE PROCEDURE CSLA_Tender_SelectArticleForPosition(IN LinkArticleColorSizeId BIGINT, IN tenderId BIGINT,
     IN AgentLanguageId VARCHAR(15), IN ContactPersonLanguageId VARCHAR(15), IN StorageLocationId INT)
 BEGIN
@@ -466,14 +506,17 @@ BEGIN
         l.ColorId, clc.[Value] AS ContactPersonColorName, slc.[Value] AS ContactPersonSizeName, cla.[Value] AS CustomerColorName,
         sla.[Value] AS CustomerSizeName, a.DateInsert, a.DiscountArticle, l.HasBetterment AS HaveBetterment,
         EXISTS (SELECT 1 FROM LinkArticleSubArticle x WHERE x.ArticleId = a.ArticleId) AS HaveSubArticle, l.LinkArticleColorSizeId,
-        0 AS MarginValue, a.MyArticleNumber, a.Warning AS ArticleWarning, a.Notice AS ArticleNotice, IFNULL(tenderId, 0) AS TenderId,
-        0 AS ParentArticle, a.PremiumAllowed, CAST(0 AS DECIMAL(19,4)) AS SalePercent, IFNULL(a.SaleTaxId, 0) AS SaleTaxId, 1 AS SaleTaxIsActive,
+        IFNULL(su.MarginValue, 0) AS MarginValue, a.MyArticleNumber, a.Warning AS ArticleWarning, a.Notice AS ArticleNotice,
+        IFNULL(tenderId, 0) AS TenderId, 0 AS ParentArticle, a.PremiumAllowed, IFNULL(st.[Percent], 0) AS SalePercent,
+        IFNULL(a.SaleTaxId, 0) AS SaleTaxId, 1 AS SaleTaxIsActive,
         a.SelfDefined1, a.SelfDefined2, a.SelfDefined3, a.SelfDefined4, a.SelfDefined5, a.ShowBetterment, l.SizeId, 0 AS SortNumber,
         IFNULL(su.CurrencyId, 1) AS SupplierCurrencyId, IFNULL(cu.BuyingFactor, 1) AS SupplierCurrencyFactor,
         cu.DialogSign AS SupplierCurrencyDialogSign, IFNULL(su.SupplierId, 0) AS SupplierId, su.Name AS SupplierName,
         su.NameAffex AS SupplierNameAffex, a.UpdateTime, CAST(1 AS FLOAT) AS WeightUnitFactor, IFNULL(a.WeightUnitId, 0) AS WeightUnitId,
         NULL AS WeightUnitShow, IFNULL(a.WeightValue, CAST(0 AS DECIMAL(19,6))) AS WeightValue, 0 AS TenderPositionId, NULL AS QuantityAmount, NULL AS QuantityUnit,
-        a.IsExpense, a.StockType, a.UseMarginCalculation, NULL AS StockPrice, a.ArticleCountryOfOriginId,
+        a.IsExpense, a.StockType, a.UseMarginCalculation,
+        (SELECT sp.StockPrice FROM StockPrice sp WHERE sp.LacsId = l.LinkArticleColorSizeId AND sp.IsActive ORDER BY sp.[Date] DESC, sp.StockPriceId DESC LIMIT 1) AS StockPrice,
+        a.ArticleCountryOfOriginId,
         a.PackageExpenseUnitAmount, a.PackageExpenseUnitUnit, a.MinimumPurchaseOrderQuantityAmount, a.MinimumPurchaseOrderQuantityUnit,
         a.BuyingPriceBaseQuantityAmount, a.BuyingPriceBaseQuantityUnit, a.SellingPriceBaseQuantityAmount, a.SellingPriceBaseQuantityUnit,
         a.PurchaseOrderBaseQuantityAmount, a.PurchaseOrderBaseQuantityUnit, a.IsProductionArticle,
@@ -502,6 +545,7 @@ BEGIN
         LEFT JOIN LinkSupplier ls ON ls.TargetId = a.ArticleId AND ls.PrimaryReferenceTypeId = 8 AND ls.IsMain
         LEFT JOIN Supplier su ON su.SupplierId = ls.SourceId
         LEFT JOIN Currency cu ON cu.CurrencyId = su.CurrencyId
+        LEFT JOIN SaleTax st ON st.SaleTaxId = a.SaleTaxId
         LEFT JOIN ColorLanguage cla ON cla.ColorId = l.ColorId AND cla.[Language] = AgentLanguageId
         LEFT JOIN SizeLanguage sla ON sla.SizeId = l.SizeId AND sla.[Language] = AgentLanguageId
         LEFT JOIN ColorLanguage clc ON clc.ColorId = l.ColorId AND clc.[Language] = ContactPersonLanguageId
@@ -852,6 +896,22 @@ BEGIN
         (SELECT u.FirstName FROM [User] u WHERE u.UserId = AgentId), (SELECT u.LastName FROM [User] u WHERE u.UserId = AgentId), JobReference, DeliveryNotice, ContactNotice, CustomerCurrencyId, CustomerCurrencyFactor, NumberRangeId,
         IndentAdministrativeUserId, BankAccountOwner, BankAccountIBAN, BankAccountBIC);
     SET NewIndentId = LAST_INSERT_ID();
+    -- The customer's branches and signs and its discounts valid on the indent's date; a new revision, dated as the
+    -- first one, takes them again.
+    INSERT INTO IndentBranch (BranchId, [Show], Description, IndentId)
+    SELECT b.BranchId, b.[Show], b.Description, NewIndentId FROM LinkCustomerBranch l INNER JOIN Branch b ON b.BranchId = l.BranchId
+    WHERE l.CustomerId = CustomerId;
+    INSERT INTO IndentSign (SignId, [Show], Description, IndentId, UpdateTime)
+    SELECT s.CustomerSignId, s.[Show], s.Description, NewIndentId, NOW() FROM LinkCustomerCustomerSign l
+        INNER JOIN CustomerSign s ON s.CustomerSignId = l.CustomerSignId
+    WHERE l.CustomerId = CustomerId;
+    INSERT INTO IndentDiscount (IndentId, ArticleGroupId, DiscountId, [Show], Description, OrderQuantityMin, OrderQuantityMax, OrderValueMin,
+        OrderValueMax, Value, DiscountType)
+    SELECT NewIndentId, IFNULL(d.ProductGroupId, 0), d.DiscountId, d.[Show], d.Description, d.OrderQuantityMin, d.OrderQuantityMax, d.OrderValueMin,
+        d.OrderValueMax, d.Value, d.DiscountType
+    FROM LinkDiscount l INNER JOIN Discount d ON d.DiscountId = l.SourceId
+    WHERE l.TargetId = CustomerId AND l.PrimaryReferenceTypeId = 2 AND (d.ValidFrom IS NULL OR d.ValidFrom <= firstInsert)
+        AND (d.ValidTill IS NULL OR d.ValidTill >= firstInsert);
     -- Only a revision (saved under its number) supersedes the revisions before it; a new indent has none.
     IF IndentNumberId <> 0 THEN
         UPDATE Indent i SET i.IndentSuccessor = NewIndentId WHERE i.IndentNumber = number AND i.IndentId <> NewIndentId AND i.IndentSuccessor = 0;
@@ -1147,9 +1207,17 @@ CREATE OR REPLACE TRIGGER IndentPaymentMode_Update BEFORE UPDATE ON IndentPaymen
 
 -- The lists an indent carries, and the tenders whose events change when the indent is saved.
 CREATE TABLE IF NOT EXISTS LinkIndentArticleGroup (IndentId BIGINT NOT NULL, ArticleGroupId BIGINT NOT NULL, PRIMARY KEY (IndentId, ArticleGroupId));
-CREATE TABLE IF NOT EXISTS IndentBranch (IndentId BIGINT NOT NULL, BranchId BIGINT NOT NULL, PRIMARY KEY (IndentId, BranchId));
-CREATE TABLE IF NOT EXISTS IndentSign (IndentId BIGINT NOT NULL, IndentSignId BIGINT NOT NULL, PRIMARY KEY (IndentId, IndentSignId));
-CREATE TABLE IF NOT EXISTS IndentDiscount (IndentId BIGINT NOT NULL, DiscountId BIGINT NOT NULL, PRIMARY KEY (IndentId, DiscountId));
+-- Branches, signs and discounts of an indent are copies of the customer's (columns as IndentBranch,
+-- IndentSign and IndentDiscount read them); CSLA_Indent_Insert writes them.
+CREATE TABLE IF NOT EXISTS IndentBranch (IndentBranchId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY, BranchId BIGINT NOT NULL,
+    [Show] NVARCHAR(50) NULL, Description NVARCHAR(255) NULL, IndentId BIGINT NOT NULL, KEY IX_IndentBranch_IndentId (IndentId));
+CREATE TABLE IF NOT EXISTS IndentSign (IndentSignId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY, SignId BIGINT NOT NULL,
+    [Show] NVARCHAR(50) NULL, Description NVARCHAR(255) NULL, IndentId BIGINT NOT NULL, UpdateTime DATETIME NULL, KEY IX_IndentSign_IndentId (IndentId));
+CREATE TABLE IF NOT EXISTS IndentDiscount (IndentDiscountId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY, IndentId BIGINT NOT NULL,
+    ArticleGroupId BIGINT NOT NULL DEFAULT 0, DiscountId BIGINT NOT NULL, [Show] NVARCHAR(50) NULL, Description NVARCHAR(255) NULL,
+    OrderQuantityMin INT NOT NULL DEFAULT 0, OrderQuantityMax INT NOT NULL DEFAULT 0, OrderValueMin INT NOT NULL DEFAULT 0,
+    OrderValueMax INT NOT NULL DEFAULT 0, Value TINYINT UNSIGNED NOT NULL DEFAULT 0, DiscountType BOOLEAN NOT NULL DEFAULT 1,
+    KEY IX_IndentDiscount_IndentId (IndentId));
 CREATE TABLE IF NOT EXISTS IndentPriceGroupSign (IndentPriceGroupSignId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY, IndentId BIGINT NOT NULL, PriceGroupSignId BIGINT NOT NULL);
 CREATE TABLE IF NOT EXISTS IndentLink (IndentLinkId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY, IndentId BIGINT NOT NULL);
 CREATE TABLE IF NOT EXISTS TenderToChangeIndent (
@@ -1162,7 +1230,9 @@ CREATE TABLE IF NOT EXISTS TenderToChangeIndent (
 );
 
 DELIMITER //
--- A new position or finishing of an article variant; a finishing starts at no quantity in its selling unit.
+-- A new position or finishing of an article variant; a finishing starts at no quantity in its selling unit. Mark-up,
+-- sales tax percentage and stock price as for a tender position; SaleTaxIsActive is 1: nothing stores it for an
+-- article, the indent sets it from its own UseMwst on each new position.
 CREATE OR REPLACE PROCEDURE CSLA_Indent_SelectArticleForPosition(IN LinkArticleColorSizeId BIGINT, IN indentId BIGINT,
     IN AgentLanguageId VARCHAR(15), IN ContactPersonLanguageId VARCHAR(15), IN StorageLocationId INT)
 BEGIN
@@ -1170,14 +1240,17 @@ BEGIN
         l.ColorId, clc.[Value] AS ContactPersonColorName, slc.[Value] AS ContactPersonSizeName, cla.[Value] AS CustomerColorName,
         sla.[Value] AS CustomerSizeName, a.DateInsert, a.DiscountArticle, l.HasBetterment AS HaveBetterment,
         EXISTS (SELECT 1 FROM LinkArticleSubArticle x WHERE x.ArticleId = a.ArticleId) AS HaveSubArticle, l.LinkArticleColorSizeId,
-        0 AS MarginValue, a.MyArticleNumber, a.Warning AS ArticleWarning, a.Notice AS ArticleNotice, IFNULL(indentId, 0) AS IndentId,
-        0 AS ParentArticle, a.PremiumAllowed, CAST(0 AS DECIMAL(19,4)) AS SalePercent, IFNULL(a.SaleTaxId, 0) AS SaleTaxId, 1 AS SaleTaxIsActive,
+        IFNULL(su.MarginValue, 0) AS MarginValue, a.MyArticleNumber, a.Warning AS ArticleWarning, a.Notice AS ArticleNotice,
+        IFNULL(indentId, 0) AS IndentId, 0 AS ParentArticle, a.PremiumAllowed, IFNULL(st.[Percent], 0) AS SalePercent,
+        IFNULL(a.SaleTaxId, 0) AS SaleTaxId, 1 AS SaleTaxIsActive,
         a.SelfDefined1, a.SelfDefined2, a.SelfDefined3, a.SelfDefined4, a.SelfDefined5, a.ShowBetterment, l.SizeId, 0 AS SortNumber,
         IFNULL(su.CurrencyId, 1) AS SupplierCurrencyId, IFNULL(cu.BuyingFactor, 1) AS SupplierCurrencyFactor,
         cu.DialogSign AS SupplierCurrencyDialogSign, IFNULL(su.SupplierId, 0) AS SupplierId, su.Name AS SupplierName,
         su.NameAffex AS SupplierNameAffex, a.UpdateTime, CAST(1 AS FLOAT) AS WeightUnitFactor, IFNULL(a.WeightUnitId, 0) AS WeightUnitId,
         NULL AS WeightUnitShow, IFNULL(a.WeightValue, CAST(0 AS DECIMAL(19,6))) AS WeightValue, 0 AS IndentPositionId, CAST(0 AS DECIMAL(19,6)) AS QuantityAmount, a.SellingPriceBaseQuantityUnit AS QuantityUnit,
-        a.IsExpense, a.StockType, a.UseMarginCalculation, NULL AS StockPrice, a.ArticleCountryOfOriginId,
+        a.IsExpense, a.StockType, a.UseMarginCalculation,
+        (SELECT sp.StockPrice FROM StockPrice sp WHERE sp.LacsId = l.LinkArticleColorSizeId AND sp.IsActive ORDER BY sp.[Date] DESC, sp.StockPriceId DESC LIMIT 1) AS StockPrice,
+        a.ArticleCountryOfOriginId,
         a.PackageExpenseUnitAmount, a.PackageExpenseUnitUnit, a.MinimumPurchaseOrderQuantityAmount, a.MinimumPurchaseOrderQuantityUnit,
         a.BuyingPriceBaseQuantityAmount, a.BuyingPriceBaseQuantityUnit, a.SellingPriceBaseQuantityAmount, a.SellingPriceBaseQuantityUnit,
         a.PurchaseOrderBaseQuantityAmount, a.PurchaseOrderBaseQuantityUnit, a.IsProductionArticle,
@@ -1206,6 +1279,7 @@ BEGIN
         LEFT JOIN LinkSupplier ls ON ls.TargetId = a.ArticleId AND ls.PrimaryReferenceTypeId = 8 AND ls.IsMain
         LEFT JOIN Supplier su ON su.SupplierId = ls.SourceId
         LEFT JOIN Currency cu ON cu.CurrencyId = su.CurrencyId
+        LEFT JOIN SaleTax st ON st.SaleTaxId = a.SaleTaxId
         LEFT JOIN ColorLanguage cla ON cla.ColorId = l.ColorId AND cla.[Language] = AgentLanguageId
         LEFT JOIN SizeLanguage sla ON sla.SizeId = l.SizeId AND sla.[Language] = AgentLanguageId
         LEFT JOIN ColorLanguage clc ON clc.ColorId = l.ColorId AND clc.[Language] = ContactPersonLanguageId
@@ -1267,9 +1341,11 @@ BEGIN
         i.StorageLocationId, s.Name AS StorageLocationName, i.CustomerId, IFNULL(c.DebitorNumber, 0) AS DebitorNumber, c.Name AS CustomerName,
         c.NameAffex AS CustomerNameAffex, i.CustomerCreditTotal, c.Notice AS CustomerNotice, c.Warning AS CustomerWarning, i.CustomerCurrencyId,
         IFNULL(c.LanguageId, 'de') AS CustomerLanguageId, i.DeliveryTermId, i.DeliveryTermShow, i.DeliveryTermDescription,
-        0 AS PhoneContactDetailId, NULL AS PhoneValue, 0 AS FaxContactDetailId, NULL AS FaxValue, 0 AS MobilContactDetailId, NULL AS MobilValue,
-        0 AS SkypeContactDetailId, NULL AS SkypeValue, 0 AS EMailContactDetailId, NULL AS EMailValue, 0 AS HomePageContactDetailId,
-        NULL AS HomePageValue, IFNULL(au.[Language], 'de') AS AgentLanguageId, i.[TIMESTAMP], IFNULL(i.IndentCategoriesId, 0), i.DispatchTypeId,
+        IFNULL(ph.ContactDetailId, 0) AS PhoneContactDetailId, ph.Value AS PhoneValue, IFNULL(fa.ContactDetailId, 0) AS FaxContactDetailId,
+        fa.Value AS FaxValue, IFNULL(mo.ContactDetailId, 0) AS MobilContactDetailId, mo.Value AS MobilValue,
+        IFNULL(sk.ContactDetailId, 0) AS SkypeContactDetailId, sk.Value AS SkypeValue, IFNULL(em.ContactDetailId, 0) AS EMailContactDetailId,
+        em.Value AS EMailValue, IFNULL(hp.ContactDetailId, 0) AS HomePageContactDetailId, hp.Value AS HomePageValue,
+        IFNULL(au.[Language], 'de') AS AgentLanguageId, i.[TIMESTAMP], IFNULL(i.IndentCategoriesId, 0), i.DispatchTypeId,
         i.DispatchTypeShow, i.DispatchTypeDescription, i.IndentDeliveryPositionStateId, i.IndentOrderPositionStateId,
         i.IndentDeliveredPositionStateId, i.IndentCalculatedPositionStateId, hasSuccessor AS HasSuccessor, i.FileSystemId, i.AgentId,
         au.FirstName AS AgentFirstName, au.LastName AS AgentLastName, i.CreatorId, cu.FirstName AS CreatorFirstName, cu.LastName AS CreatorLastName,
@@ -1284,6 +1360,12 @@ BEGIN
         LEFT JOIN [User] cu ON cu.UserId = i.CreatorId
         LEFT JOIN [User] au ON au.UserId = i.AgentId
         LEFT JOIN [User] fu ON fu.UserId = i.FirstCreatorUserId
+        LEFT JOIN ContactDetail ph ON ph.ContactDetailId = CustomerContactDetailId(i.CustomerId, 1)
+        LEFT JOIN ContactDetail fa ON fa.ContactDetailId = CustomerContactDetailId(i.CustomerId, 2)
+        LEFT JOIN ContactDetail mo ON mo.ContactDetailId = CustomerContactDetailId(i.CustomerId, 3)
+        LEFT JOIN ContactDetail sk ON sk.ContactDetailId = CustomerContactDetailId(i.CustomerId, 4)
+        LEFT JOIN ContactDetail em ON em.ContactDetailId = CustomerContactDetailId(i.CustomerId, 5)
+        LEFT JOIN ContactDetail hp ON hp.ContactDetailId = CustomerContactDetailId(i.CustomerId, 6)
     WHERE i.IndentId = IndentId;
     SELECT p.* FROM IndentPositionView p WHERE p.IndentId = IndentId AND p.ParentArticle = 0 ORDER BY p.SortNumber;
     SELECT p.* FROM IndentPositionView p WHERE p.IndentId = IndentId AND p.ParentArticle <> 0 ORDER BY p.SortNumber;

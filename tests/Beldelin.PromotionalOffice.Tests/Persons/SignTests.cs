@@ -11,7 +11,7 @@ namespace Beldelin.PromotionalOffice.Tests.Persons
     // replaced by another sign for chosen customers; so are branches.
     public class SignTests
     {
-        private static long AddSign(ShowDescriptionList list, string description)
+        internal static long AddSign(ShowDescriptionList list, string description)
         {
             var item = (ShowDescriptionItem)((IBindingList)list).AddNew();
             item.Show = CustomerTests.UniqueName("S").Substring(2, 8);
