@@ -201,7 +201,8 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
     {
       using (BypassPropertyChecks)
       {
-        using (var cmd = Database.GetConnectionManager().CreateCommand())
+        using (var manager = Database.GetConnectionManager())
+        using (var cmd = manager.CreateCommand())
         {
           cmd.CommandType = System.Data.CommandType.Text;
           // Insert and usage update run as one batch: the order line's used amount grows by this
@@ -265,7 +266,8 @@ SET @PackingListExpenseId = IDENT_CURRENT('PackingListExpense');";
     {
       using (BypassPropertyChecks)
       {
-        using (var cmd = Database.GetConnectionManager().CreateCommand())
+        using (var manager = Database.GetConnectionManager())
+        using (var cmd = manager.CreateCommand())
         {
           cmd.CommandType = System.Data.CommandType.Text;
           // The usage changes by the difference: old 10, new 7 lowers the used amount by 3; new 12
