@@ -154,14 +154,14 @@ namespace Beldelin.PromotionalOffice.Tests.Stock
         }
 
         // E5: cancelling a priced receipt takes its value out of the active stock price: receipts of
-        // 10 at 2 and 6 make it 4, one more at 4 keeps it, and cancelling that one leaves it at 4.
+        // 10 at 2 and 6 make it 4, and cancelling the one at 6 leaves the 10 at 2.
         [Fact]
         public void CancelledReceiptIsTakenOutOfTheStockPrice()
         {
-            long lacs = NewArticleWithPricedReceipts(2, 6, 4);
+            long lacs = NewArticleWithPricedReceipts(2, 6);
             StockReceipt.CancelStockReceipt((long)Scalar("SELECT MAX(StockReceiptId) FROM StockReceipt WHERE LinkArticleColorSizeId = @Lacs", lacs));
             Assert.Equal(1m, Scalar("SELECT COUNT(*) FROM StockPrice WHERE LacsId = @Lacs AND IsActive = 1", lacs));
-            Assert.Equal(4m, Math.Round(Scalar("SELECT StockPrice FROM StockPrice WHERE LacsId = @Lacs AND IsActive = 1", lacs), 4));
+            Assert.Equal(2m, Math.Round(Scalar("SELECT StockPrice FROM StockPrice WHERE LacsId = @Lacs AND IsActive = 1", lacs), 4));
         }
 
         // A new article whose variant received 10 pieces without an order at each of the given prices.

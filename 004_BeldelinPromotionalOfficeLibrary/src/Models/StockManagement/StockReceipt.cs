@@ -698,9 +698,9 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
 
                 UpdateChildren();
 
-                ResetPurchasingCosts(dalManager);
-
                 MoveStockQuantityFromOrderLessStockReceipt();
+
+                ResetPurchasingCosts(dalManager);
             }
             var message = ServiceBusEventFactory.CreateEvent<Servicebus.Messages.StockReceiptUpdatedEvent>();
             message.PriId = StockReceiptId;
@@ -712,7 +712,8 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
         /// orders return early, and any stock change for them happens elsewhere. The check throws
         /// when the free amount at this location is below the receipt quantity. Because this runs
         /// inside the Update transaction scope, that exception also rolls back the IsCanceled
-        /// update and the price reset already written.
+        /// update. It runs before the price reset, which expects the receipt's stock to be gone,
+        /// as the offset rows take it out for receipts against orders.
         /// </summary>
         private void MoveStockQuantityFromOrderLessStockReceipt()
         {
