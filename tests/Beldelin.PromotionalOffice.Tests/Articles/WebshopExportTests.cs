@@ -1,10 +1,10 @@
 using System.Globalization;
 using System.Linq;
 using Beldelin.PromotionalOffice.Common;
-using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Module.Export;
 using Beldelin.PromotionalOffice.Library.Models;
 using Beldelin.PromotionalOffice.Library.Models.ArticleManagement;
+using Beldelin.PromotionalOffice.Tests.Security;
 using Beldelin.PromotionalOffice.Tests.Start;
 using Xunit;
 
@@ -79,13 +79,8 @@ namespace Beldelin.PromotionalOffice.Tests.Articles
         {
             var mapping = NewSavedMapping();
             ProductGroupMapping.Delete(mapping.ProductGroupMapId);
-            using (var manager = Database.GetConnectionManager())
-            using (var command = manager.Connection.CreateCommand())
-            {
-                command.CommandText = "SELECT COUNT(*) FROM ProductGroupMappingItems WHERE ProductGroupMappingId = @Id";
-                command.Parameters.AddWithValue("@Id", mapping.ProductGroupMapId);
-                Assert.Equal(0L, System.Convert.ToInt64(command.ExecuteScalar()));
-            }
+            Assert.Equal(0L, System.Convert.ToInt64(SecurityData.Execute(
+                "SELECT COUNT(*) FROM ProductGroupMappingItems WHERE ProductGroupMappingId = @Id", "Id", mapping.ProductGroupMapId)));
         }
 
         // A saved mapping of a new product group.
