@@ -500,6 +500,14 @@ BEGIN
     ORDER BY a.StorageAreaId;
 END//
 
+-- Unblocking at Time frees the areas reserved for a variant that hold nothing and have nothing in use,
+-- and whose last stock movement is not later than Time (areas never moved are freed too).
+CREATE OR REPLACE PROCEDURE CSLA_StorageAreaToUnblock(IN [Time] DATETIME)
+BEGIN
+    DELETE FROM Stock WHERE Stock.QuantityTotalAmount = 0 AND Stock.AmountInUseAmount = 0
+        AND NOT EXISTS (SELECT 1 FROM StockRotation r WHERE r.StorageAreaId = Stock.StorageAreaId AND r.UpdateTime > [Time]);
+END//
+
 CREATE OR REPLACE PROCEDURE CSLA_StorageLocation_Insert(IN storageLocationName NVARCHAR(100), OUT NewStorageLocationId INT)
 BEGIN
     INSERT INTO StorageLocation (Name, UpdateTime, IsActiv, IsDefault, IsBase) VALUES (storageLocationName, NOW(), 1, 0, 1);

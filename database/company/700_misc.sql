@@ -539,20 +539,22 @@ END//
 DELIMITER ;
 
 -- G2 Customer search (CustomerSearchCommand): the current customers with their main post address,
--- main contact person and main phone number (and the columns the lookups by debitor number read; the
--- "next customer event" columns stay empty here: AgentId is the event's agent, AgentUserId the
--- customer's agent).
+-- main contact person and main phone number (and the columns the lookups by debitor number read) and
+-- the next planned event (the one due first: its name, due date and AgentId, the event's agent;
+-- AgentUserId is the customer's agent).
 CREATE OR REPLACE VIEW CustomerListView AS
 SELECT c.CustomerId, c.DebitorNumber, c.Name, c.NameAffex, c.AdministrativUserId,
     CAST(CHAR_LENGTH(IFNULL(c.Warning, '')) AS SIGNED) AS CustomerWarningLength, CAST(CHAR_LENGTH(IFNULL(c.Notice, '')) AS SIGNED) AS CustomerNoticeLength,
     c.IsActive, c.UpdateTime, a.Line1, a.PostCode, a.City, a.CountryId, p.FirstName, p.LastName, c.AgentId AS AgentUserId,
-    CAST(NULL AS CHAR(255)) AS CustomerUserEventNameBackup, CAST(NULL AS DATETIME) AS SollEndDate, CAST(NULL AS CHAR(20)) AS ColorCode, CAST(NULL AS SIGNED) AS AgentId,
+    e.CustomerUserEventNameBackup, e.SollEndDate, CAST(NULL AS CHAR(20)) AS ColorCode, e.AgentId,
     (SELECT d.`Value` FROM ContactDetail d WHERE d.OwnerId = c.CustomerId AND d.PrimaryReferenceTypeId = 2 AND d.ContactDetailTypeId = 1 ORDER BY d.IsMain DESC, d.ContactDetailId LIMIT 1) AS `Value`,
     CAST(c.CreditTotal - c.CreditUsed AS DECIMAL(19,4)) AS CreditLeft, a.Line2, a.Line3, c.CustomerIdentifier, c.IsTemp, c.LanguageId
 FROM Customer c
     LEFT OUTER JOIN RootAddress a ON a.RootAddressId = (SELECT r.RootAddressId FROM RootAddress r WHERE r.CustomerId = c.CustomerId AND r.AddressType = 'PostAddress' ORDER BY r.IsMain DESC, r.RootAddressId LIMIT 1)
     LEFT OUTER JOIN ContactPerson p ON p.ContactPersonId = (SELECT l.SourceId FROM LinkContactPerson l INNER JOIN ContactPerson m ON m.ContactPersonId = l.SourceId
         WHERE l.TargetId = c.CustomerId AND l.PrimaryReferenceTypeId = 2 AND m.IsBase = 1 ORDER BY m.IsMain DESC, m.ContactPersonId LIMIT 1)
+    LEFT OUTER JOIN LinkCustomerCustomerUserEvent e ON e.LinkCustomerCustomerUserEventId = (SELECT n.LinkCustomerCustomerUserEventId
+        FROM LinkCustomerCustomerUserEvent n WHERE n.CustomerId = c.CustomerId ORDER BY n.SollEndDate IS NULL, n.SollEndDate, n.LinkCustomerCustomerUserEventId LIMIT 1)
 WHERE c.IsBase = 1;
 
 -- G2 Supplier search (SupplierSearchCommand): as CustomerListView, for the current suppliers

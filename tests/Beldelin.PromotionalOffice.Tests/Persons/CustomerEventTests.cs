@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Linq;
 using Beldelin.PromotionalOffice.Library.Models.PersonManagement;
 using Beldelin.PromotionalOffice.Library.Models.PersonManagement.CustomerUserEvents;
+using Beldelin.PromotionalOffice.Library.SearchModels.Customer;
 using Beldelin.PromotionalOffice.Tests.Start;
 using Xunit;
 
@@ -46,6 +47,37 @@ namespace Beldelin.PromotionalOffice.Tests.Persons
             Assert.Empty(LinkCustomerCustomerUserEventList.GetListByCustomerId(customer.CustomerId));
             var history = Assert.Single(CustomerUserEventHistoryList.GetListByCustomerId(customer.CustomerId));
             Assert.Equal("about the offer", history.Notiz);
+        }
+
+        // G2: the customer search shows the customer's next planned event, the one due first.
+        [Fact]
+        public void CustomerSearchShowsThePlannedEventDueFirst()
+        {
+            ClientStart.SignIn();
+            string later = CustomerTests.UniqueName("Visit"), sooner = CustomerTests.UniqueName("Call");
+            var events = CustomerUserEventList.GetList();
+            ((CustomerUserEvent)((IBindingList)events).AddNew()).Name = later;
+            ((CustomerUserEvent)((IBindingList)events).AddNew()).Name = sooner;
+            events.Save();
+            events = CustomerUserEventList.GetList();
+
+            var customer = Customer.NewCustomer();
+            customer.Name = CustomerTests.UniqueName("Planned");
+            customer = customer.Save();
+            var planned = LinkCustomerCustomerUserEventList.GetListByCustomerId(customer.CustomerId);
+            var visit = (LinkCustomerCustomerUserEvent)((IBindingList)planned).AddNew();
+            visit.CustomerUserEventId = events.Single(e => e.Name == later).PrimaryId;
+            visit.SollEndDateDate = DateTime.Today.AddDays(7);
+            var call = (LinkCustomerCustomerUserEvent)((IBindingList)planned).AddNew();
+            call.CustomerUserEventId = events.Single(e => e.Name == sooner).PrimaryId;
+            call.SollEndDateDate = DateTime.Today.AddDays(3);
+            call.AgentId = 2;
+            planned.Save();
+
+            var found = Assert.Single(CustomerSearchResultList.Search(CustomerSearchArgument.CreateNonRestrictedDefaultAll(customer.Name)));
+            Assert.Equal(sooner, found.CustomerUserEventNameBackup);
+            Assert.Equal(DateTime.Today.AddDays(3), found.CustomerUserEventSollEndDate);
+            Assert.Equal(2, found.CustomerUserEventAgentId);
         }
 
         [Fact]

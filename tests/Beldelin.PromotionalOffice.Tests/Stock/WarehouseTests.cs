@@ -58,6 +58,27 @@ namespace Beldelin.PromotionalOffice.Tests.Stock
             Assert.Equal(7m, movement.NewQuantity.Amount);
         }
 
+        // Unblocking frees the areas reserved for a variant that were never filled; an area holding stock keeps it.
+        [Fact]
+        public void UnblockingFreesTheEmptyReservedAreasOnly()
+        {
+            ArticleToOrderTests.SignIn();
+            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("E6-"), "Warehouse pen");
+            long lacs = article.ArticleColorSizes[0].LinkArticleColorSizeId;
+            int filledAreaId = StorageLocation.CreateAndReserveAreaForArticle(Location, lacs, 0);
+            StockOverviewList.ChangeStockAmount(lacs, filledAreaId, Location, article.PurchaseOrderBaseQuantity.CreateNewWithAmount(12), "stock taking");
+            ArticleToOrderTests.Execute("INSERT INTO StorageArea (StorageLocationId, Name) VALUES (@Location, @Name)", "@Location", Location, "@Name", ArticleTests.UniqueNumber("Shelf "));
+            int emptyAreaId = StorageAreaList.GetFreeAreas(Location).Max(a => a.StorageAreaId);
+            StorageArea.ToReserve(Location, emptyAreaId, lacs, 0);
+            Assert.DoesNotContain(StorageAreaList.GetFreeAreas(Location), a => a.StorageAreaId == emptyAreaId);
+
+            StorageLocation.ToUnblockStorageAreas();
+            Assert.Contains(StorageAreaList.GetFreeAreas(Location), a => a.StorageAreaId == emptyAreaId);
+            var filled = Assert.Single(StorageAreaList.GetListWithArticle(Location, lacs, 0));
+            Assert.Equal(filledAreaId, filled.StorageAreaId);
+            Assert.Equal(12m, filled.QuantityTotal.Amount);
+        }
+
         // A new area is added to the main storage location and saved with it, its notice is edited;
         // reserved with an amount for a variant it holds it, and counted empty it is cleared and free again.
         [Fact]
