@@ -132,6 +132,8 @@ namespace Beldelin.PromotionalOffice.Client.OfficeUtils
 
         public void SendEmail(Email email)
         {
+            if (module == null)
+                throw new InvalidOperationException(app == null ? "CannotStartOutlook" : "ComAddinIsNotRegistered");
             // Late-bound call, because the add-in module's type is only known at run time.
             module.GetType().InvokeMember("SendNewEmail", System.Reflection.BindingFlags.InvokeMethod, null, module, new object[] { email });
         }
