@@ -61,7 +61,10 @@ namespace ZenteVel
 
             // Ping decides only whether the user is asked. When it returns false, no question is
             // shown and the code still goes on to save and upload.
-            bool canConnectToPromotionalOffice = chan.Ping();
+            bool canConnectToPromotionalOffice;
+            try { canConnectToPromotionalOffice = chan.Ping(); }
+            catch (CommunicationException) { cf.Abort(); return; }
+            catch (TimeoutException) { cf.Abort(); return; }
             if (canConnectToPromotionalOffice)
                 if (System.Windows.Forms.MessageBox.Show(ZenteVel.Properties.Resources.SaveToPromotionalOffice, "Promotional Office", MessageBoxButtons.YesNo) == DialogResult.No)
                 {
@@ -82,6 +85,8 @@ namespace ZenteVel
                 return;
             }
             object objFilename = filename;
+            string originalName = document.FullName;
+            string originalPath = document.Path;
             try
             {
                 // Word writes the copy to a temp file named by the user; the finally block deletes
@@ -103,6 +108,11 @@ namespace ZenteVel
             {
                 // If the service is unreachable at upload time, Word's normal save proceeds
                 // instead.
+                if (!string.IsNullOrEmpty(originalPath) && document.FullName != originalName)
+                {
+                    object objOriginalName = originalName;
+                    document.SaveAs(ref objOriginalName, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing);
+                }
                 e.Cancel = false;
                 return;
             }
@@ -236,6 +246,7 @@ namespace ZenteVel
             Selection pos = AddinModule.CurrentInstance.WordApp.Selection;
             var item = (ADXRibbonItem)this.adxRibbonDropDown1.Items[selectedIndex];
             object fieldName = item.Id;
+            if (fieldName == null) return;
             object fieldType = WdFieldType.wdFieldDocProperty;
             object preserveFormatting = true;
             // A DOCPROPERTY field shows an error if the property is missing, so a property is

@@ -146,6 +146,14 @@ namespace Microsoft.Office.Interop.Word
         /// </summary>
         public string FullName { get; private set; }
 
+        /// <summary>
+        /// The folder of <see cref="FullName" />; empty for a new document.
+        /// </summary>
+        public string Path
+        {
+            get { return FullName == null ? "" : System.IO.Path.GetDirectoryName(FullName); }
+        }
+
         public object CustomDocumentProperties { get; private set; }
 
         public Fields Fields { get; private set; }
