@@ -93,6 +93,11 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
                 StockReceiptDialogStorageAreaItem freeStorageStorageAreaItem =
                     freeStorageReservationItem.StorageAreas.GetByStorageAreaId(
                         this.dialogItem.StorageAreaId);
+                if (freeStorageStorageAreaItem == null)
+                {
+                    throw new Beldelin.PromotionalOffice.Library.Models.Exceptions.BookStockReceiptException("NoUsableStorageAreaFound");
+                }
+
                 freeStorageStorageAreaItem.QuantityToBook =
                     this.quantityForFreeStorage;
             }
