@@ -151,18 +151,19 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
                                         order.StorageLocationId);
                                 if (storageLocationItem == null)
                                 {
-                                    // Assumes the order's storage location is in the selection
-                                    // list; if it is not, the template is null and reading its
-                                    // name throws.
+                                    // A storage location missing from the selection list gets the
+                                    // same placeholder name as in ParseStock.
                                     var storageLocationTemplate =
                                         storageLocationSelectionList.GetItem(order.StorageLocationId);
 
                                     storageLocationItem =
                                         colorSizeItem.StorageLocationList.AddNew();
                                     storageLocationItem.StorageLocationName =
-                                        storageLocationTemplate.StorageLocationName;
+                                        storageLocationTemplate != null
+                                            ? storageLocationTemplate.StorageLocationName
+                                            : "Deactivated";
                                     storageLocationItem.StorageLocationId =
-                                        storageLocationTemplate.StorageLocationId;
+                                        order.StorageLocationId;
                                 }
 
                                 var orderItem = storageLocationItem.OrderList.AddNew();
@@ -252,16 +253,17 @@ WHERE
                         if (storageLocationItem == null)
                         {
                             // A storage location known only from a reservation is added here.
-                            // Unlike ParseStock, there is no fallback name, so a location missing
-                            // from the selection list makes this throw.
+                            // As in ParseStock, a location missing from the selection list gets
+                            // a fixed placeholder name.
                             var templateItem =
                                 storageLocationSelectionList.GetItem(resStorLocId);
                             storageLocationItem =
                                 colorSizeItem.StorageLocationList.AddNew();
                             storageLocationItem.StorageLocationName =
-                                templateItem.StorageLocationName;
-                            storageLocationItem.StorageLocationId =
-                                templateItem.StorageLocationId;
+                                templateItem != null
+                                    ? templateItem.StorageLocationName
+                                    : "Deactivated";
+                            storageLocationItem.StorageLocationId = resStorLocId;
                         }
 
                         var reservationItem = storageLocationItem.ReservationList.AddNew();
