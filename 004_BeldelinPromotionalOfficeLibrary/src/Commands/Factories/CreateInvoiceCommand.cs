@@ -444,6 +444,10 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
 						var childLieferschein =
 							lieferschein.LieferscheinPositions.GetItemByIndentPositionId(
 							                                                             childIndentPosition.IndentPositionId);
+						if (childLieferschein == null)
+						{
+							continue;
+						}
 						var invoicePosition = AddPosition(invoice, childIndentPosition, childLieferschein,
 						                                 lieferschein.Address.DispatchAddress.CountryId,
 						                                 storageLocationCountryId);
