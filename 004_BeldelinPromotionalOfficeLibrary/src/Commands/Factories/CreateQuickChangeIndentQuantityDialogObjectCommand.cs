@@ -216,18 +216,20 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
             }
 
             Quantity toSet = null;
+            Quantity productionQuantity = producionPosition.ChangedQuantity;
             foreach (QuickChangeIndentQuantityDialogPositionItem temp in positionsWithBetterments)
             {
                 // Converts the betterment's changed quantity back to the parent scale, e.g. 20
                 // with numerator 2 and denominator 1 gives 10; divided by the production quantity
                 // this gives a ratio applied to the reserved quantity.
                 Quantity result1 = temp.ChangedQuantity / temp.BelongsToQuantityNumerator * temp.BelongsToQuantityDenominator;
-                decimal divider = result1 / producionPosition.ChangedQuantity;
+                decimal divider = result1 / productionQuantity;
                 Quantity result = temp.QuantityReservated * divider;
+                Quantity parentResult = result / temp.BelongsToQuantityNumerator * temp.BelongsToQuantityDenominator;
 
                 if (toSet == null)
                 {
-                    toSet = result;
+                    toSet = parentResult;
                     Quantity finalQuantity =  result / temp.BelongsToQuantityNumerator * temp.BelongsToQuantityDenominator;
                     // For the unit with an empty name the amount is truncated to a whole number.
                     if (finalQuantity.Unit == UnitRepository.GetUnit(""))
@@ -241,7 +243,7 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
                 {
                     // All betterment rows must lead to the same quantity; differing results stop
                     // the dialog with an exception.
-                    if (toSet != result)
+                    if (toSet != parentResult)
                     {
                         throw new InvalidOperationException("QuantitiesOfArticlesWithBettermentsNotFit");
                     }
