@@ -257,7 +257,7 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
                             temp += (lastBetterment.QuantityOrdered * lastBetterment.RatioToPosition.Negate() * betterment.RatioToPosition);
                             if (betterment.SupplierIsProductionSupplier)
                             {
-                                temp += lastBetterment.QuantityToOrder;
+                                temp += (lastBetterment.QuantityToOrder * lastBetterment.RatioToPosition.Negate() * betterment.RatioToPosition);
                             }
 
                             if (temp.Amount != 0)
@@ -548,8 +548,8 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
         /// For a locked indent, where delivery of locked indents to the customer is not allowed,
         /// this removes every quantity that would go straight to the customer. Working from the
         /// last finishing step backwards, it clears each direct-dispatch step until it reaches one
-        /// that goes to stock. The article position is cleared only if it and the first step are
-        /// both direct dispatch, meaning the whole chain ends at the customer without a stock stop.
+        /// that goes to stock. The article position is cleared only if it and every step are
+        /// direct dispatch, meaning the whole chain ends at the customer without a stock stop.
         /// </summary>
         private void BlockDeliveryToCustomerIfNeeded()
         {
@@ -574,11 +574,13 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
                     }
                     else
                     {
+                        var chainReachesCustomer = true;
                         for (var i = 1; i <= position.Betterments.Count; i++)
                         {
                             var betterment = position.Betterments[position.Betterments.Count - i];
                             if (!betterment.IsDirectDispatch)
                             {
+                                chainReachesCustomer = false;
                                 break;
                             }
 
@@ -589,7 +591,7 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
                             betterment.OrderAllowed = false;
                         }
 
-                        if (position.IsDirectDispatch && position.Betterments[0].IsDirectDispatch)
+                        if (position.IsDirectDispatch && chainReachesCustomer)
                         {
                             position.QuantityToOrder = position.QuantityToOrder.CreateZero();
                             position.QuantityToOrderExtra = position.QuantityToOrderExtra.CreateZero();
