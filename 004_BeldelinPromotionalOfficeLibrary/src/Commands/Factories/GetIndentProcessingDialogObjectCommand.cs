@@ -169,7 +169,7 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
                                 // gets the remaining 4. Every area after that gets 0.
                                 if (quantityIntermediate.Amount > 0)
                                 {
-                                    if (quantityIntermediate <= storageAreaItem.QuantityFreeToUse)
+                                    if (quantityIntermediate <= storageAreaItem.QuantityFreeToUse || quantityIntermediate <= storageAreaItem.QuantityTotal)
                                         storageAreaItem.AssignedQuantity = quantityIntermediate;
                                     else
                                         storageAreaItem.AssignedQuantity = storageAreaItem.QuantityTotal;
