@@ -369,9 +369,9 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
         private static void CreateOrderToSupplier(IndentPosition indentPosition, OrderList result, long supplierId, Indent indent, Quantity neededAmount)
         {
             Supplier supplier = Supplier.GetSupplier(supplierId);
-            Order order = result.GetItemDirectToTargetId(PrimaryReferenceType.Supplier, indentPosition.IndentBetterments[0].SupplierId, supplier.MainDispatchAddress.RootAddressId);
+            Supplier supplierBetterment = Supplier.GetSupplier(indentPosition.IndentBetterments[0].SupplierId);
+            Order order = result.GetItemDirectToTargetId(PrimaryReferenceType.Supplier, supplierId, supplierBetterment.MainDispatchAddress.RootAddressId);
 
-            Supplier supplierBetterment;
             if (order == null) // Auftrag nicht gefunden
             {
                 order = result.AddNew();
