@@ -68,7 +68,7 @@ namespace Beldelin.PromotionalOffice.Library.Commands.IndentManagement {
 					// A null reason id has to be sent as DBNull, because a plain null parameter
 					// value is not sent as SQL NULL.
 					cmdCloseTenders.Parameters.Add("RejectionReasonId", SqlType.BigInt).Value = _rejectionReasonId ?? (object) DBNull.Value;
-					cmdCloseTenders.Parameters.Add("RejectionReasonNotice", SqlType.VarChar, 255).Value = _rejectionReasonNotice;
+					cmdCloseTenders.Parameters.Add("RejectionReasonNotice", SqlType.VarChar, 255).Value = _rejectionReasonNotice ?? (object) DBNull.Value;
 
 					cmdCloseTenders.ExecuteNonQuery();
 					// The parameters are cleared so the reused command carries none of the tender
