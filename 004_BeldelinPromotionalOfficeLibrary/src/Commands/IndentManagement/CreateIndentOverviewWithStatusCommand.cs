@@ -288,7 +288,7 @@ WHERE
                                     stateOverViewDetailItem.MyArticleNumber = dataReader.GetString(16);
                                     // The list is created on first use; a list cell starts as
                                     // DBNull.
-                                    if (newRow[affectedCelle] == DBNull.Value)
+                                    if (affectedCelle.DataType == typeof(StateOverViewDetailList) && newRow[affectedCelle] == DBNull.Value)
                                     {
                                         newRow[affectedCelle] = new StateOverViewDetailList();
                                     }
