@@ -19,7 +19,7 @@ namespace Beldelin.PromotionalOffice.Library.Commands.IndentManagement
         public static void Execute(Guid indentOpenInClientIdentifier)
         {
             var command = new MarkIndentClosedInClientCommand(indentOpenInClientIdentifier);
-            if (ApplicationContext.LogicalExecutionLocation == ApplicationContext.LogicalExecutionLocations.Server)
+            if (ApplicationContext.LogicalExecutionLocation != ApplicationContext.LogicalExecutionLocations.Server)
             {
                 DataPortal.Execute(command);
             }
