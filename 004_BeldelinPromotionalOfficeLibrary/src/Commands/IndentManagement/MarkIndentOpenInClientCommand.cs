@@ -22,7 +22,7 @@ namespace Beldelin.PromotionalOffice.Library.Commands.IndentManagement
         public static Guid Execute(long indentId)
         {
             var command = new MarkIndentOpenInClientCommand(indentId);
-            if (ApplicationContext.LogicalExecutionLocation == ApplicationContext.LogicalExecutionLocations.Server)
+            if (ApplicationContext.LogicalExecutionLocation != ApplicationContext.LogicalExecutionLocations.Server)
             {
                 command = DataPortal.Execute(command);
             }
