@@ -33,7 +33,7 @@ namespace Beldelin.PromotionalOffice.Library.Commands.IndentManagement
         public static void Execute(long indentIdPositionId)
         {
            var command = new RefreshExpensePositionStateCommand(indentIdPositionId);
-           if (ApplicationContext.LogicalExecutionLocation == ApplicationContext.LogicalExecutionLocations.Server)
+           if (ApplicationContext.LogicalExecutionLocation != ApplicationContext.LogicalExecutionLocations.Server)
            {
                try
                {
