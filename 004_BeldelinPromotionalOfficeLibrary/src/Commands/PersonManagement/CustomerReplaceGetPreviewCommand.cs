@@ -46,15 +46,24 @@ namespace Beldelin.PromotionalOffice.Library.Commands.PersonManagement
         }
 
         /// <summary>
-        /// Writes the portal event and the exception to test.txt in the current working directory,
+        /// Tries to write the portal event and the exception to test.txt in the current working directory,
         /// overwriting any earlier file, then rethrows.
         /// </summary>
         protected override void DataPortal_OnDataPortalException(DataPortalEventArgs e, Exception ex)
         {
-            using (var sw = System.IO.File.CreateText(@".\test.txt"))
+            try
             {
-                sw.Write(e.ToString());
-                sw.WriteLine(ex);
+                using (var sw = System.IO.File.CreateText(@".\test.txt"))
+                {
+                    sw.Write(e.ToString());
+                    sw.WriteLine(ex);
+                }
+            }
+            catch (System.IO.IOException)
+            {
+            }
+            catch (UnauthorizedAccessException)
+            {
             }
 
             // "throw ex" restarts the stack trace at this line; the trace from the original throw
