@@ -149,6 +149,9 @@ namespace Beldelin.PromotionalOffice.Tests.Persons
             var tier = (Relay)((IBindingList)article.ArticleColorSizes[0].SellingRelays).AddNew();
             tier.AmountOfUnits = 10;
             tier.Price = 2.50m;
+            var single = (Relay)((IBindingList)article.ArticleColorSizes[0].SellingRelays).AddNew();
+            single.AmountOfUnits = 1;
+            single.Price = 3.00m;
             article = article.Save();
             CultureInfo.CurrentCulture = culture;
 

@@ -22,7 +22,7 @@ namespace Beldelin.PromotionalOffice.Library.Commands.PersonManagement
         public static Dictionary<long, CustomerPriceItem> Execute(long customerId)
         {
             var command = new GetCustomerPriceListCommand(customerId);
-            if (ApplicationContext.LogicalExecutionLocation == ApplicationContext.LogicalExecutionLocations.Server)
+            if (ApplicationContext.LogicalExecutionLocation != ApplicationContext.LogicalExecutionLocations.Server)
             {
                 try
                 {
@@ -90,7 +90,7 @@ FROM
 			AND
 			    [SpecialPrice2].[CustomerId] = @CustomerId
 			AND 
-			   [SpecialPrice1].[Quantity] > [SpecialPrice2].[Quantity] 
+			   [SpecialPrice1].[Quantity] < [SpecialPrice2].[Quantity] 
 
     -- VK Preisstaffel mit der größten Menge aus den gruppen Spezialpreisen holen
 	LEFT OUTER JOIN [SpecialPrice] AS SpecialPrice3 WITH (NOLOCK) CROSS JOIN [PriceGroupSign] WITH (NOLOCK) CROSS JOIN [Customer_PriceGroupSign] WITH (NOLOCK)
@@ -120,7 +120,7 @@ FROM
 			AND
 			    Customer_PriceGroupSign2.[CustomerId] = @CustomerId
 			AND 
-			   [SpecialPrice3].[Quantity] > [SpecialPrice4].[Quantity] 
+			   [SpecialPrice3].[Quantity] < [SpecialPrice4].[Quantity] 
     
 
     -- VK Preisstaffel bei der Menge aus dem Spezialpreisen
@@ -139,7 +139,7 @@ FROM
 			AND 
 				[SellingPrice4].[Quantity] <= COALESCE([SpecialPrice1].[Quantity], [SpecialPrice3].[Quantity], 5000000000)
 			AND 
-				[SellingPrice3].[Quantity] > [SellingPrice4].[Quantity]
+				[SellingPrice3].[Quantity] < [SellingPrice4].[Quantity]
 
     -- Noch die Artikelgruppen des Artikels dazuladen für den Abgleich bei den Rabatten
     LEFT OUTER JOIN [Article_ProductGroup]
