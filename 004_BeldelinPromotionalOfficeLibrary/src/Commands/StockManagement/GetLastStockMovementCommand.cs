@@ -23,7 +23,7 @@ namespace Beldelin.PromotionalOffice.Library.Commands.StockManagement
         {
             var command  = new GetLastStockMovementCommand(storageAreaId, storageLocationId);
 
-            if (ApplicationContext.LogicalExecutionLocation == ApplicationContext.LogicalExecutionLocations.Server)
+            if (ApplicationContext.LogicalExecutionLocation != ApplicationContext.LogicalExecutionLocations.Server)
             {
                 try
                 {
