@@ -27,12 +27,12 @@ namespace Beldelin.PromotionalOffice.Library.DataStore
         }
 
         /// <summary>
-        /// Compares T against the User model type, not against a persister interface, so this only
-        /// succeeds when called with that type argument; every other T throws.
+        /// Returns the user persister when T is a type that the user persister implements;
+        /// every other T throws.
         /// </summary>
         public T CreatePersister<T>(string persisterName, IDataStoreSession dataStoreSession) where T : IPersister
         {
-            if (typeof(T).Equals(typeof(User)))
+            if (typeof(T).IsAssignableFrom(typeof(CslaUserPersister)))
                 return (T)(IPersister)(new CslaUserPersister(dataStoreSession));
             throw new InvalidOperationException("Not supplier type");
         }
