@@ -151,6 +151,8 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.AddCombinationDialogMo
             result.ArticleId = ArticleId;
             result.ArticleName = ArticleName;
             result.IsProductionArticle = IsProductionArticle;
+            result.SellingPriceBaseQuantity = SellingPriceBaseQuantity;
+            result.InitQuantityPriceList(QuantityPriceList.InitialUnit);
             // Set before the price list is copied, so the recalculation it triggers runs on a
             // still empty list.
             result.SelectedColorSize = SelectedColorSize;
