@@ -168,7 +168,7 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.ArticleCombination
             base.AddBusinessRules();
             BusinessRules.AddRule(new CheckQuantityTypeRule(QuantityTypeProperty));
             // Zero rounding digits are allowed. Only negative values fail this rule.
-            BusinessRules.AddRule(new MinValue<long>(ResultRoundDigitsProperty, 0));
+            BusinessRules.AddRule(new MinValue<int>(ResultRoundDigitsProperty, 0));
             // The denominator and numerator are each checked on their own, so each one reports its
             // own broken rule to the UI.
             BusinessRules.AddRule(new PositiveQuantityRequiredRule(QuantityDenominatorProperty));
