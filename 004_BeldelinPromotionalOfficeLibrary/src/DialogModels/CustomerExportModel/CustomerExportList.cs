@@ -95,7 +95,7 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.CustomerExportModel
             }
             foreach (CustomerExportItem customerExportItem in this)
             {
-                foreach (CustomerExportAddressResult customerExportAddressResult in addressResults[customerExportItem.CustomerId])
+                foreach (CustomerExportAddressResult customerExportAddressResult in addressResults.ContainsKey(customerExportItem.CustomerId) ? addressResults[customerExportItem.CustomerId] : new List<CustomerExportAddressResult>())
                 {
                     customerExportItem.SetAddressData(customerExportAddressResult);
                 }
