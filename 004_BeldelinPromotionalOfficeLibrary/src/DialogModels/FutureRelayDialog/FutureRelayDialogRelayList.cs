@@ -55,9 +55,17 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.FutureRelayDialog
 
 				}
 				
-				// Only the item that raised the change is flagged; the others keep their previous
-				// state until they are edited themselves.
+				// Only the item that raised the change is flagged; the others are cleared once their
+				// quantity is no longer taken or doubled.
 				var currentChild = e.ChildObject as FutureRelayDialogRelayItem;
+
+				foreach (FutureRelayDialogRelayItem other in this)
+				{
+					if (other != currentChild && !collectedFutureAmounts.Contains(other.FutureAmount) && !doubles.Contains(other.FutureAmount))
+					{
+						other.QuantityAllreadyIn = false;
+					}
+				}
 
 				if (currentChild != null)
 				{
