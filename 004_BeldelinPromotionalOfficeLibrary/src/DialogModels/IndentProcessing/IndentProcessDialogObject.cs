@@ -203,10 +203,9 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.IndentProcessing
                 {
                     quantityCheckDictionary[key].Quantity =
                         Quantity.SaveSum(quantityCheckDictionary[key].Quantity, quantity);
-                    // Rest quantity is increased by the quantity here, not by the position's own
-                    // rest. Minimum, base quantity and name are taken from the first position of
-                    // the group only.
-                    quantityCheckDictionary[key].RestQuantity = Quantity.SaveSum(quantityCheckDictionary[key].RestQuantity, quantity);
+                    // Rest quantity is increased by the position's own rest. Minimum, base
+                    // quantity and name are taken from the first position of the group only.
+                    quantityCheckDictionary[key].RestQuantity = Quantity.SaveSum(quantityCheckDictionary[key].RestQuantity, restQuantity);
                 }
                 else
                 {
