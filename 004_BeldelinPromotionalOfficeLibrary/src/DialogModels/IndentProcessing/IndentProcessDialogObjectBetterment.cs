@@ -518,8 +518,8 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.IndentProcessing
             BusinessRules.AddRule(new CheckExtraOrderQuantityRule(QuantityToOrderExtraProperty) { Priority = 1 });
             // These dependencies make the three properties recheck one another. Changing
             // QuantityToOrder, QuantityToOrderExtra or MaxQuantityToOrder reruns the rules on the
-            // other two. QuantityToReserve is not among them, so changing it does not rerun the
-            // maximum check on QuantityToOrder.
+            // other two. Changing QuantityToReserve reruns the maximum check on QuantityToOrder.
+            BusinessRules.AddRule(new Dependency(QuantityToReserveProperty, QuantityToOrderProperty));
             BusinessRules.AddRule(new Dependency(QuantityToOrderProperty, QuantityToOrderExtraProperty));
             BusinessRules.AddRule(new Dependency(QuantityToOrderProperty, MaxQuantityToOrderProperty));
             BusinessRules.AddRule(new Dependency(QuantityToOrderExtraProperty, QuantityToOrderProperty));
