@@ -1133,9 +1133,9 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.IndentProcessing
             // The extra to order and the extra to reserve are pooled and shared out. Each
             // betterment with a quantity to order gets the pool times its ratio, for example a
             // pool of 10 and a ratio of 1/2 give 5. Betterments with nothing to order are left as
-            // they are, and a pool of zero or less changes nothing.
+            // they are, and a pool below zero changes nothing.
             Quantity extraQuantity = QuantityToOrderExtra + QuantityToReserveExtra;
-            if (extraQuantity.Amount > 0)
+            if (extraQuantity.Amount >= 0)
             {
                 foreach (IndentProcessDialogObjectBetterment elem in Betterments)
                 {
