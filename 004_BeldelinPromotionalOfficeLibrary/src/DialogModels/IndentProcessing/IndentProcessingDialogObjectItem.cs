@@ -75,6 +75,8 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.IndentProcessing
 
         private static readonly PropertyInfo<int> StorageLocationIdProperty = RegisterProperty<int>(p => p.StorageLocationId);
 
+        private static readonly PropertyInfo<long> ProcessResultIdProperty = RegisterProperty<long>(p => p.ProcessResultId);
+
         private static readonly PropertyInfo<List<long>> ParentIdProperty = RegisterProperty<List<long>>(p => p.ParentIds);
 
         private static readonly PropertyInfo<long?> BelongsToOrderItemIdProperty = RegisterProperty<long?>(p => p.BelongsToOrderItemId);
@@ -410,10 +412,9 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.IndentProcessing
 
         public long ProcessResultId
         {
-            get { return GetProperty(StorageLocationIdProperty); }
-            // Reads and writes the same field as StorageLocationId, so setting one also changes
-            // the other.
-            set { SetProperty(StorageLocationIdProperty, value); }
+            get { return GetProperty(ProcessResultIdProperty); }
+            // Reads and writes its own field, separate from StorageLocationId.
+            set { SetProperty(ProcessResultIdProperty, value); }
         }
 
         /// <summary>
