@@ -79,7 +79,7 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.IndentProcessing
                                 }
                                 else
                                 {
-                                    if (item.DispatchTargetId == source.DispatchTargetId && item.DispatchTargetType == source.DispatchTargetType) //gibt es also schon so eine Bestellposition wird auf diese gestapelt
+                                    if (item.DispatchTargetId == source.StorageLocationId && item.DispatchTargetType == PrimaryReferenceType.StorageLocation) //gibt es also schon so eine Bestellposition wird auf diese gestapelt
                                     {
                                         existingItem = item;
                                         break;
@@ -379,9 +379,9 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.IndentProcessing
                 }
                 else if (existingItem.PostTargetType == PrimaryReferenceType.StorageLocation)
                 {
-                    // A stock post address is the first address of the position's stock location.
+                    // A stock post address is the first address of the post target stock location.
                     // The location must own at least one address.
-                    var addList = AddressList.GetByOwner(PrimaryReferenceType.StorageLocation, existingItem.StorageLocationId);
+                    var addList = AddressList.GetByOwner(PrimaryReferenceType.StorageLocation, existingItem.PostTargetId);
                     var add = addList[0];
                     existingItem.Address.PostAddress.SetContent(add);
                 }
