@@ -178,10 +178,10 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels
           BusinessRules.AddRule(new CheckQuantityRule(ArticleQuantityFreeProperty));
           // Changing ReservateNow re-runs the rules on ArticleQuantityFree, so ticking or
           // unticking a line adds or clears the "more than free" error at once.
-          BusinessRules.AddRule(new Dependency(ArticleQuantityFreeProperty, ReservateNowProperty));
+          BusinessRules.AddRule(new Dependency(ReservateNowProperty, ArticleQuantityFreeProperty));
           // Setting FutureStockRotationNegative also re-runs the check on ArticleQuantityFree,
           // because that flag is only read inside the rule and never validated on its own.
-          BusinessRules.AddRule(new Dependency(ArticleQuantityFreeProperty, FutureStockRotationNegativeProperty));
+          BusinessRules.AddRule(new Dependency(FutureStockRotationNegativeProperty, ArticleQuantityFreeProperty));
         }
 
         /// <summary>
