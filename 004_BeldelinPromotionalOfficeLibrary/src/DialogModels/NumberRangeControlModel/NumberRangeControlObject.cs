@@ -149,20 +149,20 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.NumberRangeControlMode
             }
 
 
+            // A new range keeps the id generated in the dialog, because other rows may already
+            // use that id in their UseOtherRange fields.
             foreach (var item in NumberRanges)
             {
-                NumberRangeItem rangeItem;
-                // A new range keeps the id generated in the dialog, because other rows may already
-                // use that id in their UseOtherRange fields.
                 if (item.IsNew)
                 {
-                    rangeItem = list.AddNew();
-                    rangeItem.NumberRangeId = item.NumberRangeId;
+                    var newItem = list.AddNew();
+                    newItem.NumberRangeId = item.NumberRangeId;
                 }
-                else
-                {
-                    rangeItem = list.GetItemById(item.NumberRangeId);
-                }
+            }
+
+            foreach (var item in NumberRanges)
+            {
+                NumberRangeItem rangeItem = list.GetItemById(item.NumberRangeId);
 
                 rangeItem.Name = item.Name;
 
