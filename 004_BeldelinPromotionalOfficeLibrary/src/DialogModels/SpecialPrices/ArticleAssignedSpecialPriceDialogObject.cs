@@ -184,13 +184,16 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.SpecialPrices
 
             // Runs backwards so removals do not shift indexes still to be visited. Stored records
             // no longer reachable from the tree are removed, and saving the list then deletes
-            // them. Records added above are new and so skipped.
+            // them. Records added above are new and so skipped, and so are the prices of variants not in
+            // the list, which the tree does not show.
             for (int i = SpecialPrices.Count - 1; i >= 0; i--)
             {
                 var item = SpecialPrices[i];
                 if (item.IsNew)
                     continue;
                 if (oldItems.Contains(item.SpecialPriceId))
+                    continue;
+                if (ColorSizeList.GetItem(item.LacsId) == null)
                     continue;
                 SpecialPrices.Remove(item);
             }

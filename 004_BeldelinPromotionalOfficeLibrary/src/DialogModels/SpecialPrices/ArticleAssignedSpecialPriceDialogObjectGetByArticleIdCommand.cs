@@ -310,9 +310,13 @@ WHERE
 
             foreach (var item in dialogObject.SpecialPrices)
             {
-                // Returns null for a price whose variant was filtered out of the variant list, and
-                // the next access on colorSize then throws NullReferenceException.
+                // Returns null for a price whose variant was filtered out of the variant list; such
+                // a price is not shown.
                 colorSize = dialogObject.ColorSizeList.GetItem(item.LacsId);
+                if (colorSize == null)
+                {
+                    continue;
+                }
 
                 // A price with both a customer and a price group is added twice, once under each
                 // node; with neither it is shown nowhere.
