@@ -69,10 +69,11 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.SpecialPrices
                         {
                             continue;
                         }
-                        // A missing single bound falls back to DateTime.MinValue. For example, a
-                        // row valid only from 1 March keeps MinValue as its till date.
+                        // A missing from date falls back to DateTime.MinValue and a missing till
+                        // date to DateTime.MaxValue. For example, a row valid only from 1 March
+                        // keeps MaxValue as its till date.
                         var dateRangeFrom = DateTime.MinValue;
-                        var dateRangeTill = DateTime.MinValue;
+                        var dateRangeTill = DateTime.MaxValue;
                         if (dialogPriceItem.ValidFrom != null)
                         {
                             dateRangeFrom = dialogPriceItem.ValidFrom.Value;
@@ -95,7 +96,7 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.SpecialPrices
                                 if (dialogPriceItem2.SpecialPriceId != dialogPriceItem.SpecialPriceId)
                                 {
                                     var dateRangeFrom2 = DateTime.MinValue;
-                                    var dateRangeTill2 = DateTime.MinValue;
+                                    var dateRangeTill2 = DateTime.MaxValue;
                                     if (dialogPriceItem2.ValidFrom != null)
                                     {
                                         dateRangeFrom2 = dialogPriceItem2.ValidFrom.Value;
@@ -105,7 +106,7 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.SpecialPrices
                                         dateRangeTill2 = dialogPriceItem2.ValidTill.Value;
                                     }
 
-                                    if (dateRangeFrom < dateRangeTill2 || dateRangeTill > dateRangeFrom2)
+                                    if (dateRangeFrom < dateRangeTill2 && dateRangeTill > dateRangeFrom2)
                                     {
                                         return true;
                                     }
