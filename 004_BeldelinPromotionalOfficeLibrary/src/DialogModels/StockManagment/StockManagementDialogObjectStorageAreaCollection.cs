@@ -50,6 +50,7 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.StockManagment
 
         protected void DataPortal_Fetch(GetByIdAndLimitCriteria criteria)
         {
+            this.StorageLocationId = Convert.ToInt32(criteria.PrimaryId);
             using (var ctm = Database.GetConnectionManager())
             {
                 using (var cmd = ctm.CreateCommand())
