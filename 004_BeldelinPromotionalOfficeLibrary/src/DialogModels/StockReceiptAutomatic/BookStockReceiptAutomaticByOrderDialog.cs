@@ -253,7 +253,7 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.StockReceiptAutomatic
 
 			dates.Sort();
 
-			if (this.DirectionSelected == DirectionSelection.OldestFirst)
+			if (this.DirectionSelected == DirectionSelection.JungestFirst)
 			{
 				dates.Reverse();
 			}
