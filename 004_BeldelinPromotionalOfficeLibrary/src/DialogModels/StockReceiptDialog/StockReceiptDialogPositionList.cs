@@ -41,8 +41,8 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.StockReceiptDialog
             foreach (StockReceiptDialogPositionItem position in this)
             {
                 // Positions with nothing to book are dropped; a position with no reservations has
-                // a null QuantityToBook, which this line does not guard.
-                if (position.QuantityToBook.Amount != 0)
+                // a null QuantityToBook and is dropped as well.
+                if (position.QuantityToBook != null && position.QuantityToBook.Amount != 0)
                     toReturn.Add(position);
             }
             return toReturn;
