@@ -115,7 +115,7 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.StockReceiptSimulation
 
             // Re-raises the change on PositionListProperty so rules on that property, such as the
             // at-least-one-quantity check, run again when any item changes.
-            if (e.ChildObject == PositionList)
+            if (e.ChildObject == PositionList || e.ChildObject is StockReceiptSimulationDialogPositionItem)
             {
                 PropertyHasChanged(PositionListProperty);
             }
