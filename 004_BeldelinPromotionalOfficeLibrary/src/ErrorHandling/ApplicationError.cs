@@ -81,6 +81,7 @@ namespace Beldelin.PromotionalOffice.Library.ErrorHandling
       // The id is generated on the client at create time, so it is known before the insert and is
       // passed to the procedure rather than read back.
       applicationErrorId = Guid.NewGuid();
+      base.DataPortal_Create();
     }
 
     /// <summary>
