@@ -13,8 +13,8 @@ namespace Beldelin.PromotionalOffice.Library.Extensions
         public static int GetWeekOfYear(this DateTime myDateTime)
         {
             // ISO-style rule (week with the first four days, starting on Monday), but the calendar
-            // is the thread's culture, and the year is not adjusted: 2021-01-01 gives week 53 with
-            // year 2021.
+            // is the thread's culture, and the year is not adjusted here: 2021-01-01 gives week 53
+            // (GetWeekString pairs it with year 2020).
             return Thread.CurrentThread.CurrentCulture.Calendar.GetWeekOfYear(myDateTime, System.Globalization.CalendarWeekRule.FirstFourDayWeek, DayOfWeek.Monday);
         }
         /// <summary>
@@ -62,7 +62,17 @@ namespace Beldelin.PromotionalOffice.Library.Extensions
         {
             // Year padded to four digits and week to two, so 2024-03-05 gives "2024-10" and the
             // strings sort in date order within a year.
-            return string.Format("{0,4:0000}-{1,2:00}", GetYear(myDateTime), GetWeekOfYear(myDateTime));
+            int week = GetWeekOfYear(myDateTime);
+            int year = GetYear(myDateTime);
+            if (week == 1 && myDateTime.Month == 12)
+            {
+                year++;
+            }
+            else if (week >= 52 && myDateTime.Month == 1)
+            {
+                year--;
+            }
+            return string.Format("{0,4:0000}-{1,2:00}", year, week);
         }
         /// <summary>
         /// Gets the week string.
@@ -76,7 +86,7 @@ namespace Beldelin.PromotionalOffice.Library.Extensions
             {
                 return string.Empty;
             }
-            return string.Format("{0,4:0000}-{1,2:00}", GetYear(myDateTime), GetWeekOfYear(myDateTime));
+            return GetWeekString(myDateTime.Value);
         }
     }
 }
