@@ -311,7 +311,9 @@ EXECUTE _BerechnetStatusPosition_Update @IndentPositionId";
         /// </summary>
         public static IndentStateCalculatorPosition CreateBy(IndentManagerPositionDataItem indentManagerPositionDataItem)
         {
-            return DataPortal.Fetch<IndentStateCalculatorPosition>(indentManagerPositionDataItem);
+            IndentStateCalculatorPosition position = DataPortal.Fetch<IndentStateCalculatorPosition>(indentManagerPositionDataItem);
+            position.MarkDirty();
+            return position;
         }
     }
 }
