@@ -11,7 +11,7 @@ namespace Beldelin.PromotionalOffice.Library.Helpers
         /// <summary>
         /// Recursively finds how much of a parent position can be delivered, limited by every
         /// position that belongs to it and their own children. It returns null when nothing limits
-        /// the amount, or when a non-expense child has a packable quantity of zero.
+        /// the amount, and zero when a non-expense child has a packable quantity of zero.
         /// </summary>
         public static Quantity GetMaximumQuantityWhichCanDeliveredByBelonsToId(long belongsToId, IndentPositionList indentPositionList, IndentManager indentManager)
         {
@@ -34,9 +34,14 @@ namespace Beldelin.PromotionalOffice.Library.Helpers
                         quantityFromThis = data.CustomerQuantityPackable;
                         if (quantityFromThis.Amount == 0)
                         {
-                            // A child with nothing packable resets the result to null and stops
-                            // the search. Callers therefore cannot tell this case from "no limit".
-                            maximum = null;
+                            // A child with nothing packable sets the result to zero and stops
+                            // the search.
+                            maximum = ChildElement.CalculateRoundetQuantity(
+                quantityFromThis,
+                indentPosition.BelongsToQuantityNumerator,
+                indentPosition.BelongsToQuantityDenominator,
+                indentPosition.BelongsToResultRoundDigits,
+                indentPosition.BelongsToQuantityType);
                             break;
                         }
                     }
