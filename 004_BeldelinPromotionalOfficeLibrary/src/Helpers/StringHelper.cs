@@ -35,12 +35,14 @@ namespace Beldelin.PromotionalOffice.Library.Helpers
         public static string CreateFromArray(this ArrayList array)
         {
             var result = string.Empty;
+            var first = true;
             foreach (var item in array)
             {
-                // Checking for an empty result means empty leading items get no separator, so ["",
-                // "a"] gives "a", not "[;]a".
-                if (result != string.Empty)
+                // Every item after the first is preceded by a separator, so ["", "a"] gives
+                // "[;]a".
+                if (!first)
                     result += "[;]";
+                first = false;
 
                 result += Convert.ToString(item);
             }
