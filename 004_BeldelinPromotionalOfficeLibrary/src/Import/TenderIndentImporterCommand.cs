@@ -238,16 +238,16 @@ namespace Beldelin.PromotionalOffice.Library.Import
             // match the draft. It is applied with the draft's own calculated package count.
             if (_importerData.AutomaticDeliveryConditionId != null)
             {
-                var conditionList = _createObject.GetMatchingAutomaticDeliveryConditions();
-                AutomaticDeliveryConditionItem conditionItem = conditionList.GetById(_importerData.AutomaticDeliveryConditionId.Value);
+                var conditionList = _createObject == null ? null : _createObject.GetMatchingAutomaticDeliveryConditions();
+                AutomaticDeliveryConditionItem conditionItem = _createObject == null ? null : conditionList.GetById(_importerData.AutomaticDeliveryConditionId.Value);
 
-                if (conditionItem == null)
-                {
-                    _result.Add("AutomaticDeliveryConditionId not valid");
-                }
-                else if (_createObject == null)
+                if (_createObject == null)
                 {
                     _result.Add("AutomaticDeliveryCondition not assignable, see previous error");
+                }
+                else if (conditionItem == null)
+                {
+                    _result.Add("AutomaticDeliveryConditionId not valid");
                 }
                 else
                     _createObject.ApplyCondition(conditionItem, _createObject.CalculatedNumberOfPackages);
