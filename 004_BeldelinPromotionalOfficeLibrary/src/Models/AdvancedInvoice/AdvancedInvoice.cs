@@ -927,6 +927,10 @@ namespace Beldelin.PromotionalOffice.Library.Models.AdvancedInvoice
                 // The net price is derived from the gross price and the percent rather than read
                 // from InvoiceSellingPrice. Example: 119.00 / (1 + 19 / 100) = 100.00. At 0
                 // percent it returns the gross price unchanged.
+                if (!UseMwst)
+                {
+                    return InvoiceSellingPriceWithTax;
+                }
                 return InvoiceSellingPriceWithTax / (1 + InvoiceSaleTaxPercent / 100);
             }
         }
