@@ -125,10 +125,9 @@ WHERE
 							cmd.Parameters.Add("UseOwnShowValue", Devart.Data.SqlServer.SqlType.Bit).Value = UseOwnShowValue;
 							var deposit = cmd.Parameters.Add("Deposit", Devart.Data.SqlServer.SqlType.Decimal);
 							deposit.Value = Deposit;
-            // Scale 0 sends the deposit as a whole number, so any fractional part is not stored as
-            // given.
+            // The scale is taken from the value itself, so any fractional part is stored as given.
             deposit.Precision = 18;
-            deposit.Scale = 0;
+            deposit.Scale = (byte)((decimal.GetBits(Deposit)[3] >> 16) & 0xFF);
             cmd.Parameters.Add("NewAdvancedInvoicePaymentModeId", Devart.Data.SqlServer.SqlType.BigInt).Direction = System.Data.ParameterDirection.Output;
 							cmd.Parameters.Add("NewTimestamp", Devart.Data.SqlServer.SqlType.Timestamp).Direction = System.Data.ParameterDirection.Output;
 
@@ -181,8 +180,8 @@ WHERE
 						{
 							cmd.Parameters.Add("AdvancedInvoicePaymentModeId", Devart.Data.SqlServer.SqlType.BigInt).Value = PrimaryId;
 							// The timestamp check makes this an optimistic-concurrency update: if
-							// the row changed since it was read, no row matches and nothing is
-							// written.
+							// the row changed since it was read, no row matches, nothing is
+							// written and an error is thrown.
 							cmd.Parameters.Add("Timestamp", Devart.Data.SqlServer.SqlType.Timestamp).Value = Timestamp;
 							cmd.Parameters.Add("PaymentTarget", Devart.Data.SqlServer.SqlType.TinyInt).Value = PaymentTarget;
 							cmd.Parameters.Add("Skonto", Devart.Data.SqlServer.SqlType.TinyInt).Value = Skonto;
@@ -192,10 +191,11 @@ WHERE
 							var deposit = cmd.Parameters.Add("Deposit", Devart.Data.SqlServer.SqlType.Decimal);
 							deposit.Value = Deposit;
             deposit.Precision = 18;
-            deposit.Scale = 0;
+            deposit.Scale = (byte)((decimal.GetBits(Deposit)[3] >> 16) & 0xFF);
             cmd.Parameters.Add("NewTimestamp", Devart.Data.SqlServer.SqlType.Timestamp).Direction = System.Data.ParameterDirection.Output;
 
-							cmd.ExecuteNonQuery();
+							if (cmd.ExecuteNonQuery() == 0)
+								throw new DataLayerException("The row was changed or deleted by another user.");
 
 							// The new row version is stored so a later save from this same object
 							// still matches the row.
