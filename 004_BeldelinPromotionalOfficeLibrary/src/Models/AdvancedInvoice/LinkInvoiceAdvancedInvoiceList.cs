@@ -129,9 +129,9 @@ namespace Beldelin.PromotionalOffice.Library.Models.AdvancedInvoice
             }
 
 
-            // Both prepared statements filter on @PrimaryId, while the value is added here under
-            // @TargetId.
-            cm.Parameters.AddWithValue("@TargetId", criteria.TargetId);
+            // Both prepared statements filter on @PrimaryId, so the value is added here under
+            // @PrimaryId.
+            cm.Parameters.AddWithValue("@PrimaryId", criteria.TargetId);
         }
 
 
