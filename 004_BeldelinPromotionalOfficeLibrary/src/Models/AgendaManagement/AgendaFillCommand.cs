@@ -101,14 +101,9 @@ namespace Beldelin.PromotionalOffice.Library.Models.AgendaManagement
                 if (contactPerson.Birthday.Date == DateTime.MinValue)
                     continue;
 
-                // Only the month is compared, and the year and day are ignored. For example, a
-                // range of 10 March to 5 April keeps every birthday in March or April, including 2
-                // March and 28 April. A range that wraps the year (November to February) makes the
-                // start month greater than the end month, so nothing passes.
-                if (contactPerson.Birthday.Date.Month < _agendaFillParameter.AgendaStartTime.Date.Month)
-                    continue;
-
-                if (contactPerson.Birthday.Date.Month > _agendaFillParameter.AgendaEndTime.Date.Month)
+                // The birthday's month and day are checked against each year the range covers, so
+                // ranges that wrap the year end are handled and days outside the range are skipped.
+                if (!IsBirthdayInAgendaRange(contactPerson.Birthday.Date))
                     continue;
 
                 var entry = new AgendaFillData
@@ -124,6 +119,23 @@ namespace Beldelin.PromotionalOffice.Library.Models.AgendaManagement
 
                 _entries.Add(entry);
             }
+        }
+
+        private bool IsBirthdayInAgendaRange(DateTime birthday)
+        {
+            var start = _agendaFillParameter.AgendaStartTime.Date;
+            var end = _agendaFillParameter.AgendaEndTime.Date;
+
+            for (var year = start.Year; year <= end.Year; year++)
+            {
+                var day = Math.Min(birthday.Day, DateTime.DaysInMonth(year, birthday.Month));
+                var anniversary = new DateTime(year, birthday.Month, day);
+
+                if (anniversary >= start && anniversary <= end)
+                    return true;
+            }
+
+            return false;
         }
 
         private void ParseCustomerEvents()
