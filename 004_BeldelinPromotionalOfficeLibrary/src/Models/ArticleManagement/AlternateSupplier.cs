@@ -382,8 +382,8 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
                 {
                     cm.CommandType = System.Data.CommandType.Text;
                     // The WHERE on TIMESTAMP makes the update affect zero rows when another user
-                    // changed the row since it was loaded. The affected row count is not checked,
-                    // so such a conflict raises no error here.
+                    // changed the row since it was loaded. A zero affected row count raises a
+                    // concurrency error below.
                     cm.CommandText = "\r\n" +
                                      "UPDATE [LinkSupplier]\r\n" +
                                      "SET \r\n" +
@@ -414,7 +414,8 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
 
                     // When the row was deleted meanwhile, the SELECT returns nothing and
                     // NewTimestamp stays unset.
-                    cm.ExecuteNonQuery(); 
+                    if (cm.ExecuteNonQuery() == 0)
+                        throw new System.Data.DBConcurrencyException("LinkSupplier row was changed or deleted since it was loaded.");
                     _timestamp = (byte[])cm.Parameters["NewTimestamp"].Value;
                 }
             }
