@@ -279,6 +279,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
             }
         }
 
+        [Serializable]
         protected class GetByProductIdentifierCriteria
         {
             public Guid ProductIdentifier { get; private set; }
