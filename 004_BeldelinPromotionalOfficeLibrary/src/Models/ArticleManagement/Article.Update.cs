@@ -30,7 +30,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
 
                     // The row is written only when the article itself is dirty, so saves where
                     // only children changed send no update and publish no event.
-                    if (IsDirty)
+                    if (IsSelfDirty)
                     {
                         ExecuteUpdate(cm.Connection);
                     }
