@@ -201,7 +201,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
         {
             // Items are removed one by one from a copy so each removal goes through RemoveItem,
             // which also means clearing throws if the colour 1 / size 1 variant is present.
-            ArticleColorSizeList toUnparent = Clone();
+            var toUnparent = new System.Collections.Generic.List<ArticleColorSize>(this);
             foreach (ArticleColorSize colorSize in toUnparent)
             {
                 Remove(colorSize);
