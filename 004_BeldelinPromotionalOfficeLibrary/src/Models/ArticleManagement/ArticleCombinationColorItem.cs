@@ -49,12 +49,13 @@ INSERT INTO [ArticleCombinationColor]
         )
 VALUES  ( @ArticleCombinationId , -- ArticleCombinationId - bigint
           @ColorId -- ColorId - bigint
-        )";
+        );
+SELECT SCOPE_IDENTITY();";
                     // This uses the parent combination's PrimaryId, so the combination must
                     // already have its id when its colours are inserted.
                     command.Parameters.Add("ArticleCombinationId", Devart.Data.SqlServer.SqlType.BigInt).Value = parent.MyParent.PrimaryId;
                     command.Parameters.Add("ColorId", Devart.Data.SqlServer.SqlType.BigInt).Value = ReadProperty<long>( ColorIdProperty) ;
-                    command.ExecuteNonQuery();
+                    LoadProperty<long>(PrimaryIdProperty, Convert.ToInt64(command.ExecuteScalar()));
                 }
             }
         }
@@ -67,8 +68,8 @@ VALUES  ( @ArticleCombinationId , -- ArticleCombinationId - bigint
                 {
                     command.CommandText = @"
 DELETE FROM [ArticleCombinationColor] WHERE [ArticleCombinationColor].[ArticleCombinationColorId] = @PrimaryId";
-                    // Deletes by the row id loaded at fetch; an item that was never fetched has
-                    // PrimaryId 0.
+                    // Deletes by the row id loaded at fetch or read back at insert; an item that
+                    // was never saved has PrimaryId 0.
                     command.Parameters.Add("PrimaryId", Devart.Data.SqlServer.SqlType.BigInt).Value = ReadProperty<long>(PrimaryIdProperty);
                     command.ExecuteNonQuery();
                 }
