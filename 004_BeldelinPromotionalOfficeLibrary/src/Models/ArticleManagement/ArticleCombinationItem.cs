@@ -247,6 +247,7 @@ VALUES
 )
 
 SET @NewPrimaryId = SCOPE_IDENTITY()
+SELECT @NewTimestamp = [TIMESTAMP] FROM [ArticleCombination] WHERE [ArticleCombinationId] = @NewPrimaryId
 ";
 
                     // The source article is taken from the parent, not from this item.
@@ -275,10 +276,13 @@ SET @NewPrimaryId = SCOPE_IDENTITY()
                     // out-Parameter
                     var param_new_PrimaryId = cmd.Parameters.Add("NewPrimaryId", Devart.Data.SqlServer.SqlType.BigInt);
                     param_new_PrimaryId.Direction = System.Data.ParameterDirection.Output;
+                    var param_new_Timestamp = cmd.Parameters.Add("NewTimestamp", Devart.Data.SqlServer.SqlType.Timestamp);
+                    param_new_Timestamp.Direction = System.Data.ParameterDirection.Output;
                     
                     cmd.ExecuteNonQuery();
                     // handle output parameters
                     LoadProperty(PrimaryIdProperty, cmd.Parameters["NewPrimaryId"].Value);
+                    _timestamp = (byte[])cmd.Parameters["NewTimestamp"].Value;
                 }
             }
             // Children are saved after this row exists, so they can refer to the new PrimaryId.
@@ -322,8 +326,8 @@ SELECT @NewTimestamp = [TIMESTAMP] FROM [ArticleCombination] WHERE [ArticleCombi
                     cmd.Parameters.Add("UseSizesFromArticleCombinationId", Devart.Data.SqlServer.SqlType.BigInt).Value = ReadProperty(UseSizesFromArticleCombinationIdProperty).HasValue ? ReadProperty(UseSizesFromArticleCombinationIdProperty) : (object)DBNull.Value;
                     cmd.Parameters.Add("UseColorsFromArticleCombinationId", Devart.Data.SqlServer.SqlType.BigInt).Value = ReadProperty(UseColorsFromArticleCombinationIdProperty).HasValue ? ReadProperty(UseColorsFromArticleCombinationIdProperty) : (object)DBNull.Value;
                     cmd.Parameters.Add("ArticleCombinationId", Devart.Data.SqlServer.SqlType.BigInt).Value = ReadProperty(PrimaryIdProperty);
-                    // Holds the value loaded in Child_Fetch or returned by the previous update. It
-                    // is never set for an item that was only inserted in this session.
+                    // Holds the value loaded in Child_Fetch or returned by the previous insert or
+                    // update.
                     cmd.Parameters.Add("Timestamp", Devart.Data.SqlServer.SqlType.Timestamp).Value = _timestamp;
                     cmd.Parameters.Add("SortNumber", Devart.Data.SqlServer.SqlType.Int).Value = ReadProperty(SortNumberProperty);
                     using (BypassPropertyChecks)
