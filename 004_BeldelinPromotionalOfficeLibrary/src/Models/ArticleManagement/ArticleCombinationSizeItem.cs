@@ -63,10 +63,11 @@ INSERT INTO [ArticleCombinationSize]
         )
 VALUES  ( @ArticleCombinationId , -- ArticleCombinationId - bigint
           @SizeId -- SizeId - bigint
-        )";
+        );
+SELECT SCOPE_IDENTITY()";
                 cmd.Parameters.Add("ArticleCombinationId", SqlType.BigInt).Value = parent.MyParent.PrimaryId;
                 cmd.Parameters.Add("SizeId", SqlType.BigInt).Value  = ReadProperty(SizeIdProperty);
-                cmd.ExecuteNonQuery();
+                LoadProperty(PrimaryIdProperty, Convert.ToInt64(cmd.ExecuteScalar()));
             }
         }
 
