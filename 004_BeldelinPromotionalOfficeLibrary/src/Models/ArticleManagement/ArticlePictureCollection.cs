@@ -90,8 +90,9 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
 
         void ICollection<IArticlePicture>.CopyTo(IArticlePicture[] array, int arrayIndex)
         {
-            // Array covariance: the cast only works if the given array is an ArticlePicture array.
-            this.CopyTo((ArticlePicture[])array, arrayIndex);
+            // Items are copied one by one so any array of the interface type can be filled.
+            for (int i = 0; i < this.Items.Count; i++)
+                array[arrayIndex + i] = this.Items[i];
         }
 
         bool ICollection<IArticlePicture>.Remove(IArticlePicture item)
