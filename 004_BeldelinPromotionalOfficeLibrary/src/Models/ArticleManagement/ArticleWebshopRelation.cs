@@ -44,8 +44,8 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
         }
 
         /// <summary>
-        /// Deletes by the id the row was last saved under only if WebshopId has not changed since
-        /// then, because the key used here is the current WebshopId and not DbWebshopId.
+        /// Deletes by the id the row was last saved under, even if WebshopId has changed since
+        /// then, because the key used here is DbWebshopId and not the current WebshopId.
         /// </summary>
         private void Child_DeleteSelf(SqlConnection con, Article parentArticle)
         {
@@ -53,7 +53,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
             {
                 cmd.CommandText = "DELETE FROM [dbo].[Article_Webshop] WHERE ArticleId = @articleid and WebshopId = @webshopid";
                 cmd.Parameters.Add("@articleid", SqlType.BigInt).Value = parentArticle.ArticleId;
-                cmd.Parameters.Add("@webshopid", SqlType.Int).Value = WebshopId;
+                cmd.Parameters.Add("@webshopid", SqlType.Int).Value = DbWebshopId;
                 cmd.ExecuteNonQuery();
             }
         }
@@ -113,6 +113,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
                 cmd.Parameters.Add("@languageId", SqlType.VarChar, 15).Value = ExportLanguageId;
                 cmd.Parameters.Add("@productGroupMappingId", SqlType.Int).Value = (ProductGroupMappingId.HasValue) ? ProductGroupMappingId.Value : (object)DBNull.Value;
                 cmd.ExecuteNonQuery();
+                DbWebshopId = WebshopId;
             }
         }
         #endregion
