@@ -582,7 +582,8 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
                 {
                     // The WHERE clause matches only when the stored rowversion still equals the
                     // one loaded, so a concurrent change makes the update touch no rows; the
-                    // following SELECT reads the current rowversion back either way.
+                    // following SELECT reads the current rowversion back either way, so a
+                    // zero row count is refused before that rowversion is taken.
                     cmd.CommandText =
                     "UPDATE Color SET PrimaryReferenceTypeId=@PrimaryReferenceType, Count=@Count, UpdateTime=GETDATE(), [ColorKey]=@ColorKey WHERE ColorId=@ColorId AND [Timestamp] = @Timestamp\r\nSELECT @Timestamp=[TIMESTAMP] FROM Color WHERE ColorId=@ColorId"
                     ;
@@ -598,7 +599,8 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
 
                     cmd.Parameters.Add("@ColorKey", SqlType.NVarChar, 255).Value = ColorKey;
 
-                    cmd.ExecuteNonQuery();
+                    if (cmd.ExecuteNonQuery() == 0)
+                        throw new System.Data.DBConcurrencyException("ColorChanged");
                     // Keeps the rowversion returned by the server so the next save compares
                     // against it.
                     Timestamp = (byte[])timestamp.Value;
