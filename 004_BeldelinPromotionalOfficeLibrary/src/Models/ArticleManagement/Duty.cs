@@ -225,7 +225,9 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement {
         }
 
         internal static Duty NewDuty(long articleGroupId) {
-            return new Duty(articleGroupId);
+            var dty = new Duty();
+            dty.CreateUniqueId();
+            return dty;
         }
 
         internal static Duty GetDuty(SafeDataReader dr) {
