@@ -189,6 +189,13 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
                 // child. The later MarkOld in Fetch turns fetched items old again.
                 item.MakeNew();
             }
+            CheckListForDuplicates();
+        }
+
+        protected override void RemoveItem(int index)
+        {
+            base.RemoveItem(index);
+            CheckListForDuplicates();
         }
 
         public void MarkOld()
