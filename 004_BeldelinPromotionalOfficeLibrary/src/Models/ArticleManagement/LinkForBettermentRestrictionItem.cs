@@ -47,9 +47,8 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
             get { return GetProperty(BettermentIdProperty); }
             set
             {
-                // The id can be set only once. When it is already non-zero, later assignments are
-                // silently ignored. Loading still works because a new object starts at 0.
-                if (this.BettermentId != 0)
+                // Assigning the value the item already holds changes nothing, so it is skipped.
+                if (this.BettermentId == value)
                     return;
 
                 SetProperty(BettermentIdProperty, value);
