@@ -107,6 +107,9 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
 
         protected void DataPortal_Fetch(GetByIdListCriteria criteria)
         {
+            if (!criteria.IdList.Any())
+                return;
+
             using (var cm = data.Database.GetConnectionManager())
             {
                 using (var cmd = cm.CreateCommand())
