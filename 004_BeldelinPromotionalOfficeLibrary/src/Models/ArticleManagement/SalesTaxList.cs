@@ -181,6 +181,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
         throw new InvalidOperationException("SaleTaxInUse");
       }
       base.RemoveItem(index);
+      CheckListForDuplicates();
     }
 
     #endregion
