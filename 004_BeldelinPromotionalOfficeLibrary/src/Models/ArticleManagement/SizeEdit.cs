@@ -221,7 +221,7 @@ ELSE
                 using (var cmd = cm.CreateCommand())
                 {
                     // The timestamp in the WHERE clause makes the update optimistic: if another
-                    // save changed the row first, nothing is updated.
+                    // save changed the row first, nothing is updated and the save is refused.
                     cmd.CommandText = "UPDATE Size SET PrimaryReferenceTypeId=@PrimaryReferenceType, UpdateTime=GETDATE(), SizeKey=@SizeKey WHERE SizeId=@SizeId AND [Timestamp] = @Timestamp" +
                         "\r\nSELECT @Timestamp=[TIMESTAMP], @UpdateTime=UpdateTime FROM Size WHERE SizeId=@SizeId";
                     cmd.Parameters.Add("@SizeId", SqlType.BigInt).Value = SizeId;
@@ -231,7 +231,8 @@ ELSE
                     var paramTimestamp = cmd.Parameters.Add("@Timestamp", SqlType.Timestamp);
                     paramTimestamp.Direction = System.Data.ParameterDirection.InputOutput;
                     paramTimestamp.Value = Timestamp;
-                    cmd.ExecuteNonQuery();
+                    if (cmd.ExecuteNonQuery() == 0)
+                        throw new System.Data.DBConcurrencyException("SizeChangedByAnotherUser");
                     // The new rowversion is kept so that the next save compares against the
                     // current value.
                     Timestamp = (byte[])paramTimestamp.Value;
