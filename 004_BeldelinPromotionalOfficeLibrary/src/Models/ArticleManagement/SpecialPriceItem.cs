@@ -176,7 +176,7 @@ VALUES
     @PriceGroupSignId
 )
 
-SET @SpecialPriceId = IDENT_CURRENT('SpecialPrice')
+SET @SpecialPriceId = SCOPE_IDENTITY()
 
 SELECT
 	@NewUpdateTime = [UpdateTime],
@@ -220,18 +220,20 @@ WHERE
 				{
 					cmd.CommandType = System.Data.CommandType.Text;
 					// When the stored TIMESTAMP differs because another user saved first, the
-					// UPDATE changes no row and no error is raised. The SELECT still returns that
-					// user's values, which overwrite Timestamp and UpdateTime here.
+					// UPDATE changes no row and an error is raised, so Timestamp and UpdateTime
+					// keep their values.
 					cmd.CommandText = @"
 UPDATE 
 	[SpecialPrice]
 SET
+	[CustomerId] = @CustomerId,
 	[Quantity] = @Quantity,
 	[Price] = @Price,
 	[UpdateTime] = CURRENT_TIMESTAMP,
 	[IsCompletePrice] = @IsCompletePrice,
     [ValidFrom] = @ValidFrom,
-    [ValidTill] = @ValidTill
+    [ValidTill] = @ValidTill,
+    [PriceGroupSignId] = @PriceGroupSignId
 WHERE
 		[SpecialPriceId] = @SpecialPriceId
 	AND
@@ -255,9 +257,12 @@ WHERE
 					cmd.Parameters.Add("@IsCompletePrice", Devart.Data.SqlServer.SqlType.Bit).Value = this.IsCompletePrice;
                     cmd.Parameters.Add("@ValidFrom", Devart.Data.SqlServer.SqlType.DateTime).Value = this.ValidFrom.DBValue;
                     cmd.Parameters.Add("@ValidTill", Devart.Data.SqlServer.SqlType.DateTime).Value = this.ValidTill.DBValue;
+					cmd.Parameters.Add("@CustomerId", Devart.Data.SqlServer.SqlType.BigInt).Value = (object)this.CustomerId ?? DBNull.Value;
+					cmd.Parameters.Add("@PriceGroupSignId", Devart.Data.SqlServer.SqlType.BigInt).Value = (object)this.PriceGroupSignId ?? DBNull.Value;
 					cmd.Parameters.Add("@NewUpdateTime", Devart.Data.SqlServer.SqlType.DateTime).Direction = System.Data.ParameterDirection.Output;
 					cmd.Parameters.Add("@NewTimestamp", Devart.Data.SqlServer.SqlType.Timestamp).Direction = System.Data.ParameterDirection.Output;
-					cmd.ExecuteNonQuery();
+					if (cmd.ExecuteNonQuery() == 0)
+						throw new System.Data.DBConcurrencyException("The special price was changed or deleted by another user.");
 					UpdateTime = (DateTime)cmd.Parameters["@NewUpdateTime"].Value;
 					Timestamp = (byte[])cmd.Parameters["@NewTimestamp"].Value;
 				}
