@@ -164,6 +164,19 @@ namespace Beldelin.PromotionalOffice.Tests.Articles
             Assert.Equal(2.00m, forCalculation.GetPrice(150, DateTime.Today));
             Assert.Equal(0m, forCalculation.GetPrice(50, DateTime.Today.AddDays(60)));
             Assert.Empty(SpecialPriceList.GetForCalculation(lacsId, 0, new List<long>()));
+
+            // A second group priced from 50 pieces on only gives no price below 50.
+            long otherGroupId = priceGroupSignId + 1;
+            var other = SpecialPriceList.CreateNew();
+            var from50 = (SpecialPriceItem)((System.ComponentModel.IBindingList)other).AddNew();
+            from50.LacsId = lacsId;
+            from50.PriceGroupSignId = otherGroupId;
+            from50.Quantity = 50;
+            from50.Price = 4.00m;
+            from50.ValidFrom = new PODate(DateTime.Today.AddDays(-1));
+            from50.ValidTill = new PODate(DateTime.Today.AddDays(30));
+            other.Save();
+            Assert.Equal(5.00m, SpecialPriceList.GetForCalculation(lacsId, 0, new List<long> { priceGroupSignId, otherGroupId }).GetPrice(10, DateTime.Today));
         }
 
         [Fact]

@@ -391,8 +391,12 @@ WHERE
                 decimal? price = null;
                 foreach (var priceGroupList in priceGroupLists)
                 {
-                    // A group with no tier at or below this quantity yields 0, and 0 then wins as
-                    // the cheapest price.
+                    // A group with no tier at or below this quantity offers no price for it and
+                    // is skipped.
+                    if (!priceGroupList.Value.Any(i => i.Quantity <= quantity))
+                    {
+                        continue;
+                    }
                     var thispriceGroupPrice = priceGroupList.Value.GetPrice(quantity);
                     if (price.HasValue && !(thispriceGroupPrice < price))
                     {
