@@ -149,12 +149,12 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
             get
             {
                 var taxParts = SaleTax.Split(' ');
-                var tax = decimal.Parse(taxParts[0],CultureInfo.InvariantCulture);
+                var tax = taxParts[0].Length == 0 ? 0M : decimal.Parse(taxParts[0],CultureInfo.InvariantCulture);
                 // SaleTax is expected to begin with a number in invariant format, optionally
                 // followed by a space and more text; only the part before the first space is
                 // parsed. Example: "19 %" gives a tax of 19, so a net price of 10.00 becomes (119
-                // / 100) * 10.00 = 11.90. An empty SaleTax, which Child_Create sets, makes
-                // decimal.Parse throw, so reading this property on a newly created child fails
+                // / 100) * 10.00 = 11.90. An empty SaleTax, which Child_Create sets, counts as a
+                // tax of 0, so on a newly created child this property equals the net price
                 // until SaleTax is assigned.
                 return ((tax + 100.00M) / 100.00M) * SellingPrice;
             }
@@ -165,7 +165,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
             get
             {
                 var taxParts = SaleTax.Split(' ');
-                var tax = decimal.Parse(taxParts[0],CultureInfo.InvariantCulture);
+                var tax = taxParts[0].Length == 0 ? 0M : decimal.Parse(taxParts[0],CultureInfo.InvariantCulture);
                 // Same parsing rule as SellingPriceBrutto, applied to the buying price. Example:
                 // "7 %" and a buying price of 4.00 give (107 / 100) * 4.00 = 4.28.
                 return ((tax + 100.00M) / 100.00M) * BuyingPrice;
@@ -252,7 +252,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
         #region Child Factory
         /// <summary>
         /// All string properties start empty instead of null, so ColorSizeName and the length rules
-        /// work with empty values. The brutto prices still need a numeric SaleTax.
+        /// work with empty values. The brutto prices treat an empty SaleTax as a tax of 0.
         /// </summary>
         private void Child_Create(long linkArticleSubArticleId, long articleId, long subArticleId)
         {
