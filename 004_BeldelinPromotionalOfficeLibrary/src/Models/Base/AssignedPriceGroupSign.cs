@@ -206,7 +206,7 @@ VALUES
          @Description
         )
         
-SET @NewPrimaryId = IDENT_CURRENT('{0}PriceGroupSign');", owningProperty.Owner.OwnerType);
+SET @NewPrimaryId = SCOPE_IDENTITY();", owningProperty.Owner.OwnerType);
                         // A missing sign id is written as SQL NULL, since null itself cannot be
                         // sent as a parameter value.
                         cmd.Parameters.Add("PriceGroupSignId", SqlType.BigInt).Value = PriceGroupSignId.HasValue ? (object)PriceGroupSignId.Value : DBNull.Value;
