@@ -191,6 +191,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.Base
                 OrderValueMin = item.OrderValueMin;
                 OrderValueMax = item.OrderValueMax;
                 Value = item.Value;
+                DiscountType = item.DiscountType == Statics.DiscountMode.Percent;
                 // A null ArticleGroupId becomes 0, so 0 means "no article group" here.
                 ArticleGroupId = item.ArticleGroupId.HasValue ? item.ArticleGroupId.Value : 0;
             }
