@@ -428,7 +428,15 @@ namespace Beldelin.PromotionalOffice.Library.Models.Base
 
         public decimal SellingPricePositionWithDiscountForProductionArticlePerPriceUnit
         {
-            get { return SellingPricePositionWithDiscountForProductionArticle / (Quantity / SellingPriceBaseQuantity); }
+            get
+            {
+                if (Quantity.Amount == 0)
+                {
+                    return 0;
+                }
+
+                return SellingPricePositionWithDiscountForProductionArticle / (Quantity / SellingPriceBaseQuantity);
+            }
         }
 
         public decimal BuyingPricePositionTotalEuroForProductionArticle { get; set; }
