@@ -1457,9 +1457,8 @@ namespace Beldelin.PromotionalOffice.Library.Models.Base
                 // reset or clear the copied prices.
                 target.LoadProperty<Boolean>(PrintPositionProperty, source.PrintPosition);
                 target.PrintPositionOnlyPrice = source.PrintPositionOnlyPrice;
-                // This loads Quantity into this instance, not into target; the two only agree when
-                // target is this.
-                this.LoadProperty<Quantity>(QuantityProperty, source.Quantity);
+                // Quantity is loaded into target without running its setter.
+                target.LoadProperty<Quantity>(QuantityProperty, source.Quantity);
                 target.Relay = source.Relay;
                 target.RelayEK = source.RelayEK;
                 target.RelayComplete = source.RelayComplete;
