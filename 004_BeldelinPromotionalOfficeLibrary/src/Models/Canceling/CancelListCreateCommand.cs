@@ -590,7 +590,8 @@ namespace Beldelin.PromotionalOffice.Library.Models.Canceling
 					{
 						foreach (var orderPosition in order.OrderPositions)
 						{
-							if (orderPosition.OrderPositionReservations[0].IndentPositionId == indentPosition.PrimaryId)
+							if (orderPosition.OrderPositionReservations.Count > 0 &&
+								orderPosition.OrderPositionReservations[0].IndentPositionId == indentPosition.PrimaryId)
 							{
 								var item = CancelItem.Create();
 								item.ItemType = PrimaryReferenceType.Order;
@@ -640,7 +641,8 @@ namespace Beldelin.PromotionalOffice.Library.Models.Canceling
 								{
 									foreach (OrderPosition orderPosition in order.OrderPositions)
 									{
-										if (orderPosition.OrderPositionReservations[0].IndentPositionId == indentPosition.PrimaryId)
+										if (orderPosition.OrderPositionReservations.Count > 0 &&
+											orderPosition.OrderPositionReservations[0].IndentPositionId == indentPosition.PrimaryId)
 										{
 											var item = lieferscheinItem.Child.AddNew();
 											item.ItemType = PrimaryReferenceType.Order;
