@@ -121,7 +121,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.Commands
                     @"IF EXISTS(SELECT * from Article where ImportSourceId = @importSource and ExternId=@externId AND ArticleId != @id )	
                                 RAISERROR(N'Duplicate ExternalId',17,1)";
 					
-					commaDelimitedColumns = ifExists + @"
+					commaDelimitedColumns = ifExists + (ifExists.Length > 0 ? " ELSE" : "") + @"
                             UPDATE Article set ImportSourceId = @importSource, ExternId = @externId where ArticleId = @id";
 					break;
 				case ImportDataTypes.Customer:
@@ -129,14 +129,14 @@ namespace Beldelin.PromotionalOffice.Library.Models.Commands
                     @"IF EXISTS(SELECT * from Customer where ImportSourceId = @importSource and ExternId=@externId AND CustomerId != @id)	
 	                            RAISERROR(N'Duplicate ExternalId',17,1)";
 
-					commaDelimitedColumns = ifExists + @"UPDATE Customer set ImportSourceId = @importSource, ExternId = @externId where CustomerId = @id";
+					commaDelimitedColumns = ifExists + (ifExists.Length > 0 ? " ELSE " : "") + @"UPDATE Customer set ImportSourceId = @importSource, ExternId = @externId where CustomerId = @id";
 					break;
 				case ImportDataTypes.Supplier:
 					ifExists = ShouldClearImportSourceData() ? "" :
                     @"IF EXISTS(SELECT * from Supplier where ImportSourceId = @importSource and ExternId=@externId AND SupplierId != @id) 	
 	                            RAISERROR(N'Duplicate ExternalId',17,1)";
 
-					commaDelimitedColumns = ifExists + @"UPDATE Supplier set ImportSourceId = @importSource, ExternId = @externId where SupplierId = @id";
+					commaDelimitedColumns = ifExists + (ifExists.Length > 0 ? " ELSE " : "") + @"UPDATE Supplier set ImportSourceId = @importSource, ExternId = @externId where SupplierId = @id";
 					break;
 			}
 			return commaDelimitedColumns;
