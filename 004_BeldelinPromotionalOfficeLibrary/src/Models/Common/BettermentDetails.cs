@@ -382,7 +382,7 @@ VALUES  ( @CustomerId , -- CustomerId - bigint
           @Format -- Format - varchar(max)
         )
 
-SET @BettermentDetailsId = IDENT_CURRENT('BettermentDetails');
+SET @BettermentDetailsId = SCOPE_IDENTITY();
 
 SELECT 
     @Timestamp = [TIMESTAMP]
