@@ -155,7 +155,8 @@ VALUES
          @PostAddressFaxNumberValue, -- PostAddressFaxNumberValue - varchar(75)
          @PostAddressEMailValue,  -- PostAddressEMailValue - varchar(75)
          @PostAddressUstId
-        )";
+        );
+SELECT SCOPE_IDENTITY();";
                     // Exactly one owner column gets the id and the others are NULL. Any other
                     // owner type adds none of these parameters, and the insert then fails because
                     // the statement names all three.
@@ -202,7 +203,7 @@ VALUES
                     cmd.Parameters.Add("PostAddressFaxNumberValue", SqlType.VarChar).Value = PostAddress.Fax;
                     cmd.Parameters.Add("PostAddressEMailValue", SqlType.VarChar).Value = PostAddress.Mail;
                     cmd.Parameters.Add("PostAddressUstId", SqlType.VarChar).Value = PostAddress.SalesTax;
-                    cmd.ExecuteNonQuery();
+                    LoadProperty(InvoiceAddressIdProperty, Convert.ToInt64(cmd.ExecuteScalar()));
                 }
 
             }
