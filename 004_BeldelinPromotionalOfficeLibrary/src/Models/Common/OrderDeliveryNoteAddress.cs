@@ -265,7 +265,8 @@ VALUES
          @DispatchAddressPhoneNumberValue, -- DispatchAddressPhoneNumberValue - varchar(75)
          @DispatchAddressFaxNumberValue, -- DispatchAddressFaxNumberValue - varchar(75)
          @DispatchAddressEMailValue  -- DispatchAddressEMailValue - varchar(75)
-        )";
+        );
+SELECT SCOPE_IDENTITY();";
 					using (BypassPropertyChecks)
 					{
 
@@ -324,9 +325,9 @@ VALUES
 						cmd.Parameters.Add("DispatchAddressFaxNumberValue", SqlType.VarChar).Value = DispatchAddress.Fax;
 						cmd.Parameters.Add("DispatchAddressEMailValue", SqlType.VarChar).Value = DispatchAddress.Mail;
 
-						// No new id is read back after the insert. OrderDeliveryNoteAddressId
-						// stays at its default, and a later update is keyed on that value.
-						cmd.ExecuteNonQuery();
+						// The new id is read back after the insert, and a later update is keyed
+						// on that value.
+						OrderDeliveryNoteAddressId = Convert.ToInt64(cmd.ExecuteScalar());
 					}
 				}
 			}
@@ -396,8 +397,8 @@ WHERE
     [OrderDeliveryNoteAddressId] = @OrderDeliveryNoteAddressId";
 					using (BypassPropertyChecks)
 					{
-						// This key comes from the fetch (ordinal 0). It is never changed by insert
-						// or update.
+						// This key comes from the fetch (ordinal 0) or is read back by insert. It
+						// is never changed by update.
 						cmd.Parameters.Add("OrderDeliveryNoteAddressId", SqlType.BigInt).Value = OrderDeliveryNoteAddressId;
 						cmd.Parameters.Add("OwnerId", SqlType.BigInt).Value = owner.OwnerId;
 						cmd.Parameters.Add("OwnerType", SqlType.Int).Value = owner.OwnerType;
