@@ -354,7 +354,8 @@ namespace Beldelin.PromotionalOffice.Library.Models.Common
 	    @InvoiceAddressFaxNumberValue, 
 	    @InvoiceAddressEMailValue, 
 	    @LastCheckTime, 
-	    @InvoiceAddressUstId";
+	    @InvoiceAddressUstId;
+	SELECT SCOPE_IDENTITY()";
 
 
                     using (BypassPropertyChecks)
@@ -445,7 +446,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.Common
                         // was never set reach the database as an empty value, not as a date.
                         cmd.Parameters.Add("LastCheckTime", Devart.Data.SqlServer.SqlType.DateTime).Value = ReadProperty(LastCheckTimeProperty).DBValue;
 
-                        cmd.ExecuteNonQuery();
+                        TenderIndentAddressId = Convert.ToInt64(cmd.ExecuteScalar());
                     }
                 }
             }
