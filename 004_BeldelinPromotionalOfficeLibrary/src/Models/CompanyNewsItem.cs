@@ -111,7 +111,7 @@ INSERT INTO [CompanyNews]
            ,@NewsText
            ,@ShowNews)
 
-SET @newCompanyNewsId = IDENT_CURRENT('CompanyNews')";
+SET @newCompanyNewsId = SCOPE_IDENTITY()";
 
                     cmd.Parameters.Add("InsertTime", SqlType.DateTime).Value = this.ReadProperty(InsertTimeProperty).DBValue;
                     cmd.Parameters.Add("NewsText", SqlType.VarChar, 4096).Value = ReadProperty(NewsTextProperty);
