@@ -602,6 +602,14 @@ namespace Beldelin.PromotionalOffice.Library.Models.DeliveryCorrection
                     RemovalQuantityProperty
                 )
             );
+
+            BusinessRules.AddRule(
+                new Dependency
+                (
+                    RemovalQuantityProperty,
+                    DeliveryQuantityProperty
+                )
+            );
         }
 
         /// <summary>
