@@ -1,3 +1,4 @@
+using System;
 using System.Runtime.Serialization;
 
 namespace Beldelin.PromotionalOffice.Library.Models.Exceptions
@@ -6,6 +7,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.Exceptions
     /// Raised when a product refinement cannot be added; the reason string is passed to the base
     /// exception as its message.
     /// </summary>
+    [Serializable]
     public class BettermentNotAddableException : POExceptionBase
     {
         public BettermentNotAddableException() : base("UnknownReason")
@@ -28,6 +30,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.Exceptions
     /// <summary>
     /// Raised when a product refinement cannot be removed, mirroring the add case.
     /// </summary>
+    [Serializable]
     public class BettermentNotRemovableException : POExceptionBase
     {
         public BettermentNotRemovableException() : base("UnknownReason")
