@@ -592,14 +592,14 @@ namespace Beldelin.PromotionalOffice.Library.Models.GutschriftManagement
             BusinessRules.AddRule(new MaxValue<decimal>(SellingPriceWithTaxProperty, 9999999999.9999m) { Priority = 0 });
             BusinessRules.AddRule(new MaxValue<decimal>(SellingPriceWithoutTaxProperty, 9999999999.9999m) { Priority = 0 });
 
-            BusinessRules.AddRule(new Dependency(BetragBruttoProperty, SellingPriceWithTaxProperty));
-            BusinessRules.AddRule(new Dependency(BetragNettoProperty, SellingPriceWithTaxProperty));
+            BusinessRules.AddRule(new Dependency(SellingPriceWithTaxProperty, BetragBruttoProperty));
+            BusinessRules.AddRule(new Dependency(SellingPriceWithTaxProperty, BetragNettoProperty));
 
-            BusinessRules.AddRule(new Dependency(BetragBruttoProperty, SellingPriceWithoutTaxProperty));
-            BusinessRules.AddRule(new Dependency(BetragNettoProperty, SellingPriceWithoutTaxProperty));
+            BusinessRules.AddRule(new Dependency(SellingPriceWithoutTaxProperty, BetragBruttoProperty));
+            BusinessRules.AddRule(new Dependency(SellingPriceWithoutTaxProperty, BetragNettoProperty));
 
-            BusinessRules.AddRule(new Dependency(BetragBruttoProperty, OwnerTypeProperty));
-            BusinessRules.AddRule(new Dependency(BetragNettoProperty, OwnerTypeProperty));
+            BusinessRules.AddRule(new Dependency(OwnerTypeProperty, BetragBruttoProperty));
+            BusinessRules.AddRule(new Dependency(OwnerTypeProperty, BetragNettoProperty));
             BusinessRules.AddRule(new Dependency(SellingPriceWithTaxProperty, SellingPriceWithoutTaxProperty));
 
             BusinessRules.AddRule(new MinValue<decimal>(SaleTaxValuePercentProperty, 0) { Priority = 0 });
@@ -1238,9 +1238,8 @@ WHERE
                     }
                 }
             }
-            // Root ids must be built after the positions are loaded and before the price
-            // calculation, because production-article quantity propagation matches children by
-            // RootId.
+            // Root ids are built after the positions are loaded and before the price
+            // calculation.
             CreateRootIds();
 
             DoPriceCalculation();
@@ -1683,14 +1682,14 @@ WHERE
         }
 
         /// <summary>
-        /// Recursively sets quantities down the tree of positions whose RootId equals the given
-        /// invoice position id, scaling each child from its parent quantity.
+        /// Recursively sets quantities down the tree of positions whose BelongsToPosition equals
+        /// the given invoice position id, scaling each child from its parent quantity.
         /// </summary>
         private void SetQuantityToPostionsBelongsToArticle(long invoicePositionId, Quantity quantity)
         {
             foreach (CreditNotePositionItem creditNotePositionItem in CreditNotePositions)
             {
-                if (creditNotePositionItem.RootId == invoicePositionId)
+                if (creditNotePositionItem.BelongsToPosition == invoicePositionId)
                 {
                     Quantity newQuantity = CreditNotePositionItem.GetChildQuantityForParentQuantity(creditNotePositionItem, quantity);
                     creditNotePositionItem.Quantity = newQuantity;
