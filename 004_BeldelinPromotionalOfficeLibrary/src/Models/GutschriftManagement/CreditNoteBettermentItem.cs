@@ -900,6 +900,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.GutschriftManagement
                 SupplierName = invoiceBetterment.SupplierName;
                 SupplierNameAffex = invoiceBetterment.SupplierNameAffex;
                 SupplierCurrencyId = invoiceBetterment.SupplierCurrencyId;
+                SupplierCurrencyFactor = invoiceBetterment.SupplierCurrencyFactor;
 
                 BettermentTime = invoiceBetterment.BettermentTime;
                 MarginValue = invoiceBetterment.MarginValue;
@@ -990,8 +991,8 @@ namespace Beldelin.PromotionalOffice.Library.Models.GutschriftManagement
             LoadProperty(SupplierSizeNameProperty, dr.GetString(28));
             LoadProperty(AgentSizeNameProperty, dr.GetString(29));
             LoadProperty(ContactPersonSizeNameProperty, dr.GetString(30));
-            LoadProperty(BuyingPriceListProperty, dr.GetDecimal(32));
-            LoadProperty(BuyingPricePositionProperty, dr.GetDecimal(33));
+            LoadProperty(BuyingPriceListProperty, dr.GetDecimal(31));
+            LoadProperty(BuyingPricePositionProperty, dr.GetDecimal(32));
             LoadProperty(BuyingPriceBaseQuantityProperty, QuantitySqlConverter.CreateQuantityFromDataReader(dr, 33, 34));
             LoadProperty(SellingPricePositionProperty, dr.GetDecimal(35));
             LoadProperty(SellingPriceDiscountValueProperty, dr.GetDecimal(36));
