@@ -1884,7 +1884,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.IndentManagement
             // The event is published while the delete command is prepared, before the command
             // runs.
             var indentDeletedEvent = ServiceBusEventFactory.CreateEvent<IndentDeletedEvent>();
-            indentDeletedEvent.PriId = PrimaryId;
+            indentDeletedEvent.PriId = criteria.PrimaryId;
 
             ServiceBusHelper.Publish(indentDeletedEvent);
         }
@@ -2229,7 +2229,10 @@ namespace Beldelin.PromotionalOffice.Library.Models.IndentManagement
                     if (oldBetterment.BuyingPriceBaseQuantity.Unit.UnitType == "piece")
                     {
                         if (positionWithNewArticle.BuyingPriceBaseQuantity.Unit.UnitType != "piece")
+                        {
+                            SuppressChildChangedEvents = false;
                             throw new InvalidOperationException("CantReplaceBecausePiceBettermentsNotAllowedOnNonPiceArticles");
+                        }
                     }
                 }
             }
