@@ -301,8 +301,8 @@ UPDATE [IndentAssignedCustomEvent]
 		[IndentAssignedCustomEventId] = @IndentAssignedCustomEventId";
 
                         // The WHERE clause matches both id and row version. If someone else
-                        // changed or deleted the row, zero rows are updated and no error is raised
-                        // here.
+                        // changed or deleted the row, zero rows are updated and an error is raised
+                        // below.
                         cmd.Parameters.Add("Timestamp", SqlType.Timestamp).Value = _timestamp;
                         cmd.Parameters.Add("IndentAssignedCustomEventId", SqlType.BigInt).Value = PrimaryId;
 
@@ -328,10 +328,11 @@ UPDATE [IndentAssignedCustomEvent]
                             cmd.Parameters.Add("NewTimestamp", SqlType.Timestamp);
                         timeStampParameter.Direction = ParameterDirection.Output;
 
-                        // The follow-up SELECT reads the row's current version even when the
-                        // guarded update matched nothing. After that, the stored version matches
-                        // the database again.
-                        cmd.ExecuteNonQuery();
+                        // The follow-up SELECT reads the row's current version. It is stored only
+                        // when the guarded update matched the row.
+                        if (cmd.ExecuteNonQuery() == 0) {
+                            throw new DBConcurrencyException("The event was changed or deleted by another user.");
+                        }
                         _timestamp = (byte[])cmd.Parameters["NewTimestamp"].Value;
                     }
 
