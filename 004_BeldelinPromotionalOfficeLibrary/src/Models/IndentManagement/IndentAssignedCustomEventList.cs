@@ -308,15 +308,15 @@ SELECT
         /// </summary>
         private bool ShouldChildBeVisible(long parentId)
         {
-            // Follows the VisibleAfterEventId chain to its root: an event is shown only if the
-            // first event in the chain is complete. A missing parent counts as visible. A cycle in
+            // Follows the VisibleAfterEventId chain to its root: an event is shown only if every
+            // event before it in the chain is complete. A missing parent counts as visible. A cycle in
             // the chain would recurse without end.
             IndentAssignedCustomEvent parent = GetItemByIndentCustomEventId(parentId);
             if (parent != null)
             {
                 if (parent.VisibleAfterEventId.HasValue)
                 {
-                    return ShouldChildBeVisible(parent.VisibleAfterEventId.Value);
+                    return parent.IsComplete && ShouldChildBeVisible(parent.VisibleAfterEventId.Value);
                 }
 
                 return parent.IsComplete;
