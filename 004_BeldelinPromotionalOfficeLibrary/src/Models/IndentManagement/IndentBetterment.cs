@@ -770,6 +770,8 @@ namespace Beldelin.PromotionalOffice.Library.Models.IndentManagement
                 this.SyncArticleText = dr.GetBoolean("SyncArticleText");
             }
             this.FetchNewObject(dr);
+            this.LoadProperty(CalculationCorrectionQuantityProperty,
+                QuantitySqlConverter.CreateQuantityFromDataReader(dr, "CalculationCorrectionQuantity"));
         }
 
         /// <summary>
