@@ -236,7 +236,10 @@ WHERE
                         cmd.Parameters.Add("NewTimestamp", SqlType.Timestamp).Direction = ParameterDirection.Output;
 
 
-                        cmd.ExecuteNonQuery();
+                        if (cmd.ExecuteNonQuery() == 0)
+                        {
+                            throw new DBConcurrencyException("The event was changed or removed by another user.");
+                        }
 
                         // The reread timestamp replaces the old one so repeated saves keep
                         // working.
