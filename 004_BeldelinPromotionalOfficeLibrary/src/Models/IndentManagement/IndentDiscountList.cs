@@ -69,7 +69,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.IndentManagement
             {
                 if (discount.ValidFrom.HasValue && dateInsert < discount.ValidFrom)
                     continue;
-                if (discount.ValidTill.HasValue && dateInsert > discount.ValidTill)
+                if (discount.ValidTill.HasValue && dateInsert.Date > discount.ValidTill.Value.Date)
                     continue;
                 indentDiscountList.Add(IndentDiscount.GetIndentDiscount(discount));
             }
