@@ -83,14 +83,14 @@ namespace Beldelin.PromotionalOffice.Library.Models.IndentManagement
                     cmd.Parameters.AddWithValue(TableEnums.CSLA_IndentPaymentMode_InsertParameter.Show.CreateParamString(), ReadProperty(ShowProperty));
                     cmd.Parameters.AddWithValue(TableEnums.CSLA_IndentPaymentMode_InsertParameter.Description.CreateParamString(), ReadProperty(DescriptionProperty));
                     cmd.Parameters.AddWithValue(TableEnums.CSLA_IndentPaymentMode_InsertParameter.UseOwnShowValue.CreateParamString(), ReadProperty(UseOwnShowValueProperty));
-                    // Deposit is added with an explicit decimal type, precision 18 and scale 0, so
-                    // the value sent has no decimal places; for example 250.75 would not reach the
-                    // column as 250.75.
+                    // Deposit is added with an explicit decimal type, precision 18 and the scale
+                    // taken from the value itself, so its decimal places are kept; for example
+                    // 250.75 reaches the column as 250.75.
                     Devart.Data.SqlServer.SqlParameter paramDeposit;
                     paramDeposit = cmd.Parameters.Add("Deposit", Devart.Data.SqlServer.SqlType.Decimal);
                     paramDeposit.Value = Deposit;
                     paramDeposit.Precision = 18;
-                    paramDeposit.Scale = 0;
+                    paramDeposit.Scale = GetDecimalScale(Convert.ToDecimal(Deposit));
                     // The new id and the new row version come back as output parameters and are
                     // read after execution. The timestamp parameter is typed explicitly so its
                     // output is returned as bytes.
@@ -137,7 +137,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.IndentManagement
                     paramDeposit = cmd.Parameters.Add("Deposit", Devart.Data.SqlServer.SqlType.Decimal);
                     paramDeposit.Value = Deposit;
                     paramDeposit.Precision = 18;
-                    paramDeposit.Scale = 0;
+                    paramDeposit.Scale = GetDecimalScale(Convert.ToDecimal(Deposit));
 
                     Devart.Data.SqlServer.SqlParameter paramNewTimestamp = cmd.Parameters.AddWithValue(TableEnums.CSLA_IndentPaymentMode_UpdateParameter.NewTIMESTAMP.CreateParamString(), Timestamp);
                     paramNewTimestamp.Direction = System.Data.ParameterDirection.Output;
@@ -148,6 +148,14 @@ namespace Beldelin.PromotionalOffice.Library.Models.IndentManagement
                     Timestamp = (byte[])(cmd.Parameters[TableEnums.CSLA_IndentPaymentMode_UpdateParameter.NewTIMESTAMP.CreateParamString()].Value);
                 }
             }
+        }
+
+        /// <summary>
+        /// Returns the number of decimal places stored in the given value.
+        /// </summary>
+        private static byte GetDecimalScale(decimal value)
+        {
+            return (byte)((decimal.GetBits(value)[3] >> 16) & 0xFF);
         }
 
         /// <summary>
