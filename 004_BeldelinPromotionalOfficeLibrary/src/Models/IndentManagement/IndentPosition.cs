@@ -2584,13 +2584,13 @@ namespace Beldelin.PromotionalOffice.Library.Models.IndentManagement
             {
                 return;
             }
-            // Passing PrimaryId as the indent id and 1 as the storage location gives the
+            // Passing OwnerId as the indent id and 1 as the storage location gives the
             // replacement row for the selected variant.
             var ip = GetIndentPosition(
                 colorSizeChangeObject.SelectedLinkArticleColorSizeId,
                 OwnTextLanguage,
                 CustomerTextLanguage,
-                PrimaryId,
+                OwnerId,
                 1);
             ChangeColorSize(colorSizeChangeObject, ip);
         }
