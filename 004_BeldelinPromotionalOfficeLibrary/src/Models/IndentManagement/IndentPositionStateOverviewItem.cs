@@ -1014,7 +1014,7 @@ WHERE
 		WHERE 
 			[IndentPosition].[IndentPositionId] IN 
 			(
-				SELECT [IndentBetterment].[IndentBettermentId] FROM [IndentBetterment] WHERE [IndentBetterment].[IndentBettermentId] = @IndentBettermentId
+				@IndentPositionId
 			)
 	)";
                                     // Each field is sent as VarChar(1024), so values must fit that
@@ -1046,6 +1046,7 @@ WHERE
                                     command.Parameters.Add("IndentBettermentIndentStateOverviewCustomerDefinedField24", SqlType.VarChar, 1024).Value = this.ReadProperty(IndentBettermentIndentStateOverviewCustomerDefinedField24Property);
                                     command.Parameters.Add("IndentBettermentIndentStateOverviewCustomerDefinedField25", SqlType.VarChar, 1024).Value = this.ReadProperty(IndentBettermentIndentStateOverviewCustomerDefinedField25Property);
                                     command.Parameters.Add("IndentBettermentId", SqlType.BigInt).Value = this.ReadProperty(IndentBettermentIdProperty);
+                                    command.Parameters.Add("IndentPositionId", SqlType.BigInt).Value = this.ReadProperty(IndentPositionIdProperty);
                             }
                             else
                             {
