@@ -775,11 +775,11 @@ namespace Beldelin.PromotionalOffice.Library.Models.InvoiceManagement
 
         public string InvoiceNumberXML
         {
-            // The order is suffix, number, prefix, the reverse of InvoiceNumberString.
+            // The order is prefix, number, suffix, the same as InvoiceNumberString.
             get { return string.Format( "{0}{1}{2}"
-                                      ,InvoiceNumberSuffix
+                                      ,InvoiceNumberPrefix
                                       ,InvoiceNumber
-                                      ,InvoiceNumberPrefix); }
+                                      ,InvoiceNumberSuffix); }
         }
 
         public string ShortYearString
@@ -1490,9 +1490,8 @@ FROM [Invoice], [Indent] WHERE [Invoice].[InvoiceId] = @InvoiceId AND [Indent].[
 
                         cm.ExecuteNonQuery();
                         var indentUpdateEvent = Library.Helpers.ServiceBusEventFactory.CreateEvent< IndentUpdatedEvent >();
-                        // The event carries the invoice id, not the indent id, even though it is
-                        // an indent-updated event.
-                        indentUpdateEvent.PriId = PrimaryId;
+                        // The event carries the id of the indent that was updated.
+                        indentUpdateEvent.PriId = item.IndentId;
                         ServiceBusHelper.Publish(indentUpdateEvent);
                     }
                 }
