@@ -86,12 +86,12 @@ namespace Beldelin.PromotionalOffice.Library.Models.InvoiceManagement
                     cmd.Parameters.AddWithValue(SQLParams.CreateParamString(CSLA_InvoicePaymentMode_InsertParameter.Description), ReadProperty(DescriptionProperty));
                     cmd.Parameters.AddWithValue(SQLParams.CreateParamString(CSLA_InvoicePaymentMode_InsertParameter.UseOwnShowValue), ReadProperty(UseOwnShowValueProperty));
 
-                    // Deposit is added with an explicit decimal type; with scale 0 a fractional
-                    // deposit such as 12.50 is not kept with its fraction.
+                    // Deposit is added with an explicit decimal type; the scale follows the value so
+                    // a fractional deposit such as 12.50 is kept with its fraction.
                     var param = cmd.Parameters.Add("Deposit", SqlType.Decimal);
                     param.Value = Deposit;
                     param.Precision = 18;
-                    param.Scale = 0;
+                    param.Scale = new System.Data.SqlTypes.SqlDecimal(Deposit).Scale;
 
                     // The current id is passed only to give the output parameter a type; the
                     // database fills in the new id.
@@ -133,7 +133,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.InvoiceManagement
                     var param = cmd.Parameters.Add("Deposit", SqlType.Decimal);
                     param.Value = Deposit;
                     param.Precision = 18;
-                    param.Scale = 0;
+                    param.Scale = new System.Data.SqlTypes.SqlDecimal(Deposit).Scale;
 
                     var outputParam = cmd.Parameters.AddWithValue(SQLParams.CreateParamString(CSLA_InvoicePaymentMode_UpdateParameter.NewTIMESTAMP), Timestamp);
                     outputParam.Direction = System.Data.ParameterDirection.Output;
