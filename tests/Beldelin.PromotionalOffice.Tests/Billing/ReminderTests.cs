@@ -37,6 +37,13 @@ namespace Beldelin.PromotionalOffice.Tests.Billing
             reminders.Save();
             var left = Assert.Single(ReminderList.GetListByOwner(PrimaryReferenceType.Invoice, invoice.PrimaryId));
             Assert.Equal(DateTime.Today.AddDays(-1), left.ReminderDate);
+
+            // A reminder added by hand is written once, however often its list is saved.
+            reminders = ReminderList.GetListByOwner(PrimaryReferenceType.Invoice, invoice.PrimaryId);
+            ((System.ComponentModel.IBindingList)reminders).AddNew();
+            reminders = reminders.Save();
+            reminders.Save();
+            Assert.Equal(2, ReminderList.GetListByOwner(PrimaryReferenceType.Invoice, invoice.PrimaryId).Count);
         }
     }
 }

@@ -183,6 +183,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.InvoiceManagement
             // After this the item has a database id and timestamp, which its next update or delete
             // sends.
             this.PrimaryId = (long)cm.Parameters[SQLParams.CreateParamString(CSLA_Reminder_InsertParameter.ReminderId)].Value;
+            this.MarkOld();
         }
 
         #endregion
