@@ -122,7 +122,9 @@ FROM
         /// <summary>
         /// Cache shared by the whole process; it is loaded once and never refreshed.
         /// </summary>
-        static CountryList countryList;
+        static volatile CountryList countryList;
+
+        static readonly object countryListLock = new object();
 
         ///<summary>
         /// Return a specific County
@@ -158,12 +160,12 @@ FROM
         {
             if (countryList == null)
             {
-                // The new empty list is assigned to the field before loading, so another thread in
-                // this window can see and return an empty list; each lock object is new, so the
-                // lock does not exclude a second loader.
-                lock (countryList = new CountryList())
+                // The field is only assigned the fully loaded list, and a shared lock object
+                // ensures only one thread loads it.
+                lock (countryListLock)
                 {
-                    countryList.LoadList();
+                    if (countryList == null)
+                        new CountryList().LoadList();
                 }
             }
 
