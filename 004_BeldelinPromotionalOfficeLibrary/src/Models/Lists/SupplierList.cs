@@ -11,11 +11,9 @@ namespace Beldelin.PromotionalOffice.Library.Models.Lists
     public class SupplierList : ReadOnlyListBase<SupplierList, SupplierInfo>
     {
         /// <summary>
-        /// ThreadStatic gives each thread its own cache, so the lock below does not share one list
-        /// between threads and each thread fetches once.
+        /// One cache is shared by all threads; the lock below makes sure the list is fetched once.
         /// </summary>
-        [System.ThreadStatic]
-        private static SupplierList _supplierList;
+        private static volatile SupplierList _supplierList;
         private static object lockGetList = new object();
 
         /// <summary>
@@ -23,7 +21,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.Lists
         /// </summary>
         public static void ClearCache()
         {
-            // ClearCache only clears the calling thread's copy; other threads keep their lists.
+            // ClearCache clears the shared list for all threads.
             if (_supplierList != null)
             {
                 lock (lockGetList)
