@@ -124,7 +124,7 @@ namespace Beldelin.PromotionalOffice.Tests.Misc
             var loaded = NoticeInfo.GetNotice(customer.CustomerId, PrimaryReferenceType.Customer);
             Assert.Equal("call before delivery", loaded.CustomerNotice);
             Assert.Equal("pays late", loaded.CustomerWarning);
-            Assert.Equal("", loaded.Notice);
+            Assert.Equal("call before delivery", loaded.Notice);
 
             Assert.Null(NoticeInfo.GetNotice(-1, PrimaryReferenceType.Customer));
             Assert.Null(NoticeInfo.GetNotice(customer.CustomerId, PrimaryReferenceType.Article));

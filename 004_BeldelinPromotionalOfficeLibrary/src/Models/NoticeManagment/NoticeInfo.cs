@@ -98,13 +98,13 @@ namespace Beldelin.PromotionalOffice.Library.Models.NoticeManagment{
                 switch (criteria.PrimaryReferenceType)
                 {
                     case PrimaryReferenceType.Customer:
-                        // Customer and Supplier have no record-level notice or warning, so the
-                        // first two columns are empty literals; FetchObject always reads four
-                        // columns by position, whatever the type.
-                        cmdText = "SELECT '', '', [Customer].[Notice], [Customer].[Warning] FROM [Customer] WHERE [Customer].[CustomerId] = @id";
+                        // For Customer and Supplier the record's own notice and warning are also
+                        // its customer-level texts, so the same columns fill both pairs;
+                        // FetchObject always reads four columns by position, whatever the type.
+                        cmdText = "SELECT [Customer].[Notice], [Customer].[Warning], [Customer].[Notice], [Customer].[Warning] FROM [Customer] WHERE [Customer].[CustomerId] = @id";
                         break;
                     case PrimaryReferenceType.Supplier:
-                        cmdText = "SELECT '', '', [Supplier].[Notice], [Supplier].[Warning] FROM [Supplier] WHERE [Supplier].[SupplierId] = @id";
+                        cmdText = "SELECT [Supplier].[Notice], [Supplier].[Warning], [Supplier].[Notice], [Supplier].[Warning] FROM [Supplier] WHERE [Supplier].[SupplierId] = @id";
                         break;
                     case PrimaryReferenceType.Tender:
                         // The join means a tender, order, invoice, advanced invoice or credit note
