@@ -699,7 +699,10 @@ WHERE
                     cmd.Parameters.Add("AlternatePaymentDebitorSalesTax", SqlType.VarChar, 20).Value = AlternatePaymentDebitorSalesTax;
 
                     cmd.Parameters.Add("NewTimestamp", SqlType.Timestamp).Direction = System.Data.ParameterDirection.Output;
-                    cmd.ExecuteNonQuery();
+                    if (cmd.ExecuteNonQuery() == 0)
+                    {
+                        throw new System.Data.DBConcurrencyException("The address was changed or removed by another user.");
+                    }
 
                     _timestamp = (byte[])cmd.Parameters["NewTimestamp"].Value;
                 }
@@ -733,11 +736,11 @@ WHERE
             using (var cmd = cn.CreateCommand())
             {
                 cmd.CommandType = System.Data.CommandType.Text;
-                // Link rows go first, since they refer to the address by SourceId. The address row
-                // is only removed when its row version still matches.
+                // Link rows go first, since they refer to the address by SourceId. Both are only
+                // removed when the address row version still matches.
                 cmd.CommandText =
                     @"
-DELETE FROM [LinkAddress] WHERE [LinkAddress].[SourceId] = @AddressId
+DELETE FROM [LinkAddress] WHERE [LinkAddress].[SourceId] = @AddressId AND EXISTS (SELECT 1 FROM [Address] WHERE [Address].[AddressId] = @AddressId AND [Address].[TIMESTAMP] = @TimeStamp)
 DELETE FROM [Address] WHERE [Address].[AddressId] = @AddressId AND [Address].[TIMESTAMP] = @TimeStamp";
 
 
@@ -746,7 +749,10 @@ DELETE FROM [Address] WHERE [Address].[AddressId] = @AddressId AND [Address].[TI
                     cmd.Parameters.Add("AddressId", SqlType.BigInt).Value = AddressId;
                     cmd.Parameters.Add("TimeStamp", SqlType.Timestamp).Value = _timestamp;
 
-                    cmd.ExecuteNonQuery();
+                    if (cmd.ExecuteNonQuery() == 0)
+                    {
+                        throw new System.Data.DBConcurrencyException("The address was changed or removed by another user.");
+                    }
                 }
             }
         }
