@@ -172,6 +172,7 @@ public class AutomaticDeliveryConditionItem : DisposableBusinessBase<AutomaticDe
         // condition" error on every condition field at once. Removing one of these lines leaves
         // stale errors on the fields it covered.
         base.BusinessRules.AddRule(new Dependency(TotalWeightToProperty, ValueOfGoodsFromProperty, ValueOfGoodsToProperty, DeliverCountryEqualsCustomerCountryProperty, DeliverCountryEqualsStorageCountryProperty, DispatchTypeIdProperty));
+        base.BusinessRules.AddRule(new Dependency(NumberOfPackagesToProperty, ValueOfGoodsFromProperty, ValueOfGoodsToProperty, DeliverCountryEqualsCustomerCountryProperty, DeliverCountryEqualsStorageCountryProperty, DispatchTypeIdProperty, TotalWeightToProperty));
 
         // Like the condition rules, each action property carries its own copy of the rule, and
         // every copy tests all four actions together.
