@@ -87,8 +87,9 @@ namespace Beldelin.PromotionalOffice.Tests.Persons
             string name = CustomerTests.UniqueName("Group");
             var group = CalendarGroup.Create();
             group.Name = name;
-            group.Save();
+            group = group.Save();
             long groupId = CalendarGroupList.GetList().Single(g => g.Name == name).CalendarGroupId;
+            Assert.Equal(groupId, group.CalendarGroupId);
             Assert.Equal(name, CalendarGroup.Fetch(groupId).Name);
 
             UserToCalendarGroup.Link(1, groupId);

@@ -104,8 +104,8 @@ WHERE [CalendarGroup].[CalendarGroupId] = @CalendarGroupId";
             return DataPortal.Create<CalendarGroup>();
         }
         /// <summary>
-        /// The insert does not read back the generated id, so CalendarGroupId keeps its default
-        /// value after saving.
+        /// The insert reads back the generated id, so CalendarGroupId holds the new key after
+        /// saving.
         /// </summary>
         protected override void DataPortal_Insert()
         {
@@ -113,7 +113,8 @@ WHERE [CalendarGroup].[CalendarGroupId] = @CalendarGroupId";
 INSERT INTO [CalendarGroup]
         ( [Name] )
 VALUES  ( @Name  -- Name - varchar(255)
-          )";
+          )
+SELECT SCOPE_IDENTITY()";
             using (var ctx = DataLayer.Database.GetConnectionManager())
             using (var cmd = ctx.CreateCommand())
             {
@@ -122,7 +123,7 @@ VALUES  ( @Name  -- Name - varchar(255)
 
                 // Length 255 matches the column and the maximum length rule.
                 cmd.Parameters.Add("Name", Devart.Data.SqlServer.SqlType.VarChar, 255).Value = Name;
-                cmd.ExecuteNonQuery();
+                LoadProperty(CalendarGroupIdProperty, Convert.ToInt64(cmd.ExecuteScalar()));
             }
         }
         protected override void DataPortal_Update()
