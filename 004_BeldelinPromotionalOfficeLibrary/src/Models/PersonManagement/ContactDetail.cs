@@ -318,7 +318,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
                 AddUpdateParameters(cm);
                 cm.ExecuteNonQuery();
                 this.Timestamp = (byte[])cm.Parameters[SQLParams.CreateParamString(CSLA_ContactDetail_SimpleSaveParameter.NewTimestamp)].Value;
-                this.ContactDetailId = (long)cm.Parameters[SQLParams.CreateParamString(CSLA_ContactDetail_SimpleSaveParameter.ContactDetailId)].Value;
+                this.ContactDetailId = (long)cm.Parameters[SQLParams.CreateParamString(CSLA_ContactDetail_SimpleSaveParameter.NewContactDetailId)].Value;
             }
         }
 
