@@ -739,7 +739,7 @@ SELECT @ContactPersonId = COALESCE([ContactPersonCustomer].[ContactPersonId], [C
 			[ContactPersonCustomer].[IsMain] = 1
 	LEFT OUTER JOIN [Supplier] CROSS JOIN [LinkContactPerson] AS LinkContactPersonSupplier CROSS JOIN [ContactPerson] AS ContactPersonSupplier
 		ON 
-			[RootAddress].[CustomerId] = [Supplier].[SupplierId] AND
+			[RootAddress].[SupplierId] = [Supplier].[SupplierId] AND
 			[Supplier].[SupplierId] = [LinkContactPersonSupplier].[TargetId] AND
 			[LinkContactPersonSupplier].[PrimaryReferenceTypeId] = 3 AND
 			[ContactPersonSupplier].[ContactPersonId] = [LinkContactPersonSupplier].[SourceId] AND
