@@ -140,8 +140,9 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
         {
             get
             {
-                // The first main person found is cached and never looked up again, so a later
-                // change to IsMain, or removing that person, is not seen by this property.
+                // The main person is looked up again on every read, so a later change to IsMain,
+                // or removing that person, is seen by this property.
+                this.mainContactPerson = null;
                 if (this.mainContactPerson == null)
                 {
                     foreach (ContactPerson tmp in this)
