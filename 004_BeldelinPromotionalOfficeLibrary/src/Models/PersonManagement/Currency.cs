@@ -191,9 +191,9 @@ WHERE
                 {
                     cmd.CommandType = System.Data.CommandType.Text;
                     // The WHERE on TIMESTAMP makes this an optimistic concurrency check: if
-                    // another user saved since this object was loaded, no row is updated and no
-                    // error is raised here. The trailing SELECT then reads whatever timestamp the
-                    // row has now.
+                    // another user saved since this object was loaded, no row is updated and a
+                    // concurrency exception is thrown below. The trailing SELECT then reads whatever
+                    // timestamp the row has now.
                     cmd.CommandText =
                         @"
 UPDATE [Currency]
@@ -235,7 +235,10 @@ SELECT @NewTimestamp = [Currency].[TIMESTAMP] FROM [Currency] WHERE [Currency].[
 
                     cmd.Parameters.Add("NewTimestamp", Devart.Data.SqlServer.SqlType.Timestamp).Direction = System.Data.ParameterDirection.Output;
 
-                    cmd.ExecuteNonQuery();
+                    if (cmd.ExecuteNonQuery() == 0)
+                    {
+                        throw new System.Data.DBConcurrencyException(string.Format("Currency with id {0} was changed since it was loaded", CurrencyId));
+                    }
                     // Storing the new timestamp lets the same object be saved again without a
                     // concurrency mismatch.
                     Timestamp = (byte[])cmd.Parameters["NewTimestamp"].Value;
@@ -277,7 +280,7 @@ VALUES  ( @Name , -- Name - nvarchar(50)
           @SellingFactor  -- SellingFactor - decimal
         )
 
-SET @NewCurrencyId = IDENT_CURRENT('Currency');
+SET @NewCurrencyId = SCOPE_IDENTITY();
 
 SELECT @NewTimestamp = [Currency].[TIMESTAMP] FROM [Currency] WHERE [Currency].[CurrencyId] = @NewCurrencyId";
 
