@@ -296,7 +296,11 @@ GROUP BY
                 // The inner joins and the GROUP BY on phone and mail give one row per phone/mail
                 // pair. A customer without both a phone (type 1) and a mail (type 5) entry is
                 // absent.
-                this.Add(CustomerStatisticCustomerDetails.GetObject(dr));
+                var details = CustomerStatisticCustomerDetails.GetObject(dr);
+                if (FindByCustomerId(details.CustomerId) == null)
+                {
+                    this.Add(details);
+                }
             }
 
             // fetch last tender date
@@ -306,10 +310,12 @@ GROUP BY
                 var customerId = dr.GetInt64(0);
                 var lastTender = dr.GetSmartDate(1);
 
-                // Every customer id in the later sets must already be in the list, or
-                // GetByCustomerId throws.
-                var customerDetails = GetByCustomerId(customerId);
-                customerDetails.LastTender = lastTender;
+                // Customer ids in the later sets that are not in the list are skipped.
+                var customerDetails = FindByCustomerId(customerId);
+                if (customerDetails != null)
+                {
+                    customerDetails.LastTender = lastTender;
+                }
             }
 
             // fetch last indent date
@@ -319,8 +325,11 @@ GROUP BY
                 var customerId = dr.GetInt64(0);
                 var lastIndent = dr.GetSmartDate(1);
 
-                var customerDetails = GetByCustomerId(customerId);
-                customerDetails.LastIndent = lastIndent;
+                var customerDetails = FindByCustomerId(customerId);
+                if (customerDetails != null)
+                {
+                    customerDetails.LastIndent = lastIndent;
+                }
             }
 
             // fetch last CustomerContactNote date
@@ -330,9 +339,12 @@ GROUP BY
                 var customerId = dr.GetInt64(0);
                 var lastContact = dr.GetSmartDate(1);
 
-                var customerDetails = GetByCustomerId(customerId);
+                var customerDetails = FindByCustomerId(customerId);
                 // Linked events fill LastAction first.
-                customerDetails.LastAction = lastContact;
+                if (customerDetails != null)
+                {
+                    customerDetails.LastAction = lastContact;
+                }
             }
 
             // fetch last CustomerUserEvent date
@@ -342,10 +354,10 @@ GROUP BY
                 var customerId = dr.GetInt64(0);
                 var lastEvent = dr.GetSmartDate(1);
 
-                var customerDetails = GetByCustomerId(customerId);
+                var customerDetails = FindByCustomerId(customerId);
                 // History dates only fill in for customers with no linked event, so set four takes
                 // precedence over set five.
-                if (customerDetails.LastAction.IsEmpty)
+                if (customerDetails != null && customerDetails.LastAction.IsEmpty)
                 {
                     customerDetails.LastAction = lastEvent;
                 }
@@ -368,6 +380,18 @@ GROUP BY
                 }
             }
             throw new IndexOutOfRangeException("CustomerId not in list");
+        }
+
+        private CustomerStatisticCustomerDetails FindByCustomerId(long customerId)
+        {
+            foreach (var customer in this)
+            {
+                if (customer.CustomerId == customerId)
+                {
+                    return customer;
+                }
+            }
+            return null;
         }
 
 
