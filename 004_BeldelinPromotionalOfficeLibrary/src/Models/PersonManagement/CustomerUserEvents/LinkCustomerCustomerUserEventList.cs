@@ -144,13 +144,16 @@ FROM
                 if (ev.MoveToHistory)
                 {
                     // Each MoveDown raises the number by one; if MoveDown cannot move (number 0 or
-                    // already the highest) and SortNumber is still below Count, this loop never
-                    // ends.
+                    // already the highest), the loop stops where the task is.
                     while (ev.SortNumber < Count)
                     {
                         // heading st the end of the list
-
+                        int before = ev.SortNumber;
                         MoveDown(ev);
+                        if (ev.SortNumber == before)
+                        {
+                            break;
+                        }
                     }
                 }
             }
@@ -206,6 +209,7 @@ FROM
 
             private readonly LinkCustomerCustomerUserEventList _list; // referenz auf List 
             private int _currentSortNumber; //Zähler 
+            private int _currentIndex = -1; // position of the current item in the list
             #endregion
 
             /// <summary>
@@ -229,13 +233,31 @@ FROM
                 {
                     return false;
                 }
+                // Further items sharing the current number come first.
+                if (_currentSortNumber > 0 && FindIndex(_currentSortNumber, _currentIndex + 1))
+                {
+                    return true;
+                }
                 // Numbers start at 1; Reset and a fresh enumerator both begin at 0, before the
                 // first item.
                 _currentSortNumber++;
 
                 // Stops at the first missing number, so a gap in the numbering hides every item
                 // after it.
-                return _list.GetItemBySortNumber(_currentSortNumber) != null;
+                return FindIndex(_currentSortNumber, 0);
+            }
+
+            private bool FindIndex(int sortNumber, int start)
+            {
+                for (int i = start; i < _list.Count; i++)
+                {
+                    if (_list[i].SortNumber == sortNumber)
+                    {
+                        _currentIndex = i;
+                        return true;
+                    }
+                }
+                return false;
             }
 
             /// <summary>
@@ -244,6 +266,7 @@ FROM
             public void Reset()
             {
                 _currentSortNumber = 0;
+                _currentIndex = -1;
             }
 
             /// <summary>
@@ -256,7 +279,7 @@ FROM
                 {
                     try
                     {
-                        return _list.GetItemBySortNumber(_currentSortNumber);
+                        return _list[_currentIndex];
                     }
                     catch (Exception ex)
                     {
