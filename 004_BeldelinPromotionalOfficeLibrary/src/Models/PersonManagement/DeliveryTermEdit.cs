@@ -157,7 +157,8 @@ SELECT @UpdateTime=UpdateTime, @Timestamp=Timestamp FROM DeliveryTerm WHERE Deli
                         // receives the new one.
                         timestampParam.Direction = System.Data.ParameterDirection.InputOutput;
                         timestampParam.Value = Timestamp;
-                        cmd.ExecuteNonQuery();
+                        if (cmd.ExecuteNonQuery() == 0)
+                            throw new InvalidOperationException("DeliveryTermChanged");
                         Timestamp = (byte[]) timestampParam.Value;
                     }
                     FieldManager.UpdateChildren(this, connectionManager);
