@@ -324,7 +324,8 @@ SELECT @UpdateTime=[UpdateTime], @Timestamp=[Timestamp] FROM DispatchType WHERE 
                         updateTimeParameter.Value = DateTime.Now;
                         timestampParameter.Value = Timestamp;
 
-                        command.ExecuteNonQuery();
+                        if (command.ExecuteNonQuery() == 0)
+                            throw new InvalidOperationException("The dispatch type was changed or deleted by another user.");
 
                         UpdateTime = new SmartDate((DateTime)updateTimeParameter.Value);
                         Timestamp = (byte[])timestampParameter.Value;
