@@ -146,10 +146,15 @@ BEGIN
 END";
                 cm.Parameters.Add("@PaymentModeId", PaymentModeId);
                 cm.Parameters.Add("@id", paymentModes.OwnerId);
-                // The output value is not read back, so PaymentModeRelationId keeps its negative
+                // The output value is read back, so PaymentModeRelationId replaces its negative
                 // temporary value after the insert.
-                cm.Parameters.Add("@LinkPaymentModeId", SqlType.BigInt).Direction = ParameterDirection.Output;
+                var linkIdParameter = cm.Parameters.Add("@LinkPaymentModeId", SqlType.BigInt);
+                linkIdParameter.Direction = ParameterDirection.Output;
                 cm.ExecuteNonQuery();
+                using (BypassPropertyChecks)
+                {
+                    PaymentModeRelationId = Convert.ToInt64(linkIdParameter.Value);
+                }
             }
         }
         
