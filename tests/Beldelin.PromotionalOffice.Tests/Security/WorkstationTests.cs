@@ -37,10 +37,10 @@ namespace Beldelin.PromotionalOffice.Tests.Security
         }
 
         [Fact]
-        public void RegisteringForAnUnknownUserIsReportedAsDuplicateRegistration()
+        public void RegisteringForAnUnknownUserReportsTheDatabaseError()
         {
             ClientStart.SignIn();
-            Assert.Throws<DuplicateWorkstationRegistrationException>(() => RegisterWorkstationCommand.RegisterWorkstation(SecurityData.UniqueName("WS-"), -1));
+            Assert.Equal(547, Assert.Throws<Devart.Data.SqlServer.SqlException>(() => RegisterWorkstationCommand.RegisterWorkstation(SecurityData.UniqueName("WS-"), -1)).Number);
         }
     }
 }

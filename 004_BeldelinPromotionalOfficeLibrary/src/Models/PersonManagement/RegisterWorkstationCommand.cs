@@ -67,10 +67,12 @@ ELSE UPDATE WorkstationRegistration SET NumberOfInstances = WorkstationRegistrat
                     {
                         command.ExecuteNonQuery();
                     }
-                    catch (Exception)
+                    catch (Devart.Data.SqlServer.SqlException ex)
                     {
-                        // Every failure of this statement reaches the caller as
-                        // DuplicateWorkstationRegistrationException, whatever its cause.
+                        // A unique key violation on this statement reaches the caller as
+                        // DuplicateWorkstationRegistrationException; other failures keep their cause.
+                        if (ex.Number != 2627 && ex.Number != 2601)
+                            throw;
                         throw new DuplicateWorkstationRegistrationException();
                     }
                 }
