@@ -479,7 +479,8 @@ SELECT @NewTimestamp = [RootAddress].[TIMESTAMP] FROM [RootAddress] WHERE [RootA
 					cmd.Parameters.Add("ContactPersonId", Devart.Data.SqlServer.SqlType.BigInt).Value = ContactPersonId;
 					cmd.Parameters.Add("NewTimestamp", Devart.Data.SqlServer.SqlType.Timestamp).Direction =
 						System.Data.ParameterDirection.Output;
-					cmd.ExecuteNonQuery();
+					if (cmd.ExecuteNonQuery() == 0)
+						throw new System.Data.DBConcurrencyException("The address was changed by another user since it was loaded.");
 					_timestamp = (byte[])cmd.Parameters["NewTimestamp"].Value;
 				}
 			}
@@ -601,7 +602,8 @@ SELECT @NewTimestamp = [RootAddress].[TIMESTAMP] FROM [RootAddress] WHERE [RootA
 					cmd.CommandText ="DELETE [RootAddress]\r\n WHERE \r\n\t[RootAddress].[TIMESTAMP] = @TimeStamp AND\r\n\t[RootAddress].[RootAddressId] = @RootAddressId";
 					cmd.Parameters.Add("RootAddressId", Devart.Data.SqlServer.SqlType.BigInt).Value = RootAddressId;
 					cmd.Parameters.Add("TimeStamp", Devart.Data.SqlServer.SqlType.Timestamp).Value = _timestamp;
-					cmd.ExecuteNonQuery();
+					if (cmd.ExecuteNonQuery() == 0)
+						throw new System.Data.DBConcurrencyException("The address was changed by another user since it was loaded.");
 				}
 			}
 		}
