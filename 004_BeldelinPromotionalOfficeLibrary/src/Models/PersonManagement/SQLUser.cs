@@ -37,7 +37,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
                                                                 ,@SelfDefined1      ,@SelfDefined2      ,@SelfDefined3
                                                                 ,@SelfDefined4      ,@SelfDefined5);
 
-                                                                SET @UserId = IDENT_CURRENT('User')
+                                                                SET @UserId = SCOPE_IDENTITY()
 
                                                                 SELECT 
                                                                     @Timestamp = [TIMESTAMP],
