@@ -70,7 +70,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
                 // The flag is set from outside, because duplicates can only be detected across the
                 // whole list. LoadProperty stores it without marking the item dirty, and the rules
                 // are then checked explicitly so the result shows at once.
-                BusinessRules.CheckRules(HasDuplicatesProperty);
+                BusinessRules.CheckRules(ShowProperty);
             }
         }
 
@@ -227,7 +227,8 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
                     command.Parameters.Add("Description", Devart.Data.SqlServer.SqlType.VarChar, 50).Value = ReadProperty(DescriptionProperty);
                     command.Parameters.Add("NewTimestamp", Devart.Data.SqlServer.SqlType.Timestamp).Direction = System.Data.ParameterDirection.Output;
 
-                    command.ExecuteNonQuery();
+                    if (command.ExecuteNonQuery() == 0)
+                        throw new System.Data.DBConcurrencyException("RowChangedOrRemoved");
                     // Keep the row's new timestamp, or the next update or delete from this item
                     // would no longer match the row.
                     _timestamp = (byte[])command.Parameters["NewTimestamp"].Value;
@@ -247,7 +248,8 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
                     command.Parameters.Add("Timestamp", Devart.Data.SqlServer.SqlType.Timestamp).Value = _timestamp;
                     command.Parameters.Add("PrimaryId", Devart.Data.SqlServer.SqlType.BigInt).Value = ReadProperty(PrimaryIdProperty);
 
-                    command.ExecuteNonQuery();
+                    if (command.ExecuteNonQuery() == 0)
+                        throw new System.Data.DBConcurrencyException("RowChangedOrRemoved");
                 }
             }
         }
