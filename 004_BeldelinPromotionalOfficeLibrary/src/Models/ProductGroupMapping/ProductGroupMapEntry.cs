@@ -60,6 +60,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement {
                     cmd.ProductGroupId = ProductGroupId;
                     cmd.ExternalProductGroup = ExternalProductGroup;
                     cmd.ExecuteNonQuery();
+                    DbProductGroupId = ProductGroupId;
                 }
             }
         }
@@ -72,6 +73,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement {
                     cmd.ProductGroupId = ProductGroupId;
                     cmd.ExternalProductGroup = ExternalProductGroup;
                     cmd.ExecuteNonQuery();
+                    DbProductGroupId = ProductGroupId;
                 }
             }
         }
