@@ -277,7 +277,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.ProductionManagement
             get { return productionQuantity; }
             set
             {
-                if (productionQuantity.Equals(value))
+                if (object.Equals(productionQuantity, value))
                 {
                     return;
                 }
