@@ -343,7 +343,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.ProductionManagement
                 {
                     // An absolute sub-article allows either one production or none, so the result
                     // is only ever 1 or 0.
-                    return QuantityPerPackage >= AmountFreeToUse
+                    return AmountFreeToUse >= QuantityPerPackage
                         ? new Quantity(1, quantityPerPackage.Unit)
                         : new Quantity(0, quantityPerPackage.Unit);
                 }
@@ -358,11 +358,11 @@ namespace Beldelin.PromotionalOffice.Library.Models.ProductionManagement
         { 
             get 
             {
-                // Unlike the free-stock variant, this rounds to a whole number with banker's
-                // rounding: a reservation of 75 with 30 per unit gives 2.5, which rounds to 2.
+                // Unlike the free-stock variant, this rounds down to a whole number: a reservation
+                // of 75 with 30 per unit gives 2.5, which becomes 2.
                 return Absolute ? 
-                    QuantityPerPackage >= ReservatedQuantity ? new Quantity(1, quantityPerPackage.Unit) : new Quantity(0, quantityPerPackage.Unit) 
-                    : new Quantity(Math.Round(ReservatedQuantity / QuantityPerPackage, 0, MidpointRounding.ToEven), quantityPerPackage.Unit); 
+                    ReservatedQuantity >= QuantityPerPackage ? new Quantity(1, quantityPerPackage.Unit) : new Quantity(0, quantityPerPackage.Unit) 
+                    : new Quantity(Math.Floor(ReservatedQuantity / QuantityPerPackage), quantityPerPackage.Unit); 
             }
         }
 
