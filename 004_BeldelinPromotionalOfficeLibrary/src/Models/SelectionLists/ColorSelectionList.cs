@@ -70,8 +70,8 @@ namespace Beldelin.PromotionalOffice.Library.Models.SelectionLists
     }
 
     /// <summary>
-    /// Colour list in one language; the static cache holds one list and does not record which
-    /// language it was loaded for.
+    /// Colour list in one language; the static cache holds one list and the language it was
+    /// loaded for.
     /// </summary>
     [Serializable]
     public class ColorSelectionList : ReadOnlyListBase<ColorSelectionList, ColorSelectionItem>
@@ -87,10 +87,12 @@ namespace Beldelin.PromotionalOffice.Library.Models.SelectionLists
         {
             if ( Csla.ApplicationContext.LogicalExecutionLocation == ApplicationContext.LogicalExecutionLocations.Client )
             {
-                if ( _cachedListUpdateTime < DateTime.Now.AddMinutes( 5 ) || _cachedList == null)
+                if ( _cachedListUpdateTime.AddMinutes( 5 ) < DateTime.Now || _cachedList == null
+                    || _cachedListLanguage != languageId.Culture.TwoLetterISOLanguageName )
                 {
                     _cachedList = LoadList( languageId );
                     _cachedListUpdateTime = DateTime.Now;
+                    _cachedListLanguage = languageId.Culture.TwoLetterISOLanguageName;
                 }
                 return _cachedList;
             }
@@ -98,6 +100,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.SelectionLists
         }
         
         private static DateTime _cachedListUpdateTime = DateTime.MinValue;
+        private static string _cachedListLanguage;
 
         
 
