@@ -20,10 +20,11 @@ namespace Beldelin.PromotionalOffice.Library.Models.SelectionLists
         /// </summary>
         private static DateTime cachedListUpdateTime = DateTime.MinValue;
         /// <summary>
-        /// Holds the list of whichever language was requested last, so a call with a different
-        /// language within five minutes gets the cached list of the earlier one.
+        /// Holds the list of whichever language was requested last; a call with a different
+        /// language loads the list again.
         /// </summary>
         private static SizeSelectionList cachedList;
+        private static string cachedListLanguage;
 
         [Serializable]
         protected class SizeSelectionListCriteria
@@ -52,10 +53,12 @@ namespace Beldelin.PromotionalOffice.Library.Models.SelectionLists
             {
                 // A list older than five minutes (for example loaded at 10:00, asked for at 10:06)
                 // is loaded again.
-                if (cachedListUpdateTime < DateTime.Now.AddMinutes(-5) || cachedList == null)
+                if (cachedListUpdateTime < DateTime.Now.AddMinutes(-5) || cachedList == null
+                    || cachedListLanguage != languageId.Culture.TwoLetterISOLanguageName)
                 {
                     cachedList = LoadList(languageId);
                     cachedListUpdateTime = DateTime.Now;
+                    cachedListLanguage = languageId.Culture.TwoLetterISOLanguageName;
                 }
                 return cachedList;
             }
