@@ -239,7 +239,8 @@ WHERE
 						// Otherwise the next update or delete from this instance would compare
 						// against a stale value.
 						cmd.Parameters.Add("NewTimestamp", SqlType.Timestamp).Direction = ParameterDirection.Output;
-						cmd.ExecuteNonQuery();
+						if (cmd.ExecuteNonQuery() == 0)
+							throw new DBConcurrencyException("The row was changed or deleted by another user since it was read.");
 						_timestamp = (byte[]) cmd.Parameters["NewTimestamp"].Value;
 					}
 				}
