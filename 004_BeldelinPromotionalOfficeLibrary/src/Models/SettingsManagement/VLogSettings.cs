@@ -107,9 +107,15 @@ namespace Beldelin.PromotionalOffice.Library.Models.SettingsManagement
             var settings = UserSettings.GetSettings(PromotionalOfficePrincipalBase.User.Id);
             settings.SetSettingsValue(UserSettingsEnum.VLogCancelEmailAdress, ReadProperty(CancelEmailAdressProperty));
             settings.SetSettingsValue(UserSettingsEnum.VLogSendingEmailOnCancelDeliveryNote, ReadProperty(SendingEmailOnCancelDeliveryNoteProperty).ToString());
-            // Throws if the user has no row for this key, even though fetch fell back to VLog for
+            // Skipped if the user has no row for this key, as fetch falls back to VLog for
             // the same case.
-            settings.SetSettingsValue(UserSettingsEnum.DeliveryNoteExportSelector, ReadProperty(ExportSelectorProperty).ToString());
+            try
+            {
+                settings.SetSettingsValue(UserSettingsEnum.DeliveryNoteExportSelector, ReadProperty(ExportSelectorProperty).ToString());
+            }
+            catch (ConfigurationErrorsException) // APP-861
+            {
+            }
             settings.SetSettingsValue(UserSettingsEnum.VLogCancelEmailContent, ReadProperty(CancelEmailContentProperty));
             settings.SetSettingsValue(UserSettingsEnum.VLogImportDirectory, ReadProperty(VLogImportDirectoryProperty));
             settings.SetSettingsValue(UserSettingsEnum.VLogExportDirectory, ReadProperty(VLogExportDirectoryProperty));
