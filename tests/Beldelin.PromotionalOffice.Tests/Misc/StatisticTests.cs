@@ -8,6 +8,7 @@ using Beldelin.PromotionalOffice.Library.Models.StatisticManagement;
 using Beldelin.PromotionalOffice.Library.Models.StockManagement;
 using Beldelin.PromotionalOffice.Library.Models.Views;
 using Beldelin.PromotionalOffice.Library.Statics;
+using Beldelin.PromotionalOffice.Tests.Security;
 using Beldelin.PromotionalOffice.Tests.Articles;
 using Beldelin.PromotionalOffice.Tests.Billing;
 using Beldelin.PromotionalOffice.Tests.Start;
@@ -43,6 +44,9 @@ namespace Beldelin.PromotionalOffice.Tests.Misc
             Assert.Equal(tenderPosition.SupplierName, tendered.SupplierName);
 
             var indentPosition = IndentTests.NewIndentWithPosition().Save().IndentPositions[0];
+            // Two selling prices of one piece for the variant do not multiply the sums.
+            for (int i = 0; i < 2; i++)
+                SecurityData.Execute("INSERT INTO Relay (TargetId, PrimaryReferenceTypeId, Price, CurrencyId, Quantity, IsSellingRelay) VALUES (@Lacs, 14, 1, 1, 1, 1)", "Lacs", indentPosition.LinkArticleColorSizeId);
             var indented = Assert.Single(TurnoverOnArticleIndentList.GetList(Criteria(indentPosition.ArticleNumber)));
             Assert.Equal(indentPosition.LinkArticleColorSizeId, indented.LinkArticleColorSizeId);
             Assert.Equal(10m, indented.Quantity.Amount);

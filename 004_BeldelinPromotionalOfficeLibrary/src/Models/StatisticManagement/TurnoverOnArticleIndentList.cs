@@ -39,10 +39,10 @@ namespace Beldelin.PromotionalOffice.Library.Models.StatisticManagement
 
                 var sb = new StringBuilder();
                 // Prices come only from master data entries with quantity 1, which makes them
-                // per-piece prices. If several entries match, MAX picks one of them instead of
-                // multiplying the rows. A DiscountType of false means the discount is an absolute
-                // amount per base quantity; otherwise it is a percentage. A position with a
-                // selling price of 0 contributes 0.
+                // per-piece prices. If several entries match, MAX picks one of them per variant
+                // before the join, so the rows are not multiplied. A DiscountType of false means
+                // the discount is an absolute amount per base quantity; otherwise it is a
+                // percentage. A position with a selling price of 0 contributes 0.
                 sb.Append(@"
 SELECT 
 	[IndentPosition].[ArticleId],
@@ -54,7 +54,7 @@ SELECT
 	[IndentPosition].[LinkArticleColorSizeId],
 	[ArticleLanguage].[Value] AS ArticleName,
 	MAX([SellingRelay].[Price]) AS RootSellingPriceForOnePiece,
-	MAX([BuyingRelay].[Price] * [SupplierCurrencyFromRootData].[BuyingFactor]) AS RootBuyingPriceForOnePiece,
+	MAX([BuyingRelay].[Price]) AS RootBuyingPriceForOnePiece,
 	SUM((CASE 
 		WHEN [IndentPosition].[SellingPricePosition] <> 0
 		THEN
@@ -86,27 +86,34 @@ FROM
 				[ArticleLanguage].[ArticleLanguageTypeId] = 1
 			AND
 				[ArticleLanguage].[Language] = @Language
-	LEFT OUTER JOIN [Relay] AS [SellingRelay]
+	LEFT OUTER JOIN (
+		SELECT [Relay].[TargetId], MAX([Relay].[Price]) AS [Price]
+		FROM [Relay]
+		WHERE
+				[Relay].[IsSellingRelay] = 1
+			AND
+				[Relay].[PrimaryReferenceTypeId] = 14
+			AND
+				[Relay].[Quantity] = 1
+		GROUP BY [Relay].[TargetId]
+	) AS [SellingRelay]
 		ON
 				[IndentPosition].[LinkArticleColorSizeId] = [SellingRelay].[TargetId]
+	LEFT OUTER JOIN (
+		SELECT [Relay].[TargetId], MAX([Relay].[Price] * [SupplierCurrencyFromRootData].[BuyingFactor]) AS [Price]
+		FROM [Relay]
+			LEFT OUTER JOIN [Currency] AS SupplierCurrencyFromRootData
+				ON [Relay].[CurrencyId] = [SupplierCurrencyFromRootData].[CurrencyId]
+		WHERE
+				[Relay].[IsSellingRelay] = 0
 			AND
-				[SellingRelay].[IsSellingRelay] = 1
+				[Relay].[PrimaryReferenceTypeId] = 14
 			AND
-				[SellingRelay].[PrimaryReferenceTypeId] = 14
-			AND
-				[SellingRelay].[Quantity] = 1
-	LEFT OUTER JOIN [Relay] as [BuyingRelay]
+				[Relay].[Quantity] = 1
+		GROUP BY [Relay].[TargetId]
+	) AS [BuyingRelay]
 		ON
 				[IndentPosition].[LinkArticleColorSizeId] = [BuyingRelay].[TargetId]
-			AND
-				[BuyingRelay].[IsSellingRelay] = 0
-			AND
-				[BuyingRelay].[PrimaryReferenceTypeId] = 14
-			AND
-				[BuyingRelay].[Quantity] = 1
-	LEFT OUTER JOIN [Currency] AS SupplierCurrencyFromRootData
-		ON 
-				[BuyingRelay].[CurrencyId] = [SupplierCurrencyFromRootData].[CurrencyId]
 WHERE
 	[Indent].[DateInsert] BETWEEN @startdate AND @enddate AND
 	[Indent].[IsDeleted] = 0 AND
