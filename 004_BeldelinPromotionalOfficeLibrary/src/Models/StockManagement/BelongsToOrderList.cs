@@ -106,8 +106,8 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
             var result = new StringBuilder();
             foreach (var lawf in this)
             {
-                // Each item is written with its own ToString and followed by ", ".
-                result.AppendFormat("{0}, ", lawf);
+                // Each item is written as its order number and followed by ", ".
+                result.AppendFormat("{0}, ", lawf.OrderNumber);
             }
             if (result.Length > 0)
             {
