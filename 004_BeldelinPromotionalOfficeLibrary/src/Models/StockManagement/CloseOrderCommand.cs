@@ -53,9 +53,9 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
 
         foreach (var orderBetterment in position.OrderBetterments)
         {
-          // Each betterment is reduced in proportion to the delivered amount. With 60 delivered
-          // and a ratio of 0.5, it goes down by 30.
-          orderBetterment.OrderedAmount -= position.DeliveredAmount*orderBetterment.RatioToPosition;
+          // Each betterment is set in proportion to the delivered amount. With 60 delivered
+          // and a ratio of 0.5, it becomes 30.
+          orderBetterment.OrderedAmount = position.DeliveredAmount*orderBetterment.RatioToPosition;
         }
 
         // Reservations are collected first and removed after the loop, because the collection
