@@ -236,9 +236,9 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
 					}
 					else
 					{
-						// The text is LieferscheinNumberSuffix, then the number, then
-						// LieferscheinNumberPrefix, with no separators.
-						lieferscheinNumberString = string.Format("{0}{1}{2}", LieferscheinNumberSuffix, LieferscheinNumber, LieferscheinNumberPrefix);
+						// The text is LieferscheinNumberPrefix, then the number, then
+						// LieferscheinNumberSuffix, with no separators.
+						lieferscheinNumberString = string.Format("{0}{1}{2}", LieferscheinNumberPrefix, LieferscheinNumber, LieferscheinNumberSuffix);
 					}
 				}
 
