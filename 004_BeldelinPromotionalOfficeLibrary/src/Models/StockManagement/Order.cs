@@ -1193,7 +1193,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
                                                 // 10.
                                                 Quantity q = subOpr.OrderedQuantity - opr.OrderedQuantity;
                                                 subOpr.OrderedQuantity = subOpr.OrderedQuantity - q;
-                                                subOp.OrderedAmount = subOp.OrderedAmount - op.OrderedAmount;
+                                                subOp.OrderedAmount = subOp.OrderedAmount - q;
                                             }
                                         }
                                     }
