@@ -549,6 +549,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
                 CustomerToAppoint = dr.GetBoolean(TableEnums.OrderPositionColumns.CustomerToAppoint.ToString());
                 ToHoldOutForCustomer = dr.GetBoolean(TableEnums.OrderPositionColumns.ToHoldOutForCustomer.ToString());
                 IsTemp = dr.GetBoolean(TableEnums.OrderPositionColumns.IsTemp.ToString());
+                IsClosed = dr.GetBoolean("IsClosed");
                 RelayEK = dr.GetString(TableEnums.OrderPositionColumns.RelayEK.ToString());
 
 
