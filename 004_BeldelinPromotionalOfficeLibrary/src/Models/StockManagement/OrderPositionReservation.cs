@@ -328,7 +328,13 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
                     cmd.Parameters.Add("@NewTimeStamp", SqlType.Timestamp).Direction = ParameterDirection.Output;
                     cmd.Parameters.Add("IndentAdministrativeUserId", SqlType.BigInt).Value = (object)IndentAdministrativeUserId ?? DBNull.Value;
                     
-                    cmd.ExecuteNonQuery();
+                    using (var reader = cmd.ExecuteReader())
+                    {
+                        if (reader.RecordsAffected != 1)
+                        {
+                            throw new InvalidOperationException("OrderPositionReservationNotUpdated");
+                        }
+                    }
 
                     // Keeps the row version current. Without it, the next update or delete would
                     // never match.
@@ -338,8 +344,9 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
             }
             UpdateManagerData();
             // The new baseline makes the next save see only the changes made after this one.
-            // OrderedQuantityExtraOnLoad is not reset here.
+            // OrderedQuantityExtraOnLoad is reset the same way.
             LoadProperty(OrderedQuantityOnLoadProperty, ReadProperty(OrderedQuantityProperty));
+            LoadProperty(OrderedQuantityExtraOnLoadProperty, ReadProperty(OrderedQuantityExtraProperty));
         }
 
         private void Child_Insert()
@@ -425,6 +432,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
             }
             UpdateManagerData();
             LoadProperty(OrderedQuantityOnLoadProperty, ReadProperty(OrderedQuantityProperty));
+            LoadProperty(OrderedQuantityExtraOnLoadProperty, ReadProperty(OrderedQuantityExtraProperty));
         }
 
         private void Child_DeleteSelf()
