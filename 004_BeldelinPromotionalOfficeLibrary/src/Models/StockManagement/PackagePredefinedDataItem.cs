@@ -154,7 +154,7 @@ VALUES
    (@Name,      @Height,    @Length,   
     @Wide,      @Weight)
     
-SET @NewPackagePredefinedDataId = IDENT_CURRENT('PackagePredefinedData');";
+SET @NewPackagePredefinedDataId = SCOPE_IDENTITY();";
 
             using (var connection = Database.GetConnectionManager())
             using (var command = connection.Connection.CreateCommand())
