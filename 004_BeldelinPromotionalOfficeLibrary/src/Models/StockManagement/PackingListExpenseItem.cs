@@ -237,7 +237,7 @@ INSERT INTO [dbo].[PackingListExpense]
            
 UPDATE [IndentPosition] SET [ExpenseQuantityUsedAmount] = [IndentPosition].[ExpenseQuantityUsedAmount] + @QuantityAmount,  [IndentPosition].[ExpenseQuantityUsedUnit] = @QuantityUnit WHERE [IndentPosition].[IndentPositionId] = @IndentPositionId
 
-SET @PackingListExpenseId = IDENT_CURRENT('PackingListExpense');";
+SET @PackingListExpenseId = SCOPE_IDENTITY();";
           cmd.Parameters.Add("PackingListId", Devart.Data.SqlServer.SqlType.BigInt).Value = packingList.PrimaryId;
           cmd.Parameters.Add("ArticleId", Devart.Data.SqlServer.SqlType.BigInt).Value = ArticleId;
           cmd.Parameters.Add("LinkArticleColorSizeId", Devart.Data.SqlServer.SqlType.BigInt).Value = LinkArticleColorSizeId;
