@@ -425,6 +425,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
             BusinessRules.AddRule(new Dependency(DeliveryQuantityProperty, IndentDeliveryQuantityProperty));
             BusinessRules.AddRule(new Dependency(IndentDeliveryQuantityProperty, QuantityProperty));
             BusinessRules.AddRule(new Dependency(QuantityProperty, IndentDeliveryQuantityProperty));
+            BusinessRules.AddRule(new Dependency(RemovalQuantityProperty, QuantityProperty));
            
             // Switching IsProductionArticle turns the area-assignment check on or off, so Quantity
             // must be rechecked.
@@ -746,6 +747,10 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
             base.AfterInsert<TP>(parent);
 
             UpdateIndentManagerData(parent);
+
+            RemovalQuantityOnLoad = RemovalQuantity;
+            DeliveryQuantityOnLoad = DeliveryQuantity;
+            IndentDeliveryQuantityOnLoad = IndentDeliveryQuantity;
         }
 
         /// <summary>
@@ -789,6 +794,10 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
             base.AfterUpdate<TP>(parent);
 
             UpdateIndentManagerData(parent);
+
+            RemovalQuantityOnLoad = RemovalQuantity;
+            DeliveryQuantityOnLoad = DeliveryQuantity;
+            IndentDeliveryQuantityOnLoad = IndentDeliveryQuantity;
         }
 
         /// <summary>
@@ -889,7 +898,11 @@ BEGIN TRY
         RAISERROR ('PackingListNotEditable', 16, 1) WITH log;
     END
 
-    DELETE FROM [PackingListPosition] WHERE [PackingListPosition].[PackingListPositionId] = @PackingListPositionId
+    DELETE FROM [PackingListPosition] WHERE [PackingListPosition].[PackingListPositionId] = @PackingListPositionId AND [PackingListPosition].[TIMESTAMP] = @TimeStamp
+    IF @@ROWCOUNT = 0
+    BEGIN
+        RAISERROR ('PackingListPositionChanged', 16, 1);
+    END
     DELETE FROM [PackingListBetterment] WHERE [PackingListBetterment].[PackingListPositionId] = @PackingListPositionId
     DELETE FROM [StorageAreaPackingListPosition] WHERE [StorageAreaPackingListPosition].[PackingListPositionId] = @PackingListPositionId
 
