@@ -323,6 +323,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
         protected override void Child_Create()
         {
             base.Child_Create();
+            LoadProperty(DateProperty, new PODate(DateTime.Today));
             CreateUniqueId();
         }
 
@@ -572,7 +573,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
                                           "\r\n" +
                                           "\r\n" +
                                           "       \r\n" +
-                                          "\t\tSET @NewStockReceiptId = IDENT_CURRENT('StockReceipt')\r\n" +
+                                          "\t\tSET @NewStockReceiptId = SCOPE_IDENTITY()\r\n" +
                                           "\r\n" +
                                           "\t\tSELECT\r\n" +
                                           "\t\t\t\t@NewTIMESTAMP = [TIMESTAMP]\r\n" +
