@@ -193,6 +193,7 @@ WHERE [StockReceiptCollectionId] = @StockReceiptCollectionId;";
           // result set.
           var dr = cmd.ExecuteSafeReader();
 
+          dr.Read();
           FetchObject(dr);
           FetchChildren(dr);
         }
