@@ -40,6 +40,11 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
 			return DataPortal.FetchChild<StockReceiptList>(dr);
 		}
 
+		private void Child_Fetch(SafeDataReader dr)
+		{
+			DataPortal_Fetch(dr);
+		}
+
 		private void DataPortal_Fetch(SafeDataReader dr)
 		{
 			// Turned off during the bulk load so bound UI gets no event per row; turned back on
