@@ -129,7 +129,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
             {
                 // The backing field of these setters is written directly, so changes do not mark
                 // the object dirty and are not saved by Update.
-                if (!quantityTotal.Equals(value))
+                if (!object.Equals(quantityTotal, value))
                 {
                     quantityTotal = value;
                 }
@@ -147,7 +147,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
             }
             set
             {
-                if (!amountInUse.Equals(value))
+                if (!object.Equals(amountInUse, value))
                 {
                     amountInUse = value;
                 }
