@@ -59,6 +59,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
                 if (!this.name.Equals(value))
                 {
                     this.name = value;
+                    MarkDirty();
                 }
             }
         }
@@ -70,6 +71,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
                 if (!this.isDefault.Equals(value))
                 {
                     this.isDefault = value;
+                    MarkDirty();
                 }
             }
         }
@@ -82,7 +84,11 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
             }
 
             set {
-                this.isActiv = value;
+                if (this.isActiv != value)
+                {
+                    this.isActiv = value;
+                    MarkDirty();
+                }
             }
         }
 
