@@ -237,8 +237,9 @@ namespace Beldelin.PromotionalOffice.Library.Models.TenderManagement
                 if (item.LacsId == bettermentLacsId)
                 {
                     // GetItem never returns null, so a restriction that points to a missing
-                    // position adds an empty new position.
-                    filteredList.Add(GetItem(item.PositionId));
+                    // position is skipped.
+                    if (Contains(item.PositionId))
+                        filteredList.Add(GetItem(item.PositionId));
                 }
             }
 
