@@ -33,7 +33,7 @@ namespace Beldelin.PromotionalOffice.Library.SearchModels.Indent
         {
             var cmd = new IndentSearchDefaultCommand(arg);
 
-            if (ApplicationContext.LogicalExecutionLocation == ApplicationContext.LogicalExecutionLocations.Server)
+            if (ApplicationContext.LogicalExecutionLocation != ApplicationContext.LogicalExecutionLocations.Server)
             {
                 try
                 {

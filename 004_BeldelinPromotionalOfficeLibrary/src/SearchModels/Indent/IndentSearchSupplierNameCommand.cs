@@ -29,7 +29,7 @@ namespace Beldelin.PromotionalOffice.Library.SearchModels.Indent
         {
             var cmd = new IndentSearchSupplierNameCommand(arg);
 
-            if (ApplicationContext.LogicalExecutionLocation == ApplicationContext.LogicalExecutionLocations.Server)
+            if (ApplicationContext.LogicalExecutionLocation != ApplicationContext.LogicalExecutionLocations.Server)
             {
                 try
                 {

@@ -28,7 +28,7 @@ namespace Beldelin.PromotionalOffice.Library.SearchModels.Invoice
         {
             var cmd = new InvoiceSearchArticleTextCommand(arg);
 
-            if (ApplicationContext.LogicalExecutionLocation == ApplicationContext.LogicalExecutionLocations.Server)
+            if (ApplicationContext.LogicalExecutionLocation != ApplicationContext.LogicalExecutionLocations.Server)
             {
                 try
                 {

@@ -31,7 +31,7 @@ namespace Beldelin.PromotionalOffice.Library.SearchModels.Invoice
             {
                 var cmd = new InvoiceSearchCommand(arg);
 
-                if (ApplicationContext.LogicalExecutionLocation == ApplicationContext.LogicalExecutionLocations.Server)
+                if (ApplicationContext.LogicalExecutionLocation != ApplicationContext.LogicalExecutionLocations.Server)
                 {
                     try
                     {
@@ -64,7 +64,7 @@ namespace Beldelin.PromotionalOffice.Library.SearchModels.Invoice
             {
                 var cmd = new InvoiceSearchCommand(arg) {IdSearchOnly = true};
 
-                if (ApplicationContext.LogicalExecutionLocation == ApplicationContext.LogicalExecutionLocations.Server)
+                if (ApplicationContext.LogicalExecutionLocation != ApplicationContext.LogicalExecutionLocations.Server)
                 {
                     try
                     {

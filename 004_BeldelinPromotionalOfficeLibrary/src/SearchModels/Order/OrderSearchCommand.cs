@@ -27,7 +27,7 @@ namespace Beldelin.PromotionalOffice.Library.SearchModels.Order
             {
                 var cmd = new OrderSearchCommand(arg);
 
-                if (ApplicationContext.LogicalExecutionLocation == ApplicationContext.LogicalExecutionLocations.Server)
+                if (ApplicationContext.LogicalExecutionLocation != ApplicationContext.LogicalExecutionLocations.Server)
                 {
                     try
                     {
