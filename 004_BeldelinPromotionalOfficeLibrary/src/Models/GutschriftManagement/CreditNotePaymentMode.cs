@@ -73,10 +73,9 @@ namespace Beldelin.PromotionalOffice.Library.Models.GutschriftManagement
                 using (var cmd = ocm.Connection.CreateCommand())
                 {
                     cmd.CommandType = CommandType.Text;
-                    // The new id comes from IDENT_CURRENT, which returns the last identity of the
-                    // table in any session, not only this insert; the timestamp is then read back
-                    // for that id.
-                    cmd.CommandText = "\r\nINSERT INTO [CreditNotePaymentMode]\r\n        (\r\n         [CreditNoteId],\r\n         [PaymentModeId],\r\n         [PaymentTarget],\r\n         [Skonto],\r\n         [Show],\r\n         [Description],\r\n         [UseOwnShowValue],\r\n         [Deposit]\r\n        )\r\nVALUES\r\n        (\r\n         @CreditNoteId, -- CreditNoteId - bigint\r\n         @PaymentModeId, -- PaymentModeId - bigint\r\n         @PaymentTarget, -- PaymentTarget - tinyint\r\n         @Skonto, -- Skonto - tinyint\r\n         @Show, -- Show - varchar(20)\r\n         @Description, -- Description - varchar(80)\r\n         @UseOwnShowValue, -- UseOwnShowValue - bit\r\n         @Deposit  -- Deposit - decimal\r\n        )\r\n        \r\nSET @NewCreditNotePaymentModeId = IDENT_CURRENT('CreditNotePaymentMode');\r\n\r\nSELECT\r\n\t\t@NewTIMESTAMP = [TIMESTAMP]\r\nFROM\r\n\t\t[CreditNotePaymentMode]\r\nWHERE\r\n\t\t[CreditNotePaymentMode].[CreditNotePaymentModeId] = @NewCreditNotePaymentModeId";
+                    // The new id comes from SCOPE_IDENTITY, the identity of this insert; the
+                    // timestamp is then read back for that id.
+                    cmd.CommandText = "\r\nINSERT INTO [CreditNotePaymentMode]\r\n        (\r\n         [CreditNoteId],\r\n         [PaymentModeId],\r\n         [PaymentTarget],\r\n         [Skonto],\r\n         [Show],\r\n         [Description],\r\n         [UseOwnShowValue],\r\n         [Deposit]\r\n        )\r\nVALUES\r\n        (\r\n         @CreditNoteId, -- CreditNoteId - bigint\r\n         @PaymentModeId, -- PaymentModeId - bigint\r\n         @PaymentTarget, -- PaymentTarget - tinyint\r\n         @Skonto, -- Skonto - tinyint\r\n         @Show, -- Show - varchar(20)\r\n         @Description, -- Description - varchar(80)\r\n         @UseOwnShowValue, -- UseOwnShowValue - bit\r\n         @Deposit  -- Deposit - decimal\r\n        )\r\n        \r\nSET @NewCreditNotePaymentModeId = SCOPE_IDENTITY();\r\n\r\nSELECT\r\n\t\t@NewTIMESTAMP = [TIMESTAMP]\r\nFROM\r\n\t\t[CreditNotePaymentMode]\r\nWHERE\r\n\t\t[CreditNotePaymentMode].[CreditNotePaymentModeId] = @NewCreditNotePaymentModeId";
                     // CreditNoteIdProperty is not used here; the owner's id is written, so the
                     // stored row always follows the parent credit note.
                     cmd.Parameters.Add("CreditNoteId", Devart.Data.SqlServer.SqlType.BigInt).Value = parentList.Owner.OwnerId;
@@ -91,10 +90,8 @@ namespace Beldelin.PromotionalOffice.Library.Models.GutschriftManagement
                     cmd.Parameters.Add("UseOwnShowValue", Devart.Data.SqlServer.SqlType.Bit).Value = ReadProperty(UseOwnShowValueProperty);
                     var pDeposit = cmd.Parameters.Add("Deposit", Devart.Data.SqlServer.SqlType.Decimal);
                     pDeposit.Value = Deposit;
-                    // With scale 0 the deposit is stored as a whole number, so a value like 12.5
-                    // loses its fraction.
                     pDeposit.Precision = 18;
-                    pDeposit.Scale = 0;
+                    pDeposit.Scale = new System.Data.SqlTypes.SqlDecimal(Deposit).Scale;
                     //outputvalues
                     cmd.Parameters.Add("NewCreditNotePaymentModeId", Devart.Data.SqlServer.SqlType.BigInt).Direction  = ParameterDirection.Output;
                     cmd.Parameters.Add("NewTIMESTAMP", Devart.Data.SqlServer.SqlType.Timestamp).Direction = ParameterDirection.Output;
@@ -132,7 +129,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.GutschriftManagement
                     var pDeposit = cmd.Parameters.Add("Deposit", Devart.Data.SqlServer.SqlType.Decimal);
                     pDeposit.Value = Deposit;
                     pDeposit.Precision = 18;
-                    pDeposit.Scale = 0;
+                    pDeposit.Scale = new System.Data.SqlTypes.SqlDecimal(Deposit).Scale;
                     cmd.ExecuteNonQuery();
                     // The fresh timestamp replaces the old one, so the next update sends the
                     // current row version.

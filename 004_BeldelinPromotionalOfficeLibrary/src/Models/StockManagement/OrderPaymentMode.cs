@@ -86,12 +86,10 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
                     cmd.Parameters.AddWithValue(SQLParams.CreateParamString(CSLA_OrderPaymentMode_InsertParameter.Show), ReadProperty(ShowProperty));
                     cmd.Parameters.AddWithValue(SQLParams.CreateParamString(CSLA_OrderPaymentMode_InsertParameter.Description), ReadProperty(DescriptionProperty));
                     cmd.Parameters.AddWithValue(SQLParams.CreateParamString(CSLA_OrderPaymentMode_InsertParameter.UseOwnShowValue), ReadProperty(UseOwnShowValueProperty));
-                    // Scale 0 means the deposit is sent as a whole number, so any fractional part
-                    // does not reach the database.
                     var depositParam = cmd.Parameters.Add("Deposit", SqlType.Decimal);
                     depositParam.Value = Deposit;
                     depositParam.Precision = 18;
-                    depositParam.Scale = 0;                    
+                    depositParam.Scale = new System.Data.SqlTypes.SqlDecimal(Deposit).Scale;                    
                     // The id and the timestamp are output parameters and are filled in by the
                     // stored procedure.
                     var idParam = cmd.Parameters.AddWithValue(SQLParams.CreateParamString(CSLA_OrderPaymentMode_InsertParameter.NewOrderPaymentModeId), ReadProperty(PrimaryIdProperty));
@@ -133,7 +131,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
                     var depositParam = cmd.Parameters.Add("Deposit", SqlType.Decimal);
                     depositParam.Value = Deposit;
                     depositParam.Precision = 18;
-                    depositParam.Scale = 0;                    
+                    depositParam.Scale = new System.Data.SqlTypes.SqlDecimal(Deposit).Scale;                    
                     //ID does not need to be returned on update, because no new row is created
                     var tsParam = cmd.Parameters.AddWithValue(SQLParams.CreateParamString(CSLA_OrderPaymentMode_UpdateParameter.NewTIMESTAMP), Timestamp);
                     tsParam.Direction = ParameterDirection.Output;

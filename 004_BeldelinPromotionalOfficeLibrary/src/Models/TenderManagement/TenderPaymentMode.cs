@@ -74,12 +74,10 @@ namespace Beldelin.PromotionalOffice.Library.Models.TenderManagement
           cmd.Parameters.AddWithValue(SQLParams.CreateParamString(CSLA_TenderPaymentMode_InsertParameter.UseOwnShowValue), ReadProperty(UseOwnShowValueProperty));
 
           SqlParameter param;
-          // Deposit is sent with scale 0, so any fractional part is not kept by the database. For
-          // example, 150.75 is stored as a whole number.
           SqlParameter depositParam = cmd.Parameters.Add("Deposit", SqlType.Decimal);
           depositParam.Value = Deposit;
           depositParam.Precision = 18;
-          depositParam.Scale = 0;
+          depositParam.Scale = new System.Data.SqlTypes.SqlDecimal(Deposit).Scale;
           param = cmd.Parameters.AddWithValue(SQLParams.CreateParamString(CSLA_TenderPaymentMode_InsertParameter.NewTenderPaymentModeId), ReadProperty(PrimaryIdProperty));
           param.Direction = System.Data.ParameterDirection.Output;
           // The row version returned here must be kept in Timestamp, or the next update or delete
@@ -117,7 +115,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.TenderManagement
           SqlParameter depositParam = cmd.Parameters.Add("Deposit", SqlType.Decimal);
           depositParam.Value = Deposit;
           depositParam.Precision = 18;
-          depositParam.Scale = 0;
+          depositParam.Scale = new System.Data.SqlTypes.SqlDecimal(Deposit).Scale;
           param = cmd.Parameters.AddWithValue(SQLParams.CreateParamString(CSLA_TenderPaymentMode_UpdateParameter.NewTIMESTAMP), Timestamp);
           param.Direction = System.Data.ParameterDirection.Output;
           param.SqlType = SqlType.Timestamp;
