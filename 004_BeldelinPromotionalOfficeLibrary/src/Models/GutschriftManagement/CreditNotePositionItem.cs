@@ -1306,6 +1306,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.GutschriftManagement
             SupplierName = position.SupplierName;
             SupplierNameAffex = position.SupplierNameAffex;
             SupplierCurrencyId = position.SupplierCurrencyId;
+            SupplierCurrencyFactor = position.SupplierCurrencyFactor;
             MarginValue = position.MarginValue;
             SaleTaxId = position.SaleTaxId;
             SalePercent = position.SalePercent;
