@@ -308,7 +308,7 @@ WHERE
             if (parentChild != null)
             {
                 if (parentChild.VisibleAfterEventId != null)
-                    return ShouldChildBeVisible(parentChild.VisibleAfterEventId.Value);
+                    return parentChild.IsComplete && ShouldChildBeVisible(parentChild.VisibleAfterEventId.Value);
                 return parentChild.IsComplete;
             }
             return true;
