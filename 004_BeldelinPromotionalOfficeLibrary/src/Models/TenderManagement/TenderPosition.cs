@@ -1114,7 +1114,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.TenderManagement
             }
 
             var newpos = GetObject(colorSizeChangeObject.SelectedLinkArticleColorSizeId, OwnTextLanguage, CustomerTextLanguage,
-                PrimaryId, 1);
+                OwnerId, 1);
             ChangeColorSize(colorSizeChangeObject, newpos);
         }
 
