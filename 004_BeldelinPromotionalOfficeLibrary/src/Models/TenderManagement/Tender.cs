@@ -2333,6 +2333,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.TenderManagement
                 {
                     if (tb.BuyingPriceBaseQuantity.Unit.UnitType == "piece" && position.BuyingPriceBaseQuantity.Unit.UnitType != "piece")
                     {
+                        SuppressChildChangedEvents = false;
                         throw new InvalidOperationException("CantReplaceBecausePiceBettermentsNotAllowedOnNonPiceArticles");
                     }
                 }
