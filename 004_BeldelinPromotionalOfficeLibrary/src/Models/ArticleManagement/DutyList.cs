@@ -132,6 +132,11 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement {
         private bool checkDuplicatesRunning;
         private bool checkDuplicatesEnabled;
 
+        protected override void RemoveItem(int index) {
+            base.RemoveItem(index);
+            CheckListForDuplicates();
+        }
+
         /// <summary>
         /// Every child edit triggers a full recount. This costs time proportional to the list size
         /// on each change.

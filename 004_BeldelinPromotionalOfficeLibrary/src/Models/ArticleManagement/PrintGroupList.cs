@@ -108,6 +108,11 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement {
         private bool checkDuplicatesRunning = false;
         private bool checkDuplicatesEnabled = false;
 
+        protected override void RemoveItem(int index) {
+            base.RemoveItem(index);
+            CheckListForDuplicates();
+        }
+
         /// <summary>
         /// Any change to a child recomputes the duplicate flags for the whole list, for example
         /// renaming one of two "A" codes clears both flags.

@@ -274,6 +274,12 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
 
         #region Check for duplicate and set to property
 
+        protected override void RemoveItem(int index)
+        {
+            base.RemoveItem(index);
+            CheckListForDuplicates();
+        }
+
         /// <summary>
         /// The duplicate check runs before the base handler, so listeners to ChildChanged already
         /// see updated HasDuplicates flags.

@@ -156,6 +156,12 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
         bool _checkDuplicatesRunning;
         bool _checkDuplicatesEnabled;
 
+        protected override void RemoveItem(int index)
+        {
+            base.RemoveItem(index);
+            CheckListForDuplicates();
+        }
+
         /// <summary>
         /// Any child edit re-scans the whole list, so a change to one Show can clear or set the
         /// duplicate flag on others.

@@ -184,6 +184,12 @@ WHERE
 
         #endregion
 
+        protected override void RemoveItem(int index)
+        {
+            base.RemoveItem(index);
+            CheckListForDuplicates();
+        }
+
         protected override void OnChildChanged(ChildChangedEventArgs e)
         {
             CheckListForDuplicates();

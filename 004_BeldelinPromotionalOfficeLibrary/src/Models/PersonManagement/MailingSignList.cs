@@ -219,6 +219,12 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
             return ret;
         }
 
+        protected override void RemoveItem(int index)
+        {
+            base.RemoveItem(index);
+            CheckListForDuplicates();
+        }
+
         protected override void OnChildChanged(Csla.Core.ChildChangedEventArgs e)
         {
             CheckListForDuplicates();

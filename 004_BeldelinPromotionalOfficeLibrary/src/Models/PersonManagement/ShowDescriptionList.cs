@@ -106,6 +106,12 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
 
         #region Event handlers
 
+        protected override void RemoveItem(int index)
+        {
+            base.RemoveItem(index);
+            CheckListForDuplicates();
+        }
+
         protected override void OnChildChanged(ChildChangedEventArgs e)
         {
             // Runs before the base raises the event, so handlers of the child-changed event
