@@ -311,7 +311,7 @@ BEGIN
         d.OrderValueMax, d.Value, d.DiscountType
     FROM LinkDiscount l INNER JOIN Discount d ON d.DiscountId = l.SourceId
     WHERE l.TargetId = CustomerId AND l.PrimaryReferenceTypeId = 2 AND (d.ValidFrom IS NULL OR d.ValidFrom <= firstInsert)
-        AND (d.ValidTill IS NULL OR d.ValidTill >= firstInsert);
+        AND (d.ValidTill IS NULL OR DATE(d.ValidTill) >= DATE(firstInsert));
     -- Only a revision (saved under its number) supersedes the revisions before it; a new tender has none.
     IF TenderNumberId <> 0 THEN
         UPDATE Tender t SET t.TenderSuccessor = NewTenderId WHERE t.TenderNumber = number AND t.TenderId <> NewTenderId AND t.TenderSuccessor = 0;
@@ -911,7 +911,7 @@ BEGIN
         d.OrderValueMax, d.Value, d.DiscountType
     FROM LinkDiscount l INNER JOIN Discount d ON d.DiscountId = l.SourceId
     WHERE l.TargetId = CustomerId AND l.PrimaryReferenceTypeId = 2 AND (d.ValidFrom IS NULL OR d.ValidFrom <= firstInsert)
-        AND (d.ValidTill IS NULL OR d.ValidTill >= firstInsert);
+        AND (d.ValidTill IS NULL OR DATE(d.ValidTill) >= DATE(firstInsert));
     -- Only a revision (saved under its number) supersedes the revisions before it; a new indent has none.
     IF IndentNumberId <> 0 THEN
         UPDATE Indent i SET i.IndentSuccessor = NewIndentId WHERE i.IndentNumber = number AND i.IndentId <> NewIndentId AND i.IndentSuccessor = 0;

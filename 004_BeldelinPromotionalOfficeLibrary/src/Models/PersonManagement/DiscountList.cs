@@ -298,7 +298,7 @@ WHERE
                 if (discount.ValidFrom != null && dateInsert < discount.ValidFrom)
                     continue;
 
-                if (discount.ValidTill != null && dateInsert > discount.ValidTill)
+                if (discount.ValidTill != null && dateInsert.Date > discount.ValidTill.Value.Date)
                     continue;
 
                 ret.Add(discount);

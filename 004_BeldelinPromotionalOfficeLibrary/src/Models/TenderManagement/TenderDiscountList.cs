@@ -67,7 +67,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.TenderManagement
                 }
                 if (discount.ValidTill != null)
                 {
-                    if (dateInsert > discount.ValidTill.Value)
+                    if (dateInsert.Date > discount.ValidTill.Value.Date)
                     {
                         // schon nicht mehr gültig
                         continue;
