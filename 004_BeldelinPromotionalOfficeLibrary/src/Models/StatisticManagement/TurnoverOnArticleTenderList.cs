@@ -51,7 +51,7 @@ SELECT
 	[TenderPosition].[LinkArticleColorSizeId],
 	[ArticleLanguage].[Value] AS ArticleName,
 	MAX([SellingRelay].[Price]) AS RootSellingPriceForOnePiece,
-	MAX([BuyingRelay].[Price] * [SupplierCurrencyFromRootData].[BuyingFactor]) AS RootBuyingPriceForOnePiece,
+	MAX([BuyingRelay].[Price]) AS RootBuyingPriceForOnePiece,
 	SUM((CASE 
 		WHEN [TenderPosition].[SellingPricePosition] <> 0
 		THEN
@@ -83,27 +83,34 @@ FROM
 				[ArticleLanguage].[ArticleLanguageTypeId] = 1
 			AND
 				[ArticleLanguage].[Language] = @Language
-	LEFT OUTER JOIN [Relay] AS [SellingRelay]
+	LEFT OUTER JOIN (
+		SELECT [Relay].[TargetId], MAX([Relay].[Price]) AS [Price]
+		FROM [Relay]
+		WHERE
+				[Relay].[IsSellingRelay] = 1
+			AND
+				[Relay].[PrimaryReferenceTypeId] = 14
+			AND
+				[Relay].[Quantity] = 1
+		GROUP BY [Relay].[TargetId]
+	) AS [SellingRelay]
 		ON
 				[TenderPosition].[LinkArticleColorSizeId] = [SellingRelay].[TargetId]
+	LEFT OUTER JOIN (
+		SELECT [Relay].[TargetId], MAX([Relay].[Price] * [SupplierCurrencyFromRootData].[BuyingFactor]) AS [Price]
+		FROM [Relay]
+			LEFT OUTER JOIN [Currency] AS SupplierCurrencyFromRootData
+				ON [Relay].[CurrencyId] = [SupplierCurrencyFromRootData].[CurrencyId]
+		WHERE
+				[Relay].[IsSellingRelay] = 0
 			AND
-				[SellingRelay].[IsSellingRelay] = 1
+				[Relay].[PrimaryReferenceTypeId] = 14
 			AND
-				[SellingRelay].[PrimaryReferenceTypeId] = 14
-			AND
-				[SellingRelay].[Quantity] = 1
-	LEFT OUTER JOIN [Relay] as [BuyingRelay]
+				[Relay].[Quantity] = 1
+		GROUP BY [Relay].[TargetId]
+	) AS [BuyingRelay]
 		ON
 				[TenderPosition].[LinkArticleColorSizeId] = [BuyingRelay].[TargetId]
-			AND
-				[BuyingRelay].[IsSellingRelay] = 0
-			AND
-				[BuyingRelay].[PrimaryReferenceTypeId] = 14
-			AND
-				[BuyingRelay].[Quantity] = 1
-	LEFT OUTER JOIN [Currency] AS SupplierCurrencyFromRootData
-		ON 
-				[BuyingRelay].[CurrencyId] = [SupplierCurrencyFromRootData].[CurrencyId]
 WHERE
 	[Tender].[DateInsert] BETWEEN @startdate AND @enddate AND
 	[Tender].[IsDeleted] = 0 AND
