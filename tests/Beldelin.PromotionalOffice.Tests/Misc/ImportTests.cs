@@ -31,7 +31,7 @@ namespace Beldelin.PromotionalOffice.Tests.Misc
         {
             var fields = new[] { articleNumber, "O-" + articleNumber, supplier, "Pen", "A pen", "" }
                 .Concat(Enumerable.Repeat("", 12))
-                .Concat(new[] { "1", "19", "", "", "", "", "EUR", "EUR" })
+                .Concat(new[] { "1", "19", "", "pays late", "call first", "", "EUR", "EUR" })
                 .Concat(Enumerable.Repeat("", 24 + 2 + 3 + 5))
                 .Concat(new[] { "", "", "", "1", "0", "DE", "", "1" })
                 .Concat(Enumerable.Repeat("", 4 + 1 + 5 + 30));
@@ -96,6 +96,8 @@ namespace Beldelin.PromotionalOffice.Tests.Misc
                 var article = Article.GetArticle(articleId);
                 Assert.Equal("O-" + number, article.ArticleNumber);
                 Assert.Equal(supplier, article.MainSupplier.SupplierName);
+                Assert.Equal("call first", article.Notice);
+                Assert.Equal("pays late", article.Warning);
                 again.StartImport();
                 Assert.Equal(articleId, ArticleCSVImporter.CreateImporter(file).ArticleNumberList[number]);
             }
