@@ -127,7 +127,7 @@ WHERE
 							deposit.Value = Deposit;
             // The scale is taken from the value itself, so any fractional part is stored as given.
             deposit.Precision = 18;
-            deposit.Scale = (byte)((decimal.GetBits(Deposit)[3] >> 16) & 0xFF);
+            deposit.Scale = new System.Data.SqlTypes.SqlDecimal(Deposit).Scale;
             cmd.Parameters.Add("NewAdvancedInvoicePaymentModeId", Devart.Data.SqlServer.SqlType.BigInt).Direction = System.Data.ParameterDirection.Output;
 							cmd.Parameters.Add("NewTimestamp", Devart.Data.SqlServer.SqlType.Timestamp).Direction = System.Data.ParameterDirection.Output;
 
@@ -191,7 +191,7 @@ WHERE
 							var deposit = cmd.Parameters.Add("Deposit", Devart.Data.SqlServer.SqlType.Decimal);
 							deposit.Value = Deposit;
             deposit.Precision = 18;
-            deposit.Scale = (byte)((decimal.GetBits(Deposit)[3] >> 16) & 0xFF);
+            deposit.Scale = new System.Data.SqlTypes.SqlDecimal(Deposit).Scale;
             cmd.Parameters.Add("NewTimestamp", Devart.Data.SqlServer.SqlType.Timestamp).Direction = System.Data.ParameterDirection.Output;
 
 							if (cmd.ExecuteNonQuery() == 0)

@@ -90,7 +90,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.IndentManagement
                     paramDeposit = cmd.Parameters.Add("Deposit", Devart.Data.SqlServer.SqlType.Decimal);
                     paramDeposit.Value = Deposit;
                     paramDeposit.Precision = 18;
-                    paramDeposit.Scale = GetDecimalScale(Convert.ToDecimal(Deposit));
+                    paramDeposit.Scale = new System.Data.SqlTypes.SqlDecimal(Convert.ToDecimal(Deposit)).Scale;
                     // The new id and the new row version come back as output parameters and are
                     // read after execution. The timestamp parameter is typed explicitly so its
                     // output is returned as bytes.
@@ -137,7 +137,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.IndentManagement
                     paramDeposit = cmd.Parameters.Add("Deposit", Devart.Data.SqlServer.SqlType.Decimal);
                     paramDeposit.Value = Deposit;
                     paramDeposit.Precision = 18;
-                    paramDeposit.Scale = GetDecimalScale(Convert.ToDecimal(Deposit));
+                    paramDeposit.Scale = new System.Data.SqlTypes.SqlDecimal(Convert.ToDecimal(Deposit)).Scale;
 
                     Devart.Data.SqlServer.SqlParameter paramNewTimestamp = cmd.Parameters.AddWithValue(TableEnums.CSLA_IndentPaymentMode_UpdateParameter.NewTIMESTAMP.CreateParamString(), Timestamp);
                     paramNewTimestamp.Direction = System.Data.ParameterDirection.Output;
@@ -148,14 +148,6 @@ namespace Beldelin.PromotionalOffice.Library.Models.IndentManagement
                     Timestamp = (byte[])(cmd.Parameters[TableEnums.CSLA_IndentPaymentMode_UpdateParameter.NewTIMESTAMP.CreateParamString()].Value);
                 }
             }
-        }
-
-        /// <summary>
-        /// Returns the number of decimal places stored in the given value.
-        /// </summary>
-        private static byte GetDecimalScale(decimal value)
-        {
-            return (byte)((decimal.GetBits(value)[3] >> 16) & 0xFF);
         }
 
         /// <summary>
