@@ -1459,7 +1459,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.TenderManagement
             // The deleted event is published here, while the command is prepared and before it is
             // executed.
             var eventObject = ServiceBusEventFactory.CreateEvent<TenderDeletedEvent>();
-            eventObject.PriId = PrimaryId;
+            eventObject.PriId = criteria.PrimaryId;
             ServiceBusHelper.Publish(eventObject);
         }
 
@@ -2327,11 +2327,11 @@ namespace Beldelin.PromotionalOffice.Library.Models.TenderManagement
             // Find BuyingBase 
             if (position.TenderBetterments.Count != 0)
             {
-                // Throws if a betterment is priced per piece while the position is not, because
-                // the replacement would keep those betterments.
+                // Throws if a betterment is priced per piece while the replacing article is not,
+                // because the replacement would keep those betterments.
                 foreach (var tb in position.TenderBetterments)
                 {
-                    if (tb.BuyingPriceBaseQuantity.Unit.UnitType == "piece" && position.BuyingPriceBaseQuantity.Unit.UnitType != "piece")
+                    if (tb.BuyingPriceBaseQuantity.Unit.UnitType == "piece" && newPosition.BuyingPriceBaseQuantity.Unit.UnitType != "piece")
                     {
                         SuppressChildChangedEvents = false;
                         throw new InvalidOperationException("CantReplaceBecausePiceBettermentsNotAllowedOnNonPiceArticles");
