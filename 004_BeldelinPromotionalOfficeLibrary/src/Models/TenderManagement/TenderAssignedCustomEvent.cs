@@ -435,7 +435,13 @@ UPDATE [TenderAssignedCustomEvent]
                         var timestampOutput = cmd.Parameters.Add("NewTimestamp", SqlType.Timestamp);
                         timestampOutput.Direction = ParameterDirection.Output;
 
-                        cmd.ExecuteNonQuery();
+                        // No row updated means another session changed or removed the row; its
+                        // current version, which the SELECT still reads, must not be taken.
+                        if (cmd.ExecuteNonQuery() == 0)
+                        {
+                            throw new DBConcurrencyException("The row was changed or removed by another session.");
+                        }
+
                         this._timestamp = (byte[])cmd.Parameters["NewTimestamp"].Value;
                     }
                 }
