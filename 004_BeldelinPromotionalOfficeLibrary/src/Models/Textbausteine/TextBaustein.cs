@@ -106,11 +106,11 @@ namespace Beldelin.PromotionalOffice.Library.Models.Textbausteine
             {
                 using (var cmd = connection.CreateCommand())
                 {
-                    cmd.CommandText = @"INSERT INTO [TextBlockTags]([TextBlockTag],[German],[English],[Dutch],[Spanish],[Italian])VALUES(@TextBlockTag,@German,@English,@Dutch,@Spanish,@Italian)";
+                    cmd.CommandText = @"INSERT INTO [TextBlockTags]([TextBlockTag])VALUES(@TextBlockTag)";
                     cmd.CommandType = System.Data.CommandType.Text;
 
-                    // Only @TextBlockTag is added here, while the statement also names the
-                    // language parameters.
+                    // Only @TextBlockTag is added here, matching the statement; the language
+                    // columns keep their database defaults.
                     this.AddParameter(cmd);
                     if (cmd.ExecuteNonQuery() == 1)
                     {
@@ -124,11 +124,6 @@ namespace Beldelin.PromotionalOffice.Library.Models.Textbausteine
                 {
                     cmd.CommandText = @"UPDATE [TextBlockTags]
                                             SET [TextBlockTag] = @TextBlockTag
-                                               ,[German] = @German
-                                               ,[English] = @English
-                                               ,[Dutch] = @Dutch
-                                               ,[Spanish] = @Spanish
-                                               ,[Italian] = @Italian
                                           WHERE TextBlockId = @TextBlockId ";
                     cmd.CommandType = System.Data.CommandType.Text;
                     this.AddParameter(cmd);
