@@ -223,9 +223,9 @@ public class TextBlockEdit : BusinessBase<TextBlockEdit>, ITextBoxTagDetail , IT
             {
                 using (var cmd = ctx.CreateCommand())
                 {
-                    // If another save changed the row, the WHERE matches nothing and no error is
-                    // raised. The SELECT still returns the current row version, which replaces the
-                    // local one.
+                    // If another save changed the row, the WHERE matches nothing; the zero row
+                    // count is refused below, so the local row version is kept and no children
+                    // are written.
                     cmd.CommandText =
                                         "UPDATE TextBlockTags SET TextBlockTag=@TextBlockTag, Description=@Description WHERE TextBlockId=@TextBlockTagId AND Timestamp=@OldTimestamp\r\n" +
                                         "SELECT @NewTimestamp=Timestamp FROM TextBlockTags WHERE TextBlockId=@TextBlockTagId";
@@ -237,11 +237,11 @@ public class TextBlockEdit : BusinessBase<TextBlockEdit>, ITextBoxTagDetail , IT
                     cmd.Parameters.Add("@OldTimestamp", SqlType.Timestamp).Value = Timestamp;
                     var paramTimestamp = cmd.Parameters.Add("@NewTimestamp", SqlType.Timestamp);
                     paramTimestamp.Direction = ParameterDirection.Output;
-                    cmd.ExecuteNonQuery();
+                    if (cmd.ExecuteNonQuery() == 0)
+                        throw new DBConcurrencyException("The text block has been changed since it was loaded.");
                     Timestamp = (byte[])paramTimestamp.Value;
                 }
-                // Child updates run after the header update, whether or not the header row
-                // matched.
+                // Child updates run after the header update, only when the header row matched.
                 FieldManager.UpdateChildren(this, ctx.Connection);
 			}
 		}
