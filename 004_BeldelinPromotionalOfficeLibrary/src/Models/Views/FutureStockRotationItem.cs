@@ -75,8 +75,9 @@ namespace Beldelin.PromotionalOffice.Library.Models.Views
             result.StorageLocationId = dr.GetInt32(14);
             result.ItemId = dr.GetInt64(15);
             // Unit price times quantity. For example, a total of 50 for 100 pieces priced per 10
-            // pieces gives 50 / (100 / 10) = 5. A zero quantity ratio would fail here.
-            result.ItemPricePosition = result.ItemPriceTotal / (result.Quantity / result.ItemQuantityPriceValue);
+            // pieces gives 50 / (100 / 10) = 5. A zero quantity ratio gives a unit price of 0.
+            var quantityRatio = result.Quantity / result.ItemQuantityPriceValue;
+            result.ItemPricePosition = quantityRatio == 0 ? 0m : result.ItemPriceTotal / quantityRatio;
             return result;
         }
 
