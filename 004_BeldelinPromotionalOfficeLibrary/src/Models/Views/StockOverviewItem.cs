@@ -160,12 +160,12 @@ namespace Beldelin.PromotionalOffice.Library.Models.Views
         public decimal? StockPrice => _stockPrice;
 
         /// <summary>
-        /// The key combines location and area, for example "3 - 12". Several articles in the same
-        /// area therefore share one id.
+        /// The key combines location, area and article color size link, for example "3 - 12 - 45".
+        /// Each article row in an area therefore has its own id.
         /// </summary>
         protected override object GetIdValue()
         {
-            return String.Format("{0} - {1}", _storageLocationId, _storageAreaId);
+            return String.Format("{0} - {1} - {2}", _storageLocationId, _storageAreaId, _linkArticleColorSizeId);
         }
 
         public static bool CanGetObject()
