@@ -52,10 +52,10 @@ namespace Beldelin.PromotionalOffice.Library.Models.WebBrowserManagment
 					var row = new WebShopBrowserRow();
 
 
-					// A DataRow returns DBNull rather than null for empty columns, so this check
-					// always passes; unlike the frame loop there is no empty-string test before
+					// A DataRow returns DBNull rather than null for empty columns; DBNull gives an
+					// empty string, so as in the frame loop empty values are skipped before
 					// Convert.ToInt32.
-					if (dr["ButtonCharacter"] != null)
+					if (dr["ButtonCharacter"] != null && dr["ButtonCharacter"].ToString() != "")
 					{
 						row.ButtonCharacter = (ButtonCharacterEnum)Convert.ToInt32(dr["ButtonCharacter"].ToString());
 					}
