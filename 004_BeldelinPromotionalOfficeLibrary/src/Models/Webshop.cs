@@ -333,7 +333,7 @@ namespace Beldelin.PromotionalOffice.Library.Models
                     {
                         // The UPDATE applies only while the stored rowversion equals
                         // @oldtimestamp. The second statement then returns the row's current
-                        // rowversion for the next save.
+                        // rowversion for the next save; it is taken only if a row was updated.
                         cmd.CommandText = @"UPDATE [dbo].[Webshop]
    SET [WebshopName] = @webshopname
       ,[Username] = @username
@@ -353,6 +353,8 @@ SELECT [timestamp] from Webshop where WebshopId = @webshopid
                         using (var reader = cmd.ExecuteReader())
 
                         {
+                            if (reader.RecordsAffected == 0)
+                                throw new System.Data.DBConcurrencyException("The shop was changed or deleted by another user since it was loaded.");
                             reader.Read();
                             // Copies in place into the existing Timestamp array, which fetch or
                             // create must already have allocated.
