@@ -86,7 +86,7 @@ namespace Beldelin.PromotionalOffice.Library.SearchModels.Customer
                 customerIds = _searchArgument.CustomerIdLimitation;
             }
 
-            if (!string.IsNullOrEmpty(_searchArgument.AdvancedSearchOption.ContactPersonName))
+            if (!string.IsNullOrWhiteSpace(_searchArgument.AdvancedSearchOption.ContactPersonName))
             {
                 var contactPersonCustomers = ExecuteContactPersonSearch(_searchArgument);
 
@@ -366,9 +366,10 @@ FROM
         }
 
         /// <summary>
-        /// Splits the name on single spaces. Every word is matched against the first and the last
-        /// name, and all conditions are ORed. For example "Anna Berg" gives two parameters and four
-        /// LIKE conditions, so a contact matching either word counts. Returned ids are distinct.
+        /// Splits the name on spaces, skipping empty words. Every word is matched against the first
+        /// and the last name, and all conditions are ORed. For example "Anna Berg" gives two
+        /// parameters and four LIKE conditions, so a contact matching either word counts. Returned
+        /// ids are distinct.
         /// </summary>
         [NotNull]
         private static List<long> ExecuteContactPersonSearch(CustomerSearchArgument searchArgument)
@@ -380,7 +381,12 @@ FROM
             {
                 var stringBuilder = new StringBuilder();
 
-                var splitSearchString = searchArgument.AdvancedSearchOption.ContactPersonName.Split(' ');
+                var splitSearchString = searchArgument.AdvancedSearchOption.ContactPersonName.Split(new[] {' '}, StringSplitOptions.RemoveEmptyEntries);
+
+                if (splitSearchString.Length == 0)
+                {
+                    return retVal;
+                }
 
                 for (var i = 0; i < splitSearchString.Length; i++)
                 {
