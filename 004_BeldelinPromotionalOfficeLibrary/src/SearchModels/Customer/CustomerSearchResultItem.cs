@@ -174,6 +174,8 @@ namespace Beldelin.PromotionalOffice.Library.SearchModels.Customer
             CustomerUserEventAgentId =newItem.CustomerUserEventAgentId;
             PhoneNumber =newItem.PhoneNumber;
             CustomerCreditLimitFree = newItem.CustomerCreditLimitFree;
+            Line2 =newItem.Line2;
+            Line3 =newItem.Line3;
            
         }
 
