@@ -73,6 +73,11 @@ namespace Beldelin.PromotionalOffice.Library.SearchModels.Customer
 					}
 				}
 
+				if (ids == null)
+				{
+					return;
+				}
+
 				//then do the final search
 				using (var cmd = connectionManager.CreateCommand())
 				{
@@ -113,8 +118,8 @@ FROM
     [CustomerListView]
 WHERE
 ");
-					// If the parameter list is empty, ids stays null and this step is reached with
-					// no ids at all.
+					// If the parameter list is empty, the empty result is returned before this step,
+					// so ids is never null here.
 					sb.AppendFormat("[CustomerListView].[CustomerId] IN ({0})", idString);
 
 					cmd.CommandText = sb.ToString();
