@@ -88,9 +88,13 @@ namespace Beldelin.PromotionalOffice.Library.SearchModels.Indent
                     {
                         cmd.CommandText = "SELECT Indent.IndentId FROM  Indent INNER JOIN Customer ON Indent.CustomerId = Customer.CustomerId WHERE Customer.CollectiveInvoiceId is null";
                     }
+                    else
+                    {
+                        // For 0, null or any other negative value there is no query, so the
+                        // command is not run and the result stays empty.
+                        return;
+                    }
 
-                    // For 0, null or any other negative value no branch sets the command text, and
-                    // the reader runs with whatever text the command had when it was created.
                     using (SafeDataReader reader = new SafeDataReader(cmd.ExecuteReader()))
                     {
                         while (reader.Read())
