@@ -182,7 +182,7 @@ OR
                         if (_searchArgument.AdvancedSearchOption.IndentAgentId != null)
                         {
                             AppendToWhereText(whereInvoice, "[PrimaryId] IN ( SELECT  [InvoiceId] FROM [LinkIndentInvoice] WITH(NOLOCK) WHERE [IndentId] IN (SELECT [IndentId] FROM [Indent] WITH(NOLOCK) WHERE [AgentId] = @AgentId AND [IndentSuccessor] = 0))");
-                            AppendToWhereText(whereAdvanced, "[PrimaryId] IN (SELECT [IndentId] FROM [Indent] WITH(NOLOCK) WHERE [AgentId] = @AgentId AND [IndentSuccessor] = 0)");
+                            AppendToWhereText(whereAdvanced, "[PrimaryId] IN (SELECT [AdvancedInvoiceId] FROM [AdvancedInvoice] WITH(NOLOCK) WHERE [AdvancedInvoice].[IndentId] IN (SELECT [IndentId] FROM [Indent] WITH(NOLOCK) WHERE [AgentId] = @AgentId AND [IndentSuccessor] = 0))");
                             // A credit note matches through its own positions' orders, or through
                             // the invoice it targets when its reference type is 11.
                             AppendToWhereText(whereCreditnote, @"
