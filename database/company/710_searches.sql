@@ -74,7 +74,7 @@ SELECT i.InvoiceId AS PrimaryId, 11 AS PrimaryReferenceTypeId, IFNULL(i.InvoiceN
     i.PhoneValue AS CustomerPhoneNumber, i.ExportDate, i.LastPaymentDate, i.PaymentDueDate, i.ExportMessage, i.ExportNumber, i.ExportState,
     a.PostAddressCompanyName, a.PostAddressFirstName, a.PostAddressLastName, i.PaymentModeString,
     CAST(CHAR_LENGTH(IFNULL(i.Warning, '')) AS SIGNED) AS WarningLength, CAST(CHAR_LENGTH(IFNULL(i.Notice, '')) AS SIGNED) AS NoticeLength,
-    CAST(i.SellingPrice + i.AdvanceInvoiceUsedSellingPriceTotal AS SIGNED) AS SellingPriceWithAdvancedInvoiceSellingPrice, i.NumberRangeId
+    i.SellingPrice + i.AdvanceInvoiceUsedSellingPriceTotal AS SellingPriceWithAdvancedInvoiceSellingPrice, i.NumberRangeId
 FROM Invoice i
     LEFT OUTER JOIN InvoiceAddress a ON a.InvoiceAddressId = (SELECT MIN(x.InvoiceAddressId) FROM InvoiceAddress x WHERE x.InvoiceId = i.InvoiceId);
 

@@ -590,7 +590,7 @@ namespace Beldelin.PromotionalOffice.Library.SearchModels.Invoice
 			PaymentModeString = dr.GetString(33);
 			WarningLength = dr.GetInt64(34);
 			NoticeLength = dr.GetInt64(35);
-			SellingPriceWithAdvancedInvoiceSellingPrice = dr.GetInt64(36);
+			SellingPriceWithAdvancedInvoiceSellingPrice = dr.GetDecimal(36);
 			NumberRangeId = dr.GetGuid(37);
 
 			// PaymentDueDays stays null when the date needed for its branch is empty.
