@@ -65,7 +65,7 @@ namespace Beldelin.PromotionalOffice.Library.SearchModels
             sb.AppendLine(String.Format("SearchString = '{0}'", arg.SearchString));
             sb.AppendLine(String.Format("RestrictionType = '{0}'", arg.Restriction.RestrictionType));
             sb.AppendLine(String.Format("RestrictionValue = '{0}'", arg.Restriction.RestrictionValue));
-            sb.AppendLine(string.Format("SelectedFilter = '{0}'", arg.SelectedFilter.FilterName));
+            sb.AppendLine(string.Format("SelectedFilter = '{0}'", arg.SelectedFilter != null ? arg.SelectedFilter.FilterName : null));
             // The stack trace is read from the unwrapped error, not from the wrapper.
             sb.AppendLine(String.Format("StackTrace = '{0}'", innerError.StackTrace));
             sb.AppendLine(arg.GetAdvancedSearchOptionExceptionString());
