@@ -194,7 +194,7 @@ namespace Beldelin.PromotionalOffice.Library.Security
                 RoleId = System.Threading.Interlocked.Decrement(ref _newId);
                 UniqueIdentifier = Guid.NewGuid();
                 // The row inserted later always stores IsSystemRole as 0, whatever this value is.
-                IsSystemRole = true;
+                IsSystemRole = false;
             }
             base.DataPortal_Create();
         }
