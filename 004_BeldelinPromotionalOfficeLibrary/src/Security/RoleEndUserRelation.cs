@@ -182,13 +182,14 @@ namespace Beldelin.PromotionalOffice.Library.Security
         }
 
         /// <summary>
-        /// This overload does not assign a temporary Id, so items made by New(endUserActionId) keep
-        /// Id 0 and several of them compare as equal in NoDuplicateRelationRule.
+        /// This overload also assigns a temporary Id before the rules run, so items made by
+        /// New(endUserActionId) stay distinct in NoDuplicateRelationRule.
         /// </summary>
         private void Child_Create(SingleCriteria<RoleEndUserRelation, long> criteria)
         {
             using (BypassPropertyChecks)
             {
+                Id = System.Threading.Interlocked.Decrement(ref _newId);
                 EndUserActionId = criteria.Value;
             }
             base.Child_Create();
