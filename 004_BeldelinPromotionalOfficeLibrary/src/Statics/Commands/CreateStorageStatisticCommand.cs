@@ -185,7 +185,7 @@ FROM
 				[Article].[ArticleId] = [LinkArticleColorSize].[ArticleId]
 		LEFT OUTER JOIN [Relay] WITH (NOLOCK)
 			ON
-					[LinkArticleColorSize].[ArticleId] = [Relay].[TargetId]
+					[LinkArticleColorSize].[LinkArticleColorSizeId] = [Relay].[TargetId]
 				AND
 					[Relay].[PrimaryReferenceTypeId] = 14
 				AND
