@@ -80,7 +80,7 @@ namespace Beldelin.PromotionalOffice.Library.Statics
 			get
 			{
 				var positionTotal = SellingPricePosition*(Quantity/QuantityPriceValue);
-				positionTotal += SetupCostEK;
+				positionTotal += SetupCostVK;
 				positionTotal = positionTotal - (positionTotal*DiscountValue/100);
 				return positionTotal;
 			}
@@ -95,7 +95,7 @@ namespace Beldelin.PromotionalOffice.Library.Statics
 				// Same scaling as the selling total but with no discount. Example: price 30 per
 				// 100, quantity 300, setup 15 gives 90 + 15 = 105.
 				var positionTotal = BuyingPricePosition*(Quantity/BuyingPriceBaseQuantity);
-				positionTotal += SetupCostVK;
+				positionTotal += SetupCostEK;
 				return positionTotal;
 			}
 		}
