@@ -120,9 +120,10 @@ namespace Beldelin.PromotionalOffice.Library.Statics
       protected override void AddBusinessRules()
       {
         base.AddBusinessRules();
-        // Changing FromDate re-runs the rules on TillDate, so a range error shown on either field
+        // Changing either date re-runs the rules on the other, so a range error shown on either field
         // clears as soon as the other date fixes the order.
         BusinessRules.AddRule( new Csla.Rules.CommonRules.Dependency( FromDateProperty, TillDateProperty ) );
+        BusinessRules.AddRule( new Csla.Rules.CommonRules.Dependency( TillDateProperty, FromDateProperty ) );
         // One instance per date so that an error for a reversed range is reported on whichever
         // field is checked.
         BusinessRules.AddRule( new CheckDatesRule( FromDateProperty ) );
