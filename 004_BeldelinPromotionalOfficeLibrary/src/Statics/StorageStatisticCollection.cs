@@ -146,7 +146,7 @@ namespace Beldelin.PromotionalOffice.Library.Statics
         }
         set
         {
-          SetProperty<Int64?>( YearProperty, value );
+          SetPropertyConvert<Int32, Int64?>( YearProperty, value );
         }
       }
 
