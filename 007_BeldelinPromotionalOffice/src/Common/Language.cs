@@ -167,7 +167,7 @@ namespace Beldelin.PromotionalOffice.Common
             if (obj is Language)
             {
                 lang = (Language)obj;
-                return lang.LanguageName.CompareTo(LanguageName);
+                return LanguageName.CompareTo(lang.LanguageName);
             }
             String stringToCheck = obj as string;
             if (stringToCheck != null)
