@@ -129,8 +129,8 @@ namespace Beldelin.PromotionalOffice.Common
     {
       Quantity quantity = (Quantity) obj;
       AssertSameUnitTypeAs(quantity);
-      // Compares the raw amounts without converting units, unlike the comparison operators.
-      return _amount.CompareTo(quantity._amount);
+      // Converts the argument into this instance's unit before comparing, like the comparison operators.
+      return _amount.CompareTo(quantity.ConvertUnit(_unit)._amount);
     }
 
     public static Quantity operator +(Quantity a, Quantity b)
