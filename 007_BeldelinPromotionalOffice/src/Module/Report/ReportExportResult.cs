@@ -153,12 +153,8 @@ namespace Beldelin.PromotionalOffice.Module.Report
         {
             get 
             {
-                // While the private recipient is empty, callers receive the shared Empty instance
-                // instead.
-                if (exportRecipient.IsEmpty)
-                {
-                    return ReportExportRecipient.Empty;
-                }
+                // Always this result's own recipient, even while it is empty, so values callers
+                // set land on this result only.
                 return exportRecipient;
             }
         }
