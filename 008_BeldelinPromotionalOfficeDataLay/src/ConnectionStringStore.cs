@@ -18,6 +18,8 @@ namespace Beldelin.PromotionalOffice.DataLayer
         /// </summary>
         private static Dictionary<Guid, String> connectionstrings = new Dictionary<Guid, String>();
 
+        private static readonly object syncRoot = new object();
+
         /// <summary>
         /// try to get the connection string from the local dictionary if found
         /// </summary>
@@ -46,8 +48,11 @@ namespace Beldelin.PromotionalOffice.DataLayer
             string connectionString;
             // A missing key throws instead of returning null. Callers check
             // ContainsConnectionString first or fill the entry through AddConnectionString.
-            if(connectionstrings.TryGetValue(companyId, out connectionString))
-                return connectionString;
+            lock (syncRoot)
+            {
+                if(connectionstrings.TryGetValue(companyId, out connectionString))
+                    return connectionString;
+            }
             
 
             var message = String.Format("Connection string not in Connection Store");
@@ -67,11 +72,14 @@ namespace Beldelin.PromotionalOffice.DataLayer
 
             // Removing before adding makes a repeated registration overwrite the old value instead
             // of throwing on the duplicate key.
-            if (connectionstrings.ContainsKey(companyId))
+            lock (syncRoot)
             {
-                connectionstrings.Remove(companyId);
+                if (connectionstrings.ContainsKey(companyId))
+                {
+                    connectionstrings.Remove(companyId);
+                }
+                connectionstrings.Add(companyId, connectionString);
             }
-            connectionstrings.Add(companyId, connectionString);
             Logger.DebugFormat("ConnectionString {0} for CompanyId: {1} successfull added to ConnectionStringStore\n", connectionString, companyId);
         }
 
@@ -82,7 +90,10 @@ namespace Beldelin.PromotionalOffice.DataLayer
         /// <returns></returns>
         public static bool ContainsConnectionString(Guid companyId)
         {
-            return connectionstrings.ContainsKey(companyId);
+            lock (syncRoot)
+            {
+                return connectionstrings.ContainsKey(companyId);
+            }
         }
     }
 }
