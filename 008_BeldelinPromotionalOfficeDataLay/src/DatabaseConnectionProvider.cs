@@ -51,14 +51,17 @@ namespace Beldelin.PromotionalOffice.DataLayer
 
         private static CustomerDatabaseConnectionInfo GetCustomerDbInformation(int companyId)
         {
-            if (!CustomerDatabases.ContainsKey(companyId))
+            lock (CustomerDatabases)
             {
-                var connectionInfo = CreateCustomerDatabaseConnectionInfo(companyId);
-                CustomerDatabases.Add(companyId, connectionInfo);
-                return connectionInfo;
+                if (!CustomerDatabases.ContainsKey(companyId))
+                {
+                    var connectionInfo = CreateCustomerDatabaseConnectionInfo(companyId);
+                    CustomerDatabases.Add(companyId, connectionInfo);
+                    return connectionInfo;
+                }
+                // Cached entries are never null. Guard returns the value it checks.
+                return Guard.IsNotNull(CustomerDatabases[companyId]);
             }
-            // Cached entries are never null. Guard returns the value it checks.
-            return Guard.IsNotNull(CustomerDatabases[companyId]);
         }
 
         /// <summary>
@@ -98,10 +101,13 @@ namespace Beldelin.PromotionalOffice.DataLayer
             string connectionString;
 
             // The default comparer is case-sensitive, so "SRV1" and "srv1" get separate entries.
-            if (!DatabaseServerConnectionStrings.TryGetValue(databaseServer, out connectionString))
+            lock (DatabaseServerConnectionStrings)
             {
-                connectionString = CreateConnectionString(databaseServer);
-                DatabaseServerConnectionStrings.Add(databaseServer, connectionString);            
+                if (!DatabaseServerConnectionStrings.TryGetValue(databaseServer, out connectionString))
+                {
+                    connectionString = CreateConnectionString(databaseServer);
+                    DatabaseServerConnectionStrings.Add(databaseServer, connectionString);
+                }
             }
 
             return Guard.IsNotNull(connectionString);
