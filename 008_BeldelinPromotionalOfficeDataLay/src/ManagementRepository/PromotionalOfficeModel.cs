@@ -208,6 +208,7 @@ namespace Beldelin.PromotionalOffice.DataLayer.ManagementRepository
               />
     <bag name='PromotionalOfficeDatabases'
           table='`BeldelinPartner_PromotionalOfficeDatabase`'
+          inverse='true'
         " +
         @">
       <key column='`BeldelinPartnerId`' />
