@@ -24,8 +24,9 @@ namespace Beldelin.PromotionalOffice.DataLayer.SqlCommands.FileSystem
             this.LastChangedAt = safeDataReader.GetSmartDate(6);
             this.PartialUpload = safeDataReader.GetBoolean(7);
             this.CreatorId = safeDataReader.GetInt64(8);
-            // Set to true for every node read here, whatever the stored row holds.
-            this.IsSystemFolder = true;
+            // TreeNode_GetById returns no IsSystemFolder column, so this stays false, the column's
+            // default.
+            this.IsSystemFolder = false;
 
             // The timestamp is copied into a fresh 8-byte buffer, the size of a SQL Server
             // rowversion; a shorter column leaves trailing zeros.
