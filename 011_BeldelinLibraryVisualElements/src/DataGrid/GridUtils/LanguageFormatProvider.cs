@@ -35,8 +35,9 @@ namespace Beldelin.Library.VisualElements.DataGrid.GridUtils
                 return Language.GetLanguage(langString).LanguageNameTranslated;
             }
 
-            // A null arg that is neither a Language nor a string reaches this line and throws.
-            return arg.ToString();
+            // A null arg yields an empty string, like the other formatters; any other value
+            // falls back to ToString.
+            return arg == null ? string.Empty : arg.ToString();
         }
 
         #region Additional methods
