@@ -47,7 +47,7 @@ namespace Beldelin.Library.VisualElements.DataGrid.GridUtils
 			column.FilterMode = ColumnFilterMode.DisplayText;
 			// Quantities are right-aligned, unlike the text columns.
 			column.AppearanceCell.TextOptions.HAlignment = HorzAlignment.Far;
-			column.SortMode = ColumnSortMode.DisplayText;
+			column.SortMode = ColumnSortMode.Value;
 			if (column.ColumnEdit == null)
 			{
 				column.ColumnEdit = new RepositoryItemTextEdit();
