@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using DevExpress.Utils;
 using DevExpress.XtraEditors.Repository;
 using DevExpress.XtraGrid;
@@ -8,18 +9,18 @@ using Beldelin.PromotionalOffice.Library.Models.PersonManagement;
 namespace Beldelin.Library.VisualElements.DataGrid.GridUtils
 {
     /// <summary>
-    /// Shows the cached description for a stored ID in grid and pivot cells. The list cache, the
-    /// lock and the source type are static, so every instance shares one list.
+    /// Shows the cached description for a stored ID in grid and pivot cells. The lists are cached
+    /// statically per source type, and each instance reads the list of its own source type.
     /// </summary>
     public class ShowDescriptionLookupListFormatProvider : IFormatProvider, ICustomFormatter
     {
-        private static volatile ShowDescriptionLookupList _showDescriptionLookupList;
-        private static readonly object Lockobject = new object();
-        private static ShowDescriptionSourceEnum _showDescriptionType;
+        private static readonly ConcurrentDictionary<ShowDescriptionSourceEnum, ShowDescriptionLookupList> ShowDescriptionLookupLists =
+            new ConcurrentDictionary<ShowDescriptionSourceEnum, ShowDescriptionLookupList>();
+        private readonly ShowDescriptionSourceEnum _showDescriptionType;
 
         /// <summary>
-        /// Overwrites the shared source type. The list is loaded only on first access after start
-        /// or after ClearCache, with whatever type is set at that moment.
+        /// Keeps this instance's source type. The list of each type is loaded on first access
+        /// after start or after ClearCache.
         /// </summary>
         private ShowDescriptionLookupListFormatProvider(
             ShowDescriptionSourceEnum showDescriptionType)
@@ -27,29 +28,21 @@ namespace Beldelin.Library.VisualElements.DataGrid.GridUtils
             _showDescriptionType = showDescriptionType;
         }
 
-        private static ShowDescriptionLookupList ShowDescriptionLookupList
+        private ShowDescriptionLookupList ShowDescriptionLookupList
         {
             get
             {
-                if (_showDescriptionLookupList == null)
-                    lock (Lockobject)
-                    {
-                        if (_showDescriptionLookupList == null)
-                        {
-                            _showDescriptionLookupList =
-                                ShowDescriptionLookupList.GetList(_showDescriptionType);
-                        }
-                    }
-                return _showDescriptionLookupList;
+                return ShowDescriptionLookupLists.GetOrAdd(_showDescriptionType,
+                    sourceType => ShowDescriptionLookupList.GetList(sourceType));
             }
         }
 
         /// <summary>
-        /// Drops the shared list, so the next Format reloads it from the current source type.
+        /// Drops the cached lists, so the next Format reloads the list of its source type.
         /// </summary>
         public static void ClearCache()
         {
-            _showDescriptionLookupList = null;
+            ShowDescriptionLookupLists.Clear();
         }
 
         #region ICustomFormatter Members
