@@ -73,13 +73,13 @@ namespace Beldelin.Library.VisualElements.DialogControls
         public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>
-        /// Each setter raises the same single property name instead of the name of the property
-        /// that changed.
+        /// Each setter raises a change for all properties, so the combined number is refreshed
+        /// as well.
         /// </summary>
         private void OnPropertyChanged()
         {
             PropertyChangedEventHandler handler = PropertyChanged;
-            if (handler != null) handler(this, new PropertyChangedEventArgs("InternationalPhoneNumber"));
+            if (handler != null) handler(this, new PropertyChangedEventArgs(string.Empty));
         }
 
         #endregion
