@@ -38,7 +38,7 @@ namespace Beldelin.Library.VisualElements.Editors
                 // translates again.
                 if (Tag != null && Tag.ToString().Length > 0)
                 {
-                    value = GetTranslatedString(this.Tag as string);
+                    value = GetTranslatedString(this.Tag.ToString());
                 }
                 else if (base.Text.Length > 0)
                 {
