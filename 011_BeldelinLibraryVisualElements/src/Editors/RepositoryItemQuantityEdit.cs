@@ -114,9 +114,9 @@ namespace Beldelin.Library.VisualElements.Editors
                 if (convertEditValueEventArgs.Value is string)
                 {
                     convertEditValueEventArgs.Handled = true;
-                    // Strings are parsed with the invariant culture, so "1.5" means one and a half
-                    // whatever the user's locale. Text that is not a number throws here.
-                    quantityEdit.Quantity = new Quantity(decimal.Parse((string)convertEditValueEventArgs.Value, CultureInfo.InvariantCulture), quantityEdit.Quantity.Unit);
+                    // Strings are parsed with the current culture, so the decimal separator
+                    // matches the user's locale. Text that is not a number throws here.
+                    quantityEdit.Quantity = new Quantity(decimal.Parse((string)convertEditValueEventArgs.Value, CultureInfo.CurrentCulture), quantityEdit.Quantity.Unit);
                     convertEditValueEventArgs.Value = quantityEdit.Quantity;
                 }
 
