@@ -26,7 +26,7 @@ namespace Beldelin.PromotionalOffice.Library.SearchModels.Indent
 		}
 
         /// <summary>
-        /// Runs through the data portal when the logical location is Server, otherwise executes in
+        /// Runs through the data portal when the logical location is not Server, otherwise executes in
         /// place; either way the result is read from the command instance that actually ran.
         /// </summary>
         internal static IndentSearchResultList Execute(IndentSearchArgument arg)
