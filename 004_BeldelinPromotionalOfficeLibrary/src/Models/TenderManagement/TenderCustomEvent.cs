@@ -212,7 +212,10 @@ WHERE
                         command.Parameters.Add("VisibleAfterEventId", SqlType.BigInt).Value = (VisibleAfterEventId ?? (object)DBNull.Value);
                         command.Parameters.Add("NewTimestamp", SqlType.Timestamp).Direction = System.Data.ParameterDirection.Output;
 
-                        command.ExecuteNonQuery();
+                        if (command.ExecuteNonQuery() == 0)
+                        {
+                            throw new System.Data.DBConcurrencyException("The event was changed or removed by another user.");
+                        }
                         // Store the new row version so the next update or delete matches it.
                         _timestamp = (byte[])command.Parameters["NewTimestamp"].Value;
                     }
