@@ -100,7 +100,7 @@ namespace Beldelin.PromotionalOffice.Library.SearchModels.Supplier
             // nothing matched". CreateCombinedList and the checks below depend on that difference.
             List<long> combinedIdList = null;
 
-            if (!String.IsNullOrEmpty(_searchArgument.AdvancedSearchOption.ContactPersonName))
+            if (!String.IsNullOrWhiteSpace(_searchArgument.AdvancedSearchOption.ContactPersonName))
             {
                 // Rows are matched when any word of the name is found in the first or last name.
                 List<long> contactPersonSearchIdList = ExecuteContactPersonSearch(_searchArgument);
@@ -354,9 +354,9 @@ FROM
             {
                 var whereString = new StringBuilder();
 
-                // Splitting on single spaces keeps empty entries. For example, "Anna  Berg" yields
-                // "Anna", "", "Berg", and the empty word becomes the pattern "%%".
-                string[] stringArr = searchArgument.AdvancedSearchOption.ContactPersonName.Split(' ');
+                // Splitting on spaces skips empty entries. For example, "Anna  Berg" yields
+                // "Anna" and "Berg".
+                string[] stringArr = searchArgument.AdvancedSearchOption.ContactPersonName.Split(new[] {' '}, StringSplitOptions.RemoveEmptyEntries);
 
                 for (int i = 0; i < stringArr.Length; i++)
                 {
