@@ -66,12 +66,16 @@ namespace Beldelin.PromotionalOffice.Library.SearchModels.Article
 					var artIds = DoIdSearchForParameter(connectionManager, productSearcherParameterItem);
 					ids = CreateCombinedList(ids, artIds);
 					// Once the intersection is empty no later criterion can add ids back, so the
-					// remaining queries are skipped. With an empty parameter list ids stays null
-					// and the final search still runs.
+					// remaining queries are skipped.
 					if (ids == null || ids.Count == 0)
 					{
 						return;  //if nothing found, we have to do a search for every parameter
 					}
+				}
+
+				if (ids == null)
+				{
+					return;
 				}
 
 				//then do the final search
