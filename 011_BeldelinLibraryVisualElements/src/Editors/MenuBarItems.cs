@@ -20,7 +20,7 @@ namespace Beldelin.Library.VisualElements.Editors
             {
                 if (Tag != null && Tag.ToString().Length > 0)
                 {
-                    return TranslatorClass.GetLanguageString(Tag as string);
+                    return TranslatorClass.GetLanguageString(Tag.ToString());
                 }
                 else
                 {
@@ -53,7 +53,7 @@ namespace Beldelin.Library.VisualElements.Editors
             {
                 if (Tag != null && Tag.ToString().Length > 0)
                 {
-                    return TranslatorClass.GetLanguageString(Tag as string);
+                    return TranslatorClass.GetLanguageString(Tag.ToString());
                 }
                 else
                 {
@@ -86,7 +86,7 @@ namespace Beldelin.Library.VisualElements.Editors
             {
                 if (Tag != null && Tag.ToString().Length > 0)
                 {
-                    return TranslatorClass.GetLanguageString(Tag as string);
+                    return TranslatorClass.GetLanguageString(Tag.ToString());
                 }
                 else
                 {

@@ -21,7 +21,7 @@ namespace Beldelin.Library.VisualElements.Editors
                 // text is used as the key. Empty text returns "".
                 if (Tag != null && Tag.ToString().Length > 0)
                 {
-                    return TranslatorClass.GetLanguageString(Tag as string);
+                    return TranslatorClass.GetLanguageString(Tag.ToString());
                 }
                 else
                 {

@@ -21,7 +21,7 @@ namespace Beldelin.Library.VisualElements.Editors
                 // text gives "".
                 if (this.Tag != null && this.Tag.ToString().Length > 0)
                 {
-                    return TranslatorClass.GetLanguageString(this.Tag as string);
+                    return TranslatorClass.GetLanguageString(this.Tag.ToString());
                 }
                 else
                 {
