@@ -38,8 +38,12 @@ namespace Beldelin.Library.VisualElements.DataGrid.GridUtils
 
 		public string Format(string format, object arg, IFormatProvider formatProvider)
 		{
-			// A null or non-ArticleTextType argument throws from this cast, since nothing is
-			// caught. The enum member name is the translation key.
+			if (arg == null)
+			{
+				return string.Empty;
+			}
+			// A non-ArticleTextType argument throws from this cast, since nothing is caught.
+			// The enum member name is the translation key.
 			var value = (ArticleTextType) arg;
 		    return _translator.GetLanguageString(value.ToString());
 		}
