@@ -106,5 +106,23 @@ namespace Beldelin.PromotionalOffice.Tests.Articles
             Assert.Equal("Kugelschreiber", row.ArticleNameDE);
             Assert.Equal(article.SupplierName, row.SupplierName);
         }
+
+        [Fact]
+        public void WebshopSavedByAnotherUserSinceItWasLoadedIsRefused()
+        {
+            var webshop = Webshop.CreateNew(ArticleTests.UniqueNumber("Shop "), "https://shop.example.org/api", "user", "secret");
+            webshop.ExportTargetId = ExportTargets.BeldelinWebshop;
+            webshop = webshop.Save();
+
+            var mine = Webshop.GetWebshop(webshop.WebshopId);
+            var theirs = Webshop.GetWebshop(webshop.WebshopId);
+            theirs.Username = "theirs";
+            theirs.Save();
+
+            mine.Username = "mine";
+            var error = Assert.Throws<Csla.DataPortalException>(() => mine.Save());
+            Assert.IsType<System.Data.DBConcurrencyException>(error.BusinessException);
+            Assert.Equal("theirs", Webshop.GetWebshop(webshop.WebshopId).Username);
+        }
     }
 }

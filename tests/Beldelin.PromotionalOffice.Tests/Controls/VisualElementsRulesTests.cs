@@ -176,5 +176,19 @@ namespace Beldelin.PromotionalOffice.Tests.Controls
             Assert.True(dialogOpen);
             Assert.True(laterShownModal);
         }
+
+        [Fact]
+        public void QuantitiesCompareAndSortAfterConvertingToOneUnit()
+        {
+            WinFormsThread.Run(() =>
+            {
+                var kilo = new Quantity(1m, "kg");
+                var grams = new Quantity(500m, "g");
+                Assert.True(kilo > grams);
+                Assert.True(kilo.CompareTo(grams) > 0);
+                Assert.True(grams.CompareTo(kilo) < 0);
+                Assert.Same(grams, new[] { kilo, grams }.OrderBy(q => q).First());
+            });
+        }
     }
 }

@@ -100,5 +100,30 @@ namespace Beldelin.PromotionalOffice.Tests.Misc
             Assert.Equal(customer.CustomerId, Assert.Single(CustomerSearcher.DoSearch(new CustomerSearcherParameterList { new CustomerSearcherParameterItem(CustomerSearcherKeyEnum.AnyEmail, mail) })).CustomerId);
             Assert.Equal(supplier.SupplierId, Assert.Single(SupplierSearcher.DoSearch(new SupplierSearcherParameterList { new SupplierSearcherParameterItem(SupplierSearcherKeyEnum.AnyEmail, "s" + mail) })).SupplierId);
         }
+
+        // Empty words of the contact name are skipped: a doubled or outer space is no match-all
+        // pattern, and a name of spaces only is no contact filter.
+        [Fact]
+        public void ContactPersonSearchSkipsEmptyWords()
+        {
+            ClientStart.SignIn();
+            string name = Unique("Spaced "), contact = Unique("Contact");
+            var customer = Customer.NewCustomer();
+            customer.Name = name;
+            customer.ContactPersons[0].LastName = contact;
+            customer = customer.Save();
+            var other = Customer.NewCustomer();
+            other.Name = Unique("Other ");
+            other.ContactPersons[0].LastName = Unique("Contact");
+            other.Save();
+
+            var byContact = CustomerSearchArgument.CreateNonRestrictedDefaultAll(string.Empty);
+            byContact.AdvancedSearchOption.ContactPersonName = " nobody  " + contact + " ";
+            Assert.Equal(customer.CustomerId, Assert.Single(CustomerSearchResultList.Search(byContact)).CustomerId);
+
+            var blank = CustomerSearchArgument.CreateNonRestrictedDefaultAll(name);
+            blank.AdvancedSearchOption.ContactPersonName = "  ";
+            Assert.Equal(customer.CustomerId, Assert.Single(CustomerSearchResultList.Search(blank)).CustomerId);
+        }
     }
 }

@@ -135,5 +135,36 @@ namespace Beldelin.PromotionalOffice.Tests.Misc
             Assert.Contains(start.TenderDayStatisticList, d => d.Date == DateTime.Today);
             Assert.True(StatisticFactory.GetTurnoverStatisticControlData().TotalNotDeletedTenders >= 1);
         }
+
+        [Fact]
+        public void BettermentStatisticTotalsAddTheirOwnSideOfTheSetupCost()
+        {
+            var item = new InvoiceBettermentStatisticItem
+            {
+                SellingPricePosition = 50m, QuantityPriceValue = new Quantity(100m, ""), Quantity = new Quantity(300m, ""),
+                DiscountValue = 10m, SetupCostVK = 20m, SetupCostEK = 5m,
+                BuyingPricePosition = 30m, BuyingPriceBaseQuantity = new Quantity(100m, "")
+            };
+            Assert.Equal(153m, item.SellingPricePositionTotalWithDiscount);
+            Assert.Equal(95m, item.BuyingPricePositionTotal);
+        }
+        [Fact]
+        public void StockStatisticGivesAFinishedVariantItsSellingPrice()
+        {
+            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("G7-"), "Finished pen");
+            long first = article.ArticleColorSizes[0].LinkArticleColorSizeId;
+            SecurityData.Execute("DELETE FROM Relay WHERE TargetId = @Lacs AND PrimaryReferenceTypeId = 14", "Lacs", first);
+            // A second variant, so that its id differs from the article's.
+            long lacs = Convert.ToInt64(SecurityData.Execute("INSERT INTO LinkArticleColorSize (ColorId, SizeId, ArticleId) SELECT ColorId, SizeId, ArticleId FROM LinkArticleColorSize WHERE LinkArticleColorSizeId = @Lacs; SELECT LAST_INSERT_ID()", "Lacs", first));
+            Assert.NotEqual(article.ArticleId, lacs);
+            SecurityData.Execute("INSERT INTO Relay (TargetId, PrimaryReferenceTypeId, Price, CurrencyId, Quantity, IsSellingRelay) VALUES (@Lacs, 14, 7.5, 1, 1, 1)", "Lacs", lacs);
+            ArticleToOrderTests.Execute("INSERT INTO StockRotation (StorageLocationId, StorageAreaId, LinkArticleColorSizeId, PrimaryReferenceTypeId, DifferenceAmount, DifferenceUnit, NewQuantityAmount, NewQuantityUnit, UpdateTime, HandleLacs) " +
+                "SELECT @Location, 0, @Lacs, 0, 5, PurchaseOrderBaseQuantityUnit, 5, PurchaseOrderBaseQuantityUnit, @Now, @Lacs FROM Article WHERE ArticleId = @ArticleId",
+                "@Location", ArticleToOrderTests.MainStorageLocationId, "@Lacs", lacs, "@Now", DateTime.Now, "@ArticleId", article.ArticleId);
+
+            var item = Assert.Single(StatisticFactory.GetStorageStatistic(StorageStatisticCollection.StorageStatisticParameter.Create()),
+                i => i.LinkArticleSizeId == lacs && i.WithBetterments);
+            Assert.Equal(7.5m, item.Price);
+        }
     }
 }

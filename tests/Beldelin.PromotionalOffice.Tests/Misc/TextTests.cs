@@ -129,5 +129,39 @@ namespace Beldelin.PromotionalOffice.Tests.Misc
             Assert.Null(NoticeInfo.GetNotice(-1, PrimaryReferenceType.Customer));
             Assert.Null(NoticeInfo.GetNotice(customer.CustomerId, PrimaryReferenceType.Article));
         }
+
+        [Fact]
+        public void TextBlockSavedByAnotherUserSinceItWasLoadedIsRefused()
+        {
+            ClientStart.SignIn();
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            TextBlockEdit block;
+            try
+            {
+                block = TextBlockEdit.CreateNew();
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+            block.TextBlockTag = Unique("TB");
+            block.Description = "first";
+            block.Translations[0].Value = "Hallo";
+            block = block.Save();
+
+            var mine = TextBlockEdit.Load(block.TextBlockId);
+            var theirs = TextBlockEdit.Load(block.TextBlockId);
+            theirs.Description = "theirs";
+            theirs.Save();
+
+            mine.Description = "mine";
+            mine.Translations[Language.German].Value = "Servus";
+            var error = Assert.Throws<Csla.DataPortalException>(() => mine.Save());
+            Assert.IsType<System.Data.DBConcurrencyException>(error.BusinessException);
+            var stored = TextBlockEdit.Load(block.TextBlockId);
+            Assert.Equal("theirs", stored.Description);
+            Assert.Equal("Hallo", stored.Translations[Language.German].Value);
+        }
     }
 }

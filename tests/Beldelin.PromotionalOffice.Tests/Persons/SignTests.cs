@@ -4,6 +4,10 @@ using Beldelin.PromotionalOffice.Library.Commands.PersonManagement;
 using Beldelin.PromotionalOffice.Library.Models.PersonManagement;
 using Beldelin.PromotionalOffice.Tests.Start;
 using Xunit;
+using System;
+using System.Linq;
+using Beldelin.Library.VisualElements.DataGrid;
+using Beldelin.Library.VisualElements.DataGrid.GridUtils;
 
 namespace Beldelin.PromotionalOffice.Tests.Persons
 {
@@ -61,6 +65,35 @@ namespace Beldelin.PromotionalOffice.Tests.Persons
             var branches = Customer.GetCustomer(customer.CustomerId).CustomerAssignedBranchs;
             Assert.False(branches.Contains(oldId));
             Assert.True(branches.Contains(newId));
+        }
+
+        [Fact]
+        public void DescriptionColumnsOfDifferentSourcesShowTheirOwnShortCodes()
+        {
+            ClientStart.SignIn();
+            var signs = ShowDescriptionList.GetList(ShowDescriptionSourceEnum.CustomerSign);
+            var sign = (ShowDescriptionItem)((IBindingList)signs).AddNew();
+            sign.Show = CustomerTests.UniqueName("S").Substring(2, 8);
+            sign.Description = "column sign";
+            signs = signs.Save();
+            var branches = ShowDescriptionList.GetList(ShowDescriptionSourceEnum.Branch);
+            var branch = (ShowDescriptionItem)((IBindingList)branches).AddNew();
+            branch.Show = CustomerTests.UniqueName("B").Substring(2, 8);
+            branch.Description = "column branch";
+            branches = branches.Save();
+            long signId = signs.Cast<ShowDescriptionItem>().Single(s => s.Show == sign.Show).PrimaryId;
+            long branchId = branches.Cast<ShowDescriptionItem>().Single(b => b.Show == branch.Show).PrimaryId;
+
+            ShowDescriptionLookupListFormatProvider.ClearCache();
+            var signColumn = new PromoGridColumn();
+            var branchColumn = new PromoGridColumn();
+            ShowDescriptionLookupListFormatProvider.HandleColumn(signColumn, ShowDescriptionSourceEnum.CustomerSign);
+            ShowDescriptionLookupListFormatProvider.HandleColumn(branchColumn, ShowDescriptionSourceEnum.Branch);
+            var signFormat = (ICustomFormatter)signColumn.DisplayFormat.Format;
+            var branchFormat = (ICustomFormatter)branchColumn.DisplayFormat.Format;
+
+            Assert.Equal(sign.Show, signFormat.Format(null, signId, null));
+            Assert.Equal(branch.Show, branchFormat.Format(null, branchId, null));
         }
     }
 }

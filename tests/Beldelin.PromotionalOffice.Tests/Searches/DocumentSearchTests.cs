@@ -16,6 +16,7 @@ using Beldelin.PromotionalOffice.Tests.Billing;
 using Beldelin.PromotionalOffice.Tests.Start;
 using Beldelin.PromotionalOffice.Tests.Stock;
 using Xunit;
+using Beldelin.PromotionalOffice.Tests.Security;
 
 namespace Beldelin.PromotionalOffice.Tests.Searches
 {
@@ -215,6 +216,40 @@ namespace Beldelin.PromotionalOffice.Tests.Searches
             Assert.Equal(found.PrimaryId, Assert.Single(IndentSearchResultList.Search(byFinishingSupplier)).PrimaryId);
             Assert.Equal(2, IndentSearchResultList.Search(IndentSearchArgument.HistoryRestricted(found.IndentNumberFull)).Count);
             Assert.Equal(customer.CustomerId, IndentSearchResultItem.GetByIndentId(found.PrimaryId).CustomerId);
+        }
+
+        // The agent filter reaches an advance invoice through the indent it belongs to.
+        [Fact]
+        public void AdvanceInvoiceIsFoundByTheAgentOfItsIndent()
+        {
+            ClientStart.SignIn();
+            var customer = InvoiceTests.NewCustomer();
+            long agentId = UniqueNumber();
+            long indentId = Convert.ToInt64(SecurityData.Execute(
+                "INSERT INTO Indent (IndentNumber, IndentSuccessor, CustomerId, CustomerName, AgentId, IndentGeneralStatusId, DateInsert) VALUES (@Number, 0, @CustomerId, @CustomerName, @AgentId, 1, NOW()); SELECT SCOPE_IDENTITY()",
+                "Number", UniqueNumber(), "CustomerId", customer.CustomerId, "CustomerName", customer.Name, "AgentId", agentId));
+            long advanceId = Convert.ToInt64(SecurityData.Execute(
+                "INSERT INTO AdvancedInvoice (InvoiceNumber, IndentId, CustomerId, SellingPrice) VALUES (@Number, @IndentId, @CustomerId, 30); SELECT SCOPE_IDENTITY()",
+                "Number", UniqueNumber(), "IndentId", indentId, "CustomerId", customer.CustomerId));
+            Assert.NotEqual(indentId, advanceId); // equal ids would let the old id comparison match by chance
+
+            var byAgent = InvoiceSearchArgument.CreateCustomerRestricted(customer.CustomerId, customer.Name);
+            byAgent.AdvancedSearchOption.IndentAgentId = agentId;
+            var found = Assert.Single(InvoiceSearchResultList.Search(byAgent));
+            Assert.Equal(PrimaryReferenceType.AdvancedInvoice, found.PrimaryReferenceType);
+            Assert.Equal(advanceId, found.PrimaryId);
+        }
+
+        // The invoice's price including used advance invoices keeps its cents (needs the view edit above).
+        [Fact]
+        public void InvoicePriceWithAdvanceInvoicesKeepsItsCents()
+        {
+            ClientStart.SignIn();
+            var customer = InvoiceTests.NewCustomer();
+            ArticleToOrderTests.Execute("INSERT INTO Invoice (InvoiceNumber, CustomerId, CustomerName, SellingPrice, AdvanceInvoiceUsedSellingPriceTotal, BuyingPrice) VALUES (@Number, @CustomerId, @CustomerName, 70.25, 30.15, 60)",
+                "@Number", UniqueNumber(), "@CustomerId", customer.CustomerId, "@CustomerName", customer.Name);
+            var invoice = Assert.Single(InvoiceSearchResultList.Search(InvoiceSearchArgument.CreateCustomerRestricted(customer.CustomerId, customer.Name)));
+            Assert.Equal(100.40m, invoice.SellingPriceWithAdvancedInvoiceSellingPrice);
         }
     }
 }

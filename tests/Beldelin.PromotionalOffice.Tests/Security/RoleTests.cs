@@ -92,5 +92,22 @@ namespace Beldelin.PromotionalOffice.Tests.Security
             roles.Remove(roles.Single(r => r.RoleId == role.RoleId));
             Assert.DoesNotContain(RoleList.LoadList(), r => r.Key == role.RoleId);
         }
+
+        [Fact]
+        public void NewRoleIsNoSystemRoleAndRefusesTwoRelationsForOneAction()
+        {
+            ClientStart.SignIn();
+            var actions = EndUserActionList.GetList();
+            long first = actions.GetEndUserAction(EndUserActions.CreateCustomerActionId.ToString()).EndUserActionId;
+            long second = actions.GetEndUserAction(EndUserActions.UserAdministrationActionId.ToString()).EndUserActionId;
+            var role = RoleEdit.New();
+            Assert.False(role.IsSystemRole);
+            role.RoleName = SecurityData.UniqueName("Role");
+            role.AddAllowedEndUserAction(first);
+            role.AddAllowedEndUserAction(second);
+            Assert.True(role.IsValid);
+            role.AllowedEndUserActions[1].EndUserActionId = first;
+            Assert.False(role.IsValid);
+        }
     }
 }
