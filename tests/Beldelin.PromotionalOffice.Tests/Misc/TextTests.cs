@@ -21,23 +21,27 @@ namespace Beldelin.PromotionalOffice.Tests.Misc
             return prefix + Guid.NewGuid().ToString("N").Substring(0, 10);
         }
 
-        [Fact]
-        public void TextBlockIsSavedWithItsTranslationsLoadedChangedAndDeleted()
+        // A new block starts with a translation in the UI language: a German client's here.
+        private static TextBlockEdit NewGermanTextBlock()
         {
-            ClientStart.SignIn();
-            string tag = Unique("TB");
-            // A new block starts with a translation in the UI language: a German client's here.
             var culture = CultureInfo.CurrentCulture;
             CultureInfo.CurrentCulture = new CultureInfo("de-DE");
-            TextBlockEdit block;
             try
             {
-                block = TextBlockEdit.CreateNew();
+                return TextBlockEdit.CreateNew();
             }
             finally
             {
                 CultureInfo.CurrentCulture = culture;
             }
+        }
+
+        [Fact]
+        public void TextBlockIsSavedWithItsTranslationsLoadedChangedAndDeleted()
+        {
+            ClientStart.SignIn();
+            string tag = Unique("TB");
+            var block = NewGermanTextBlock();
             Assert.False(block.IsValid);
             block.TextBlockTag = tag;
             block.Description = "greeting";
@@ -134,17 +138,7 @@ namespace Beldelin.PromotionalOffice.Tests.Misc
         public void TextBlockSavedByAnotherUserSinceItWasLoadedIsRefused()
         {
             ClientStart.SignIn();
-            var culture = CultureInfo.CurrentCulture;
-            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
-            TextBlockEdit block;
-            try
-            {
-                block = TextBlockEdit.CreateNew();
-            }
-            finally
-            {
-                CultureInfo.CurrentCulture = culture;
-            }
+            var block = NewGermanTextBlock();
             block.TextBlockTag = Unique("TB");
             block.Description = "first";
             block.Translations[0].Value = "Hallo";
