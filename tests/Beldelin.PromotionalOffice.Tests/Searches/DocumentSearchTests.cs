@@ -229,9 +229,11 @@ namespace Beldelin.PromotionalOffice.Tests.Searches
                 "INSERT INTO Indent (IndentNumber, IndentSuccessor, CustomerId, CustomerName, AgentId, IndentGeneralStatusId, DateInsert) VALUES (@Number, 0, @CustomerId, @CustomerName, @AgentId, 1, NOW()); SELECT SCOPE_IDENTITY()",
                 "Number", UniqueNumber(), "CustomerId", customer.CustomerId, "CustomerName", customer.Name, "AgentId", agentId));
             long advanceId = Convert.ToInt64(SecurityData.Execute(
-                "INSERT INTO AdvancedInvoice (InvoiceNumber, IndentId, CustomerId, SellingPrice) VALUES (@Number, @IndentId, @CustomerId, 30); SELECT SCOPE_IDENTITY()",
+                // An id above the indent's, so that the old id comparison cannot match by chance.
+                "INSERT INTO AdvancedInvoice (AdvancedInvoiceId, InvoiceNumber, IndentId, CustomerId, SellingPrice) SELECT GREATEST(IFNULL(MAX(AdvancedInvoiceId), 0), @IndentId) + 1, @Number, @IndentId, @CustomerId, 30 FROM AdvancedInvoice; " +
+                "SELECT AdvancedInvoiceId FROM AdvancedInvoice WHERE IndentId = @IndentId",
                 "Number", UniqueNumber(), "IndentId", indentId, "CustomerId", customer.CustomerId));
-            Assert.NotEqual(indentId, advanceId); // equal ids would let the old id comparison match by chance
+            Assert.NotEqual(indentId, advanceId);
 
             var byAgent = InvoiceSearchArgument.CreateCustomerRestricted(customer.CustomerId, customer.Name);
             byAgent.AdvancedSearchOption.IndentAgentId = agentId;
@@ -240,7 +242,7 @@ namespace Beldelin.PromotionalOffice.Tests.Searches
             Assert.Equal(advanceId, found.PrimaryId);
         }
 
-        // The invoice's price including used advance invoices keeps its cents (needs the view edit above).
+        // The invoice's price including used advance invoices keeps its cents.
         [Fact]
         public void InvoicePriceWithAdvanceInvoicesKeepsItsCents()
         {
