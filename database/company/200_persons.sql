@@ -1,4 +1,4 @@
--- Customers, suppliers and their master data (jobs B1-B8): tables, views and the procedures the
+-- Customers, suppliers and their master data: tables, views and the procedures the
 -- code calls (Models/PersonManagement, Commands/PersonManagement), written from the callers:
 -- parameters as the code names them, result columns in the order (or under the names) the readers
 -- read them. Row versions are BINARY(8), set by the triggers with NEWROWVERSION(). Re-runnable. Loaded with sql_mode MSSQL ([name] identifiers), as the Devart replacement
@@ -7,7 +7,7 @@ SET sql_mode = CONCAT(@@sql_mode, ',MSSQL');
 
 
 -- ---------------------------------------------------------------------------------------------
--- Customers (B1)
+-- Customers
 -- ---------------------------------------------------------------------------------------------
 -- The customer's agent is AgentUserId, as the code's own SQL names it; AgentId reads it too.
 CREATE TABLE IF NOT EXISTS Customer (
@@ -253,7 +253,7 @@ CREATE TABLE IF NOT EXISTS LinkCustomerAutomaticDeliveryCondition (
 );
 
 -- ---------------------------------------------------------------------------------------------
--- Suppliers (B2)
+-- Suppliers
 -- ---------------------------------------------------------------------------------------------
 CREATE TABLE IF NOT EXISTS Supplier (
     SupplierId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
@@ -706,7 +706,7 @@ END//
 DELIMITER ;
 
 -- ---------------------------------------------------------------------------------------------
--- Payment modes, delivery terms, dispatch types, currencies with their translations (B4); the code
+-- Payment modes, delivery terms, dispatch types, currencies with their translations; the code
 -- reads and writes them with its own SQL text.
 -- ---------------------------------------------------------------------------------------------
 CREATE TABLE IF NOT EXISTS PaymentMode (
@@ -789,7 +789,7 @@ CREATE OR REPLACE TRIGGER Currency_Update BEFORE UPDATE ON Currency FOR EACH ROW
 INSERT INTO Currency (CurrencyId, Name, DialogSign, PrintingSign, ExportSign) SELECT 1, 'Euro', 'EUR', 'EUR', 'EUR' FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM Currency);
 
 -- ---------------------------------------------------------------------------------------------
--- Mailing signs, catalogs, discounts, collective invoices (B5).
+-- Mailing signs, catalogs, discounts, collective invoices.
 -- ---------------------------------------------------------------------------------------------
 CREATE TABLE IF NOT EXISTS CollectiveInvoice (
     CollectiveInvoiceId INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
@@ -909,7 +909,7 @@ END//
 DELIMITER ;
 
 -- ---------------------------------------------------------------------------------------------
--- Customer events and calendar groups (B6).
+-- Customer events and calendar groups.
 -- ---------------------------------------------------------------------------------------------
 CREATE TABLE IF NOT EXISTS CustomerUserEvent (
     CustomerUserEventId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
@@ -990,7 +990,7 @@ END//
 DELIMITER ;
 
 -- ---------------------------------------------------------------------------------------------
--- Automatic delivery conditions and number ranges (B7).
+-- Automatic delivery conditions and number ranges.
 -- ---------------------------------------------------------------------------------------------
 CREATE TABLE IF NOT EXISTS AutomaticDeliveryCondition (
     AutomaticDeliveryConditionId CHAR(36) NOT NULL PRIMARY KEY,
@@ -1039,7 +1039,7 @@ FROM (SELECT 0 AS CounterType UNION SELECT 1 UNION SELECT 2 UNION SELECT 3 UNION
 WHERE NOT EXISTS (SELECT * FROM NumberRangeCounter c WHERE c.NumberRangeId = 'cc8d5dfa-af3b-43e7-a09c-2b8d73e3f750');
 
 -- ---------------------------------------------------------------------------------------------
--- Customer export (B8): one row per customer and contact person, columns in the order
+-- Customer export: one row per customer and contact person, columns in the order
 -- CustomerExportMainDataItem reads them; LinkContactDetail is the owner link of contact details as
 -- the export's address query joins it.
 -- ---------------------------------------------------------------------------------------------
@@ -1066,7 +1066,7 @@ FROM Customer c
 WHERE c.IsBase = 1;
 
 -- ---------------------------------------------------------------------------------------------
--- Customer replace (CustomerReplace, B1): the customers having a branch, sign, agent or discount
+-- Customer replace (CustomerReplace): the customers having a branch, sign, agent or discount
 -- (0 = any), as CustomerListView lists them; and a discount replaced for the chosen customers
 -- (TargetIdArray: the ids joined by "[;]", as StringHelper.CreateFromArray joins them).
 -- ---------------------------------------------------------------------------------------------

@@ -1,4 +1,4 @@
--- Articles (jobs C1-C9): the article master record with its texts, colour/size variants, prices,
+-- Articles: the article master record with its texts, colour/size variants, prices,
 -- suppliers, sub-articles and lookup tables, and the procedures the article classes of
 -- 004 Models/ArticleManagement call, and the first currency (200_persons.sql creates the table).
 -- Re-runnable. Columns inside procedures are always qualified: parameters share their names.
@@ -1149,7 +1149,7 @@ END //
 DELIMITER ;
 
 -- ---------------------------------------------------------------------------------------------
--- Prices (C4): price tiers and their future changes, recalculation, stock prices, minimum
+-- Prices: price tiers and their future changes, recalculation, stock prices, minimum
 -- amounts, special prices and the wanted margins. Procedure names longer than MariaDB's 64
 -- characters stand cut to 64 (the Devart replacement calls them so).
 -- ---------------------------------------------------------------------------------------------
@@ -1388,7 +1388,7 @@ END //
 DELIMITER ;
 
 -- ---------------------------------------------------------------------------------------------
--- Sub-articles of composite articles (C5).
+-- Sub-articles of composite articles.
 -- ---------------------------------------------------------------------------------------------
 
 -- CSLA_Article_GetSubArticleByArticleId: a new sub-article row for a variant and quantity, priced
@@ -1496,7 +1496,7 @@ CREATE TABLE IF NOT EXISTS ArticleCombinationSize (
 CREATE OR REPLACE TRIGGER ArticleCombinationSize_Insert BEFORE INSERT ON ArticleCombinationSize FOR EACH ROW SET NEW.`TIMESTAMP` = NEWROWVERSION();
 
 -- ---------------------------------------------------------------------------------------------
--- Finishing restrictions and automatic inserts (C6).
+-- Finishing restrictions and automatic inserts.
 -- ---------------------------------------------------------------------------------------------
 
 -- The finishings (betterment articles) allowed for an article, each restricted to variants and
@@ -1696,7 +1696,7 @@ END //
 DELIMITER ;
 
 -- ---------------------------------------------------------------------------------------------
--- Webshop export (C8): mappings of product groups to a webshop's own product groups (the
+-- Webshop export: mappings of product groups to a webshop's own product groups (the
 -- mapping table itself is above, with the webshop links); a mapping's items go with it.
 -- ---------------------------------------------------------------------------------------------
 CREATE TABLE IF NOT EXISTS ProductGroupMappingItems (
@@ -1708,7 +1708,7 @@ CREATE TABLE IF NOT EXISTS ProductGroupMappingItems (
 );
 
 -- ---------------------------------------------------------------------------------------------
--- Small lookup tables (C7): duties, sales taxes, quantity and weight units, ideas and print
+-- Small lookup tables: duties, sales taxes, quantity and weight units, ideas and print
 -- groups, written by their editable lists. An update is refused when the row version read is
 -- no longer the row's.
 -- ---------------------------------------------------------------------------------------------
@@ -1865,7 +1865,7 @@ END //
 DELIMITER ;
 
 -- ---------------------------------------------------------------------------------------------
--- Turnover data (C4): the turnover rows that invoices write (billing area; created here if
+-- Turnover data: the turnover rows that invoices write (billing area; created here if
 -- missing), read by date range (start inclusive, end exclusive) and by customer.
 -- ---------------------------------------------------------------------------------------------
 CREATE TABLE IF NOT EXISTS TurnoverData (

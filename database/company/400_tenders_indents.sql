@@ -1,4 +1,4 @@
--- Tenders and indents of the company database (jobs D1-D8), written from their callers in 004
+-- Tenders and indents of the company database, written from their callers in the Library
 -- (Models/TenderManagement, Models/IndentManagement, Models/Base, Commands, Factories). Re-runnable.
 SET sql_mode = CONCAT(@@sql_mode, ',MSSQL');
 
@@ -46,7 +46,7 @@ CREATE TABLE IF NOT EXISTS CountryToCountryForVat (
     PRIMARY KEY (FromCountryId, ToCountryId)
 );
 
--- D7 Tender and indent categories (TenderCategoriesList, IndentCategoriesList); a tender or indent
+-- Tender and indent categories (TenderCategoriesList, IndentCategoriesList); a tender or indent
 -- names its category, and TenderCustomEvent/IndentCustomEvent.CategorieIdString the categories an event is for.
 CREATE TABLE IF NOT EXISTS TenderCategories (
     TenderCategoriesId INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
@@ -70,7 +70,7 @@ CREATE OR REPLACE TRIGGER IndentCategories_Update BEFORE UPDATE ON IndentCategor
 INSERT IGNORE INTO TenderCategories (TenderCategoriesId, [Show], [Value], ColorValue) VALUES (1, 'Standard', 'Standard', NULL);
 INSERT IGNORE INTO IndentCategories (IndentCategoriesId, [Show], [Value], ColorValue) VALUES (1, 'Standard', 'Standard', NULL);
 
--- D3 Indents (their columns follow with the indent jobs).
+-- Indents (their columns follow with the indent jobs).
 CREATE TABLE IF NOT EXISTS Indent (
     IndentId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     IndentCategoriesId INT NOT NULL DEFAULT 0
@@ -96,7 +96,7 @@ CREATE TABLE IF NOT EXISTS TenderCustomEvent (
 CREATE OR REPLACE TRIGGER TenderCustomEvent_Insert BEFORE INSERT ON TenderCustomEvent FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
 CREATE OR REPLACE TRIGGER TenderCustomEvent_Update BEFORE UPDATE ON TenderCustomEvent FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
 
--- D3 The events an indent category brings (IndentCustomEvent.CategorieIdString).
+-- The events an indent category brings (IndentCustomEvent.CategorieIdString).
 CREATE TABLE IF NOT EXISTS IndentCustomEvent (
     IndentCustomEventId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     SortNumber INT NOT NULL DEFAULT 0,
@@ -116,7 +116,7 @@ CREATE TABLE IF NOT EXISTS IndentCustomEvent (
 CREATE OR REPLACE TRIGGER IndentCustomEvent_Insert BEFORE INSERT ON IndentCustomEvent FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
 CREATE OR REPLACE TRIGGER IndentCustomEvent_Update BEFORE UPDATE ON IndentCustomEvent FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
 
--- D1 Tenders: one row per revision; a save of a changed tender inserts a new revision with the same
+-- Tenders: one row per revision; a save of a changed tender inserts a new revision with the same
 -- TenderNumber and points the former one at it through TenderSuccessor (0 = the active revision).
 CREATE TABLE IF NOT EXISTS Tender (
     TenderId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
@@ -783,7 +783,7 @@ FROM TenderPosition p
     LEFT JOIN ColorLanguage clc ON clc.ColorId = p.ColorId AND clc.[Language] = p.CustomerTextLanguage
     LEFT JOIN SizeLanguage slc ON slc.SizeId = p.SizeId AND slc.[Language] = p.CustomerTextLanguage;
 
--- D3 Indents: one row per revision like tenders; a save of a changed indent inserts a new revision with
+-- Indents: one row per revision like tenders; a save of a changed indent inserts a new revision with
 -- the same IndentNumber and points the former one at it through IndentSuccessor (0 = the active revision).
 -- The customer's, agent's and creator's names are kept on the row as the indent lists read them.
 ALTER TABLE Indent ADD COLUMN IF NOT EXISTS IndentNumberPrefix NVARCHAR(30) NULL,

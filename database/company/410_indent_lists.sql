@@ -1,8 +1,8 @@
--- Reference lists, open/close, states and overviews of tenders and indents (jobs D4, D5, D7, D8),
--- written from their callers in 004. Re-runnable; builds on the tables of 400_tenders_indents.sql.
+-- Reference lists, open/close, states and overviews of tenders and indents,
+-- written from their callers in the Library. Re-runnable; builds on the tables of 400_tenders_indents.sql.
 SET sql_mode = CONCAT(@@sql_mode, ',MSSQL');
 
--- D7 General statuses of indents and tenders (IndentStatusList, TenderStatusList); the names are
+-- General statuses of indents and tenders (IndentStatusList, TenderStatusList); the names are
 -- translation keys. Indent and tender take 2 as closed (Indent.IsClosed, Tender.IsClosed).
 CREATE TABLE IF NOT EXISTS IndentGeneralStatus (
     IndentGeneralStatusId BIGINT NOT NULL PRIMARY KEY,
@@ -29,7 +29,7 @@ BEGIN
 END//
 DELIMITER ;
 
--- D7 States of indent positions (PositionStateList reads SELECT * and the colour as RRGGBB from
+-- States of indent positions (PositionStateList reads SELECT * and the colour as RRGGBB from
 -- Color): order states 1-5, delivery 6-8, delivered 9-11 (IndentStateCalculatorPosition), calculated 12-14.
 CREATE TABLE IF NOT EXISTS PositionState (
     PositionStateId INT NOT NULL PRIMARY KEY,
@@ -42,7 +42,7 @@ INSERT IGNORE INTO PositionState (PositionStateId, NAME, Color) VALUES
     (9, 'Nothing', 'FF0000'), (10, 'Partial', 'FF8000'), (11, 'Complete', '008000'),
     (12, 'NotInvoiced', 'FF0000'), (13, 'PartlyInvoiced', 'FF8000'), (14, 'Invoiced', '008000');
 
--- D7 Finishing positions (BettermentPositionList) with their names per language (PositionLanguage of
+-- Finishing positions (BettermentPositionList) with their names per language (PositionLanguage of
 -- 300_articles.sql). The list reads each position as one result set followed by its languages.
 CREATE TABLE IF NOT EXISTS [Position] (
     PositionId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
@@ -85,7 +85,7 @@ BEGIN
 END//
 DELIMITER ;
 
--- D4 The indent columns that open/close, the active-revision lookup and the indent search row
+-- The indent columns that open/close, the active-revision lookup and the indent search row
 -- (IndentSearchResultItem.GetByIndentId) read and write (the indent's owner extends the table).
 -- A save of a changed indent inserts a new revision with the same IndentNumber; IndentSuccessor 0 is the active one.
 ALTER TABLE Indent ADD COLUMN IF NOT EXISTS CustomerId BIGINT NOT NULL DEFAULT 0,
@@ -131,7 +131,7 @@ BEGIN
 END//
 DELIMITER ;
 
--- D8 What the indent overviews and the customer info report read: the customer's debitor number and
+-- What the indent overviews and the customer info report read: the customer's debitor number and
 -- the discount as the indent keeps them, its deleted flag, the position prices and quantities and
 -- the events' notice, position and assignee; the customer's agent is read as AgentUserId.
 ALTER TABLE Indent ADD COLUMN IF NOT EXISTS IsDeleted BOOLEAN NOT NULL DEFAULT 0,
@@ -149,7 +149,7 @@ ALTER TABLE IndentAssignedCustomEvent ADD COLUMN IF NOT EXISTS Notice TEXT NULL,
     ADD COLUMN IF NOT EXISTS DirectAssignedCalendarGroupId BIGINT NULL;
 ALTER TABLE Customer ADD COLUMN IF NOT EXISTS AgentUserId BIGINT AS (AgentId) VIRTUAL;
 
--- D8 The position-state overview (IndentPositionStateOverviewCollection) reads the indent with its
+-- The position-state overview (IndentPositionStateOverviewCollection) reads the indent with its
 -- positions and their finishings, 25 free fields each (IndentPositionStateCustomerDefinedFieldSettings).
 ALTER TABLE Indent ADD COLUMN IF NOT EXISTS CustomerNameAffex NVARCHAR(255) NULL,
     ADD COLUMN IF NOT EXISTS DispatchTypeDescription NVARCHAR(200) NULL,
@@ -245,7 +245,7 @@ CREATE TABLE IF NOT EXISTS BettermentDetailsLinkLacsPosition (
     LinkLACSPositionId BIGINT NOT NULL
 );
 
--- D5 The stock manager's data of a position and its finishings (IndentManagerPositionDataItem) that
+-- The stock manager's data of a position and its finishings (IndentManagerPositionDataItem) that
 -- the state calculation reads, and the states and quantities it writes to the position.
 ALTER TABLE IndentManagerPositionData ADD COLUMN IF NOT EXISTS IndentPositionSortNumber INT NOT NULL DEFAULT 0,
     ADD COLUMN IF NOT EXISTS HandleLacs BIGINT NULL,
@@ -310,7 +310,7 @@ BEGIN
 END//
 DELIMITER ;
 
--- D1/D3 Finishings (betterments) of tender and indent positions: the columns the inserts write, and a view that
+-- Finishings (betterments) of tender and indent positions: the columns the inserts write, and a view that
 -- adds the colour/size names, the supplier and the finishing details and print position the CheckAndSet procedures link.
 ALTER TABLE TenderBetterment ADD COLUMN IF NOT EXISTS ArticleId BIGINT NULL,
     ADD COLUMN IF NOT EXISTS ArticleNumber NVARCHAR(40) NULL,

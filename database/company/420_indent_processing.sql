@@ -1,5 +1,5 @@
--- Indent processing, fast booking and reservations of the company database (job D6), written from
--- their callers in 004 (Commands/Factories, Commands/IndentManagement). Re-runnable. The stock,
+-- Indent processing, fast booking and reservations of the company database, written from
+-- their callers in the Library (Commands/Factories, Commands/IndentManagement). Re-runnable. The stock,
 -- packing and delivery tables come from later files: only functions and procedures use them here.
 SET sql_mode = CONCAT(@@sql_mode, ',MSSQL');
 

@@ -1,4 +1,4 @@
--- Purchasing and stock of the company database (jobs E1-E7), written from their callers in 004
+-- Purchasing and stock of the company database, written from their callers in the Library
 -- (Models/StockManagement, OrderManagement, ProductionManagement, Factories, Commands). Re-runnable.
 SET sql_mode = CONCAT(@@sql_mode, ',MSSQL');
 
@@ -53,7 +53,7 @@ CREATE TABLE IF NOT EXISTS Stock (
     KEY IX_Stock_Lacs (LinkArticleColorSizeId, StorageLocationId)
 );
 
--- E2 Purchase orders.
+-- Purchase orders.
 CREATE TABLE IF NOT EXISTS [Order] (
     OrderId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     PrimaryReferenceTypeId INT NOT NULL DEFAULT 0,
@@ -146,7 +146,7 @@ CREATE TABLE IF NOT EXISTS OrderPosition (
 CREATE OR REPLACE TRIGGER OrderPosition_Insert BEFORE INSERT ON OrderPosition FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
 CREATE OR REPLACE TRIGGER OrderPosition_Update BEFORE UPDATE ON OrderPosition FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
 
--- E1 Stock articles to order: per minimum stock amount of a variant at a location, what is missing
+-- Stock articles to order: per minimum stock amount of a variant at a location, what is missing
 -- to it after the stock on hand and the open quantities of open orders.
 CREATE OR REPLACE VIEW ArticleToOrderForStock AS
 SELECT
@@ -343,7 +343,7 @@ BEGIN
 END//
 DELIMITER ;
 
--- E2 The main storage location's address (stock orders are sent to it).
+-- The main storage location's address (stock orders are sent to it).
 INSERT INTO Address (Description, CompanyName, Gender, Line1, PostCode, City, [Language], IsMain, UpdateTime, AddressTypeId, CountryId, PrimaryReferenceTypeId)
 SELECT 'Hauptlager', 'Hauptlager', 'Male', 'Lagerstraße 1', '10115', 'Berlin', 'de', 1, NOW(), 3, s.CountryId, 20
 FROM StorageLocation s WHERE s.IsDefault = 1 AND NOT EXISTS (SELECT 1 FROM LinkAddress l WHERE l.TargetId = s.StorageLocationId AND l.PrimaryReferenceTypeId = 20);
@@ -352,7 +352,7 @@ SELECT a.AddressId, s.StorageLocationId, 20 FROM Address a, StorageLocation s
 WHERE a.PrimaryReferenceTypeId = 20 AND a.Description = 'Hauptlager' AND s.IsDefault = 1
     AND NOT EXISTS (SELECT 1 FROM LinkAddress l WHERE l.TargetId = s.StorageLocationId AND l.PrimaryReferenceTypeId = 20);
 
--- E2 Order states and the state an order is in.
+-- Order states and the state an order is in.
 CREATE TABLE IF NOT EXISTS OrderState (
     OrderStateId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     OrderStateText NVARCHAR(255) NULL,
@@ -407,7 +407,7 @@ BEGIN
 END//
 DELIMITER ;
 
--- E6 Warehouse: storage locations (created by tenders/indents) get their row version, hold storage
+-- Warehouse: storage locations (created by tenders/indents) get their row version, hold storage
 -- areas; Stock keeps per area the article variant it is reserved for and the quantity on it, and
 -- StockRotation every movement.
 ALTER TABLE StorageLocation ADD COLUMN IF NOT EXISTS [TIMESTAMP] BINARY(8) NULL;
@@ -514,7 +514,7 @@ BEGIN
     SET NewStorageLocationId = LAST_INSERT_ID();
 END//
 
--- E6 An edited storage location: its name and whether it is active (the IsDefault parameter carries
+-- An edited storage location: its name and whether it is active (the IsDefault parameter carries
 -- the address id; the default location stays as it is).
 CREATE OR REPLACE PROCEDURE CSLA_StorageLocation_Update(IN StorageLocationId INT, IN [Timestamp] BINARY(8), IN Name NVARCHAR(100),
     IN IsDefault BIGINT, IN IsActiv BOOLEAN)
@@ -611,7 +611,7 @@ RETURN (SELECT c.Value FROM ColorLanguage c WHERE c.ColorId = ColorId AND c.Lang
 CREATE OR REPLACE FUNCTION GetSizeNameBySizeId(SizeId BIGINT, LanguageId VARCHAR(15)) RETURNS NVARCHAR(255) READS SQL DATA
 RETURN (SELECT s.Value FROM SizeLanguage s WHERE s.SizeId = SizeId AND s.Language = LanguageId LIMIT 1);
 
--- E7 Productions (read only here), their sub-articles and the areas those are taken from.
+-- Productions (read only here), their sub-articles and the areas those are taken from.
 CREATE TABLE IF NOT EXISTS Production (
     ProductionId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     DateCreation DATETIME NULL,
@@ -664,7 +664,7 @@ SELECT p.ProductionId, p.DateCreation, CAST(p.QuantityAmount AS INT) AS Quantity
     p.ProductionReasonNumber, p.StorageLocationId, p.StorageLocationName
 FROM Production p;
 
--- E4/E5 Stock receipts: a collection per delivery, a receipt per variant, the quantities it offsets
+-- Stock receipts: a collection per delivery, a receipt per variant, the quantities it offsets
 -- against indents and orders per area.
 CREATE TABLE IF NOT EXISTS StockReceiptCollection (
     StockReceiptCollectionId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,

@@ -1,4 +1,4 @@
--- Stock receipts of the company database (jobs E3-E5), written from their callers in 004
+-- Stock receipts of the company database, written from their callers in the Library
 -- (Models/StockManagement, Commands, Factories). Re-runnable.
 SET sql_mode = CONCAT(@@sql_mode, ',MSSQL');
 
@@ -17,7 +17,7 @@ CREATE TABLE IF NOT EXISTS StockReceiptStorageCorrection (
 );
 
 DELIMITER //
--- E5 A receipt of a variant without an order (from a supplier, reference type 3): one receipt row
+-- A receipt of a variant without an order (from a supplier, reference type 3): one receipt row
 -- with the article's texts and the backups of supplier and location, and its quantities booked onto
 -- the areas (arrays joined by "[;]", amounts as the client wrote them: a decimal comma is read as a
 -- point) as movements of the receipt (reference type 17).
@@ -54,14 +54,14 @@ BEGIN
 END//
 DELIMITER ;
 
--- E3 The locations of the areas (the article info reads the areas with stock through it).
+-- The locations of the areas (the article info reads the areas with stock through it).
 CREATE OR REPLACE VIEW LinkStorageAreaStorageLocation AS
 SELECT a.StorageAreaId, a.StorageLocationId, a.IsActiv, a.Notice FROM StorageArea a;
 -- The amount of an area's stock in use (reserved for productions and packing lists).
 CREATE OR REPLACE FUNCTION CalculateUsedAmountInProductionAndPackingList(StorageLocationId INT, StorageAreaId INT) RETURNS DECIMAL(19,6) READS SQL DATA
 RETURN IFNULL((SELECT SUM(s.AmountInUseAmount) FROM Stock s WHERE s.StorageLocationId = StorageLocationId AND s.StorageAreaId = StorageAreaId), 0);
 
--- E3 A link of an order position with an indent position's (or finishing's) management data, as
+-- A link of an order position with an indent position's (or finishing's) management data, as
 -- the reservation writes it.
 ALTER TABLE LinkOrderPositionIndentManagementData ADD COLUMN IF NOT EXISTS IndentManagerBettermentDataItemId CHAR(36) NULL,
     ADD COLUMN IF NOT EXISTS JobReference NVARCHAR(255) NULL,
@@ -70,7 +70,7 @@ ALTER TABLE LinkOrderPositionIndentManagementData ADD COLUMN IF NOT EXISTS Inden
     ADD COLUMN IF NOT EXISTS IndentAdministrativeUserId BIGINT NULL;
 
 DELIMITER //
--- E4 The orders with positions linked to indent positions (ids joined by commas).
+-- The orders with positions linked to indent positions (ids joined by commas).
 CREATE OR REPLACE PROCEDURE CSLA_OrderIds_GetByIndentPositionIds(IN IndentPositionList TEXT)
 BEGIN
     SELECT DISTINCT op.OrderId FROM LinkOrderPositionIndentManagementData l
@@ -81,7 +81,7 @@ BEGIN
 END//
 DELIMITER ;
 
--- E5 The open positions of open orders per indent reservation (the automatic receipt of a variant
+-- The open positions of open orders per indent reservation (the automatic receipt of a variant
 -- spreads the received quantity over them): the position's ordered and received totals and the
 -- reservation's ordered (with extra) and received quantities, with the indent's number and dates.
 CREATE OR REPLACE VIEW OpenOrderPostionsView AS
@@ -100,7 +100,7 @@ FROM LinkOrderPositionIndentManagementData r INNER JOIN OrderPosition p ON p.Ord
 WHERE o.IsComplete = 0 AND o.isChanceled = 0 AND p.DeliveredQuantityAmount < p.OrderedQuantityAmount;
 
 DELIMITER //
--- E2 The packing list made for an order (a cancelled order cancels it; a betterment order is received
+-- The packing list made for an order (a cancelled order cancels it; a betterment order is received
 -- only once it is delivered): the newest not cancelled one, read as by its id (none: no rows).
 CREATE OR REPLACE PROCEDURE CSLA_PackingList_GetByOrderId(IN OrderId BIGINT)
 BEGIN

@@ -1,4 +1,4 @@
--- Delivery and billing of the company database (jobs F1-F8), written from their callers in 004
+-- Delivery and billing of the company database, written from their callers in the Library
 -- (Models/StockManagement, InvoiceManagement, AdvancedInvoice, GutschriftManagement, Canceling,
 -- DeliveryCorrection, Factories, Commands). Re-runnable.
 SET sql_mode = CONCAT(@@sql_mode, ',MSSQL');
@@ -949,7 +949,7 @@ SELECT l.LieferscheinId, l.LieferscheinNumberPrefix, l.LieferscheinNumber, l.Lie
     (SELECT i.InvoiceNumber FROM Invoice i WHERE i.InvoiceId = l.InvoiceId) AS InvoiceNumber
 FROM Lieferschein l;
 
--- Delivery notes (F2): the warnings and notices as written, positions and betterments with the columns
+-- Delivery notes: the warnings and notices as written, positions and betterments with the columns
 -- their inserts write, packages.
 ALTER TABLE Lieferschein ADD COLUMN IF NOT EXISTS CustomerWarning TEXT NULL, ADD COLUMN IF NOT EXISTS CustomerNotice TEXT NULL,
     ADD COLUMN IF NOT EXISTS Warning TEXT NULL, ADD COLUMN IF NOT EXISTS Notice TEXT NULL;
@@ -1453,7 +1453,7 @@ BEGIN
 END//
 DELIMITER ;
 
--- Advance invoices (F5): the columns the insert writes and the fetch reads, their payment modes and
+-- Advance invoices: the columns the insert writes and the fetch reads, their payment modes and
 -- the view of their links to final invoices.
 ALTER TABLE AdvancedInvoice ADD COLUMN IF NOT EXISTS [AdvancedInvoiceType] BOOLEAN NULL,
     ADD COLUMN IF NOT EXISTS [AdvancedInvoiceValue] DECIMAL(19,4) NULL,
@@ -1617,7 +1617,7 @@ BEGIN
 END//
 DELIMITER ;
 
--- Final invoices of indents (F5 offsetting): the link of an invoice to each indent it bills.
+-- Final invoices of indents (offsetting): the link of an invoice to each indent it bills.
 ALTER TABLE LinkIndentInvoice ADD COLUMN IF NOT EXISTS IndentCustomerText TEXT NULL;
 DELIMITER //
 CREATE OR REPLACE PROCEDURE CSLA_LinkIndentInvoice_Insert(IN InvoiceId BIGINT, IN IndentId BIGINT, OUT NewLinkIndentInvoiceId BIGINT,
@@ -1628,7 +1628,7 @@ BEGIN
 END//
 DELIMITER ;
 
--- Reminders (F6 dunning, ReminderList/ReminderItem): the reminders of one owner, an invoice (11), advance
+-- Reminders (dunning, ReminderList/ReminderItem): the reminders of one owner, an invoice (11), advance
 -- invoice (41) or credit note (37) by PrimaryReferenceTypeId and TargetId.
 CREATE TABLE IF NOT EXISTS Reminder (
     ReminderId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,

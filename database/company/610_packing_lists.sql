@@ -1,4 +1,4 @@
--- F1 Packing lists (PackingList, PackingListPosition, StorageAreaPackingListPosition,
+-- Packing lists (PackingList, PackingListPosition, StorageAreaPackingListPosition,
 -- PackingListExpense): save, fetch by id or number, update (close/cancel). Re-runnable.
 SET sql_mode = CONCAT(@@sql_mode, ',MSSQL');
 CREATE TABLE IF NOT EXISTS PackingList (

@@ -1,7 +1,7 @@
 -- Searches, settings, texts, notices, agenda and journal, statistics, imports and the file store of the
--- company database (jobs G1-G10), written from their callers in 004. Re-runnable.
+-- company database, written from their callers in the Library. Re-runnable.
 
--- G4 General settings: one character (group, key, value type) per setting with its value;
+-- General settings: one character (group, key, value type) per setting with its value;
 -- SettingsView joins them as POSettingList reads and PaymentModeEdit/DeliveryTermEdit update them.
 CREATE TABLE IF NOT EXISTS GeneralCharacter (
     GeneralCharacterId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
@@ -113,7 +113,7 @@ SELECT 'AutomaticSettings' g, 'BookLastStockReceiptOnDirectDispatch' t, 'Ask' v
 ) d ON d.g = c.`Group` AND d.t = c.`Value`
 WHERE NOT EXISTS (SELECT 1 FROM GeneralSettings s WHERE s.GeneralCharacterId = c.GeneralCharacterId);
 
--- G4 User settings: the keys of UserSettingsEnum and each user's values.
+-- User settings: the keys of UserSettingsEnum and each user's values.
 CREATE TABLE IF NOT EXISTS ConfigurationKey (
     ConfigurationKeyId INT NOT NULL PRIMARY KEY,
     `Name` VARCHAR(100) NOT NULL
@@ -135,7 +135,7 @@ INSERT IGNORE INTO ConfigurationKey (ConfigurationKeyId, `Name`) VALUES
 INSERT IGNORE INTO UserConfiguration (UserId, ConfigurationKeyId, ConfigurationValue) VALUES
     (1, 9, ''), (1, 10, 'Ask'), (1, 11, ''), (1, 12, ''), (1, 13, ''), (1, 18, 'False'), (1, 19, 'VLog');
 
--- G4 External file viewers and the user-defined fields of the position state overview.
+-- External file viewers and the user-defined fields of the position state overview.
 CREATE TABLE IF NOT EXISTS ExternalFileViewerSettings (
     ExternalFileViewerSettingsId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `Name` VARCHAR(255) NOT NULL,
@@ -160,7 +160,7 @@ INSERT IGNORE INTO IndentPositionStateCustomerDefinedFieldSettings (`Name`) VALU
     ('IndentStateOverviewCustomerDefinedField7'), ('IndentStateOverviewCustomerDefinedField8'), ('IndentStateOverviewCustomerDefinedField9'),
     ('IndentStateOverviewCustomerDefinedField10');
 
--- G5 Text blocks with their translations (TextBlockEdit) and the older per-language columns (TextBaustein).
+-- Text blocks with their translations (TextBlockEdit) and the older per-language columns (TextBaustein).
 CREATE TABLE IF NOT EXISTS TextBlockTags (
     TextBlockId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     TextBlockTag NVARCHAR(50) NOT NULL,
@@ -183,7 +183,7 @@ CREATE TABLE IF NOT EXISTS TextBlockTags_Language (
     FOREIGN KEY (TextBlockId) REFERENCES TextBlockTags (TextBlockId) ON DELETE CASCADE
 );
 
--- G5 Predefined texts.
+-- Predefined texts.
 CREATE TABLE IF NOT EXISTS PredefinedText (
     PredefinedTextId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     PredefinedTextShow NVARCHAR(255) NOT NULL,
@@ -218,7 +218,7 @@ BEGIN
 END//
 DELIMITER ;
 
--- G6 Journal: entries written by AddToJournalCommand, with the time they were written.
+-- Journal: entries written by AddToJournalCommand, with the time they were written.
 CREATE TABLE IF NOT EXISTS Journal (
     JournalId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     Reporter NVARCHAR(255) NOT NULL,
@@ -226,7 +226,7 @@ CREATE TABLE IF NOT EXISTS Journal (
     EntryDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
 );
 
--- G9 File store (008 SqlCommands/FileSystem): directories, files and links form one tree of nodes.
+-- File store (the DataLayer's SqlCommands/FileSystem): directories, files and links form one tree of nodes.
 -- A business entity's root directory carries the entity's type (PrimaryReferenceType) and id; a
 -- template directory (NodeType 3) for a type is copied for each new entity of that type. Links
 -- name their target file in TreeNode_LinkedTreeNodes, which keeps a linked file from being deleted.
@@ -507,7 +507,7 @@ BEGIN
 END//
 DELIMITER ;
 
--- G8 Import sources: where imported articles and persons come from.
+-- Import sources: where imported articles and persons come from.
 CREATE TABLE IF NOT EXISTS ImportSource (
     ImportSourceId INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     `Name` NVARCHAR(50) NOT NULL,
@@ -516,7 +516,7 @@ CREATE TABLE IF NOT EXISTS ImportSource (
     UNIQUE KEY UX_ImportSource_Identifier (ImportSourceIdentifier)
 );
 
--- G8 Article import: the current version of an article is its base record; suppliers are found by
+-- Article import: the current version of an article is its base record; suppliers are found by
 -- name from the list of quoted names the importer sends ('A','B''s').
 ALTER TABLE Article ADD COLUMN IF NOT EXISTS IsBase BOOLEAN NOT NULL DEFAULT 1;
 
@@ -538,7 +538,7 @@ BEGIN
 END//
 DELIMITER ;
 
--- G2 Customer search (CustomerSearchCommand): the current customers with their main post address,
+-- Customer search (CustomerSearchCommand): the current customers with their main post address,
 -- main contact person and main phone number (and the columns the lookups by debitor number read) and
 -- the next planned event (the one due first: its name, due date and AgentId, the event's agent;
 -- AgentUserId is the customer's agent).
@@ -557,7 +557,7 @@ FROM Customer c
         FROM LinkCustomerCustomerUserEvent n WHERE n.CustomerId = c.CustomerId ORDER BY n.SollEndDate IS NULL, n.SollEndDate, n.LinkCustomerCustomerUserEventId LIMIT 1)
 WHERE c.IsBase = 1;
 
--- G2 Supplier search (SupplierSearchCommand): as CustomerListView, for the current suppliers
+-- Supplier search (SupplierSearchCommand): as CustomerListView, for the current suppliers
 -- (and the columns the lookups by creditor number read; no agent is kept for suppliers, so SourceId stays empty).
 CREATE OR REPLACE VIEW SupplierListView AS
 SELECT s.SupplierId, s.CreditorNumber, s.Name, s.NameAffex, s.PromotionalContentANumber,
@@ -571,7 +571,7 @@ FROM Supplier s
         WHERE l.TargetId = s.SupplierId AND l.PrimaryReferenceTypeId = 3 AND m.IsBase = 1 ORDER BY m.IsMain DESC, m.ContactPersonId LIMIT 1)
 WHERE s.IsBase = 1;
 
--- G2 Contact person overview (ContactPersonSearchDashboardCommand): the current contact persons of
+-- Contact person overview (ContactPersonSearchDashboardCommand): the current contact persons of
 -- customers (OwnerTypeId 2) and suppliers (3) with their main e-mail address and phone number.
 CREATE OR REPLACE VIEW ContactPersonListView AS
 SELECT p.ContactPersonId, p.Birthday, p.FirstName, p.LastName,
@@ -584,14 +584,14 @@ FROM ContactPerson p
     LEFT OUTER JOIN Supplier s ON l.PrimaryReferenceTypeId = 3 AND s.SupplierId = l.TargetId
 WHERE p.IsBase = 1 AND (c.IsBase = 1 OR s.IsBase = 1);
 
--- G7 Turnover on articles of purchase orders: the name of the customer (2) or supplier (3) a record points at.
+-- Turnover on articles of purchase orders: the name of the customer (2) or supplier (3) a record points at.
 CREATE OR REPLACE FUNCTION GetNameByPrimaryReferenceTypeIdTargetId(PrimaryReferenceTypeId INT, TargetId BIGINT) RETURNS NVARCHAR(80) READS SQL DATA
 RETURN CASE PrimaryReferenceTypeId
     WHEN 2 THEN (SELECT c.Name FROM Customer c WHERE c.CustomerId = TargetId)
     WHEN 3 THEN (SELECT s.Name FROM Supplier s WHERE s.SupplierId = TargetId)
 END;
 
--- G7 T-SQL's DATEPART(part, d) and DATEADD(part, n, d) for the parts the statistics name; the
+-- T-SQL's DATEPART(part, d) and DATEADD(part, n, d) for the parts the statistics name; the
 -- replacement passes the part as a string ('year'). Weeks start on Monday, as GetMonday counts them,
 -- and week 1 is the week of 1 January.
 CREATE OR REPLACE FUNCTION DATEPART(part VARCHAR(20), d DATETIME) RETURNS INT DETERMINISTIC
@@ -610,7 +610,7 @@ RETURN CASE LOWER(part)
     WHEN 'day' THEN d + INTERVAL n DAY
 END;
 
--- G7 Indent statistics (GetIndentStatisticCommand): the open current indents, and the indents of the
+-- Indent statistics (GetIndentStatisticCommand): the open current indents, and the indents of the
 -- last year per day with the year of their (Monday, first-four-day) week.
 CREATE OR REPLACE VIEW IndentStatisticView AS
 SELECT INT32(COUNT(*)) AS IndentCount, IFNULL(SUM(i.SellingPrice), 0) AS IndentSellingPrice
@@ -621,7 +621,7 @@ SELECT DATE(i.DateInsert) AS DateInsert, INT32(YEARWEEK(i.DateInsert, 3) DIV 100
 FROM Indent i WHERE i.IndentSuccessor = 0 AND i.IsDeleted = 0 AND i.DateInsert >= CURDATE() - INTERVAL 1 YEAR
 GROUP BY DATE(i.DateInsert), YEARWEEK(i.DateInsert, 3) DIV 100;
 
--- G7 Stock statistic (CreateStorageStatisticCommand): the stock movements of each article variant
+-- Stock statistic (CreateStorageStatisticCommand): the stock movements of each article variant
 -- per year and month, without (1) and with (2) betterment handling.
 CREATE OR REPLACE VIEW StockStatistikView1 AS
 SELECT r.LinkArticleColorSizeId, SUM(r.DifferenceAmount) AS DiffenenceSumAmount, MAX(r.DifferenceUnit) AS DiffenenceSumUnit, MONTH(r.UpdateTime) AS `Month`, YEAR(r.UpdateTime) AS `Year`
@@ -631,13 +631,13 @@ CREATE OR REPLACE VIEW StockStatistikView2 AS
 SELECT r.LinkArticleColorSizeId, SUM(r.DifferenceAmount) AS DiffenenceSumAmount, MAX(r.DifferenceUnit) AS DiffenenceSumUnit, MONTH(r.UpdateTime) AS `Month`, YEAR(r.UpdateTime) AS `Year`
 FROM StockRotation r WHERE r.HandleLacs != 0 GROUP BY r.LinkArticleColorSizeId, YEAR(r.UpdateTime), MONTH(r.UpdateTime);
 
--- G7 Turnover on articles of tenders: a tender position keeps its supplier's name, as indent positions do
+-- Turnover on articles of tenders: a tender position keeps its supplier's name, as indent positions do
 -- (invisible, so that the views over TenderPosition's * keep their own SupplierName).
 ALTER TABLE TenderPosition ADD COLUMN IF NOT EXISTS SupplierName NVARCHAR(255) NULL INVISIBLE;
 CREATE OR REPLACE TRIGGER TenderPosition_SupplierName BEFORE INSERT ON TenderPosition FOR EACH ROW
 SET NEW.SupplierName = (SELECT s.Name FROM Supplier s WHERE s.SupplierId = NEW.SupplierId);
 
--- G7/G3 Invoice betterment statistic (CreateInvoiceBettermentStatisticCommand) and invoice searches: the columns they read.
+-- Invoice betterment statistic (CreateInvoiceBettermentStatisticCommand) and invoice searches: the columns they read.
 ALTER TABLE InvoiceBetterment ADD COLUMN IF NOT EXISTS OwnTextArticleName TEXT NULL,
     ADD COLUMN IF NOT EXISTS OwnTextArticleDescription TEXT NULL,
     ADD COLUMN IF NOT EXISTS AgentColorName NVARCHAR(255) NULL,
@@ -673,7 +673,7 @@ ALTER TABLE InvoiceBetterment ADD COLUMN IF NOT EXISTS OwnTextArticleName TEXT N
     ADD COLUMN IF NOT EXISTS OwnTextPackingListInvoiceText TEXT NULL,
     ADD COLUMN IF NOT EXISTS OwnTextIndentConfirmationText TEXT NULL;
 
--- G3 Article text and number searches of tenders, indents and purchase orders: the columns they
+-- Article text and number searches of tenders, indents and purchase orders: the columns they
 -- read that the documents' tables lack (invisible to their views over *).
 ALTER TABLE TenderPosition ADD COLUMN IF NOT EXISTS CustomerColorName NVARCHAR(255) NULL INVISIBLE;
 ALTER TABLE IndentPosition ADD COLUMN IF NOT EXISTS CustomerColorName NVARCHAR(255) NULL INVISIBLE;
@@ -688,7 +688,7 @@ ALTER TABLE OrderBetterment ADD COLUMN IF NOT EXISTS ArticleNumber NVARCHAR(255)
     ADD COLUMN IF NOT EXISTS ArticleDescription TEXT NULL INVISIBLE,
     ADD COLUMN IF NOT EXISTS ArticleOrderText TEXT NULL INVISIBLE;
 
--- G7 Start screen (StartScreenStatistikObject), G3 tender search by debitor number: a tender keeps
+-- Start screen (StartScreenStatistikObject), tender search by debitor number: a tender keeps
 -- its customer's name and debitor number and names its first creator as indents do (invisible to Tender's *).
 ALTER TABLE Tender ADD COLUMN IF NOT EXISTS CustomerName NVARCHAR(255) NULL INVISIBLE,
     ADD COLUMN IF NOT EXISTS DebitorNumber BIGINT NULL INVISIBLE,

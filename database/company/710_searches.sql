@@ -1,8 +1,8 @@
--- Searches (jobs G1, G3): the views the article and document searches of 004 SearchModels read,
+-- Searches: the views the article and document searches of the Library's SearchModels read,
 -- written from the columns the search commands select (the customer, supplier and address views are
 -- in 700_misc.sql). Tables of other areas come from the earlier files. Re-runnable.
 
--- G1 Article search (ArticleSearchDefaultCommand): one row per current article with its main
+-- Article search (ArticleSearchDefaultCommand): one row per current article with its main
 -- supplier; the price and text joins are the command's own (they take the variants of HandleLacs 0).
 ALTER TABLE LinkArticleColorSize ADD COLUMN IF NOT EXISTS HandleLacs BIGINT NOT NULL DEFAULT 0;
 CREATE OR REPLACE VIEW ArticleListView_Part1 AS
@@ -23,7 +23,7 @@ CREATE OR REPLACE VIEW ArticleListView_Part2_en AS SELECT l.ArticleId, l.Article
 CREATE OR REPLACE VIEW ArticleListView_Part2_fr AS SELECT l.ArticleId, l.ArticleLanguageTypeId, l.`Value` FROM ArticleLanguage l WHERE l.LanguageId = 'fr';
 CREATE OR REPLACE VIEW ArticleListView_Part2_nl AS SELECT l.ArticleId, l.ArticleLanguageTypeId, l.`Value` FROM ArticleLanguage l WHERE l.LanguageId = 'nl';
 
--- G3 Tender search (TenderSearchDefaultCommand, TenderSearchResultItem): the tender with its
+-- Tender search (TenderSearchDefaultCommand, TenderSearchResultItem): the tender with its
 -- customer, general status, current event, agent, creator and post address.
 CREATE OR REPLACE VIEW TenderListView AS
 SELECT t.TenderId, IFNULL(t.TenderNumberPrefix, '') AS TenderNumberPrefix, t.TenderNumber, IFNULL(t.TenderNumberSuffix, '') AS TenderNumberSuffix,
@@ -44,7 +44,7 @@ FROM Tender t
     LEFT OUTER JOIN `User` cu ON cu.UserId = t.CreatorId
     LEFT OUTER JOIN TenderIndentAddress a ON a.OwnerId = t.TenderId AND a.OwnerType = 5;
 
--- G3 Invoice search (InvoiceSearchDefaultCommand, InvoiceSearchResultItem): invoices, advance
+-- Invoice search (InvoiceSearchDefaultCommand, InvoiceSearchResultItem): invoices, advance
 -- invoices and credit notes, each in the column order its reader reads. The export columns are
 -- those MarkAsExportedCommand writes; the reminder count and latest reminder date come from the
 -- document's reminders (Reminder, 600_delivery_billing.sql).
@@ -106,7 +106,7 @@ FROM Gutschrift g
     LEFT OUTER JOIN Customer c ON c.CustomerId = g.CustomerId
     LEFT OUTER JOIN InvoiceAddress a ON a.InvoiceAddressId = (SELECT MIN(x.InvoiceAddressId) FROM InvoiceAddress x WHERE x.CreditNoteId = g.GutschriftId);
 
--- G3 Purchase order search (OrderSearchDefaultCommand, OrderSearchResultItem): the order with its
+-- Purchase order search (OrderSearchDefaultCommand, OrderSearchResultItem): the order with its
 -- supplier (TargetId of type 3) and the supplier's main phone number and the order's latest state.
 CREATE OR REPLACE VIEW OrderListView AS
 SELECT o.OrderId, o.PrimaryReferenceTypeId, o.TargetId, o.StorageLocationId, IFNULL(o.OrderNumber, '') AS OrderNumber, o.OrderDate, o.IsComplete,
@@ -123,7 +123,7 @@ SELECT p.PackingListId, p.PackingListNumber, p.DateInsert, p.IsClosed, p.WishDel
     p.PackerName, p.hasBeenPrinted, p.LieferscheinId, p.IndentId, p.IsCanceled
 FROM PackingList p;
 
--- G3 Stock receipt search (StockReceiptSearchCommand, StockReceiptSearchResultItem): the stock
+-- Stock receipt search (StockReceiptSearchCommand, StockReceiptSearchResultItem): the stock
 -- receipts; the text search also compares the amount (Quantity).
 CREATE OR REPLACE VIEW StockReceiptOverview AS
 SELECT r.StockReceiptId, r.QuantityAmount AS Quantity, r.QuantityAmount, r.QuantityUnit, r.Notice, r.DeliveryReceiptNummer, r.`Date`, r.ArticleId,
@@ -132,7 +132,7 @@ SELECT r.StockReceiptId, r.QuantityAmount AS Quantity, r.QuantityAmount, r.Quant
     r.HandleLacs, r.StockReceiptCollectionId, r.IsCanceled
 FROM StockReceipt r;
 
--- G3 Indent search (IndentSearchDefaultCommand, IndentSearchResultItem): the indent with its
+-- Indent search (IndentSearchDefaultCommand, IndentSearchResultItem): the indent with its
 -- general status, current event, category, customer and post address; IndentSuccessor set marks a
 -- replaced version (only the history filter shows those).
 ALTER TABLE Indent ADD COLUMN IF NOT EXISTS NumberRangeId CHAR(36) NULL;

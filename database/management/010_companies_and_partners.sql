@@ -1,5 +1,5 @@
 -- Companies (one row per company database) and partners of the management database, written from
--- the NHibernate mappings of 008 ManagementRepository/PromotionalOfficeModel.cs and the SQL of 008
+-- the NHibernate mappings of the DataLayer's ManagementRepository/PromotionalOfficeModel.cs and the SQL of the DataLayer
 -- GetCompanyConnectionString and DatabaseConnectionProvider. Guids are CHAR(36).
 CREATE TABLE PromotionalOfficeDatabase (
     PromotionalOfficeDatabaseId BIGINT AUTO_INCREMENT PRIMARY KEY,

@@ -1,4 +1,4 @@
--- Error reports of the clients, written from 004 ErrorHandling/ApplicationError.cs
+-- Error reports of the clients, written from the Library's ErrorHandling/ApplicationError.cs
 -- (procedure ApplicationError_Insert, its parameters and the new row version it hands back).
 CREATE TABLE ApplicationError (
     ApplicationErrorId CHAR(36) NOT NULL PRIMARY KEY,

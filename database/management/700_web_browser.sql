@@ -1,4 +1,4 @@
--- The web-shop browser entries all companies share (004 WebBrowserManagment/WebshopBrowser.cs):
+-- The web-shop browser entries all companies share (the Library's WebBrowserManagment/WebshopBrowser.cs):
 -- the shops with their login page, the buttons and the frames of each; WebOverview and
 -- WebFrameOverview give them with the shop's login page as WebShopFetchCommand reads them. Re-runnable.
 CREATE TABLE IF NOT EXISTS Web_WebBrowser (

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Articles
 {
-    // C9: a variant's links and the texts of a further language are saved with the article and read
+    // A variant's links and the texts of a further language are saved with the article and read
     // back; an article that was not imported has no import source, an imported one is found by it.
     public class ArticleContentTests
     {

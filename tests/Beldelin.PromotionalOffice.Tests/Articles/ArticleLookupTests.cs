@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Articles
 {
-    // C3: variants are found by own number or EAN, an article's position info is read, and
+    // Variants are found by own number or EAN, an article's position info is read, and
     // alternative suppliers are added, listed and made the main supplier.
     public class ArticleLookupTests
     {

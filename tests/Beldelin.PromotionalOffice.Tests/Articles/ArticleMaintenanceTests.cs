@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Articles
 {
-    // C2: articles are copied, switched inactive (and asked for their active state), numbered from
+    // Articles are copied, switched inactive (and asked for their active state), numbered from
     // their product group on save, refused when their own number is taken, deleted, and converted
     // from temporary articles.
     public class ArticleMaintenanceTests

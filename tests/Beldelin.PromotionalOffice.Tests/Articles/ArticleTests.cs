@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Articles
 {
-    // C1: an article is created with its main supplier, texts and colour/size variant, saved, read
+    // An article is created with its main supplier, texts and colour/size variant, saved, read
     // back by id, by variant and by product identifier and saved again; saving publishes the article
     // events on the client's bus.
     public class ArticleTests

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Articles
 {
-    // C5: a composite article takes a sub-article priced at its quantity, is saved and read back,
+    // A composite article takes a sub-article priced at its quantity, is saved and read back,
     // and prices itself from its sub-articles, which cannot be deleted while it uses them; an article's combination dialog shows its variants.
     public class CompositeArticleTests
     {

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Articles
 {
-    // C6: an article's allowed finishing and a variant inserted automatically with it are saved and
+    // An article's allowed finishing and a variant inserted automatically with it are saved and
     // read back, with its position restrictions; variants added to every tender are kept; a
     // customer's finishing details are saved with their colours, and a second one of the same type
     // for that customer is refused.

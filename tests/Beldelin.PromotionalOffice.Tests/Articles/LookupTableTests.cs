@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Articles
 {
-    // C7: colours and sizes are created with their names per language and found by key and id, a
+    // Colours and sizes are created with their names per language and found by key and id, a
     // product group gets a translation and is listed in it and by article, and the small lookup
     // lists are read, their rows inserted and updated, and an idea linked to an article.
     public class LookupTableTests

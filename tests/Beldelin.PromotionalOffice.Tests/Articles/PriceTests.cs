@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Articles
 {
-    // C4: a variant's buying tiers and minimum stock amounts are saved, selling tiers calculated from them, prices changed and
+    // A variant's buying tiers and minimum stock amounts are saved, selling tiers calculated from them, prices changed and
     // buying tiers calculated back; stock prices keep their history; special prices of a price group
     // and the wanted margin of a buying total are found; future price changes apply from their date;
     // turnover is listed by date and customer.

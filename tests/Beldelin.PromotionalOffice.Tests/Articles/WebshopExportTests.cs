@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Articles
 {
-    // C8: articles are exported to CSV rows, a webshop is saved and listed, a product group mapping
+    // Articles are exported to CSV rows, a webshop is saved and listed, a product group mapping
     // names a webshop's own group; exporting articles to it links them to the webshop and then
     // hands them to the export module the program registers - none is registered here, so the
     // export itself is refused.

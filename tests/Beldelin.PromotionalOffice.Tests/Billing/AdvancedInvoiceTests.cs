@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Billing
 {
-    // F5: advance invoices of an indent.
+    // Advance invoices of an indent.
     public class AdvancedInvoiceTests
     {
         // An advance invoice of a fixed amount is saved for an indent of 10 pieces at 5 and counts in the indent's

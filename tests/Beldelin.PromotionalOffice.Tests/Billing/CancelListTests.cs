@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Billing
 {
-    // F8: cancelling an indent's downstream documents.
+    // Cancelling an indent's downstream documents.
     public class CancelListTests
     {
         // The cancel list of an indent holds its packing list and the delivery note below it; all

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Billing
 {
-    // F7: credit notes on an invoice.
+    // Credit notes on an invoice.
     public class CreditNoteTests
     {
         // A credit note on an invoice proposes the invoice's open amount; while it stands the

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Billing
 {
-    // F3: a partial delivery chosen in the delivery correction becomes a packing list.
+    // A partial delivery chosen in the delivery correction becomes a packing list.
     public class DeliveryCorrectionTests
     {
         // After one of the indent's 10 pieces is delivered (booked from stock), one more chosen

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Billing
 {
-    // F2: delivery notes from packing lists.
+    // Delivery notes from packing lists.
     public class DeliveryNoteTests
     {
         // A saved packing list of one piece of the indent (a new one if none is given).

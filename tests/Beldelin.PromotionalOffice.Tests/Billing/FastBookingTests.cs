@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Billing
 {
-    // D6 fast booking: an indent whose goods are in stock is reserved, packed, delivered and billed
+    // Fast booking: an indent whose goods are in stock is reserved, packed, delivered and billed
     // in one step.
     public class FastBookingTests
     {

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Billing
 {
-    // F4: invoices from delivery notes, indents and customers.
+    // Invoices from delivery notes, indents and customers.
     public class InvoiceTests
     {
         internal static Customer NewCustomer()

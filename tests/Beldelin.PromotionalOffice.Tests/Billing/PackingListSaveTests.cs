@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Billing
 {
-    // F1: a packing list for an indent is saved (PackingListCreatedEvent), read back by its number
+    // A packing list for an indent is saved (PackingListCreatedEvent), read back by its number
     // and cancelled.
     public class PackingListSaveTests
     {

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Billing
 {
-    // F1: packing lists from indents.
+    // Packing lists from indents.
     public class PackingListTests
     {
         // A saved indent with one position (10 pieces at the given price) of a new article and a

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Billing
 {
-    // F6: payments booked by document number and cancelled again.
+    // Payments booked by document number and cancelled again.
     public class PaymentTests
     {
         // Each item of a payment collection is booked on its own; a refused item carries its

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Billing
 {
-    // F6 dunning: reminders of an invoice.
+    // Dunning: reminders of an invoice.
     public class ReminderTests
     {
         // Marking an invoice as reminded twice adds two reminders of today, which the invoice

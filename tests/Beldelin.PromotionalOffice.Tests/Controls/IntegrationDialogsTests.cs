@@ -12,7 +12,7 @@ using Outlook = Microsoft.Office.Interop.Outlook;
 
 namespace Beldelin.PromotionalOffice.Tests.Controls
 {
-    // H3: the mail dialogs of 002 shown and answered as a user does, and the attachments of the
+    // The mail dialogs of Integration shown and answered as a user does, and the attachments of the
     // mails chosen for export.
     public class IntegrationDialogsTests
     {

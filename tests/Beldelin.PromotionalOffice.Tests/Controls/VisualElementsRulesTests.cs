@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Controls
 {
-    // The rules the controls of 011 rest on: units and their decimals, format providers, text
+    // The rules the controls of VisualElements rest on: units and their decimals, format providers, text
     // blocks, phone numbers, lookup and combo box items, the modal-form bookkeeping of PromoBaseForm.
     public class VisualElementsRulesTests
     {

@@ -18,7 +18,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Controls
 {
-    // H2: the controls of 011 on a shown PromoBaseForm, used as a client program uses them.
+    // The controls of VisualElements on a shown PromoBaseForm, used as a client program uses them.
     public class VisualElementsTests
     {
         public class Row

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.IndentLists
 {
-    // D4: a closed indent is opened again (through its active revision) and closed with its events;
+    // A closed indent is opened again (through its active revision) and closed with its events;
     // an indent that is neither deletable, calculated nor a sample is not closed, nor is one opened
     // whose storage location is inactive; an indent open in a client is shown with its user.
     public class IndentOpenCloseTests

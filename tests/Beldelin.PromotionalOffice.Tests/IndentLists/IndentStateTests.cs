@@ -8,7 +8,7 @@ using static Beldelin.PromotionalOffice.Tests.IndentLists.IndentOpenCloseTests;
 
 namespace Beldelin.PromotionalOffice.Tests.IndentLists
 {
-    // D5: an indent's order, delivery, delivered and invoiced states follow its positions': with
+    // An indent's order, delivery, delivered and invoiced states follow its positions': with
     // nothing ordered, delivered or invoiced yet it is deletable, once partly delivered and invoiced
     // it no longer is; an indent without positions counts as deletable too.
     public class IndentStateTests

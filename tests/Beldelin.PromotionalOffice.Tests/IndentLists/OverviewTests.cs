@@ -13,7 +13,7 @@ using static Beldelin.PromotionalOffice.Tests.IndentLists.IndentOpenCloseTests;
 
 namespace Beldelin.PromotionalOffice.Tests.IndentLists
 {
-    // D8: the position-state overview pages the open indents found by a position column and gives
+    // The position-state overview pages the open indents found by a position column and gives
     // each position and finishing the root position it belongs to, with the root's production
     // quantity; the status overview of a category shows each open indent once with its events in the
     // event columns and who acts next; the customer info report sums the discounted position

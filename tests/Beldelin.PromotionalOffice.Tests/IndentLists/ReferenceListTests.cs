@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.IndentLists
 {
-    // D7: the status and position-state lists start with their "no status" entry and find unknown
+    // The status and position-state lists start with their "no status" entry and find unknown
     // ids as null or as an empty state; an indent category is saved and, once an indent uses it,
     // not removed; finishing positions are added, deactivated and removed; a new indent takes the
     // customer's signs and branches and only the discounts valid today.

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.IndentLists
 {
-    // D6: an indent position is reserved from the free stock of its storage location; more than
+    // An indent position is reserved from the free stock of its storage location; more than
     // the free stock is refused. The quick quantity change needs a company right (None here), so
     // its dialog stays empty.
     public class ReservationTests

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Misc
 {
-    // G6: the journal (JournalHelper.AddEntry, internal and called by nothing in the parts, so run
+    // The journal (JournalHelper.AddEntry, internal and called by nothing in the parts, so run
     // here through reflection) and the agenda entries (AgendaFillData.GetList).
     public class AgendaJournalTests
     {

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Misc
 {
-    // G9: the file store's SQL commands of 008 (directories, files, links, tree nodes, partial
+    // The file store's SQL commands of the DataLayer (directories, files, links, tree nodes, partial
     // files, template directories), the copy of a record's files (BeldelinFileList.CopyFiles) and
     // the file-system fetches, which need the file store module the host program hands in.
     public class FileStoreTests

@@ -16,7 +16,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Misc
 {
-    // G8: the article CSV import (parse, head line, missing suppliers, the part of a file that does
+    // The article CSV import (parse, head line, missing suppliers, the part of a file that does
     // not split into the import's columns) and the import sources.
     public class ImportTests
     {

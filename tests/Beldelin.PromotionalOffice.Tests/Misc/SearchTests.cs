@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Misc
 {
-    // G2: the customer search over CustomerListView (text, contact person, state filter, one
+    // The customer search over CustomerListView (text, contact person, state filter, one
     // customer by id), the searchers, the supplier, address and contact person searches.
     public class SearchTests
     {

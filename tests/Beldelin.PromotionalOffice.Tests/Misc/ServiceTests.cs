@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Misc
 {
-    // G10: the news feed the branding names (served here on the loopback), the web-shop browser
+    // The news feed the branding names (served here on the loopback), the web-shop browser
     // entries of the management database, the server's date, the translation files and a value read
     // from a table by its conditions. (ApplicationError.Save: Start/LoginTests.)
     public class ServiceTests

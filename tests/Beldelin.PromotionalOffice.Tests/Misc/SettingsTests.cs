@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Misc
 {
-    // G4: general settings (POSettings over SettingsView and CSLA_Generalsettings_Update), the user's
+    // General settings (POSettings over SettingsView and CSLA_Generalsettings_Update), the user's
     // VLog settings, the external file viewers and the user-defined fields of the position states.
     public class SettingsTests
     {

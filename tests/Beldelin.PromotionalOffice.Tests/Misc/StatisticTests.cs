@@ -18,7 +18,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Misc
 {
-    // G7: the statistics: turnover on articles of tenders, indents, purchase orders and invoices,
+    // The statistics: turnover on articles of tenders, indents, purchase orders and invoices,
     // the indent statistic, the invoice position and betterment statistics and the stock statistics.
     public class StatisticTests
     {
@@ -51,7 +51,7 @@ namespace Beldelin.PromotionalOffice.Tests.Misc
             Assert.Equal(indentPosition.LinkArticleColorSizeId, indented.LinkArticleColorSizeId);
             Assert.Equal(10m, indented.Quantity.Amount);
 
-            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("G7-"), "Statistic pen");
+            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("ST-"), "Statistic pen");
             OrderTests.NewSavedStockOrder(article, 40);
             Assert.Equal(40m, Assert.Single(TurnoverOnArticlePurchaseOrderList.GetList(Criteria(article.ArticleNumber))).Quantity.Amount);
             // The article was never invoiced.
@@ -86,7 +86,7 @@ namespace Beldelin.PromotionalOffice.Tests.Misc
         [Fact]
         public void StockStatisticsShowAVariantsMovementsOfTheMonthAndItsStock()
         {
-            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("G7-"), "Stock pen");
+            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("ST-"), "Stock pen");
             long lacs = article.ArticleColorSizes[0].LinkArticleColorSizeId;
             int areaId = StorageLocation.CreateAndReserveAreaForArticle(ArticleToOrderTests.MainStorageLocationId, lacs, 0);
             StockOverviewList.ChangeStockAmount(lacs, areaId, ArticleToOrderTests.MainStorageLocationId, article.PurchaseOrderBaseQuantity.CreateNewWithAmount(12), "stock taking");
@@ -151,7 +151,7 @@ namespace Beldelin.PromotionalOffice.Tests.Misc
         [Fact]
         public void StockStatisticGivesAFinishedVariantItsSellingPrice()
         {
-            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("G7-"), "Finished pen");
+            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("ST-"), "Finished pen");
             long first = article.ArticleColorSizes[0].LinkArticleColorSizeId;
             SecurityData.Execute("DELETE FROM Relay WHERE TargetId = @Lacs AND PrimaryReferenceTypeId = 14", "Lacs", first);
             // A second variant, so that its id differs from the article's.

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Misc
 {
-    // G5: text blocks with their translations (TextBlockEdit, TextBlockList), the older text block
+    // Text blocks with their translations (TextBlockEdit, TextBlockList), the older text block
     // (TextBaustein) and the predefined texts.
     public class TextTests
     {

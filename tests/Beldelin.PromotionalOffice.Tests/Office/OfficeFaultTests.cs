@@ -10,7 +10,7 @@ using Word = Microsoft.Office.Interop.Word;
 
 namespace Beldelin.PromotionalOffice.Tests.Office
 {
-    // The branches H4 and H5 rest on: Word or Outlook without the add-in (Outlook's failure is shown
+    // The branches the Office helpers and the Word add-in rest on: Word or Outlook without the add-in (Outlook's failure is shown
     // to the user); a save before and after template data (only a filled document goes to the file
     // store's service, which does not run here).
     public class OfficeFaultTests

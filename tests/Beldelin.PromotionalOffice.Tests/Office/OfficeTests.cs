@@ -8,7 +8,7 @@ using Word = Microsoft.Office.Interop.Word;
 
 namespace Beldelin.PromotionalOffice.Tests.Office
 {
-    // H4 and H5 on the stand-in hosts: the ribbon's field list inserts a DOCPROPERTY field and
+    // The Word add-in on the stand-in hosts: the ribbon's field list inserts a DOCPROPERTY field and
     // creates its property; WordHelper hands template data to the add-in, which writes the
     // properties and updates the fields; OutlookHelper hands an e-mail to the add-in, which opens
     // it as a new mail.

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Persons
 {
-    // B3: a customer's contact persons are read and saved as their own list, found by id and as
+    // A customer's contact persons are read and saved as their own list, found by id and as
     // the main contact person of an address; contact details and addresses are read by owner and id.
     public class ContactPersonTests
     {

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Persons
 {
-    // B5: discounts, catalogs and collective invoices are kept as lists and assigned to a customer,
+    // Discounts, catalogs and collective invoices are kept as lists and assigned to a customer,
     // who reads them back with its details.
     public class CustomerAssignmentTests
     {

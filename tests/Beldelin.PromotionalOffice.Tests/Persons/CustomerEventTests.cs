@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Persons
 {
-    // B6: customer events are defined, planned for a customer, moved to another date and, when
+    // Customer events are defined, planned for a customer, moved to another date and, when
     // done, moved to the customer's history; calendar groups are kept, users linked to them and deleted.
     public class CustomerEventTests
     {
@@ -49,7 +49,7 @@ namespace Beldelin.PromotionalOffice.Tests.Persons
             Assert.Equal("about the offer", history.Notiz);
         }
 
-        // G2: the customer search shows the customer's next planned event, the one due first.
+        // The customer search shows the customer's next planned event, the one due first.
         [Fact]
         public void CustomerSearchShowsThePlannedEventDueFirst()
         {

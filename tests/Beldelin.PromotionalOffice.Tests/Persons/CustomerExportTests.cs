@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Persons
 {
-    // B8: the customer export lists each customer with its contact person and fills in the main
+    // The customer export lists each customer with its contact person and fills in the main
     // addresses with the contact person named on them.
     public class CustomerExportTests
     {

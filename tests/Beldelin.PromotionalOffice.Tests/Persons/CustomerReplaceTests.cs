@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Persons
 {
-    // B1: CustomerReplace previews the customers having a discount and an agent and replaces both by
+    // CustomerReplace previews the customers having a discount and an agent and replaces both by
     // others for the customers chosen.
     public class CustomerReplaceTests
     {

@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Persons
 {
-    // B1: customers are created, saved (with their main addresses, contact details and main contact
+    // Customers are created, saved (with their main addresses, contact details and main contact
     // person), read back by id and debitor number, copied and deleted; saving publishes the
     // customer events on the client's bus.
     public class CustomerTests

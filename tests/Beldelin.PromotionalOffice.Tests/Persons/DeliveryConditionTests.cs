@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Persons
 {
-    // B7: automatic delivery conditions are kept as a list, offered as a lookup, assigned to
+    // Automatic delivery conditions are kept as a list, offered as a lookup, assigned to
     // countries and to a customer; number ranges are kept with their counters.
     public class DeliveryConditionTests
     {

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Persons
 {
-    // B5: mailing signs are kept as a list and assigned to a customer's contact person.
+    // Mailing signs are kept as a list and assigned to a customer's contact person.
     public class MailingSignTests
     {
         [Fact]

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Persons
 {
-    // B4: payment modes, delivery terms, dispatch types and currencies are saved and listed; a
+    // Payment modes, delivery terms, dispatch types and currencies are saved and listed; a
     // customer keeps the payment modes assigned to it.
     public class MasterDataTests
     {

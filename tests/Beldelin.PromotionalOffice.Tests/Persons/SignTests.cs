@@ -11,7 +11,7 @@ using Beldelin.Library.VisualElements.DataGrid.GridUtils;
 
 namespace Beldelin.PromotionalOffice.Tests.Persons
 {
-    // B5 (and B1's batch replace): customer signs are kept as a list, assigned to a customer and
+    // Customer signs (also in the customers' batch replace) are kept as a list, assigned to a customer and
     // replaced by another sign for chosen customers; so are branches.
     public class SignTests
     {

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Persons
 {
-    // B2: suppliers are created, saved, read back by id and creditor number; a creditor number
+    // Suppliers are created, saved, read back by id and creditor number; a creditor number
     // another supplier has makes the supplier invalid; only suppliers without creditor number are
     // deleted.
     public class SupplierTests

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Persons
 {
-    // B4: a delivery term's translation is saved with it and listed in its language; other
+    // A delivery term's translation is saved with it and listed in its language; other
     // languages fall back to the delivery term's own text.
     public class TranslationTests
     {

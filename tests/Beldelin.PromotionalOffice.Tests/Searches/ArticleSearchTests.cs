@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Searches
 {
-    // G1: the article search over the own database; the catalogue source needs an importer the
+    // The article search over the own database; the catalogue source needs an importer the
     // program hands in (none here).
     public class ArticleSearchTests
     {

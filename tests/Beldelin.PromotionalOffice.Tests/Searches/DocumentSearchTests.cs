@@ -20,7 +20,7 @@ using Beldelin.PromotionalOffice.Tests.Security;
 
 namespace Beldelin.PromotionalOffice.Tests.Searches
 {
-    // G3: the document searches over the documents' list views (and the G2 product and purchase
+    // The document searches over the documents' list views (and the product and purchase
     // order searchers, which end in the article and order searches).
     public class DocumentSearchTests
     {
@@ -123,7 +123,7 @@ namespace Beldelin.PromotionalOffice.Tests.Searches
         public void PurchaseOrderIsFoundBySupplierAndArticle()
         {
             ArticleToOrderTests.SignIn();
-            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("G3-"), "Order search pen");
+            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("DS-"), "Order search pen");
             var order = OrderTests.NewSavedStockOrder(article, 10);
 
             var bySupplier = OrderSearchArgument.CreateNonRestrictedDefaultAll();
@@ -138,13 +138,13 @@ namespace Beldelin.PromotionalOffice.Tests.Searches
             Assert.Equal(order.PrimaryId, Assert.Single(OrderSearchResultList.Search(byArticleNumber)).OrderId);
         }
 
-        // G2 searchers: an article by its own number; a purchase order by its supplier's name
+        // Searchers: an article by its own number; a purchase order by its supplier's name
         // while open, not among the closed ones, and none for another supplier name.
         [Fact]
         public void ProductAndPurchaseOrderSearchersFindByTheirParameters()
         {
             ArticleToOrderTests.SignIn();
-            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("G2-"), "Searcher pen");
+            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("SR-"), "Searcher pen");
             var byNumber = new ProductSearcherParameterList { new ProductSearcherParameterItem(ProductSearcherKeyEnum.OwnProductNumber, article.MyArticleNumber) };
             Assert.Equal(article.ArticleId, Assert.Single(ProductSearcher.DoSearch(byNumber)).ArticleId);
 
@@ -163,7 +163,7 @@ namespace Beldelin.PromotionalOffice.Tests.Searches
         public void StockReceiptOfAnOrderIsFound()
         {
             ArticleToOrderTests.SignIn();
-            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("G3-"), "Received search pen");
+            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("DS-"), "Received search pen");
             var order = OrderTests.NewSavedStockOrder(article, 20);
             ArticleToOrderTests.Execute("INSERT INTO StockReceipt (QuantityAmount, QuantityUnit, ArticleId, StorageLocationId, `Date`) VALUES (20, '', @ArticleId, 1, NOW()); " +
                 "INSERT INTO StockReceiptToOffset (StockReceiptId, StorageLocationId, StorageAreaId, OrderPositionId) VALUES (LAST_INSERT_ID(), 1, 0, @PositionId)",

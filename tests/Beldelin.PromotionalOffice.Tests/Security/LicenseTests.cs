@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Security
 {
-    // A4: the company database holds no licence and this machine no licence certificate, so loading,
+    // The company database holds no licence and this machine no licence certificate, so loading,
     // checking, signing and saving a licence are refused in the code's own words, and nothing is stored.
     public class LicenseTests
     {

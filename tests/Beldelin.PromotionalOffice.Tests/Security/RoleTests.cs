@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Security
 {
-    // A6: roles, the end-user actions granted to them and the rights a user gets through them. The
+    // Roles, the end-user actions granted to them and the rights a user gets through them. The
     // actions are the catalogue the installation brings.
     public class RoleTests
     {

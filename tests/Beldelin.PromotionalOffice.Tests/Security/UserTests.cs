@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Security
 {
-    // A5: users. Saving one runs the licence's seat count, which refuses without a licence; users the
+    // Users. Saving one runs the licence's seat count, which refuses without a licence; users the
     // test writes into [User] load with their roles and show in the user lists.
     public class UserTests
     {

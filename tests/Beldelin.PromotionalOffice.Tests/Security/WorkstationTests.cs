@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Security
 {
-    // A7: a user's registrations of a workstation count the program's instances on it; the last
+    // A user's registrations of a workstation count the program's instances on it; the last
     // unregistration removes the row, and deleting a user's registrations also frees its open indents.
     public class WorkstationTests
     {

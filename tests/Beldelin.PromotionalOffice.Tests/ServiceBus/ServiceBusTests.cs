@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.ServiceBus
 {
-    // H1: an event published through ServiceBusHelper reaches its consumer on the client's bus;
+    // An event published through ServiceBusHelper reaches its consumer on the client's bus;
     // TransactionalMessageModule keeps the consumer outside the publisher's transaction.
     public class ServiceBusTests
     {

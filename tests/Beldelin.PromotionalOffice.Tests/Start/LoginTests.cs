@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Start
 {
-    // A2/A3: login of the installed administrator, its refusals and logout; the service bus
+    // Login of the installed administrator, its refusals and logout; the service bus
     // principal on the company database; an error report stored in the management database.
     public class LoginTests
     {

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Start
 {
-    // A8: the installed company and partner of the management database, read through
+    // The installed company and partner of the management database, read through
     // ManagementDbService and the NHibernate repositories, and the company's connection string
     // read through the Devart path (GetCompanyConnectionString, behind Database.GetConnectionManager).
     public class ManagementDatabaseTests

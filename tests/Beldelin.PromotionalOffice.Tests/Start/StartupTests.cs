@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Start
 {
-    // A1: the runtime starts on the management connection string of the configuration, with the
+    // The runtime starts on the management connection string of the configuration, with the
     // client contexts and POServiceProvider serving the same services, and shuts down again. The
     // licence certificate is looked up in the certificate store the runtime sets; this machine has
     // none, so reading its key is refused.

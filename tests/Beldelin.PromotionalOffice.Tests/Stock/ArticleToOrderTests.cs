@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Stock
 {
-    // E1: a stock article below its minimum amount at the main storage location is listed to order,
+    // A stock article below its minimum amount at the main storage location is listed to order,
     // for stock (minimum less stock and open orders) and for future stock rotation.
     public class ArticleToOrderTests
     {
@@ -47,7 +47,7 @@ namespace Beldelin.PromotionalOffice.Tests.Stock
         public void ArticleBelowMinimumAmountIsListedToOrder()
         {
             SignIn();
-            string number = ArticleTests.UniqueNumber("E1-");
+            string number = ArticleTests.UniqueNumber("AO-");
             NewArticleWithMinimumAmount(number, 25);
 
             var filter = new ArticleToOrderSearchFilter { ArticleNumber = number };

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Stock
 {
-    // E3: the missing quantity of an indent position is linked to the free quantity of an open order
+    // The missing quantity of an indent position is linked to the free quantity of an open order
     // position of the same variant, listed as linked to the order, and disconnected again.
     public class LinkPositionTests
     {

@@ -16,7 +16,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Stock
 {
-    // E2: a stock order for an article's main supplier is made through the stock order dialog,
+    // A stock order for an article's main supplier is made through the stock order dialog,
     // saved (OrderCreatedEvent), read back by id and saved again (OrderUpdatedEvent).
     public class OrderTests
     {
@@ -47,7 +47,7 @@ namespace Beldelin.PromotionalOffice.Tests.Stock
             ArticleToOrderTests.SignIn();
             var consumer = new OrderEventConsumer();
             ClientStart.Bus.AddInstanceSubscription(consumer);
-            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("E2-"), "Order pen");
+            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("PO-"), "Order pen");
 
             var order = NewSavedStockOrder(article, 40);
             Assert.Contains(order.PrimaryId, consumer.Created);
@@ -73,7 +73,7 @@ namespace Beldelin.PromotionalOffice.Tests.Stock
         public void OrderWithoutReceiptIsNotClosedAndCancelledOnlyForced()
         {
             ArticleToOrderTests.SignIn();
-            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("E2-"), "Order pen");
+            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("PO-"), "Order pen");
             var order = NewSavedStockOrder(article, 10);
 
             var closing = Assert.Throws<NotClosableException>(() => Order.CloseOrder(order.PrimaryId));
@@ -93,12 +93,12 @@ namespace Beldelin.PromotionalOffice.Tests.Stock
             Assert.Equal("AlreadyCanceled", Assert.Throws<NotCancelableException>(() => Order.Cancel(order.PrimaryId, false, true)).Message);
         }
     
-        // E2 order states: a new state is saved in the state list and set on an order.
+        // Order states: a new state is saved in the state list and set on an order.
         [Fact]
         public void OrderStateIsAddedAndSetOnAnOrder()
         {
             ArticleToOrderTests.SignIn();
-            var order = NewSavedStockOrder(ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("E2-"), "Order pen"), 5);
+            var order = NewSavedStockOrder(ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("PO-"), "Order pen"), 5);
             string text = ArticleTests.UniqueNumber("Sent ");
             var states = OrderStateList.GetList();
             var state = OrderState.NewObject();
@@ -120,7 +120,7 @@ namespace Beldelin.PromotionalOffice.Tests.Stock
         public void OrdersToOneSupplierArePrintedAsOne()
         {
             ArticleToOrderTests.SignIn();
-            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("E2-"), "Order pen");
+            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("PO-"), "Order pen");
             var first = NewSavedStockOrder(article, 5);
             var second = NewSavedStockOrder(article, 7);
 
@@ -129,13 +129,13 @@ namespace Beldelin.PromotionalOffice.Tests.Stock
             Assert.Equal("SaveNotAllowedOnPrintObjects", Assert.Throws<InvalidOperationException>(() => printed.Save()).Message);
         }
     
-        // E1 to E2: the stock quantity listed to order becomes a stock order position for the
+        // To the purchase order: the stock quantity listed to order becomes a stock order position for the
         // article's main supplier, sent to the storage location.
         [Fact]
         public void ArticlesToOrderBecomeAnOrder()
         {
             ArticleToOrderTests.SignIn();
-            string number = ArticleTests.UniqueNumber("E2-");
+            string number = ArticleTests.UniqueNumber("PO-");
             var article = ArticleToOrderTests.NewArticleWithMinimumAmount(number, 25);
             ArticleToOrderTests.Execute("INSERT INTO RootAddress (SupplierId, CompanyName, IsMain, AddressType, CountryId) VALUES (@SupplierId, 'Pen supplier', 1, 'PostAddress', 2)",
                 "@SupplierId", article.MainSupplier.SupplierId);

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Stock
 {
-    // E7: a created production of an article from a sub-article is read with the area the product
+    // A created production of an article from a sub-article is read with the area the product
     // goes to and the areas the sub-article can be taken from, and found in the production overview.
     // Productions are no longer processed: saving one is refused.
     public class ProductionTests
@@ -20,8 +20,8 @@ namespace Beldelin.PromotionalOffice.Tests.Stock
         public void ProductionIsReadWithItsAreasAndFound()
         {
             ArticleToOrderTests.SignIn();
-            var product = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("E7-"), "Pen set");
-            var part = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("E7-"), "Pen");
+            var product = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("PR-"), "Pen set");
+            var part = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("PR-"), "Pen");
             long productLacs = product.ArticleColorSizes[0].LinkArticleColorSizeId, partLacs = part.ArticleColorSizes[0].LinkArticleColorSizeId;
             int productArea = StorageLocation.CreateAndReserveAreaForArticle(Location, productLacs, 0);
             int partArea = StorageLocation.CreateAndReserveAreaForArticle(Location, partLacs, 0);

@@ -15,7 +15,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Stock
 {
-    // E4: the goods of a stock order are received onto the area reserved for the article: the order
+    // The goods of a stock order are received onto the area reserved for the article: the order
     // position counts them as delivered and the area holds them.
     public class StockReceiptTests
     {
@@ -25,7 +25,7 @@ namespace Beldelin.PromotionalOffice.Tests.Stock
         public void OrderedGoodsAreReceivedOntoTheirArea()
         {
             ArticleToOrderTests.SignIn();
-            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("E4-"), "Received pen");
+            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("RC-"), "Received pen");
             long lacs = article.ArticleColorSizes[0].LinkArticleColorSizeId;
             int areaId = StorageLocation.CreateAndReserveAreaForArticle(Location, lacs, 0);
             var order = OrderTests.NewSavedStockOrder(article, 40);
@@ -42,7 +42,7 @@ namespace Beldelin.PromotionalOffice.Tests.Stock
             Assert.Equal(30m, Assert.Single(StorageAreaList.GetListWithArticle(Location, lacs, 0)).QuantityTotal.Amount);
         }
 
-        // E4 simulation: the indent position's quantity linked to a stock order is received for the
+        // Simulation: the indent position's quantity linked to a stock order is received for the
         // customer onto an automatic area; the order is then fully delivered and closed.
         [Fact]
         public void SimulatedReceiptOfAnIndentBooksItsLinkedOrder()
@@ -70,7 +70,7 @@ namespace Beldelin.PromotionalOffice.Tests.Stock
             Assert.IsType<ValidationException>(refusal.InnerException);
         }
 
-        // E5 automatic receipt: goods of a variant come in; the dialog lists the open order position
+        // Automatic receipt: goods of a variant come in; the dialog lists the open order position
         // reserved for the indent and the area of the variant, spreads the 6 received onto it and books them.
         [Fact]
         public void AutomaticReceiptIsSpreadOntoTheOpenReservation()
@@ -105,13 +105,13 @@ namespace Beldelin.PromotionalOffice.Tests.Stock
             return (indent, order);
         }
 
-        // E5: goods of a supplier come in without an order: the article's dialog places them onto
+        // Goods of a supplier come in without an order: the article's dialog places them onto
         // the area reserved for the variant, and booking puts them in stock as a receipt of the supplier.
         [Fact]
         public void GoodsWithoutOrderAreReceivedOntoTheirArea()
         {
             ArticleToOrderTests.SignIn();
-            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("E5-"), "Received pen");
+            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("RC-"), "Received pen");
             long lacs = article.ArticleColorSizes[0].LinkArticleColorSizeId;
             int areaId = StorageLocation.CreateAndReserveAreaForArticle(Location, lacs, 0);
 
@@ -125,13 +125,13 @@ namespace Beldelin.PromotionalOffice.Tests.Stock
             Assert.True(DateTime.Now - StockRotationList.GetLastStockMovement(areaId, Location).Value < TimeSpan.FromMinutes(5));
         }
 
-        // E5 purchasing costs: received goods worth 15 x 2 plus costs of 10 on an empty stock make
+        // Purchasing costs: received goods worth 15 x 2 plus costs of 10 on an empty stock make
         // the stock price 40 / 15 and the receipt's stock value change 40.
         [Fact]
         public void PurchasingCostsOfAReceiptGoIntoTheStockPrice()
         {
             ArticleToOrderTests.SignIn();
-            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("E5-"), "Received pen");
+            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("RC-"), "Received pen");
             long lacs = article.ArticleColorSizes[0].LinkArticleColorSizeId;
             StorageLocation.CreateAndReserveAreaForArticle(Location, lacs, 0);
             var dialog = StockReceiptFactory.CreateStockReceiptWithoutOrderDialogObjectByArticleId(article.ArticleId, lacs, Location, article.PurchaseOrderBaseQuantity.CreateNewWithAmount(15));
@@ -143,7 +143,7 @@ namespace Beldelin.PromotionalOffice.Tests.Stock
             Assert.Equal(40m, Scalar("SELECT StockValueChange FROM StockReceipt WHERE LinkArticleColorSizeId = @Lacs", lacs));
         }
 
-        // E5: each priced receipt makes the stock price the average of the stock's value, so three
+        // Each priced receipt makes the stock price the average of the stock's value, so three
         // receipts of 10 at 2, 4 and 6 make it 4; the earlier prices are no longer the active one.
         [Fact]
         public void PricedReceiptsAverageTheStockPrice()
@@ -153,7 +153,7 @@ namespace Beldelin.PromotionalOffice.Tests.Stock
             Assert.Equal(1m, Scalar("SELECT COUNT(*) FROM StockPrice WHERE LacsId = @Lacs AND IsActive = 1", lacs));
         }
 
-        // E5: cancelling a priced receipt takes its value out of the active stock price: receipts of
+        // Cancelling a priced receipt takes its value out of the active stock price: receipts of
         // 10 at 2 and 6 make it 4, and cancelling the one at 6 leaves the 10 at 2.
         [Fact]
         public void CancelledReceiptIsTakenOutOfTheStockPrice()
@@ -168,7 +168,7 @@ namespace Beldelin.PromotionalOffice.Tests.Stock
         private static long NewArticleWithPricedReceipts(params decimal[] prices)
         {
             ArticleToOrderTests.SignIn();
-            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("E5-"), "Received pen");
+            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("RC-"), "Received pen");
             long lacs = article.ArticleColorSizes[0].LinkArticleColorSizeId;
             StorageLocation.CreateAndReserveAreaForArticle(Location, lacs, 0);
             foreach (var price in prices)
@@ -192,12 +192,12 @@ namespace Beldelin.PromotionalOffice.Tests.Stock
             }
         }
 
-        // E5: cancelling the receipt of an order takes the goods off the area and off the position's delivered quantity.
+        // Cancelling the receipt of an order takes the goods off the area and off the position's delivered quantity.
         [Fact]
         public void CancelledReceiptIsTakenBackFromOrderAndArea()
         {
             ArticleToOrderTests.SignIn();
-            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("E5-"), "Received pen");
+            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("RC-"), "Received pen");
             long lacs = article.ArticleColorSizes[0].LinkArticleColorSizeId;
             int areaId = StorageLocation.CreateAndReserveAreaForArticle(Location, lacs, 0);
             var order = OrderTests.NewSavedStockOrder(article, 40);

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Stock
 {
-    // E6: an area of the main storage location is made and reserved for a new article's variant, its
+    // An area of the main storage location is made and reserved for a new article's variant, its
     // stock is counted (stock taking) and found in the stock overview and in the location's areas.
     public class WarehouseTests
     {
@@ -17,7 +17,7 @@ namespace Beldelin.PromotionalOffice.Tests.Stock
         public void AreaIsReservedCountedAndFound()
         {
             ArticleToOrderTests.SignIn();
-            string number = ArticleTests.UniqueNumber("E6-");
+            string number = ArticleTests.UniqueNumber("WH-");
             var article = ArticleTests.NewSavedArticle(number, "Warehouse pen");
             long lacs = article.ArticleColorSizes[0].LinkArticleColorSizeId;
 
@@ -41,7 +41,7 @@ namespace Beldelin.PromotionalOffice.Tests.Stock
         public void StockIsSwitchedToAFreeArea()
         {
             ArticleToOrderTests.SignIn();
-            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("E6-"), "Warehouse pen");
+            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("WH-"), "Warehouse pen");
             long lacs = article.ArticleColorSizes[0].LinkArticleColorSizeId;
             int areaId = StorageLocation.CreateAndReserveAreaForArticle(Location, lacs, 0);
             StockOverviewList.ChangeStockAmount(lacs, areaId, Location, article.PurchaseOrderBaseQuantity.CreateNewWithAmount(12), "stock taking");
@@ -63,7 +63,7 @@ namespace Beldelin.PromotionalOffice.Tests.Stock
         public void UnblockingFreesTheEmptyReservedAreasOnly()
         {
             ArticleToOrderTests.SignIn();
-            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("E6-"), "Warehouse pen");
+            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("WH-"), "Warehouse pen");
             long lacs = article.ArticleColorSizes[0].LinkArticleColorSizeId;
             int filledAreaId = StorageLocation.CreateAndReserveAreaForArticle(Location, lacs, 0);
             StockOverviewList.ChangeStockAmount(lacs, filledAreaId, Location, article.PurchaseOrderBaseQuantity.CreateNewWithAmount(12), "stock taking");
@@ -101,7 +101,7 @@ namespace Beldelin.PromotionalOffice.Tests.Stock
             Assert.Equal(name, StorageArea.GetStorageAreaName(areaId));
             Assert.Contains(StorageAreaList.GetFreeAreas(Location), a => a.StorageAreaId == areaId);
 
-            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("E6-"), "Warehouse pen");
+            var article = ArticleTests.NewSavedArticle(ArticleTests.UniqueNumber("WH-"), "Warehouse pen");
             long lacs = article.ArticleColorSizes[0].LinkArticleColorSizeId;
             StorageArea.ToReserveWithAmount(Location, areaId, lacs, 0, article.PurchaseOrderBaseQuantity.CreateNewWithAmount(4), "counted");
             Assert.Equal(4m, Assert.Single(StorageAreaList.GetListWithArticle(Location, lacs, 0)).QuantityTotal.Amount);

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.TendersIndents
 {
-    // D7: tender categories are added, changed and removed through their list and read back with
+    // Tender categories are added, changed and removed through their list and read back with
     // their usage.
     public class CategoryTests
     {

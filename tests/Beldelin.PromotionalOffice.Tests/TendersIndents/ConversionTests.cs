@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.TendersIndents
 {
-    // D2: an indent saved for a tender closes the tender (CloseTendersCommand through the tenders to
+    // An indent saved for a tender closes the tender (CloseTendersCommand through the tenders to
     // change); a sample indent is made from a tender, an indent converted to a tender and a tender to an
     // indent, an expired one only when a role of the user grants that action. Converting an empty
     // selection is refused.

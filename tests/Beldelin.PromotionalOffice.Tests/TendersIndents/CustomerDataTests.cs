@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.TendersIndents
 {
-    // D1/D3/D7: a tender or indent keeps the customer's signs, branches and the discounts valid on its
+    // A tender or indent keeps the customer's signs, branches and the discounts valid on its
     // date when it is saved (an indent's new revision too), and shows the customer's phone number.
     public class CustomerDataTests
     {

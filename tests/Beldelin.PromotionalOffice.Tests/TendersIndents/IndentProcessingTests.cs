@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.TendersIndents
 {
-    // D6: an indent with one position of 10 is reserved in the mass reservation and ordered through
+    // An indent with one position of 10 is reserved in the mass reservation and ordered through
     // the processing wizard; fast booking and the wizard's reservation are refused where stock or the
     // company right Storage is missing; the delivery date is calculated from stock.
     public class IndentProcessingTests

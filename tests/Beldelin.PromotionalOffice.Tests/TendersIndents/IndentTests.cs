@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.TendersIndents
 {
-    // D3: a new indent takes its defaults (creator, default storage location, currency) and the
+    // A new indent takes its defaults (creator, default storage location, currency) and the
     // customer's data, gets a position for an article variant and a payment mode, is saved
     // (IndentCreatedEvent), read back and saved again (IndentUpdatedEvent); a changed position saves
     // a new revision; indents are copied, printed, deleted, listed by id and combined. An indent without
@@ -136,7 +136,7 @@ namespace Beldelin.PromotionalOffice.Tests.TendersIndents
             Assert.Equal(10m, Assert.Single(copy.IndentPositions).Quantity.Amount);
         }
 
-        // D3/D5: the finishing is linked to its details and the position keeps the handle of its
+        // The finishing is linked to its details and the position keeps the handle of its
         // finishings; a changed position's new revision carries both over.
         [Fact]
         public void IndentWithFinishingIsSavedAndRevised()

@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.TendersIndents
 {
-    // D1: a new tender takes its defaults, the customer's data and the dispatch type's texts, gets a
+    // A new tender takes its defaults, the customer's data and the dispatch type's texts, gets a
     // position for an article variant, is saved (TenderCreatedEvent), read back as the latest
     // revision and saved again (TenderUpdatedEvent); a finishing and a payment mode are saved with
     // it; tenders are printed, closed, opened, deleted, copied, listed by id and combined. A tender

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.XmlSchemas
 {
-    // G8 (input half): the tender/indent import file is read into 005's data classes.
+    // The tender/indent import file is read into the XmlSchemas' data classes.
     public class TenderIndentImporterDataTests
     {
         private const string ImportNamespace = "uri://Beldelin.PromotionalOffice.Import.Xml.2011.12.14";
