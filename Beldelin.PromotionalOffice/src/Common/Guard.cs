@@ -9,11 +9,11 @@ namespace Beldelin.PromotionalOffice.Common
         /// Throws ArgumentNullException naming the parameter; the other null checks throw
         /// ArgumentException without a name.
         /// </summary>
-        public static void IsNotNull(this object value, [Localizable(false)] string propertyValue)
+        public static void IsNotNull(this object value, [Localizable(false)] string parameterName)
         {
             if (value == null)
             {
-                throw new ArgumentNullException(propertyValue);
+                throw new ArgumentNullException(parameterName);
             }
         }
 

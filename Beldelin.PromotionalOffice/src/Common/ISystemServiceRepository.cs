@@ -14,15 +14,15 @@ namespace Beldelin.PromotionalOffice.Common
     object Resolve(Type serviceType);
     T Resolve<T>(string moduleName) where T : class;
     void RegisterType<T, T1>(ContainerControlledLifetimeManager containerControlledLifetimeManager) where T : class where T1 : T;
-    void RegisterInstance(Type p0, object instance);
-    void RegisterInstance(Type p0, object instance, ContainerControlledLifetimeManager containerControlledLifetimeManager);
-    void RegisterType(Type to, Type from);
+    void RegisterInstance(Type type, object instance);
+    void RegisterInstance(Type type, object instance, ContainerControlledLifetimeManager containerControlledLifetimeManager);
+    void RegisterType(Type from, Type to);
     void RegisterType<T, T1>() where T : class where T1 : T;
     void RegisterInstance(object instance, ContainerControlledLifetimeManager lifetimeManager);
     void RegisterType<T, T1>(string name) where T : class where T1 : T;
     void RegisterType<T, T1>(string name, ContainerControlledLifetimeManager lifetimeManager) where T : class where T1 : T;
     IEnumerable<object> ResolveAll(Type type);
-    void RegisterType(Type to, Type from, string moduleName);
-    void RegisterType(Type to, Type from, string moduleName, LifetimeManager lifetimeManager);
+    void RegisterType(Type from, Type to, string moduleName);
+    void RegisterType(Type from, Type to, string moduleName, LifetimeManager lifetimeManager);
   }
 }

@@ -38,8 +38,7 @@ namespace Beldelin.PromotionalOffice.Common
             {
                 if (list.Contains(item.Value.Name) && item.Value.TwoLetterISOLanguageName != "zh" && item.Value.TwoLetterISOLanguageName != "iv")
                 {
-                    var l = new Language(item.Value);
-                    langList.Add(l);
+                    langList.Add(new Language(item.Value));
                 }
             }
             return langList;

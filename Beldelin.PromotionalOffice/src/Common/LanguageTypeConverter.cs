@@ -40,9 +40,7 @@ namespace Beldelin.PromotionalOffice.Common
             {
                 return true;
             }
-            bool retVal = base.CanConvertTo(context, destinationType);
-
-            return retVal;
+            return base.CanConvertTo(context, destinationType);
         }
 
         /// <summary>

@@ -55,8 +55,7 @@ namespace Beldelin.PromotionalOffice.Common
             {
                 // Only ResolutionFailedException is mapped to false; a null result still returns
                 // true.
-                T result = this.ServiceRepository.Resolve<T>();
-                service = result;
+                service = this.ServiceRepository.Resolve<T>();
                 return true;
             }
             catch (ResolutionFailedException)

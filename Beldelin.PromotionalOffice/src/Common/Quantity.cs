@@ -50,8 +50,7 @@ namespace Beldelin.PromotionalOffice.Common
       AssertSameUnitTypeAs(arg);
       // The sum keeps this instance's unit. For example, 1 in a unit with factor 1000 plus 500 in
       // a unit with factor 1 gives 1.5 in the first unit.
-      Quantity quantity1 = arg.ConvertUnit(_unit);
-      return new Quantity(_amount + quantity1._amount, _unit, true);
+      return new Quantity(_amount + arg.ConvertUnit(_unit)._amount, _unit, true);
     }
 
     public Quantity ConvertUnit(Unit unit)
@@ -85,15 +84,13 @@ namespace Beldelin.PromotionalOffice.Common
     public Quantity(int amount, string unitString)
     {
       // An unknown unit string leaves the unit null, and later operations on it then fail.
-      Unit unit = UnitRepository.GetUnit(unitString);
-      _unit = unit;
+      _unit = UnitRepository.GetUnit(unitString);
       _amount = amount;
     }
 
     public Quantity(decimal amount, string unitString)
     {
-      Unit unit = UnitRepository.GetUnit(unitString);
-      _unit = unit;
+      _unit = UnitRepository.GetUnit(unitString);
       _amount = amount;
     }
 
@@ -168,27 +165,23 @@ namespace Beldelin.PromotionalOffice.Common
       a.AssertSameUnitTypeAs(b.Denominator);
       // The amount is converted into the denominator's unit, scaled by numerator over denominator,
       // and the result takes the numerator's unit.
-      Decimal num1 = a.ConvertUnit(b.Denominator._unit)._amount * b.Numerator._amount / b.Denominator._amount;
-      return new Quantity(num1, b.Numerator._unit, true);
+      return new Quantity(a.ConvertUnit(b.Denominator._unit)._amount * b.Numerator._amount / b.Denominator._amount, b.Numerator._unit, true);
     }
 
     public static Quantity operator *(Quantity a, Quantity b)
     {
       a.AssertSameUnitTypeAs(b);
-      Decimal num1 = a._amount * b.ConvertUnit(a._unit)._amount;
-      return new Quantity(num1, a._unit, true);
+      return new Quantity(a._amount * b.ConvertUnit(a._unit)._amount, a._unit, true);
     }
 
     public static Quantity operator *(Quantity a, decimal b)
     {
-      Decimal num1 = a._amount * b;
-      return new Quantity(num1, a._unit, true);
+      return new Quantity(a._amount * b, a._unit, true);
     }
 
     public static Quantity operator *(decimal a, Quantity b)
     {
-      Decimal num1 = a * b._amount;
-      return new Quantity(num1, b._unit, true);
+      return new Quantity(a * b._amount, b._unit, true);
     }
 
     public static decimal operator /(Quantity a, Quantity b)
@@ -205,8 +198,7 @@ namespace Beldelin.PromotionalOffice.Common
 
       a.AssertSameUnitTypeAs(b);
       // A divisor with amount zero throws DivideByZeroException.
-      Decimal num = a._amount / b.ConvertUnit(a._unit)._amount;
-      return num;
+      return a._amount / b.ConvertUnit(a._unit)._amount;
     }
 
     public static bool operator <=(Quantity a, Quantity b)
@@ -304,8 +296,7 @@ namespace Beldelin.PromotionalOffice.Common
     public static Quantity operator %(Quantity a, Quantity b)
     {
       a.AssertSameUnitTypeAs(b);
-      Decimal num1 = a._amount % b.ConvertUnit(a._unit)._amount;
-      return new Quantity(num1, a._unit, true);
+      return new Quantity(a._amount % b.ConvertUnit(a._unit)._amount, a._unit, true);
     }
 
     public decimal BaseAmount()
@@ -327,9 +318,9 @@ namespace Beldelin.PromotionalOffice.Common
       }
 
       a.AssertSameUnitTypeAs(b);
-      Decimal num = Math.Min(a._amount, b.ConvertUnit(a._unit)._amount);
+      Decimal smaller = Math.Min(a._amount, b.ConvertUnit(a._unit)._amount);
       // On a tie the left operand is returned. Each result keeps its own unit.
-      if (num == a._amount)
+      if (smaller == a._amount)
       {
         return new Quantity(a._amount, a._unit, true);
       }
@@ -438,24 +429,22 @@ namespace Beldelin.PromotionalOffice.Common
       return target - source;
     }
 
-    public static Quantity Parse(string ret)
+    public static Quantity Parse(string text)
     {
       // The first space splits the amount from the unit name. Text with no space is read as a
       // whole number in the default unit.
-      var strings = ret.Split(new[] {' '}, 2);
+      var parts = text.Split(new[] {' '}, 2);
 
-      if (strings.Length == 1)
+      if (parts.Length == 1)
       {
-        var convert = Convert.ToInt64(ret);
-
-        return new Quantity(convert);
+        return new Quantity(Convert.ToInt64(text));
       }
 
       // Convert.ToDecimal uses the current culture, so the decimal separator depends on the thread
       // culture.
-      var convert1 = Convert.ToDecimal(strings[0]);
-      Unit unit = UnitRepository.GetUnit(strings[1]);
-      return new Quantity(convert1, unit);
+      var amount = Convert.ToDecimal(parts[0]);
+      Unit unit = UnitRepository.GetUnit(parts[1]);
+      return new Quantity(amount, unit);
     }
   }
 }

@@ -42,24 +42,24 @@ namespace Beldelin.PromotionalOffice.Common
     }
 
     [DebuggerStepThrough]
-    public void RegisterInstance(Type p0, object instance)
+    public void RegisterInstance(Type type, object instance)
     {
-      _container.RegisterInstance(p0, instance);
+      _container.RegisterInstance(type, instance);
     }
 
     [DebuggerStepThrough]
-    public void RegisterInstance(Type p0, object instance, ContainerControlledLifetimeManager containerControlledLifetimeManager)
+    public void RegisterInstance(Type type, object instance, ContainerControlledLifetimeManager containerControlledLifetimeManager)
     {
-      _container.RegisterInstance(p0, instance, containerControlledLifetimeManager);
+      _container.RegisterInstance(type, instance, containerControlledLifetimeManager);
     }
 
     /// <summary>
     /// The first argument is passed to Unity as the type being registered from, and the second as
     /// the type mapped to.
     /// </summary>
-    public void RegisterType(Type to, Type from)
+    public void RegisterType(Type from, Type to)
     {
-      _container.RegisterType(to, from);
+      _container.RegisterType(from, to);
     }
 
     [DebuggerStepThrough]
@@ -95,18 +95,17 @@ namespace Beldelin.PromotionalOffice.Common
     [DebuggerStepThrough]
     public IEnumerable<object> ResolveAll(Type type)
     {
-      var resolveAll = _container.ResolveAll(type);
-      return Guard.IsNotNull(resolveAll);
+      return Guard.IsNotNull(_container.ResolveAll(type));
     }
 
-    public void RegisterType(Type to, Type from, string moduleName)
+    public void RegisterType(Type from, Type to, string moduleName)
     {
-      _container.RegisterType(to, from, moduleName);
+      _container.RegisterType(from, to, moduleName);
     }
 
-    public void RegisterType(Type to, Type from, string moduleName, LifetimeManager lifetimeManager)
+    public void RegisterType(Type from, Type to, string moduleName, LifetimeManager lifetimeManager)
     {
-      _container.RegisterType(to, from, moduleName, lifetimeManager);
+      _container.RegisterType(from, to, moduleName, lifetimeManager);
     }
   }
 }

@@ -18,11 +18,11 @@ namespace Beldelin.PromotionalOffice.Common
 
     public static Unit GetUnit(string unitString)
     {
-      UnitRepository systemdata = GetInstance();
-      if (systemdata._unitList.ContainsKey(unitString))
+      UnitRepository repository = GetInstance();
+      if (repository._unitList.ContainsKey(unitString))
       {
         // Hands out copies so callers cannot share the cached instances.
-        return new Unit(systemdata._unitList[unitString]);
+        return new Unit(repository._unitList[unitString]);
       }
 
       return null;
@@ -30,9 +30,9 @@ namespace Beldelin.PromotionalOffice.Common
 
     public static List<Unit> GetUnitList()
     {
-      UnitRepository systemdata = GetInstance();
+      UnitRepository repository = GetInstance();
       List<Unit> returnList = new List<Unit>();
-      foreach (var item in systemdata._unitList)
+      foreach (var item in repository._unitList)
       {
         returnList.Add(new Unit(item.Value));
       }
@@ -42,9 +42,9 @@ namespace Beldelin.PromotionalOffice.Common
 
     public static List<Unit> GetUnitList(string unitType)
     {
-      UnitRepository systemdata = GetInstance();
+      UnitRepository repository = GetInstance();
       List<Unit> returnList = new List<Unit>();
-      foreach (var item in systemdata._unitList)
+      foreach (var item in repository._unitList)
       {
         if (item.Value.UnitType == unitType)
         {
@@ -72,11 +72,11 @@ namespace Beldelin.PromotionalOffice.Common
 
     private static void CreateInstance()
     {
-      UnitRepository systemdata = new UnitRepository();
-      DefaultApplicationContext.Current.GetService<IUnitDataAccess>().LoadUnits(systemdata._unitList);
+      UnitRepository repository = new UnitRepository();
+      DefaultApplicationContext.Current.GetService<IUnitDataAccess>().LoadUnits(repository._unitList);
       // The field is assigned only after loading finishes, so other threads never see a
       // half-filled list.
-      unitRepository = systemdata;
+      unitRepository = repository;
     }
 
     public static Unit GetBaseUnit(string unitType)
@@ -104,18 +104,17 @@ namespace Beldelin.PromotionalOffice.Common
       var units = GetUnitList(unit.UnitType);
 
       decimal minimum = decimal.MaxValue;
-      foreach (var unitx in units)
+      foreach (var unitOfType in units)
       {
-        if (minimum > unitx.Factor)
+        if (minimum > unitOfType.Factor)
         {
-          minimum = unitx.Factor;
+          minimum = unitOfType.Factor;
         }
       }
 
       // For example, a factor of 1000 against a minimum factor of 1 gives "1000", which is length
       // 4 minus 1, so 3 decimals.
-      decimal r = unit.Factor/minimum;
-      return r.ToString(CultureInfo.InvariantCulture).Length - 1;
+      return (unit.Factor/minimum).ToString(CultureInfo.InvariantCulture).Length - 1;
     }
 
     #endregion

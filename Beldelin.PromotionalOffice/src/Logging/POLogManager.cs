@@ -14,8 +14,7 @@ namespace Beldelin.PromotionalOffice.Logging
         /// </summary>
         public static IPOLog GetLogger(System.Type type)
         {
-            ILog iLog = LogManager.GetLogger(type);
-            return new POLogger(iLog);
+            return new POLogger(LogManager.GetLogger(type));
         }
     }
 }

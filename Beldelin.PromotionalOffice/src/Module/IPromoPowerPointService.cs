@@ -4,6 +4,6 @@ namespace Beldelin.PromotionalOffice.Module
 {
     public interface IPromoPowerPointService
     {
-        void CreateNewPowerPointDocument(Object mytender);
+        void CreateNewPowerPointDocument(Object tender);
     }
 }

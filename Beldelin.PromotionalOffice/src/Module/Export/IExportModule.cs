@@ -4,6 +4,6 @@ namespace Beldelin.PromotionalOffice.Module.Export
 {
     public interface IExportModule
     {
-        void Export(IExportTarget articleExportTarget, long[] articleIds, Language languageid, int? productGroupId);
+        void Export(IExportTarget articleExportTarget, long[] articleIds, Language language, int? productGroupId);
     }
 }

@@ -12,8 +12,8 @@ namespace Beldelin.PromotionalOffice.Module.Export
         /// </summary>
         /// <param name="exportTarget">Properties where the data sould be uploaded</param>
         /// <param name="exportDataSource"></param>
-        /// <param name="languageid">Language</param>
+        /// <param name="language">Language</param>
         /// <param name="productGroupMapping"></param>
-        void Export(IExportTarget exportTarget, long[] exportDataSource, Language languageid, int? productGroupMapping);
+        void Export(IExportTarget exportTarget, long[] exportDataSource, Language language, int? productGroupMapping);
     }
 }

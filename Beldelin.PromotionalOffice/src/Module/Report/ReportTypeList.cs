@@ -17,13 +17,13 @@ namespace Beldelin.PromotionalOffice.Module.Report
         /// </summary>
         public ReportTypeList(Dictionary<object, List<ReportType>> dictionary)
         {
-            foreach (KeyValuePair<object, List<ReportType>> de in dictionary)
+            foreach (KeyValuePair<object, List<ReportType>> entry in dictionary)
             {
-                foreach (ReportType rt in de.Value)
+                foreach (ReportType reportType in entry.Value)
                 {
-                    if (!Contains(rt))
+                    if (!Contains(reportType))
                     {
-                        Add(rt);
+                        Add(reportType);
                     }
                 }
             }
@@ -32,9 +32,9 @@ namespace Beldelin.PromotionalOffice.Module.Report
         public string GetReportTypeString()
         {
             string resultString = string.Empty;
-            foreach (ReportType rt in this)
+            foreach (ReportType reportType in this)
             {
-                resultString += String.Format("{0}, ", (int)rt);
+                resultString += String.Format("{0}, ", (int)reportType);
             }
             // Example: types 2 and 5 give "2, 5, ", and removing from the last comma leaves "2,
             // 5". An empty list has no comma and returns an empty string.

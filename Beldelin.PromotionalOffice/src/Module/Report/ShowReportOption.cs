@@ -84,14 +84,12 @@ namespace Beldelin.PromotionalOffice.Module.Report{
         /// <returns></returns>
         public static ShowReportOption CreateShowReportParams(object reportData, ReportType forceReportType, ReportTargetLanguage reportTargetLanguage)
         {
-            IList list = ConvertReportData(reportData);
-            return new ShowReportOption(list, reportTargetLanguage, forceReportType);
+            return new ShowReportOption(ConvertReportData(reportData), reportTargetLanguage, forceReportType);
         }
 
         public static ShowReportOption CreateShowReportParams(object reportData, ReportTargetLanguage reportTargetLanguage)
         {
-            IList list = ConvertReportData(reportData);
-            return new ShowReportOption(list, reportTargetLanguage);
+            return new ShowReportOption(ConvertReportData(reportData), reportTargetLanguage);
         }
 
         private static IList ConvertReportData(object reportData)
@@ -108,8 +106,7 @@ namespace Beldelin.PromotionalOffice.Module.Report{
             // holds the result of Clone rather than the caller's instance.
             if (reportData is ICloneable)
             {
-                ICloneable cl = (ICloneable)reportData;
-                list.Add(cl.Clone());
+                list.Add(((ICloneable)reportData).Clone());
             }
             else
                 list.Add(reportData);
@@ -127,7 +124,7 @@ namespace Beldelin.PromotionalOffice.Module.Report{
                 Type type = item.GetType();
                 // Passing true also collects ReportTypeAttribute declared on base classes.
                 var attributes = (ReportTypeAttribute[])type.GetCustomAttributes(typeof(ReportTypeAttribute), true);
-                foreach (ReportTypeAttribute att in attributes)
+                foreach (ReportTypeAttribute attribute in attributes)
                 {
                     // Items are keyed by Equals/GetHashCode. An item occurring twice shares one
                     // entry, and its types are added again for each occurrence.
@@ -135,13 +132,11 @@ namespace Beldelin.PromotionalOffice.Module.Report{
                     {
                         reportIdToReportTypeMapping.Add(item, new List<ReportType>());
                     }
-                    reportIdToReportTypeMapping[item].Add(att.ReportType);
+                    reportIdToReportTypeMapping[item].Add(attribute.ReportType);
                 }
             }
 
-            var types = new ReportTypeList(reportIdToReportTypeMapping);
-
-            return types;
+            return new ReportTypeList(reportIdToReportTypeMapping);
         }
     }
 }

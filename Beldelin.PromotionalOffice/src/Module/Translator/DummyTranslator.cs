@@ -24,7 +24,7 @@ namespace Beldelin.PromotionalOffice.Module.Translator{
             return translationTag;
         }
 
-        public byte[] GetFile(Language german)
+        public byte[] GetFile(Language language)
         {
             return new byte[0];
         }

@@ -14,6 +14,6 @@ namespace Beldelin.PromotionalOffice.Module.Translator
         String GetLanguageString([Localizable(false)] String translationTag);
 
         [Localizable(false)]
-        byte[] GetFile(Language german);
+        byte[] GetFile(Language language);
     }
 }

@@ -37,8 +37,7 @@ namespace Beldelin.PromotionalOffice.TaxModule.Contract{
             }
 
             var xmlDocument = GetXml(returnFromXmlprc);
-            var docElement = xmlDocument.DocumentElement;
-            GetValue(docElement);
+            GetValue(xmlDocument.DocumentElement);
             // Any state other than "A" counts as a mismatch, including one left empty because its
             // element was absent. The non-short-circuit | only evaluates all comparisons and gives
             // the same result.
@@ -77,43 +76,43 @@ namespace Beldelin.PromotionalOffice.TaxModule.Contract{
             get{ return _simpleResult; }
         }
 
-        void GetValue(XmlElement xmlDocument)
+        void GetValue(XmlElement documentElement)
         {
             // Children are matched by the start of their InnerText, not by element name. A later
             // match overwrites an earlier one.
-            foreach (XmlNode xmlChilds in xmlDocument.ChildNodes)
+            foreach (XmlNode childNode in documentElement.ChildNodes)
             {
-                if (xmlChilds.InnerText.StartsWith("Erg_PLZ"))
+                if (childNode.InnerText.StartsWith("Erg_PLZ"))
                 {
                     // Keeps what follows the prefix, trimmed. For example, "Erg_PLZ A" gives "A".
                     // Each Substring length equals its prefix length.
-                    _stateCustomerZipCode = (xmlChilds.InnerText + "   ").Substring(7).Trim();
+                    _stateCustomerZipCode = (childNode.InnerText + "   ").Substring(7).Trim();
                 }
-                if (xmlChilds.InnerText.StartsWith("Erg_Str"))
+                if (childNode.InnerText.StartsWith("Erg_Str"))
                 {
-                    _stateCustomerStreet = (xmlChilds.InnerText + "   ").Substring(7).Trim();
+                    _stateCustomerStreet = (childNode.InnerText + "   ").Substring(7).Trim();
                 }
-                if (xmlChilds.InnerText.StartsWith("Erg_Ort"))
+                if (childNode.InnerText.StartsWith("Erg_Ort"))
                 {
-                    _stateCustomerCity = (xmlChilds.InnerText + "   ").Substring(7).Trim();
+                    _stateCustomerCity = (childNode.InnerText + "   ").Substring(7).Trim();
                 }
-                if (xmlChilds.InnerText.StartsWith("Erg_Name"))
+                if (childNode.InnerText.StartsWith("Erg_Name"))
                 {
-                    _stateCustomerName = (xmlChilds.InnerText + "   ").Substring(8).Trim();
+                    _stateCustomerName = (childNode.InnerText + "   ").Substring(8).Trim();
                 }
-                if (xmlChilds.InnerText.StartsWith("Gueltig_ab"))
+                if (childNode.InnerText.StartsWith("Gueltig_ab"))
                 {
-                    _stateValidFrom = (xmlChilds.InnerText + "   ").Substring(10).Trim();
+                    _stateValidFrom = (childNode.InnerText + "   ").Substring(10).Trim();
                 }
-                if (xmlChilds.InnerText.StartsWith("Gueltig_bis"))
+                if (childNode.InnerText.StartsWith("Gueltig_bis"))
                 {
-                    _stateValidTo = (xmlChilds.InnerText + "   ").Substring(11).Trim();
+                    _stateValidTo = (childNode.InnerText + "   ").Substring(11).Trim();
                 }
-                if (xmlChilds.InnerText.StartsWith("ErrorCode"))
+                if (childNode.InnerText.StartsWith("ErrorCode"))
                 {
                     // Unlike the others, this value is not trimmed, so surrounding whitespace
                     // makes the code miss every case and fall to the unknown text.
-                    _returnCode = xmlChilds.InnerText.Substring(9);
+                    _returnCode = childNode.InnerText.Substring(9);
                     // The text is built as soon as ErrorCode is met. For 203 and 204, Gueltig_ab
                     // and Gueltig_bis must come earlier in the document, or the dates are empty.
                     _returnText = GetReturnCodeText(_returnCode);

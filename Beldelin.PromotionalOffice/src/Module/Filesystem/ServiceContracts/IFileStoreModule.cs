@@ -24,7 +24,7 @@ namespace Beldelin.PromotionalOffice.Module.Filesystem.ServiceContracts
         /// </summary>
         /// <param name="searchDirectory">directory to search</param>
         IEnumerable<IFileInfo> GetPictureList(IDirectoryInfo searchDirectory);
-        byte[] GetFileContent(IFileInfo firstPicture);
+        byte[] GetFileContent(IFileInfo fileInfo);
         IEnumerable<IFileInfo> GetPictureList(PrimaryReferenceType primaryReferenceType, long id);
         /// <summary>
         /// gets the file information for the specified file identity
