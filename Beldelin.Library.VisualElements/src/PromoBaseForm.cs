@@ -178,17 +178,17 @@ namespace Beldelin.Library.VisualElements
             FormClosed -= new FormClosedEventHandler(PromoBaseForm_FormClosed);
         }
 
-        public static void SaveTheThings(PromoBaseForm f)
+        public static void SaveTheThings(PromoBaseForm form)
         {
             IPromoLayoutPersistenceManager layoutManager =
                POServiceProvider.GetService<IPromoLayoutPersistenceManager>();
-            foreach (Control c in f.Controls)
+            foreach (Control control in form.Controls)
             {
                 // Only direct child controls are checked; layout controls nested in containers are
                 // not saved.
-                if (c is PromoLayoutControl)
+                if (control is PromoLayoutControl)
                 {
-                    layoutManager.SaveLayoutControl((PromoLayoutControl)c);
+                    layoutManager.SaveLayoutControl((PromoLayoutControl)control);
                 }
             }
         }

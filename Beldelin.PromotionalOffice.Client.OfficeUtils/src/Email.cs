@@ -102,10 +102,10 @@ namespace Beldelin.PromotionalOffice.Client.OfficeUtils
             fileName = tempPath;
 
             // This file is never flagged as temporary, so Dispose leaves it on disk.
-            using (FileStream tempFile = File.Create(tempPath))
+            using (FileStream outputFile = File.Create(tempPath))
             {
-                tempFile.Write(pictureContent, 0, pictureContent.Length);
-                tempFile.Close();
+                outputFile.Write(pictureContent, 0, pictureContent.Length);
+                outputFile.Close();
             }
         }
 

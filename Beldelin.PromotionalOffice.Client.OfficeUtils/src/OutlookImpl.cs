@@ -88,11 +88,11 @@ namespace Beldelin.PromotionalOffice.Client.OfficeUtils
                         }
                         // The add-in's object can stay null for a while after start-up, so it is
                         // polled for up to 30 seconds.
-                        DateTime timeOut = DateTime.Now;
+                        DateTime pollStart = DateTime.Now;
                         do
                         {
                             module = addin.Object;
-                            if ((DateTime.Now - timeOut).TotalSeconds > 30)
+                            if ((DateTime.Now - pollStart).TotalSeconds > 30)
                             {
                                 throw new InvalidOperationException("ConnectionToOutlookTimedOut");
                             }
@@ -163,12 +163,12 @@ namespace Beldelin.PromotionalOffice.Client.OfficeUtils
             }
             catch (InvalidOperationException ex)
             {
-                var module = DefaultApplicationContext.Current.GetService<ITranslatorModule>();
+                var translator = DefaultApplicationContext.Current.GetService<ITranslatorModule>();
                 var messageBoxText = new System.Text.StringBuilder();
-                messageBoxText.AppendLine(module.GetLanguageString("ErrorInConnectionToOutlook"));
+                messageBoxText.AppendLine(translator.GetLanguageString("ErrorInConnectionToOutlook"));
                 // The exception message is used as a key into the translations.
-                messageBoxText.AppendLine(module.GetLanguageString(ex.Message));
-                MessageBox.Show(messageBoxText.ToString(), module.GetLanguageString("Error"), MessageBoxButtons.OK, MessageBoxIcon.Error);
+                messageBoxText.AppendLine(translator.GetLanguageString(ex.Message));
+                MessageBox.Show(messageBoxText.ToString(), translator.GetLanguageString("Error"), MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 

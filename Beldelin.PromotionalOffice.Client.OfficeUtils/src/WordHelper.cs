@@ -9,11 +9,11 @@ namespace Beldelin.PromotionalOffice.Client.OfficeUtils
 {
     public class WordHelper
     {
-        public void SetTemplateData(WordTemplateData email)
+        public void SetTemplateData(WordTemplateData templateData)
         {
             using (WordImpl impl = new WordImpl())
             {
-                impl.SetTemplateData(email);
+                impl.SetTemplateData(templateData);
             }
         }
     }
@@ -31,13 +31,13 @@ namespace Beldelin.PromotionalOffice.Client.OfficeUtils
         private readonly Microsoft.Office.Core.COMAddIn addin;
         private readonly object module;
         private readonly Microsoft.Office.Core.COMAddIns addins;
-        private readonly Type olType;
+        private readonly Type wordType;
         readonly object missing = Type.Missing;
 
         public WordImpl()
         {
-            olType = Microsoft.Office.Core.ComRuntime.GetTypeFromProgID(WordProgId);
-            if (olType != null)
+            wordType = Microsoft.Office.Core.ComRuntime.GetTypeFromProgID(WordProgId);
+            if (wordType != null)
             {
                 try
                 {
@@ -52,7 +52,7 @@ namespace Beldelin.PromotionalOffice.Client.OfficeUtils
                 try
                 {
                     if (app == null)
-                        app = Activator.CreateInstance(olType) as _Application;
+                        app = Activator.CreateInstance(wordType) as _Application;
                 }
                 catch
                 {
@@ -69,9 +69,7 @@ namespace Beldelin.PromotionalOffice.Client.OfficeUtils
                 {
                     dlg.Filter = "Word Documents|*.doc;*.docx;*.docm|Word Templates|*.dot;*.dotx;*.dotm|All|*.*";
                     dlg.FilterIndex = 1;
-                    DialogResult result = dlg.ShowDialog();
-
-                    if (result == DialogResult.OK)
+                    if (dlg.ShowDialog() == DialogResult.OK)
                     {
                         object newTemplate = dlg.FileName;
                         app.Documents.Open(ref newTemplate, ref missing, ref missing, ref missing, ref missing, ref missing,

@@ -16,8 +16,7 @@ namespace Beldelin.PromotionalOffice.DataLayer
         /// <returns></returns>
         public static SqlCommand CreateCommand(this ConnectionManager<Devart.Data.SqlServer.SqlConnection> connectionManager)
         {
-            // The cast relies on the managed connection handing out Devart SqlCommand instances.
-            return (SqlCommand)connectionManager.Connection.CreateCommand();
+            return connectionManager.Connection.CreateCommand();
         }
 
         /// <summary>

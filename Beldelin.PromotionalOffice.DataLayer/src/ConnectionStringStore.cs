@@ -55,8 +55,7 @@ namespace Beldelin.PromotionalOffice.DataLayer
             }
             
 
-            var message = String.Format("Connection string not in Connection Store");
-            throw new InvalidOperationException(message);
+            throw new InvalidOperationException(String.Format("Connection string not in Connection Store"));
         }
 
         /// <summary>

@@ -8,7 +8,7 @@ namespace Beldelin.PromotionalOffice.DataLayer
     /// </summary>
     public abstract class DataStoreSession : IDataStoreSession, IDisposable
     {
-        private readonly IPersisterProvider  _persisterPersisterProvider;
+        private readonly IPersisterProvider  _persisterProvider;
         private readonly IDataStoreSessionContext _sessionContext;
 
         /// <summary>
@@ -26,7 +26,7 @@ namespace Beldelin.PromotionalOffice.DataLayer
             Guard.IsNotNull(sessionContext, "sessionContext");
             Guard.IsNotNull(persisterProvider, "persisterProvider");
 
-            _persisterPersisterProvider = persisterProvider;
+            _persisterProvider = persisterProvider;
             _sessionContext = sessionContext;
             _sessionContext.SetConnection(this);
         }
@@ -52,7 +52,7 @@ namespace Beldelin.PromotionalOffice.DataLayer
         /// <returns></returns>
         private IPersister CreatePersister(string persisterName)
         {
-            return _persisterPersisterProvider.CreatePersister(persisterName, this);
+            return _persisterProvider.CreatePersister(persisterName, this);
         }
 
         #region IDisposable Members

@@ -113,8 +113,7 @@ namespace Beldelin.PromotionalOffice.DataLayer
 
         private static PromotionalOfficeRepositoryContext GetContext(Guid databaseIdentifier)
         {
-            var context = new PromotionalOfficeRepositoryContext(databaseIdentifier);
-            return context;
+            return new PromotionalOfficeRepositoryContext(databaseIdentifier);
         }
 
         private static string GetConnectionString(PromotionalOfficeRepositoryContext repositoryContext)

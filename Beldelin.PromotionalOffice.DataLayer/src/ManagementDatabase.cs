@@ -15,9 +15,8 @@ namespace Beldelin.PromotionalOffice.DataLayer
             using (var con = new ManagementConnection())
             using (var transaction = con.Session.BeginTransaction())
             {
-                var promoofficedb = new PromotionalOfficeDatabaseRepository(con);
-                var promoofficedbs = promoofficedb.GetDatabases();
-                foreach (var poDatabase in promoofficedbs)
+                var databaseRepository = new PromotionalOfficeDatabaseRepository(con);
+                foreach (var poDatabase in databaseRepository.GetDatabases())
                 {
                     // CompanyName becomes the login name, and RealCompanyName becomes the display
                     // name.

@@ -24,8 +24,7 @@ namespace Beldelin.PromotionalOffice.DataLayer
                     {
                         if (_sessionFactory == null)
                         {
-                            var configuration = ConfigurationHelper.CreateConfiguration();
-                            _sessionFactory = configuration.BuildSessionFactory();
+                            _sessionFactory = ConfigurationHelper.CreateConfiguration().BuildSessionFactory();
                         }
                     }
                 }

@@ -93,10 +93,10 @@ namespace ZenteVel
                 // it again after the upload, so the file on disk only lives for the duration of
                 // this handler.
                 document.SaveAs(ref objFilename, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing);
-                var list = new SaveDocumentArgument();
-                list.TargetDirectory = targetDirectory;
-                list.Filename.Add(new SaveDocumentItem(objFilename.ToString()));
-                chan.SaveDocument(list);
+                var saveArgument = new SaveDocumentArgument();
+                saveArgument.TargetDirectory = targetDirectory;
+                saveArgument.Filename.Add(new SaveDocumentItem(objFilename.ToString()));
+                chan.SaveDocument(saveArgument);
                 DevExpress.XtraEditors.XtraMessageBox.Show(
                     ZenteVel.Properties.Resources.DocumentSaved,
                     "Promotional Office Word Addin");
@@ -141,12 +141,10 @@ namespace ZenteVel
             // Entry 0 is a placeholder with a null Id, so selecting it would pass a null field
             // name. The selection handler resets to it after each insert so the same field can be
             // chosen again.
-            ADXRibbonItem selectItem = this.CreateDropDownItem("SelectItem", null);
-            this.adxRibbonDropDown1.Items.Add(selectItem);
+            this.adxRibbonDropDown1.Items.Add(this.CreateDropDownItem("SelectItem", null));
             // One ribbon entry exists for each FieldTypes name. The enum name is both the resource
             // key for the caption and the document property name used by the inserted field.
-            string[] names = Enum.GetNames(typeof (FieldTypes));
-            foreach (string name in names)
+            foreach (string name in Enum.GetNames(typeof (FieldTypes)))
             {
                 this.adxRibbonDropDown1.Items.Add(CreateDropDownItem(name, name));
             }
@@ -209,26 +207,26 @@ namespace ZenteVel
 
         #endregion
 
-        private string GetFileName(Document Doc)
+        private string GetFileName(Document document)
         {
             string filename;
             // The name chosen once is reused for later saves of the same document, so the user is
             // asked only on the first save. The entry is never removed, so the dictionary grows
             // with each exported document for the life of the module.
-            if (savedDocs.ContainsKey(Doc))
+            if (savedDocs.ContainsKey(document))
             {
-                filename = savedDocs[Doc];
+                filename = savedDocs[document];
             }
             else
             {
-                using (var fn = new GetEmailNameDialog())
+                using (var emailNameDialog = new GetEmailNameDialog())
                 {
-                    if (fn.ShowDialog() == DialogResult.OK)
+                    if (emailNameDialog.ShowDialog() == DialogResult.OK)
                     {
                         // The name from the dialog is placed under the user's temp folder, for
                         // example "Offer.docx" becomes "%TEMP%\Offer.docx".
-                        filename = System.IO.Path.Combine(System.IO.Path.GetTempPath(), fn.EmailName);
-                        savedDocs.Add(Doc, filename);
+                        filename = System.IO.Path.Combine(System.IO.Path.GetTempPath(), emailNameDialog.EmailName);
+                        savedDocs.Add(document, filename);
                     }
                     else return string.Empty;
                 }
@@ -236,14 +234,14 @@ namespace ZenteVel
             return filename;
         }
 
-        private void adxRibbonDropDown1_OnAction(object sender, IRibbonControl Control, string selectedId,
+        private void adxRibbonDropDown1_OnAction(object sender, IRibbonControl control, string selectedId,
             int selectedIndex)
         {
             Document doc = AddinModule.CurrentInstance.WordApp.ActiveDocument;
             // ActiveDocument throws when no document is open rather than returning null, so this
             // check does not cover that case.
             if (doc == null) return;
-            Selection pos = AddinModule.CurrentInstance.WordApp.Selection;
+            Selection selection = AddinModule.CurrentInstance.WordApp.Selection;
             var item = (ADXRibbonItem)this.adxRibbonDropDown1.Items[selectedIndex];
             object fieldName = item.Id;
             if (fieldName == null) return;
@@ -253,17 +251,17 @@ namespace ZenteVel
             // created first with the field name as its placeholder value.
             if (!DocPropertyExists(fieldName.ToString()))
                 CreateDocProperty(fieldName.ToString(), fieldName.ToString());
-            doc.Fields.Add(pos.Range, ref fieldType, ref fieldName, ref preserveFormatting);
+            doc.Fields.Add(selection.Range, ref fieldType, ref fieldName, ref preserveFormatting);
             this.adxRibbonDropDown1.SelectedItemIndex = 0;
         }
 
-        private void CreateDocProperty(string val, string str)
+        private void CreateDocProperty(string name, string value)
         {
             Document doc = AddinModule.CurrentInstance.WordApp.ActiveDocument;
             if (doc != null)
             {
                 DocumentProperties docProperties = (DocumentProperties)doc.CustomDocumentProperties;
-                docProperties.Add(val, false, MsoDocProperties.msoPropertyTypeString, str, null);
+                docProperties.Add(name, false, MsoDocProperties.msoPropertyTypeString, value, null);
             }
         }
 
@@ -273,9 +271,9 @@ namespace ZenteVel
             if (doc != null)
             {
                 DocumentProperties docProperties = (DocumentProperties)doc.CustomDocumentProperties;
-                foreach (DocumentProperty docPr in docProperties)
+                foreach (DocumentProperty docProperty in docProperties)
                 {
-                    if (docPr.Name == property)
+                    if (docProperty.Name == property)
                         return true;
                 }
                 return false;

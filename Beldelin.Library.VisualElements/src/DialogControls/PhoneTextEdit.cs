@@ -72,8 +72,7 @@ namespace Beldelin.Library.VisualElements.DialogControls
                 using (var check = new CheckPhoneNumber(countryId))
                 {
                     check.SetPhoneNumber(Text);
-                    var dialogResult = check.ShowDialog();
-                    if (dialogResult == DialogResult.OK)
+                    if (check.ShowDialog() == DialogResult.OK)
                     {
                         // The text is replaced only when the check dialog closes with OK.
                         Text = check.PhoneNumber;

@@ -74,20 +74,20 @@ namespace Beldelin.Library.VisualElements.Editors
         public static void ShowAssociationWindow(T currentList, T fullList,
                                                  EventHandler<AssociationArguments> OnSaveButtonClickHandler)
         {
-            var aawindow = new AddAssociation<T, C>(currentList, fullList);
+            var associationWindow = new AddAssociation<T, C>(currentList, fullList);
 
             if (OnSaveButtonClickHandler != null)
             {
-                aawindow.SaveButtonClick += OnSaveButtonClickHandler;
+                associationWindow.SaveButtonClick += OnSaveButtonClickHandler;
             }
 
             // Modal; returns only after the dialog has closed.
-            aawindow.ShowDialog();
+            associationWindow.ShowDialog();
         }
 
-        public static void ShowAssociationWindow(T signs, T fullList)
+        public static void ShowAssociationWindow(T currentList, T fullList)
         {
-            ShowAssociationWindow(signs, fullList, null);
+            ShowAssociationWindow(currentList, fullList, null);
         }
 
         #endregion

@@ -150,10 +150,10 @@ namespace Beldelin.Library.VisualElements.Editors
         {
             // The handler is copied to a local first so an unsubscribe between the null check and
             // the call cannot leave a null delegate.
-            EventHandler<PromoLookupButtonClickEventArgs> h = ButtonClick;
-            if (h != null)
+            EventHandler<PromoLookupButtonClickEventArgs> handler = ButtonClick;
+            if (handler != null)
             {
-                h(this, new PromoLookupButtonClickEventArgs(mode));
+                handler(this, new PromoLookupButtonClickEventArgs(mode));
             }
         }
 

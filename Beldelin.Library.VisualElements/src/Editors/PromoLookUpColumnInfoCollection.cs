@@ -25,8 +25,7 @@ namespace Beldelin.Library.VisualElements.Editors
             // is passed to the translator again.
             info.Caption = TranslatorClass.GetLanguageString(info.Caption);
 
-            PromoLookUpColumnInfo newInfo = new PromoLookUpColumnInfo(info);
-            base.OnInsert(index, newInfo);
+            base.OnInsert(index, new PromoLookUpColumnInfo(info));
         }
     }
 }

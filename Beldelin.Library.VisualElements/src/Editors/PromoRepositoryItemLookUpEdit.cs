@@ -27,8 +27,7 @@ namespace Beldelin.Library.VisualElements.Editors
 
         internal static void RegisterPromoLookUpEdit()
         {
-            PromoEditorClassInfo promoEditorInfo = new PromoEditorClassInfo();
-            EditorRegistrationInfo.Default.Editors.Add(promoEditorInfo);
+            EditorRegistrationInfo.Default.Editors.Add(new PromoEditorClassInfo());
         }
 
         public override BaseEditViewInfo CreateViewInfo()

@@ -39,7 +39,7 @@ namespace Beldelin.Library.VisualElements.Editors
         void QuantityEdit_LostFocus(object sender, System.EventArgs e)
         {
             this.DoClosePopup(PopupCloseMode.Immediate);
-            var properties = this.Properties as RepositoryItemQuantityEdit;
+            var properties = this.Properties;
             if (properties != null)
             {
                 properties.CloseUnitMenu();
@@ -66,7 +66,7 @@ namespace Beldelin.Library.VisualElements.Editors
         protected override void OnEnter(System.EventArgs e)
         {
             base.OnEnter(e);
-            var properties = this.Properties as RepositoryItemQuantityEdit;
+            var properties = this.Properties;
             if (properties != null)
             {
                 // Refreshes the unit caption and precision on entry, in case the value was set

@@ -214,7 +214,7 @@ namespace Beldelin.Library.VisualElements.Editors
                         // converted to screen coordinates.
                         Point pt = new Point(buttonInfo.Bounds.Left, buttonInfo.Bounds.Bottom);
                         pt = quantityEdit.PointToScreen(pt);
-                        ShopPopupForUnit(pt, quantityEdit);
+                        ShowPopupForUnit(pt, quantityEdit);
                     }
                 }
             }
@@ -224,7 +224,7 @@ namespace Beldelin.Library.VisualElements.Editors
         /// Does nothing when read-only or when the value is not a Quantity. The menu lists only
         /// units of the same unit type.
         /// </summary>
-        void ShopPopupForUnit(Point pt, QuantityEdit editor)
+        void ShowPopupForUnit(Point pt, QuantityEdit editor)
         {
             if (ReadOnly)
             {
@@ -246,7 +246,7 @@ namespace Beldelin.Library.VisualElements.Editors
                 button.Tag = unit;
                 // Each menu item converts the quantity that was current when the menu opened into
                 // the chosen unit.
-                button.ItemClick += (param0, param1) =>
+                button.ItemClick += (sender, e) =>
                 {
                     editor.EditValue = quantity.ConvertUnit(button.Tag as Unit); ;
                 };

@@ -19,7 +19,7 @@ namespace Beldelin.Library.VisualElements.Editors
         MemoEdit
     {
         private System.ComponentModel.IContainer components;
-        private DevExpress.Utils.Menu.DXMenuItem item;
+        private DevExpress.Utils.Menu.DXMenuItem getTextBlockMenuItem;
         private int selectionStart;
 
         private Language _textBlockLanguage;
@@ -27,9 +27,9 @@ namespace Beldelin.Library.VisualElements.Editors
         public TextBlockMemoEdit()
         {
             components = new System.ComponentModel.Container();
-            item = new DXMenuItem(TranslatorClass.GetLanguageString("GetTextBlock"));
-            this.Menu.Items.Add(item);
-            item.Click += new EventHandler(item_Click);
+            getTextBlockMenuItem = new DXMenuItem(TranslatorClass.GetLanguageString("GetTextBlock"));
+            this.Menu.Items.Add(getTextBlockMenuItem);
+            getTextBlockMenuItem.Click += new EventHandler(getTextBlockMenuItem_Click);
         }
 
         /// <summary>
@@ -66,7 +66,7 @@ namespace Beldelin.Library.VisualElements.Editors
         /// When the chosen block has no translation in the current language, the user may enter
         /// one. It is stored and saved before being inserted.
         /// </summary>
-        void item_Click(object sender, EventArgs e)
+        void getTextBlockMenuItem_Click(object sender, EventArgs e)
         {
             using (TextBlockSelector textBlockSelector = new TextBlockSelector())
             {
@@ -104,8 +104,7 @@ namespace Beldelin.Library.VisualElements.Editors
                     var selectStart = this.SelectionStart;
                     // Replaces the selected text with the translation, then puts the caret back
                     // where the selection started.
-                    var newText = this.Text.Substring(0, this.SelectionStart) + translation.Value + this.Text.Substring(this.SelectionStart + this.SelectionLength);
-                    this.Text = newText;
+                    this.Text = this.Text.Substring(0, this.SelectionStart) + translation.Value + this.Text.Substring(this.SelectionStart + this.SelectionLength);
                     this.Select(selectStart, 0);
                 }
             }

@@ -12,15 +12,15 @@ namespace Beldelin.Library.VisualElements.Editors
 {
     public class TextBlockMemoExPopupForm : MemoExPopupForm
     {
-        private readonly MemoExEdit ex;
+        private readonly MemoExEdit memoExEdit;
         private readonly DXMenuItem mnuGetTextBlockPopup;
 
         private Language _textBlockLanguage;
 
-        public TextBlockMemoExPopupForm(MemoExEdit ex)
-            : base(ex)
+        public TextBlockMemoExPopupForm(MemoExEdit memoExEdit)
+            : base(memoExEdit)
         {
-            this.ex = ex;
+            this.memoExEdit = memoExEdit;
             // The default language is the language of the application default culture, reduced to
             // its two-letter code.
             _textBlockLanguage = (Language)Language.DefaultLanguage.Culture.TwoLetterISOLanguageName;
@@ -80,14 +80,14 @@ namespace Beldelin.Library.VisualElements.Editors
                             TextblockSelectionActiv = false;
                             return;
                         }
-                        using (var gsd = new GetStringDialog())
+                        using (var getStringDialog = new GetStringDialog())
                         {
-                            if (gsd.ShowDialog() == DialogResult.Cancel)
+                            if (getStringDialog.ShowDialog() == DialogResult.Cancel)
                             {
                                 TextblockSelectionActiv = false;
                                 return;
                             }
-                            textblockLang = textblock.AddTranslation(_textBlockLanguage, gsd.EnteredString);
+                            textblockLang = textblock.AddTranslation(_textBlockLanguage, getStringDialog.EnteredString);
                         }
                         textblock.Save();
                     }
@@ -104,9 +104,9 @@ namespace Beldelin.Library.VisualElements.Editors
         {
             // The menu may be rebuilt or reused, so the item is added only if it is not present
             // yet.
-            foreach (object obj in e.Menu.Items)
+            foreach (object menuItem in e.Menu.Items)
             {
-                if (obj == mnuGetTextBlockPopup)
+                if (menuItem == mnuGetTextBlockPopup)
                 {
                     return;
                 }

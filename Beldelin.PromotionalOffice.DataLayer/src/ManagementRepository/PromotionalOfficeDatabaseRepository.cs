@@ -51,10 +51,10 @@ namespace Beldelin.PromotionalOffice.DataLayer.ManagementRepository
             return ManagementConnection.Session.Load<BeldelinPartner>(partnerId).PromotionalOfficeDatabases;
         }
 
-        public PromotionalOfficeDatabase GetCompanyById(long promotionalOfficeDatabase)
+        public PromotionalOfficeDatabase GetCompanyById(long promotionalOfficeDatabaseId)
         {
             // Get returns null for an unknown id instead of throwing.
-            return ManagementConnection.Session.Get<PromotionalOfficeDatabase>(promotionalOfficeDatabase);
+            return ManagementConnection.Session.Get<PromotionalOfficeDatabase>(promotionalOfficeDatabaseId);
         }
 
         public PromotionalOfficeDatabase GetCompanyByDatabaseId(Guid databaseId)

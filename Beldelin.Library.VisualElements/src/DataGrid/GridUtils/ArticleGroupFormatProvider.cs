@@ -64,19 +64,19 @@ namespace Beldelin.Library.VisualElements.DataGrid.GridUtils
 			{
 				// An unboxing cast accepts only a boxed long. An int or any other type throws here
 				// and is shown through ToString.
-				var i = (long)arg;
+				var articleGroupId = (long)arg;
 				// The id -1 is never looked up and always shows the translated "AdvancedInvoice"
 				// text.
-				if (i == -1)
+				if (articleGroupId == -1)
 				{
 					return TranslatorClass.GetLanguageString("AdvancedInvoice");
 				}
-				var obj = ArticleGroupList.GetItem(i);
-				if (obj == null)
+				var articleGroup = ArticleGroupList.GetItem(articleGroupId);
+				if (articleGroup == null)
 				{
 					return string.Empty;
 				}
-				return obj.Show;
+				return articleGroup.Show;
 			}
 			catch (InvalidCastException)
 			{

@@ -55,8 +55,7 @@ namespace Beldelin.Library.VisualElements.DataGrid.GridUtils
 			column.DisplayFormat.FormatType = DevExpress.Utils.FormatType.Custom;
 			// The instance comes from the application container rather than from new, so the
 			// container supplies the translator.
-			var value = DefaultApplicationContext.Current.GetService<ArticleTextTypeFormatter>();
-			column.DisplayFormat.Format = value;
+			column.DisplayFormat.Format = DefaultApplicationContext.Current.GetService<ArticleTextTypeFormatter>();
 		}
 	}
 }

@@ -89,8 +89,8 @@ namespace Beldelin.Library.VisualElements.DataGrid.GridUtils
 			{
 				// Only a boxed long passes this cast. Other types fall back to ToString instead of
 				// a colour lookup.
-				var i = (long)arg;
-				var found = GetList().GetItemByKey(i);
+				var colorId = (long)arg;
+				var found = GetList().GetItemByKey(colorId);
 				if (found == null)
 				{
 					return ItemNotFoundText;

@@ -37,21 +37,21 @@ namespace Beldelin.Library.VisualElements.DataGrid.GridUtils
 
 			try
 			{
-				long i;
+				long customerId;
 				// The argument is parsed from its text form, so an int 42, a long 42 and the
 				// string "42" all look up customer 42. Non-numeric text is shown unchanged.
-				if (!long.TryParse(arg.ToString(), out i))
+				if (!long.TryParse(arg.ToString(), out customerId))
 				{
 					return arg.ToString();
 				}
-				var s = CustomerFormaterList.GetValueByCustomerId(i, _customerFormaterData);
+				var displayText = CustomerFormaterList.GetValueByCustomerId(customerId, _customerFormaterData);
 
 				// A null or empty lookup result is shown as an empty string.
-				if (string.IsNullOrEmpty(s))
+				if (string.IsNullOrEmpty(displayText))
 				{
 					return string.Empty;
 				}
-				return s;
+				return displayText;
 			}
 			catch (InvalidCastException)
 			{

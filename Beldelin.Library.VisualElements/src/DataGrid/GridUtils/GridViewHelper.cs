@@ -21,13 +21,13 @@ namespace Beldelin.Library.VisualElements.DataGrid.GridUtils
 
             // Uses the current mouse position, so this only makes sense from a mouse event
             // handler. Screen coordinates are converted to grid control coordinates.
-            var hitTest = gridView.GridControl.PointToClient(Control.MousePosition);
-            GridHitInfo hitInfo = gridView.CalcHitInfo(hitTest);
+            var clientPoint = gridView.GridControl.PointToClient(Control.MousePosition);
+            GridHitInfo hitInfo = gridView.CalcHitInfo(clientPoint);
             // Anywhere outside a row yields default(T), which is null for reference types.
             if (hitInfo.InRow)
             {
                 // Throws InvalidCastException when the row object is not a T.
-                businessObject = (T) ((object) gridView.GetRow(hitInfo.RowHandle));
+                businessObject = (T) gridView.GetRow(hitInfo.RowHandle);
             }
 
             return businessObject;

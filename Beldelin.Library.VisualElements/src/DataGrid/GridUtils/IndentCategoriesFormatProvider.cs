@@ -65,8 +65,8 @@ namespace Beldelin.Library.VisualElements.DataGrid.GridUtils
 				// long 7 becomes 7. A value beyond int range raises OverflowException and
 				// non-numeric text raises FormatException, and neither is caught below. Only
 				// non-convertible types fall back to ToString.
-				var i = Convert.ToInt32(arg);
-				var indentCategories = IndentCategoriesList.GetItem(i);
+				var indentCategoryId = Convert.ToInt32(arg);
+				var indentCategories = IndentCategoriesList.GetItem(indentCategoryId);
 				if (indentCategories == null)
 				{
 					return string.Empty;

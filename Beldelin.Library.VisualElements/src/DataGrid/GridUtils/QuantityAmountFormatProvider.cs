@@ -29,8 +29,8 @@ namespace Beldelin.Library.VisualElements.DataGrid.GridUtils
 			{
 				// Only a boxed decimal passes this cast. For example 12.500m gives "12.5", 3.456m
 				// gives "3.46" and 10m gives "10". The separator follows the current culture.
-				var i = (decimal)arg;
-				return string.Format("{0:0.##}", i);
+				var quantity = (decimal)arg;
+				return string.Format("{0:0.##}", quantity);
 			}
 			catch (InvalidCastException)
 			{

@@ -29,10 +29,10 @@ namespace Beldelin.Library.VisualElements.DataGrid.GridUtils
             if (arg == null)
                 return string.Empty;
 
-            string encryptedText = arg.ToString();
+            string textKey = arg.ToString();
 
             // The cell value is used as the lookup key, so the stored data stays untranslated.
-            return TranslatorClass.GetLanguageString(encryptedText);
+            return TranslatorClass.GetLanguageString(textKey);
         }
 
         #region Additional methods

@@ -33,28 +33,28 @@ namespace Beldelin.Library.VisualElements.Editors.TypeConverters
                 // Bit mask of the properties that differ from their defaults: 1 field name, 2
                 // caption, 4 width other than 20, 8 format type, 16 format string, 32 hidden, 64
                 // alignment, 128 sort order.
-                int argCount = 0;
+                int propertyMask = 0;
                 if (columnInfo.FieldName != String.Empty)
-                    argCount |= 1;
+                    propertyMask |= 1;
                 if (columnInfo.Caption != String.Empty)
-                    argCount |= 2;
+                    propertyMask |= 2;
                 if (columnInfo.Width != 20)
-                    argCount |= 4;
+                    propertyMask |= 4;
                 if (columnInfo.FormatType != FormatType.None)
-                    argCount |= 8;
+                    propertyMask |= 8;
                 if (columnInfo.FormatString != String.Empty)
-                    argCount |= 16;
+                    propertyMask |= 16;
                 if (!columnInfo.Visible)
-                    argCount |= 32;
+                    propertyMask |= 32;
                 if (columnInfo.Alignment != HorzAlignment.Default)
-                    argCount |= 64;
+                    propertyMask |= 64;
                 if (columnInfo.SortOrder != DevExpress.Data.ColumnSortOrder.None)
-                    argCount |= 128;
+                    propertyMask |= 128;
                 object[] parameters;
                 // Picks the shortest constructor that carries every set bit. For example, field,
                 // caption and width give 1|2|4 = 7, and adding alignment gives 71. Any other mask
                 // falls back to the full eight-argument constructor.
-                switch (argCount)
+                switch (propertyMask)
                 {
                     case 0:
                         constructor = typeof(PromoLookUpColumnInfo).GetConstructor(new Type[0]);

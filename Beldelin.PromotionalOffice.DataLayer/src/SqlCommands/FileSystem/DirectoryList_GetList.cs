@@ -24,10 +24,10 @@ namespace Beldelin.PromotionalOffice.DataLayer.SqlCommands.FileSystem
             _level = Parameters.Add("Level", SqlType.Int);
         }
 
-        public IEnumerable<IDirectoryInfo> Execute(Guid rootDirectoryInfo, int level)
+        public IEnumerable<IDirectoryInfo> Execute(Guid rootDirectoryId, int level)
         {
             List<IDirectoryInfo> directoryInfos = new List<IDirectoryInfo>();
-            _treeNode.Value = rootDirectoryInfo;
+            _treeNode.Value = rootDirectoryId;
             _level.Value = level;
             using (SafeDataReader safeDataReader = this.ExecuteSafeReader())
             {

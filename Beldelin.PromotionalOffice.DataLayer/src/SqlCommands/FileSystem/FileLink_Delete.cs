@@ -42,9 +42,9 @@ namespace Beldelin.PromotionalOffice.DataLayer.SqlCommands.FileSystem
         /// Sets the id and runs the procedure in one call; the command can be reused for several
         /// deletes.
         /// </summary>
-        public void Delete(Guid fileLink)
+        public void Delete(Guid fileLinkId)
         {
-            fileLinkIdParameter.Value = fileLink;
+            fileLinkIdParameter.Value = fileLinkId;
             this.ExecuteNonQuery();
         }
     }

@@ -28,14 +28,14 @@ namespace Beldelin.PromotionalOffice.DataLayer.SqlCommands.FileSystem
 			fileId.Value = value;
 			try
 			{
-				int exites = ExecuteNonQuery();
+				int affectedRows = ExecuteNonQuery();
 				// Zero affected rows means no row matched the id, so a missing file is reported as
 				// an error instead of a silent success.
-				if (exites == 0)
+				if (affectedRows == 0)
 				{
 					throw new InvalidOperationException("File does not exist");
 				}
-				return exites;
+				return affectedRows;
 			}
 			catch (SqlException sqlException)
 			{

@@ -35,7 +35,7 @@ namespace Beldelin.PromotionalOffice.DataLayer.SqlCommands.FileSystem
 		/// <summary>
 		/// The out values are the row version and creation time that the procedure assigns.
 		/// </summary>
-		public void Execute(Guid treeNodeId, string name, string description, string fileLocation, Guid parentTreeNodeId, long fileSize, long creatorId1, FileType fileType,string fileExtension, out byte[] newtimestamp, out DateTime dateTime)
+		public void Execute(Guid treeNodeId, string name, string description, string fileLocation, Guid parentTreeNodeId, long fileSize, long creatorId, FileType fileType,string fileExtension, out byte[] newTimestamp, out DateTime newCreatedAt)
 		{
 			this.fileId.Value = treeNodeId;
 			this.fileName.Value = name;
@@ -43,15 +43,15 @@ namespace Beldelin.PromotionalOffice.DataLayer.SqlCommands.FileSystem
 			this.datastoreFileLocation.Value = fileLocation;
 			this.parentDirectoryId.Value = parentTreeNodeId;
 			this.description.Value = description;
-			this.creatorId.Value = creatorId1;
+			this.creatorId.Value = creatorId;
 			// The enum is passed as its value for the Int parameter FileTypeId.
 			this.fileTypeId.Value = fileType;
 			this.fileExtension.Value = fileExtension;
 			// Timestamp and creation time are read back only after execution, when the outputs are
 			// filled.
 			ExecuteNonQuery();
-			newtimestamp = (byte[])this.newTimestamp.Value;
-			dateTime = (DateTime)this.newCreatedAt.Value;
+			newTimestamp = (byte[])this.newTimestamp.Value;
+			newCreatedAt = (DateTime)this.newCreatedAt.Value;
 		}
 
 		private readonly SqlParameter fileId;

@@ -13,7 +13,7 @@ namespace Beldelin.PromotionalOffice.DataLayer.SqlCommands.FileSystem
     /// </summary>
     public class TreeNodeInfo_GetInfo : SqlCommand
     {
-        private readonly SqlParameter sqlParameter;
+        private readonly SqlParameter treeNodeIdParameter;
 
         public TreeNodeInfo_GetInfo(SqlConnection connection)
         {
@@ -21,12 +21,12 @@ namespace Beldelin.PromotionalOffice.DataLayer.SqlCommands.FileSystem
             CommandText = "TreeNodeInfo_GetInfo";
             CommandType = CommandType.StoredProcedure;
 
-            this.sqlParameter = Parameters.Add("TreeNodeId", SqlType.UniqueIdentifier);
+            this.treeNodeIdParameter = Parameters.Add("TreeNodeId", SqlType.UniqueIdentifier);
         }
 
         public IChildTreeNodeInfo Execute(Guid treeNodeId)
         {
-            this.sqlParameter.Value = treeNodeId;
+            this.treeNodeIdParameter.Value = treeNodeId;
             using (SafeDataReader safeDataReader = this.ExecuteSafeReader())
             {
                 // An id with no row raises DataNotFoundException instead of returning null.

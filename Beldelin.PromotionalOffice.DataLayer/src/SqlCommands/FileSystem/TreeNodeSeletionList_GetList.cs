@@ -31,10 +31,10 @@ namespace Beldelin.PromotionalOffice.DataLayer.SqlCommands.FileSystem
         /// With onlyAttachements false every row is returned; with true, folders are always kept
         /// and other nodes only when they are attachments.
         /// </summary>
-        public IEnumerable<IDirectoryInfo> Execute(Guid rootDirectoryInfo, int level, bool onlyAttachements)
+        public IEnumerable<IDirectoryInfo> Execute(Guid rootDirectoryId, int level, bool onlyAttachements)
         {
             var list = new List<IDirectoryInfo>();
-            this._treeNode.Value = rootDirectoryInfo;
+            this._treeNode.Value = rootDirectoryId;
             this._level.Value = level;
 
             using (SafeDataReader dr = this.ExecuteSafeReader())

@@ -32,9 +32,9 @@ namespace Beldelin.PromotionalOffice.DataLayer.SqlCommands.FileSystem
         /// The enum goes into an Int parameter; the cast at the return assumes the procedure always
         /// sets the output.
         /// </summary>
-        public Guid Execute(Common.PrimaryReferenceType primaryReferenceType, long customerId)
+        public Guid Execute(Common.PrimaryReferenceType primaryReferenceType, long businessEntityId)
         {
-            this.businessEntityId.Value = customerId;
+            this.businessEntityId.Value = businessEntityId;
             this.businessEntityType.Value = primaryReferenceType;
 
             ExecuteNonQuery();

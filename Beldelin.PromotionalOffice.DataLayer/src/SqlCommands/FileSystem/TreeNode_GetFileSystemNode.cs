@@ -18,12 +18,12 @@ namespace Beldelin.PromotionalOffice.DataLayer.SqlCommands.FileSystem
         /// <summary>
         /// The same connection is reused for the follow-up directory lookup.
         /// </summary>
-        private SqlConnection sqlCommand;
+        private SqlConnection connection;
 
         public TreeNode_GetFileSystemNode(SqlConnection connection)
         {
             Connection = connection;
-            this.sqlCommand = connection;
+            this.connection = connection;
             CommandText = "TreeNode_GetFileSystemNode";
             CommandType = CommandType.StoredProcedure;
 
@@ -31,20 +31,20 @@ namespace Beldelin.PromotionalOffice.DataLayer.SqlCommands.FileSystem
             this.idParameter = Parameters.Add("Id", SqlType.BigInt);
         }
 
-        public IDirectoryInfo Execute(PrimaryReferenceType primaryReferenceType, Int64 articleId)
+        public IDirectoryInfo Execute(PrimaryReferenceType primaryReferenceType, Int64 businessEntityId)
         {
             this.primaryReferenceTypeParameter.Value = primaryReferenceType;
-            this.idParameter.Value = articleId;
+            this.idParameter.Value = businessEntityId;
 
             try
             {
                 // A non-Guid scalar, for example a database null, leaves the result null.
-                object getValue = this.ExecuteScalar();
+                object scalar = this.ExecuteScalar();
                 IDirectoryInfo filesystemNode = null;
-                if (getValue is Guid)
+                if (scalar is Guid)
                 {
-                    Guid directoryId = (Guid)getValue;
-                    using (Directory_GetById directoryGetById = new Directory_GetById(this.sqlCommand))
+                    Guid directoryId = (Guid)scalar;
+                    using (Directory_GetById directoryGetById = new Directory_GetById(this.connection))
                     {
                         filesystemNode = directoryGetById.Execute(directoryId);
                     }
