@@ -182,8 +182,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
             // The copy runs through the data portal, and the id of the created article is read
             // from the finished command.
             var command = DataPortal.Execute(new ArticleCopyCommand(customerId));
-            var articleId = command.NewArticleId;
-            return articleId;
+            return command.NewArticleId;
         }
 
         /// <summary>

@@ -82,7 +82,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
                 {
                     IFileSystem fileSystem = POServiceProvider.GetService<IFileSystem>();
                     // LoadProperty is used so loading the content does not mark the item dirty.
-                    this.LoadProperty<Byte[]>(PictureContentProperty, fileSystem.GetFile((Guid)this.PictureId));
+                    this.LoadProperty<Byte[]>(PictureContentProperty, fileSystem.GetFile(this.PictureId));
                 }
                 return this.GetProperty(PictureContentProperty);
             }
@@ -157,9 +157,9 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
         /// </summary>
         public override bool Equals(object obj)
         {
-            ArticlePicture _objectToCompare = obj as ArticlePicture;
-            if (_objectToCompare == null) return false;
-            return this.PictureId.Equals(_objectToCompare.PictureId);
+            ArticlePicture picture = obj as ArticlePicture;
+            if (picture == null) return false;
+            return this.PictureId.Equals(picture.PictureId);
         }
 
         public override int GetHashCode()

@@ -69,9 +69,9 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
             return newtext;
         }
 
-        public string GetArticleText(ArticleTextType text1, Language language)
+        public string GetArticleText(ArticleTextType type, Language language)
         {
-            return Get(text1, language).Value;
+            return Get(type, language).Value;
         }
 
         /// <summary>
@@ -82,8 +82,8 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
         {
             foreach (var item in Enum.GetValues(typeof(ArticleTextType)))
             {
-                var tet = (ArticleTextType)item;
-                yield return Get(tet, language);
+                var textType = (ArticleTextType)item;
+                yield return Get(textType, language);
             }
         }
     }

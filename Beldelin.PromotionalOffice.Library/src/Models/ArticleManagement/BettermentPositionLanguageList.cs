@@ -62,7 +62,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
         /// </summary>
         public BettermentPositionLanguage GetItem(Language languageId)
         {
-            Language temp = (Language)languageId.Culture.TwoLetterISOLanguageName;
+            Language baseLanguage = (Language)languageId.Culture.TwoLetterISOLanguageName;
             // When no entry matches, a fresh unsaved entry is returned that is not added to the
             // list, so callers never get null.
             BettermentPositionLanguage returnvalue = BettermentPositionLanguage.NewBettermentPositionLanguage();
@@ -70,7 +70,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
             foreach (BettermentPositionLanguage item in this)
             {
                 // No break, so if several entries share a language the last one wins.
-                if (item.LanguageId == temp)
+                if (item.LanguageId == baseLanguage)
                     returnvalue = item;
             }
             return returnvalue;

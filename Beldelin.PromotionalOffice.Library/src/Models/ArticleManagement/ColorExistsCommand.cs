@@ -69,8 +69,8 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
 					cmd.Parameters.Add("@colorKey", SqlType.NVarChar, 255).Value = ColorKey;
 					// COUNT returns a SQL int, so the unboxing cast to int matches; zero rows
 					// yields zero and a false result.
-					var res = (int)cmd.ExecuteScalar();
-					ColorExists = res > 0;
+					var count = (int)cmd.ExecuteScalar();
+					ColorExists = count > 0;
 				}
 			}
 		}

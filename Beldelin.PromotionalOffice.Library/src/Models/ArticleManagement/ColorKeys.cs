@@ -60,9 +60,9 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
 		{
 			// Each lookup fetches the full list again, so looping over many ids repeats the query
 			// each time.
-			var tmp = ColorKeys.GetList().GetItemByKey(colorId);
-			if (tmp != null)
-				return new ColorDef(tmp);
+			var colorKey = ColorKeys.GetList().GetItemByKey(colorId);
+			if (colorKey != null)
+				return new ColorDef(colorKey);
 			return null;
 		}
 
@@ -71,9 +71,9 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
 			Guard.IsNotNull(nocolor, "nocolor");
 			// Matches on the key text through the list's own comparison; with duplicate keys the
 			// first entry found is used.
-			var tmp = ColorKeys.GetList().GetItemByValue(nocolor);
-			if (tmp != null)
-				return new ColorDef(tmp);
+			var colorKey = ColorKeys.GetList().GetItemByValue(nocolor);
+			if (colorKey != null)
+				return new ColorDef(colorKey);
 			return null;
 		}
 

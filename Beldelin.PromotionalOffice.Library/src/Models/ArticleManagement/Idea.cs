@@ -333,10 +333,10 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
         {
             // The parameterless constructor marks the idea as a child, so it is meant to be saved
             // through its list.
-            var local = new Idea();
-            local.CreateUniqueId();
-            local.BusinessRules.CheckRules();
-            return local;
+            var idea = new Idea();
+            idea.CreateUniqueId();
+            idea.BusinessRules.CheckRules();
+            return idea;
         }
 
         #endregion

@@ -72,11 +72,11 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
         [RunLocal]
         public static LinkForPositionRestrictionItem NewObject()
         {
-            var obj = new LinkForPositionRestrictionItem();
+            var item = new LinkForPositionRestrictionItem();
             // Gives the unsaved object an identity before it has a database key; PrimaryId is only
             // replaced by the generated key in PostInsert.
-            obj.CreateUniqueId();
-            return obj;
+            item.CreateUniqueId();
+            return item;
         }
 
         /// <summary>

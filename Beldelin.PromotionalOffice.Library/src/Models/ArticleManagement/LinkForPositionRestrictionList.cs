@@ -28,9 +28,9 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
         /// </summary>
         protected override object AddNewCore()
 		{
-			var obj = LinkForPositionRestrictionItem.NewObject();
-			Add(obj);
-			return obj;
+			var item = LinkForPositionRestrictionItem.NewObject();
+			Add(item);
+			return item;
 		}  
         #endregion
 		#region Constructor

@@ -86,9 +86,9 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
         [RunLocal]
         public static LinkLacsForAutomaticalInsertItem NewObject()
         {
-            var obj = new LinkLacsForAutomaticalInsertItem();
-            obj.CreateUniqueId();
-            return obj;
+            var item = new LinkLacsForAutomaticalInsertItem();
+            item.CreateUniqueId();
+            return item;
         }
 
         /// <summary>
@@ -213,17 +213,17 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
         /// Maps the ToType column code to an enum value; 26, 9, 42 and 8 are the codes handled,
         /// every other value gives Article.
         /// </summary>
-        private PrimaryReferenceType ChangeToType(int dummy)
+        private PrimaryReferenceType ChangeToType(int toTypeId)
         {
-            switch (dummy)
+            switch (toTypeId)
             {
-                case 26:
+                case (int)PrimaryReferenceType.Betterment:
                     return PrimaryReferenceType.Betterment;
-                case 9:
+                case (int)PrimaryReferenceType.ComposedArticle:
                     return PrimaryReferenceType.ComposedArticle;
-                case 42:
+                case (int)PrimaryReferenceType.Expense:
                     return PrimaryReferenceType.Expense;
-                case 8:
+                case (int)PrimaryReferenceType.Article:
                     return PrimaryReferenceType.Article;
                 default:
                     return PrimaryReferenceType.Article;

@@ -79,8 +79,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement {
             try {
                 // DataPortal wraps server-side failures, and callers see the business exception
                 // instead of the wrapper.
-                var retVal = DataPortal.Fetch<LinkLacsForAutomaticalInsertList>(new GetByIdCriteria(linkArticleColorSizeId));
-                return retVal;
+                return DataPortal.Fetch<LinkLacsForAutomaticalInsertList>(new GetByIdCriteria(linkArticleColorSizeId));
             } catch (DataPortalException ex) {
                 // rethrow the inner exception
                 throw ex.BusinessException;

@@ -94,8 +94,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
         {
             try
             {
-                var result = DataPortal.Fetch<RelayFutureChangeList>(new GetByIdCriteria(linkArticleColorSizeId));
-                return result;
+                return DataPortal.Fetch<RelayFutureChangeList>(new GetByIdCriteria(linkArticleColorSizeId));
             }
             catch (DataPortalException ex)
             {

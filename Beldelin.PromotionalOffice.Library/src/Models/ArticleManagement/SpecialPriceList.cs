@@ -397,12 +397,12 @@ WHERE
                     {
                         continue;
                     }
-                    var thispriceGroupPrice = priceGroupList.Value.GetPrice(quantity);
-                    if (price.HasValue && !(thispriceGroupPrice < price))
+                    var priceGroupPrice = priceGroupList.Value.GetPrice(quantity);
+                    if (price.HasValue && !(priceGroupPrice < price))
                     {
                         continue;
                     }
-                    price = thispriceGroupPrice;
+                    price = priceGroupPrice;
                 }
                 // The merged items are new and carry only Quantity and Price. IsCompletePrice,
                 // validity dates and group are left at their defaults, so a complete-price total

@@ -31,8 +31,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
 			{
 				// A data portal failure is traced and turned into null, so callers must handle a
 				// missing folder.
-				var result = DataPortal.FetchChild<ArticleFileSystem>(new FetchFileSystemCriteria(treeNodeId, article));
-				return result;
+				return DataPortal.FetchChild<ArticleFileSystem>(new FetchFileSystemCriteria(treeNodeId, article));
 
 			}
 			catch (DataPortalException ex)

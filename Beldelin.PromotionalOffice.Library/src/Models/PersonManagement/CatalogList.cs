@@ -239,13 +239,13 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
         /// <summary>
         /// Returns the last entry with a matching Id, or null when none matches.
         /// </summary>
-        internal Catalog GetByCatalogId(long _catalogId)
+        internal Catalog GetByCatalogId(long catalogId)
         {
             Catalog retVal = null;
 
             foreach (var item in this)
             {
-                if ( item.Id == _catalogId )
+                if ( item.Id == catalogId )
                     retVal = item;
             }
 

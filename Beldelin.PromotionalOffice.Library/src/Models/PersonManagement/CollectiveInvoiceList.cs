@@ -128,18 +128,18 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
         public static CollectiveInvoiceList GetListWithAnyFilter()
         {
             var list = GetList();
-            var ts = DefaultApplicationContext.Current.GetService<Module.Translator.ITranslatorModule>();
+            var translator = DefaultApplicationContext.Current.GetService<Module.Translator.ITranslatorModule>();
             
             CollectiveInvoice collectiveInvoice = CollectiveInvoice.NewCollectiveInvoice();
-            collectiveInvoice.Description = ts.GetLanguageString("AnyCollectiveInvoice");
+            collectiveInvoice.Description = translator.GetLanguageString("AnyCollectiveInvoice");
             collectiveInvoice.SetId = -1;
-            collectiveInvoice.Show = ts.GetLanguageString("AnyCollectiveInvoice");
+            collectiveInvoice.Show = translator.GetLanguageString("AnyCollectiveInvoice");
             list.Add(collectiveInvoice);
 
             collectiveInvoice = CollectiveInvoice.NewCollectiveInvoice();
-            collectiveInvoice.Description = ts.GetLanguageString("NoCollectiveInvoice");
+            collectiveInvoice.Description = translator.GetLanguageString("NoCollectiveInvoice");
             collectiveInvoice.SetId = -2;
-            collectiveInvoice.Show = ts.GetLanguageString("NoCollectiveInvoice");
+            collectiveInvoice.Show = translator.GetLanguageString("NoCollectiveInvoice");
             list.Add(collectiveInvoice);
             return list;
         }

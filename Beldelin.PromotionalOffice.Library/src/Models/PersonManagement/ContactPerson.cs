@@ -322,9 +322,9 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
         {
             get
             {
-                var temp = string.Format("{0} {1} {2} <{3}>", Salutation, FirstName, LastName, EMailAddress);
-                temp = temp.Trim();
-                return temp;
+                var shortString = string.Format("{0} {1} {2} <{3}>", Salutation, FirstName, LastName, EMailAddress);
+                shortString = shortString.Trim();
+                return shortString;
             }
         }
 

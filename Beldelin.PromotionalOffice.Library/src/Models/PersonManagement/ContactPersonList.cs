@@ -145,11 +145,11 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
                 this.mainContactPerson = null;
                 if (this.mainContactPerson == null)
                 {
-                    foreach (ContactPerson tmp in this)
+                    foreach (ContactPerson contactPerson in this)
                     {
-                        if (tmp.IsMain)
+                        if (contactPerson.IsMain)
                         {
-                            this.mainContactPerson = tmp;
+                            this.mainContactPerson = contactPerson;
                             break;
                         }
                     }
@@ -160,9 +160,9 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
 
         public bool Contains(long contactPersonId)
         {
-            foreach (ContactPerson tmp in this)
+            foreach (ContactPerson contactPerson in this)
             {
-                if (tmp.ContactPersonId == contactPersonId)
+                if (contactPerson.ContactPersonId == contactPersonId)
                 {
                     return true;
                 }
@@ -175,8 +175,8 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
         /// </summary>
         internal void AddNonSaveableContactPerson(long contactPersonId, string lastName, string firstName, Language languageId)
         {
-            ContactPerson tmp = ContactPerson.CreateNonSaveableContactPerson(contactPersonId, lastName, firstName, languageId);
-            this.Add(tmp);
+            ContactPerson contactPerson = ContactPerson.CreateNonSaveableContactPerson(contactPersonId, lastName, firstName, languageId);
+            this.Add(contactPerson);
         }
 
         /// <summary>
@@ -184,11 +184,11 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
         /// </summary>
         public ContactPerson GetContactPerson(long contactPersonId)
         {
-            foreach (ContactPerson tmp in this)
+            foreach (ContactPerson contactPerson in this)
             {
-                if (tmp.ContactPersonId == contactPersonId)
+                if (contactPerson.ContactPersonId == contactPersonId)
                 {
-                    return tmp;
+                    return contactPerson;
                 }
             }
             return null;
@@ -200,11 +200,11 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
         /// </summary>
         public long? GetContactPersonIdOldNumber(long contactPersonIdOld)
         {
-            foreach (ContactPerson tmp in this)
+            foreach (ContactPerson contactPerson in this)
             {
-                if (tmp.ContactPersonIdOld == contactPersonIdOld)
+                if (contactPerson.ContactPersonIdOld == contactPersonIdOld)
                 {
-                    return tmp.ContactPersonId;
+                    return contactPerson.ContactPersonId;
                 }
             }
 

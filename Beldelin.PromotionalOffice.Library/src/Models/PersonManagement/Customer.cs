@@ -1058,8 +1058,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
         {
             // Unlike the Guid and debitor number lookups, this overload does not turn a missing
             // customer into null.
-            Customer retVal = DataPortal.Fetch<Customer>(new GetByIdCriteria(customerId));
-            return retVal;
+            return DataPortal.Fetch<Customer>(new GetByIdCriteria(customerId));
         }
 
         public static Customer GetCustomer(Guid customerIdentifier)
@@ -1910,8 +1909,7 @@ EXEC [CSLA_Customer_GetDetailsById] @CustomerId";
                     this.OnPropertyChanged("EMailAddress");
                     if (this.HomePage == String.Empty && value.Contains("@"))
                     {
-                        string temp = value.Split('@')[1];
-                        this.HomePage = "www." + temp;
+                        this.HomePage = "www." + value.Split('@')[1];
                     }
                 }
 			}

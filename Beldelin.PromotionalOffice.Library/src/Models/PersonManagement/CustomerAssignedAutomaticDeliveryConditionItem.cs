@@ -253,8 +253,7 @@ WHERE
 
         public static CustomerAssignedAutomaticDeliveryConditionItem CreateNewObject()
         {
-            CustomerAssignedAutomaticDeliveryConditionItem result = DataPortal.CreateChild<CustomerAssignedAutomaticDeliveryConditionItem>();
-            return result;
+            return DataPortal.CreateChild<CustomerAssignedAutomaticDeliveryConditionItem>();
         }
 
         internal static CustomerAssignedAutomaticDeliveryConditionItem FetchItem(SafeDataReader reader)

@@ -411,17 +411,17 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
 
                 // The list is chosen by the target's PrimaryReferenceTypeId, so that type must be
                 // set before CatalogId for the lookup to use the right list.
-                var tmpList = CatalogList.GetList((CsEnums.PrimaryReferenceType)target.PrimaryReferenceTypeId);
+                var catalogList = CatalogList.GetList((CsEnums.PrimaryReferenceType)target.PrimaryReferenceTypeId);
 
-                if (tmpList != null)
+                if (catalogList != null)
                 {
-                    var tmpCatalog = tmpList.GetByCatalogId(target.CatalogId);
+                    var catalog = catalogList.GetByCatalogId(target.CatalogId);
 
                     // If the id is not found the old CatalogName stays, so the name can fall out
                     // of step with CatalogId.
-                    if (tmpCatalog != null)
+                    if (catalog != null)
                     {
-                        target.CatalogName = tmpCatalog.Show;
+                        target.CatalogName = catalog.Show;
                     }
                 };
             }

@@ -128,9 +128,8 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
             {
                 // Items are joined in list order with ", ", for example "A, B"; an empty list
                 // gives an empty string.
-                var l = this.Select(c => c.ShortShowString).ToArray();
-                var o = String.Join(", ", l);
-                return o;
+                var shortShowStrings = this.Select(c => c.ShortShowString).ToArray();
+                return String.Join(", ", shortShowStrings);
             }
         }
         public CsEnums.PrimaryReferenceType ReferenceType

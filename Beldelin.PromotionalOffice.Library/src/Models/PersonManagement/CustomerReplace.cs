@@ -97,8 +97,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
 
         public static CustomerReplace CreateNewCustomerReplace()
         {
-            var ret = new CustomerReplace();
-            return ret;
+            return new CustomerReplace();
         }
         public void UpdatePreviewList()
         {

@@ -133,8 +133,8 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
                     // a language the later one is flagged and the first stays valid.
                     if (!ReferenceEquals(textCollection.GetText(lang), context.Target))
                     {
-                        string res = DefaultBusinessRulesContext.Current.GetService<ITranslatorModule>().GetLanguageString("DuplicateLanguage");
-                        context.AddErrorResult(PrimaryProperty, res);
+                        string message = DefaultBusinessRulesContext.Current.GetService<ITranslatorModule>().GetLanguageString("DuplicateLanguage");
+                        context.AddErrorResult(PrimaryProperty, message);
                     }
                 }
             }

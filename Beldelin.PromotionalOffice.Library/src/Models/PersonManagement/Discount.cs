@@ -330,10 +330,10 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
         {
             // The reference type is passed through to Child_Create before the temporary id is
             // assigned.
-            var temp = DataPortal.CreateChild<Discount>(referenceType);
-            temp.CreateUniqueId();
+            var discount = DataPortal.CreateChild<Discount>(referenceType);
+            discount.CreateUniqueId();
 
-            return temp;
+            return discount;
         }
 
         internal static Discount FetchItem(SafeDataReader reader)
@@ -456,13 +456,13 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
                     cm2.Parameters.Add("ValidFrom", SqlType.DateTime).Value = ReadProperty(ValidFromProperty).DBValue;
                     cm2.Parameters.Add("ValidTill", SqlType.DateTime).Value = ReadProperty(ValidTillProperty).DBValue;
 
-                    var temp1 = ReadProperty(ArticleGroupIdProperty);
+                    var articleGroupId = ReadProperty(ArticleGroupIdProperty);
                     // A null product group is sent as DBNull so the column stores NULL rather than
                     // failing on a null value.
-                    cm2.Parameters.Add("ArticleGroupId", SqlType.Int).Value = temp1.HasValue ? (object)temp1.Value : DBNull.Value;
+                    cm2.Parameters.Add("ArticleGroupId", SqlType.Int).Value = articleGroupId.HasValue ? (object)articleGroupId.Value : DBNull.Value;
 
-                    var temp2 = ReadProperty(SignIdProperty);
-                    cm2.Parameters.Add("SignId", SqlType.Int).Value = temp2.HasValue ? (object)temp2.Value : DBNull.Value;
+                    var signId = ReadProperty(SignIdProperty);
+                    cm2.Parameters.Add("SignId", SqlType.Int).Value = signId.HasValue ? (object)signId.Value : DBNull.Value;
 
                     cm2.Parameters.Add("Timestamp", SqlType.Timestamp).Direction = ParameterDirection.Output;
                     cm2.Parameters.Add("DiscountId", SqlType.BigInt).Direction = ParameterDirection.Output;
@@ -506,11 +506,11 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
                     cm2.Parameters.Add("ValidFrom", SqlType.DateTime).Value = ReadProperty(ValidFromProperty).DBValue;
                     cm2.Parameters.Add("ValidTill", SqlType.DateTime).Value = ReadProperty(ValidTillProperty).DBValue;
 
-                    var temp1 = ReadProperty(ArticleGroupIdProperty);
-                    cm2.Parameters.Add("ArticleGroupId", SqlType.Int).Value = temp1.HasValue ? (object)temp1.Value : DBNull.Value;
+                    var articleGroupId = ReadProperty(ArticleGroupIdProperty);
+                    cm2.Parameters.Add("ArticleGroupId", SqlType.Int).Value = articleGroupId.HasValue ? (object)articleGroupId.Value : DBNull.Value;
 
-                    var temp2 = ReadProperty(SignIdProperty);
-                    cm2.Parameters.Add("SignId", SqlType.Int).Value = temp2.HasValue ? (object)temp2.Value : DBNull.Value;
+                    var signId = ReadProperty(SignIdProperty);
+                    cm2.Parameters.Add("SignId", SqlType.Int).Value = signId.HasValue ? (object)signId.Value : DBNull.Value;
 
                     cm2.Parameters.Add("NewTimestamp", SqlType.Timestamp).Direction = ParameterDirection.Output;
 

@@ -232,11 +232,11 @@ WHERE
             {
                 foreach (var discount in customerDiscounts)
                 {
-                    decimal tmpf = 0;
+                    decimal discountValue = 0;
                     // A null or 0 group means the discount applies to every article group.
                     if (discount.ArticleGroupId == null || discount.ArticleGroupId.Value == 0)
                     {
-                        tmpf = GetDiscountValue(discount, quantity, sellingPricePositionTotal);
+                        discountValue = GetDiscountValue(discount, quantity, sellingPricePositionTotal);
                     }
                     else
                     {
@@ -246,13 +246,13 @@ WHERE
                         {
                             if (discount.ArticleGroupId == artGrId && discount.ArticleGroupId != null)
                             {
-                                tmpf = GetDiscountValue(discount, quantity, sellingPricePositionTotal);
+                                discountValue = GetDiscountValue(discount, quantity, sellingPricePositionTotal);
                             }
                         }
                     }
-                    if (tmpf > result)
+                    if (discountValue > result)
                     {
-                        result = tmpf;
+                        result = discountValue;
                     }
                 }
             }
@@ -266,7 +266,7 @@ WHERE
         /// </summary>
         private static decimal GetDiscountValue(Discount discount, long quantity, decimal sellingPricePositionTotal)
         {
-            decimal tmpResult = 0;
+            decimal discountValue = 0;
 
             if (quantity >= discount.OrderAmountOfUnitsMin || discount.OrderAmountOfUnitsMin == 0)
             {
@@ -276,13 +276,13 @@ WHERE
                     {
                         if (sellingPricePositionTotal <= (decimal)discount.OrderValueMax || discount.OrderValueMax == 0)
                         {
-                            tmpResult = (decimal)discount.Value;
+                            discountValue = (decimal)discount.Value;
                         }
                     }
                 }
             }
 
-            return tmpResult;
+            return discountValue;
         }
 
         /// <summary>

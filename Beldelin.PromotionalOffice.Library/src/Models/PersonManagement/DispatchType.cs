@@ -170,8 +170,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
 
         internal static DispatchType GetDispatchType(SafeDataReader dr)
         {
-            var dispatchType = new DispatchType(dr);
-            return dispatchType;
+            return new DispatchType(dr);
         }
 
         public static void DeleteDispatchType(long id)

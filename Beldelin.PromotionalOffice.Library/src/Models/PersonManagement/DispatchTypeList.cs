@@ -164,9 +164,9 @@ FROM
         /// </summary>
         public bool Contains(long dispatchTypeId)
         {
-            foreach (dispatchTypeInfo obj in this)
+            foreach (dispatchTypeInfo dispatchType in this)
             {
-                if (obj.DispatchTypeId == dispatchTypeId)
+                if (dispatchType.DispatchTypeId == dispatchTypeId)
                 {
                     return true;
                 }
@@ -176,11 +176,11 @@ FROM
 
         public dispatchTypeInfo GetItem(long dispatchTypeId)
         {
-            foreach (dispatchTypeInfo obj in this)
+            foreach (dispatchTypeInfo dispatchType in this)
             {
-                if (dispatchTypeId == obj.DispatchTypeId)
+                if (dispatchTypeId == dispatchType.DispatchTypeId)
                 {
-                    return obj;
+                    return dispatchType;
                 }
             }
             return null;
@@ -191,11 +191,11 @@ FROM
         /// </summary>
         public dispatchTypeInfo GetItemByShow(string show)
         {
-            foreach (dispatchTypeInfo obj in this)
+            foreach (dispatchTypeInfo dispatchType in this)
             {
-                if (obj.Show==show)
+                if (dispatchType.Show==show)
                 {
-                    return obj;
+                    return dispatchType;
                 }
             }
             return null;

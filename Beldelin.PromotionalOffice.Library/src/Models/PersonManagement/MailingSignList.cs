@@ -118,17 +118,17 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
             {
                 // Deletions run before inserts and updates, all on the one connection, and the
                 // deleted list is cleared so a later save does not delete them again.
-                foreach (var obj in base.DeletedList)
-                    obj.DeleteSelf(ctx.Connection);
+                foreach (var item in base.DeletedList)
+                    item.DeleteSelf(ctx.Connection);
 
                 base.DeletedList.Clear();
 
-                foreach (var obj in this)
+                foreach (var item in this)
                 {
-                    if (obj.IsNew)
-                       obj.Insert(ctx.Connection);
+                    if (item.IsNew)
+                       item.Insert(ctx.Connection);
                     else
-                        obj.Update(ctx.Connection);
+                        item.Update(ctx.Connection);
                 }
             }
 
@@ -173,8 +173,8 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
 
         public void MarkOld()
         {
-            foreach (var obj in this)
-                obj.MakeOld();
+            foreach (var item in this)
+                item.MakeOld();
         }
 
         /// <summary>
@@ -208,12 +208,12 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
         public override string ToString()
         {
             string ret = string.Empty;
-            foreach (var obj in this)
+            foreach (var item in this)
             {
-                ret += obj.ShortShowString;
+                ret += item.ShortShowString;
                 // Compares by reference with the last item, so no separator follows the final
                 // entry; an empty list gives an empty string.
-                if (obj != this[this.Count - 1])
+                if (item != this[this.Count - 1])
                     ret += "; ";
             }
             return ret;

@@ -86,10 +86,10 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
             get {
                 if (!UseOwnShowValue)
                 {
-                    PaymentModeFormatter _paymentModeFormatter = DefaultApplicationContext.Current.GetService<PaymentModeFormatter>();
-                    string _sharedShow = _paymentModeFormatter.FormatShow(PaymentTarget, Skonto);
-                    SetProperty(ShowProperty, _sharedShow);
-                    return _sharedShow;
+                    PaymentModeFormatter paymentModeFormatter = DefaultApplicationContext.Current.GetService<PaymentModeFormatter>();
+                    string sharedShow = paymentModeFormatter.FormatShow(PaymentTarget, Skonto);
+                    SetProperty(ShowProperty, sharedShow);
+                    return sharedShow;
                 }
                 return GetProperty(ShowProperty);
             }
@@ -100,8 +100,8 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
             {
                 if (!UseOwnShowValue)
                 {
-                    PaymentModeFormatter _paymentModeFormatter = DefaultApplicationContext.Current.GetService<PaymentModeFormatter>();
-                    value = _paymentModeFormatter.FormatShow(PaymentTarget, Skonto);
+                    PaymentModeFormatter paymentModeFormatter = DefaultApplicationContext.Current.GetService<PaymentModeFormatter>();
+                    value = paymentModeFormatter.FormatShow(PaymentTarget, Skonto);
                     
                 }
                 SetProperty(ShowProperty, value);

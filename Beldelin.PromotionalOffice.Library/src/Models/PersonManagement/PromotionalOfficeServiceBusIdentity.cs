@@ -74,8 +74,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
         /// </summary>
         public static PromotionalOfficeServiceBusIdentity GetIdentity(Guid companyId)
         {
-            var result = Csla.DataPortal.Fetch<PromotionalOfficeServiceBusIdentity>(new SingleCriteria<PromotionalOfficeServiceBusIdentity, Guid>(companyId));
-            return result;
+            return Csla.DataPortal.Fetch<PromotionalOfficeServiceBusIdentity>(new SingleCriteria<PromotionalOfficeServiceBusIdentity, Guid>(companyId));
         }
     }
 }

@@ -36,8 +36,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
 
         public static ShowDescriptionAssignedItem CreateNewObject(ShowDescriptionSourceEnum itemType)
         {
-            ShowDescriptionAssignedItem showDescriptionAssignedItem = DataPortal.CreateChild<ShowDescriptionAssignedItem>(itemType);
-            return showDescriptionAssignedItem;
+            return DataPortal.CreateChild<ShowDescriptionAssignedItem>(itemType);
         }
 
         /// <summary>

@@ -261,7 +261,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
             // process, so unsaved items never share an id. Interlocked keeps this correct across
             // threads. Child_Insert later replaces the value with the identity value the database
             // assigns.
-            LoadProperty(PrimaryIdProperty, (long)System.Threading.Interlocked.Decrement(ref lastNewId));
+            LoadProperty(PrimaryIdProperty, System.Threading.Interlocked.Decrement(ref lastNewId));
         }
         #region SetCommandText
 

@@ -1032,8 +1032,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
             try
             {
                 var criteria = new GetByGuidCriteria(customerIdentifier);
-                Supplier supplier = DataPortal.Fetch<Supplier>(criteria);
-                return supplier;
+                return DataPortal.Fetch<Supplier>(criteria);
             }
             catch (Csla.DataPortalException dataPortalException)
             {
@@ -1055,8 +1054,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
             try
             {
                 var criteria = new GetByCreditorNumberCriteria(debitorNumber);
-                Supplier supplier = DataPortal.Fetch<Supplier>(criteria);
-                return supplier;
+                return DataPortal.Fetch<Supplier>(criteria);
             }
             catch (Csla.DataPortalException dataPortalException)
             {
@@ -1078,11 +1076,11 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
             // Fetches directly, without the data portal, for code that already runs on the server.
             // Rules are checked and the object is marked old, as the data portal would do after a
             // fetch.
-            var obj = new Supplier();
-            obj.DataPortal_Fetch(new Criteria(supplierId));
-            obj.BusinessRules.CheckRules();
-            obj.MarkOld();
-            return obj;
+            var supplier = new Supplier();
+            supplier.DataPortal_Fetch(new Criteria(supplierId));
+            supplier.BusinessRules.CheckRules();
+            supplier.MarkOld();
+            return supplier;
         }
 
         /// <summary>

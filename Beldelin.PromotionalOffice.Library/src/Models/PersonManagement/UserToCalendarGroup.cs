@@ -74,10 +74,10 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
         /// </summary>
         public static void Link(long userId, long calendarGroupId)
         {
-            var obj = DataPortal.Create<UserToCalendarGroup>();
-            obj.UserId = userId;
-            obj.CalendarGroupId = calendarGroupId;
-            obj.Save();
+            var link = DataPortal.Create<UserToCalendarGroup>();
+            link.UserId = userId;
+            link.CalendarGroupId = calendarGroupId;
+            link.Save();
         }
         #endregion
 

@@ -184,8 +184,7 @@ FROM
 		{
 			// The permission check runs before the data portal fetch.
 			IsAllowedDo(AccessType.Read);
-			var list = Csla.DataPortal.Fetch<CustomerUserEventList>();
-    		return list;
+			return Csla.DataPortal.Fetch<CustomerUserEventList>();
 		}
 		#endregion
 
