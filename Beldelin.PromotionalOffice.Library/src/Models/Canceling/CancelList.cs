@@ -29,8 +29,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.Canceling
 
         public static CancelList CreateList(long indentId)
         {
-            CancelList retVal = CancelListCreateCommand.Execute(indentId);
-            return retVal;
+            return CancelListCreateCommand.Execute(indentId);
         }
 
         public static void ProcessCanceling(CancelList list)
@@ -164,14 +163,14 @@ namespace Beldelin.PromotionalOffice.Library.Models.Canceling
         public CancelItem GetDeeperItemIfAvailableAvailable(CancelItem cancelItem)
         {
             CancelItem current = cancelItem;
-            CancelItem temp;
+            CancelItem deepest;
             do
             {
-                temp = current;
+                deepest = current;
                 current = null;
-                current = CheckIfDeeperItemsAvailable(temp);
+                current = CheckIfDeeperItemsAvailable(deepest);
             } while (current != null);
-            return temp;
+            return deepest;
         }
 
         public void SetAllEqualItemsToHasCanceled(CancelItem cancelItem)

@@ -39,8 +39,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.DeliveryCorrection
 
         public static DeliveryCorrectionPackingMainObject Create()
         {
-            var res = DataPortal.Create<DeliveryCorrectionPackingMainObject>();
-            return res;
+            return DataPortal.Create<DeliveryCorrectionPackingMainObject>();
         }
 
         /// <summary>

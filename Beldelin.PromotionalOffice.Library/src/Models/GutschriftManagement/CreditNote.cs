@@ -1355,28 +1355,28 @@ WHERE
         {
             if (CreditNotePositions.Count > 0)
             {
-                List<long> helperList = new List<long>();
+                List<long> invoiceNumbers = new List<long>();
                 foreach (CreditNotePositionItem creditNotePositionItem in CreditNotePositions)
                 {
                     if (creditNotePositionItem.InvoiceNumber != null)
                     {
-                        if (!helperList.Contains(creditNotePositionItem.InvoiceNumber.Value))
+                        if (!invoiceNumbers.Contains(creditNotePositionItem.InvoiceNumber.Value))
                         {
-                            helperList.Add(creditNotePositionItem.InvoiceNumber.Value);
+                            invoiceNumbers.Add(creditNotePositionItem.InvoiceNumber.Value);
                         }
                     }
                 }
 
                 string result = string.Empty;
-                foreach (long numbers in helperList)
+                foreach (long invoiceNumber in invoiceNumbers)
                 {
                     if (String.IsNullOrEmpty(result))
                     {
-                        result = numbers.ToString(CultureInfo.InvariantCulture);
+                        result = invoiceNumber.ToString(CultureInfo.InvariantCulture);
                     }
                     else
                     {
-                        result += ", " + numbers.ToString(CultureInfo.InvariantCulture);
+                        result += ", " + invoiceNumber.ToString(CultureInfo.InvariantCulture);
                     }
                 }
                 InvoiceNumbers = result;
@@ -1706,21 +1706,21 @@ WHERE
         /// </summary>
         private void CreateRootIds()
         {
-            Dictionary<long, long?> helperlist = new Dictionary<long, long?>();
+            Dictionary<long, long?> parentIds = new Dictionary<long, long?>();
             foreach (CreditNotePositionItem creditNotePositionItem in CreditNotePositions)
             {
                 if (creditNotePositionItem.InvoicePositionId != null)
                 {
-                    helperlist.Add(creditNotePositionItem.InvoicePositionId.Value, creditNotePositionItem.BelongsToPosition != 0 ? (long?)creditNotePositionItem.BelongsToPosition : null);
+                    parentIds.Add(creditNotePositionItem.InvoicePositionId.Value, creditNotePositionItem.BelongsToPosition != 0 ? (long?)creditNotePositionItem.BelongsToPosition : null);
                 }
             }
 
             Dictionary<long, long?> result = new Dictionary<long, long?>();
-            foreach (KeyValuePair<long, long?> keyValuePair in helperlist)
+            foreach (KeyValuePair<long, long?> keyValuePair in parentIds)
             {
                 if (keyValuePair.Value != null)
                 {
-                    result.Add(keyValuePair.Key, GetRootId(helperlist, keyValuePair.Value.Value));
+                    result.Add(keyValuePair.Key, GetRootId(parentIds, keyValuePair.Value.Value));
                 }
                 else
                 {
@@ -1741,15 +1741,15 @@ WHERE
         /// parent not among the positions gives null. A cycle in the links would recurse without
         /// end.
         /// </summary>
-        private static long? GetRootId(Dictionary<long, long?> helperlist, long id)
+        private static long? GetRootId(Dictionary<long, long?> parentIds, long id)
         {
-            foreach (KeyValuePair<long, long?> keyValuePair in helperlist)
+            foreach (KeyValuePair<long, long?> keyValuePair in parentIds)
             {
                 if (keyValuePair.Key == id)
                 {
                     if (keyValuePair.Value != null)
                     {
-                        return GetRootId(helperlist, keyValuePair.Value.Value);
+                        return GetRootId(parentIds, keyValuePair.Value.Value);
                     }
                     return keyValuePair.Key;
                 }

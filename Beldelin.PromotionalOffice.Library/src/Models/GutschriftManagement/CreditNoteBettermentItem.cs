@@ -1479,9 +1479,7 @@ SELECT @NewTimestamp = [CreditNoteBetterment].[TIMESTAMP] FROM [CreditNoteBetter
         public ArticleGroupList GetArticleGroupsFromArticle()
         {
             // The groups are looked up by ArticleId on each call; nothing is cached.
-            var articleGroupList = ArticleGroupList.GetListByOwner(ArticleId);
-            
-            return articleGroupList;
+            return ArticleGroupList.GetListByOwner(ArticleId);
         }
     }
 }

@@ -1089,8 +1089,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.GutschriftManagement
 
         public ArticleGroupList GetArticleGroupsFromArticle()
         {
-            var list = ArticleGroupList.GetListByOwner(ArticleId);
-            return list;
+            return ArticleGroupList.GetListByOwner(ArticleId);
         }
 
         #region Valditation rules

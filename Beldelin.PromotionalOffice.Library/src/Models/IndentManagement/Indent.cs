@@ -1298,21 +1298,21 @@ namespace Beldelin.PromotionalOffice.Library.Models.IndentManagement
         {
             // Maps each position id to its parent id, or to null for a top-level position.
             // Position ids must be unique, because Dictionary.Add throws on duplicates.
-            Dictionary<long, long?> RootHelper = new Dictionary<long, long?>();
+            Dictionary<long, long?> parentIds = new Dictionary<long, long?>();
             
             foreach (var position in IndentPositions)
             {
-                RootHelper.Add(position.PrimaryId, position.BelongsToPosition == 0 ? (long?)null : position.BelongsToPosition);
+                parentIds.Add(position.PrimaryId, position.BelongsToPosition == 0 ? (long?)null : position.BelongsToPosition);
             }
 
             Dictionary<long, long?> results = new Dictionary<long, long?>();
 
-            foreach (KeyValuePair<long, long?> pair in RootHelper)
+            foreach (KeyValuePair<long, long?> pair in parentIds)
             {
                 // The root is the topmost ancestor. For example, with 3 under 2 and 2 under 1,
                 // both 2 and 3 get the root 1, and 1 itself gets null.
                 if (pair.Value != null)
-                    results.Add(pair.Key, GetRootId(RootHelper, pair.Value.Value));
+                    results.Add(pair.Key, GetRootId(parentIds, pair.Value.Value));
                 else
                     results.Add(pair.Key, pair.Value);
             }
@@ -4166,8 +4166,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.IndentManagement
                 // the rounded tax lines.
                 saleTaxValue = Math.Round(saleTaxValue, 2, MidpointRounding.AwayFromZero);
 
-                decimal retval = SellingPrice + saleTaxValue;
-                return retval;
+                return SellingPrice + saleTaxValue;
             }
         }
 

@@ -23,8 +23,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.IndentManagement
         }
         public static IndentNumberList CreateNewList()
         {
-            IndentNumberList list = new IndentNumberList();
-            return list;
+            return new IndentNumberList();
         }
 
         private IndentNumberList(SafeDataReader dr)

@@ -1366,8 +1366,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.IndentManagement
         /// <returns>type of <see cref="IndentPosition"/> </returns>
         internal static IndentPosition GetIndentPosition(SafeDataReader dr)
         {
-            IndentPosition result = new IndentPosition(dr);
-            return result;
+            return new IndentPosition(dr);
         }
         /// <summary>
         /// Creates a new indent position object.
@@ -1610,12 +1609,12 @@ namespace Beldelin.PromotionalOffice.Library.Models.IndentManagement
             }
             foreach (var indentDiscount in indentDiscountList)
             {
-                decimal tempValue = 0;
+                decimal discountValue = 0;
                 // An article group id of 0 means the discount applies to every article group.
                 // Otherwise it needs a matching linked group.
                 if (indentDiscount.ArticleGroupId == 0)
                 {
-                    tempValue = GetDiscountValue(indentDiscount);
+                    discountValue = GetDiscountValue(indentDiscount);
                 }
                 else
                 {
@@ -1623,14 +1622,14 @@ namespace Beldelin.PromotionalOffice.Library.Models.IndentManagement
                     {
                         if (indentDiscount.ArticleGroupId == lAg.ArticleGroupId)
                         {
-                            tempValue = GetDiscountValue(indentDiscount);
+                            discountValue = GetDiscountValue(indentDiscount);
                         }
                     }
                 }
                 // Only the largest matching discount is kept. Discounts do not add up.
-                if (tempValue > SellingPriceDiscountValue)
+                if (discountValue > SellingPriceDiscountValue)
                 {
-                    SellingPriceDiscountValue = tempValue;
+                    SellingPriceDiscountValue = discountValue;
                 }
             }
         }
@@ -2018,7 +2017,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.IndentManagement
         /// <returns>decimal of <see cref="IndentDiscount"/> </returns>
         private decimal GetDiscountValue(IndentDiscount indentDiscount)
         {
-            decimal tempValue = 0;
+            decimal discountValue = 0;
             // This is the number of selling units, for example 500 pieces at a base of 100 gives
             // 5. A bound of 0 means that side is open.
             decimal currentAmount = Quantity / SellingPriceBaseQuantity;
@@ -2034,12 +2033,12 @@ namespace Beldelin.PromotionalOffice.Library.Models.IndentManagement
                         if (SellingPricePositionTotal <= indentDiscount.OrderValueMax ||
                             indentDiscount.OrderValueMax == 0)
                         {
-                            tempValue = indentDiscount.Value;
+                            discountValue = indentDiscount.Value;
                         }
                     }
                 }
             }
-            return tempValue;
+            return discountValue;
         }
 
         /// <summary>

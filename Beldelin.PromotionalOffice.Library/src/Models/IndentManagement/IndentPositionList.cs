@@ -93,8 +93,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.IndentManagement
         /// <returns>The new <see cref="IndentPositionList"/> object.</returns>
         public static IndentPositionList GetNewList()
         {
-            IndentPositionList item = new IndentPositionList();
-            return item;
+            return new IndentPositionList();
         }
 
         /// <summary>

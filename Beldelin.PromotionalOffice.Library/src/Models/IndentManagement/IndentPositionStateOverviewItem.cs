@@ -924,8 +924,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.IndentManagement
                 /// </summary>
                 internal static IndentPositionStateOverviewItem FetchItem(SafeDataReader reader, bool isBettermentRow)
                 {
-                    var result = DataPortal.Fetch<IndentPositionStateOverviewItem>(new IndentPositionStateOverviewItemFetchCriteria(reader, isBettermentRow));
-                    return result;
+                    return DataPortal.Fetch<IndentPositionStateOverviewItem>(new IndentPositionStateOverviewItemFetchCriteria(reader, isBettermentRow));
                 }
 
                 /// <summary>

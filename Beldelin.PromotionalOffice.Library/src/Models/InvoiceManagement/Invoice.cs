@@ -729,13 +729,13 @@ namespace Beldelin.PromotionalOffice.Library.Models.InvoiceManagement
         {
             get
             {
-                var helpStr = UpdateTime.Month.ToString();
-                if (helpStr.StartsWith("0"))
+                var month = UpdateTime.Month.ToString();
+                if (month.StartsWith("0"))
                 {
-                    helpStr = helpStr.Substring(1);
+                    month = month.Substring(1);
                 }
 
-                return helpStr;
+                return month;
             }
         }
 
@@ -786,9 +786,9 @@ namespace Beldelin.PromotionalOffice.Library.Models.InvoiceManagement
         {
             get
             {
-                var helpStr = UpdateTime.Year.ToString();
+                var year = UpdateTime.Year.ToString();
                 // Only the last digit of the year is kept. Example: 2024 gives "4".
-                return helpStr.Substring(helpStr.Length - 1, 1);
+                return year.Substring(year.Length - 1, 1);
             }
         }
         /// <summary>
@@ -964,12 +964,12 @@ namespace Beldelin.PromotionalOffice.Library.Models.InvoiceManagement
         {
             // The invoice is reloaded after saving, so the returned object carries values computed
             // at the database, such as the invoice number and the advance-invoice links.
-            var me = base.Save();
+            var savedInvoice = base.Save();
 
             // calls GetById again also for adding the AdvancedInvoices to the list
-            me = POSwitchBase< Invoice >.GetByPrimaryId( me.PrimaryId );
+            savedInvoice = POSwitchBase< Invoice >.GetByPrimaryId( savedInvoice.PrimaryId );
 
-            return me;
+            return savedInvoice;
         }
         #region New Invoice Creation
         /// <summary>
@@ -978,9 +978,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.InvoiceManagement
         /// <returns>Gibt die Invoice Instanz zurück</returns>
         public static Invoice NewInvoice()
         {
-            var invoice = DataPortal.Create< Invoice >();
-
-            return invoice;
+            return DataPortal.Create< Invoice >();
         }
 
         #endregion
@@ -1646,11 +1644,11 @@ FROM [Invoice], [Indent] WHERE [Invoice].[InvoiceId] = @InvoiceId AND [Indent].[
                 // negative of the original. Example: 5 × 10.00 becomes -5 × 10.00 = -50.00.
                 item.Quantity *= -1;
 
-                foreach ( InvoiceBetterment item2 in item.InvoiceBetterments )
+                foreach ( InvoiceBetterment betterment in item.InvoiceBetterments )
                 {
-                    item2.MarkAsNew();
-                    item2.SetupCostEK *= -1;
-                    item2.SetupCostVK *= -1;
+                    betterment.MarkAsNew();
+                    betterment.SetupCostEK *= -1;
+                    betterment.SetupCostVK *= -1;
                 }
             }
 

@@ -364,9 +364,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.InvoiceManagement
         [RunLocal]
         public static InvoiceBetterment NewObject()
         {
-            InvoiceBetterment obj = new InvoiceBetterment();
-
-            return obj;
+            return new InvoiceBetterment();
         }
 
         /// <summary>

@@ -79,7 +79,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.InvoiceManagement
                     cmd.Parameters.AddWithValue(SQLParams.CreateParamString(CSLA_InvoicePaymentMode_InsertParameter.InvoiceId), parentInvoice.Owner.OwnerId);
                     // A missing payment mode is sent as DBNull, since AddWithValue cannot take a
                     // plain null.
-                    cmd.Parameters.AddWithValue(SQLParams.CreateParamString(CSLA_InvoicePaymentMode_InsertParameter.PaymentModeId), (ReadProperty(PaymentModeIdProperty) == null) ? (object)DBNull.Value : (object)ReadProperty(PaymentModeIdProperty));
+                    cmd.Parameters.AddWithValue(SQLParams.CreateParamString(CSLA_InvoicePaymentMode_InsertParameter.PaymentModeId), (ReadProperty(PaymentModeIdProperty) == null) ? DBNull.Value : (object)ReadProperty(PaymentModeIdProperty));
                     cmd.Parameters.AddWithValue(SQLParams.CreateParamString(CSLA_InvoicePaymentMode_InsertParameter.PaymentTarget), ReadProperty(PaymentTargetProperty));
                     cmd.Parameters.AddWithValue(SQLParams.CreateParamString(CSLA_InvoicePaymentMode_InsertParameter.Skonto), ReadProperty(SkontoProperty));
                     cmd.Parameters.AddWithValue(SQLParams.CreateParamString(CSLA_InvoicePaymentMode_InsertParameter.Show), ReadProperty(ShowProperty));
@@ -123,7 +123,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.InvoiceManagement
                     // The old timestamp goes in so the update can detect a row changed by someone
                     // else in the meantime.
                     cmd.Parameters.AddWithValue(SQLParams.CreateParamString(CSLA_InvoicePaymentMode_UpdateParameter.TIMESTAMP), Timestamp);
-                    cmd.Parameters.AddWithValue(SQLParams.CreateParamString(CSLA_InvoicePaymentMode_UpdateParameter.PaymentModeId), (ReadProperty(PaymentModeIdProperty) == null) ? (object)DBNull.Value : (object)ReadProperty(PaymentModeIdProperty));
+                    cmd.Parameters.AddWithValue(SQLParams.CreateParamString(CSLA_InvoicePaymentMode_UpdateParameter.PaymentModeId), (ReadProperty(PaymentModeIdProperty) == null) ? DBNull.Value : (object)ReadProperty(PaymentModeIdProperty));
                     cmd.Parameters.AddWithValue(SQLParams.CreateParamString(CSLA_InvoicePaymentMode_UpdateParameter.PaymentTarget), ReadProperty(PaymentTargetProperty));
                     cmd.Parameters.AddWithValue(SQLParams.CreateParamString(CSLA_InvoicePaymentMode_UpdateParameter.Skonto), ReadProperty(SkontoProperty));
                     cmd.Parameters.AddWithValue(SQLParams.CreateParamString(CSLA_InvoicePaymentMode_UpdateParameter.Description), ReadProperty(DescriptionProperty));

@@ -587,7 +587,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.InvoiceManagement
             cm.Parameters.AddWithValue(SQLParams.CreateParamString(TableEnums.CSLA_InvoicePosition_InsertParameter.NewInvoicePositionId), PrimaryId).Direction = ParameterDirection.Output;
             cm.Parameters.AddWithValue(SQLParams.CreateParamString(TableEnums.CSLA_InvoicePosition_InsertParameter.NewTIMESTAMP), new byte[8]).Direction = ParameterDirection.Output;
 
-            using (var byppass = BypassPropertyChecks)
+            using (var bypass = BypassPropertyChecks)
             {
                 cm.Parameters.Add("ArticleCountryOfOriginId", Devart.Data.SqlServer.SqlType.Int).Value = ArticleCountryOfOriginId.HasValue ? (object)ArticleCountryOfOriginId.Value : DBNull.Value;
                 cm.Parameters.Add("JobReference", Devart.Data.SqlServer.SqlType.VarChar, 0xff).Value = JobReference;

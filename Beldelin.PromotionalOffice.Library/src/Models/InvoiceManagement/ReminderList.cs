@@ -172,8 +172,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.InvoiceManagement
         {
             try
             {
-                ReminderList list = DataPortal.Fetch<ReminderList>(new GetByOwnerCriteria(targetId, targetType));
-                return list;
+                return DataPortal.Fetch<ReminderList>(new GetByOwnerCriteria(targetId, targetType));
             }
             catch (DataPortalException dex)
             {

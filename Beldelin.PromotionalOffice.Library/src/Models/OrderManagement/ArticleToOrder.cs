@@ -201,7 +201,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.OrderManagement
 
         public bool ShouldBeOrderd
         {
-            get { return (bool)GetProperty(ShouldBeOrderdProperty); }
+            get { return GetProperty(ShouldBeOrderdProperty); }
             set { SetProperty(ShouldBeOrderdProperty, value); }
         }
 

@@ -257,9 +257,9 @@ namespace Beldelin.PromotionalOffice.Library.Models.OrderManagement
         {
             // Settings are read once per call, so every row in one pass is filtered against the
             // same values.
-            POSettings POSettings = POSettings.GetSettingObject(false);
-            var CanDeliverBlockedIndentToCustomer = POSettings.GetSettingBool("IndentSettings", "CanDeliverBlockedIndentToCustomer");
-            var CanOrderReservateBlockedIndent = POSettings.GetSettingBool("IndentSettings", "CanOrderReservateBlockedIndent");
+            POSettings settings = POSettings.GetSettingObject(false);
+            var canDeliverBlockedIndentToCustomer = settings.GetSettingBool("IndentSettings", "CanDeliverBlockedIndentToCustomer");
+            var canOrderReservateBlockedIndent = settings.GetSettingBool("IndentSettings", "CanOrderReservateBlockedIndent");
             // The result is a new list; the rows themselves are not copied, so the same objects
             // appear in both the source and the filtered list.
             ArticleToOrderForIndentList artikelToOrderForIndentList = new ArticleToOrderForIndentList();
@@ -272,7 +272,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.OrderManagement
                     // A locked row is dropped when blocked orders may not be ordered at all, or
                     // when it is a direct dispatch and blocked orders may not be delivered to the
                     // customer. Unlocked rows and rows with an unknown lock state are always kept.
-                    if ((!CanDeliverBlockedIndentToCustomer && item.DirectDispatch) || !CanOrderReservateBlockedIndent)
+                    if ((!canDeliverBlockedIndentToCustomer && item.DirectDispatch) || !canOrderReservateBlockedIndent)
                         continue;
                 }
 

@@ -91,8 +91,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.OrderManagement
         {
             try
             {
-                LinkIndentPositionOrderPositionList rt = Csla.DataPortal.Fetch<LinkIndentPositionOrderPositionList>(new GetByOwnerCriteria(targetId, type));
-                return rt;
+                return Csla.DataPortal.Fetch<LinkIndentPositionOrderPositionList>(new GetByOwnerCriteria(targetId, type));
             }
             catch (Csla.DataPortalException exception)
             {

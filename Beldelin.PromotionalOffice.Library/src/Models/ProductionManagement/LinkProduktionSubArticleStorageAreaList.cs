@@ -10,8 +10,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.ProductionManagement
     {
         internal static LinkProduktionSubArticleStorageAreaList CreateList()
         {
-            LinkProduktionSubArticleStorageAreaList result = new LinkProduktionSubArticleStorageAreaList();
-            return result;
+            return new LinkProduktionSubArticleStorageAreaList();
         }
 
         /// <summary>

@@ -164,8 +164,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.ProductionManagement
                 }
                 // Turning start off also turns finalize off, and the new value is pushed to every
                 // sub-article so they stay in step with the header.
-                var tmpState = CurrentProductionState;
-                switch (tmpState)
+                switch (CurrentProductionState)
                 {
                     case ProductionStateEnum.ProductionRunning:
                     case ProductionStateEnum.ProductionFinished:
@@ -345,8 +344,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.ProductionManagement
             get
             {
                 // A finished production can never be saved, whatever its other state.
-                bool tmpBool = base.IsSavable && !(CurrentProductionState == ProductionStateEnum.ProductionFinished);
-                return tmpBool;
+                return base.IsSavable && !(CurrentProductionState == ProductionStateEnum.ProductionFinished);
             }
         }
 
@@ -424,18 +422,18 @@ namespace Beldelin.PromotionalOffice.Library.Models.ProductionManagement
 
             foreach (ProductionSubArticleItem item in productionSubArticles)
             {
-                Quantity tmpMax;
+                Quantity maxQuantity;
                 if (ProductionReasonReservationId != 0)
                 {
-                    tmpMax = item.ProductionMaxQuantityWithThisSubArticleReservation;
+                    maxQuantity = item.ProductionMaxQuantityWithThisSubArticleReservation;
                 }
                 else
                 {
-                    tmpMax = item.ProductionMaxQuantityWithThisSubArticle;
+                    maxQuantity = item.ProductionMaxQuantityWithThisSubArticle;
                 }
-                if (result == null || tmpMax.Amount < result.Amount)
+                if (result == null || maxQuantity.Amount < result.Amount)
                 {
-                    result = tmpMax;
+                    result = maxQuantity;
                 }
 
             }

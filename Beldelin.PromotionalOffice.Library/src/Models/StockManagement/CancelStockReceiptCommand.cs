@@ -82,35 +82,35 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
 
 		            if (rData.IndentManagerPositionDataId != null)
 		            {
-		                var o = orderPosition.OrderPositionReservations.GetItemByIndentManagerPositionDataId(
+		                var reservation = orderPosition.OrderPositionReservations.GetItemByIndentManagerPositionDataId(
 		                    rData.IndentManagerPositionDataId.Value);
-		                o.ReceivedQuantity = o.ReceivedQuantity - rData.Quantity;
-		                o.OrderedQuantityOnLoad = o.OrderedQuantityOnLoad - rData.QuantityCorrection;
-		                o.OrderedQuantityMax = o.OrderedQuantityMax - rData.QuantityCorrection;
-		                o.OrderedQuantity = o.OrderedQuantity - rData.QuantityCorrection;
+		                reservation.ReceivedQuantity = reservation.ReceivedQuantity - rData.Quantity;
+		                reservation.OrderedQuantityOnLoad = reservation.OrderedQuantityOnLoad - rData.QuantityCorrection;
+		                reservation.OrderedQuantityMax = reservation.OrderedQuantityMax - rData.QuantityCorrection;
+		                reservation.OrderedQuantity = reservation.OrderedQuantity - rData.QuantityCorrection;
 
 		                // Each indent is collected once, so its state is recalculated only once.
-		                if (indentIds.Contains(o.IndentId) == false)
-		                    indentIds.Add(o.IndentId);
+		                if (indentIds.Contains(reservation.IndentId) == false)
+		                    indentIds.Add(reservation.IndentId);
 		            }
 		            else if (rData.IndentManagerBettermentDataId != null)
 		            {
-		                var o =
+		                var reservation =
 		                    orderPosition.OrderPositionReservations.GetItemByIndentManagerBettermentDataId(
 		                        rData.IndentManagerBettermentDataId.Value);
-		                o.ReceivedQuantity = o.ReceivedQuantity - rData.Quantity;
-		                o.OrderedQuantityOnLoad = o.OrderedQuantityOnLoad - rData.QuantityCorrection;
-		                o.OrderedQuantityMax = o.OrderedQuantityMax - rData.QuantityCorrection;
-		                o.OrderedQuantity = o.OrderedQuantity - rData.QuantityCorrection;
+		                reservation.ReceivedQuantity = reservation.ReceivedQuantity - rData.Quantity;
+		                reservation.OrderedQuantityOnLoad = reservation.OrderedQuantityOnLoad - rData.QuantityCorrection;
+		                reservation.OrderedQuantityMax = reservation.OrderedQuantityMax - rData.QuantityCorrection;
+		                reservation.OrderedQuantity = reservation.OrderedQuantity - rData.QuantityCorrection;
 
-		                if (indentIds.Contains(o.IndentId) == false)
-		                    indentIds.Add(o.IndentId);
+		                if (indentIds.Contains(reservation.IndentId) == false)
+		                    indentIds.Add(reservation.IndentId);
 		            }
 
-		            foreach (var b in orderPosition.OrderBetterments)
+		            foreach (var betterment in orderPosition.OrderBetterments)
 		            {
 		                // Betterments are scaled by their ratio: 10 pieces at ratio 2 remove 20.
-		                b.DeliveredAmount = b.DeliveredAmount - rData.Quantity * b.RatioToPosition;
+		                betterment.DeliveredAmount = betterment.DeliveredAmount - rData.Quantity * betterment.RatioToPosition;
 		            }
 		            orderPosition.CheckRules();
 

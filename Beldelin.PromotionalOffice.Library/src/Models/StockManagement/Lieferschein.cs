@@ -842,18 +842,18 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
 		public void CreateRootIds()
 		{
 			//create list for helping the recursion
-			Dictionary<long, long?> helperlist = new Dictionary<long, long?>();
+			Dictionary<long, long?> baseIds = new Dictionary<long, long?>();
 			foreach (LieferscheinPosition item in LieferscheinPositions)
 			{
 				// A base id of 0 counts as "no base". Only the first position seen per
 				// IndentPositionId enters the map.
-				if (!helperlist.ContainsKey(item.IndentPositionId))
-					helperlist.Add(item.IndentPositionId, (item.IndentPositionBaseId != 0 && item.IndentPositionBaseId.HasValue) ? item.IndentPositionBaseId : null);
+				if (!baseIds.ContainsKey(item.IndentPositionId))
+					baseIds.Add(item.IndentPositionId, (item.IndentPositionBaseId != 0 && item.IndentPositionBaseId.HasValue) ? item.IndentPositionBaseId : null);
 			}
 
 			//create a list with the basic roodids
 			var rootidlist = new Dictionary<long, long?>();
-			foreach (var line in helperlist)
+			foreach (var line in baseIds)
 			{
 				var parentid = line.Value;
 
@@ -861,7 +861,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
 				{
 					// If the base id is not among this note's positions, GetRootId returns null
 					// and the position gets no RootId.
-					rootidlist.Add(line.Key, GetRootId(helperlist, parentid.Value));
+					rootidlist.Add(line.Key, GetRootId(baseIds, parentid.Value));
 				}
 				else
 				{
@@ -886,17 +886,17 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
 
 		/// <summary>
 		/// Walks base links upward and returns the last id that has no further base. It returns
-		/// null when id is not a key of helperlist. For example, with map {1:null, 2:1, 3:2},
+		/// null when id is not a key of baseIds. For example, with map {1:null, 2:1, 3:2},
 		/// asking for 2 goes to 1 and returns 1.
 		/// </summary>
-		protected static long? GetRootId(Dictionary<long, long?> helperlist, long id)
+		protected static long? GetRootId(Dictionary<long, long?> baseIds, long id)
 		{
-			foreach (var line in helperlist)
+			foreach (var line in baseIds)
 			{
 				if (line.Key == id)
 				{
 					if (line.Value != null)
-						return GetRootId(helperlist, line.Value.Value);
+						return GetRootId(baseIds, line.Value.Value);
 
 					return line.Key;
 				}
@@ -936,9 +936,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
 
 		public static Lieferschein GetByPrimaryId(long primaryId)
 		{
-			var result = DataPortal.Fetch<Lieferschein>(new GetByIdCriteria(primaryId));
-			
-			return result;
+			return DataPortal.Fetch<Lieferschein>(new GetByIdCriteria(primaryId));
 		}
 
 		public static Lieferschein GetByLieferscheinPositionId(long lieferscheinPositionId)
@@ -1316,8 +1314,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
 			{
 				// The DataPortalException is unwrapped, so callers see the business exception,
 				// such as "LieferscheinAllreadyCreated", directly.
-				var result = DataPortal.Create<Lieferschein>(new CreatePackingListCriteria(packingListId, indent));
-				return result;
+				return DataPortal.Create<Lieferschein>(new CreatePackingListCriteria(packingListId, indent));
 			}
 			catch (DataPortalException ex)
 			{
@@ -1883,8 +1880,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
 
 		internal static Lieferschein GetByPrimaryIdOnServer(long primaryId)
 		{
-			var result = DataPortal.Fetch<Lieferschein>(new GetByIdCriteria(primaryId));
-			return result;
+			return DataPortal.Fetch<Lieferschein>(new GetByIdCriteria(primaryId));
 		}
 		#endregion
 
@@ -1957,9 +1953,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
 
 		public static Lieferschein NewLieferschein()
 		{
-			var lieferschein = POSwitchBase<Lieferschein>.NewObject(false);
-			
-			return lieferschein;
+			return POSwitchBase<Lieferschein>.NewObject(false);
 		}
 
 		/// <summary>

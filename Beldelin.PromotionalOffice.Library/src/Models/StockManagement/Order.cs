@@ -947,19 +947,19 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
         {
             // Indent ids are de-duplicated, so each indent state is recalculated once, even when
             // several reservations point to it.
-            List<long> IndentIdList = new List<long>();
+            List<long> indentIds = new List<long>();
             foreach (OrderPosition op in OrderPositions)
             {
                 foreach (OrderPositionReservation opr in op.OrderPositionReservations)
                 {
-                    if (!IndentIdList.Contains(opr.IndentId))
+                    if (!indentIds.Contains(opr.IndentId))
                     {
-                        IndentIdList.Add(opr.IndentId);
+                        indentIds.Add(opr.IndentId);
                     }
                 }
             }
 
-            foreach (long indentId in IndentIdList)
+            foreach (long indentId in indentIds)
             {
                 IndentStateCalculator.UpdateIndentState(indentId);
             }
@@ -1880,8 +1880,8 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
                 Quantity remainder = qch.Quantity % qch.PurchaseOrderBaseQuantity;
                 if (remainder.Amount != 0)
                 {
-                    Quantity foo = Quantity.SaveSub(qch.PurchaseOrderBaseQuantity, remainder);
-                    amountToAdd = Quantity.SaveSum(amountToAdd, foo);
+                    Quantity toNextMultiple = Quantity.SaveSub(qch.PurchaseOrderBaseQuantity, remainder);
+                    amountToAdd = Quantity.SaveSum(amountToAdd, toNextMultiple);
                 }
 
                 // The extra amount is applied only when exactly one position holds the article.

@@ -373,11 +373,11 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
                 // BuyingPricePosition keeps its previous value.
                 if (OrderedAmount.Amount != 0 && !IsExisting)
                 {
-                    decimal _amountPositions = OrderedAmount / BuyingPriceBaseQuantity;
+                    decimal baseQuantityCount = OrderedAmount / BuyingPriceBaseQuantity;
                     // If the ratio rounds to zero, the price is set to 0 instead of dividing by
                     // zero.
-                    if (_amountPositions != decimal.Zero)
-                        BuyingPricePosition = value / _amountPositions;
+                    if (baseQuantityCount != decimal.Zero)
+                        BuyingPricePosition = value / baseQuantityCount;
                     else
                         BuyingPricePosition = 0;
                 }
@@ -449,8 +449,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
             {
                 // Every access loads the details by id again. The properties below each call this,
                 // so reading several of them loads the details several times.
-                BettermentDetails _object = BettermentDetails.GetByPrimaryId(BettermentDetailsId);
-                return _object;
+                return BettermentDetails.GetByPrimaryId(BettermentDetailsId);
             }
         }
 
@@ -462,9 +461,8 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
         {
             get
             {
-                BettermentDetails _object = BettermentDetailsObject;
                 // Any exception thrown when the details cannot be loaded reaches the caller here.
-                return _object.BettermentTypeName;
+                return BettermentDetailsObject.BettermentTypeName;
             }
         }
 
@@ -476,8 +474,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
         {
             get
             {
-                BettermentDetails _object = BettermentDetailsObject;
-                return _object.Colors;
+                return BettermentDetailsObject.Colors;
             }
         }
 
@@ -517,12 +514,12 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
             get
             {
                 // Fetches the list on every access, then picks the item by BettermentPositionId.
-                BettermentPositionList _list = BettermentPositionList.GetList(true);
-                BettermentPosition _object = _list.GetItem(BettermentPositionId);
+                BettermentPositionList bettermentPositions = BettermentPositionList.GetList(true);
+                BettermentPosition bettermentPosition = bettermentPositions.GetItem(BettermentPositionId);
                 // Passes on this object's language so that texts on the position, such as those
                 // for print output, come out in the same language.
-                _object.ShowLanguage = ShowLanguage;
-                return _object;
+                bettermentPosition.ShowLanguage = ShowLanguage;
+                return bettermentPosition;
             }
         }
 

@@ -80,7 +80,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
                     cmd.Parameters.AddWithValue(SQLParams.CreateParamString(CSLA_OrderPaymentMode_InsertParameter.OrderId), paymentModeList.Owner.OwnerId);
                     // A missing payment mode is stored as database NULL, because a null parameter
                     // value would not be sent as NULL.
-                    cmd.Parameters.AddWithValue(SQLParams.CreateParamString(CSLA_OrderPaymentMode_InsertParameter.PaymentModeId), (ReadProperty(PaymentModeIdProperty) != null ? (object)ReadProperty(PaymentModeIdProperty) : (object)DBNull.Value));
+                    cmd.Parameters.AddWithValue(SQLParams.CreateParamString(CSLA_OrderPaymentMode_InsertParameter.PaymentModeId), (ReadProperty(PaymentModeIdProperty) != null ? (object)ReadProperty(PaymentModeIdProperty) : DBNull.Value));
                     cmd.Parameters.AddWithValue(SQLParams.CreateParamString(CSLA_OrderPaymentMode_InsertParameter.PaymentTarget), ReadProperty(PaymentTargetProperty));
                     cmd.Parameters.AddWithValue(SQLParams.CreateParamString(CSLA_OrderPaymentMode_InsertParameter.Skonto), ReadProperty(SkontoProperty));
                     cmd.Parameters.AddWithValue(SQLParams.CreateParamString(CSLA_OrderPaymentMode_InsertParameter.Show), ReadProperty(ShowProperty));
@@ -121,7 +121,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
                     // NewTIMESTAMP and replaces it.
                     cmd.Parameters.AddWithValue(SQLParams.CreateParamString(CSLA_OrderPaymentMode_UpdateParameter.OrderPaymentModeId), ReadProperty(PrimaryIdProperty));
                     cmd.Parameters.AddWithValue(SQLParams.CreateParamString(CSLA_OrderPaymentMode_UpdateParameter.TIMESTAMP), Timestamp);
-                    cmd.Parameters.AddWithValue(SQLParams.CreateParamString(CSLA_OrderPaymentMode_UpdateParameter.PaymentModeId), (ReadProperty(PaymentModeIdProperty) != null ? (object)ReadProperty(PaymentModeIdProperty) : (object)DBNull.Value));
+                    cmd.Parameters.AddWithValue(SQLParams.CreateParamString(CSLA_OrderPaymentMode_UpdateParameter.PaymentModeId), (ReadProperty(PaymentModeIdProperty) != null ? (object)ReadProperty(PaymentModeIdProperty) : DBNull.Value));
                     cmd.Parameters.AddWithValue(SQLParams.CreateParamString(CSLA_OrderPaymentMode_UpdateParameter.PaymentTarget), ReadProperty(PaymentTargetProperty));
                     cmd.Parameters.AddWithValue(SQLParams.CreateParamString(CSLA_OrderPaymentMode_UpdateParameter.Skonto), ReadProperty(SkontoProperty));
                     cmd.Parameters.AddWithValue(SQLParams.CreateParamString(CSLA_OrderPaymentMode_UpdateParameter.Description), ReadProperty(DescriptionProperty));

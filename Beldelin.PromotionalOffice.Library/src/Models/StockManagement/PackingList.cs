@@ -566,17 +566,17 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
         }
 
         /// <summary>
-        /// Follows base ids upward through the helper map. It returns the first id that has no
+        /// Follows base ids upward through parentIds. It returns the first id that has no
         /// base, or null as soon as an id is not a key in the map.
         /// </summary>
-        private static long? GetRootId(Dictionary<long, long?> helperlist, long id)
+        private static long? GetRootId(Dictionary<long, long?> parentIds, long id)
         {
-            foreach (var pair in helperlist)
+            foreach (var pair in parentIds)
             {
                 if (pair.Key == id)
                 {
                     if (pair.Value.HasValue)
-                        return GetRootId(helperlist, pair.Value.Value);
+                        return GetRootId(parentIds, pair.Value.Value);
                     return pair.Key;
                 }
             }
@@ -723,8 +723,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
         {
             try
             {
-                var result = DataPortal.Fetch<PackingList>(new GetByPackingListNumberCriteria(packingListNumber));
-                return result;
+                return DataPortal.Fetch<PackingList>(new GetByPackingListNumberCriteria(packingListNumber));
             }
             catch (DataPortalException dpe)
             {
@@ -1030,8 +1029,7 @@ EXEC [CSLA_PackingList_GetDetailsById] @PackingListId = @packinglistId";
         {
             try
             {
-                var result = DataPortal.Fetch<PackingList>(new GetByOrderIdCriteria(orderId));
-                return result;
+                return DataPortal.Fetch<PackingList>(new GetByOrderIdCriteria(orderId));
             }
             catch (DataPortalException dpe)
             {

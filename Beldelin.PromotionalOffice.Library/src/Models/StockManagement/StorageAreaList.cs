@@ -332,10 +332,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
         {
             // Passing 0 limits the result to areas of this article that have no handling flag. It
             // does not mean any flag.
-            var list = GetAreasWithArticle(linkArticlecolorSizeId, 0);
-
-
-            return list;
+            return GetAreasWithArticle(linkArticlecolorSizeId, 0);
         }
 
         /// <summary>

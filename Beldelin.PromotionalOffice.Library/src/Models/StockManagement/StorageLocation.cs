@@ -480,8 +480,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
 
         public static int GetStorageLocationCountry(int storageLocationId)
         {
-            int countryId = GetStorageLocationCountryCommand.GetCountry(storageLocationId);
-            return countryId;
+            return GetStorageLocationCountryCommand.GetCountry(storageLocationId);
         }
 
         #endregion

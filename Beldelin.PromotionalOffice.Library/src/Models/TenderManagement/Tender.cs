@@ -529,8 +529,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.TenderManagement
                 // Tax is rounded per rate and again as a total before it is added to the net
                 // price.
                 taxValue = Math.Round(taxValue, 2, MidpointRounding.AwayFromZero);
-                var retVal = SellingPrice + taxValue;
-                return retVal;
+                return SellingPrice + taxValue;
             }
         }
 
@@ -540,8 +539,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.TenderManagement
             {
                 // Converted from the gross total and rounded once, to 2 places, half away from
                 // zero.
-                var retVal = Math.Round(SellingPriceWithTax * CustomerCurrencyFactor, 2, MidpointRounding.AwayFromZero);
-                return retVal;
+                return Math.Round(SellingPriceWithTax * CustomerCurrencyFactor, 2, MidpointRounding.AwayFromZero);
             }
         }
 
@@ -3002,7 +3000,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.TenderManagement
             // An article id of 0 disables the calculation.
             if (articleId == 0)
                 return;
-            int CountExpenseArticle = 0;
+            int expenseArticleCount = 0;
             foreach (var position in TenderPositions)
             {
                 // Positions with a packaging unit of 0 are skipped, so there is no division by
@@ -3013,40 +3011,40 @@ namespace Beldelin.PromotionalOffice.Library.Models.TenderManagement
                 // Every started unit counts. For example, quantity 25 with unit 10 gives 2 full
                 // units plus 1 for the remainder, so 3 expense articles.
                 decimal count = position.Quantity / position.PackageExpenseUnit;
-                CountExpenseArticle += (int)count;
+                expenseArticleCount += (int)count;
                 if (((position.Quantity) % (position.PackageExpenseUnit)).Amount != 0)
-                    CountExpenseArticle += 1;
+                    expenseArticleCount += 1;
             }
-            if (CountExpenseArticle > 0)
+            if (expenseArticleCount > 0)
             {
                 //Load Packing article
                 ArticleInfoDialogItem article = ArticleInfoDialogItem.GetByArticleId(articleId, false);
                 // Only the color/size variant 1/1 of the expense article is used. If the article
                 // has none, nothing is added.
-                ArticleInfoDialogColorSizeItem AddLac = article.ColorSizeList.GetItem(1, 1);
-                if (AddLac == null)
+                ArticleInfoDialogColorSizeItem colorSizeItem = article.ColorSizeList.GetItem(1, 1);
+                if (colorSizeItem == null)
                 {
                     return;
                 }
                 //Add or step up
-                TenderPosition ExpanseTenderPosition = null;
+                TenderPosition expenseTenderPosition = null;
                 // If the expense article appears more than once, the last matching position
                 // receives the new quantity.
                 foreach (var position in TenderPositions)
                 {
-                    if (position.LinkArticleColorSizeId == AddLac.LinkArticleColorSizeId)
+                    if (position.LinkArticleColorSizeId == colorSizeItem.LinkArticleColorSizeId)
                     {
-                        ExpanseTenderPosition = position;
+                        expenseTenderPosition = position;
                     }
                 }
 
-                if (ExpanseTenderPosition == null)
+                if (expenseTenderPosition == null)
                 {
-                    AddNewTenderPosition(AddLac.LinkArticleColorSizeId, new Quantity(CountExpenseArticle, article.SellingPriceBaseQuantity.Unit));
+                    AddNewTenderPosition(colorSizeItem.LinkArticleColorSizeId, new Quantity(expenseArticleCount, article.SellingPriceBaseQuantity.Unit));
                     return;
                 }
 
-                ExpanseTenderPosition.Quantity = new Quantity(CountExpenseArticle, ExpanseTenderPosition.Quantity.Unit);
+                expenseTenderPosition.Quantity = new Quantity(expenseArticleCount, expenseTenderPosition.Quantity.Unit);
             }
         }
         #endregion

@@ -989,26 +989,26 @@ namespace Beldelin.PromotionalOffice.Library.Models.TenderManagement
             }
             foreach (var td in tenderDiscountList)
             {
-                var tempDiscValue = 0.0M;
+                var discountValue = 0.0M;
                 // A discount with group 0 applies to every article. Otherwise it applies only if
                 // the article is in that group.
                 if (td.ArticleGroupId == 0L)
                 {
-                    tempDiscValue = GetDiscountValue(td);
+                    discountValue = GetDiscountValue(td);
                 }
                 else
                 {
-                    foreach (var l in LinkTenderArticleGroups)
+                    foreach (var link in LinkTenderArticleGroups)
                     {
-                        if (td.ArticleGroupId == l.ArticleGroupId)
+                        if (td.ArticleGroupId == link.ArticleGroupId)
                         {
-                            tempDiscValue = GetDiscountValue(td);
+                            discountValue = GetDiscountValue(td);
                         }
                     }
                 }
-                if (tempDiscValue > SellingPriceDiscountValue)
+                if (discountValue > SellingPriceDiscountValue)
                 {
-                    SellingPriceDiscountValue = tempDiscValue;
+                    SellingPriceDiscountValue = discountValue;
                 }
             }
         }
@@ -1018,10 +1018,10 @@ namespace Beldelin.PromotionalOffice.Library.Models.TenderManagement
             var result = 0.0M;
             // Units are counted in selling base units. A limit of 0 on any bound means that bound
             // is not set, and every bound is inclusive.
-            var minMax = Quantity/SellingPriceBaseQuantity;
-            if (minMax >= tenderDiscount.OrderAmountOfUnitsMin || tenderDiscount.OrderAmountOfUnitsMin == 0)
+            var currentAmount = Quantity/SellingPriceBaseQuantity;
+            if (currentAmount >= tenderDiscount.OrderAmountOfUnitsMin || tenderDiscount.OrderAmountOfUnitsMin == 0)
             {
-                if (minMax <= tenderDiscount.OrderAmountOfUnitsMax || tenderDiscount.OrderAmountOfUnitsMax == 0)
+                if (currentAmount <= tenderDiscount.OrderAmountOfUnitsMax || tenderDiscount.OrderAmountOfUnitsMax == 0)
                 {
                     if (SellingPricePositionTotal >= (decimal)tenderDiscount.OrderValueMin ||
                         tenderDiscount.OrderValueMin == 0)
