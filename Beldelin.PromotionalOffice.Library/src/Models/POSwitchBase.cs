@@ -354,8 +354,7 @@ namespace Beldelin.PromotionalOffice.Library.Models
 
             try
             {
-                var retVal = DataPortal.Fetch<T>(new GetByIdCriteria(primaryId));
-                return retVal;
+                return DataPortal.Fetch<T>(new GetByIdCriteria(primaryId));
             }
             catch (DataPortalException ex)
             {

@@ -84,8 +84,7 @@ namespace Beldelin.PromotionalOffice.Library.Models
             if (!IsAllowedDo(AccessType.create))
                 throw new SecurityException("User not authorized to create");
 
-            T returnObject = Csla.DataPortal.Create<T>();
-            return returnObject;
+            return Csla.DataPortal.Create<T>();
         }
 
         #endregion Factory Methods

@@ -31,12 +31,12 @@ namespace Beldelin.PromotionalOffice.Library.Models
 
         private void Child_Fetch(SafeDataReader reader)
         {
-            bool old = this.RaiseListChangedEvents;
+            bool raiseListChangedEvents = this.RaiseListChangedEvents;
             // Events are off while loading so binding is not refreshed once per row.
             this.RaiseListChangedEvents = false;
             while (reader.Read())
                 Add(SizeTranslation.Load(reader));
-            this.RaiseListChangedEvents = old;
+            this.RaiseListChangedEvents = raiseListChangedEvents;
         }
 
         internal static SizeTranslationCollection CreateNew()

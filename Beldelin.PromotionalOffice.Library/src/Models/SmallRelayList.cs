@@ -94,9 +94,9 @@ namespace Beldelin.PromotionalOffice.Library.Models
             foreach (SmallRelay relay in sourceList)
             {
                 var isItemSet = false;
-                foreach (SmallRelay relay2 in targetList)
+                foreach (SmallRelay targetRelay in targetList)
                 {
-                    if (relay2.Amount == relay.Amount)
+                    if (targetRelay.Amount == relay.Amount)
                     {
                         isItemSet = true;
                         break;

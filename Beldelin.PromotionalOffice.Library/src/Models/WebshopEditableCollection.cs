@@ -44,10 +44,10 @@ namespace Beldelin.PromotionalOffice.Library.Models
 
                     // SequentialAccess requires each row's columns to be read strictly in
                     // ascending order, which Webshop.Load does.
-                    var msp = cmd.ExecuteSafeReader(System.Data.CommandBehavior.SequentialAccess);
-                    while (msp.Read())
+                    var reader = cmd.ExecuteSafeReader(System.Data.CommandBehavior.SequentialAccess);
+                    while (reader.Read())
                     {
-                        Add(Library.Models.Webshop.Load(msp));
+                        Add(Library.Models.Webshop.Load(reader));
                     }
                 }
             }

@@ -65,28 +65,28 @@ namespace Beldelin.PromotionalOffice.Library.Models.Base
 
         public static AssignedPriceGroupSign CreateNewObject()
         {
-            AssignedPriceGroupSign obj = DataPortal.CreateChild<AssignedPriceGroupSign>();
+            AssignedPriceGroupSign sign = DataPortal.CreateChild<AssignedPriceGroupSign>();
             // Each factory assigns a fresh temporary id after the data portal call, so two objects
             // created in a row get, e.g., -3 and -4.
-            obj.CreateUniqueId();
-            return obj;
+            sign.CreateUniqueId();
+            return sign;
         }
 
         public static AssignedPriceGroupSign CreateNewObject(ShowDescriptionAssignedItem priceGroupItem)
         {
-            AssignedPriceGroupSign obj = DataPortal.CreateChild<AssignedPriceGroupSign>(priceGroupItem);
-            obj.CreateUniqueId();
-            return obj;
+            AssignedPriceGroupSign sign = DataPortal.CreateChild<AssignedPriceGroupSign>(priceGroupItem);
+            sign.CreateUniqueId();
+            return sign;
         }
 
         public static AssignedPriceGroupSign CreateNewObject(AssignedPriceGroupSign priceGroupSign)
         {
-            var obj = DataPortal.CreateChild<AssignedPriceGroupSign>();
+            var sign = DataPortal.CreateChild<AssignedPriceGroupSign>();
             // Copies values but not PrimaryId, so the copy is a separate new object rather than a
             // second handle on the source row.
-            obj.FillFrom(priceGroupSign);
-            obj.CreateUniqueId();
-            return obj;
+            sign.FillFrom(priceGroupSign);
+            sign.CreateUniqueId();
+            return sign;
         }
 
         internal static AssignedPriceGroupSign FetchItem(SafeDataReader reader)
@@ -174,8 +174,8 @@ namespace Beldelin.PromotionalOffice.Library.Models.Base
         {
             // Table and key column names come from the owner's type, so the parent list must
             // expose its owner.
-            var owningProperty = Parent as IHasOwner;
-            if(owningProperty == null)
+            var parentList = Parent as IHasOwner;
+            if(parentList == null)
             {
                 throw new InvalidDataException("ParentIsNotAIHasOwner");
             }
@@ -206,13 +206,13 @@ VALUES
          @Description
         )
         
-SET @NewPrimaryId = SCOPE_IDENTITY();", owningProperty.Owner.OwnerType);
+SET @NewPrimaryId = SCOPE_IDENTITY();", parentList.Owner.OwnerType);
                         // A missing sign id is written as SQL NULL, since null itself cannot be
                         // sent as a parameter value.
                         cmd.Parameters.Add("PriceGroupSignId", SqlType.BigInt).Value = PriceGroupSignId.HasValue ? (object)PriceGroupSignId.Value : DBNull.Value;
                         cmd.Parameters.Add("Show", SqlType.VarChar, 10).Value = Show;
                         cmd.Parameters.Add("Description", SqlType.VarChar, 50).Value = Description;
-                        cmd.Parameters.Add("OwnerId", SqlType.BigInt).Value = owningProperty.Owner.OwnerId;
+                        cmd.Parameters.Add("OwnerId", SqlType.BigInt).Value = parentList.Owner.OwnerId;
                         cmd.Parameters.Add("NewPrimaryId", SqlType.BigInt).Direction = System.Data.ParameterDirection.Output;
                         cmd.ExecuteNonQuery();
 

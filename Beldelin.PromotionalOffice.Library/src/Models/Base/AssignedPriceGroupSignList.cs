@@ -68,15 +68,15 @@ namespace Beldelin.PromotionalOffice.Library.Models.Base
         /// </summary>
         public List<long> GetIdList()
         {
-            var tmpList = new List<long>();
+            var priceGroupSignIds = new List<long>();
             foreach(var item in this)
             {
                 if(item.PriceGroupSignId != null)
                 {
-                    tmpList.Add(item.PriceGroupSignId.Value);
+                    priceGroupSignIds.Add(item.PriceGroupSignId.Value);
                 }
             }
-            return tmpList;
+            return priceGroupSignIds;
         }
 
         /// <summary>
@@ -86,12 +86,12 @@ namespace Beldelin.PromotionalOffice.Library.Models.Base
         {
             get
             {
-                var owornedProperty = Parent as IOwner;
-                if(owornedProperty == null)
+                var owner = Parent as IOwner;
+                if(owner == null)
                 {
                     throw new InvalidDataException("ParentIsNotAIOwner");
                 }
-                return owornedProperty;
+                return owner;
             }
         }
     }

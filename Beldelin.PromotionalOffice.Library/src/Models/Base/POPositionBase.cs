@@ -656,10 +656,10 @@ namespace Beldelin.PromotionalOffice.Library.Models.Base
 
             // The quantity ratio is truncated to whole price units when cast to long: quantity 250
             // with base 100 gives 2, not 2.5.
-            var bqf = quantity / BuyingPriceBaseQuantity;
+            var buyingQuantityRatio = quantity / BuyingPriceBaseQuantity;
             // The buying list price is set first because the margin lookup below reads
             // BuyingPricePositionTotal, which may follow the new list price.
-            BuyingPriceList = this.RelayListArticle.GetPrice((long)bqf, false, this.LatestDeliveryDate);
+            BuyingPriceList = this.RelayListArticle.GetPrice((long)buyingQuantityRatio, false, this.LatestDeliveryDate);
 
             decimal marginForListPrice = 0;
 
@@ -670,13 +670,13 @@ namespace Beldelin.PromotionalOffice.Library.Models.Base
 
             var speacialPrices = this.SpecialPriceListArticle.GetDateDependentList(this.InsertDateForPriceCalculation);
 
-            var sbqf = (long)(quantity / SellingPriceBaseQuantity);
+            var sellingQuantityRatio = (long)(quantity / SellingPriceBaseQuantity);
 
             // Special prices take precedence over margin rules and list prices, and only with the
             // company right; they also turn off the article discount.
             if (PromotionalOfficePrincipalBase.User.CompanyRights.CanUse(CompanyRight.SpecialPrice) && speacialPrices.HasSpeacialPrices)
             {
-                SellingPriceList = speacialPrices.GetPrice(sbqf, InsertDateForPriceCalculation);
+                SellingPriceList = speacialPrices.GetPrice(sellingQuantityRatio, InsertDateForPriceCalculation);
                 DiscountArticle = false;
             }
             else
@@ -693,7 +693,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.Base
                 }
                 else
                 {
-                    SellingPriceList = this.RelayListArticle.GetPrice(sbqf, true, this.LatestDeliveryDate);
+                    SellingPriceList = this.RelayListArticle.GetPrice(sellingQuantityRatio, true, this.LatestDeliveryDate);
                 }
             }
         }

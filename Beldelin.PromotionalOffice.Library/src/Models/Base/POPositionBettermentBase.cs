@@ -1569,8 +1569,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.Base
 
         public ArticleGroupList GetArticleGroupsFromArticle()
         {
-            ArticleGroupList articleGroupList = ArticleGroupList.GetListByOwner(ArticleId);
-            return articleGroupList;
+            return ArticleGroupList.GetListByOwner(ArticleId);
         }
 
         public decimal GetVKPrice(long amountOfUnits, DateTime deliveryDate)

@@ -22,41 +22,33 @@ namespace Beldelin.PromotionalOffice.Library.Models.Base
     /// </summary>
     public static class POPositionBettermentExtension
     {
-        public static string SizeName<T>(this POPositionBase<T> t) where T : POPositionBase<T>
+        public static string SizeName<T>(this POPositionBase<T> position) where T : POPositionBase<T>
         {
-            string res;
-            var size = t.SizeId;
+            var size = position.SizeId;
             // The position's own ArticleType picks the lookup table, so one size id can give
             // different names for different article types.
-            res = SizeHelper.GetSizeName(size, Language.DefaultLanguage, t.ArticleType); ;
-            return res;
+            return SizeHelper.GetSizeName(size, Language.DefaultLanguage, position.ArticleType);
         }
 
-        public static string ColorName<T>(this POPositionBase<T> t) where T : POPositionBase<T>
+        public static string ColorName<T>(this POPositionBase<T> position) where T : POPositionBase<T>
         {
-            string res;
-            var color = t.ColorId;
-            res = ColorHelper.GetColorName(color, Language.DefaultLanguage, t.ArticleType); ;
-            return res;
+            var color = position.ColorId;
+            return ColorHelper.GetColorName(color, Language.DefaultLanguage, position.ArticleType);
         }
-        public static string SizeName<T>(this POPositionBettermentBase<T> t) where T : POPositionBettermentBase<T>
+        public static string SizeName<T>(this POPositionBettermentBase<T> position) where T : POPositionBettermentBase<T>
         {
-            string res;
-            var size = t.SizeId;
+            var size = position.SizeId;
             // Finishing positions always use the Betterment reference type for the
             // lookup, not an article type.
-            res = SizeHelper.GetSizeName(size, Language.DefaultLanguage, PromotionalOffice.Common.PrimaryReferenceType.Betterment); ;
-            return res;
+            return SizeHelper.GetSizeName(size, Language.DefaultLanguage, PromotionalOffice.Common.PrimaryReferenceType.Betterment);
         }
 
-        public static string ColorName<T>(this POPositionBettermentBase<T> t) where T : POPositionBettermentBase<T>
+        public static string ColorName<T>(this POPositionBettermentBase<T> position) where T : POPositionBettermentBase<T>
         {
-            string res;
-            var color = t.ColorId;
+            var color = position.ColorId;
             // Same reference type as the size lookup, so the colour ids of finishing positions
             // resolve against their own list.
-            res = ColorHelper.GetColorName(color, Language.DefaultLanguage, PromotionalOffice.Common.PrimaryReferenceType.Betterment); ;
-            return res;
+            return ColorHelper.GetColorName(color, Language.DefaultLanguage, PromotionalOffice.Common.PrimaryReferenceType.Betterment);
         }
     }
 }

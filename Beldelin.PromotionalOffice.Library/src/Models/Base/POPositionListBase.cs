@@ -152,9 +152,9 @@ namespace Beldelin.PromotionalOffice.Library.Models.Base
             base.RemoveItem(index);
             for (int i = 0; i < Count; i++)
             {
-                C tempItem = this[i];
-                if (tempItem.SortNumber > itemSortNumber)
-                    tempItem.SortNumber--;
+                C position = this[i];
+                if (position.SortNumber > itemSortNumber)
+                    position.SortNumber--;
             }
         }
 
@@ -173,10 +173,10 @@ namespace Beldelin.PromotionalOffice.Library.Models.Base
         private int GetHighestSortNumber()
         {
             int highestSortNumber = 0;
-            foreach (C tempItem in this)
+            foreach (C position in this)
             {
-                if (tempItem.SortNumber > highestSortNumber)
-                    highestSortNumber = tempItem.SortNumber;
+                if (position.SortNumber > highestSortNumber)
+                    highestSortNumber = position.SortNumber;
             }
             return highestSortNumber;
         }
@@ -245,9 +245,9 @@ namespace Beldelin.PromotionalOffice.Library.Models.Base
         {
             for (int i = 0; i < Count; i++)
             {
-                var tempItem = this[i];
-                if (tempItem.SortNumber == sortNumber)
-                    return tempItem;
+                var position = this[i];
+                if (position.SortNumber == sortNumber)
+                    return position;
             }
             return default(C);
         }

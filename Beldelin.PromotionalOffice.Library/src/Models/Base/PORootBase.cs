@@ -209,15 +209,13 @@ namespace Beldelin.PromotionalOffice.Library.Models.Base
             // Each factory checks rights before calling the data portal, so the check happens
             // without touching the database.
             if (!IsAllowedToDo(AccessType.create)) throw new SecurityException("User not authorized to create");
-            T rt = DataPortal.Create<T>();
-            return rt;
+            return DataPortal.Create<T>();
         }
 
         public static T GetByPrimaryId(long primaryId)
         {
             if (!IsAllowedToDo(AccessType.Read)) throw new SecurityException("User not authorized to view");
-            T rt = DataPortal.Fetch<T>(new GetByIdCriteria(primaryId));
-            return rt;
+            return DataPortal.Fetch<T>(new GetByIdCriteria(primaryId));
         }
 
         public static T GetByOwner(long targetId, PrimaryReferenceType myType)
@@ -226,8 +224,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.Base
 
             try
             {
-                T rt = DataPortal.Fetch<T>(new GetByOwnerCriteria(targetId, myType));
-                return rt;
+                return DataPortal.Fetch<T>(new GetByOwnerCriteria(targetId, myType));
             }
             catch (DataPortalException e)
             {

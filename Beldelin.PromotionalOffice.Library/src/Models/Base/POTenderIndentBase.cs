@@ -497,9 +497,9 @@ namespace Beldelin.PromotionalOffice.Library.Models.Base
                 {
                     if (e.ChildObject is TenderIndentAddress)
                     {
-                        var l = new List<String>() { "IsSelfValid", "IsValid", "IsSavable", "IsNew", "IsSelfDirty", "IsDirty" };
-                        l.Add("LastCheckTime");
-                        if (!l.Contains(e.PropertyChangedArgs.PropertyName))
+                        var ignoredPropertyNames = new List<String>() { "IsSelfValid", "IsValid", "IsSavable", "IsNew", "IsSelfDirty", "IsDirty" };
+                        ignoredPropertyNames.Add("LastCheckTime");
+                        if (!ignoredPropertyNames.Contains(e.PropertyChangedArgs.PropertyName))
                         {
                             this.MarkAsNew();
                         }

@@ -769,10 +769,10 @@ namespace Beldelin.PromotionalOffice.Library.Models.Base
 			// The creator is always the current principal, even when the object is built from a
 			// data reader. This means the creator fields get default values here, and any later
 			// load must overwrite them. There is no null check on User.
-			var po = PromotionalOfficePrincipalBase.User;
-			CreatorId = po.Id;
-			CreatorFirstName = po.FirstName;
-			CreatorLastName = po.LastName;
+			var user = PromotionalOfficePrincipalBase.User;
+			CreatorId = user.Id;
+			CreatorFirstName = user.FirstName;
+			CreatorLastName = user.LastName;
 			// Dates default to today with the time set to midnight. These defaults apply to every
 			// constructor path.
 			DateInsertSmartDate = new SmartDate(DateTime.Today);

@@ -91,8 +91,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.Base
                 }
                 // Items are joined in list order, e.g. "A1, B2".
                 var strg = this.Select(c => c.ShortShowString).ToArray();
-                var back = String.Join(", ", strg);
-                return back;
+                return String.Join(", ", strg);
             }
         }
     }

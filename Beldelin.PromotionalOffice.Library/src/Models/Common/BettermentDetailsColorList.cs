@@ -29,8 +29,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.Common
 
         public static BettermentDetailsColorList Fetch(SafeDataReader dr)
         {
-            var temp = DataPortal.FetchChild<BettermentDetailsColorList>(dr);
-            return temp;
+            return DataPortal.FetchChild<BettermentDetailsColorList>(dr);
         }
 
         /// <summary>

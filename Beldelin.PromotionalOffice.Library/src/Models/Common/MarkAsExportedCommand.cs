@@ -59,35 +59,35 @@ namespace Beldelin.PromotionalOffice.Library.Models.Common
             StringBuilder gutschriftIds = new StringBuilder();
             StringBuilder lieferscheinIds = new StringBuilder();
 
-            foreach (ExportedMarkerItem i in _items)
+            foreach (ExportedMarkerItem marker in _items)
             {
 
                 // Items without a positive id are ignored in both passes.
-                if (i.PrimaryId > 0L)
+                if (marker.PrimaryId > 0L)
                 {
-                    switch (i.PrimaryReferenceTypeId)
+                    switch (marker.PrimaryReferenceTypeId)
                     {
                         case PrimaryReferenceType.Invoice:
                             if (invoiceIds.Length != 0) invoiceIds.Append(",");
                             // Invariant culture keeps the ids as plain digits with no group
                             // separators inside the IN list.
-                            invoiceIds.Append(i.PrimaryId.ToString(CultureInfo.InvariantCulture));
+                            invoiceIds.Append(marker.PrimaryId.ToString(CultureInfo.InvariantCulture));
                             break;
                         case PrimaryReferenceType.AdvancedInvoice:
                             if (advancedInvoiceIds.Length != 0) advancedInvoiceIds.Append(",");
-                            advancedInvoiceIds.Append(i.PrimaryId.ToString(CultureInfo.InvariantCulture));
+                            advancedInvoiceIds.Append(marker.PrimaryId.ToString(CultureInfo.InvariantCulture));
                             break;
                         case PrimaryReferenceType.Gutschrift:
                             if (gutschriftIds.Length != 0) gutschriftIds.Append(",");
-                            gutschriftIds.Append(i.PrimaryId.ToString(CultureInfo.InvariantCulture));
+                            gutschriftIds.Append(marker.PrimaryId.ToString(CultureInfo.InvariantCulture));
                             break;
                         case PrimaryReferenceType.Lieferschein:
                             if (lieferscheinIds.Length != 0) lieferscheinIds.Append(",");
-                            lieferscheinIds.Append(i.PrimaryId.ToString(CultureInfo.InvariantCulture));
+                            lieferscheinIds.Append(marker.PrimaryId.ToString(CultureInfo.InvariantCulture));
                             break;
                         default:
                             // An unknown type aborts before any database write.
-                            throw new NotImplementedException(string.Format("Undefined to Mark as Exported: {0}", i.PrimaryReferenceTypeId));
+                            throw new NotImplementedException(string.Format("Undefined to Mark as Exported: {0}", marker.PrimaryReferenceTypeId));
                     }
                 }
 
@@ -137,11 +137,11 @@ namespace Beldelin.PromotionalOffice.Library.Models.Common
 
                 // Second pass stores export numbers one row at a time; items without an export
                 // number keep their current value.
-                foreach (ExportedMarkerItem i in _items)
+                foreach (ExportedMarkerItem marker in _items)
                 {
-                    if (i.PrimaryId > 0L && !string.IsNullOrEmpty(i.ExportNumber))
+                    if (marker.PrimaryId > 0L && !string.IsNullOrEmpty(marker.ExportNumber))
                     {
-                        switch (i.PrimaryReferenceTypeId)
+                        switch (marker.PrimaryReferenceTypeId)
                         {
                             // Delivery notes get no export number.
                             case PrimaryReferenceType.Lieferschein: break;
@@ -153,8 +153,8 @@ namespace Beldelin.PromotionalOffice.Library.Models.Common
                                     // The parameter name differs in case from @ExportNumber in the
                                     // SQL text, so the binding depends on the provider matching
                                     // names without regard to case.
-                                    cmd.Parameters.Add("Exportnumber", Devart.Data.SqlServer.SqlType.NVarChar, 50).Value = i.ExportNumber;
-                                    cmd.Parameters.Add("InvoiceId", Devart.Data.SqlServer.SqlType.BigInt).Value = i.PrimaryId;
+                                    cmd.Parameters.Add("Exportnumber", Devart.Data.SqlServer.SqlType.NVarChar, 50).Value = marker.ExportNumber;
+                                    cmd.Parameters.Add("InvoiceId", Devart.Data.SqlServer.SqlType.BigInt).Value = marker.PrimaryId;
                                     cmd.ExecuteNonQuery();
                                 }
                                 break;
@@ -163,8 +163,8 @@ namespace Beldelin.PromotionalOffice.Library.Models.Common
                                 {
                                     cmd.CommandText = "UPDATE [AdvancedInvoice] SET [ExportNumber] = @ExportNumber WHERE [AdvancedInvoiceId] = @AdvancedInvoiceId";
                                     cmd.CommandType = System.Data.CommandType.Text;
-                                    cmd.Parameters.Add("Exportnumber", Devart.Data.SqlServer.SqlType.NVarChar, 50).Value = i.ExportNumber;
-                                    cmd.Parameters.Add("AdvancedInvoiceId", Devart.Data.SqlServer.SqlType.BigInt).Value = i.PrimaryId;
+                                    cmd.Parameters.Add("Exportnumber", Devart.Data.SqlServer.SqlType.NVarChar, 50).Value = marker.ExportNumber;
+                                    cmd.Parameters.Add("AdvancedInvoiceId", Devart.Data.SqlServer.SqlType.BigInt).Value = marker.PrimaryId;
                                     cmd.ExecuteNonQuery();
                                 }
                                 break;
@@ -173,13 +173,13 @@ namespace Beldelin.PromotionalOffice.Library.Models.Common
                                 {
                                     cmd.CommandText = "UPDATE [Gutschrift] SET [ExportNumber] = @ExportNumber WHERE [GutschriftId] = @GutschriftId";
                                     cmd.CommandType = System.Data.CommandType.Text;
-                                    cmd.Parameters.Add("Exportnumber", Devart.Data.SqlServer.SqlType.NVarChar, 50).Value = i.ExportNumber;
-                                    cmd.Parameters.Add("GutschriftId", Devart.Data.SqlServer.SqlType.BigInt).Value = i.PrimaryId;
+                                    cmd.Parameters.Add("Exportnumber", Devart.Data.SqlServer.SqlType.NVarChar, 50).Value = marker.ExportNumber;
+                                    cmd.Parameters.Add("GutschriftId", Devart.Data.SqlServer.SqlType.BigInt).Value = marker.PrimaryId;
                                     cmd.ExecuteNonQuery();
                                 }
                                 break;
                             default:
-                                throw new NotImplementedException(string.Format("Undefined to Mark as Exported: {0}", i.PrimaryReferenceTypeId));
+                                throw new NotImplementedException(string.Format("Undefined to Mark as Exported: {0}", marker.PrimaryReferenceTypeId));
                         }
                     }
                 }

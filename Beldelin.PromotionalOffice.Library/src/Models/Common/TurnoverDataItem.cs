@@ -98,8 +98,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.Common
         /// </summary>
         public static TurnoverDataItem CreateNewObject()
         {
-            TurnoverDataItem newObj = DataPortal.CreateChild<TurnoverDataItem>();
-            return newObj;
+            return DataPortal.CreateChild<TurnoverDataItem>();
         }
         #endregion
         #region Load

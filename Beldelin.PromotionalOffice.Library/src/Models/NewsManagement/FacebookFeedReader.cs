@@ -10,63 +10,63 @@ namespace Beldelin.PromotionalOffice.Library.Models.NewsManagement
     {
         public static List<NewsItem> StartReading()
         {            
-            HttpWebRequest req = (HttpWebRequest)WebRequest.Create(DefaultBranding.Default.RssNewsFeedUrl);
-            req.Method = "GET";
-            req.UserAgent = "Fiddler";
+            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(DefaultBranding.Default.RssNewsFeedUrl);
+            request.Method = "GET";
+            request.UserAgent = "Fiddler";
 
-            var ret = new List<NewsItem>();
+            var newsItems = new List<NewsItem>();
 
             try
             {
-                WebResponse response = req.GetResponse();
+                WebResponse response = request.GetResponse();
 
-                XmlReader r = XmlReader.Create(response.GetResponseStream());
+                XmlReader reader = XmlReader.Create(response.GetResponseStream());
 
-                XmlDocument doc0 = new XmlDocument();
-                doc0.Load(r);
+                XmlDocument feedDocument = new XmlDocument();
+                feedDocument.Load(reader);
 
-                XmlNodeList feeds = doc0.SelectNodes("rss/channel/item");
+                XmlNodeList feeds = feedDocument.SelectNodes("rss/channel/item");
                 
                 if (feeds != null)
                 {
-                    foreach (XmlNode node0 in feeds)
+                    foreach (XmlNode itemNode in feeds)
                     {
                         XmlDocument xDoc = new XmlDocument();
-                        xDoc.LoadXml(node0.OuterXml);
+                        xDoc.LoadXml(itemNode.OuterXml);
 
                         var newsItem = new NewsItem();
 
-                        XmlNode node1 = xDoc.SelectSingleNode("item/title");
-                        if (node1 != null)
+                        XmlNode titleNode = xDoc.SelectSingleNode("item/title");
+                        if (titleNode != null)
                         {
-                            newsItem.Title = node1.InnerText;
+                            newsItem.Title = titleNode.InnerText;
                         }
 
-                        XmlNode node2 = xDoc.SelectSingleNode("item/link");
-                        if (node2 != null)
+                        XmlNode linkNode = xDoc.SelectSingleNode("item/link");
+                        if (linkNode != null)
                         {
-                            newsItem.Link = node2.InnerText;
+                            newsItem.Link = linkNode.InnerText;
                         }
 
-                        XmlNode node3 = xDoc.SelectSingleNode("item/description");
-                        if (node3 != null)
+                        XmlNode descriptionNode = xDoc.SelectSingleNode("item/description");
+                        if (descriptionNode != null)
                         {                           
-                            newsItem.Description = node3.InnerText;
+                            newsItem.Description = descriptionNode.InnerText;
                         }
 
-                        XmlNode node4 = xDoc.SelectSingleNode("item/pubDate");
-                        if (node4 != null)
+                        XmlNode pubDateNode = xDoc.SelectSingleNode("item/pubDate");
+                        if (pubDateNode != null)
                         {
-                            newsItem.Date = Convert.ToDateTime(node4.InnerText);
+                            newsItem.Date = Convert.ToDateTime(pubDateNode.InnerText);
                         }
 
-                        ret.Add(newsItem);
+                        newsItems.Add(newsItem);
                     }
                 }
             }
             catch (Exception){}
             
-            return ret;
+            return newsItems;
         }
     }
 }

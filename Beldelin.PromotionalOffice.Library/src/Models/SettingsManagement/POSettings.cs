@@ -185,10 +185,9 @@ namespace Beldelin.PromotionalOffice.Library.Models.SettingsManagement
         /// <returns></returns>
         public Language GetLanugage(string settingsGroup, string settingsType)
         {
-            // Cast to string, then an explicit conversion defined on Language turns the culture
-            // name into a value.
+            // The conversion defined on Language turns the culture name into a value.
             var cultureName = GetSettingString(settingsGroup, settingsType).IsNotNull();
-            return (Language) ((string) cultureName);
+            return (Language) cultureName;
         }
 
         /// <summary>

@@ -60,7 +60,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.StatisticManagement
 
             // Rows are buffered and merged after the connection closes, because several rows can
             // fall into the same calendar week.
-            List<IndentStatisticListHelper> tmpList = new List<IndentStatisticListHelper>();
+            List<IndentStatisticListHelper> statisticRows = new List<IndentStatisticListHelper>();
             using (var ctx = Beldelin.PromotionalOffice.DataLayer.Database.GetConnectionManager())
             {
                 using (var cmd = ctx.Connection.CreateCommand())
@@ -72,7 +72,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.StatisticManagement
                         while (reader.Read())
                         {
                             IndentStatisticListHelper item = IndentStatisticListHelper.CreateItem(reader);
-                            tmpList.Add(item);
+                            statisticRows.Add(item);
                         }
                     }
                 }
@@ -81,7 +81,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.StatisticManagement
             // The current culture also decides the week number used for the weekly turnover below,
             // so both sections depend on the thread culture.
             CultureInfo culture = CultureInfo.CurrentCulture;
-            CreateIndentStatisticList(tmpList, culture);
+            CreateIndentStatisticList(statisticRows, culture);
             #endregion
 
             #region Umsatzentwicklung
@@ -169,9 +169,9 @@ namespace Beldelin.PromotionalOffice.Library.Models.StatisticManagement
         /// Merges the raw rows into one IndentStatisticItem per (week, year) pair and keeps the
         /// order in which each pair is first seen.
         /// </summary>
-        private void CreateIndentStatisticList(IEnumerable<IndentStatisticListHelper> tmpList, CultureInfo cultureInfo)
+        private void CreateIndentStatisticList(IEnumerable<IndentStatisticListHelper> statisticRows, CultureInfo cultureInfo)
         {
-            foreach (IndentStatisticListHelper item in tmpList)
+            foreach (IndentStatisticListHelper item in statisticRows)
             {
                 // The week is computed again from the date with a fixed Monday/first-four-day
                 // rule, independent of the culture's own rule. The year, however, is taken from

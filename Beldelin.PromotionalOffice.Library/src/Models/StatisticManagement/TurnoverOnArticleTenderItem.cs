@@ -133,8 +133,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.StatisticManagement
         /// </summary>
         public static TurnoverOnArticleTenderItem FetchObject(SafeDataReader dr)
         {
-            TurnoverOnArticleTenderItem product = DataPortal.FetchChild<TurnoverOnArticleTenderItem>(dr);
-            return product;
+            return DataPortal.FetchChild<TurnoverOnArticleTenderItem>(dr);
         }
 
         #endregion

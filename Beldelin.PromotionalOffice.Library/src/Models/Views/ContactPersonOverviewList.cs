@@ -150,21 +150,21 @@ namespace Beldelin.PromotionalOffice.Library.Models.Views
         {
             if (!CanSearch()) throw new SecurityException("User not authorized to Search ContactPerson");
 
-            ContactPersonSearchBaseCommand cpsc = null;
+            ContactPersonSearchBaseCommand searchCommand = null;
 
             if (myArgument is ContactPersonSearchDashboardArgument)
             {
-                cpsc = new ContactPersonSearchDashboardCommand(myArgument as ContactPersonSearchDashboardArgument);
+                searchCommand = new ContactPersonSearchDashboardCommand(myArgument as ContactPersonSearchDashboardArgument);
             }
 
-            if (cpsc == null)
+            if (searchCommand == null)
             {
                 throw new NotImplementedException("No Search Defined for " + myArgument.GetType());
             }
 
             // The command runs through the CSLA data portal, which may execute it remotely. Result
-            // is read from the returned instance, not from cpsc.
-            ContactPersonSearchBaseCommand cmdResult = DataPortal.Execute(cpsc);
+            // is read from the returned instance, not from searchCommand.
+            ContactPersonSearchBaseCommand cmdResult = DataPortal.Execute(searchCommand);
 
             return cmdResult.Result;
         }

@@ -232,26 +232,26 @@ namespace Beldelin.PromotionalOffice.Library.Models.Views
         {
             if (!CanSearch()) throw new SecurityException("User not authorized to convert a Customer to a Supplier");
 
-            ProductionSearchBaseCommand pomc = null;
+            ProductionSearchBaseCommand searchCommand = null;
 
             if (myArgument is ProductionSearchDialogArgument)
             {
-                pomc = new ProductionSearchDialogCommand(myArgument as ProductionSearchDialogArgument);
+                searchCommand = new ProductionSearchDialogCommand(myArgument as ProductionSearchDialogArgument);
             }
 
             if (myArgument is ProductionSearchIndentArgument)
             {
-                pomc = new ProductionSearchIndentCommand(myArgument as ProductionSearchIndentArgument);
+                searchCommand = new ProductionSearchIndentCommand(myArgument as ProductionSearchIndentArgument);
             }
 
-            if (pomc == null)
+            if (searchCommand == null)
             {
                 throw new NotImplementedException("No Search Defined for " + myArgument.GetType());
             }
 
             // Executes through the CSLA data portal; the result comes from the returned command
             // instance.
-            ProductionSearchBaseCommand cmdResult = DataPortal.Execute(pomc);
+            ProductionSearchBaseCommand cmdResult = DataPortal.Execute(searchCommand);
 
             return cmdResult.Result;
         }

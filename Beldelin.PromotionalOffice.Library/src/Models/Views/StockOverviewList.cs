@@ -62,21 +62,21 @@ namespace Beldelin.PromotionalOffice.Library.Models.Views
         {
             if (!CanSearch()) throw new SecurityException("User not authorized to search StockOverviewList");
 
-            StockSearchBaseCommand pomc = null;
+            StockSearchBaseCommand searchCommand = null;
 
             if (myArgument is StockSearchDialogArgument)
             {
-                pomc = new StockSearchDialogCommand(myArgument as StockSearchDialogArgument);
+                searchCommand = new StockSearchDialogCommand(myArgument as StockSearchDialogArgument);
             }
 
-            if (pomc == null)
+            if (searchCommand == null)
             {
                 throw new NotImplementedException("No Search Defined for " + myArgument.GetType());
             }
 
             // The data portal may run the command remotely, so the result comes from the returned
             // command instance.
-            var cmdResult = Csla.DataPortal.Execute(pomc);
+            var cmdResult = Csla.DataPortal.Execute(searchCommand);
             return cmdResult.Result;
         }
     }

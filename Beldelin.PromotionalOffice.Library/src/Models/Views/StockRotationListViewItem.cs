@@ -45,10 +45,10 @@ namespace Beldelin.PromotionalOffice.Library.Models.Views {
             stockRotationListViewItem.PrimaryReferenceType = (PrimaryReferenceType) safeDataReader.GetInt32(3);
             stockRotationListViewItem.ChangedQuantity = QuantitySqlConverter.CreateQuantityFromDataReader(safeDataReader, 4, 5);
             stockRotationListViewItem.NewStockQuantity = QuantitySqlConverter.CreateQuantityFromDataReader(safeDataReader, 6, 7);
-            var updOn = safeDataReader.GetSmartDate(8);
+            var updateTime = safeDataReader.GetSmartDate(8);
             // An empty SmartDate, which is what SafeDataReader returns for a NULL column, becomes
             // null rather than a minimum date.
-            stockRotationListViewItem.UpdateTime = !updOn.IsEmpty ? (DateTime?)updOn.Date : null;
+            stockRotationListViewItem.UpdateTime = !updateTime.IsEmpty ? (DateTime?)updateTime.Date : null;
             stockRotationListViewItem.StorageLocationId = safeDataReader.GetInt32(9);
             stockRotationListViewItem.StorageAreaId = safeDataReader.GetInt32(10);
             stockRotationListViewItem.TargetNumber = safeDataReader.GetString(11);

@@ -69,7 +69,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.WebBrowserManagment
 					Result.Rows.Add(row);
 				}
 
-				var ds2 = new System.Data.DataSet();
+				var frameDataSet = new System.Data.DataSet();
 				using (var cm = connMgt.CreateCommand())
 				{
 					cm.CommandText = @"Select * From WebFrameOverview where Web_WebBrowserId = @webBrowserId";
@@ -78,10 +78,10 @@ namespace Beldelin.PromotionalOffice.Library.Models.WebBrowserManagment
 
 					var da = new SqlDataAdapter();
 					da.SelectCommand = cm;
-					da.Fill(ds2, "frame");
+					da.Fill(frameDataSet, "frame");
 				}
 
-				foreach (System.Data.DataRow dr in ds2.Tables["frame"].Rows)
+				foreach (System.Data.DataRow dr in frameDataSet.Tables["frame"].Rows)
 				{
 					var row = new FrameRow();
 
@@ -264,8 +264,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.WebBrowserManagment
 
 		public static WebBrowserSelectList GetList()
 		{
-			var ret = DataPortal.Fetch<WebBrowserSelectList>();
-			return ret;
+			return DataPortal.Fetch<WebBrowserSelectList>();
 		}
 	}
 	#endregion
@@ -411,13 +410,13 @@ namespace Beldelin.PromotionalOffice.Library.Models.WebBrowserManagment
 			}
 
 			// The fetched result is never null, so these assignments need no check.
-			var ret = GetWebShopBrowserByWebShopBrowserId(supplier.WebBrowserId);
-			ret.WebBrowserId = supplier.WebBrowserId;
-			ret.WebCompanyLogin = supplier.WebCompanyLogin;
-			ret.WebKeyword = supplier.WebKeyword;
-			ret.WebUserName = supplier.WebUserName;
+			var browser = GetWebShopBrowserByWebShopBrowserId(supplier.WebBrowserId);
+			browser.WebBrowserId = supplier.WebBrowserId;
+			browser.WebCompanyLogin = supplier.WebCompanyLogin;
+			browser.WebKeyword = supplier.WebKeyword;
+			browser.WebUserName = supplier.WebUserName;
 			
-			return ret;
+			return browser;
 		}
 
 		private static WebShopBrowser GetWebShopBrowserByWebShopBrowserId(long webShopBrowserId)

@@ -69,19 +69,19 @@ namespace Beldelin.PromotionalOffice.Library.Models.FileManagement.Commands
         /// </summary>
         public static IFileInfo Execute(IDirectoryInfo fileSystemDirectory, long articleId)
         {
-            var foo = new FileSystemGetFirstPictureCommand(fileSystemDirectory, articleId);
+            var command = new FileSystemGetFirstPictureCommand(fileSystemDirectory, articleId);
 
             if (Csla.ApplicationContext.LogicalExecutionLocation == Csla.ApplicationContext.LogicalExecutionLocations.Client)
             {
                 // The portal returns a new instance, so the result must be read from the returned
                 // object, not the one created above.
-                foo = Csla.DataPortal.Execute(foo);
+                command = Csla.DataPortal.Execute(command);
             }
             else
             {
-                foo.DataPortal_Execute();
+                command.DataPortal_Execute();
             }
-            return foo.Result;
+            return command.Result;
         }
 
         #endregion execution methods

@@ -80,9 +80,9 @@ namespace Beldelin.PromotionalOffice.Library.Models.Views.SearchArguments
 
             foreach (object value in values)
             {
-                string t = Translation.TranslatorClass.GetLanguageString(value.ToString());
-                FilterOptions.Add(t);
-                if (t == translatedFilter)
+                string translatedName = Translation.TranslatorClass.GetLanguageString(value.ToString());
+                FilterOptions.Add(translatedName);
+                if (translatedName == translatedFilter)
                 {
                     filter = (ContactPersonSearchDashboardFilter)value;
                 }

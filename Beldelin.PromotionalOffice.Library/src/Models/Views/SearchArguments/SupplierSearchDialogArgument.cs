@@ -77,9 +77,9 @@ namespace Beldelin.PromotionalOffice.Library.Models.Views.SearchArguments
 
             foreach (object value in values)
             {
-                string t = TranslatorClass.GetLanguageString(value.ToString());
-                FilterOptions.Add(t);
-                if (t == translatedFilter)
+                string translatedName = TranslatorClass.GetLanguageString(value.ToString());
+                FilterOptions.Add(translatedName);
+                if (translatedName == translatedFilter)
                 {
                     filter = (SupplierSearchDialogFilter)value;
                 }
