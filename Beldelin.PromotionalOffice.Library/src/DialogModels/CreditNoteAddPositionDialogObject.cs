@@ -60,11 +60,11 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels
                     // A child line is added to the item whose InvoicePositionId equals its RootId,
                     // so the root must come earlier in InvoicePositions or the search fails.
                     bool appendedAt = false;
-                    foreach (var dialogPosition1 in CreditNoteAddPositionDialogPositions)
+                    foreach (var rootPosition in CreditNoteAddPositionDialogPositions)
                     {
-                        if (dialogPosition1.InvoicePositionId == invoicePosition.RootId.Value)
+                        if (rootPosition.InvoicePositionId == invoicePosition.RootId.Value)
                         {
-                            dialogPosition1.InvoicePositions.Add(invoicePosition);
+                            rootPosition.InvoicePositions.Add(invoicePosition);
                             appendedAt = true;
                             break;
                         }
@@ -123,17 +123,17 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels
         {
             // Matches are gathered first and removed afterwards, because removing from the list
             // while enumerating it would break the foreach.
-            var indx = new List<CreditNoteAddPositionDialogPositionItem>();
+            var itemsToRemove = new List<CreditNoteAddPositionDialogPositionItem>();
             foreach (var creditNoteAddPositionDialogPositionItem in this)
             {
                 if (creditNoteAddPositionDialogPositionItem.InvoicePositionId == invoicePositionId)
                 {
-                    indx.Add(creditNoteAddPositionDialogPositionItem);
+                    itemsToRemove.Add(creditNoteAddPositionDialogPositionItem);
                 }
             }
-            foreach (var i in indx)
+            foreach (var item in itemsToRemove)
             {
-                this.Remove(i);
+                this.Remove(item);
             }
         }
     }

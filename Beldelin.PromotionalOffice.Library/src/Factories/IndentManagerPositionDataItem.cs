@@ -362,7 +362,7 @@ WHERE [IndentBetterment].[IndentPositionId] = @IndentPositionId");
 
                     command.CommandType = System.Data.CommandType.Text;
 
-                    command.Parameters.Add("@IndentPositionId", SqlType.BigInt).Value = (object)indentPostionId;
+                    command.Parameters.Add("@IndentPositionId", SqlType.BigInt).Value = indentPostionId;
 
                     using (SafeDataReader dr = command.ExecuteSafeReader())
                     {
@@ -462,7 +462,7 @@ WHERE [IndentManagerBettermentData].[IndentManagerPositionDataId] = @IndentManag
 
                     command.CommandType = System.Data.CommandType.Text;
 
-                    command.Parameters.Add("@IndentManagerPositionDataId", SqlType.UniqueIdentifier).Value = (object)indentManagerPositionDataId;
+                    command.Parameters.Add("@IndentManagerPositionDataId", SqlType.UniqueIdentifier).Value = indentManagerPositionDataId;
 
                     using (SafeDataReader dr = command.ExecuteSafeReader())
                     {

@@ -157,8 +157,8 @@ namespace Beldelin.PromotionalOffice.Library.Factories
                                 if ((object)positionBetterment != (object)ip && (positionBetterment.SortNumber > ip.SortNumber && positionBetterment.HaveBetterment))
                                 {
                                     System.Text.StringBuilder sb = new System.Text.StringBuilder();
-                                    foreach (IndentBetterment bs in positionBetterment.IndentBetterments)
-                                        sb.AppendLine(bs.BettermentDetailName);
+                                    foreach (IndentBetterment betterment in positionBetterment.IndentBetterments)
+                                        sb.AppendLine(betterment.BettermentDetailName);
 
                                     // A line whose finishing list is empty adds nothing, not even
                                     // a separator.

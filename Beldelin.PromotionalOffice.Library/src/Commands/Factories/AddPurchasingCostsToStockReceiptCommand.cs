@@ -178,10 +178,10 @@ PRINT '@CalulatedStockPrice:' + CONVERT(VARCHAR(max),@CalulatedStockPrice)
                     QuantitySqlConverter.FillCommand(command, "NewQuantity", _param.QuantityToBook);
                     // Precision and scale match the DECIMAL(16,4) variables that the SQL uses for
                     // prices.
-                    var param4 = command.Parameters.Add("@NewPricePerUnit", SqlType.Decimal);
-                    param4.Precision = 16;
-                    param4.Scale = 4;
-                    param4.Value = _param.BuyingPricePerUnit;
+                    var pricePerUnitParameter = command.Parameters.Add("@NewPricePerUnit", SqlType.Decimal);
+                    pricePerUnitParameter.Precision = 16;
+                    pricePerUnitParameter.Scale = 4;
+                    pricePerUnitParameter.Value = _param.BuyingPricePerUnit;
                     var parameter = command.Parameters.Add("@NewPurchasingCosts", SqlType.Decimal);
                     parameter.Precision = 16;
                     parameter.Scale = 4;

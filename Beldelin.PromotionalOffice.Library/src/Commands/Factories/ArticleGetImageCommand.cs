@@ -111,8 +111,7 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
 			{
 				try
 				{
-					byte[] result = webClient.DownloadData(url);
-					return result;
+					return webClient.DownloadData(url);
 				}
 				catch (Exception)
 				{
@@ -128,8 +127,7 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
 			{
 				throw new InvalidOperationException(string.Format("ArticleImporterDataAdapter {0} not available", importSource.Name));
 			}
-			var article = articleImporterDataAdapter.GetArticleByExternalId(importId);
-			return article;
+			return articleImporterDataAdapter.GetArticleByExternalId(importId);
 		}
 
 		#endregion

@@ -77,11 +77,11 @@ BEGIN
 END";
                     foreach (var connectablePosition in _positions)
                     {
-                        foreach (var pos2 in connectablePosition.OrderPositions)
+                        foreach (var orderPosition in connectablePosition.OrderPositions)
                         {
                             // Zero quantities write no link. The position totals below still add
                             // them, which has no effect on the sums.
-                            if (pos2.QuantityToUse.Amount == 0)
+                            if (orderPosition.QuantityToUse.Amount == 0)
                                 continue;
 
                             // The same command object is reused for every pair, so the previous
@@ -93,7 +93,7 @@ END";
                                 Devart.Data.SqlServer.SqlType.UniqueIdentifier).Value = connectablePosition.IndentManagerPositionDataId;
                             command.Parameters.Add(
                                 "OrderPositionId",
-                                Devart.Data.SqlServer.SqlType.BigInt).Value = pos2.OrderPositionId;
+                                Devart.Data.SqlServer.SqlType.BigInt).Value = orderPosition.OrderPositionId;
 
                             // A new id is supplied every time, but the insert only uses it when no
                             // link exists yet.
@@ -101,7 +101,7 @@ END";
                                 "LinkOrderPositionIndentManagementDataId",
                                 Devart.Data.SqlServer.SqlType.UniqueIdentifier).Value = System.Guid.NewGuid();
 
-                            QuantitySqlConverter.FillCommand(command, "OrderedQuantity", pos2.QuantityToUse);
+                            QuantitySqlConverter.FillCommand(command, "OrderedQuantity", orderPosition.QuantityToUse);
 
 
                             command.ExecuteNonQuery();

@@ -170,11 +170,11 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
         private static void SetProductionArticleQuantityToMaxArticleQuantityFromPositionWithBetterment(QuickChangeIndentQuantityDialogObject quickChangeIndentQuantityDialogObject, long indentPositionId)
         {
             List<QuickChangeIndentQuantityDialogPositionItem> positionsWithBetterments = new List<QuickChangeIndentQuantityDialogPositionItem>();
-            foreach (QuickChangeIndentQuantityDialogPositionItem temp in quickChangeIndentQuantityDialogObject.Positions)
+            foreach (QuickChangeIndentQuantityDialogPositionItem position in quickChangeIndentQuantityDialogObject.Positions)
             {
-                if (temp.IndentPositionBaseId == indentPositionId && temp.HandleLacs != 0)
+                if (position.IndentPositionBaseId == indentPositionId && position.HandleLacs != 0)
                 {
-                    positionsWithBetterments.Add(temp);
+                    positionsWithBetterments.Add(position);
                 }
             }
 
@@ -185,11 +185,11 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
 
             QuickChangeIndentQuantityDialogPositionItem producionPosition = null;
 
-            foreach (QuickChangeIndentQuantityDialogPositionItem temp in quickChangeIndentQuantityDialogObject.Positions)
+            foreach (QuickChangeIndentQuantityDialogPositionItem position in quickChangeIndentQuantityDialogObject.Positions)
             {
-                if (temp.IndentPositionId == indentPositionId)
+                if (position.IndentPositionId == indentPositionId)
                 {
-                    producionPosition = temp;
+                    producionPosition = position;
                     break;
                 }
             }
@@ -202,9 +202,9 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
             bool cancel = false;
 
             //Dont fit quantity if alter of betterment isnt needed
-            foreach (QuickChangeIndentQuantityDialogPositionItem temp in positionsWithBetterments)
+            foreach (QuickChangeIndentQuantityDialogPositionItem bettermentPosition in positionsWithBetterments)
             {
-                if (temp.ChangedQuantity != temp.QuantityReservated)
+                if (bettermentPosition.ChangedQuantity != bettermentPosition.QuantityReservated)
                 {
                     cancel = true;
                 }
@@ -217,20 +217,20 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
 
             Quantity toSet = null;
             Quantity productionQuantity = producionPosition.ChangedQuantity;
-            foreach (QuickChangeIndentQuantityDialogPositionItem temp in positionsWithBetterments)
+            foreach (QuickChangeIndentQuantityDialogPositionItem bettermentPosition in positionsWithBetterments)
             {
                 // Converts the betterment's changed quantity back to the parent scale, e.g. 20
                 // with numerator 2 and denominator 1 gives 10; divided by the production quantity
                 // this gives a ratio applied to the reserved quantity.
-                Quantity result1 = temp.ChangedQuantity / temp.BelongsToQuantityNumerator * temp.BelongsToQuantityDenominator;
-                decimal divider = result1 / productionQuantity;
-                Quantity result = temp.QuantityReservated * divider;
-                Quantity parentResult = result / temp.BelongsToQuantityNumerator * temp.BelongsToQuantityDenominator;
+                Quantity changedParentQuantity = bettermentPosition.ChangedQuantity / bettermentPosition.BelongsToQuantityNumerator * bettermentPosition.BelongsToQuantityDenominator;
+                decimal divider = changedParentQuantity / productionQuantity;
+                Quantity result = bettermentPosition.QuantityReservated * divider;
+                Quantity parentResult = result / bettermentPosition.BelongsToQuantityNumerator * bettermentPosition.BelongsToQuantityDenominator;
 
                 if (toSet == null)
                 {
                     toSet = parentResult;
-                    Quantity finalQuantity =  result / temp.BelongsToQuantityNumerator * temp.BelongsToQuantityDenominator;
+                    Quantity finalQuantity =  result / bettermentPosition.BelongsToQuantityNumerator * bettermentPosition.BelongsToQuantityDenominator;
                     // For the unit with an empty name the amount is truncated to a whole number.
                     if (finalQuantity.Unit == UnitRepository.GetUnit(""))
                     {
@@ -277,17 +277,17 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
             }
 
             //Search sub-positions
-            foreach (IndentPosition temp in indentPositionList)
+            foreach (IndentPosition childPosition in indentPositionList)
             {
-                if (temp.BelongsToPosition == indentPositionId)
+                if (childPosition.BelongsToPosition == indentPositionId)
                 {
                     Quantity quantityToUse = dialogPosition != null ? dialogPosition.ChangedQuantity : quantity;
 
                     // Child quantities derive from the parent's changed quantity, so ratios carry
                     // down each level.
-                    Quantity childQuantity = POPositionBase<IndentPosition>.GetChildQuantityForParentQuantity(temp, quantityToUse);
+                    Quantity childQuantity = POPositionBase<IndentPosition>.GetChildQuantityForParentQuantity(childPosition, quantityToUse);
 
-                    AddArticleAndBelongsToArticles(indentPositionList, result, temp.PrimaryId, childQuantity, indentPositionBaseId, indentManager);
+                    AddArticleAndBelongsToArticles(indentPositionList, result, childPosition.PrimaryId, childQuantity, indentPositionBaseId, indentManager);
                 }
             }
         }

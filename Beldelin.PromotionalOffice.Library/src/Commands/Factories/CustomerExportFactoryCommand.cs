@@ -199,42 +199,42 @@ WHERE
         /// </summary>
         public static CustomerExportAddressResult FetchItem(SafeDataReader dr)
         {
-            var obj = new CustomerExportAddressResult();
+            var addressResult = new CustomerExportAddressResult();
 
-            obj.CustomerId = dr.GetInt64(0);
+            addressResult.CustomerId = dr.GetInt64(0);
 
             // Enum.Parse throws if the stored text is not an AddressType name. The query only
             // admits the three listed names.
-            obj.AddressType = (AddressType)Enum.Parse(typeof(AddressType), dr.GetString(1));
-            obj.AddressLine1 = dr.GetString(2);
-            obj.AddressLine2 = dr.GetString(3);
-            obj.AddressLine3 = dr.GetString(4);
-            obj.AddressPostCode = dr.GetString(5);
-            obj.AddressCity = dr.GetString(6);
-            obj.AddressCountryId = dr.GetInt32(7);
+            addressResult.AddressType = (AddressType)Enum.Parse(typeof(AddressType), dr.GetString(1));
+            addressResult.AddressLine1 = dr.GetString(2);
+            addressResult.AddressLine2 = dr.GetString(3);
+            addressResult.AddressLine3 = dr.GetString(4);
+            addressResult.AddressPostCode = dr.GetString(5);
+            addressResult.AddressCity = dr.GetString(6);
+            addressResult.AddressCountryId = dr.GetInt32(7);
 
             // Sales tax is taken only from the invoice address. On post and dispatch rows
             // CustomerSalesTax stays null.
-            if(obj.AddressType == AddressType.InvoiceAddress)
+            if(addressResult.AddressType == AddressType.InvoiceAddress)
             {
-                obj.CustomerSalesTax = dr.GetString(8);
+                addressResult.CustomerSalesTax = dr.GetString(8);
             }
 
-            obj.CompanyName = dr.GetString(9);
-            obj.CompanyNameAffex = dr.GetString(10);
-            obj.Salutation = dr.GetString(11);
-            obj.Gender = dr.GetBoolean(12) ? GenderType.Female : GenderType.Male;
-            obj.Initial = dr.GetString(13);
-            obj.FirstName = dr.GetString(14);
-            obj.LastName = dr.GetString(15);
-            obj.Mail = dr.GetString(16);
-            obj.Phone = dr.GetString(17);
-            obj.Fax = dr.GetString(18);
+            addressResult.CompanyName = dr.GetString(9);
+            addressResult.CompanyNameAffex = dr.GetString(10);
+            addressResult.Salutation = dr.GetString(11);
+            addressResult.Gender = dr.GetBoolean(12) ? GenderType.Female : GenderType.Male;
+            addressResult.Initial = dr.GetString(13);
+            addressResult.FirstName = dr.GetString(14);
+            addressResult.LastName = dr.GetString(15);
+            addressResult.Mail = dr.GetString(16);
+            addressResult.Phone = dr.GetString(17);
+            addressResult.Fax = dr.GetString(18);
             // Language is produced by an explicit conversion from the stored string.
-            obj.Language = (Language) dr.GetString(19);
-            obj.AlternativeSalutation = dr.GetString(20);
+            addressResult.Language = (Language) dr.GetString(19);
+            addressResult.AlternativeSalutation = dr.GetString(20);
 
-            return obj;
+            return addressResult;
         }
 
         public string AlternativeSalutation { get; set; }

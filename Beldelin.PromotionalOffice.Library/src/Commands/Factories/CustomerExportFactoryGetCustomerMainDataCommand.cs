@@ -97,7 +97,7 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
                     // PaymentModeId is not in that list is skipped.
                     var paymentModes = Beldelin.PromotionalOffice.Library.Models.PersonManagement.PaymentModeList.GetList(PrimaryReferenceType.Customer);
                     {
-                        var pm = new Dictionary<long, string>();
+                        var paymentModesByCustomer = new Dictionary<long, string>();
                         {
                             using (var command = manager.CreateCommand())
                             {
@@ -123,13 +123,13 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
                                             // Several payment modes for one customer are joined in
                                             // read order. For example, "Cash" followed by
                                             // "Invoice" gives "Cash, Invoice".
-                                            if (pm.ContainsKey(customerId))
+                                            if (paymentModesByCustomer.ContainsKey(customerId))
                                             {
-                                                pm[customerId] += String.Format(", {0}", paymentMode.Show);
+                                                paymentModesByCustomer[customerId] += String.Format(", {0}", paymentMode.Show);
                                             }
                                             else
                                             {
-                                                pm.Add(customerId, paymentMode.Show);
+                                                paymentModesByCustomer.Add(customerId, paymentMode.Show);
                                             }
                                         }
                                     }
@@ -141,9 +141,9 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
                             {
                                 // Customers with no link row keep whatever PaymentModes value
                                 // GetItem gave them.
-                                if (pm.ContainsKey(resultItem.CustomerId))
+                                if (paymentModesByCustomer.ContainsKey(resultItem.CustomerId))
                                 {
-                                    resultItem.PaymentModes = pm[resultItem.CustomerId];
+                                    resultItem.PaymentModes = paymentModesByCustomer[resultItem.CustomerId];
                                 }
                             }
                         }
@@ -201,7 +201,7 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
                 {
                     var mailingSigns = Beldelin.PromotionalOffice.Library.Models.PersonManagement.MailingSignList.GetList(PrimaryReferenceType.Customer);
                     {
-                        var ms = new Dictionary<long, string>();
+                        var mailingSignsByContactPerson = new Dictionary<long, string>();
 
                         using (var command = manager.CreateCommand())
                         {
@@ -222,13 +222,13 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
                                     {
                                         // Repeated links for one contact person are joined as ",
                                         // "-separated display names, in read order.
-                                        if (ms.ContainsKey(contactPersonId))
+                                        if (mailingSignsByContactPerson.ContainsKey(contactPersonId))
                                         {
-                                            ms[contactPersonId] += String.Format(", {0}", mailingSign.Show);
+                                            mailingSignsByContactPerson[contactPersonId] += String.Format(", {0}", mailingSign.Show);
                                         }
                                         else
                                         {
-                                            ms.Add(contactPersonId, mailingSign.Show);
+                                            mailingSignsByContactPerson.Add(contactPersonId, mailingSign.Show);
                                         }
                                     }
                                 }
@@ -240,9 +240,9 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
                         {
                             // Mailing signs are matched on the row's contact person, so two rows
                             // for the same customer can show different signs.
-                            if (ms.ContainsKey(item.ContactPersonId))
+                            if (mailingSignsByContactPerson.ContainsKey(item.ContactPersonId))
                             {
-                                item.MailingSigns = ms[item.ContactPersonId];
+                                item.MailingSigns = mailingSignsByContactPerson[item.ContactPersonId];
                             }
                         }
 

@@ -81,10 +81,10 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
                     // sum of ordered and missing stays the same.
                     foreach (DisconnectablePosition position in _positions) {
                         if(position.ShouldBeDisconnected) {
-                            var imp = IndentManagerPositionDataItem.GetById(position.IndentManagerPositionDataId);
-                            imp.ArticleQuantityOrdered -= position.OrderedAmountForThisIndent;
-                            imp.ArticleQuantityMissing += position.OrderedAmountForThisIndent;
-                            imp.Save();
+                            var positionData = IndentManagerPositionDataItem.GetById(position.IndentManagerPositionDataId);
+                            positionData.ArticleQuantityOrdered -= position.OrderedAmountForThisIndent;
+                            positionData.ArticleQuantityMissing += position.OrderedAmountForThisIndent;
+                            positionData.Save();
                         }
                     }
 

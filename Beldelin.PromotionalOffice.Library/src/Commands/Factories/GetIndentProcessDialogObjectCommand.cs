@@ -179,61 +179,61 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
                             // For a direct-dispatch article, everything ordered, reserved or about
                             // to be ordered/reserved reaches the first finishing supplier. It is
                             // scaled by the step's ratio to the position.
-                            var temp = newPosition.QuantityOrdered + newPosition.QuantityReserved + newPosition.QuantityToOrder + newPosition.QuantityToReserve;
-                            temp *= betterment.RatioToPosition;
-                            if (temp.Amount != 0)
+                            var quantityToOrder = newPosition.QuantityOrdered + newPosition.QuantityReserved + newPosition.QuantityToOrder + newPosition.QuantityToReserve;
+                            quantityToOrder *= betterment.RatioToPosition;
+                            if (quantityToOrder.Amount != 0)
                             {
                                 newPosition.DeliverToNextStation = true;
-                                betterment.QuantityToOrder = temp;
+                                betterment.QuantityToOrder = quantityToOrder;
                             }
                             else
                             {
-                                betterment.QuantityToOrder = temp.CreateZero();
+                                betterment.QuantityToOrder = quantityToOrder.CreateZero();
                             }
                         }
                         else
                         {
                             var bettermentData = managerPositionData.ManagerBetterments.GetByIndentBettermentId(betterment.IndentBettermentId);
-                            Quantity temp;
+                            Quantity quantityToOrder;
                             if (bettermentData.BettermentQuantityOrderable != null)
                             {
-                                temp = bettermentData.BettermentQuantityOrderable;
+                                quantityToOrder = bettermentData.BettermentQuantityOrderable;
                             }
                             else
                             {
                                 // If this step has no orderable value, the value of the next step
                                 // in sort order that has one is used.
                                 bettermentData = managerPositionData.ManagerBetterments.GetNextItemWithValueBySortNumber(bettermentData.IndentBettermentSortNumber);
-                                temp = bettermentData.BettermentQuantityOrderable;
+                                quantityToOrder = bettermentData.BettermentQuantityOrderable;
                             }
-                            betterment.BettermentQuantityOrderable = temp;
-                            temp += ChildElement.CalculateRoundetQuantity(managerPositionData.ArticleQuantityOrdered, betterment.RatioToPosition.Denominator, betterment.RatioToPosition.Numerator, betterment.BelongsToResultRoundDigits, betterment.BelongsToQuantityType);
-                            temp += ChildElement.CalculateRoundetQuantity(newPosition.QuantityToReserve, betterment.RatioToPosition.Denominator, betterment.RatioToPosition.Numerator, betterment.BelongsToResultRoundDigits, betterment.BelongsToQuantityType);
+                            betterment.BettermentQuantityOrderable = quantityToOrder;
+                            quantityToOrder += ChildElement.CalculateRoundetQuantity(managerPositionData.ArticleQuantityOrdered, betterment.RatioToPosition.Denominator, betterment.RatioToPosition.Numerator, betterment.BelongsToResultRoundDigits, betterment.BelongsToQuantityType);
+                            quantityToOrder += ChildElement.CalculateRoundetQuantity(newPosition.QuantityToReserve, betterment.RatioToPosition.Denominator, betterment.RatioToPosition.Numerator, betterment.BelongsToResultRoundDigits, betterment.BelongsToQuantityType);
                             // Goods still to be ordered count here only when the finishing
                             // supplier also produces them.
                             if (betterment.SupplierIsProductionSupplier)
                             {
-                                temp += ChildElement.CalculateRoundetQuantity(newPosition.QuantityToOrder, betterment.RatioToPosition.Denominator, betterment.RatioToPosition.Numerator, betterment.BelongsToResultRoundDigits, betterment.BelongsToQuantityType);
+                                quantityToOrder += ChildElement.CalculateRoundetQuantity(newPosition.QuantityToOrder, betterment.RatioToPosition.Denominator, betterment.RatioToPosition.Numerator, betterment.BelongsToResultRoundDigits, betterment.BelongsToQuantityType);
                             }
 
                             // A non-zero quantity marks the position as delivering onward to this
                             // step. A zero quantity is replaced with a fresh zero in the same
                             // unit.
-                            if (temp.Amount != 0)
+                            if (quantityToOrder.Amount != 0)
                             {
                                 newPosition.DeliverToNextStation = true;
-                                betterment.QuantityToOrder = temp;
+                                betterment.QuantityToOrder = quantityToOrder;
                             }
                             else
                             {
-                                betterment.QuantityToOrder = temp.CreateZero();
+                                betterment.QuantityToOrder = quantityToOrder.CreateZero();
                             }
                         }
                     }
                     else
                     {
                         var lastBetterment = newPosition.Betterments[i - 1];
-                        Quantity temp;
+                        Quantity quantityToOrder;
                         if (lastBetterment.IsDirectDispatch)
                         {
                             lastBetterment.DeliverToNextStation = true;
@@ -246,28 +246,28 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
                             var bettermentData = managerPositionData.ManagerBetterments.GetByIndentBettermentId(betterment.IndentBettermentId);
                             if (bettermentData.BettermentQuantityOrderable != null)
                             {
-                                temp = bettermentData.BettermentQuantityOrderable;
+                                quantityToOrder = bettermentData.BettermentQuantityOrderable;
                             }
                             else
                             {
                                 bettermentData = managerPositionData.ManagerBetterments.GetNextItemWithValueBySortNumber(bettermentData.IndentBettermentSortNumber);
-                                temp = bettermentData.BettermentQuantityOrderable;
+                                quantityToOrder = bettermentData.BettermentQuantityOrderable;
                             }
-                            betterment.BettermentQuantityOrderable = temp;
-                            temp += (lastBetterment.QuantityOrdered * lastBetterment.RatioToPosition.Negate() * betterment.RatioToPosition);
+                            betterment.BettermentQuantityOrderable = quantityToOrder;
+                            quantityToOrder += (lastBetterment.QuantityOrdered * lastBetterment.RatioToPosition.Negate() * betterment.RatioToPosition);
                             if (betterment.SupplierIsProductionSupplier)
                             {
-                                temp += (lastBetterment.QuantityToOrder * lastBetterment.RatioToPosition.Negate() * betterment.RatioToPosition);
+                                quantityToOrder += (lastBetterment.QuantityToOrder * lastBetterment.RatioToPosition.Negate() * betterment.RatioToPosition);
                             }
 
-                            if (temp.Amount != 0)
+                            if (quantityToOrder.Amount != 0)
                             {
                                 lastBetterment.DeliverToNextStation = true;
-                                betterment.QuantityToOrder = temp;
+                                betterment.QuantityToOrder = quantityToOrder;
                             }
                             else
                             {
-                                betterment.QuantityToOrder = temp.CreateZero();
+                                betterment.QuantityToOrder = quantityToOrder.CreateZero();
                             }
                         }
                     }
@@ -388,8 +388,7 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
 
             if (!_articleInfoDialogItemCache.ContainsKey(position.ArticleId))
             {
-                var temp = ArticleInfoDialogItem.GetByArticleId(position.ArticleId, false);
-                _articleInfoDialogItemCache.Add(position.ArticleId, temp);
+                _articleInfoDialogItemCache.Add(position.ArticleId, ArticleInfoDialogItem.GetByArticleId(position.ArticleId, false));
             }
             var articleInfo = _articleInfoDialogItemCache[position.ArticleId];
             var colorSize = articleInfo.ColorSizeList.GetItem(position.LinkArticleColorSizeId);

@@ -102,8 +102,8 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
                 }
                 else
                 {
-                    var betterment1 = positionItem.Betterments[0];
-                    quantityToOutFinal = betterment1.QuantityToOrder * betterment1.RatioToPosition.Negate();
+                    var firstBetterment = positionItem.Betterments[0];
+                    quantityToOutFinal = firstBetterment.QuantityToOrder * firstBetterment.RatioToPosition.Negate();
                 }
                 // A zero outgoing amount creates no delivery note, even when the position is
                 // marked for the next station.
@@ -198,12 +198,12 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
                         // production supplier and both go to the same post target. Example: at
                         // stage 0, with stages 1 and 2 chained like this, it ends at 2. The
                         // delivery note and order are then keyed to the last stage of the chain.
-                        for (var helper1 = 0; helper1 < positionItem.Betterments.Count; helper1++)
+                        for (var bettermentIndex = 0; bettermentIndex < positionItem.Betterments.Count; bettermentIndex++)
                         {
-                            var deliveryHelperBetterment = positionItem.Betterments[helper1];
-                            if (helper1 > bettermentCount)
+                            var deliveryHelperBetterment = positionItem.Betterments[bettermentIndex];
+                            if (bettermentIndex > bettermentCount)
                             {
-                                var lastBetterment = positionItem.Betterments[helper1 - 1];
+                                var lastBetterment = positionItem.Betterments[bettermentIndex - 1];
                                 if ((!lastBetterment.IsDirectDispatch && !lastBetterment.SupplierIsProductionSupplier)
                                     || lastBetterment.PostTargetType != deliveryHelperBetterment.PostTargetType
                                     || lastBetterment.PostTargetId != deliveryHelperBetterment.PostTargetId)

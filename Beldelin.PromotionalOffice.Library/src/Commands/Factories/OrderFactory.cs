@@ -85,10 +85,10 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
             OrderList result;
             try
             {
-                CreateOrderByArticelToOrderListCommand res =
+                CreateOrderByArticelToOrderListCommand command =
                     Csla.DataPortal.Execute<CreateOrderByArticelToOrderListCommand>(
                         new CreateOrderByArticelToOrderListCommand(articleToOrderList));
-                result = res.Result;
+                result = command.Result;
             }
             catch (DataPortalException ex)
             {
@@ -184,23 +184,23 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
             else
                 orderPosition.OrderedAmount = orderPosition.OrderedAmount + neededAmount;
 
-            OrderPositionReservation res = OrderPositionReservation.NewObject(indentPosition.Quantity.Unit);
-            orderPosition.OrderPositionReservations.Add(res);
+            OrderPositionReservation reservation = OrderPositionReservation.NewObject(indentPosition.Quantity.Unit);
+            orderPosition.OrderPositionReservations.Add(reservation);
 
-            res.IndentManagerPositionDataId = indent.Manager.GetPostionData(indentPosition.IndentPositionId).IndentManagerPositionDataId;
-            res.IndentPositionId = indentPosition.IndentPositionId;
-            res.OrderedQuantityMax = neededAmount;
-            res.OrderedQuantity = neededAmount;
-            res.IndentCustomerName = indent.CustomerName;
-            res.IndentNumber = indent.IndentNumber;
-            res.IndentNumberPrefix = indent.IndentNumberPrefix;
-            res.IndentNumberSuffix = indent.IndentNumberSuffix;
-            res.IndentId = indent.PrimaryId;
-            res.IndentGeneralStatusId = indent.IndentGeneralStatusId;
-            res.JobReference = indent.JobReference;
-            res.DeliveryNotice = indent.DeliveryNotice;
-            res.ContactNotice = indent.ContactNotice;
-            res.IndentAdministrativeUserId = indent.IndentAdministrativeUserId;
+            reservation.IndentManagerPositionDataId = indent.Manager.GetPostionData(indentPosition.IndentPositionId).IndentManagerPositionDataId;
+            reservation.IndentPositionId = indentPosition.IndentPositionId;
+            reservation.OrderedQuantityMax = neededAmount;
+            reservation.OrderedQuantity = neededAmount;
+            reservation.IndentCustomerName = indent.CustomerName;
+            reservation.IndentNumber = indent.IndentNumber;
+            reservation.IndentNumberPrefix = indent.IndentNumberPrefix;
+            reservation.IndentNumberSuffix = indent.IndentNumberSuffix;
+            reservation.IndentId = indent.PrimaryId;
+            reservation.IndentGeneralStatusId = indent.IndentGeneralStatusId;
+            reservation.JobReference = indent.JobReference;
+            reservation.DeliveryNotice = indent.DeliveryNotice;
+            reservation.ContactNotice = indent.ContactNotice;
+            reservation.IndentAdministrativeUserId = indent.IndentAdministrativeUserId;
         }
 
         private static void CreateOrderFromCustomerToStorage(IndentPosition indentPosition, OrderList result, Indent indent, Quantity neededAmount)
@@ -259,22 +259,22 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
                 {
                     if (indentPosition.ToHoldOutForCustomer)
                     {
-                        OrderPositionReservation res = OrderPositionReservation.NewObject(indentPosition.Quantity.Unit);
-                        orderPosition.OrderPositionReservations.Add(res);
-                        res.IndentManagerPositionDataId = indent.Manager.GetPostionData(indentPosition.IndentPositionId).IndentManagerPositionDataId;
-                        res.IndentPositionId = indentPosition.IndentPositionId;
-                        res.OrderedQuantityMax = neededAmount;
-                        res.OrderedQuantity = neededAmount;
-                        res.IndentCustomerName = indent.CustomerName;
-                        res.IndentNumber = indent.IndentNumber;
-                        res.IndentNumberPrefix = indent.IndentNumberPrefix;
-                        res.IndentNumberSuffix = indent.IndentNumberSuffix;
-                        res.IndentId = indent.PrimaryId;
-                        res.IndentGeneralStatusId = indent.IndentGeneralStatusId;
-                        res.JobReference = indent.JobReference;
-                        res.DeliveryNotice = indent.DeliveryNotice;
-                        res.ContactNotice = indent.ContactNotice;
-                        res.IndentAdministrativeUserId = indent.IndentAdministrativeUserId;
+                        OrderPositionReservation reservation = OrderPositionReservation.NewObject(indentPosition.Quantity.Unit);
+                        orderPosition.OrderPositionReservations.Add(reservation);
+                        reservation.IndentManagerPositionDataId = indent.Manager.GetPostionData(indentPosition.IndentPositionId).IndentManagerPositionDataId;
+                        reservation.IndentPositionId = indentPosition.IndentPositionId;
+                        reservation.OrderedQuantityMax = neededAmount;
+                        reservation.OrderedQuantity = neededAmount;
+                        reservation.IndentCustomerName = indent.CustomerName;
+                        reservation.IndentNumber = indent.IndentNumber;
+                        reservation.IndentNumberPrefix = indent.IndentNumberPrefix;
+                        reservation.IndentNumberSuffix = indent.IndentNumberSuffix;
+                        reservation.IndentId = indent.PrimaryId;
+                        reservation.IndentGeneralStatusId = indent.IndentGeneralStatusId;
+                        reservation.JobReference = indent.JobReference;
+                        reservation.DeliveryNotice = indent.DeliveryNotice;
+                        reservation.ContactNotice = indent.ContactNotice;
+                        reservation.IndentAdministrativeUserId = indent.IndentAdministrativeUserId;
                     }
                     else
                     {

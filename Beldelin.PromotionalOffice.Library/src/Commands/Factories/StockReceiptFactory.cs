@@ -42,7 +42,7 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
         {
 
             
-            var obj=new StockReceiptDialogObject();
+            var dialogObject=new StockReceiptDialogObject();
             // Cache per call, so positions sharing location, article and handle read the area list
             // only once.
             var storageAreaList = new StorageAreaCacheList();
@@ -65,24 +65,24 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
                 }
             }
             
-            obj.IsProductionSupplier = Supplier.IsSupplierProductionSupplier(order.TargetId);
+            dialogObject.IsProductionSupplier = Supplier.IsSupplierProductionSupplier(order.TargetId);
 
             var settings = POSettings.GetSettingObject();
             var maximumStockReceiptFromBettermentOrderIsDeliveredQuantity=
                 settings.GetSettingBool("Limits", "MaximumStockReceiptFromBettermentOrderIsDeliveredQuantity");
             
 
-            obj.OrderId = order.PrimaryId;
-            obj.OrderTimestamp = order.Timestamp;
-            obj.TargetId = order.TargetId;
-            obj.TargetPrimaryReferenceType = order.PrimaryReferenceType;
-            obj.TargetNumber = order.SupplierCreditorNumber;
-            obj.SupplierName = order.Address.PostAddress.CompanyName;
-            obj.StorageLocationId = order.StorageLocationId;
+            dialogObject.OrderId = order.PrimaryId;
+            dialogObject.OrderTimestamp = order.Timestamp;
+            dialogObject.TargetId = order.TargetId;
+            dialogObject.TargetPrimaryReferenceType = order.PrimaryReferenceType;
+            dialogObject.TargetNumber = order.SupplierCreditorNumber;
+            dialogObject.SupplierName = order.Address.PostAddress.CompanyName;
+            dialogObject.StorageLocationId = order.StorageLocationId;
             var storageLocation= StorageLocationSelectionList.GetList().GetItem(order.StorageLocationId);
             if (storageLocation != null)
             {
-                obj.StorageLocationName = storageLocation.StorageLocationName;
+                dialogObject.StorageLocationName = storageLocation.StorageLocationName;
             }
 
             StorageAreaList freeAreaList = null;
@@ -96,7 +96,7 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
                 // With auto area on, the cache may create an area for the article before it is
                 // read.
                 var possiblePositionAreas = storageAreaList.GetAreasForArticle(order.StorageLocationId, orderPos.LinkArticleColorSizeId,orderPos.HandleLacs,useAutoArea);
-                var newPos = obj.Positions.AddNew();
+                var newPos = dialogObject.Positions.AddNew();
                 newPos.OrderPositionId = orderPos.PrimaryId;
                 newPos.ArticleNumber = orderPos.ArticleNumber;
                 newPos.ArticleNameOrderResult= orderPos.ArticleNameOrderResult;
@@ -168,7 +168,7 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
                             possiblePositionAreas, reservation.OrderedQuantity.Unit);
                     }
 
-                    if (obj.IsProductionSupplier)
+                    if (dialogObject.IsProductionSupplier)
                     {
                         // Location 1 is fixed, as the inline note says, and the handle is passed
                         // as 0.
@@ -205,7 +205,7 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
                             possiblePositionAreas, amountForFreeStorage.Unit);
                     }
 
-                    if (obj.IsProductionSupplier)
+                    if (dialogObject.IsProductionSupplier)
                     {
                         var possibleCorrectionAreas = StorageAreaList.GetListWithArticle(
                             1, //Hard Coded, Storage correction only works in Halle 1
@@ -217,7 +217,7 @@ namespace Beldelin.PromotionalOffice.Library.Commands.Factories
                 }
             }
 
-            return obj;
+            return dialogObject;
         }
         #endregion
 

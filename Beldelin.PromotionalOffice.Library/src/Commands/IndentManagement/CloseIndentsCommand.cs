@@ -172,14 +172,14 @@ namespace Beldelin.PromotionalOffice.Library.Commands.IndentManagement
         {
            
             try {
-                var foo = new CloseIndentsCommand(selectedRows, closeEvents);
+                var command = new CloseIndentsCommand(selectedRows, closeEvents);
                 if (ApplicationContext.LogicalExecutionLocation == ApplicationContext.LogicalExecutionLocations.Client)
                 {
-                    Csla.DataPortal.Execute(foo);
+                    Csla.DataPortal.Execute(command);
                 }
                 else
                 {
-                    foo.DataPortal_Execute();
+                    command.DataPortal_Execute();
                 }
             }
             catch (Exception ex)

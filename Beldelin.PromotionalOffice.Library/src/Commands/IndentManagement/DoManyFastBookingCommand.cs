@@ -25,33 +25,33 @@ namespace Beldelin.PromotionalOffice.Library.Commands.IndentManagement {
 			_result = new List<DoManyFastBookingResult>();
 
 			foreach (var searchItem in _indentSearchResultItems) {
-				var dr = new DoManyFastBookingResult();
+				var bookingResult = new DoManyFastBookingResult();
 
 				// The entry is added before the check, so every input row has a result even when
 				// nothing is booked.
-				_result.Add(dr);
-				dr.IndentId = searchItem.IndentId;
-				dr.IndentNumberFull = searchItem.IndentNumberFull;
+				_result.Add(bookingResult);
+				bookingResult.IndentId = searchItem.IndentId;
+				bookingResult.IndentNumberFull = searchItem.IndentNumberFull;
 
 				var check = IndentFactory.CheckFastBookingPossible(searchItem.IndentId);
 
-				dr.Possible = check.Possible;
+				bookingResult.Possible = check.Possible;
 				// The check's message is kept for bookable indents as well.
-				dr.Message = check.Result;
+				bookingResult.Message = check.Result;
 
 				if (check.Possible) {
 					// Each booking goes through the factory separately. An exception in one
 					// booking aborts the loop, and indents already booked stay booked.
-					var fb = IndentFactory.DoFastBooking(searchItem.IndentId, _withInvoice);
+					var fastBookingResult = IndentFactory.DoFastBooking(searchItem.IndentId, _withInvoice);
 
-					dr.PackingListId = fb.PackingListId;
-					dr.LieferscheinId = fb.LieferscheinId;
-					dr.InvoiceId = fb.InvoiceId;
+					bookingResult.PackingListId = fastBookingResult.PackingListId;
+					bookingResult.LieferscheinId = fastBookingResult.LieferscheinId;
+					bookingResult.InvoiceId = fastBookingResult.InvoiceId;
 					// This overwrites the id with the booking's own id, which was set from the
 					// same indent.
-					dr.IndentId = fb.IndentId;
-					dr.InvoiceNumber = fb.InvoiceNumber;
-					dr.NumberRangeId = fb.NumberRangeId;
+					bookingResult.IndentId = fastBookingResult.IndentId;
+					bookingResult.InvoiceNumber = fastBookingResult.InvoiceNumber;
+					bookingResult.NumberRangeId = fastBookingResult.NumberRangeId;
 				}
 			}
 		}

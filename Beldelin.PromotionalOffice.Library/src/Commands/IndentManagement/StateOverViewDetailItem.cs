@@ -38,24 +38,23 @@ namespace Beldelin.PromotionalOffice.Library.Commands.IndentManagement
     /// <summary>
     /// Implicit conversions let a DateTime or date string be used directly as an item.
     /// </summary>
-    public static implicit operator StateOverViewDetailItem(DateTime othaNumba)
+    public static implicit operator StateOverViewDetailItem(DateTime date)
     {
-      return new StateOverViewDetailItem { MyDate = othaNumba };
+      return new StateOverViewDetailItem { MyDate = date };
     }
 
-    public static implicit operator StateOverViewDetailItem(String othaNumba)
+    public static implicit operator StateOverViewDetailItem(String dateText)
     {
       // Convert.ToDateTime uses the current culture and throws on text it cannot parse.
-      var newDate = new StateOverViewDetailItem { MyDate = Convert.ToDateTime(othaNumba) };
-      return newDate;
+      return new StateOverViewDetailItem { MyDate = Convert.ToDateTime(dateText) };
     }
 
     /// <summary>
     /// A null item converts to DateTime.MinValue.
     /// </summary>
-    public static implicit operator DateTime(StateOverViewDetailItem theNumba) 
+    public static implicit operator DateTime(StateOverViewDetailItem item) 
     {
-      return theNumba == null ? new StateOverViewDetailItem().MyDate : theNumba.MyDate;
+      return item == null ? new StateOverViewDetailItem().MyDate : item.MyDate;
     }
 
     #region IComparable Members
@@ -65,9 +64,9 @@ namespace Beldelin.PromotionalOffice.Library.Commands.IndentManagement
         /// </summary>
         public int CompareTo(Object obj)
         {
-          StateOverViewDetailItem pod = (StateOverViewDetailItem)obj;
+          StateOverViewDetailItem other = (StateOverViewDetailItem)obj;
           DateTime theDate = (DateTime)this;
-          DateTime otherDate = (DateTime)pod;
+          DateTime otherDate = (DateTime)other;
           return theDate.CompareTo(otherDate);
         }
 

@@ -88,9 +88,9 @@ namespace Beldelin.PromotionalOffice.Library.Commands.ProductionManagement
                 {
                     foreach (LinkProduktionSubArticleStorageAreaItem area in item.LinkProduktionSubArticleStorageAreas)
                     {
-                        StorageArea tmp = item.StorageAreaAssignList.GetItem(area.StorageAreaId);
-                        tmp.AmountInUse -= area.Quantity;
-                        tmp.AssignedValue = area.Quantity;
+                        StorageArea storageArea = item.StorageAreaAssignList.GetItem(area.StorageAreaId);
+                        storageArea.AmountInUse -= area.Quantity;
+                        storageArea.AssignedValue = area.Quantity;
                     }
                 }
                 // Once running or finished, the full needed quantity counts as reserved.

@@ -121,11 +121,11 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.AddCombinationDialogMo
             foreach (QuantityPriceItem item in quantityList)
             {
                 // Menge nach Verkaufspreisbasis ausgerichtet
-                decimal mengenItem = item.Quantity / pcs.SellingPriceBaseQuantity;
+                decimal baseQuantity = item.Quantity / pcs.SellingPriceBaseQuantity;
                 // Relay sucht absolut ausgerichtete items
-                decimal priceTemp = pcs.ArticleSellingRelays.GetPrice(mengenItem, true);
+                decimal price = pcs.ArticleSellingRelays.GetPrice(baseQuantity, true);
                 // Preis umrechnen auf Staffelmenge
-                item.Price = priceTemp * mengenItem;
+                item.Price = price * baseQuantity;
             }
 
             // Child elements add their share to the totals in the list.

@@ -217,13 +217,11 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.AddCombinationDialogMo
             // Example: 1234.567 with 2 digits gives 123456.7, which rounds up to 1234.57 or down
             // to 1234.56.
             var powerOfRoundDigit = (decimal)Math.Pow(10, roundDigits);
-            var q1 = quantity.Amount * powerOfRoundDigit;
-            var roundedQ1 = (quantityType == QuantityTypeEnum.RoundUp ? Math.Ceiling(q1) : Math.Floor(q1));
+            var scaledAmount = quantity.Amount * powerOfRoundDigit;
+            var roundedScaledAmount = (quantityType == QuantityTypeEnum.RoundUp ? Math.Ceiling(scaledAmount) : Math.Floor(scaledAmount));
 
-            var d2 = roundedQ1 / powerOfRoundDigit;
-            var result = quantity.CreateNewWithAmount(d2);
-
-            return result;
+            var roundedAmount = roundedScaledAmount / powerOfRoundDigit;
+            return quantity.CreateNewWithAmount(roundedAmount);
         }
         #endregion
 

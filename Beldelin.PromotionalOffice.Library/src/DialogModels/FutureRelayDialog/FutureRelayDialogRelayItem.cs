@@ -352,12 +352,12 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.FutureRelayDialog
 			/// </summary>
 			protected override void Execute(RuleContext context)
 			{
-				var obj = context.Target as FutureRelayDialogRelayItem;
-				if (obj == null)
+				var target = context.Target as FutureRelayDialogRelayItem;
+				if (target == null)
 				{
 					return;
 				}
-				if (obj.QuantityAllreadyIn)
+				if (target.QuantityAllreadyIn)
 				{
 					String message = DefaultBusinessRulesContext.Current.GetService<Module.Translator.ITranslatorModule>().GetLanguageString("QuantityAllreadyIn");
 					context.AddErrorResult(PrimaryProperty, message);

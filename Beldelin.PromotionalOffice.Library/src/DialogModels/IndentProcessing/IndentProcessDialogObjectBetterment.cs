@@ -534,11 +534,11 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.IndentProcessing
         /// </summary>
         public static IndentProcessDialogObjectBetterment CreateNewObject()
         {
-            var obj = DataPortal.CreateChild<IndentProcessDialogObjectBetterment>();
+            var betterment = DataPortal.CreateChild<IndentProcessDialogObjectBetterment>();
             // The id is loaded after CreateChild returns. LoadProperty does not run rules, so the
             // new row is neither marked dirty nor validated because of its id.
-            obj.CreateUniqueId();
-            return obj;
+            betterment.CreateUniqueId();
+            return betterment;
         }
 
         private void CreateUniqueId()

@@ -542,9 +542,9 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.IndentProcessing
         {
             // CreateChild runs Child_Create, which sets up an empty positions collection. The
             // unique id is assigned only after the portal call returns.
-            var obj = Csla.DataPortal.CreateChild<IndentProcessingDialogObjectItem>();
-            obj.CreateUniqueId();
-            return obj;
+            var item = Csla.DataPortal.CreateChild<IndentProcessingDialogObjectItem>();
+            item.CreateUniqueId();
+            return item;
         }
 
         /// <summary>

@@ -150,16 +150,16 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.IndentProcessing
                     }
                     else //vorgänger ist irgendeiner im Laufzettel
                     {
-                        var sbb = basePosition.Betterments[bettermentIndexOfCurrent.Value - 1];
-                        if (sbb.IsDirectDispatch)
+                        var previousBetterment = basePosition.Betterments[bettermentIndexOfCurrent.Value - 1];
+                        if (previousBetterment.IsDirectDispatch)
                         {
-                            existingItem.SourceId = sbb.PostTargetId;
-                            existingItem.SourceType = sbb.PostTargetType;
-                            existingItem.SourceName = sbb.PostTargetName;
+                            existingItem.SourceId = previousBetterment.PostTargetId;
+                            existingItem.SourceType = previousBetterment.PostTargetType;
+                            existingItem.SourceName = previousBetterment.PostTargetName;
                         }
                         else
                         {
-                            existingItem.SourceId = sbb.StorageLocationId;
+                            existingItem.SourceId = previousBetterment.StorageLocationId;
                             existingItem.SourceType = PrimaryReferenceType.StorageLocation;
                         }
                     }
@@ -263,22 +263,22 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.IndentProcessing
             }
             else
             {
-                var sbb = processPosition.Betterments[bettermentIndex.Value];
-                if (sbb.IsDirectDispatch)
+                var betterment = processPosition.Betterments[bettermentIndex.Value];
+                if (betterment.IsDirectDispatch)
                 {
-                    processPositionId = sbb.PostTargetId;
-                    processPositionType = sbb.PostTargetType;
-                    processPositionName = sbb.PostTargetName;
+                    processPositionId = betterment.PostTargetId;
+                    processPositionType = betterment.PostTargetType;
+                    processPositionName = betterment.PostTargetName;
                 }
                 else
                 {
-                    processPositionId = sbb.StorageLocationId;
+                    processPositionId = betterment.StorageLocationId;
                     processPositionType = PrimaryReferenceType.StorageLocation;
                     processPositionName = TranslatorClass.GetLanguageString("Stock");
                 }
 
 
-                processPositionDirectDispatch = sbb.IsDirectDispatch;
+                processPositionDirectDispatch = betterment.IsDirectDispatch;
             }
 
             long dispatchId;
@@ -382,15 +382,13 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.IndentProcessing
                     // A stock post address is the first address of the post target stock location.
                     // The location must own at least one address.
                     var addList = AddressList.GetByOwner(PrimaryReferenceType.StorageLocation, existingItem.PostTargetId);
-                    var add = addList[0];
-                    existingItem.Address.PostAddress.SetContent(add);
+                    existingItem.Address.PostAddress.SetContent(addList[0]);
                 }
 
                 if (existingItem.DispatchTargetType == PrimaryReferenceType.StorageLocation)
                 {
                     var addList = AddressList.GetByOwner(PrimaryReferenceType.StorageLocation, existingItem.StorageLocationId);
-                    var add = addList[0];
-                    existingItem.Address.DispatchAddress.SetContent(add);
+                    existingItem.Address.DispatchAddress.SetContent(addList[0]);
                     // The name is replaced with the translated "Stock" label even if a name was
                     // set above.
                     existingItem.DispatchTargetName = TranslatorClass.GetLanguageString("Stock");
@@ -429,11 +427,11 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.IndentProcessing
         /// </summary>
         public IndentProcessingDialogObjectItem GetItem(long itemId)
         {
-            foreach (var da in this)
+            foreach (var item in this)
             {
-                if (da.IndentProcessingDialogObjectItemId == itemId)
+                if (item.IndentProcessingDialogObjectItemId == itemId)
                 {
-                    return da;
+                    return item;
                 }
             }
             return null;

@@ -210,80 +210,80 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.NumberRangeControlMode
                 // Each per-range counter either points at the same counter type in another range,
                 // clearing its own number, or owns a number and clears the reference. Both fields
                 // are always written, so exactly one of them is set.
-                var counter0 = rangeItem.GetCounter(NumberRangeCounterTypeEnum.Offer);
+                var counter = rangeItem.GetCounter(NumberRangeCounterTypeEnum.Offer);
                 if (item.OfferNumberUseOtherRange != null)
                 {
                     // The target range has to be in the reloaded list, including ranges added in
                     // this save, because the loop above already created them.
                     var otherItem = list.GetItemById(item.OfferNumberUseOtherRange.Value);
                     var otherCounter = otherItem.GetCounter(NumberRangeCounterTypeEnum.Offer);
-                    counter0.UseOtherRangeId = otherCounter.NumberRangeCounterId;
-                    counter0.LastUsedNumber = null;
+                    counter.UseOtherRangeId = otherCounter.NumberRangeCounterId;
+                    counter.LastUsedNumber = null;
                 }
                 else
                 {
-                    counter0.UseOtherRangeId = null;
-                    counter0.LastUsedNumber = item.OfferNumber;
+                    counter.UseOtherRangeId = null;
+                    counter.LastUsedNumber = item.OfferNumber;
                 }
 
-                counter0 = rangeItem.GetCounter(NumberRangeCounterTypeEnum.SalesOrder);
+                counter = rangeItem.GetCounter(NumberRangeCounterTypeEnum.SalesOrder);
                 if (item.SalesOrderNumberUseOtherRange != null)
                 {
                     var otherItem = list.GetItemById(item.SalesOrderNumberUseOtherRange.Value);
                     var otherCounter = otherItem.GetCounter(NumberRangeCounterTypeEnum.SalesOrder);
-                    counter0.UseOtherRangeId = otherCounter.NumberRangeCounterId;
-                    counter0.LastUsedNumber = null;
+                    counter.UseOtherRangeId = otherCounter.NumberRangeCounterId;
+                    counter.LastUsedNumber = null;
                 }
                 else
                 {
-                    counter0.UseOtherRangeId = null;
-                    counter0.LastUsedNumber = item.SalesOrderNumber;
+                    counter.UseOtherRangeId = null;
+                    counter.LastUsedNumber = item.SalesOrderNumber;
                 }
 
-                counter0 = rangeItem.GetCounter(NumberRangeCounterTypeEnum.PackingList);
+                counter = rangeItem.GetCounter(NumberRangeCounterTypeEnum.PackingList);
                 if (item.PackingListNumberUseOtherRange != null)
                 {
                     var otherItem = list.GetItemById(item.PackingListNumberUseOtherRange.Value);
                     var otherCounter = otherItem.GetCounter(NumberRangeCounterTypeEnum.PackingList);
-                    counter0.UseOtherRangeId = otherCounter.NumberRangeCounterId;
-                    counter0.LastUsedNumber = null;
+                    counter.UseOtherRangeId = otherCounter.NumberRangeCounterId;
+                    counter.LastUsedNumber = null;
                 }
                 else
                 {
-                    counter0.UseOtherRangeId = null;
-                    counter0.LastUsedNumber = item.PackingListNumber;
+                    counter.UseOtherRangeId = null;
+                    counter.LastUsedNumber = item.PackingListNumber;
                 }
 
-                counter0 = rangeItem.GetCounter(NumberRangeCounterTypeEnum.DeliveryNote);
+                counter = rangeItem.GetCounter(NumberRangeCounterTypeEnum.DeliveryNote);
                 if (item.DeliveryNoteNumberUseOtherRange != null)
                 {
                     var otherItem = list.GetItemById(item.DeliveryNoteNumberUseOtherRange.Value);
                     var otherCounter = otherItem.GetCounter(NumberRangeCounterTypeEnum.DeliveryNote);
-                    counter0.UseOtherRangeId = otherCounter.NumberRangeCounterId;
-                    counter0.LastUsedNumber = null;
+                    counter.UseOtherRangeId = otherCounter.NumberRangeCounterId;
+                    counter.LastUsedNumber = null;
                 }
                 else
                 {
-                    counter0.UseOtherRangeId = null;
-                    counter0.LastUsedNumber = item.DeliveryNoteNumber;
+                    counter.UseOtherRangeId = null;
+                    counter.LastUsedNumber = item.DeliveryNoteNumber;
                 }
 
-                counter0 = rangeItem.GetCounter(NumberRangeCounterTypeEnum.Invoice);
+                counter = rangeItem.GetCounter(NumberRangeCounterTypeEnum.Invoice);
                 if (item.InvoiceNumberUseOtherRange != null)
                 {
                     var otherItem = list.GetItemById(item.InvoiceNumberUseOtherRange.Value);
                     var otherCounter = otherItem.GetCounter(NumberRangeCounterTypeEnum.Invoice);
-                    counter0.UseOtherRangeId = otherCounter.NumberRangeCounterId;
-                    counter0.LastUsedNumber = null;
+                    counter.UseOtherRangeId = otherCounter.NumberRangeCounterId;
+                    counter.LastUsedNumber = null;
                 }
                 else
                 {
-                    counter0.UseOtherRangeId = null;
-                    counter0.LastUsedNumber = item.InvoiceNumber;
+                    counter.UseOtherRangeId = null;
+                    counter.LastUsedNumber = item.InvoiceNumber;
                 }
                 // Credit notes can follow the invoice counter. This must run after the invoice
                 // block, which has already decided the invoice counter for this save.
-                counter0 = rangeItem.GetCounter(NumberRangeCounterTypeEnum.CreditNote);
+                counter = rangeItem.GetCounter(NumberRangeCounterTypeEnum.CreditNote);
                 if (item.CreditNoteUseInvoiceNumber)
                 {
                     var invoiceCounter = rangeItem.GetCounter(NumberRangeCounterTypeEnum.Invoice);
@@ -292,18 +292,18 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.NumberRangeControlMode
                     // this range's invoice counter.
                     if (invoiceCounter.UseOtherRangeId != null)
                     {
-                        counter0.UseOtherRangeId = invoiceCounter.UseOtherRangeId;
+                        counter.UseOtherRangeId = invoiceCounter.UseOtherRangeId;
                     }
                     else
                     {
-                        counter0.UseOtherRangeId = invoiceCounter.NumberRangeCounterId;
+                        counter.UseOtherRangeId = invoiceCounter.NumberRangeCounterId;
                     }
-                    counter0.LastUsedNumber = null;
+                    counter.LastUsedNumber = null;
                 }
                 else
                 {
-                    counter0.UseOtherRangeId = null;
-                    counter0.LastUsedNumber = item.CreditNoteNumber;
+                    counter.UseOtherRangeId = null;
+                    counter.LastUsedNumber = item.CreditNoteNumber;
                 }
                 
             }

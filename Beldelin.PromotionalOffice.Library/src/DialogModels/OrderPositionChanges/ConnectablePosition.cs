@@ -137,14 +137,14 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.OrderPositionChanges
             }
 
             protected override void Execute(RuleContext context) {
-                var obj = context.Target as ConnectablePosition;
-                if (obj == null) return;
+                var target = context.Target as ConnectablePosition;
+                if (target == null) return;
 
                 // A null on either side depends on how Quantity compares nulls; no explicit null
                 // check is made here.
-                if (obj.QuantityUsedForThisPosition > obj.NeededQuantity) {
-                    var ms = Common.DefaultBusinessRulesContext.Current.GetService<Module.Translator.ITranslatorModule>().GetLanguageString("CantReserveSoMuch");
-                    context.AddErrorResult(PrimaryProperty, ms);
+                if (target.QuantityUsedForThisPosition > target.NeededQuantity) {
+                    var message = Common.DefaultBusinessRulesContext.Current.GetService<Module.Translator.ITranslatorModule>().GetLanguageString("CantReserveSoMuch");
+                    context.AddErrorResult(PrimaryProperty, message);
                 }
             }
         }

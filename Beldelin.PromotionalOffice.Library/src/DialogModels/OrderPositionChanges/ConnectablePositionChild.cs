@@ -167,36 +167,36 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.OrderPositionChanges
             /// time.
             /// </summary>
             protected override void Execute(RuleContext context) {
-                var obj = context.Target as ConnectablePositionChild;
+                var target = context.Target as ConnectablePositionChild;
 
-                if (obj == null) return;
+                if (target == null) return;
 
-                if (obj.QuantityToUse == null) {
-                    string ms = Common.DefaultBusinessRulesContext.Current.GetService<Module.Translator.ITranslatorModule>().GetLanguageString("QuantityToUseNotSet");
-                    context.AddErrorResult(PrimaryProperty, ms);
+                if (target.QuantityToUse == null) {
+                    string message = Common.DefaultBusinessRulesContext.Current.GetService<Module.Translator.ITranslatorModule>().GetLanguageString("QuantityToUseNotSet");
+                    context.AddErrorResult(PrimaryProperty, message);
                     return;
                 }
 
                 // Example: FreeAmount 10 and QuantityToUse 12 gives an error; 10 and 10 passes.
-                if (obj.FreeAmount < obj.QuantityToUse) {
-                    string ms = Common.DefaultBusinessRulesContext.Current.GetService<Module.Translator.ITranslatorModule>().GetLanguageString("CantReserveSoMuch");
-                    context.AddErrorResult(PrimaryProperty, ms);
+                if (target.FreeAmount < target.QuantityToUse) {
+                    string message = Common.DefaultBusinessRulesContext.Current.GetService<Module.Translator.ITranslatorModule>().GetLanguageString("CantReserveSoMuch");
+                    context.AddErrorResult(PrimaryProperty, message);
                     return;
                 }
 
                 // Null until the parent list has summed all connections at least once.
-                if (obj.QuantityToUseInAllConnections == null) {
-                    var ms = Common.DefaultBusinessRulesContext.Current.GetService<Module.Translator.ITranslatorModule>().GetLanguageString("QuantityToUseInAllConnectionsNotSet");
-                    context.AddErrorResult(PrimaryProperty, ms);
+                if (target.QuantityToUseInAllConnections == null) {
+                    var message = Common.DefaultBusinessRulesContext.Current.GetService<Module.Translator.ITranslatorModule>().GetLanguageString("QuantityToUseInAllConnectionsNotSet");
+                    context.AddErrorResult(PrimaryProperty, message);
                     return;
                 }
 
                 // Catches the case where each position alone fits but the same order position is
                 // used by several articles, e.g. 6 + 6 against a FreeAmount of 10.
-                if (obj.FreeAmount < obj.QuantityToUseInAllConnections) {
-                    string ms = Common.DefaultBusinessRulesContext.Current.GetService<Module.Translator.ITranslatorModule>().GetLanguageString("CantReserveSoMuch");
+                if (target.FreeAmount < target.QuantityToUseInAllConnections) {
+                    string message = Common.DefaultBusinessRulesContext.Current.GetService<Module.Translator.ITranslatorModule>().GetLanguageString("CantReserveSoMuch");
 
-                    context.AddErrorResult(PrimaryProperty, ms);
+                    context.AddErrorResult(PrimaryProperty, message);
                 }
             }
         }

@@ -185,7 +185,7 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.StockOrderDialog
                 {
                     // Example: unit price 2.50 per 100 pieces with 300 ordered gives 2.50 * (300 /
                     // 100) = 7.50.
-                    item.BuyingPricePositionTotal = (decimal)((decimal)item.BuyingPricePerUnit * (item.QuantityToOrder / BuyingPriceBaseQuantity));
+                    item.BuyingPricePositionTotal = (decimal)item.BuyingPricePerUnit * (item.QuantityToOrder / BuyingPriceBaseQuantity);
                     continue;
                 }
 
@@ -198,7 +198,7 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.StockOrderDialog
                 decimal price = item.BuyingRelays.GetPrice(baseQuantity, false);
                 // The tier picks the price, but each line is still charged only for its own
                 // quantity.
-                item.BuyingPricePositionTotal = (decimal)(price * (item.QuantityToOrder / BuyingPriceBaseQuantity));
+                item.BuyingPricePositionTotal = price * (item.QuantityToOrder / BuyingPriceBaseQuantity);
             }
         }
 

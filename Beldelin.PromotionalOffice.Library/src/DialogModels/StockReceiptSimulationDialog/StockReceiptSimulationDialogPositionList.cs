@@ -21,11 +21,11 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.StockReceiptSimulation
         {
             // Linear search that returns the first match. If two items share an id, later ones are
             // never returned.
-            foreach (StockReceiptSimulationDialogPositionItem tmp in this)
+            foreach (StockReceiptSimulationDialogPositionItem item in this)
             {
-                if (tmp.IndentPositionId == indentPositionId)
+                if (item.IndentPositionId == indentPositionId)
                 {
-                    return tmp;
+                    return item;
                 }
             }
             

@@ -43,16 +43,16 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.StockReceiptWithoutOrd
             {
                 // Starts as null, so a position with no storage areas returns null rather than
                 // zero.
-                Quantity tmp = null;
+                Quantity total = null;
 
                 foreach (BookStockReceiptWithoutOrderDialogStorageAreaItem item in StorageAreaList)
                 {
                     // SaveSum is used so that a null running total or a null item amount is
                     // allowed.
-                    tmp = Quantity.SaveSum(tmp, item.QuantityToBook);
+                    total = Quantity.SaveSum(total, item.QuantityToBook);
                 }
 
-                return tmp;
+                return total;
             }
         }
 
