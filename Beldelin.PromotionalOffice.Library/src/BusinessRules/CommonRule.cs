@@ -47,8 +47,8 @@ namespace Beldelin.PromotionalOffice.Library.BusinessRules {
             {
                 // The check runs only when the "DisallowDuplicateShowValues" setting is true.
                 // Otherwise the rule returns at once and duplicate display values are accepted.
-                bool allowDuplicateValues = POSettings.GetSettingObject(false).GetSettingBool("DefaultValues", "DisallowDuplicateShowValues");
-                if (!allowDuplicateValues)
+                bool disallowDuplicateValues = POSettings.GetSettingObject(false).GetSettingBool("DefaultValues", "DisallowDuplicateShowValues");
+                if (!disallowDuplicateValues)
                     return;
 
                 // The checker gets the enum member's name, so each ShowTable member must match the

@@ -6,7 +6,7 @@ namespace Beldelin.PromotionalOffice.Library.DataStore
 {
     internal class CslaDataStoreSession : DataStoreSession
     {
-        internal CslaDataStoreSession(IDataStoreSessionContext sessionContext, IPersisterProvider persisterPersisterProvider) : base(sessionContext, persisterPersisterProvider)
+        internal CslaDataStoreSession(IDataStoreSessionContext sessionContext, IPersisterProvider persisterProvider) : base(sessionContext, persisterProvider)
         {
         }
     }

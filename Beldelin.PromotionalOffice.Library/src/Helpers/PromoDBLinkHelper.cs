@@ -11,15 +11,15 @@ namespace Beldelin.PromotionalOffice.Library.Helpers
     internal class PromoDBLinkHelper
     {
         private readonly SqlConnection cn;
-        private readonly string unlinkQuery;
+        private readonly string procedureName;
         private readonly long targetId;
         private readonly long ownerid;
         private readonly PrimaryReferenceType type;
 
-        private PromoDBLinkHelper(SqlConnection cn, string unlinkQuery, long targetId, long ownerid, PrimaryReferenceType type)
+        private PromoDBLinkHelper(SqlConnection cn, string procedureName, long targetId, long ownerid, PrimaryReferenceType type)
         {
             this.cn = cn;
-            this.unlinkQuery = unlinkQuery;
+            this.procedureName = procedureName;
             this.targetId = targetId;
             this.ownerid = ownerid;
             this.type = type;
@@ -28,25 +28,25 @@ namespace Beldelin.PromotionalOffice.Library.Helpers
         internal static void Unlink(SqlConnection cn, string unlinkQuery, long targetId, long ownerid, PrimaryReferenceType type)
         {
             var helper = new PromoDBLinkHelper(cn, unlinkQuery, targetId, ownerid, type);
-            helper.ExecuteLink();
+            helper.Execute();
         }
 
         /// <summary>
         /// Link and Unlink run the same code; which action happens depends only on the procedure
-        /// name passed as unlinkQuery.
+        /// name passed in as linkQuery or unlinkQuery.
         /// </summary>
-        internal static void Link(SqlConnection cn, string unlinkQuery, long targetId, long ownerid, PrimaryReferenceType type)
+        internal static void Link(SqlConnection cn, string linkQuery, long targetId, long ownerid, PrimaryReferenceType type)
         {
-            var helper = new PromoDBLinkHelper(cn, unlinkQuery, targetId, ownerid, type);
-            helper.ExecuteLink();
+            var helper = new PromoDBLinkHelper(cn, linkQuery, targetId, ownerid, type);
+            helper.Execute();
         }
 
-        private void ExecuteLink()
+        private void Execute()
         {
             using (SqlCommand cmd = cn.CreateCommand())
             {
                 cmd.CommandType = CommandType.StoredProcedure;
-                cmd.CommandText = unlinkQuery;
+                cmd.CommandText = procedureName;
 
                 cmd.Parameters.Add("@SourceId", SqlType.BigInt).Value = targetId;
                 cmd.Parameters.Add("@OwnerId", SqlType.BigInt).Value = ownerid;

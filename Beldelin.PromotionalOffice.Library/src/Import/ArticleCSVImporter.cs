@@ -175,7 +175,7 @@ namespace Beldelin.PromotionalOffice.Library.Import
         private void CheckArticle(string allText)
         {
             ArticleCount = 0;
-            Dictionary<string, long?> tempArticleNumbers = new Dictionary<string, long?>();
+            Dictionary<string, long?> articleNumbers = new Dictionary<string, long?>();
 
             var allSuppliers = new Regex(@"^(?<ArticleNumber>[^;\r\n]{2,40});(?<OrderingNumber>[^;\r\n]{2,40});(?<SupplierName>[^;\r\n]{2,80});(?<ArticleName1>[^;]*);(?<ArticleDescription1>[^;]*);(?<WebshopDescription1>[^;]*);(?<ArticleName2>[^;]*);(?<ArticleDescription2>[^;]*);(?<WebshopDescription2>[^;]*);(?<ArticleName3>[^;]*);(?<ArticleDescription3>[^;]*);(?<WebshopDescription3>[^;]*);(?<ArticleName4>[^;]*);(?<ArticleDescription4>[^;]*);(?<WebshopDescription4>[^;]*);(?<ArticleName5>[^;]*);(?<ArticleDescription5>[^;]*);(?<WebshopDescription5>[^;]*);(?<ArticleType>[1-3]);(?<TaxValue>[0-9]+|[0-9]+,[0-9]+);(?<CatalogPage>[0-9]*);(?<Notice>[^;]*);(?<Warning>[^;]*);(?<ImageURL>);(?<BuyingCurrency>[^;\r\n]*);(?<SellingCurrency>[^;\r\n]*);(?<BuyingRelayValue1>\d*);(?<BuyingRelayPrice1>[0-9]*|[0-9]+,[0-9]+);(?<SellingRelayValue1>\d*);(?<SellingRelayPrice1>[0-9]*|[0-9]+,[0-9]+);(?<BuyingRelayValue2>\d*);(?<BuyingRelayPrice2>[0-9]*|[0-9]+,[0-9]+);(?<SellingRelayValue2>\d*);(?<SellingRelayPrice2>[0-9]*|[0-9]+,[0-9]+);(?<BuyingRelayValue3>\d*);(?<BuyingRelayPrice3>[0-9]*|[0-9]+,[0-9]+);(?<SellingRelayValue3>\d*);(?<SellingRelayPrice3>[0-9]*|[0-9]+,[0-9]+);(?<BuyingRelayValue4>\d*);(?<BuyingRelayPrice4>[0-9]*|[0-9]+,[0-9]+);(?<SellingRelayValue4>\d*);(?<SellingRelayPrice4>[0-9]*|[0-9]+,[0-9]+);(?<BuyingRelayValue5>\d*);(?<BuyingRelayPrice5>[0-9]*|[0-9]+,[0-9]+);(?<SellingRelayValue5>\d*);(?<SellingRelayPrice5>[0-9]*|[0-9]+,[0-9]+);(?<BuyingRelayValue6>\d*);(?<BuyingRelayPrice6>[0-9]*|[0-9]+,[0-9]+);(?<SellingRelayValue6>\d*);(?<SellingRelayPrice6>[0-9]*|[0-9]+,[0-9]+);(?<EANCode>\d{8}|\d{13}|\d{0});(?<ArticleGroup>[^;\r\n]{0,50});(?<PackingUnit>[1-9]\d*|[1-9]\d* (μm|mm|cm|dm|m|km|mg|g|kg|t)|);(?<BuyingPriceUnit>[1-9]\d*|[1-9]\d* (μm|mm|cm|dm|m|km|mg|g|kg|t)|);(?<SellingPriceUnit>[1-9]\d*|[1-9]\d* (μm|mm|cm|dm|m|km|mg|g|kg|t)|);(?<Selfdefined1>[^;]*);(?<Selfdefined2>[^;]*);(?<Selfdefined3>[^;]*);(?<Selfdefined4>[^;]*);(?<Selfdefined5>[^;]*);(?<UseMargincalculation>[0-1]{0,1}|true|True|false|False);(?<Idea>\w*);(?<MinimumPurchaseOrderQuantity>[1-9]\d*|[1-9]\d* (μm|mm|cm|dm|m|km|mg|g|kg|t)|);(?<IsActive>[0-1]{0,1}|true|True|false|False);(?<StockArticle>[0-1]{0,1}|true|True|false|False);(?<ArticleCountryOfOrigin>[\w]{0,2});(?<DutyNumber>[^;\r\n]{0,20});(?<CanHaveDiscount>[0-1]{0,1}|true|True|false|False);(?<ArticleCollectingCartonDepth>[0-9]*|[0-9]+,[0-9]+);(?<ArticleCollectingCartonHeight>[0-9]*|[0-9]+,[0-9]+);(?<ArticleCollectingCartonWeight>[0-9]*|[0-9]+,[0-9]+);(?<ArticleCollectingCartonWidth>[0-9]*|[0-9]+,[0-9]+);(?<ArticleCollectingPackagingUnit>[1-9]\d*|[1-9]\d* (μm|mm|cm|dm|m|km|mg|g|kg|t)|);(?<ArticleSingleCartonDepth>\d*);(?<ArticleSingleCartonHeight>\d*);(?<ArticleSingleCartonWeight>\d*);(?<ArticleSingleCartonWidth>\d*);(?<ArticleSinglePackagingUnit>\d*);(?<ArticleUserDefindedField01>[^;]{0,4096});(?<ArticleUserDefindedField02>[^;]{0,4096});(?<ArticleUserDefindedField03>[^;]{0,4096});(?<ArticleUserDefindedField04>[^;]{0,4096});(?<ArticleUserDefindedField05>[^;]{0,4096});(?<ArticleUserDefindedField06>[^;]{0,4096});(?<ArticleUserDefindedField07>[^;]{0,4096});(?<ArticleUserDefindedField08>[^;]{0,4096});(?<ArticleUserDefindedField09>[^;]{0,4096});(?<ArticleUserDefindedField10>[^;]{0,4096});(?<ArticleUserDefindedField11>[^;]{0,4096});(?<ArticleUserDefindedField12>[^;]{0,4096});(?<ArticleUserDefindedField13>[^;]{0,4096});(?<ArticleUserDefindedField14>[^;]{0,4096});(?<ArticleUserDefindedField15>[^;]{0,4096});(?<ArticleUserDefindedField16>[^;]{0,4096});(?<ArticleUserDefindedField17>[^;]{0,4096});(?<ArticleUserDefindedField18>[^;]{0,4096});(?<ArticleUserDefindedField19>[^;]{0,4096});(?<ArticleUserDefindedField20>[^;]{0,4096});(?<ArticleUserDefindedField21>[^;]{0,4096});(?<ArticleUserDefindedField22>[^;]{0,4096});(?<ArticleUserDefindedField23>[^;]{0,4096});(?<ArticleUserDefindedField24>[^;]{0,4096});(?<ArticleUserDefindedField25>[^;]{0,4096});(?<ArticleUserDefindedField26>[^;]{0,4096});(?<ArticleUserDefindedField27>[^;]{0,4096});(?<ArticleUserDefindedField28>[^;]{0,4096});(?<ArticleUserDefindedField29>[^;]{0,4096});(?<ArticleUserDefindedField30>[^;]{0,4096})(?<lineEnd>$|\r\n)", RegexOptions.Multiline);
 
@@ -183,8 +183,8 @@ namespace Beldelin.PromotionalOffice.Library.Import
             while (allTextMatch.Success)
             {
                 var articleNumber = allTextMatch.Groups[ArticleImportCSVFields.ArticleNumber.ToString()].Value;
-                if (!tempArticleNumbers.ContainsKey(articleNumber))
-                    tempArticleNumbers.Add(articleNumber, null);
+                if (!articleNumbers.ContainsKey(articleNumber))
+                    articleNumbers.Add(articleNumber, null);
                 // This counts rows, not distinct numbers, so ArticleCount matches the number of
                 // progress events that StartImport raises. For example, three rows that share one
                 // number give ArticleCount 3 but only one key.
@@ -193,10 +193,10 @@ namespace Beldelin.PromotionalOffice.Library.Import
             }
             // This is only reachable when no row matches, which ParseText already rules out by
             // testing the first match.
-            if (tempArticleNumbers.Count == 0)
+            if (articleNumbers.Count == 0)
                 throw new InvalidDataException("NoArticlesFound");
 
-            ArticleNumberList = GetArticleIdsCommand.Execute(tempArticleNumbers);
+            ArticleNumberList = GetArticleIdsCommand.Execute(articleNumbers);
         }
 
         /// <summary>
@@ -205,7 +205,7 @@ namespace Beldelin.PromotionalOffice.Library.Import
         /// </summary>
         private void CheckSuppliers(string allText)
         {
-            var tempSupplierList = new Dictionary<string, long?>();
+            var supplierNames = new Dictionary<string, long?>();
 
             var allSuppliers = new Regex(@"^(?<ArticleNumber>[^;\r\n]{2,40});(?<OrderingNumber>[^;\r\n]{2,40});(?<SupplierName>[^;\r\n]{2,80});(?<ArticleName1>[^;]*);(?<ArticleDescription1>[^;]*);(?<WebshopDescription1>[^;]*);(?<ArticleName2>[^;]*);(?<ArticleDescription2>[^;]*);(?<WebshopDescription2>[^;]*);(?<ArticleName3>[^;]*);(?<ArticleDescription3>[^;]*);(?<WebshopDescription3>[^;]*);(?<ArticleName4>[^;]*);(?<ArticleDescription4>[^;]*);(?<WebshopDescription4>[^;]*);(?<ArticleName5>[^;]*);(?<ArticleDescription5>[^;]*);(?<WebshopDescription5>[^;]*);(?<ArticleType>[1-3]);(?<TaxValue>[0-9]+|[0-9]+,[0-9]+);(?<CatalogPage>[0-9]*);(?<Notice>[^;]*);(?<Warning>[^;]*);(?<ImageURL>);(?<BuyingCurrency>[^;\r\n]*);(?<SellingCurrency>[^;\r\n]*);(?<BuyingRelayValue1>\d*);(?<BuyingRelayPrice1>[0-9]*|[0-9]+,[0-9]+);(?<SellingRelayValue1>\d*);(?<SellingRelayPrice1>[0-9]*|[0-9]+,[0-9]+);(?<BuyingRelayValue2>\d*);(?<BuyingRelayPrice2>[0-9]*|[0-9]+,[0-9]+);(?<SellingRelayValue2>\d*);(?<SellingRelayPrice2>[0-9]*|[0-9]+,[0-9]+);(?<BuyingRelayValue3>\d*);(?<BuyingRelayPrice3>[0-9]*|[0-9]+,[0-9]+);(?<SellingRelayValue3>\d*);(?<SellingRelayPrice3>[0-9]*|[0-9]+,[0-9]+);(?<BuyingRelayValue4>\d*);(?<BuyingRelayPrice4>[0-9]*|[0-9]+,[0-9]+);(?<SellingRelayValue4>\d*);(?<SellingRelayPrice4>[0-9]*|[0-9]+,[0-9]+);(?<BuyingRelayValue5>\d*);(?<BuyingRelayPrice5>[0-9]*|[0-9]+,[0-9]+);(?<SellingRelayValue5>\d*);(?<SellingRelayPrice5>[0-9]*|[0-9]+,[0-9]+);(?<BuyingRelayValue6>\d*);(?<BuyingRelayPrice6>[0-9]*|[0-9]+,[0-9]+);(?<SellingRelayValue6>\d*);(?<SellingRelayPrice6>[0-9]*|[0-9]+,[0-9]+);(?<EANCode>\d{8}|\d{13}|\d{0});(?<ArticleGroup>[^;\r\n]{0,50});(?<PackingUnit>[1-9]\d*|[1-9]\d* (μm|mm|cm|dm|m|km|mg|g|kg|t)|);(?<BuyingPriceUnit>[1-9]\d*|[1-9]\d* (μm|mm|cm|dm|m|km|mg|g|kg|t)|);(?<SellingPriceUnit>[1-9]\d*|[1-9]\d* (μm|mm|cm|dm|m|km|mg|g|kg|t)|);(?<Selfdefined1>[^;]*);(?<Selfdefined2>[^;]*);(?<Selfdefined3>[^;]*);(?<Selfdefined4>[^;]*);(?<Selfdefined5>[^;]*);(?<UseMargincalculation>[0-1]{0,1}|true|True|false|False);(?<Idea>\w*);(?<MinimumPurchaseOrderQuantity>[1-9]\d*|[1-9]\d* (μm|mm|cm|dm|m|km|mg|g|kg|t)|);(?<IsActive>[0-1]{0,1}|true|True|false|False);(?<StockArticle>[0-1]{0,1}|true|True|false|False);(?<ArticleCountryOfOrigin>[\w]{0,2});(?<DutyNumber>[^;\r\n]{0,20});(?<CanHaveDiscount>[0-1]{0,1}|true|True|false|False);(?<ArticleCollectingCartonDepth>[0-9]*|[0-9]+,[0-9]+);(?<ArticleCollectingCartonHeight>[0-9]*|[0-9]+,[0-9]+);(?<ArticleCollectingCartonWeight>[0-9]*|[0-9]+,[0-9]+);(?<ArticleCollectingCartonWidth>[0-9]*|[0-9]+,[0-9]+);(?<ArticleCollectingPackagingUnit>[1-9]\d*|[1-9]\d* (μm|mm|cm|dm|m|km|mg|g|kg|t)|);(?<ArticleSingleCartonDepth>\d*);(?<ArticleSingleCartonHeight>\d*);(?<ArticleSingleCartonWeight>\d*);(?<ArticleSingleCartonWidth>\d*);(?<ArticleSinglePackagingUnit>\d*);(?<ArticleUserDefindedField01>[^;]{0,4096});(?<ArticleUserDefindedField02>[^;]{0,4096});(?<ArticleUserDefindedField03>[^;]{0,4096});(?<ArticleUserDefindedField04>[^;]{0,4096});(?<ArticleUserDefindedField05>[^;]{0,4096});(?<ArticleUserDefindedField06>[^;]{0,4096});(?<ArticleUserDefindedField07>[^;]{0,4096});(?<ArticleUserDefindedField08>[^;]{0,4096});(?<ArticleUserDefindedField09>[^;]{0,4096});(?<ArticleUserDefindedField10>[^;]{0,4096});(?<ArticleUserDefindedField11>[^;]{0,4096});(?<ArticleUserDefindedField12>[^;]{0,4096});(?<ArticleUserDefindedField13>[^;]{0,4096});(?<ArticleUserDefindedField14>[^;]{0,4096});(?<ArticleUserDefindedField15>[^;]{0,4096});(?<ArticleUserDefindedField16>[^;]{0,4096});(?<ArticleUserDefindedField17>[^;]{0,4096});(?<ArticleUserDefindedField18>[^;]{0,4096});(?<ArticleUserDefindedField19>[^;]{0,4096});(?<ArticleUserDefindedField20>[^;]{0,4096});(?<ArticleUserDefindedField21>[^;]{0,4096});(?<ArticleUserDefindedField22>[^;]{0,4096});(?<ArticleUserDefindedField23>[^;]{0,4096});(?<ArticleUserDefindedField24>[^;]{0,4096});(?<ArticleUserDefindedField25>[^;]{0,4096});(?<ArticleUserDefindedField26>[^;]{0,4096});(?<ArticleUserDefindedField27>[^;]{0,4096});(?<ArticleUserDefindedField28>[^;]{0,4096});(?<ArticleUserDefindedField29>[^;]{0,4096});(?<ArticleUserDefindedField30>[^;]{0,4096})(?<lineEnd>$|\r\n)", RegexOptions.Multiline);
 
@@ -214,14 +214,14 @@ namespace Beldelin.PromotionalOffice.Library.Import
             {
                 // Duplicate names are added only once, because Dictionary.Add would throw on a
                 // repeated key.
-                if (!tempSupplierList.ContainsKey(allTextMatch.Groups[ArticleImportCSVFields.SupplierName.ToString()].Value))
-                    tempSupplierList.Add(allTextMatch.Groups[ArticleImportCSVFields.SupplierName.ToString()].Value, null);
+                if (!supplierNames.ContainsKey(allTextMatch.Groups[ArticleImportCSVFields.SupplierName.ToString()].Value))
+                    supplierNames.Add(allTextMatch.Groups[ArticleImportCSVFields.SupplierName.ToString()].Value, null);
                 allTextMatch = allTextMatch.NextMatch();
             }
-            if (tempSupplierList.Count == 0)
+            if (supplierNames.Count == 0)
                 throw new InvalidDataException("NoSuppliersFound");
 
-            SupplierList = GetSupplierIdsCommand.Execute(tempSupplierList);
+            SupplierList = GetSupplierIdsCommand.Execute(supplierNames);
             
             MissingSuppliers = new List<string>();
             foreach (var supplier in SupplierList)
@@ -327,10 +327,10 @@ namespace Beldelin.PromotionalOffice.Library.Import
             newArticle.ArticleNumber = GetFieldString(match, ArticleImportCSVFields.OrderingNumber);
 
             // KATALOGPAGE
-            var tempCatalogPage = GetFieldInteger(match, ArticleImportCSVFields.CatalogPage);
+            var catalogPage = GetFieldInteger(match, ArticleImportCSVFields.CatalogPage);
             // GetFieldInteger returns -1 for an empty column, so a missing catalog page is stored
             // as 0.
-            newArticle.CatalogPage = tempCatalogPage != -1 ? tempCatalogPage : 0;
+            newArticle.CatalogPage = catalogPage != -1 ? catalogPage : 0;
 
             // NOTICE
             newArticle.Warning = GetFieldString(match, ArticleImportCSVFields.Notice);
@@ -590,7 +590,7 @@ namespace Beldelin.PromotionalOffice.Library.Import
             // Currency id 1 is used when the column is empty or matches no currency. The match
             // ignores case and compares name, dialog sign, printing sign and export sign. When
             // several entries match, the last one wins.
-            long tempCurrencyId = 1;
+            long currencyId = 1;
             var cur = GetFieldString(match, ArticleImportCSVFields.SellingCurrency);
 
             if (!string.IsNullOrEmpty(cur))
@@ -598,75 +598,75 @@ namespace Beldelin.PromotionalOffice.Library.Import
                 foreach (var curEntry in CurrencyList)
                 {
                     if (curEntry.Name.ToLower().Equals(cur.ToLower()))
-                        tempCurrencyId = curEntry.CurrencyId;
+                        currencyId = curEntry.CurrencyId;
                     if (curEntry.DialogSign.ToLower().Equals(cur.ToLower()))
-                        tempCurrencyId = curEntry.CurrencyId;
+                        currencyId = curEntry.CurrencyId;
                     if (curEntry.PrintingSign.ToLower().Equals(cur.ToLower()))
-                        tempCurrencyId = curEntry.CurrencyId;
+                        currencyId = curEntry.CurrencyId;
                     if (curEntry.ExportSign.ToLower().Equals(cur.ToLower()))
-                        tempCurrencyId = curEntry.CurrencyId;
+                        currencyId = curEntry.CurrencyId;
                 }
             }
 
 
 
-            var tempPrice = GetFieldDecimal(match, ArticleImportCSVFields.SellingRelayPrice1);
-            int tempStart;
+            var price = GetFieldDecimal(match, ArticleImportCSVFields.SellingRelayPrice1);
+            int startQuantity;
             Relay newRelay;
             // A price of 0, which also covers an empty or unreadable price, means no tier. The
             // start quantity is raised to at least 1: an empty start column gives -1, and
             // Math.Max(1, -1) is 1.
-            if (tempPrice != 0)
+            if (price != 0)
             {
-                tempStart = Math.Max(1, GetFieldInteger(match, ArticleImportCSVFields.SellingRelayValue1));
-                newRelay = colorSize.SellingRelays.GetOrCreateRelay(tempStart);
-                newRelay.CurrencyId = tempCurrencyId;
-                newRelay.Price = tempPrice;
+                startQuantity = Math.Max(1, GetFieldInteger(match, ArticleImportCSVFields.SellingRelayValue1));
+                newRelay = colorSize.SellingRelays.GetOrCreateRelay(startQuantity);
+                newRelay.CurrencyId = currencyId;
+                newRelay.Price = price;
             }
 
-            tempPrice = GetFieldDecimal(match, ArticleImportCSVFields.SellingRelayPrice2);
-            tempStart = Math.Max(1, GetFieldInteger(match, ArticleImportCSVFields.SellingRelayValue2));
-            if (tempPrice != 0)
+            price = GetFieldDecimal(match, ArticleImportCSVFields.SellingRelayPrice2);
+            startQuantity = Math.Max(1, GetFieldInteger(match, ArticleImportCSVFields.SellingRelayValue2));
+            if (price != 0)
             {
-                newRelay = colorSize.SellingRelays.GetOrCreateRelay(tempStart);
-                newRelay.CurrencyId = tempCurrencyId;
-                newRelay.Price = tempPrice;
+                newRelay = colorSize.SellingRelays.GetOrCreateRelay(startQuantity);
+                newRelay.CurrencyId = currencyId;
+                newRelay.Price = price;
             }
 
-            tempPrice = GetFieldDecimal(match, ArticleImportCSVFields.SellingRelayPrice3);
-            tempStart = Math.Max(1, GetFieldInteger(match, ArticleImportCSVFields.SellingRelayValue3));
-            if (tempPrice != 0)
+            price = GetFieldDecimal(match, ArticleImportCSVFields.SellingRelayPrice3);
+            startQuantity = Math.Max(1, GetFieldInteger(match, ArticleImportCSVFields.SellingRelayValue3));
+            if (price != 0)
             {
-                newRelay = colorSize.SellingRelays.GetOrCreateRelay(tempStart);
-                newRelay.CurrencyId = tempCurrencyId;
-                newRelay.Price = tempPrice;
+                newRelay = colorSize.SellingRelays.GetOrCreateRelay(startQuantity);
+                newRelay.CurrencyId = currencyId;
+                newRelay.Price = price;
             }
 
-            tempPrice = GetFieldDecimal(match, ArticleImportCSVFields.SellingRelayPrice4);
-            tempStart = Math.Max(1, GetFieldInteger(match, ArticleImportCSVFields.SellingRelayValue4));
-            if (tempPrice != 0)
+            price = GetFieldDecimal(match, ArticleImportCSVFields.SellingRelayPrice4);
+            startQuantity = Math.Max(1, GetFieldInteger(match, ArticleImportCSVFields.SellingRelayValue4));
+            if (price != 0)
             {
-                newRelay = colorSize.SellingRelays.GetOrCreateRelay(tempStart);
-                newRelay.CurrencyId = tempCurrencyId;
-                newRelay.Price = tempPrice;
+                newRelay = colorSize.SellingRelays.GetOrCreateRelay(startQuantity);
+                newRelay.CurrencyId = currencyId;
+                newRelay.Price = price;
             }
 
-            tempPrice = GetFieldDecimal(match, ArticleImportCSVFields.SellingRelayPrice5);
-            tempStart = Math.Max(1, GetFieldInteger(match, ArticleImportCSVFields.SellingRelayValue5));
-            if (tempPrice != 0)
+            price = GetFieldDecimal(match, ArticleImportCSVFields.SellingRelayPrice5);
+            startQuantity = Math.Max(1, GetFieldInteger(match, ArticleImportCSVFields.SellingRelayValue5));
+            if (price != 0)
             {
-                newRelay = colorSize.SellingRelays.GetOrCreateRelay(tempStart);
-                newRelay.CurrencyId = tempCurrencyId;
-                newRelay.Price = tempPrice;
+                newRelay = colorSize.SellingRelays.GetOrCreateRelay(startQuantity);
+                newRelay.CurrencyId = currencyId;
+                newRelay.Price = price;
             }
 
-            tempPrice = GetFieldDecimal(match, ArticleImportCSVFields.SellingRelayPrice6);
-            tempStart = Math.Max(1, GetFieldInteger(match, ArticleImportCSVFields.SellingRelayValue6));
-            if (tempPrice != 0)
+            price = GetFieldDecimal(match, ArticleImportCSVFields.SellingRelayPrice6);
+            startQuantity = Math.Max(1, GetFieldInteger(match, ArticleImportCSVFields.SellingRelayValue6));
+            if (price != 0)
             {
-                newRelay = colorSize.SellingRelays.GetOrCreateRelay(tempStart);
-                newRelay.CurrencyId = tempCurrencyId;
-                newRelay.Price = tempPrice;
+                newRelay = colorSize.SellingRelays.GetOrCreateRelay(startQuantity);
+                newRelay.CurrencyId = currencyId;
+                newRelay.Price = price;
             }
         }
 
@@ -678,7 +678,7 @@ namespace Beldelin.PromotionalOffice.Library.Import
         {
             // Currency id 1 is used when the column is empty or matches no currency. When several
             // entries match, the last one wins.
-            long tempCurrencyId = 1;
+            long currencyId = 1;
             var cur = GetFieldString(match, ArticleImportCSVFields.BuyingCurrency);
 
             if (!string.IsNullOrEmpty(cur))
@@ -686,73 +686,73 @@ namespace Beldelin.PromotionalOffice.Library.Import
                 foreach (var curEntry in CurrencyList)
                 {
                     if (curEntry.Name.ToLower().Equals(cur.ToLower()))
-                        tempCurrencyId = curEntry.CurrencyId;
+                        currencyId = curEntry.CurrencyId;
                     if (curEntry.DialogSign.ToLower().Equals(cur.ToLower()))
-                        tempCurrencyId = curEntry.CurrencyId;
+                        currencyId = curEntry.CurrencyId;
                     if (curEntry.PrintingSign.ToLower().Equals(cur.ToLower()))
-                        tempCurrencyId = curEntry.CurrencyId;
+                        currencyId = curEntry.CurrencyId;
                     if (curEntry.ExportSign.ToLower().Equals(cur.ToLower()))
-                        tempCurrencyId = curEntry.CurrencyId;
+                        currencyId = curEntry.CurrencyId;
                 }
             }
 
 
 
-            var tempPrice = GetFieldDecimal(match, ArticleImportCSVFields.BuyingRelayPrice1);
-            int tempStart;
+            var price = GetFieldDecimal(match, ArticleImportCSVFields.BuyingRelayPrice1);
+            int startQuantity;
             Relay newRelay;
             // A price of 0 skips the tier, and an empty start quantity becomes 1.
-            if (tempPrice != 0)
+            if (price != 0)
             {
-                tempStart = Math.Max(1, GetFieldInteger(match, ArticleImportCSVFields.BuyingRelayValue1));
-                newRelay = colorSize.BuyingRelays.GetOrCreateRelay(tempStart);
-                newRelay.CurrencyId = tempCurrencyId;
-                newRelay.Price = tempPrice;
+                startQuantity = Math.Max(1, GetFieldInteger(match, ArticleImportCSVFields.BuyingRelayValue1));
+                newRelay = colorSize.BuyingRelays.GetOrCreateRelay(startQuantity);
+                newRelay.CurrencyId = currencyId;
+                newRelay.Price = price;
             }
 
-            tempPrice = GetFieldDecimal(match, ArticleImportCSVFields.BuyingRelayPrice2);
-            tempStart = Math.Max(1, GetFieldInteger(match, ArticleImportCSVFields.BuyingRelayValue2));
-            if (tempPrice != 0)
+            price = GetFieldDecimal(match, ArticleImportCSVFields.BuyingRelayPrice2);
+            startQuantity = Math.Max(1, GetFieldInteger(match, ArticleImportCSVFields.BuyingRelayValue2));
+            if (price != 0)
             {
-                newRelay = colorSize.BuyingRelays.GetOrCreateRelay(tempStart);
-                newRelay.CurrencyId = tempCurrencyId;
-                newRelay.Price = tempPrice;
+                newRelay = colorSize.BuyingRelays.GetOrCreateRelay(startQuantity);
+                newRelay.CurrencyId = currencyId;
+                newRelay.Price = price;
             }
 
-            tempPrice = GetFieldDecimal(match, ArticleImportCSVFields.BuyingRelayPrice3);
-            tempStart = Math.Max(1, GetFieldInteger(match, ArticleImportCSVFields.BuyingRelayValue3));
-            if (tempPrice != 0)
+            price = GetFieldDecimal(match, ArticleImportCSVFields.BuyingRelayPrice3);
+            startQuantity = Math.Max(1, GetFieldInteger(match, ArticleImportCSVFields.BuyingRelayValue3));
+            if (price != 0)
             {
-                newRelay = colorSize.BuyingRelays.GetOrCreateRelay(tempStart);
-                newRelay.CurrencyId = tempCurrencyId;
-                newRelay.Price = tempPrice;
+                newRelay = colorSize.BuyingRelays.GetOrCreateRelay(startQuantity);
+                newRelay.CurrencyId = currencyId;
+                newRelay.Price = price;
             }
 
-            tempPrice = GetFieldDecimal(match, ArticleImportCSVFields.BuyingRelayPrice4);
-            tempStart = Math.Max(1, GetFieldInteger(match, ArticleImportCSVFields.BuyingRelayValue4));
-            if (tempPrice != 0)
+            price = GetFieldDecimal(match, ArticleImportCSVFields.BuyingRelayPrice4);
+            startQuantity = Math.Max(1, GetFieldInteger(match, ArticleImportCSVFields.BuyingRelayValue4));
+            if (price != 0)
             {
-                newRelay = colorSize.BuyingRelays.GetOrCreateRelay(tempStart);
-                newRelay.CurrencyId = tempCurrencyId;
-                newRelay.Price = tempPrice;
+                newRelay = colorSize.BuyingRelays.GetOrCreateRelay(startQuantity);
+                newRelay.CurrencyId = currencyId;
+                newRelay.Price = price;
             }
 
-            tempPrice = GetFieldDecimal(match, ArticleImportCSVFields.BuyingRelayPrice5);
-            tempStart = Math.Max(1, GetFieldInteger(match, ArticleImportCSVFields.BuyingRelayValue5));
-            if (tempPrice != 0)
+            price = GetFieldDecimal(match, ArticleImportCSVFields.BuyingRelayPrice5);
+            startQuantity = Math.Max(1, GetFieldInteger(match, ArticleImportCSVFields.BuyingRelayValue5));
+            if (price != 0)
             {
-                newRelay = colorSize.BuyingRelays.GetOrCreateRelay(tempStart);
-                newRelay.CurrencyId = tempCurrencyId;
-                newRelay.Price = tempPrice;
+                newRelay = colorSize.BuyingRelays.GetOrCreateRelay(startQuantity);
+                newRelay.CurrencyId = currencyId;
+                newRelay.Price = price;
             }
 
-            tempPrice = GetFieldDecimal(match, ArticleImportCSVFields.BuyingRelayPrice6);
-            tempStart = Math.Max(1, GetFieldInteger(match, ArticleImportCSVFields.BuyingRelayValue6));
-            if (tempPrice != 0)
+            price = GetFieldDecimal(match, ArticleImportCSVFields.BuyingRelayPrice6);
+            startQuantity = Math.Max(1, GetFieldInteger(match, ArticleImportCSVFields.BuyingRelayValue6));
+            if (price != 0)
             {
-                newRelay = colorSize.BuyingRelays.GetOrCreateRelay(tempStart);
-                newRelay.CurrencyId = tempCurrencyId;
-                newRelay.Price = tempPrice;
+                newRelay = colorSize.BuyingRelays.GetOrCreateRelay(startQuantity);
+                newRelay.CurrencyId = currencyId;
+                newRelay.Price = price;
             }
         }
 
@@ -801,14 +801,13 @@ namespace Beldelin.PromotionalOffice.Library.Import
         /// This returns null for an empty code or for a code that the list rejects with
         /// ArgumentOutOfRangeException. Other exceptions pass through to the caller.
         /// </summary>
-        internal static int? ParseCountry(string tempCountryString, CountryCodeList countryList)
+        internal static int? ParseCountry(string countryCode, CountryCodeList countryList)
         {
-            if (string.IsNullOrEmpty(tempCountryString))
+            if (string.IsNullOrEmpty(countryCode))
                 return null;
             try
             {
-                int dpm3166Id = countryList.GetCountryIdByCode(tempCountryString);
-                return dpm3166Id;
+                return countryList.GetCountryIdByCode(countryCode);
             }
             catch (ArgumentOutOfRangeException)
             {
@@ -862,8 +861,8 @@ namespace Beldelin.PromotionalOffice.Library.Import
         /// </summary>
         private void ParseSalesTax(decimal salesTaxValue, Article article)
         {
-            SalesTax tempSalesTax = GetOrCreateSalesTax(salesTaxValue);
-            article.SaleTaxId = tempSalesTax.SaleTaxId;
+            SalesTax salesTax = GetOrCreateSalesTax(salesTaxValue);
+            article.SaleTaxId = salesTax.SaleTaxId;
         }
 
         /// <summary>
@@ -872,27 +871,27 @@ namespace Beldelin.PromotionalOffice.Library.Import
         /// </summary>
         private SalesTax GetOrCreateSalesTax(decimal salesTaxValue)
         {
-            SalesTax tempST = GetSalesTax(SalesTaxCacheList, salesTaxValue);
-            if (tempST == null)
+            SalesTax salesTax = GetSalesTax(SalesTaxCacheList, salesTaxValue);
+            if (salesTax == null)
             {
                 var newSalestax = SalesTaxCacheList.AddNew();
                 newSalestax.Show = "Import";
                 newSalestax.Percent = salesTaxValue;
                 SalesTaxCacheList = SalesTaxCacheList.Save();
-                tempST = GetSalesTax(SalesTaxCacheList, salesTaxValue);
+                salesTax = GetSalesTax(SalesTaxCacheList, salesTaxValue);
             }
-            return tempST;
+            return salesTax;
         }
 
         private static SalesTax GetSalesTax(IEnumerable<SalesTax> taxList, decimal salesTaxValue)
         {
             SalesTax returner = null;
-            foreach (var tempSalesTax in taxList)
+            foreach (var taxEntry in taxList)
             {
                 // An exact decimal comparison is used, and when several entries match, the last
                 // one wins.
-                if (tempSalesTax.Percent == salesTaxValue)
-                    returner = tempSalesTax;
+                if (taxEntry.Percent == salesTaxValue)
+                    returner = taxEntry;
             }
 
             return returner;
@@ -905,8 +904,8 @@ namespace Beldelin.PromotionalOffice.Library.Import
         {
             if (string.IsNullOrEmpty(dutyNumber))
                 return;
-            Duty tempDuty = GetOrCreateDutyNumber(dutyNumber);
-            article.DutyId = tempDuty.DutyId;
+            Duty duty = GetOrCreateDutyNumber(dutyNumber);
+            article.DutyId = duty.DutyId;
         }
 
         /// <summary>
@@ -915,26 +914,26 @@ namespace Beldelin.PromotionalOffice.Library.Import
         /// </summary>
         private Duty GetOrCreateDutyNumber(string dutyNumber)
         {
-            Duty tempD = GetDutyNumber(DutyCacheList, dutyNumber);
-            if (tempD == null)
+            Duty duty = GetDutyNumber(DutyCacheList, dutyNumber);
+            if (duty == null)
             {
                 var newDuty = DutyCacheList.AddNew();
                 newDuty.Show = "Import";
                 newDuty.Description = dutyNumber;
                 newDuty.DutyNumber = dutyNumber;
                 DutyCacheList = DutyCacheList.Save();
-                tempD = GetDutyNumber(DutyCacheList, dutyNumber);
+                duty = GetDutyNumber(DutyCacheList, dutyNumber);
             }
-            return tempD;
+            return duty;
         }
 
         private static Duty GetDutyNumber(DutyList dutyList, string dutyNumber)
         {
             Duty returner = null;
-            foreach (var tempDutyEntry in dutyList)
+            foreach (var dutyEntry in dutyList)
             {
-                if (tempDutyEntry.DutyNumber == dutyNumber)
-                    returner = tempDutyEntry;
+                if (dutyEntry.DutyNumber == dutyNumber)
+                    returner = dutyEntry;
             }
 
             return returner;
@@ -967,19 +966,19 @@ namespace Beldelin.PromotionalOffice.Library.Import
             // The name is cut to at most 49 characters, both for the lookup and for the stored
             // description. The short display text takes the first 9 characters. For example,
             // "Writing pens" is stored with description "Writing pens" and short text "Writing p".
-            var tempStr = articleGroupString.Substring(0, Math.Min(49, articleGroupString.Length));
-            returner = GetArticleGroup(ArticleGroupListCache, tempStr);
+            var description = articleGroupString.Substring(0, Math.Min(49, articleGroupString.Length));
+            returner = GetArticleGroup(ArticleGroupListCache, description);
 
             if (returner == null)
             {
                 var newArticleGroup = ProductGroupEdit.CreateNew();
                 newArticleGroup.Show = articleGroupString.Substring(0, Math.Min(9, articleGroupString.Length));
-                newArticleGroup.Description = tempStr;
+                newArticleGroup.Description = description;
                 newArticleGroup.Save();
                 // The whole group list is loaded again after the save, so the new group and its id
                 // can be found in it.
                 ArticleGroupListCache = ArticleGroupList.GetList();
-                returner = GetArticleGroup(ArticleGroupListCache, tempStr);
+                returner = GetArticleGroup(ArticleGroupListCache, description);
             }
 
 
@@ -1026,21 +1025,21 @@ namespace Beldelin.PromotionalOffice.Library.Import
         private static Idea GetOrCreateIdea(string ideaString)
         {
             Idea returner;
-            var tempStr = ideaString.Substring(0, Math.Min(49, ideaString.Length));
+            var description = ideaString.Substring(0, Math.Min(49, ideaString.Length));
             // The idea list is loaded fresh on every call instead of being cached.
-            var tempIdeaList = IdeaList.GetList();
-            returner = GetIdea(tempIdeaList, tempStr);
+            var ideaList = IdeaList.GetList();
+            returner = GetIdea(ideaList, description);
 
             if (returner == null)
             {
                 // AddNew is expected to append at the end, so the new idea is taken from the last
                 // index.
-                tempIdeaList.AddNew();
-                var newIdea = tempIdeaList[tempIdeaList.Count - 1];
+                ideaList.AddNew();
+                var newIdea = ideaList[ideaList.Count - 1];
                 newIdea.Show = ideaString.Substring(0, Math.Min(9, ideaString.Length));
-                newIdea.Description = tempStr;
-                tempIdeaList = tempIdeaList.Save();
-                returner = GetIdea(tempIdeaList, tempStr);
+                newIdea.Description = description;
+                ideaList = ideaList.Save();
+                returner = GetIdea(ideaList, description);
             }
 
             returner.MakeNew();
@@ -1050,23 +1049,23 @@ namespace Beldelin.PromotionalOffice.Library.Import
         private static Idea GetIdea(IEnumerable<Idea> ideaList, string description)
         {
             Idea returner = null;
-            foreach (var agEntry in ideaList)
+            foreach (var ideaEntry in ideaList)
             {
                 // An entry matches on either description or short show string. When several
                 // entries match, the last one wins.
-                if (agEntry.Description == description)
-                    returner = agEntry;
-                if (agEntry.ShortShowString == description)
-                    returner = agEntry;
+                if (ideaEntry.Description == description)
+                    returner = ideaEntry;
+                if (ideaEntry.ShortShowString == description)
+                    returner = ideaEntry;
             }
             return returner;
         }
 
         private static string GetFieldString(Match match, ArticleImportCSVFields field)
         {
-            var tempString = match.Groups[field.ToString()].Value;
+            var fieldValue = match.Groups[field.ToString()].Value;
             // An empty or unmatched group gives an empty string, never null.
-            return string.IsNullOrEmpty(tempString) ? string.Empty : tempString;
+            return string.IsNullOrEmpty(fieldValue) ? string.Empty : fieldValue;
         }
 
         /// <summary>
@@ -1075,14 +1074,14 @@ namespace Beldelin.PromotionalOffice.Library.Import
         /// </summary>
         private static int GetFieldInteger(Match match, ArticleImportCSVFields field)
         {
-            var tempString = match.Groups[field.ToString()].Value;
+            var fieldValue = match.Groups[field.ToString()].Value;
 
-            if (string.IsNullOrEmpty(tempString))
+            if (string.IsNullOrEmpty(fieldValue))
                 return -1;
 
             try
             {
-                return Convert.ToInt32(tempString);
+                return Convert.ToInt32(fieldValue);
             }
             catch (Exception)
             {
@@ -1095,14 +1094,14 @@ namespace Beldelin.PromotionalOffice.Library.Import
         /// </summary>
         private static long GetFieldLong(Match match, ArticleImportCSVFields field)
         {
-            var tempString = match.Groups[field.ToString()].Value;
+            var fieldValue = match.Groups[field.ToString()].Value;
 
-            if (string.IsNullOrEmpty(tempString))
+            if (string.IsNullOrEmpty(fieldValue))
                 return 0;
 
             try
             {
-                return Convert.ToInt64(tempString);
+                return Convert.ToInt64(fieldValue);
             }
             catch (Exception)
             {
@@ -1116,14 +1115,14 @@ namespace Beldelin.PromotionalOffice.Library.Import
         /// </summary>
         private static Quantity GetFieldQuantity(Match match, ArticleImportCSVFields field)
         {
-            var tempString = match.Groups[field.ToString()].Value;
+            var fieldValue = match.Groups[field.ToString()].Value;
 
-            if (string.IsNullOrEmpty(tempString))
+            if (string.IsNullOrEmpty(fieldValue))
                 return null;
 
             try
             {
-                return Quantity.Parse(tempString);
+                return Quantity.Parse(fieldValue);
             }
             catch (Exception)
             {
@@ -1137,14 +1136,14 @@ namespace Beldelin.PromotionalOffice.Library.Import
         /// </summary>
         private static decimal GetFieldDecimal(Match match, ArticleImportCSVFields field)
         {
-            var tempString = match.Groups[field.ToString()].Value;
+            var fieldValue = match.Groups[field.ToString()].Value;
 
-            if (string.IsNullOrEmpty(tempString))
+            if (string.IsNullOrEmpty(fieldValue))
                 return 0;
 
             try
             {
-                return Convert.ToDecimal(tempString);
+                return Convert.ToDecimal(fieldValue);
             }
             catch (Exception)
             {
@@ -1158,20 +1157,20 @@ namespace Beldelin.PromotionalOffice.Library.Import
         /// </summary>
         private static bool GetFieldBool(Match match, ArticleImportCSVFields field)
         {
-            var tempString = match.Groups[field.ToString()].Value;
+            var fieldValue = match.Groups[field.ToString()].Value;
 
-            if (string.IsNullOrEmpty(tempString))
+            if (string.IsNullOrEmpty(fieldValue))
                 return false;
 
-            if (tempString == "0")
+            if (fieldValue == "0")
                 return false;
 
-            if (tempString == "1")
+            if (fieldValue == "1")
                 return true;
 
             try
             {
-                return Convert.ToBoolean(tempString);
+                return Convert.ToBoolean(fieldValue);
             }
             catch (Exception)
             {

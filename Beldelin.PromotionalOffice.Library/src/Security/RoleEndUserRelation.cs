@@ -36,8 +36,8 @@ namespace Beldelin.PromotionalOffice.Library.Security
             /// </summary>
             protected override void Execute(Csla.Rules.RuleContext context)
             {
-                var obj = context.Target as RoleEndUserRelation;
-                if (obj == null)
+                var relation = context.Target as RoleEndUserRelation;
+                if (relation == null)
                 {
                     return;
                 }
@@ -45,7 +45,7 @@ namespace Beldelin.PromotionalOffice.Library.Security
                 // SingleOrDefault throws if the list holds the same id twice, so ids in that list
                 // must be unique.
                 var endUserActions = EndUserActionList.GetList();
-                EndUserActionInfo endUserActionInfo = endUserActions.SingleOrDefault(c => c.EndUserActionId.Equals(obj.EndUserActionId));
+                EndUserActionInfo endUserActionInfo = endUserActions.SingleOrDefault(c => c.EndUserActionId.Equals(relation.EndUserActionId));
 
                 if (endUserActionInfo == null)
                 {
@@ -75,16 +75,16 @@ namespace Beldelin.PromotionalOffice.Library.Security
 
             protected override void Execute(Csla.Rules.RuleContext context)
             {
-                var obj = context.Target as RoleEndUserRelation;
+                var relation = context.Target as RoleEndUserRelation;
 
-                if (obj == null)
+                if (relation == null)
                 {
                     return;
                 }
 
                 // A relation with no parent collection cannot be compared with siblings and
                 // passes.
-                var collection = obj.Parent as RoleEndUserRelationCollection;
+                var collection = relation.Parent as RoleEndUserRelationCollection;
 
                 if (collection == null)
                 {
@@ -93,9 +93,9 @@ namespace Beldelin.PromotionalOffice.Library.Security
 
                 foreach (var item in collection)
                 {
-                    if (item.EndUserActionId.Equals(obj.EndUserActionId))
+                    if (item.EndUserActionId.Equals(relation.EndUserActionId))
                     {
-                        if (!item.Id.Equals(obj.Id))
+                        if (!item.Id.Equals(relation.Id))
                         {
                             string roleError = Common.DefaultBusinessRulesContext.Current.GetService<Module.Translator.ITranslatorModule>().GetLanguageString("DuplicateAction");
                             context.AddErrorResult(PrimaryProperty, roleError);

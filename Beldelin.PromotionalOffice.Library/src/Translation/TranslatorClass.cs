@@ -61,8 +61,7 @@ namespace Beldelin.PromotionalOffice.Library.Translation
         public static string GetLanguageString(string translationTag)
         {
             // Uses whatever language the translator module currently treats as its default.
-            var translation = TranslatorInstance.GetLanguageString(translationTag);
-            return translation;
+            return TranslatorInstance.GetLanguageString(translationTag);
         }
     }
 }

@@ -67,14 +67,14 @@ namespace Beldelin.PromotionalOffice.Library.Helpers.Commands
                 {
                     // Conditions are joined with AND; each value is passed as a parameter, never
                     // inlined into the SQL text.
-                    string couditions = string.Empty;
+                    string conditions = string.Empty;
                     int parameterIndex = 0;
                     //Bedingungen setzen
                     foreach (KeyValuePair<string, object> keyValuePair in parameter.CounditionList)
                     {
-                        if (couditions.Length != 0)
+                        if (conditions.Length != 0)
                         {
-                            couditions += " AND ";
+                            conditions += " AND ";
                         }
 
                         // Parameter names are p0, p1, … in dictionary order, e.g. two conditions
@@ -82,20 +82,20 @@ namespace Beldelin.PromotionalOffice.Library.Helpers.Commands
                         string parameterName = "p" + parameterIndex++;
                         // Column names are bracket-quoted with "]" doubled so a name containing
                         // "]" stays one identifier.
-                        couditions += string.Format("[{0}] = @{1}", keyValuePair.Key.Replace("]", "]]"), parameterName);
+                        conditions += string.Format("[{0}] = @{1}", keyValuePair.Key.Replace("]", "]]"), parameterName);
                         command.Parameters.AddWithValue(parameterName, keyValuePair.Value);
                     }
 
                     // All columns are selected, but only the fields in FieldList are copied into
                     // each row dictionary.
-                    command.CommandText = string.Format("Select * from [{0}] where {1}", parameter.TableName.Replace("]", "]]"), couditions);
+                    command.CommandText = string.Format("Select * from [{0}] where {1}", parameter.TableName.Replace("]", "]]"), conditions);
 
                     //SQL Ausführen
                     using (SqlDataReader dataReader = command.ExecuteReader())
                     {
                         while (dataReader.Read())
                         {
-                            var tempResult = new Dictionary<string, object>();
+                            var row = new Dictionary<string, object>();
                             
                             foreach (string field in parameter.FieldList)
                             {
@@ -108,10 +108,10 @@ namespace Beldelin.PromotionalOffice.Library.Helpers.Commands
                                 {
                                     value = null;
                                 }
-                                tempResult.Add(field, value);
+                                row.Add(field, value);
                             }
 
-                            result.Add(tempResult);
+                            result.Add(row);
                         }
                     }
                 }

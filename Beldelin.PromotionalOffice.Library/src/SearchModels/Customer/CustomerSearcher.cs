@@ -7,8 +7,7 @@ namespace Beldelin.PromotionalOffice.Library.SearchModels.Customer
 	{
 		public static CustomerSearchResultList DoSearch(CustomerSearcherParameterList customerSearchParameters)
 		{
-			var result = CustomerSearcherCommand.Execute(customerSearchParameters);
-			return result;
+			return CustomerSearcherCommand.Execute(customerSearchParameters);
 		}
 	}
 }

@@ -320,8 +320,8 @@ namespace Beldelin.PromotionalOffice.Library.SearchModels.Indent
 
                         // Wraps the text as a contains-match, e.g. "123" becomes "%123%"; any % or
                         // _ the user types is still treated as a wildcard.
-                        var seachString = string.Format("%{0}%", _searchArgument.SearchString);
-                        command.Parameters.AddWithValue("@SearchString", seachString);
+                        var searchString = string.Format("%{0}%", _searchArgument.SearchString);
+                        command.Parameters.AddWithValue("@SearchString", searchString);
                     }
                     #endregion
 

@@ -342,7 +342,7 @@ namespace Beldelin.PromotionalOffice.Library.SearchModels.Indent
                 }
 
                 // Category 2 is closable whatever its position states are.
-                if (IndentCategoriesId == 2)
+                if (IndentCategoriesId == (int)Models.Common.IndentCategoryTypes.Model)
                 {
                     return true;
                 }
@@ -372,7 +372,7 @@ namespace Beldelin.PromotionalOffice.Library.SearchModels.Indent
                     myStringBuilder.AppendLine(TranslatorClass.GetLanguageString("IndentNotCalculated"));
                 }
 
-                if (IndentCategoriesId != 2)
+                if (IndentCategoriesId != (int)Models.Common.IndentCategoryTypes.Model)
                 {
                     myStringBuilder.AppendLine(TranslatorClass.GetLanguageString("IndentIsNotSample"));
                 }
@@ -793,8 +793,7 @@ SELECT
             {
                 // Wrapping DataPortal.Fetch gives callers one entry point that takes a plain
                 // indent id.
-                IndentSearchResultItem item = Csla.DataPortal.Fetch<IndentSearchResultItem>(new GetByIdCriteria(indentId));
-                return item;
+                return Csla.DataPortal.Fetch<IndentSearchResultItem>(new GetByIdCriteria(indentId));
             }
             catch (DataPortalException e)
             {

@@ -461,21 +461,21 @@ WHERE
                     
                     using (var rd = new SafeDataReader(cmd.ExecuteReader()))
                     {
-                        var tempSupplierIdList = new List<long>();
+                        var signSupplierIds = new List<long>();
 
                         while (rd.Read())
                         {
                             long supplierId = rd.GetInt64(0);
 
-                            if (!tempSupplierIdList.Contains(supplierId))
+                            if (!signSupplierIds.Contains(supplierId))
                             {
-                                tempSupplierIdList.Add(supplierId);
+                                signSupplierIds.Add(supplierId);
                             }
                         }
 
                         // The first pass adopts the list as-is, because the accumulator is null.
                         // Each later pass keeps only the ids present in both lists.
-                        supplierIdList = CreateCombinedList(supplierIdList, tempSupplierIdList);
+                        supplierIdList = CreateCombinedList(supplierIdList, signSupplierIds);
                     }
                 }
 

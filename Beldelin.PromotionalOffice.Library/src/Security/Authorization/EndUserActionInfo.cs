@@ -29,8 +29,7 @@ namespace Beldelin.PromotionalOffice.Library.Security.Authorization
             String foundTranslation = EndUserActionResource.ResourceManager.GetString(endUserActionTag);
             // A missing or empty translation falls back to the raw tag with a trailing asterisk,
             // e.g. "Export" becomes "Export*", so untranslated names stay visible.
-            String result = ((String.IsNullOrEmpty(foundTranslation)) ? String.Format("{0}*", endUserActionTag) : foundTranslation);
-            return result;
+            return ((String.IsNullOrEmpty(foundTranslation)) ? String.Format("{0}*", endUserActionTag) : foundTranslation);
         }
 
         public static EndUserActionInfo Load(Csla.Data.SafeDataReader sqlDataReader)

@@ -53,8 +53,7 @@ namespace Beldelin.PromotionalOffice.Library.Security.Authorization
 
             // Compares against the translated name, ignoring case. Single throws when no action
             // matches or more than one does.
-            var result = this.AsQueryable().Single(c=>c.EndUserActionName.ToLowerInvariant().Equals(endUserActionIdentifier.ToLowerInvariant()));
-            return result;
+            return this.AsQueryable().Single(c=>c.EndUserActionName.ToLowerInvariant().Equals(endUserActionIdentifier.ToLowerInvariant()));
         }
 
         private EndUserActionInfo GetEndUserAction(Guid endUserActionGuid)
