@@ -115,8 +115,7 @@ namespace Csla
         private static T FetchRoot<T>(object[] criteria)
         {
             var obj = NewObject(typeof(T));
-            var business = obj as Core.BusinessBase;
-            business?.PortalMarkOld();
+            (obj as Core.BusinessBase)?.PortalMarkOld();
             Invoke(obj, "DataPortal_Fetch", criteria, "Fetch");
             return (T)obj;
         }
@@ -170,8 +169,7 @@ namespace Csla
         {
             var obj = NewObject(typeof(T));
             MarkAsChild(obj);
-            var business = obj as Core.BusinessBase;
-            business?.PortalMarkOld();
+            (obj as Core.BusinessBase)?.PortalMarkOld();
             try
             {
                 CallChild(obj, "Child_Fetch", parameters);

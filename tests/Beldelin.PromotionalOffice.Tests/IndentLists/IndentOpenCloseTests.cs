@@ -17,7 +17,7 @@ namespace Beldelin.PromotionalOffice.Tests.IndentLists
     public class IndentOpenCloseTests
     {
         // Indent rows are written straight into the database: a saved indent needs positions that
-        // the indent jobs provide; these commands work on the stored rows only.
+        // the indent positions code provides; these commands work on the stored rows only.
         internal static long InsertIndent(long customerId, long indentNumber, long successor, bool isClosed, int calculatedState, string storageLocation = "IsDefault = 1")
         {
             return Convert.ToInt64(SecurityData.Execute(
