@@ -1,5 +1,5 @@
--- Rights, role-to-action links and workstation registrations of the company database (security
--- jobs): EndUserAction (the actions a role may be granted, read by EndUserActions,
+-- Rights, role-to-action links and workstation registrations of the company database:
+-- EndUserAction (the actions a role may be granted, read by EndUserActions,
 -- EndUserActionList, EndUserActionGuidList and RoleUserAuthorizer), UserRoles_EndUserActions
 -- (RoleEdit, RoleEndUserRelation, Add/RemoveEndUserActionToRole commands), WorkstationRegistration
 -- (Register/Unregister/DeleteWorkstationRegistration commands, LoggedInUserSelectionList) and

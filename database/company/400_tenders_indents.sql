@@ -70,7 +70,7 @@ CREATE OR REPLACE TRIGGER IndentCategories_Update BEFORE UPDATE ON IndentCategor
 INSERT IGNORE INTO TenderCategories (TenderCategoriesId, [Show], [Value], ColorValue) VALUES (1, 'Standard', 'Standard', NULL);
 INSERT IGNORE INTO IndentCategories (IndentCategoriesId, [Show], [Value], ColorValue) VALUES (1, 'Standard', 'Standard', NULL);
 
--- Indents (their columns follow with the indent jobs).
+-- Indents (their columns follow with the indent lists and processing).
 CREATE TABLE IF NOT EXISTS Indent (
     IndentId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     IndentCategoriesId INT NOT NULL DEFAULT 0
