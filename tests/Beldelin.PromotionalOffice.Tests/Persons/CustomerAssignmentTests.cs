@@ -53,6 +53,7 @@ namespace Beldelin.PromotionalOffice.Tests.Persons
             var loaded = Customer.GetCustomer(customer.CustomerId);
             Assert.Equal("loyalty", Assert.Single(loaded.Discounts).Description);
             Assert.Equal("page 12", Assert.Single(loaded.CustomerCatalogs).Notice);
+            Assert.Equal(catalog.Show, loaded.CustomerCatalogs[0].CreateCopy().CatalogName);
             Assert.Equal(invoiceId, loaded.CollectiveInvoiceId);
         }
     }

@@ -374,10 +374,10 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
             // new object, so saving the copy inserts a separate link.
             var copy = CustomerCatalog.NewCustomerCatalog();
 
-            copy.CatalogId = CatalogId;
-            // The type is set after CatalogId, so the CatalogId rule that runs on that assignment
-            // looks up the name with the copy's old type.
+            // The type is set before CatalogId, so the CatalogId rule that runs on that assignment
+            // looks up the name in the copy's own type.
             copy.PrimaryReferenceTypeId = PrimaryReferenceTypeId;
+            copy.CatalogId = CatalogId;
             copy.Notice = Notice;
 
             return copy;
