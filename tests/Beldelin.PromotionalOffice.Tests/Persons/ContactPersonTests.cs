@@ -36,5 +36,15 @@ namespace Beldelin.PromotionalOffice.Tests.Persons
             Assert.Equal("Cologne", RootAddress.GetById(dispatch.RootAddressId).City);
             Assert.Equal("Main", ContactPerson.GetMainContactPersonByAddressId(dispatch.RootAddressId).LastName);
         }
+
+        [Fact]
+        public void ANewPersonInTheListOfAllContactPersonsIsNotSavedWithoutAnOwner()
+        {
+            ClientStart.SignIn();
+            var all = ContactPersonList.GetAll();
+            all.AddNew().LastName = CustomerTests.UniqueName("Ownerless");
+            var refused = Assert.Throws<Csla.DataPortalException>(() => all.Save());
+            Assert.IsType<System.InvalidOperationException>(refused.BusinessException);
+        }
     }
 }

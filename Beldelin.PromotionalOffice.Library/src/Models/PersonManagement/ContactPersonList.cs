@@ -126,8 +126,10 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
                 {
                     // New rows here have no parent object, so TmpParent carries the owner id and
                     // type stored by the by-owner fetch; after a plain fetch of every contact
-                    // person both hold their defaults.
-                    if (item.IsNew)
+                    // person there is no owner, so a new row is refused.
+                    if (item.IsNew && this.TargetIdForRootList == 0)
+                        throw new InvalidOperationException("A contact person needs an owner");
+                    else if (item.IsNew)
                         item.Insert(ctx.Connection, new TmpParent(this.TargetIdForRootList, this.TargetTypeForRootList));
                     else
                         item.Update(ctx.Connection);
