@@ -36,6 +36,11 @@ namespace Beldelin.PromotionalOffice.Tests.Articles
             Assert.Equal("Red", Colors.GetList(Language.GetLanguage("en")).GetItemByKey(color.ColorId).Value);
             Assert.Equal("Rot", ColorHelper.GetColorName(color.ColorId));
             Assert.Equal("Rot", ColorSelectionList.GetList(Language.GetLanguage("de")).GetItem(color.ColorId).Text);
+            // The saved colour's own row is no duplicate of its key.
+            var edited = ColorEdit.GetById(color.ColorId);
+            edited.ColorKey = key + "2";
+            edited.ColorKey = key;
+            Assert.True(edited.IsValid);
 
             var size = SizeEdit.CreateNew();
             size.SizeKey = key;

@@ -16,23 +16,26 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
 	using Beldelin.PromotionalOffice.Module.Translator;
 
 	/// <summary>
-	/// Counts Color rows with a given key on the server and reports whether any exist.
+	/// Counts Color rows with a given key, other than the given colour's own row, on the server
+	/// and reports whether any exist.
 	/// </summary>
 	[Serializable]
 	internal class ColorExistsCommand : CommandBase<ColorExistsCommand>
 	{
 		private static PropertyInfo<string> ColorKeyProperty = RegisterProperty<string>(typeof(ColorExistsCommand), new PropertyInfo<string>("ColorKey"));
 		private static PropertyInfo<bool> ColorExistsProperty = RegisterProperty<bool>(typeof(ColorExistsCommand), new PropertyInfo<bool>("ColorExists"));
+		private static PropertyInfo<long> ColorIdProperty = RegisterProperty<long>(typeof(ColorExistsCommand), new PropertyInfo<long>("ColorId"));
 
 		private ColorExistsCommand()
 		{
 		}
 
-		private ColorExistsCommand(string colorKey)
+		private ColorExistsCommand(string colorKey, long colorId)
 		{
 			Guard.IsNotNull(colorKey, "colorKey");
 
 			ColorKey = colorKey;
+			ColorId = colorId;
 		}
 
 		public string ColorKey
@@ -59,14 +62,27 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
 			}
 		}
 
+		public long ColorId
+		{
+			get
+			{
+				return ReadProperty(ColorIdProperty);
+			}
+			set
+			{
+				LoadProperty(ColorIdProperty, value);
+			}
+		}
+
 		protected override void DataPortal_Execute()
 		{
 			using (ConnectionManager<SqlConnection> cmgr = Database.GetConnectionManager())
 			{
 				using (SqlCommand cmd = cmgr.CreateCommand())
 				{
-					cmd.CommandText = "SELECT COUNT(ColorId) FROM Color WHERE ColorKey = @colorKey";
+					cmd.CommandText = "SELECT COUNT(ColorId) FROM Color WHERE ColorKey = @colorKey AND ColorId <> @colorId";
 					cmd.Parameters.Add("@colorKey", SqlType.NVarChar, 255).Value = ColorKey;
+					cmd.Parameters.Add("@colorId", SqlType.BigInt).Value = ColorId;
 					// COUNT returns a SQL int, so the unboxing cast to int matches; zero rows
 					// yields zero and a false result.
 					var count = (int)cmd.ExecuteScalar();
@@ -75,15 +91,15 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
 			}
 		}
 
-		public static bool Exists(string colorKey)
+		public static bool Exists(string colorKey, long colorId)
 		{
-			var cmd = new ColorExistsCommand(colorKey);
+			var cmd = new ColorExistsCommand(colorKey, colorId);
 			cmd = DataPortal.Execute(cmd);
 			return cmd.ColorExists;
 		}
 
 		/// <summary>
-		/// Flags the primary property when the target's colour key is already stored; the database
+		/// Flags the primary property when another colour already stores the target's key; the database
 		/// query runs every time the rule fires.
 		/// </summary>
 		public class UniqueColorKeyRule : BusinessRule
@@ -101,9 +117,8 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
 				if (target == null)
 					return;
 
-				// Any existing row counts, including the target's own saved row, so an unchanged
-				// key on a stored colour also matches.
-				var exists = ColorExistsCommand.Exists(target.ColorKey);
+				// Any other row counts; the target's own saved row is left out by its id.
+				var exists = ColorExistsCommand.Exists(target.ColorKey, target.ColorId);
 				if (exists)
 				{
 					string message = DefaultBusinessRulesContext.Current.GetService<ITranslatorModule>().GetLanguageString("DuplicateColorKey");
