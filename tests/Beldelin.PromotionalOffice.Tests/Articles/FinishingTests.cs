@@ -13,8 +13,8 @@ namespace Beldelin.PromotionalOffice.Tests.Articles
 {
     // An article's allowed finishing and a variant inserted automatically with it are saved and
     // read back, with its position restrictions; variants added to every tender are kept; a
-    // customer's finishing details are saved with their colours, and a second one of the same type
-    // for that customer is refused.
+    // customer's finishing details are saved with their colours and keep their own type, and a
+    // second one of the same type for that customer is refused.
     public class FinishingTests
     {
         public FinishingTests()
@@ -136,6 +136,9 @@ namespace Beldelin.PromotionalOffice.Tests.Articles
             Assert.Equal("Screen print", loaded.BettermentTypeName);
             Assert.Equal("10 x 5 cm", loaded.Format);
             Assert.Equal("Pantone 286", Assert.Single(loaded.BettermentDetailsColors).Notice);
+            loaded.BettermentTypeName = "Pad print";
+            loaded.BettermentTypeName = "Screen print";
+            Assert.True(loaded.IsValid);
 
             var second = BettermentDetails.NewBettermentDetails(customerId);
             second.BettermentTypeName = "Screen print";

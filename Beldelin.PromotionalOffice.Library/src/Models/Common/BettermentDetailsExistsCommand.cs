@@ -18,7 +18,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.Common
     using SqlDbType = Devart.Data.SqlServer.SqlType;
 
     /// <summary>
-    /// Counts betterment details with the same type name for a customer, used by
+    /// Counts other betterment details with the same type name for a customer, used by
     /// UniqueBettermentTypeNameRule.
     /// </summary>
     [Serializable]
@@ -33,6 +33,8 @@ namespace Beldelin.PromotionalOffice.Library.Models.Common
         private static readonly PropertyInfo<bool> BettermentTypeNameExistsProperty = RegisterProperty(typeof(BettermentDetailsExistsCommand), new PropertyInfo<bool>("ColorExists"));
 
         private static readonly PropertyInfo<long> CustomerIdProperty = RegisterProperty(typeof(BettermentDetailsExistsCommand), new PropertyInfo<long>("CustomerId"));
+
+        private static readonly PropertyInfo<long> BettermentDetailsIdProperty = RegisterProperty(typeof(BettermentDetailsExistsCommand), new PropertyInfo<long>("BettermentDetailsId"));
 
         public string BettermentTypeName
         {
@@ -73,6 +75,19 @@ namespace Beldelin.PromotionalOffice.Library.Models.Common
             }
         }
 
+        public long BettermentDetailsId
+        {
+            get
+            {
+                return this.ReadProperty(BettermentDetailsIdProperty);
+            }
+
+            set
+            {
+                this.LoadProperty(BettermentDetailsIdProperty, value);
+            }
+        }
+
 
 
 
@@ -82,10 +97,11 @@ namespace Beldelin.PromotionalOffice.Library.Models.Common
             {
                 using(var command = cmd.CreateCommand())
                 {
-                    command.CommandText = "SELECT COUNT([BettermentDetails].[BettermentDetailsId]) FROM [BettermentDetails] WHERE [BettermentDetails].[CustomerId] = @CustomerId AND [BettermentDetails].[BettermentTypeName] = @BettermentTypeName";
+                    command.CommandText = "SELECT COUNT([BettermentDetails].[BettermentDetailsId]) FROM [BettermentDetails] WHERE [BettermentDetails].[CustomerId] = @CustomerId AND [BettermentDetails].[BettermentTypeName] = @BettermentTypeName AND [BettermentDetails].[BettermentDetailsId] <> @BettermentDetailsId";
 
                     command.Parameters.Add("@CustomerId", SqlDbType.BigInt).Value = this.CustomerId;
                     command.Parameters.Add("@BettermentTypeName", SqlDbType.NVarChar, 255).Value = this.BettermentTypeName;
+                    command.Parameters.Add("@BettermentDetailsId", SqlDbType.BigInt).Value = this.BettermentDetailsId;
 
                     // COUNT returns int in SQL Server, so the cast to int fits; the result is
                     // never null.
@@ -101,7 +117,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.Common
             /* require use of factory method */ 
         }
 
-        private BettermentDetailsExistsCommand(string bettermentTypeName, long customerId)
+        private BettermentDetailsExistsCommand(string bettermentTypeName, long customerId, long bettermentDetailsId)
         {
             // A null name is rejected up front instead of querying with a null value.
             Guard.IsNotNull(bettermentTypeName, "bettermentTypeName");
@@ -109,11 +125,13 @@ namespace Beldelin.PromotionalOffice.Library.Models.Common
             this.BettermentTypeName = bettermentTypeName;
 
             this.CustomerId = customerId;
+
+            this.BettermentDetailsId = bettermentDetailsId;
         }
 
-        private static bool Exists(string bettermentTypeName, long customerId)
+        private static bool Exists(string bettermentTypeName, long customerId, long bettermentDetailsId)
         {
-            BettermentDetailsExistsCommand command = new BettermentDetailsExistsCommand(bettermentTypeName, customerId);
+            BettermentDetailsExistsCommand command = new BettermentDetailsExistsCommand(bettermentTypeName, customerId, bettermentDetailsId);
 
             command = DataPortal.Execute(command);
 
@@ -139,8 +157,8 @@ namespace Beldelin.PromotionalOffice.Library.Models.Common
                     return;
                 }
 
-                // Any existing row with this name counts, including the object's own stored row.
-                bool exists = BettermentDetailsExistsCommand.Exists(currentObject.BettermentTypeName, (long)currentObject.CustomerId);
+                // Any other row with this name counts; the object's own stored row is left out by its id.
+                bool exists = BettermentDetailsExistsCommand.Exists(currentObject.BettermentTypeName, (long)currentObject.CustomerId, currentObject.BettermentDetailsId);
 
                 if (exists)
                 {
