@@ -143,9 +143,10 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.SpecialPrices
             // edited.
             BusinessRules.AddRule(new CheckLatestDeliveryDateRule(ValidTillProperty));
             BusinessRules.AddRule(new CheckLatestDeliveryDateRule(ValidFromProperty));
-            // Re-runs ValidTill's rules when ValidFrom changes, so a stale error on the other
+            // Re-runs the other date's rules when either date changes, so a stale error on the other
             // field is cleared or raised.
             BusinessRules.AddRule(new Dependency(ValidFromProperty, ValidTillProperty));
+            BusinessRules.AddRule(new Dependency(ValidTillProperty, ValidFromProperty));
         }
     }
 }
