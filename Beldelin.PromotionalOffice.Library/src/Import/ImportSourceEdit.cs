@@ -160,8 +160,8 @@ namespace Beldelin.PromotionalOffice.Library.Import
 
                         cmd.Parameters.Add("@newId", SqlType.Int).Direction = ParameterDirection.Output;
 
-                        // Names are sent with a length of 30, while the fetch by name uses 50.
-                        cmd.Parameters.Add("@name", SqlType.NVarChar, 30).Value = Name;
+                        // Names are sent with the length of 50 the column and the fetch by name use.
+                        cmd.Parameters.Add("@name", SqlType.NVarChar, 50).Value = Name;
 
                         cmd.Parameters.Add("@identifier", SqlType.UniqueIdentifier).Value = Identifier;
 
@@ -207,7 +207,7 @@ namespace Beldelin.PromotionalOffice.Library.Import
 
                         cmd.Parameters.Add("@importSourceId", SqlType.Int).Value = Id;
 
-                        cmd.Parameters.Add("@name", SqlType.NVarChar, 30).Value = Name;
+                        cmd.Parameters.Add("@name", SqlType.NVarChar, 50).Value = Name;
 
                         var ret = cmd.ExecuteNonQuery();
 
