@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using Beldelin.PromotionalOffice.Library.Import;
+using Beldelin.PromotionalOffice.Library.Models.Commands;
 using Beldelin.PromotionalOffice.Library.Models.PersonManagement;
 using Beldelin.PromotionalOffice.Servicebus.Messages;
 using Beldelin.PromotionalOffice.Tests.Start;
@@ -9,8 +11,8 @@ using Xunit;
 namespace Beldelin.PromotionalOffice.Tests.Persons
 {
     // Suppliers are created, saved, read back by id and creditor number; a creditor number
-    // another supplier has makes the supplier invalid; only suppliers without creditor number are
-    // deleted.
+    // another supplier has makes the supplier invalid; only a supplier given an import source
+    // counts as imported; only suppliers without creditor number are deleted.
     public class SupplierTests
     {
         private class SupplierCreatedConsumer : ConsumerOf<SupplierCreatedEvent>
@@ -69,6 +71,20 @@ namespace Beldelin.PromotionalOffice.Tests.Persons
             Assert.False(second.IsValid);
             second.CreditorNumber = UniqueNumber();
             Assert.True(second.IsValid);
+        }
+
+        [Fact]
+        public void OnlyASupplierWithAnImportSourceIsImported()
+        {
+            ClientStart.SignIn();
+            var supplier = CreateSupplier(CustomerTests.UniqueName("Supplier"), 0);
+            Assert.False(Supplier.GetSupplier(supplier.SupplierId).IsImported);
+
+            var source = ImportSourceEdit.CreateNew();
+            source.Name = CustomerTests.UniqueName("Source");
+            source = source.Save();
+            SetImportSourceCommand.ChangeSupplierImportSource(supplier.SupplierId, source.Name, "S-1");
+            Assert.True(Supplier.GetSupplier(supplier.SupplierId).IsImported);
         }
 
         [Fact]

@@ -2302,7 +2302,7 @@ EXEC [CSLA_Supplier_GetDetailsById] @SupplierId";
         /// </summary>
         public bool IsImported
         {
-            get { return ImportSource.ImportSourceId == 0; }
+            get { return ImportSource.ImportSourceId != 0; }
         }
 
         /// <summary>
