@@ -1,6 +1,10 @@
+using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;
 using Beldelin.PromotionalOffice.Common;
+using Beldelin.PromotionalOffice.Library.DialogModels.AddCombinationDialogModel;
+using Beldelin.PromotionalOffice.Library.DialogModels.ArticleCombination;
 using Beldelin.PromotionalOffice.Library.Factories;
 using Beldelin.PromotionalOffice.Library.Models.ArticleManagement;
 using Beldelin.PromotionalOffice.Library.SearchModels.Article;
@@ -68,6 +72,32 @@ namespace Beldelin.PromotionalOffice.Tests.Articles
             Assert.Equal(article.ArticleColorSizes[0].LinkArticleColorSizeId, dialog.ColorSizes[1].LinkArticleColorSizeId);
             Assert.Empty(ArticleCombinationObject.GetObject(article.ArticleId).ArticleCombinations);
             Assert.False(Article.IsConfiguratedProduct(article.ArticleId));
+        }
+
+        // An option chosen with one selling tier of the given price, taking numerator per denominator pieces.
+        private static ChildElement NewOption(long numerator, long denominator, decimal price)
+        {
+            var relays = RelayList.Create(true);
+            ((Relay)((IBindingList)relays).AddNew()).Price = price;
+            var colorSize = new PossibleColorSize(null, new List<long>(), DateTime.Today) { SellingPriceBaseQuantity = new Quantity(1), ArticleSellingRelays = relays };
+            return new ChildElement
+            {
+                CombinationType = CombinationTypeEnum.SelectOne,
+                SelectedSelection = new PossableSelectionItem { QuantityNumerator = new Quantity(numerator), QuantityDenominator = new Quantity(denominator), SelectedColorSize = colorSize }
+            };
+        }
+
+        // 100 pieces take 2 per 5 of an option (40 at 1.00) and 3 per 4 of that of its nested option (30 at 1.00).
+        [Fact]
+        public void NestedOptionIsPricedAtTheChainedQuantity()
+        {
+            var option = NewOption(2, 5, 1.00m);
+            option.SelectedSelection.SelectedColorSize.Childs.Add(NewOption(3, 4, 1.00m));
+            var tiers = new QuantityPriceItemList(new Quantity(1).Unit);
+            ((QuantityPriceItem)((IBindingList)tiers).AddNew()).Quantity = new Quantity(100);
+
+            option.CalculatePrice(tiers, new Quantity(1), new Quantity(1));
+            Assert.Equal(70.00m, tiers[0].Price);
         }
     }
 }

@@ -184,9 +184,10 @@ namespace Beldelin.PromotionalOffice.Library.DialogModels.AddCombinationDialogMo
 
             foreach (var child in possableSelection.SelectedColorSize.Childs)
             {
-                // Nested elements use this option's numerator as their parent numerator, while the
-                // denominator passed down stays unchanged.
-                child.CalculatePrice(quantityList, parentDenomidator, possableSelection.QuantityNumerator);
+                // Nested elements chain this option's ratio onto the parent's: the denominator passed
+                // down stays, the numerator becomes this option's numerator times the parent
+                // numerator over this option's denominator.
+                child.CalculatePrice(quantityList, parentDenomidator, possableSelection.QuantityNumerator * (parentNomidator / possableSelection.QuantityDenominator));
             }
         }
 
