@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Library.DialogModels.FutureRelayDialog;
@@ -109,6 +110,22 @@ namespace Beldelin.PromotionalOffice.Tests.Articles
             Assert.Equal(new[] { 1L, 500L }, future.Select(r => r.AmountOfUnits).OrderBy(a => a).ToArray());
             Assert.Equal(1.80m, future.GetPrice(150m, false));
             Assert.Equal(1.00m, future.GetPrice(600m, false));
+
+            // A list read as a child from the tiers' rows (as the article of the day reads it) applies them too.
+            RelayList child;
+            using (var cm = Database.GetConnectionManager())
+            using (var cmd = cm.Connection.CreateCommand())
+            {
+                cmd.CommandText = "_Relay_GetByOwner";
+                cmd.CommandType = System.Data.CommandType.StoredProcedure;
+                cmd.Parameters.AddWithValue("@OwnerId", lacsId);
+                cmd.Parameters.AddWithValue("@PrimaryReferenceTypeId", 14);
+                using (var dr = new Csla.Data.SafeDataReader(cmd.ExecuteReader()))
+                {
+                    child = (RelayList)typeof(RelayList).GetMethod("GetRelayList", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { dr });
+                }
+            }
+            Assert.Equal(1.80m, child.GetPrice(150L, false, changeDate));
         }
 
         // Turnover rows (as invoices write them) are listed by date range, the end date excluded,

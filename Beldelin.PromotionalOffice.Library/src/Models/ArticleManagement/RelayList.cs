@@ -187,6 +187,8 @@ namespace Beldelin.PromotionalOffice.Library.Models.ArticleManagement
       while (dr.Read())
       {
         Relay return_value = Relay.FetchItem(dr);
+        // Column 1 is the owner (TargetId), so a list fetched as a child also knows its id.
+        lacsId = dr.GetInt64(1);
         Add(return_value);
       }
       RaiseListChangedEvents = true;
