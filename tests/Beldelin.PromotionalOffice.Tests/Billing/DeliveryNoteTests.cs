@@ -1,7 +1,9 @@
 using Beldelin.PromotionalOffice.Library.Factories;
+using Beldelin.PromotionalOffice.Library.Models.Common;
 using Beldelin.PromotionalOffice.Library.Models.Exceptions;
 using Beldelin.PromotionalOffice.Library.Models.IndentManagement;
 using Beldelin.PromotionalOffice.Library.Models.StockManagement;
+using Beldelin.PromotionalOffice.Tests.TendersIndents;
 using Xunit;
 
 namespace Beldelin.PromotionalOffice.Tests.Billing
@@ -43,6 +45,23 @@ namespace Beldelin.PromotionalOffice.Tests.Billing
             Assert.Equal("AlreadyCanceled", Assert.Throws<NotCancelableException>(
                 () => Lieferschein.CancelLieferschein(note.PrimaryId)).Message);
             Assert.True(PackingList.GetByPrimaryId(packingList.PrimaryId).IsCanceled);
+        }
+
+        // A finishing on a new delivery note marked for direct dispatch keeps the mark when read back.
+        [Fact]
+        public void FinishingKeepsItsDirectDispatchMark()
+        {
+            var indent = PackingListTests.NewSavedIndent();
+            var details = BettermentDetails.NewBettermentDetails(indent.CustomerId);
+            details.BettermentTypeName = "Engraving";
+            details = details.Save();
+            indent.IndentPositions[0].AddNewIndentBetterment(TenderTests.NewSavedFinishing().ArticleColorSizes[0].LinkArticleColorSizeId,
+                indent.AgentLanguageId, indent.TenderIndentAddress.PostAddress.Language, 9000000L, details.BettermentDetailsId, indent.StorageLocationId, "", 0m, 0m);
+            var note = Lieferschein.CreateFromPackingList(NewSavedPackingList(indent.Save()).PrimaryId);
+            Assert.Single(note.LieferscheinPositions[0]._Betterments).DirectDispatch = true;
+
+            note = Lieferschein.GetByPrimaryId(note.Save().PrimaryId);
+            Assert.True(Assert.Single(note.LieferscheinPositions[0]._Betterments).DirectDispatch);
         }
     }
 }

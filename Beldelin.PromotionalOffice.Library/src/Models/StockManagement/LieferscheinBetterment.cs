@@ -17,8 +17,8 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
     {
         private static readonly PropertyInfo<bool> DirectDispatchProperty = RegisterProperty<bool>(p => p.DirectDispatch);
         /// <summary>
-        /// The property is registered for binding and rules. Database reads and writes go through
-        /// the private _directDispatch field.
+        /// The property is registered for binding and rules. It is loaded at fetch and written on
+        /// insert.
         /// </summary>
         public bool DirectDispatch
         {
@@ -26,7 +26,6 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
             set { SetProperty<bool>(DirectDispatchProperty, value); }
         }
 
-        private bool _directDispatch;
         private long _bettermentDetailsLinkLacsPositionId;
 
         #region PrimitivePropertiesThatDiffer
@@ -129,11 +128,11 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
                 SupplierName = dr.GetString(LieferscheinBettermentColumns.SupplierName.ToString());
                 SupplierNameAffex = dr.GetString(LieferscheinBettermentColumns.SupplierNameAffex.ToString());
                 UpdateTime = dr.GetSmartDate(LieferscheinBettermentColumns.UpdateTime.ToString(), UpdateTime.EmptyIsMin);
-                // These two values are kept in private fields, not registered properties. They are
-                // read here and written back unchanged on insert, so they never take part in rules
-                // or dirty tracking.
+                // This value is kept in a private field, not a registered property. It is read here
+                // and written back unchanged on insert, so it never takes part in rules or dirty
+                // tracking.
                 _bettermentDetailsLinkLacsPositionId = dr.GetInt64(LieferscheinBettermentColumns.BettermentDetailsLinkLacsPositionId.ToString());
-                _directDispatch = dr.GetBoolean(LieferscheinBettermentColumns.DirectDispatch.ToString());
+                DirectDispatch = dr.GetBoolean(LieferscheinBettermentColumns.DirectDispatch.ToString());
 
 
                 PrintPositionOnlyPrice = dr.GetBoolean(LieferscheinBettermentColumns.PrintPositionOnlyPrice.ToString());
@@ -209,7 +208,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
             cm.Parameters.AddWithValue(CSLA_LieferscheinBetterment_InsertParameter.CustomerColorName.CreateParamString(), SupplierColorName);
             cm.Parameters.AddWithValue(CSLA_LieferscheinBetterment_InsertParameter.CustomerSizeName.CreateParamString(), SupplierSizeName);
             cm.Parameters.AddWithValue(CSLA_LieferscheinBetterment_InsertParameter.DetailsId.CreateParamString(), BettermentDetailsId);
-            cm.Parameters.AddWithValue(CSLA_LieferscheinBetterment_InsertParameter.DirectDispatch.CreateParamString(), _directDispatch);
+            cm.Parameters.AddWithValue(CSLA_LieferscheinBetterment_InsertParameter.DirectDispatch.CreateParamString(), DirectDispatch);
             cm.Parameters.AddWithValue(CSLA_LieferscheinBetterment_InsertParameter.DiscountArticle.CreateParamString(), DiscountArticle);
             // The line is linked to the parent's PrimaryId. The parent position must therefore be
             // inserted before this child, or the id passed is not yet the database key.
