@@ -6,6 +6,7 @@ using System.Reflection;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.DataLayer;
 using Beldelin.PromotionalOffice.Library.DialogModels.FutureRelayDialog;
+using Beldelin.PromotionalOffice.Library.DialogModels.SpecialPrices;
 using Beldelin.PromotionalOffice.Library.Models.ArticleManagement;
 using Beldelin.PromotionalOffice.Library.Models.Common;
 using Beldelin.PromotionalOffice.Tests.Start;
@@ -15,7 +16,8 @@ namespace Beldelin.PromotionalOffice.Tests.Articles
 {
     // A variant's buying tiers and minimum stock amounts are saved, selling tiers calculated from them, prices changed and
     // buying tiers calculated back; stock prices keep their history; special prices of a price group
-    // and the wanted margin of a buying total are found; future price changes apply from their date;
+    // and the wanted margin of a buying total are found; a special price tier's dates are checked together;
+    // future price changes apply from their date;
     // turnover is listed by date and customer.
     public class PriceTests
     {
@@ -194,6 +196,19 @@ namespace Beldelin.PromotionalOffice.Tests.Articles
             from50.ValidTill = new PODate(DateTime.Today.AddDays(30));
             other.Save();
             Assert.Equal(5.00m, SpecialPriceList.GetForCalculation(lacsId, 0, new List<long> { priceGroupSignId, otherGroupId }).GetPrice(10, DateTime.Today));
+        }
+
+        // A tier whose start date lies after its end date is invalid until the end date is moved later.
+        [Fact]
+        public void MovingTheEndDateLaterClearsTheStartDateError()
+        {
+            var item = ArticleAssignedSpecialPriceDialogPriceItem.CreateNew();
+            item.Quantity = 10;
+            item.ValidTill = DateTime.Today;
+            item.ValidFrom = DateTime.Today.AddDays(5);
+            Assert.False(item.IsValid);
+            item.ValidTill = DateTime.Today.AddDays(10);
+            Assert.True(item.IsValid);
         }
 
         [Fact]
