@@ -152,6 +152,9 @@ namespace Beldelin.PromotionalOffice.Tests.TendersIndents
             var position = Assert.Single(Indent.GetByPrimaryId(indent.IndentId).IndentPositions);
             Assert.Equal(details.BettermentDetailsId, Assert.Single(position.IndentBetterments).BettermentDetailsId);
             Assert.True(position.HandleLacs > 0);
+            // Decoration steps are no tender positions, so none is found among them.
+            Assert.Null(typeof(IndentBettermentList).GetMethod("GetPosition", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(position.IndentBetterments, new object[] { position.IndentPositionId }));
 
             var loaded = Indent.GetByPrimaryId(indent.IndentId);
             loaded.IndentPositions[0].Quantity = new Quantity(20m, "");

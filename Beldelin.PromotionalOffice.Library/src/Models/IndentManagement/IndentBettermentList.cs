@@ -151,9 +151,10 @@ namespace Beldelin.PromotionalOffice.Library.Models.IndentManagement
         internal TenderPosition GetPosition(long tenderPositionId)
         {
             TenderPosition tenderPosition = null;
-            // Each element is cast to TenderPosition; the first nested match wins, and null is
-            // returned when none matches or the list is empty.
-            foreach (TenderPosition tenderPos in (System.Collections.IEnumerable)this)
+            // Only elements that are a TenderPosition are searched, so decoration steps are passed
+            // over; the first nested match wins, and null is returned when none matches or the
+            // list holds no TenderPosition.
+            foreach (var tenderPos in System.Linq.Enumerable.OfType<TenderPosition>(this))
             {
                 tenderPosition = tenderPos.GetPositionByPosition(tenderPositionId);
                 if (tenderPosition != null)
