@@ -841,10 +841,10 @@ namespace Beldelin.PromotionalOffice.Library.Models.IndentManagement
                 return true;
 
             var resultMessage = message.ToString();
-            // The messages become an error when any direct-dispatch mismatch was found or when the
-            // company right is missing. They become only a warning when the right exists and all
-            // mismatches are normal dispatch.
-            if (onlyWarning == true || !PromotionalOfficePrincipalBase.User.CompanyRights.CanUse(CompanyRight.OrderIndentsWithMinimumPurchaseOrderQuantityOrPurchaseOrderBaseQuantityWithDirectDispatchMissmatch))
+            // The messages become an error when no direct-dispatch mismatch was found or when the
+            // company right is missing. They become only a warning when the right exists and a
+            // direct-dispatch mismatch was found.
+            if (onlyWarning == false || !PromotionalOfficePrincipalBase.User.CompanyRights.CanUse(CompanyRight.OrderIndentsWithMinimumPurchaseOrderQuantityOrPurchaseOrderBaseQuantityWithDirectDispatchMissmatch))
                 context.AddErrorResult(resultMessage);
             else
                 context.AddWarningResult(resultMessage);
