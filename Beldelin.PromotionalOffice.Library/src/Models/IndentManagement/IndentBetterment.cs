@@ -1310,7 +1310,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.IndentManagement
                     colorSizeChangeObject.SelectedLinkArticleColorSizeId,
                     OwnTextLanguage, 
                     CustomerTextLanguage, 
-                    PrimaryId,
+                    ((IndentPosition)Parent.Parent).OwnerId,
                     1
                     );
             this.ChangeColorSize(colorSizeChangeObject, objectWithChangedColorSizeValues);
