@@ -28,6 +28,14 @@ namespace Beldelin.PromotionalOffice.Tests.TendersIndents
             public void Consume(IndentUpdatedEvent message) { Updated.Add(message.PriId); }
         }
 
+        // Notes whether the awaited indent was already deleted when its deleted event came.
+        private class IndentDeletedConsumer : ConsumerOf<IndentDeletedEvent>
+        {
+            public long IndentId;
+            public bool? DeletedOnArrival;
+            public void Consume(IndentDeletedEvent message) { if (message.PriId == IndentId) DeletedOnArrival = Indent.GetByPrimaryId(IndentId).IsClosed; }
+        }
+
         public IndentTests()
         {
             ClientStart.SignIn();
@@ -169,8 +177,12 @@ namespace Beldelin.PromotionalOffice.Tests.TendersIndents
             long indentId = NewIndentWithPosition().Save().IndentId;
             Indent.MarkAsPrinted(indentId);
             Assert.True(Indent.GetByPrimaryId(indentId).HasBeenPrinted);
+            var consumer = new IndentDeletedConsumer { IndentId = indentId };
+            ClientStart.Bus.AddInstanceSubscription(consumer);
             Indent.DeleteIndent(indentId);
             Assert.True(Indent.GetByPrimaryId(indentId).IsClosed);
+            // The deleted event names the indent and comes once it is deleted.
+            Assert.True(consumer.DeletedOnArrival);
         }
 
         [Fact]

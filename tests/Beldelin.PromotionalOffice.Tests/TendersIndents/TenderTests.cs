@@ -29,6 +29,14 @@ namespace Beldelin.PromotionalOffice.Tests.TendersIndents
             public void Consume(TenderUpdatedEvent message) { Updated.Add(message.PriId); }
         }
 
+        // Notes whether the awaited tender was already deleted when its deleted event came.
+        private class TenderDeletedConsumer : ConsumerOf<TenderDeletedEvent>
+        {
+            public long TenderId;
+            public bool? DeletedOnArrival;
+            public void Consume(TenderDeletedEvent message) { if (message.PriId == TenderId) DeletedOnArrival = Tender.GetLatestTender(TenderId).IsClosed; }
+        }
+
         // Signed in, in a German client's culture (new articles take their default language from it).
         public TenderTests()
         {
@@ -152,8 +160,12 @@ namespace Beldelin.PromotionalOffice.Tests.TendersIndents
             Assert.False(opened.IsClosed);
             Assert.Equal(1L, opened.TenderGeneralStatusId);
 
+            var consumer = new TenderDeletedConsumer { TenderId = opened.TenderId };
+            ClientStart.Bus.AddInstanceSubscription(consumer);
             Tender.DeleteTender(opened.TenderId);
             Assert.True(Tender.GetLatestTender(tenderId).IsClosed);
+            // The deleted event names the tender and comes once it is deleted.
+            Assert.True(consumer.DeletedOnArrival);
         }
 
         [Fact]

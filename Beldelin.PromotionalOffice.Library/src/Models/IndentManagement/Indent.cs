@@ -1880,11 +1880,13 @@ namespace Beldelin.PromotionalOffice.Library.Models.IndentManagement
                 throw new NotDeleteableException("IndentIsInUse");
             SQLIndent.Delete.PrepareSqlCommand(cm);
             cm.Parameters.AddWithValue(SQLParams.CreateParamString(TableEnums.CSLA_Indent_DeleteParameter.IndentId), criteria.PrimaryId);
+        }
 
-            // The event is published while the delete command is prepared, before the command
-            // runs.
+        protected override void PostDelete(Devart.Data.SqlServer.SqlCommand cm)
+        {
+            // The event is published once the delete command has run.
             var indentDeletedEvent = ServiceBusEventFactory.CreateEvent<IndentDeletedEvent>();
-            indentDeletedEvent.PriId = criteria.PrimaryId;
+            indentDeletedEvent.PriId = (long)cm.Parameters[SQLParams.CreateParamString(TableEnums.CSLA_Indent_DeleteParameter.IndentId)].Value;
 
             ServiceBusHelper.Publish(indentDeletedEvent);
         }

@@ -1453,11 +1453,13 @@ namespace Beldelin.PromotionalOffice.Library.Models.TenderManagement
         {
             SQLTender.Delete.PrepareSqlCommand(cm);
             cm.Parameters.Add("TenderId", SqlType.BigInt).Value = criteria.PrimaryId;
+        }
 
-            // The deleted event is published here, while the command is prepared and before it is
-            // executed.
+        protected override void PostDelete(SqlCommand cm)
+        {
+            // The deleted event is published here, once the delete command has been executed.
             var eventObject = ServiceBusEventFactory.CreateEvent<TenderDeletedEvent>();
-            eventObject.PriId = criteria.PrimaryId;
+            eventObject.PriId = (long)cm.Parameters["TenderId"].Value;
             ServiceBusHelper.Publish(eventObject);
         }
 
