@@ -204,6 +204,25 @@ namespace Beldelin.PromotionalOffice.Tests.TendersIndents
             Assert.Equal(2, Tender.GetLatestTender(combined.TenderId).TenderPositions.Count);
         }
 
+        // Removing a tender custom event that another user changed since it was loaded is refused.
+        [Fact]
+        public void TenderCustomEventChangedByAnotherUserSinceItWasLoadedIsNotRemoved()
+        {
+            string name = ArticleTests.UniqueNumber("Event ");
+            var list = TenderCustomEventList.GetList();
+            ((TenderCustomEvent)((System.ComponentModel.IBindingList)list).AddNew()).Name = name;
+            list.Save();
+
+            var mine = TenderCustomEventList.GetList();
+            var theirs = TenderCustomEventList.GetList();
+            System.Linq.Enumerable.Single(theirs, e => e.Name == name).Name = name + "T";
+            theirs.Save();
+            mine.Remove(System.Linq.Enumerable.Single(mine, e => e.Name == name));
+            var error = Assert.Throws<Csla.DataPortalException>(() => mine.Save());
+            Assert.IsType<System.Data.DBConcurrencyException>(error.BusinessException);
+            Assert.Contains(TenderCustomEventList.GetList(), e => e.Name == name + "T");
+        }
+
         [Fact]
         public void TenderWithoutPositionsIsNotSaved()
         {

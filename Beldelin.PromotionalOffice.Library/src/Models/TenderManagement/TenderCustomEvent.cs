@@ -247,7 +247,10 @@ WHERE
                     command.Parameters.AddWithValue("Timestamp", _timestamp);
                     command.Parameters.AddWithValue("TenderCustomEventId", PrimaryId);
 
-                    command.ExecuteNonQuery();
+                    if (command.ExecuteNonQuery() == 0)
+                    {
+                        throw new System.Data.DBConcurrencyException("The event was changed or removed by another user.");
+                    }
                 }
             }
         }
