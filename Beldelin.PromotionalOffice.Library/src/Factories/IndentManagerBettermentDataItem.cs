@@ -250,7 +250,8 @@ namespace Beldelin.PromotionalOffice.Library.Factories
  						timestampParam.Direction = ParameterDirection.InputOutput;
  						timestampParam.Value = _timestamp;				 			 cmd.Parameters.Add("@IndentBettermentId", Devart.Data.SqlServer.SqlType.BigInt).Value = GetProperty(IndentBettermentIdProperty);				 			 cmd.Parameters.Add("@IndentBettermentSortNumber", Devart.Data.SqlServer.SqlType.Int).Value = GetProperty(IndentBettermentSortNumberProperty);				 			 cmd.Parameters.Add("@LinkArticleColorSizeId", Devart.Data.SqlServer.SqlType.BigInt).Value = GetProperty(LinkArticleColorSizeIdProperty);				 			 QuantitySqlConverter.FillCommand(cmd, "BettermentQuantityOrdered", BettermentQuantityOrdered);	 			 QuantitySqlConverter.FillCommand(cmd, "BettermentQuantityToOrder", BettermentQuantityToOrder);	 			 QuantitySqlConverter.FillCommand(cmd, "BettermentQuantityOrderable", BettermentQuantityOrderable);	 			 QuantitySqlConverter.FillCommand(cmd, "BettermentQuantityNotDelivered", BettermentQuantityNotDelivered);
 		 
-	             cmd.ExecuteNonQuery();                  
+	             if (cmd.ExecuteNonQuery() == 0)
+	                 throw new DBConcurrencyException("The betterment data was changed or removed by another user.");
 				 // The refreshed row-version is kept so the next update or delete of this object
 				 // matches the current row.
 				 _timestamp = (byte[]) cmd.Parameters["@timestamp"].Value;
@@ -271,7 +272,8 @@ namespace Beldelin.PromotionalOffice.Library.Factories
 		         cmd.CommandType = CommandType.Text;          
 		 
 		 		 			 cmd.Parameters.Add("@IndentManagerBettermentDataId", Devart.Data.SqlServer.SqlType.UniqueIdentifier).Value = GetProperty(IndentManagerBettermentDataIdProperty);				 			 cmd.Parameters.Add("@timestamp", Devart.Data.SqlServer.SqlType.Timestamp).Value = _timestamp;		 
-	             cmd.ExecuteNonQuery();                  
+	             if (cmd.ExecuteNonQuery() == 0)
+	                 throw new DBConcurrencyException("The betterment data was changed or removed by another user.");
 			 }
                 FieldManager.UpdateChildren();
 		 }

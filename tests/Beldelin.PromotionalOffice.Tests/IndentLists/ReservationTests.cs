@@ -2,6 +2,7 @@ using System.Globalization;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Library.Factories;
 using Beldelin.PromotionalOffice.Library.Models.ArticleManagement;
+using Beldelin.PromotionalOffice.Library.Models.Common;
 using Beldelin.PromotionalOffice.Library.Models.IndentManagement;
 using Beldelin.PromotionalOffice.Tests.Articles;
 using Beldelin.PromotionalOffice.Tests.Security;
@@ -50,6 +51,32 @@ namespace Beldelin.PromotionalOffice.Tests.IndentLists
             var reloaded = Assert.Single(IndentReservationFactory.CreateIndentReservationList(indent.IndentId));
             Assert.Equal(4m, reloaded.QuantityReservatedOld.Amount);
             Assert.Equal(2m, reloaded.QuantityFreeOnStorage.Amount);
+        }
+
+        // A finishing line of the position data saved elsewhere since it was read is neither
+        // overwritten nor removed by the stale copy: both saves are refused.
+        [Fact]
+        public void FinishingDataChangedElsewhereIsNotUpdatedOrDeleted()
+        {
+            ClientStart.SignIn();
+            CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("de-DE");
+            var indent = IndentTests.NewIndentWithPosition();
+            var details = BettermentDetails.NewBettermentDetails(indent.CustomerId);
+            details.BettermentTypeName = "Engraving";
+            indent.IndentPositions[0].AddNewIndentBetterment(TenderTests.NewSavedFinishing().ArticleColorSizes[0].LinkArticleColorSizeId,
+                indent.AgentLanguageId, indent.TenderIndentAddress.PostAddress.Language, 9000000L, details.Save().BettermentDetailsId, indent.StorageLocationId, "", 0m, 0m);
+            long positionId = indent.Save().IndentPositions[0].IndentPositionId;
+            var mine = IndentManagerPositionDataItem.GetByIndentPositionId(positionId);
+            var stale = IndentManagerPositionDataItem.GetByIndentPositionId(positionId);
+            var theirs = IndentManagerPositionDataItem.GetByIndentPositionId(positionId);
+            theirs.ManagerBetterments[0].BettermentQuantityOrdered = theirs.ManagerBetterments[0].BettermentQuantityOrdered.CreateNewWithAmount(3);
+            theirs.Save();
+
+            mine.ManagerBetterments[0].BettermentQuantityOrdered = mine.ManagerBetterments[0].BettermentQuantityOrdered.CreateNewWithAmount(5);
+            Assert.IsType<System.Data.DBConcurrencyException>(Assert.Throws<Csla.DataPortalException>(() => mine.Save()).BusinessException);
+            stale.ManagerBetterments.RemoveAt(0);
+            Assert.IsType<System.Data.DBConcurrencyException>(Assert.Throws<Csla.DataPortalException>(() => stale.Save()).BusinessException);
+            Assert.Equal(3m, Assert.Single(IndentManagerPositionDataItem.GetByIndentPositionId(positionId).ManagerBetterments).BettermentQuantityOrdered.Amount);
         }
 
         [Fact]
