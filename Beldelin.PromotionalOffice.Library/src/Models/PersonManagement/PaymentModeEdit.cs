@@ -320,7 +320,10 @@ SELECT @Timestamp = [TIMESTAMP] FROM PaymentMode WHERE PaymentModeId = @PaymentM
                         command.Parameters.Add("@Description", Devart.Data.SqlServer.SqlType.VarChar, 80).Value = Description;
                         command.Parameters.Add("@PrimaryReferenceTypeId", Devart.Data.SqlServer.SqlType.Int).Value = AssignableToTypeProperty;
                         command.Parameters.Add("@UseOwnShowValue", Devart.Data.SqlServer.SqlType.Bit,1).Value = UseOwnShowValue;
-                        command.Parameters.Add("@Deposit", Devart.Data.SqlServer.SqlType.Decimal).Value = Deposit;
+                        var depositParameter = command.Parameters.Add("@Deposit", Devart.Data.SqlServer.SqlType.Decimal);
+                        depositParameter.Value = Deposit;
+                        depositParameter.Precision = 18;
+                        depositParameter.Scale = new System.Data.SqlTypes.SqlDecimal(Deposit).Scale;
 
                         var paymentModeIdParameter = command.Parameters.Add("@PaymentModeId", Devart.Data.SqlServer.SqlType.BigInt);
                         var timestampParameter = command.Parameters.Add("@Timestamp", Devart.Data.SqlServer.SqlType.Timestamp);
@@ -376,7 +379,10 @@ END
                         command.Parameters.Add("@Description", Devart.Data.SqlServer.SqlType.VarChar, 80).Value = Description;
                         command.Parameters.Add("@PrimaryReferenceType", Devart.Data.SqlServer.SqlType.Int).Value = AssignableToTypeProperty;
                         command.Parameters.Add("@UseOwnShowValue", Devart.Data.SqlServer.SqlType.Bit, 1).Value = UseOwnShowValue;
-                        command.Parameters.Add("@Deposit", Devart.Data.SqlServer.SqlType.Decimal).Value = Deposit;
+                        var depositParameter = command.Parameters.Add("@Deposit", Devart.Data.SqlServer.SqlType.Decimal);
+                        depositParameter.Value = Deposit;
+                        depositParameter.Precision = 18;
+                        depositParameter.Scale = new System.Data.SqlTypes.SqlDecimal(Deposit).Scale;
                         var updateTimeParameter = command.Parameters.Add("@UpdateTime", Devart.Data.SqlServer.SqlType.DateTime);
                         updateTimeParameter.Direction = System.Data.ParameterDirection.Output;
 
