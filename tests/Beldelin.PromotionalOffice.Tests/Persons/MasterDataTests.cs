@@ -51,6 +51,26 @@ namespace Beldelin.PromotionalOffice.Tests.Persons
             Assert.False(DispatchTypeEdit.Exists(dispatchType.DispatchTypeId));
         }
 
+        // A payment mode saved by another user since it was loaded is refused; the other user's
+        // edit stays.
+        [Fact]
+        public void PaymentModeSavedElsewhereSinceItWasLoadedIsRefused()
+        {
+            ClientStart.SignIn();
+            var paymentMode = PaymentModeEdit.CreateNew();
+            paymentMode.Show = UniqueShow();
+            paymentMode.Description = "first";
+            long id = paymentMode.Save().PaymentModeId;
+            var mine = PaymentModeEdit.GetById(id);
+            var theirs = PaymentModeEdit.GetById(id);
+            theirs.Description = "theirs";
+            theirs.Save();
+
+            mine.Description = "mine";
+            Assert.IsType<System.Data.DBConcurrencyException>(Assert.Throws<Csla.DataPortalException>(() => mine.Save()).BusinessException);
+            Assert.Equal("theirs", PaymentModeEdit.GetById(id).Description);
+        }
+
         [Fact]
         public void CurrencyIsAddedToTheListAndFoundById()
         {

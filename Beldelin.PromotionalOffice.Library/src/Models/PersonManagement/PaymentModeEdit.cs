@@ -357,7 +357,7 @@ SELECT @Timestamp = [TIMESTAMP] FROM PaymentMode WHERE PaymentModeId = @PaymentM
                     {
                         command.CommandText = @"
 DECLARE @OldTimeStamp TIMESTAMP
-SET @OldTimeStamp = @Timestamp
+SELECT @OldTimeStamp = Timestamp FROM PaymentMode WHERE PaymentModeId = @PaymentModeId AND Timestamp = @Timestamp
 
 UPDATE PaymentMode SET PaymentTarget=@PaymentTarget, Skonto=@Skonto, Show=@Show, Description=@Description, PrimaryReferenceTypeId=@PrimaryReferenceType,UseOwnShowValue=@UseOwnShowValue, Deposit=@Deposit, UpdateTime=GETDATE() WHERE PaymentModeId=@PaymentModeId AND Timestamp=@Timestamp
 SELECT @UpdateTime=UpdateTime, @Timestamp=Timestamp FROM PaymentMode WHERE PaymentModeId = @PaymentModeId
@@ -392,7 +392,8 @@ END
                         timestampParameter.Direction = System.Data.ParameterDirection.InputOutput;
                         timestampParameter.Value = Timestamp;
                    
-                        command.ExecuteNonQuery();
+                        if (command.ExecuteNonQuery() == 0)
+                            throw new System.Data.DBConcurrencyException("The payment mode was changed or removed by another user.");
                         // The new timestamp must be stored, or the next save would no longer match
                         // the row.
                         Timestamp = (byte[])timestampParameter.Value;
