@@ -1,6 +1,7 @@
 using System.Linq;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Library.Models.PersonManagement;
+using Beldelin.PromotionalOffice.Tests.Security;
 using Beldelin.PromotionalOffice.Tests.Start;
 using Xunit;
 
@@ -69,6 +70,35 @@ namespace Beldelin.PromotionalOffice.Tests.Persons
             mine.Description = "mine";
             Assert.IsType<System.Data.DBConcurrencyException>(Assert.Throws<Csla.DataPortalException>(() => mine.Save()).BusinessException);
             Assert.Equal("theirs", PaymentModeEdit.GetById(id).Description);
+        }
+
+        // A deleted payment mode's id leaves a payment mode selector setting as the first and as
+        // the last entry of its list, and no other entry goes with it.
+        [Fact]
+        public void DeletedPaymentModeLeavesTheSelectorSettings()
+        {
+            ClientStart.SignIn();
+            var ids = new long[2];
+            for (int i = 0; i < ids.Length; i++)
+            {
+                var paymentMode = PaymentModeEdit.CreateNew();
+                paymentMode.Show = UniqueShow();
+                paymentMode.Description = "selected";
+                ids[i] = paymentMode.Save().PaymentModeId;
+            }
+            object first = NewSelectorSetting(ids[0] + ", " + ids[1]);
+            object last = NewSelectorSetting(ids[1] + ", " + ids[0] + "1, " + ids[0]);
+
+            PaymentModeEdit.Delete(PaymentModeEdit.GetById(ids[0]));
+            Assert.Equal(ids[1].ToString(), SecurityData.Execute("SELECT SettingsValue FROM GeneralSettings WHERE GeneralsettingsId = @Id", "Id", first));
+            Assert.Equal(ids[1] + ", " + ids[0] + "1", SecurityData.Execute("SELECT SettingsValue FROM GeneralSettings WHERE GeneralsettingsId = @Id", "Id", last));
+        }
+
+        private static object NewSelectorSetting(string value)
+        {
+            return SecurityData.Execute("INSERT INTO GeneralCharacter ([Group], [Value], ValueType) VALUES ('Tests', @Name, 'PaymentModeSelector'); " +
+                "INSERT INTO GeneralSettings (GeneralCharacterId, SettingsValue) VALUES (SCOPE_IDENTITY(), @Value); SELECT SCOPE_IDENTITY()",
+                "Name", CustomerTests.UniqueName("Selector"), "Value", value);
         }
 
         [Fact]

@@ -425,8 +425,8 @@ END
                         command.CommandText = @"
 DELETE FROM PaymentMode WHERE PaymentModeId = @PaymentModeId;
 UPDATE [SettingsView] SET [SettingsValue] = '' WHERE [SettingsView].[ValueType] = 'PaymentModeSelector' AND [SettingsView].[SettingsValue] = CONVERT(VARCHAR(MAX), @PaymentModeId);
-UPDATE [SettingsView] SET [SettingsValue] = REPLACE([SettingsView].[SettingsValue], ', ' + CONVERT(VARCHAR(MAX), @PaymentModeId),'') WHERE [SettingsView].[ValueType] = 'PaymentModeSelector' AND [SettingsView].[SettingsValue] like '%, ' + CONVERT(VARCHAR(MAX), @PaymentModeId)
-UPDATE [SettingsView] SET [SettingsValue] = LTRIM(REPLACE([SettingsView].[SettingsValue], ' ' + CONVERT(VARCHAR(MAX), @PaymentModeId) + ',','')) WHERE [SettingsView].[ValueType] = 'PaymentModeSelector' AND [SettingsView].[SettingsValue] like '% ' + CONVERT(VARCHAR(MAX), @PaymentModeId) + ',%'
+UPDATE [SettingsView] SET [SettingsValue] = REPLACE([SettingsView].[SettingsValue] + ',', ', ' + CONVERT(VARCHAR(MAX), @PaymentModeId) + ',','') WHERE [SettingsView].[ValueType] = 'PaymentModeSelector' AND [SettingsView].[SettingsValue] like '%, ' + CONVERT(VARCHAR(MAX), @PaymentModeId)
+UPDATE [SettingsView] SET [SettingsValue] = LTRIM(REPLACE(' ' + [SettingsView].[SettingsValue], ' ' + CONVERT(VARCHAR(MAX), @PaymentModeId) + ',','')) WHERE [SettingsView].[ValueType] = 'PaymentModeSelector' AND ' ' + [SettingsView].[SettingsValue] like '% ' + CONVERT(VARCHAR(MAX), @PaymentModeId) + ',%'
 ";
 
                         command.Parameters.Add("@PaymentModeId", Devart.Data.SqlServer.SqlType.BigInt).Value = getByIdCriteria.PrimaryId;
