@@ -213,8 +213,7 @@ CREATE TABLE IF NOT EXISTS LinkOrderPositionIndentManagementData (
 );
 CREATE OR REPLACE TRIGGER LinkOrderPositionIndentManagementData_Insert BEFORE INSERT ON LinkOrderPositionIndentManagementData FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
 CREATE OR REPLACE TRIGGER LinkOrderPositionIndentManagementData_Update BEFORE UPDATE ON LinkOrderPositionIndentManagementData FOR EACH ROW SET NEW.[TIMESTAMP] = NEWROWVERSION();
-CREATE TABLE IF NOT EXISTS OrderPaymentMode (OrderPaymentModeId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY, OrderId BIGINT NOT NULL, KEY IX_OrderPaymentMode_Order (OrderId));
-ALTER TABLE OrderPaymentMode ADD COLUMN IF NOT EXISTS PaymentModeId BIGINT NULL;
+CREATE TABLE IF NOT EXISTS OrderPaymentMode (OrderPaymentModeId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY, OrderId BIGINT NOT NULL, PaymentModeId BIGINT NULL, KEY IX_OrderPaymentMode_Order (OrderId));
 
 DELIMITER //
 -- A new order without a number is numbered by its id.

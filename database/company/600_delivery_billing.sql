@@ -416,10 +416,9 @@ CREATE TABLE IF NOT EXISTS InvoiceBetterment (
 CREATE TABLE IF NOT EXISTS InvoicePaymentMode (
     InvoicePaymentModeId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     InvoiceId BIGINT NOT NULL,
+    PaymentModeId BIGINT NULL,
     KEY IX_InvoicePaymentMode_InvoiceId (InvoiceId)
 );
--- PaymentModeEdit clears the link of a changed payment mode.
-ALTER TABLE InvoicePaymentMode ADD COLUMN IF NOT EXISTS PaymentModeId BIGINT NULL;
 CREATE TABLE IF NOT EXISTS LinkInvoiceAdvancedInvoice (
     LinkInvoiceAdvancedInvoiceId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     InvoiceId BIGINT NOT NULL,
@@ -683,9 +682,9 @@ CREATE OR REPLACE TRIGGER CreditNoteBetterment_Update BEFORE UPDATE ON CreditNot
 CREATE TABLE IF NOT EXISTS CreditNotePaymentMode (
     CreditNotePaymentModeId BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     CreditNoteId BIGINT NOT NULL,
+    PaymentModeId BIGINT NULL,
     KEY IX_CreditNotePaymentMode_CreditNoteId (CreditNoteId)
 );
-ALTER TABLE CreditNotePaymentMode ADD COLUMN IF NOT EXISTS PaymentModeId BIGINT NULL;
 ALTER TABLE Gutschrift ADD COLUMN IF NOT EXISTS [UserId] BIGINT NULL,
     ADD COLUMN IF NOT EXISTS [TIMESTAMP] BINARY(8) NULL,
     ADD COLUMN IF NOT EXISTS [AlternatePaymentDebitorNumber] BIGINT NULL,
