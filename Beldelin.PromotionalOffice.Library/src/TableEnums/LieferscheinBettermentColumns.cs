@@ -36,6 +36,8 @@ namespace Beldelin.PromotionalOffice.Library.TableEnums
         BuyingPricePosition,
         SellingPriceList,
         SellingPricePosition,
+        SellingPriceDiscountType,
+        SellingPriceDiscountValue,
         SupplierId,
         SupplierName,
         SupplierNameAffex,

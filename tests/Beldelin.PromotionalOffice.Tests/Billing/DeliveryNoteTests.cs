@@ -49,7 +49,7 @@ namespace Beldelin.PromotionalOffice.Tests.Billing
 
         // A finishing on a new delivery note marked for direct dispatch keeps the mark when read back.
         [Fact]
-        public void FinishingKeepsItsDirectDispatchMark()
+        public void FinishingKeepsItsDirectDispatchMarkAndDiscount()
         {
             var indent = PackingListTests.NewSavedIndent();
             var details = BettermentDetails.NewBettermentDetails(indent.CustomerId);
@@ -58,10 +58,16 @@ namespace Beldelin.PromotionalOffice.Tests.Billing
             indent.IndentPositions[0].AddNewIndentBetterment(TenderTests.NewSavedFinishing().ArticleColorSizes[0].LinkArticleColorSizeId,
                 indent.AgentLanguageId, indent.TenderIndentAddress.PostAddress.Language, 9000000L, details.BettermentDetailsId, indent.StorageLocationId, "", 0m, 0m);
             var note = Lieferschein.CreateFromPackingList(NewSavedPackingList(indent.Save()).PrimaryId);
-            Assert.Single(note.LieferscheinPositions[0]._Betterments).DirectDispatch = true;
+            var finishing = Assert.Single(note.LieferscheinPositions[0]._Betterments);
+            finishing.DirectDispatch = true;
+            finishing.SellingPriceDiscountType = false;
+            finishing.SellingPriceDiscountValue = 2.5m;
 
             note = Lieferschein.GetByPrimaryId(note.Save().PrimaryId);
-            Assert.True(Assert.Single(note.LieferscheinPositions[0]._Betterments).DirectDispatch);
+            finishing = Assert.Single(note.LieferscheinPositions[0]._Betterments);
+            Assert.True(finishing.DirectDispatch);
+            Assert.False(finishing.SellingPriceDiscountType);
+            Assert.Equal(2.5m, finishing.SellingPriceDiscountValue);
         }
     }
 }

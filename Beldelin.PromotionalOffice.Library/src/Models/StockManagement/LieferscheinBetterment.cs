@@ -113,6 +113,8 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
                 SelfDefined1 = dr.GetString(LieferscheinBettermentColumns.SelfDefined1.ToString());
                 SelfDefined2 = dr.GetString(LieferscheinBettermentColumns.SelfDefined2.ToString());
                 SelfDefined3 = dr.GetString(LieferscheinBettermentColumns.SelfDefined3.ToString());
+                SellingPriceDiscountType = dr.GetBoolean(LieferscheinBettermentColumns.SellingPriceDiscountType.ToString());
+                SellingPriceDiscountValue = dr.GetDecimal(LieferscheinBettermentColumns.SellingPriceDiscountValue.ToString());
                 SellingPriceList = dr.GetDecimal(LieferscheinBettermentColumns.SellingPriceList.ToString());
                 SellingPricePosition = dr.GetDecimal(LieferscheinBettermentColumns.SellingPricePosition.ToString());
                 SetupCostDescription = dr.GetString(LieferscheinBettermentColumns.SetupCostDescription.ToString());
