@@ -52,6 +52,12 @@ namespace Beldelin.PromotionalOffice.Tests.Security
             Assert.True(user.Roles[0].IsSystemRole);
             Assert.Equal(0, user.Roles.CountNonSystemRoles);
             Assert.Equal(id, User.GetUserByUserIdentifier(user.UserIdentifier).Id);
+            // The user's own login is no duplicate; another user's is.
+            user.LoginName = SecurityData.UniqueName("chg");
+            user.LoginName = login;
+            Assert.True(user.UserInformation.IsValid);
+            user.LoginName = "admin";
+            Assert.False(user.UserInformation.IsValid);
 
             Assert.Throws<DataNotFoundException>(() => User.GetUser(-5));
             Assert.Throws<DataNotFoundException>(() => User.GetUserByUserIdentifier(Guid.NewGuid()));

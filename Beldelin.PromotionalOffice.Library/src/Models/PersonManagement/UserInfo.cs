@@ -271,8 +271,8 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
 
        
         /// <summary>
-        /// Queries the User table for rows whose LoginName equals the entered value. Any match is
-        /// reported as a duplicate.
+        /// Queries the User table for rows whose LoginName equals the entered value. A match of
+        /// another user is reported as a duplicate.
         /// </summary>
         private class UniqueLoginNameRule : BusinessRule
         {
@@ -285,14 +285,13 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
             {
                 var loginName = (string)context.InputPropertyValues[PrimaryProperty];
                 var cmdarg = new GetValueFromTableCommand.GetValueFromTableCommandParameter("User");
-                cmdarg.AddField("LoginName");
-                // The current record's own row also matches this condition, so an unchanged login
-                // on an existing user finds itself. Keep this in mind when rules are rechecked
-                // after a fetch.
+                cmdarg.AddField("UserId");
                 cmdarg.AddCoundition("LoginName", loginName);
 
+                // The user's own row also matches this condition, so only a row of another user
+                // counts as a duplicate.
                 var result = GetValueFromTableCommand.Execute(cmdarg);
-                if (result.Count > 0)
+                if (result.Exists(row => Convert.ToInt64(row["UserId"]) != ((UserInfo)context.Target).Id))
                 {
                     
 
@@ -358,13 +357,9 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
             base.Child_Create();
         }
 
-        /// <summary>
-        /// Returns the static PropertyInfo and not the Id value, so every instance gives the same
-        /// identity object.
-        /// </summary>
         protected override object GetIdValue()
         {
-            return IdProperty;
+            return Id;
         }
 
         private void Child_Fetch(SafeDataReader rd)
