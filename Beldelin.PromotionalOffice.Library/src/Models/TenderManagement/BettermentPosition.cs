@@ -80,9 +80,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.TenderManagement
 
         protected override object GetIdValue()
         {
-            // The identity used for equality is the display text, not positionId. Two positions
-            // with the same text in the current language are therefore treated as the same object.
-            return ShortShowString;
+            return positionId;
         }
 
         internal Language ShowLanguage
