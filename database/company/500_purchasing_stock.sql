@@ -523,9 +523,12 @@ BEGIN
     WHERE l.StorageLocationId = StorageLocationId AND l.[TIMESTAMP] = [Timestamp];
 END//
 
-CREATE OR REPLACE PROCEDURE CSLA_StorageArea_Insert(IN StorageLocationId INT, IN Name NVARCHAR(80), IN Notice NVARCHAR(80))
+CREATE OR REPLACE PROCEDURE CSLA_StorageArea_Insert(IN StorageLocationId INT, IN Name NVARCHAR(80), IN Notice NVARCHAR(80),
+    OUT NewStorageAreaId INT, OUT NewTimestamp BINARY(8))
 BEGIN
     INSERT INTO StorageArea (StorageLocationId, Name, Notice) VALUES (StorageLocationId, Name, Notice);
+    SET NewStorageAreaId = LAST_INSERT_ID();
+    SELECT a.[Timestamp] INTO NewTimestamp FROM StorageArea a WHERE a.StorageAreaId = NewStorageAreaId;
 END//
 
 CREATE OR REPLACE PROCEDURE CSLA_StorageArea_Update(IN StorageLocationId INT, IN StorageAreaId INT, IN Name NVARCHAR(80), IN IsActiv BOOLEAN,

@@ -3,10 +3,12 @@ namespace Beldelin.PromotionalOffice.Library.TableEnums
     public enum CSLA_StorageArea_InsertParameter
     {
         /// <summary>
-        /// There is no Timestamp or new-id member in this enum.
+        /// NewStorageAreaId and NewTimestamp are output parameters.
         /// </summary>
         StorageLocationId,
         Name,
         Notice,
+        NewStorageAreaId,
+        NewTimestamp,
     }
 }

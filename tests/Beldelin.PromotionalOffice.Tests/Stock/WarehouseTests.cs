@@ -79,8 +79,9 @@ namespace Beldelin.PromotionalOffice.Tests.Stock
             Assert.Equal(12m, filled.QuantityTotal.Amount);
         }
 
-        // A new area is added to the main storage location and saved with it, its notice is edited;
-        // reserved with an amount for a variant it holds it, and counted empty it is cleared and free again.
+        // A new area is added to the main storage location and saved with it, renamed and saved again
+        // in the same session, its notice is edited; reserved with an amount for a variant it holds it,
+        // and counted empty it is cleared and free again.
         [Fact]
         public void AreaIsAddedReservedAndCleared()
         {
@@ -88,8 +89,10 @@ namespace Beldelin.PromotionalOffice.Tests.Stock
             string name = ArticleTests.UniqueNumber("Shelf ");
             var location = StorageLocation.GetStorageLocation(Location);
             var area = StorageArea.NewStorageArea();
-            area.Name = name;
+            area.Name = "new " + name;
             location.StorageAreaList.Add(area);
+            location = location.Save();
+            location.StorageAreaList.Single(a => a.Name == "new " + name).Name = name;
             location.Save();
 
             location = StorageLocation.GetStorageLocation(Location);

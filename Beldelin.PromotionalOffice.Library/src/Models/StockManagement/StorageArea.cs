@@ -380,16 +380,24 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
                 cm.CommandType = CommandType.StoredProcedure;
                 AddInsertParameters(cm, parent);
                 cm.ExecuteNonQuery();
+                // The generated id and row version replace the temporary negative id, so a later
+                // update of this area targets the inserted row.
+                storageAreaId = (int)cm.Parameters[SQLParams.CreateParamString(CSLA_StorageArea_InsertParameter.NewStorageAreaId)].Value;
+                timestamp = (byte[])cm.Parameters[SQLParams.CreateParamString(CSLA_StorageArea_InsertParameter.NewTimestamp)].Value;
             }
         }
 
         private void AddInsertParameters(SqlCommand cm, StorageLocation parent)
         {
-            // Only location, name and notice are inserted; quantities and the generated id are not
-            // sent or read back.
+            // Only location, name and notice are inserted; quantities are not sent, the generated
+            // id and row version are read back.
             cm.Parameters.AddWithValue(SQLParams.CreateParamString(CSLA_StorageArea_InsertParameter.StorageLocationId), parent.StorageLocationId);
             cm.Parameters.AddWithValue(SQLParams.CreateParamString(CSLA_StorageArea_InsertParameter.Name), Name);
             cm.Parameters.AddWithValue(SQLParams.CreateParamString(CSLA_StorageArea_InsertParameter.Notice), Notice);
+            cm.Parameters.AddWithValue(SQLParams.CreateParamString(CSLA_StorageArea_InsertParameter.NewStorageAreaId), storageAreaId).Direction = ParameterDirection.Output;
+            SqlParameter newTimestamp = cm.Parameters.AddWithValue(SQLParams.CreateParamString(CSLA_StorageArea_InsertParameter.NewTimestamp), timestamp);
+            newTimestamp.Direction = ParameterDirection.Output;
+            newTimestamp.SqlType = SqlType.Timestamp;
         }
 
         /// <summary>
