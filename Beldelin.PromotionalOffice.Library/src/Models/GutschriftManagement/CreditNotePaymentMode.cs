@@ -113,9 +113,9 @@ namespace Beldelin.PromotionalOffice.Library.Models.GutschriftManagement
                 using (var cmd = ocm.Connection.CreateCommand())
                 {
                     cmd.CommandType = CommandType.Text;
-                    cmd.CommandText = "\r\nUPDATE \r\n    [CreditNotePaymentMode]\r\nSET\r\n         [PaymentModeId] = @PaymentModeId,\r\n         [PaymentTarget] = @PaymentTarget,\r\n         [Skonto] = @Skonto,\r\n         [Show] = @Show,\r\n         [Description] = @Description,\r\n         [UseOwnShowValue] = @UseOwnShowValue,\r\n         [Deposit] = @Deposit\r\nWHERE\r\n    [CreditNotePaymentMode].[CreditNotePaymentModeId] = @CreditNotePaymentModeId\r\n    \r\nSELECT\r\n\t\t@NewTIMESTAMP = [TIMESTAMP]\r\nFROM\r\n\t\t[CreditNotePaymentMode]\r\nWHERE\r\n\t\t[CreditNotePaymentMode].[CreditNotePaymentModeId] = @CreditNotePaymentModeId";
-                    // The row is found by primary id only; the TIMESTAMP parameter is added but
-                    // the WHERE clause does not compare it.
+                    cmd.CommandText = "\r\nUPDATE \r\n    [CreditNotePaymentMode]\r\nSET\r\n         [PaymentModeId] = @PaymentModeId,\r\n         [PaymentTarget] = @PaymentTarget,\r\n         [Skonto] = @Skonto,\r\n         [Show] = @Show,\r\n         [Description] = @Description,\r\n         [UseOwnShowValue] = @UseOwnShowValue,\r\n         [Deposit] = @Deposit\r\nWHERE\r\n    [CreditNotePaymentMode].[CreditNotePaymentModeId] = @CreditNotePaymentModeId AND [CreditNotePaymentMode].[TIMESTAMP] = @TIMESTAMP\r\n    \r\nSELECT\r\n\t\t@NewTIMESTAMP = [TIMESTAMP]\r\nFROM\r\n\t\t[CreditNotePaymentMode]\r\nWHERE\r\n\t\t[CreditNotePaymentMode].[CreditNotePaymentModeId] = @CreditNotePaymentModeId";
+                    // The row is found by primary id and the row version read on fetch, so a row
+                    // saved elsewhere since then is not overwritten.
                     cmd.Parameters.Add("CreditNotePaymentModeId", Devart.Data.SqlServer.SqlType.BigInt).Value = ReadProperty(PrimaryIdProperty);
                     cmd.Parameters.Add("TIMESTAMP", Devart.Data.SqlServer.SqlType.Timestamp).Value = Timestamp;
                     cmd.Parameters.Add("PaymentModeId", Devart.Data.SqlServer.SqlType.BigInt).Value = (ReadProperty(PaymentModeIdProperty).HasValue ? (object)ReadProperty(PaymentModeIdProperty) : DBNull.Value);
@@ -130,7 +130,8 @@ namespace Beldelin.PromotionalOffice.Library.Models.GutschriftManagement
                     pDeposit.Value = Deposit;
                     pDeposit.Precision = 18;
                     pDeposit.Scale = new System.Data.SqlTypes.SqlDecimal(Deposit).Scale;
-                    cmd.ExecuteNonQuery();
+                    if (cmd.ExecuteNonQuery() == 0)
+                        throw new DBConcurrencyException("The payment mode was changed or removed by another user.");
                     // The fresh timestamp replaces the old one, so the next update sends the
                     // current row version.
                     Timestamp = (byte[])cmd.Parameters["NewTIMESTAMP"].Value;
