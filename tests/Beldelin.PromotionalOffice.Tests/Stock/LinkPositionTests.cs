@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using Beldelin.PromotionalOffice.Library.Commands.Factories;
+using Beldelin.PromotionalOffice.Library.Factories;
+using Beldelin.PromotionalOffice.Library.Models.Common;
 using Beldelin.PromotionalOffice.Library.DialogModels.OrderPositionChanges;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Library.Models.ArticleManagement;
@@ -55,6 +57,31 @@ namespace Beldelin.PromotionalOffice.Tests.Stock
             var position = Assert.Single(Order.GetByPrimaryId(order.PrimaryId).OrderPositions);
             Assert.Equal(10m, Assert.Single(position.OrderPositionReservations).OrderedQuantity.Amount);
             Assert.Empty(position.MyLinkIndentPositionOrderPositionList);
+        }
+
+        // An extra quantity put on a position reservation later is to be finished too: the to-order
+        // total of the position's finishing grows by it (ratio 1), as the indent correction does.
+        [Fact]
+        public void ExtraQuantityOfAPositionReservationIsAddedToItsFinishingToOrder()
+        {
+            ArticleToOrderTests.SignIn();
+            var indent = IndentTests.NewIndentWithPosition();
+            indent.IndentPositions[0].CustomerToAppoint = true;
+            var details = BettermentDetails.NewBettermentDetails(indent.CustomerId);
+            details.BettermentTypeName = "Engraving";
+            indent.IndentPositions[0].AddNewIndentBetterment(TenderTests.NewSavedFinishing().ArticleColorSizes[0].LinkArticleColorSizeId,
+                indent.AgentLanguageId, indent.TenderIndentAddress.PostAddress.Language, 9000000L, details.Save().BettermentDetailsId, indent.StorageLocationId, "", 0m, 0m);
+            indent = indent.Save();
+            var list = ArticleToOrderList.GetList(new ArticleToOrderSearchFilter { ArticleNumber = Article.GetArticle(indent.IndentPositions[0].ArticleId).MyArticleNumber });
+            Assert.Single(list).ShouldBeOrderd = true;
+            var order = Order.GetByPrimaryId(Assert.Single(OrderFactory.CreateFromArticleToOrderList(list)).Save().PrimaryId);
+            var reservation = Assert.Single(order.OrderPositions[0].OrderPositionReservations);
+            long positionId = reservation.IndentPositionId;
+            decimal toOrder = Assert.Single(IndentManagerPositionDataItem.GetByIndentPositionId(positionId).ManagerBetterments).BettermentQuantityToOrder.Amount;
+
+            reservation.OrderedQuantityExtra = reservation.OrderedQuantityExtra.CreateNewWithAmount(2);
+            order.Save();
+            Assert.Equal(toOrder + 2m, IndentManagerPositionDataItem.GetByIndentPositionId(positionId).ManagerBetterments[0].BettermentQuantityToOrder.Amount);
         }
     }
 }

@@ -491,10 +491,10 @@ namespace Beldelin.PromotionalOffice.Library.Models.StockManagement
                 indentManagerPosition.ArticleQuantityMissing -= OrderedQuantityChangedValue;
                 indentManagerPosition.ArticleQuantityOrdered += OrderedQuantityChangedValue + OrderedQuantityExtraChangedValue;
                 indentManagerPosition.IndentQuantityCorrection += OrderedQuantityExtraChangedValue;
-                // Betterments are adjusted only when the ordered quantity itself changed, but the
-                // amount added is the extra-quantity delta scaled by each ratio. Betterments with
-                // no ToOrder value are left unchanged.
-                if(OrderedQuantityChangedValue.Amount != 0 && indentManagerPosition.ManagerBetterments.Count != 0)
+                // Betterments follow the indent quantity correction: when the extra quantity
+                // changed, its delta scaled by each ratio is added to the to-order total.
+                // Betterments with no ToOrder value are left unchanged.
+                if(OrderedQuantityExtraChangedValue.Amount != 0 && indentManagerPosition.ManagerBetterments.Count != 0)
                 {
                     foreach (var betterment in indentManagerPosition.ManagerBetterments)
                     {
