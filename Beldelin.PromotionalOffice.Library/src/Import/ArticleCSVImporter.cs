@@ -267,8 +267,8 @@ namespace Beldelin.PromotionalOffice.Library.Import
             {
                 ParseMatch(Matches);
                 Completed++;
-                // This is raised after every row, including rows whose save failed, because
-                // ParseMatch reports errors only to the console.
+                // This is raised after every row that ParseMatch finished; a failed save throws
+                // out of ParseMatch before it.
                 ArticleImported(ArticleCount, Completed);
                 Matches = Matches.NextMatch();
             }
@@ -524,8 +524,9 @@ namespace Beldelin.PromotionalOffice.Library.Import
             // DUTYNUMBER
             ParseDutyNumber(GetFieldString(match, ArticleImportCSVFields.DutyNumber), newArticle);
 
-            // An invalid article is still passed to Save. Both the broken rules and any exception
-            // from Save only go to the console, so one bad row does not stop the loop.
+            // An invalid article is still passed to Save. Any exception from Save is written to
+            // the console and then leaves StartImport like the unit check's, so the row is not
+            // counted as completed and the rest of the file is not imported.
             try
             {
                 if (!newArticle.IsValid)
@@ -535,6 +536,7 @@ namespace Beldelin.PromotionalOffice.Library.Import
             catch (Exception exc)
             {
                 Console.WriteLine(exc.Message);
+                throw;
             }
 
         }

@@ -100,6 +100,13 @@ namespace Beldelin.PromotionalOffice.Tests.Misc
                 Assert.Equal("pays late", article.Warning);
                 again.StartImport();
                 Assert.Equal(articleId, ArticleCSVImporter.CreateImporter(file).ArticleNumberList[number]);
+
+                // Without updating, the row would make a second article of the same number, which
+                // the save refuses: the caller learns of it and the row is not counted as done.
+                var duplicate = ArticleCSVImporter.CreateImporter(file);
+                duplicate.UpdateArticles = false;
+                Assert.Throws<Csla.Rules.ValidationException>(() => duplicate.StartImport());
+                Assert.Equal(0, duplicate.Completed);
             }
             finally
             {
