@@ -2,6 +2,7 @@ using System.ComponentModel;
 using System.Linq;
 using Beldelin.PromotionalOffice.Common;
 using Beldelin.PromotionalOffice.Library.Models.PersonManagement;
+using Beldelin.PromotionalOffice.Tests.Security;
 using Beldelin.PromotionalOffice.Tests.Start;
 using Xunit;
 
@@ -55,6 +56,26 @@ namespace Beldelin.PromotionalOffice.Tests.Persons
             Assert.Equal("page 12", Assert.Single(loaded.CustomerCatalogs).Notice);
             Assert.Equal(catalog.Show, loaded.CustomerCatalogs[0].CreateCopy().CatalogName);
             Assert.Equal(invoiceId, loaded.CollectiveInvoiceId);
+        }
+
+        // A discount changed by another user since the list was loaded is refused; the other
+        // user's edit stays.
+        [Fact]
+        public void DiscountChangedElsewhereSinceItWasLoadedIsRefused()
+        {
+            ClientStart.SignIn();
+            var discounts = DiscountList.GetList(PrimaryReferenceType.Customer);
+            var discount = AddNew<Discount>(discounts);
+            discount.Show = CustomerTests.UniqueName("D").Substring(2, 8);
+            discount.Description = "first";
+            discount.Value = 5;
+            discounts = discounts.Save();
+            discount = discounts.Single(d => d.Show == discount.Show);
+            SecurityData.Execute("UPDATE Discount SET Description = 'theirs' WHERE DiscountId = @Id", "Id", discount.DiscountId);
+
+            discount.Description = "mine";
+            Assert.IsType<System.Data.DBConcurrencyException>(Assert.Throws<Csla.DataPortalException>(() => discounts.Save()).BusinessException);
+            Assert.Equal("theirs", DiscountList.GetList(PrimaryReferenceType.Customer).Single(d => d.DiscountId == discount.DiscountId).Description);
         }
     }
 }

@@ -488,8 +488,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
                 {
                     cm2.CommandType = CommandType.Text;
                     // The WHERE clause also matches the stored timestamp, so an update after
-                    // another writer changed the row affects no rows; the following SELECT still
-                    // returns that row's current timestamp.
+                    // another writer changed the row affects no rows and is refused below.
                     cm2.CommandText = "\r\n-- Datensatz udaten\r\nUPDATE\r\n    [Discount]\r\nSET \r\n     [Show] = @Show\r\n    ,[Description] = @Description\r\n    ,[OrderQuantityMin] = @OrderAmountOfUnitsMin\r\n    ,[OrderQuantityMax] = @OrderAmountOfUnitsMax\r\n    ,[OrderValueMin] = @OrderValueMin\r\n    ,[OrderValueMax] = @OrderValueMax\r\n    ,[Value] = @Value\r\n    ,[DiscountType] = @DiscountType\r\n    ,[UpdateTime] = CURRENT_TIMESTAMP\r\n    ,[ValidFrom] = @ValidFrom\r\n    ,[ValidTill] = @ValidTill\r\n    ,[ProductGroupId] = @ArticleGroupId\r\n    ,[CustomerSignId] = @SignId\r\nWHERE \r\n        [TIMESTAMP] = @Timestamp\r\n    AND\r\n        [DiscountId] = @DiscountId\r\n\r\nSELECT\r\n    @NewTimestamp = [TIMESTAMP]\r\nFROM\r\n    [Discount]\r\nWHERE\r\n    [DiscountId] = @DiscountId";
                     cm2.Parameters.Add("DiscountId", SqlType.BigInt).Value = ReadProperty(DiscountIdProperty);
                     // The timestamp loaded at fetch or insert is what the row must still carry for
@@ -514,7 +513,8 @@ namespace Beldelin.PromotionalOffice.Library.Models.PersonManagement
 
                     cm2.Parameters.Add("NewTimestamp", SqlType.Timestamp).Direction = ParameterDirection.Output;
 
-                    cm2.ExecuteNonQuery();
+                    if (cm2.ExecuteNonQuery() == 0)
+                        throw new DBConcurrencyException("The discount was changed or removed by another user.");
 
                     // Stores the new row version so the next update compares against it; without
                     // this a second save from the same object would match no rows.
