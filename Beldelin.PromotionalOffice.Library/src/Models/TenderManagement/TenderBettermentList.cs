@@ -168,7 +168,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.TenderManagement
         internal TenderPosition GetPosition(long tenderPositionId)
         {
             TenderPosition rightPosition = null;
-            foreach (TenderPosition position in (System.Collections.IEnumerable)this)
+            foreach (var position in System.Linq.Enumerable.OfType<TenderPosition>(this))
             {
                 rightPosition = position.GetPositionByPosition(tenderPositionId);
                 if (rightPosition != null)
