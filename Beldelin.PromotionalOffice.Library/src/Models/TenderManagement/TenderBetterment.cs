@@ -603,7 +603,7 @@ namespace Beldelin.PromotionalOffice.Library.Models.TenderManagement
                 return;
             }
 
-            var newArticle = TenderBetterment.GetObject(colorSizeChangeObject.SelectedLinkArticleColorSizeId, OwnTextLanguage, CustomerTextLanguage, PrimaryId, 1);
+            var newArticle = TenderBetterment.GetObject(colorSizeChangeObject.SelectedLinkArticleColorSizeId, OwnTextLanguage, CustomerTextLanguage, ((TenderPosition)Parent.Parent).OwnerId, 1);
             ChangeColorSize(colorSizeChangeObject, newArticle);
         }
 
