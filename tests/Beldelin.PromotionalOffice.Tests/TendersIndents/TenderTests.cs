@@ -132,6 +132,9 @@ namespace Beldelin.PromotionalOffice.Tests.TendersIndents
             Assert.Equal(finishing.ArticleColorSizes[0].LinkArticleColorSizeId, betterment.LinkArticleColorSizeId);
             Assert.Equal(9000000L, betterment.BettermentPositionId);
             Assert.Equal(details.BettermentDetailsId, betterment.BettermentDetailsId);
+            // Decoration steps are no tender positions, so none is found among them.
+            Assert.Null(typeof(TenderBettermentList).GetMethod("GetPosition", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(loaded.TenderPositions[0].TenderBetterments, new object[] { loaded.TenderPositions[0].TenderPositionId }));
         }
 
         // A saved tender with one position of a new article.
@@ -221,6 +224,28 @@ namespace Beldelin.PromotionalOffice.Tests.TendersIndents
             var error = Assert.Throws<Csla.DataPortalException>(() => mine.Save());
             Assert.IsType<System.Data.DBConcurrencyException>(error.BusinessException);
             Assert.Contains(TenderCustomEventList.GetList(), e => e.Name == name + "T");
+        }
+
+        // Three new events chained by reference are saved pointing at each other's stored ids.
+        [Fact]
+        public void ChainOfNewTenderCustomEventsIsSavedWithStoredIds()
+        {
+            string name = ArticleTests.UniqueNumber("Chain ");
+            var list = TenderCustomEventList.GetList();
+            TenderCustomEvent previous = null;
+            foreach (var suffix in new[] { "A", "B", "C" })
+            {
+                var item = (TenderCustomEvent)((System.ComponentModel.IBindingList)list).AddNew();
+                item.Name = name + suffix;
+                item.VisibleAfterEventId = previous?.PrimaryId;
+                previous = item;
+            }
+            list.Save();
+
+            var loaded = TenderCustomEventList.GetList();
+            Func<string, TenderCustomEvent> byName = suffix => System.Linq.Enumerable.Single(loaded, e => e.Name == name + suffix);
+            Assert.Equal(byName("A").PrimaryId, byName("B").VisibleAfterEventId);
+            Assert.Equal(byName("B").PrimaryId, byName("C").VisibleAfterEventId);
         }
 
         [Fact]

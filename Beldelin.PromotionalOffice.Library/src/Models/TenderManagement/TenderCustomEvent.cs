@@ -402,36 +402,44 @@ FROM
             RaiseListChangedEvents = false;
             try
             {
-                foreach (var item in this)
+                // Repeated until a pass saves nothing, so in a chain of new events each one is
+                // saved once the event it references has its stored id.
+                var saved = true;
+                while (saved)
                 {
-                    if (!item.IsDirty)
+                    saved = false;
+                    foreach (var item in this)
                     {
-                        continue;
+                        if (!item.IsDirty)
+                        {
+                            continue;
+                        }
+
+                        // Skipped in this pass because the referenced id is not known yet.
+                        if (item.VisibleAfterEventId != null && item.VisibleAfterEventId.Value <= 0)
+                        {
+                            continue;
+                        }
+
+                        DataPortal.UpdateChild(item, parameters);
+                        saved = true;
                     }
 
-                    // Skipped in this pass because the referenced id is not known yet.
-                    if (item.VisibleAfterEventId != null && item.VisibleAfterEventId.Value <= 0)
+                    // Replaces each temporary reference with the current id of the event whose
+                    // OldPrimaryId matches: its stored id once saved, else still its temporary id.
+                    // If no event in the list matches, the reference is cleared to null.
+                    foreach (var child in this)
                     {
-                        continue;
+                        if (child.VisibleAfterEventId != null && child.VisibleAfterEventId.Value <= 0)
+                        {
+                            var matchingEvent = this.FirstOrDefault(c => c.OldPrimaryId == child.VisibleAfterEventId.Value);
+                            child.VisibleAfterEventId = matchingEvent== null? default(long?): matchingEvent.PrimaryId;
+                        }
                     }
-
-                    DataPortal.UpdateChild(item, parameters);
                 }
 
-                // Replaces each temporary reference with the saved id of the event whose
-                // OldPrimaryId matches. If no event in the list matches, the reference is cleared
-                // to null.
-                foreach (var child in this)
-                {
-                    if (child.VisibleAfterEventId != null && child.VisibleAfterEventId.Value <= 0)
-                    {
-                        var matchingEvent = this.FirstOrDefault(c => c.OldPrimaryId == child.VisibleAfterEventId.Value);
-                        child.VisibleAfterEventId = matchingEvent== null? default(long?): matchingEvent.PrimaryId;
-                    }
-                }
-
-                // Saves the events held back above. Events already saved in the first pass are no
-                // longer dirty and are skipped.
+                // Saves the events still held back above, whose references never resolved. Events
+                // already saved above are no longer dirty and are skipped.
                 foreach (var item in this)
                 {
                     if (!item.IsDirty)
