@@ -248,6 +248,27 @@ namespace Beldelin.PromotionalOffice.Tests.TendersIndents
             Assert.Equal(byName("B").PrimaryId, byName("C").VisibleAfterEventId);
         }
 
+        // The indent custom event list saves a chain of new events the same way.
+        [Fact]
+        public void ChainOfNewIndentCustomEventsIsSavedWithStoredIds()
+        {
+            string name = ArticleTests.UniqueNumber("Chain ");
+            var list = Beldelin.PromotionalOffice.Library.Models.IndentManagement.IndentCustomEventList.GetList();
+            long? previous = null;
+            foreach (var suffix in new[] { "A", "B", "C" })
+            {
+                var item = (Beldelin.PromotionalOffice.Library.Models.IndentManagement.IndentCustomEvent)((System.ComponentModel.IBindingList)list).AddNew();
+                item.Name = name + suffix;
+                item.VisibleAfterEventId = previous;
+                previous = item.PrimaryId;
+            }
+            list.Save();
+
+            var loaded = Beldelin.PromotionalOffice.Library.Models.IndentManagement.IndentCustomEventList.GetList();
+            Func<string, Beldelin.PromotionalOffice.Library.Models.IndentManagement.IndentCustomEvent> byName = suffix => System.Linq.Enumerable.Single(loaded, e => e.Name == name + suffix);
+            Assert.Equal(byName("B").PrimaryId, byName("C").VisibleAfterEventId);
+        }
+
         [Fact]
         public void TenderWithoutPositionsIsNotSaved()
         {

@@ -100,36 +100,44 @@ namespace Beldelin.PromotionalOffice.Library.Models.IndentManagement
 
             try
             {
-                //Save all new events without VisibleAfterEventReference
-                foreach (var child in this)
+                // Repeated until a pass saves nothing, so in a chain of new events each one is
+                // saved once the event it references has its stored key.
+                bool saved = true;
+                while (saved)
                 {
-                    if (!child.IsDirty)
-                        continue;
-
-                    // Events whose VisibleAfterEventId is zero or negative point at an event that
-                    // has no stored key yet, so they wait until the second pass has resolved that
-                    // key.
-                    if (child.VisibleAfterEventId != null && child.VisibleAfterEventId <= 0)
-                        continue;
-                    //If IndentCustomEvent is dirty insert/update entry
-                    Csla.DataPortal.UpdateChild(child, parameters);
-                }
-                //Update childs with VisisbleAfterEventReference
-                foreach (var child in this)
-                {
-                    if (child.VisibleAfterEventId != null && child.VisibleAfterEventId <= 0)
+                    saved = false;
+                    //Save all new events without VisibleAfterEventReference
+                    foreach (var child in this)
                     {
-                        // A non-positive VisibleAfterEventId matches the OldPrimaryId of another
-                        // item in this list; after the first pass saved that item, its PrimaryId
-                        // holds the stored key. If no item matches, the reference is cleared to
-                        // null.
-                        IndentCustomEvent found = this.FirstOrDefault(c => c.OldPrimaryId == child.VisibleAfterEventId.Value);
-                        child.VisibleAfterEventId = found == null ? default(long?) : found.PrimaryId;
+                        if (!child.IsDirty)
+                            continue;
+
+                        // Events whose VisibleAfterEventId is zero or negative point at an event
+                        // that has no stored key yet, so they wait until the second pass has
+                        // resolved that key.
+                        if (child.VisibleAfterEventId != null && child.VisibleAfterEventId <= 0)
+                            continue;
+                        //If IndentCustomEvent is dirty insert/update entry
+                        Csla.DataPortal.UpdateChild(child, parameters);
+                        saved = true;
+                    }
+                    //Update childs with VisisbleAfterEventReference
+                    foreach (var child in this)
+                    {
+                        if (child.VisibleAfterEventId != null && child.VisibleAfterEventId <= 0)
+                        {
+                            // A non-positive VisibleAfterEventId matches the OldPrimaryId of
+                            // another item in this list; once that item is saved, its PrimaryId
+                            // holds the stored key, else still its temporary key. If no item
+                            // matches, the reference is cleared to null.
+                            IndentCustomEvent found = this.FirstOrDefault(c => c.OldPrimaryId == child.VisibleAfterEventId.Value);
+                            child.VisibleAfterEventId = found == null ? default(long?) : found.PrimaryId;
+                        }
                     }
                 }
 
-                // Third pass: saves the events held back in the first pass, now with resolved
-                // references, plus anything still dirty.
+                // Third pass: saves the events still held back above, whose references never
+                // resolved, plus anything still dirty.
                 foreach (var child in this)
                 {
                     if (!child.IsDirty)
